@@ -1,0 +1,19 @@
+namespace VELLEREN.Affairs
+{
+    public partial class StuClass
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlLink linkStyle;
+
+        protected global::System.Web.UI.HtmlControls.HtmlForm Form1;
+
+        protected global::System.Web.UI.WebControls.GridView GridView1;
+
+        protected global::VELLEREN.UserCol.ReportControl ReportControl1;
+
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl __mt_labBack;
+
+        protected global::VELLEREN.UserCol.Menu Menu1;
+
+        protected global::VELLEREN.UserCol.ReportServer ReportServer1;
+    }
+}

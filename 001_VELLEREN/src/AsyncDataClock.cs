@@ -1,0 +1,143 @@
+namespace VELLEREN
+{
+    using VELLEREN.Kernel;
+    using System;
+    using System.Data;
+    using System.Data.OleDb;
+    using System.Timers;
+    using System.Web.UI;
+
+    public class AsyncDataClock : System.Web.UI.Page
+    {
+        /// <summary>
+        /// Every page instance creates and starts a new timer and overwrites the static field, so
+        /// earlier timers keep running.
+        /// </summary>
+        public AsyncDataClock()
+        {
+            Timer = new System.Timers.Timer();
+            Timer.Elapsed += Timer_Elapsed;
+            Timer.Interval = 5000D; //毫秒
+            Timer.AutoReset = true;  //重复计时
+            Timer.Start();
+        }
+        public static int errorcount = 0;
+        public static int count = 0;
+        public static System.Timers.Timer Timer;
+        private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        {
+            if (swq.AsynCount)
+            {
+                count++;
+                try
+                {
+                    if (swq.Cache.ExistAsynData)
+                    {
+                        // Stopping the timer while a batch runs keeps the next tick from starting
+                        // a second overlapping batch.
+                        Timer.Stop();
+                        Call();
+                        Timer.Start();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    errorcount++;
+                    Timer.Stop();
+                    swq.Web.SetLog("系统", 0, "", "", ex);
+                    Timer.Start();
+                }
+            }
+            else
+            {
+                // When the switch is off the shared timer is disposed and never restarts for this
+                // instance.
+                Timer.Close();
+                Timer.Dispose();
+            }
+        }
+
+        public void Call()
+        {
+            // At most fifty rows are taken per tick.
+            DataTable dtResult = AsyncUpdate.GetAsynUpdate(50);
+            if (dtResult.Rows.Count == 0)
+            {
+                // An empty batch clears the flag, so later ticks skip the queue until something
+                // sets it again.
+                swq.Cache.ExistAsynData = false;
+            }
+            else
+            {
+                foreach (DataRow row in dtResult.Rows)
+                {
+                    int iDataType = (int)row["DataType"];
+                    int iKeyID = (int)row["KeyID"];
+                    int iErrors = (int)row["errors"];
+                    int iResult = 1;
+                    try
+                    {
+                        switch (iDataType)
+                        {
+                            case (int)AsyncDataType.ClassProgress:
+                                AsyncClass.StuClassProgress(iKeyID);
+                                break;
+                            case (int)AsyncDataType.ClassLessonProgress:
+                                AsyncClass.LessonTimeProgress(iKeyID);
+                                break;
+                            case (int)AsyncDataType.DownMedia:
+                                iResult = AsyncClass.DownWXMedia(iKeyID, iErrors);
+                                break;
+                            case (int)AsyncDataType.BillTran:
+                                // Failures here are logged and swallowed, so the job always counts
+                                // as finished and is never retried.
+                                try
+                                {
+                                    // The bill ID is the current year followed by the key padded
+                                    // to ten digits, e.g. year 2024 and key 123 give
+                                    // 20240000000123; a row processed in a later year builds a
+                                    // different ID.
+                                    long tBillID = long.Parse(System.DateTime.Now.Year.ToString() + iKeyID.ToString().PadLeft(10, '0'));
+                                    BillManager.DeleteBillTran(tBillID);
+                                }
+                                catch (Exception ex)
+                                {
+                                    swq.Web.SetLog(ex.ToString());
+                                }
+                                break;
+                            case (int)AsyncDataType.LessonAutoAbsent:
+                                int tLessonTimeID = iKeyID;
+                                DataTable dtSign = SearchManager.GetNotSignStudent(tLessonTimeID);
+
+                                foreach (DataRow tRow in dtSign.Rows)
+                                {
+                                    int tStuClassID = (int)tRow["StuClassID"];
+                                    AttendManager.ExeAutoAttendTran(tLessonTimeID, tStuClassID, "自动处理", false);
+                                    pi.db.exc("Update LessonTime set ExeAbsent = 1 where LessonTimeID = @LessonTimeID", true, new OleDbParameter[] {
+                                pi.db.Param("@LessonTimeID", OleDbType.Integer, tLessonTimeID) });
+                                }
+                                break;
+                        }
+                        // Only media downloads can return something other than 1; any other result
+                        // leaves the row queued for a later tick without counting an error.
+                        if (iResult == 1)
+                        {
+                            AsyncUpdate.EndData(iDataType, iKeyID);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        AsyncUpdate.AddError(iDataType, iKeyID);
+                        swq.Web.SetLog(ex.ToString());
+                        // The count read at fetch time excludes the error just added, so a job is
+                        // ended on roughly its twenty-second failure.
+                        if (iErrors > 20)
+                        {
+                            AsyncUpdate.EndData(iDataType, iKeyID);
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

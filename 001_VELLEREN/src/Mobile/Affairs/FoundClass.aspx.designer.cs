@@ -1,0 +1,18 @@
+namespace VELLEREN.Mobile.Affairs
+{
+  public partial class FoundClass
+  {
+    protected global::System.Web.UI.HtmlControls.HtmlLink mobileCss;
+    protected global::System.Web.UI.HtmlControls.HtmlForm Form1;
+    protected global::VELLEREN.UserCol.Ann Ann1;
+    protected global::System.Web.UI.WebControls.Label labCourseName;
+    protected global::System.Web.UI.WebControls.DropDownList ddlSchool;
+    protected global::System.Web.UI.WebControls.DropDownList ddlDateFilter;
+    protected global::System.Web.UI.WebControls.DropDownList ddlTeacher;
+    protected global::VELLEREN.UserCol.SimpleCode SimpleCode1;
+    protected global::System.Web.UI.WebControls.Button btnSelect;
+    protected global::System.Web.UI.WebControls.Repeater repBlock;
+    protected global::System.Web.UI.WebControls.Literal litPagerButton;
+    protected global::System.Web.UI.HtmlControls.HtmlGenericControl __mt_labBack;
+  }
+}

@@ -1,0 +1,29 @@
+namespace VELLEREN.Mobile.Finance
+{
+    public partial class FeeDay
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlLink mobileCss;
+
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected global::VELLEREN.Mobile.User_Col.col_Header col_Header1;
+
+        protected global::System.Web.UI.WebControls.Label labDateAndTime;
+
+        protected global::System.Web.UI.WebControls.Label labMonth;
+
+        protected global::System.Web.UI.WebControls.Repeater repBlock;
+
+        protected global::VELLEREN.Mobile.User_Col.col_LessonDay col_LessonDay1;
+
+        protected global::System.Web.UI.WebControls.Button btnShow;
+
+        protected global::System.Web.UI.WebControls.Button btnUp;
+
+        protected global::System.Web.UI.WebControls.Button btnDown;
+
+        protected global::System.Web.UI.WebControls.Literal litPagerButton;
+
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl __mt_labBack;
+    }
+}

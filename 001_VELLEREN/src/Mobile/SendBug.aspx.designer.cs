@@ -1,0 +1,7 @@
+namespace VELLEREN.Mobile
+{
+    public partial class SendBug
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm Form1;
+    }
+}

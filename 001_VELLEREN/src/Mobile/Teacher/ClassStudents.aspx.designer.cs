@@ -1,0 +1,17 @@
+namespace VELLEREN.Mobile.Teacher
+{
+    public partial class ClassStudents
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlLink mobileCss;
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+        protected global::VELLEREN.Mobile.User_Col.col_Header col_Header1;
+        protected global::VELLEREN.UserCol.ReportServer ReportServer1;
+        protected global::VELLEREN.Mobile.User_Col.col_ClassControlPanel col_ClassControlPanel1;
+        protected global::System.Web.UI.WebControls.HyperLink hlkWX;
+        protected global::System.Web.UI.WebControls.HyperLink hlkSMS;
+        protected global::System.Web.UI.WebControls.DropDownList ddlOrderMode;
+        protected global::System.Web.UI.WebControls.Repeater repBlock;
+        protected global::System.Web.UI.WebControls.Literal litPagerButton;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl __mt_labBack;
+    }
+}

@@ -1,0 +1,7 @@
+namespace VELLEREN.Register
+{
+    public partial class StuFileShow
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

@@ -1,0 +1,17 @@
+namespace VELLEREN.Report
+{
+    public partial class DataSetList
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlLink linkStyle;
+
+        protected global::System.Web.UI.HtmlControls.HtmlForm Form1;
+
+        protected global::System.Web.UI.WebControls.TextBox tbxDataSetName;
+
+        protected global::System.Web.UI.WebControls.Button btnAdd;
+
+        protected global::System.Web.UI.WebControls.GridView GridView1;
+
+        protected global::System.Web.UI.WebControls.Literal litPagerButton;
+    }
+}

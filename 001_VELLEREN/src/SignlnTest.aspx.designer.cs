@@ -1,0 +1,7 @@
+namespace VELLEREN
+{
+    public partial class SignlnTest
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

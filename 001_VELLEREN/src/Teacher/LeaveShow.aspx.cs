@@ -1,0 +1,24 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using swq;
+using swq.Data;
+using swq.Web;
+
+namespace VELLEREN.Teacher
+{
+    public partial class LeaveShow : autoUserInfo
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            this.CallPurviewGroup(PurviewGroup.老师工作台权限);
+
+            this.fvLeave.DataSource = db.Leave.GetLeave(int.Parse(Request.QueryString["LeaveID"]));
+            this.fvLeave.DataBind();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using swq;
+
+namespace VELLEREN.Tools
+{
+public class StudentBox : YunShare.autoUserInfo
+{
+    protected HtmlLink linkStyle;
+
+    #region 页面加载事件 Page_Load
+    protected void Page_Load(object sender, EventArgs e)
+    {
+    }
+    #endregion
+}
+}

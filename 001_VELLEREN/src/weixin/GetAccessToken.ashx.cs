@@ -1,0 +1,30 @@
+using System.Web;
+using swq;
+using Newtonsoft.Json;
+using weixinAPI;
+namespace VELLEREN.weixin
+{
+    public class GetAccessToken : IHttpHandler
+    {
+        public void ProcessRequest(HttpContext context)
+        {
+            context.Response.ContentType = "text/plain";
+            if (!string.IsNullOrEmpty(context.Request.QueryString["v"]))
+            {
+                if (context.Request.QueryString["v"] == swq.AccessTokenKey)
+                {
+                    weixinAPI.AccessToken atk = weixinAPI.GetCacheAccessToken();
+                context.Response.Write(weixinAPI.GetJson(atk));
+                }
+            }
+        }
+
+        public bool IsReusable
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}

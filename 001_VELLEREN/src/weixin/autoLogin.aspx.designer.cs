@@ -1,0 +1,7 @@
+namespace VELLEREN.WeiXin
+{
+    public partial class autoLogin
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

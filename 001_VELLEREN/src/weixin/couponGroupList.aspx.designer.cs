@@ -1,0 +1,21 @@
+namespace VELLEREN.weixin
+{
+    public partial class couponGroupList
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlLink linkStyle;
+
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected global::System.Web.UI.WebControls.HyperLink hlkUrl;
+
+        protected global::System.Web.UI.WebControls.HyperLink hlkMyUrl;
+
+        protected global::System.Web.UI.WebControls.Button btnAdd;
+
+        protected global::System.Web.UI.WebControls.GridView GridView1;
+
+        protected global::System.Web.UI.WebControls.Literal litPagerButton;
+
+        protected global::System.Web.UI.WebControls.Button btnClear;
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+#region using
+using System.Data;
+using System.Data.OleDb;
+using swq;
+using weixinAPI;
+#endregion
+
+namespace VELLEREN.weixin
+{
+    public partial class subscribeList : autoUserInfo
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            CallPurviewGroup(PurviewGroup.媒体管理权限);
+            CallPurview(Purviews.媒体_媒体管理员_微信基础设置);
+            JScript.regWin();
+            if (!IsPostBack)
+            {
+                Bind();
+                DataBind();
+            }
+        }
+
+        private void Bind()
+        {
+
+            VirtualRecord v_record = new VirtualRecord();
+            v_record.PageSize = 20;
+            v_record.AllShow = true;
+            this.GridView1.DataSource = bind(v_record);
+            this.GridView1.DataBind();
+
+            this.litPagerButton.Text = Pager.PagerButton(v_record);
+        }
+        private DataTable bind(VirtualRecord record)
+        {
+            using (OleDbConnection con = new OleDbConnection(db.ConnectionString))
+            {
+                con.Open();
+                OleDbCommand cmd = new OleDbCommand();
+                cmd.Connection = con;
+                cmd.CommandText = "Select * from wx_Users order by DateAndTime desc";
+                DataTable dt = Pager.accRecord(cmd, record);
+                return dt;
+            }
+        }
+        public string getType(object value)
+        {
+            if (value is int)
+            {
+                switch ((int)value)
+                {
+                    case 0:
+                        return "文本";
+                    case 1:
+                        return "图文";
+                }
+            }
+            return "";
+        }
+        protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
+        {
+        }
+
+
+        protected void btnClear_Click(object sender, EventArgs e)
+        {
+        }
+        protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)
+        {
+            
+            if (e.Row.RowType == DataControlRowType.DataRow)
+            {
+            }
+        }
+    }
+}
