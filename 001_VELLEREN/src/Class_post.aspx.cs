@@ -17,7 +17,7 @@ using System . Web . UI . WebControls ;
 using System . Web . UI . HtmlControls ;
 using VELLEREN . db ;
 using VELLEREN . Class ;
-using seltevio ;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN . UserCol ;
 using VELLEREN . Kernel ;
 
@@ -111,17 +111,17 @@ namespace VELLEREN . Class
                 switch (action)
                 {
                     case "sxkc":
-                        this . ddlCourse . DataSource = Cache . FillSchoolCourses ( UserInfo , "" , Rs . Strings . 请选择 ) ;
+                        this . ddlCourse . DataSource = swq.Cache.FillSchoolCourses ( UserInfo , "" , Rs . Strings . 请选择 ) ;
                         this . ddlCourse . DataBind ( ) ;
                         break ;
                     case "sxfl":
-                        this . ddlCourseType . DataSource = Cache . FillSchoolCourseType ( UserInfo , "" , Rs . Strings . 请选择 ) ;
+                        this . ddlCourseType . DataSource = swq.Cache.FillSchoolCourseType ( UserInfo , "" , Rs . Strings . 请选择 ) ;
                         this . ddlCourseType . DataBind ( ) ;
                         break ;
                     case "sxjs":
                         // A user SchoolID of 0 means no school filter, so classrooms of all
                         // schools are listed.
-                        this . ddlClassroom . DataSource = Cache . Fill ( Cache . GetClassroom ( ) , ( UserInfo . SchoolID != 0 ? "SchoolID=" + UserInfo . SchoolID : "" ) , Rs . Strings . 请选择 ) ;
+                        this . ddlClassroom . DataSource = swq.Cache.Fill ( swq.Cache.GetClassroom ( ) , ( UserInfo . SchoolID != 0 ? "SchoolID=" + UserInfo . SchoolID : "" ) , Rs . Strings . 请选择 ) ;
                         this . ddlClassroom . DataBind ( ) ;
                         break ;
                     default:
@@ -142,15 +142,15 @@ namespace VELLEREN . Class
             if (! IsPostBack )
             {
                 this . trHeadTeacher . Visible = HeadTeacher ;
-                this . ddlClassroom . DataSource = Cache . Fill ( Cache . GetClassroom ( ) , Rs . Strings . 请选择 ) ;
-                this . ddlSchool . DataSource = Cache . Fill ( Cache . GetSchool ( ) , Rs . Strings . 请选择 ) ;
-                this . ddlTeacher . DataSource = Cache . FillSchoolUsers ( UserInfo , FilterUsers ? "IsTeacher=1" : "" , Rs . Strings . 请选择 ) ;
+                this . ddlClassroom . DataSource = swq.Cache.Fill ( swq.Cache.GetClassroom ( ) , Rs . Strings . 请选择 ) ;
+                this . ddlSchool . DataSource = swq.Cache.Fill ( swq.Cache.GetSchool ( ) , Rs . Strings . 请选择 ) ;
+                this . ddlTeacher . DataSource = swq.Cache.FillSchoolUsers ( UserInfo , FilterUsers ? "IsTeacher=1" : "" , Rs . Strings . 请选择 ) ;
                 // The head teacher list has a blank first entry instead of the "please select"
                 // prompt, because a head teacher is optional.
-                this . ddlHeadTeacher . DataSource = Cache . FillSchoolUsers ( UserInfo , FilterUsers ? "IsTeacher=1" : "" , " " ) ;
-                this . SimpleCode1 . DataSource = Cache . FillSchoolUsers ( UserInfo , "" , null ) ;
-                this . SimpleCode3 . DataSource = Cache . FillSchoolUsers ( UserInfo , "" , null ) ;
-                this . ddlUser . DataSource = Cache . Fill ( Cache . GetUsers ( ) , Rs . Strings . 请选择 ) ;
+                this . ddlHeadTeacher . DataSource = swq.Cache.FillSchoolUsers ( UserInfo , FilterUsers ? "IsTeacher=1" : "" , " " ) ;
+                this . SimpleCode1 . DataSource = swq.Cache.FillSchoolUsers ( UserInfo , "" , null ) ;
+                this . SimpleCode3 . DataSource = swq.Cache.FillSchoolUsers ( UserInfo , "" , null ) ;
+                this . ddlUser . DataSource = swq.Cache.Fill ( swq.Cache.GetUsers ( ) , Rs . Strings . 请选择 ) ;
                 // DataBind must run before the school handler, which reads ddlSchool.SelectedValue
                 // to filter classrooms.
                 this . DataBind ( ) ;
@@ -195,16 +195,16 @@ namespace VELLEREN . Class
                     StringBuilder sb = new StringBuilder () ;
                     // In add mode, links to the course and classroom pages are shown when either
                     // table is empty, since a class needs both.
-                    if (Cache . GetCourse ( ). Rows. Count == 0 )
+                    if (swq.Cache.GetCourse ( ). Rows. Count == 0 )
                     {
                         sb . AppendFormat ( "<a href='{0}'>请先创建课程</a>。" , "../Admin/Course.aspx" ) ;
                     } 
-                    if (Cache . GetClassroom ( ). Rows. Count == 0 )
+                    if (swq.Cache.GetClassroom ( ). Rows. Count == 0 )
                     {
                         sb . AppendFormat ( "<a href='{0}'>请先创建教室</a>。" , "Classroom.aspx" ) ;
                     } 
                     this . Ann1 . Text = sb . ToString ( ) ;
-                    this . ddlCourseType . DataSource = Cache . FillSchoolCourseType ( UserInfo , "" , Rs . Strings . 请选择 ) ;
+                    this . ddlCourseType . DataSource = swq.Cache.FillSchoolCourseType ( UserInfo , "" , Rs . Strings . 请选择 ) ;
                     this . ddlCourseType . DataBind ( ) ;
                     // Proposes the next class ID for the current year. This is only a suggestion;
                     // the saved ID depends on the auto ID box.
@@ -218,13 +218,13 @@ namespace VELLEREN . Class
                     DataTable dt = VELLEREN.db.Class.GetClass(int.Parse(Request.QueryString[ "ClassID" ]));
                     if (dt. Rows. Count > 0 )
                     {
-                        this . ddlCourseType . DataSource = Cache . FillSchoolCourseType ( UserInfo , "" , Rs . Strings . 请选择 ) ;
+                        this . ddlCourseType . DataSource = swq.Cache.FillSchoolCourseType ( UserInfo , "" , Rs . Strings . 请选择 ) ;
                         this . ddlCourseType . DataBind ( ) ;
-                        this . ddlCourse . DataSource = Cache . FillSchoolCourses ( UserInfo , "" , Rs . Strings . 请选择 ) ;
+                        this . ddlCourse . DataSource = swq.Cache.FillSchoolCourses ( UserInfo , "" , Rs . Strings . 请选择 ) ;
                         this . ddlCourse . DataBind ( ) ;
                         // For a user tied to a school, the classroom list is filtered by the
                         // class's stored school rather than the user's.
-                        this . ddlClassroom . DataSource = Cache . Fill ( Cache . GetClassroom ( ) , ( UserInfo . SchoolID == 0 ? "" : "SchoolID=" + dt. Rows[ 0][ "SchoolID"] .ToString ( )) , Rs . Strings . 请选择 ) ;
+                        this . ddlClassroom . DataSource = swq.Cache.Fill ( swq.Cache.GetClassroom ( ) , ( UserInfo . SchoolID == 0 ? "" : "SchoolID=" + dt. Rows[ 0][ "SchoolID"] .ToString ( )) , Rs . Strings . 请选择 ) ;
                         this . ddlClassroom . DataBind ( ) ;
                         int classType = (int) dt. Rows[ 0][ "ClassType"] ;
                         this . tbSet . Rows [ this . tbSet . Rows. Count - 1 ] . Visible = false ;
@@ -243,8 +243,8 @@ namespace VELLEREN . Class
                         this . tbxTimeRule . Text = dt. Rows[ 0][ "TimeRule" ] .ToString ( ) ;
                         Web . Selected ( this . ddlSchool , dt. Rows[ 0][ "SchoolID" ], HistoryKeys.SchoolID );
                         Web . Selected ( this . ddlClassroom , dt. Rows[ 0][ "ClassroomID" ], HistoryKeys.ClassroomID );
-                        this . tbxStartDate . Text = Tools.ClearMTTime(dt. Rows[ 0][ "StartDate" ]);
-                        this . tbxEndDate . Text = Tools.ClearMTTime(dt. Rows[ 0][ "EndDate" ]);
+                        this . tbxStartDate . Text = swq.Tools.ClearMTTime(dt. Rows[ 0][ "StartDate" ]);
+                        this . tbxEndDate . Text = swq.Tools.ClearMTTime(dt. Rows[ 0][ "EndDate" ]);
                         this . tbxPlanCount . Text = dt. Rows[ 0][ "PlanCount" ] .ToString ( ) ;
                         // "0.####" drops trailing zeros, so 12.5000 is shown as "12.5".
                         this . tbxLessons . Text = ((decimal) dt . Rows[ 0 ] [ "Lessons" ]).ToString("0.####");
@@ -377,7 +377,7 @@ namespace VELLEREN . Class
                 if ( string.IsNullOrEmpty(Request . QueryString [ "ClassID" ]) )
                 {
                     VerifyPost() ;
-                    ClassSignInTimeSet setSignin = new ClassSignInTimeSet(int.Parse(this.ddlAutoAbsent.SelectedValue), int.Parse(this.ddlAbsentDepleteLesson.SelectedValue), int.Parse(this.ddlLeaveDepleteLesson.SelectedValue), int.Parse(this.ddlAutoAttendLD.SelectedValue), int.Parse(this.ddlAutoAttendLessons.SelectedValue), Tools.GetInt(this.tbxUpStart.Text.Trim(), -1), Tools.GetInt(this.tbxUpEndAndDownStart.Text.Trim(), -1), Tools.GetInt(this.tbxDownEnd.Text.Trim(), -1));
+                    ClassSignInTimeSet setSignin = new ClassSignInTimeSet(int.Parse(this.ddlAutoAbsent.SelectedValue), int.Parse(this.ddlAbsentDepleteLesson.SelectedValue), int.Parse(this.ddlLeaveDepleteLesson.SelectedValue), int.Parse(this.ddlAutoAttendLD.SelectedValue), int.Parse(this.ddlAutoAttendLessons.SelectedValue), swq.Tools.GetInt(this.tbxUpStart.Text.Trim(), -1), swq.Tools.GetInt(this.tbxUpEndAndDownStart.Text.Trim(), -1), swq.Tools.GetInt(this.tbxDownEnd.Text.Trim(), -1));
                     // With auto ID checked, the ID is recomputed at save time, not taken from the
                     // value shown at load. Classes created in between therefore do not reuse the
                     // displayed number.
@@ -386,7 +386,7 @@ namespace VELLEREN . Class
                     // The head teacher's value 0 (the blank entry) is stored as DBNull for both ID
                     // and name. The end date is widened to the end of that day so the whole last
                     // day is inside the class. An empty end date goes through AllowDBNull.
-                    bool flg = VELLEREN.db.Class.InsertClassTran(autoClassID, tbxClassName.Text.Trim(), int.Parse(this.ddlCourse.SelectedValue), this.ddlCourse.SelectedItem.Text, int.Parse(this.ddlClassType.SelectedValue), int.Parse(this.ddlTeacher.SelectedValue), this.ddlTeacher.SelectedItem.Text, int.Parse(this.ddlHeadTeacher.SelectedValue) == 0 ? DBNull.Value : (object)int.Parse(this.ddlHeadTeacher.SelectedValue), int.Parse(this.ddlHeadTeacher.SelectedValue) == 0 ? DBNull.Value : (object)this.ddlHeadTeacher.SelectedItem.Text, Tools.ToDBC(this.tbxTimeRule.Text), int.Parse(ddlClassroom.SelectedValue), ddlClassroom.SelectedItem.Text,tbxStartDate.Text, Tools.AllowDBNull( Tools.GetDayMaxTime(tbxEndDate.Text.Trim() ) ) , Tools.GetInt(tbxPlanCount.Text), Tools.GetDecimal(tbxLessons.Text), Tools.GetInt(tbxLessonMinute.Text), Tools.GetDecimal(tbxLessonFee.Text), Tools.GetDecimal(tbxTALessonFee.Text),cbxOpenDisplay.Checked ? 1 : 0, tbxCustom1.Text.Trim(), tbxCustom2.Text.Trim(), tbxCustom3.Text.Trim(), tbxCustom4.Text.Trim(), tbxCustom5.Text.Trim(), setSignin .SID , int.Parse(ddlAutoAbsent.SelectedValue) , int.Parse(ddlAutoAttendLD.SelectedValue) ,  tbxRemark.Text , int.Parse(ddlSchool.SelectedValue) , ddlSchool.SelectedItem.Text , int.Parse(ddlUser.SelectedValue) , ddlUser.SelectedItem.Text );
+                    bool flg = VELLEREN.db.Class.InsertClassTran(autoClassID, tbxClassName.Text.Trim(), int.Parse(this.ddlCourse.SelectedValue), this.ddlCourse.SelectedItem.Text, int.Parse(this.ddlClassType.SelectedValue), int.Parse(this.ddlTeacher.SelectedValue), this.ddlTeacher.SelectedItem.Text, int.Parse(this.ddlHeadTeacher.SelectedValue) == 0 ? DBNull.Value : (object)int.Parse(this.ddlHeadTeacher.SelectedValue), int.Parse(this.ddlHeadTeacher.SelectedValue) == 0 ? DBNull.Value : (object)this.ddlHeadTeacher.SelectedItem.Text, swq.Tools.ToDBC(this.tbxTimeRule.Text), int.Parse(ddlClassroom.SelectedValue), ddlClassroom.SelectedItem.Text,tbxStartDate.Text, swq.Tools.AllowDBNull( swq.Tools.GetDayMaxTime(tbxEndDate.Text.Trim() ) ) , swq.Tools.GetInt(tbxPlanCount.Text), swq.Tools.GetDecimal(tbxLessons.Text), swq.Tools.GetInt(tbxLessonMinute.Text), swq.Tools.GetDecimal(tbxLessonFee.Text), swq.Tools.GetDecimal(tbxTALessonFee.Text),cbxOpenDisplay.Checked ? 1 : 0, tbxCustom1.Text.Trim(), tbxCustom2.Text.Trim(), tbxCustom3.Text.Trim(), tbxCustom4.Text.Trim(), tbxCustom5.Text.Trim(), setSignin .SID , int.Parse(ddlAutoAbsent.SelectedValue) , int.Parse(ddlAutoAttendLD.SelectedValue) ,  tbxRemark.Text , int.Parse(ddlSchool.SelectedValue) , ddlSchool.SelectedItem.Text , int.Parse(ddlUser.SelectedValue) , ddlUser.SelectedItem.Text );
                     // The time rule is stored as a dictionary entry "text‖1". The 1 is the same
                     // dictionary type that the text box is bound to at load, so the rule is
                     // offered again on later classes. For example, "Sat 9:00" is stored as "Sat
@@ -395,18 +395,18 @@ namespace VELLEREN . Class
                         db.Dictionary.setDictionary(dictionary);
                         // Drops the cached dictionary so the next read reloads it and includes the
                         // new entry.
-                        Cache.RemoveCache("caDictionary");
+                        swq.Cache.RemoveCache("caDictionary");
                  
-                    Web.Goto("ClassList.aspx");
+                    swq.Web.Goto("ClassList.aspx");
                 }
                 else
                 {
-                    ClassSignInTimeSet setSignin = new ClassSignInTimeSet(int.Parse(this.ddlAutoAbsent.SelectedValue), int.Parse(this.ddlAbsentDepleteLesson.SelectedValue), int.Parse(this.ddlLeaveDepleteLesson.SelectedValue), int.Parse(this.ddlAutoAttendLD.SelectedValue), int.Parse(this.ddlAutoAttendLessons.SelectedValue), Tools.GetInt(this.tbxUpStart.Text.Trim(), -1), Tools.GetInt(this.tbxUpEndAndDownStart.Text.Trim(), -1), Tools.GetInt(this.tbxDownEnd.Text.Trim(), -1)) ;
-                        bool flg = VELLEREN.db.Class.UpdateClassTran(tbxClassName.Text.Trim(), int.Parse(this.ddlCourse.SelectedValue), this.ddlCourse.SelectedItem.Text, int.Parse(this.ddlClassType.SelectedValue), int.Parse(this.ddlTeacher.SelectedValue), this.ddlTeacher.SelectedItem.Text, (int.Parse(this.ddlHeadTeacher.SelectedValue) == 0 ? DBNull.Value : (object)int.Parse(this.ddlHeadTeacher.SelectedValue)), (int.Parse(this.ddlHeadTeacher.SelectedValue) == 0 ? DBNull.Value : (object)this.ddlHeadTeacher.SelectedItem.Text), Tools.ToDBC(this.tbxTimeRule.Text), int.Parse(ddlClassroom.SelectedValue), ddlClassroom.SelectedItem.Text, tbxStartDate.Text, Tools.AllowDBNull ( Tools.GetDayMaxTime(tbxEndDate.Text.Trim() ) ), Tools.GetInt(tbxPlanCount.Text), Tools.GetDecimal(tbxLessons.Text), Tools.GetInt(tbxLessonMinute.Text), Tools.GetDecimal(tbxLessonFee.Text), Tools.GetDecimal(tbxTALessonFee.Text),cbxOpenDisplay.Checked ? 1 : 0, tbxCustom1.Text.Trim(), tbxCustom2.Text.Trim(), tbxCustom3.Text.Trim(), tbxCustom4.Text.Trim(), tbxCustom5.Text.Trim(), setSignin.SID, int.Parse(ddlAutoAbsent.SelectedValue), int.Parse(ddlAutoAttendLD.SelectedValue) , tbxRemark.Text , int.Parse(ddlSchool.SelectedValue) , ddlSchool.SelectedItem.Text , int.Parse(ddlUser.SelectedValue) , ddlUser.SelectedItem.Text , int.Parse(tbxClassID.Text)) ;
+                    ClassSignInTimeSet setSignin = new ClassSignInTimeSet(int.Parse(this.ddlAutoAbsent.SelectedValue), int.Parse(this.ddlAbsentDepleteLesson.SelectedValue), int.Parse(this.ddlLeaveDepleteLesson.SelectedValue), int.Parse(this.ddlAutoAttendLD.SelectedValue), int.Parse(this.ddlAutoAttendLessons.SelectedValue), swq.Tools.GetInt(this.tbxUpStart.Text.Trim(), -1), swq.Tools.GetInt(this.tbxUpEndAndDownStart.Text.Trim(), -1), swq.Tools.GetInt(this.tbxDownEnd.Text.Trim(), -1)) ;
+                        bool flg = VELLEREN.db.Class.UpdateClassTran(tbxClassName.Text.Trim(), int.Parse(this.ddlCourse.SelectedValue), this.ddlCourse.SelectedItem.Text, int.Parse(this.ddlClassType.SelectedValue), int.Parse(this.ddlTeacher.SelectedValue), this.ddlTeacher.SelectedItem.Text, (int.Parse(this.ddlHeadTeacher.SelectedValue) == 0 ? DBNull.Value : (object)int.Parse(this.ddlHeadTeacher.SelectedValue)), (int.Parse(this.ddlHeadTeacher.SelectedValue) == 0 ? DBNull.Value : (object)this.ddlHeadTeacher.SelectedItem.Text), swq.Tools.ToDBC(this.tbxTimeRule.Text), int.Parse(ddlClassroom.SelectedValue), ddlClassroom.SelectedItem.Text, tbxStartDate.Text, Tools.AllowDBNull ( swq.Tools.GetDayMaxTime(tbxEndDate.Text.Trim() ) ), swq.Tools.GetInt(tbxPlanCount.Text), swq.Tools.GetDecimal(tbxLessons.Text), swq.Tools.GetInt(tbxLessonMinute.Text), swq.Tools.GetDecimal(tbxLessonFee.Text), swq.Tools.GetDecimal(tbxTALessonFee.Text),cbxOpenDisplay.Checked ? 1 : 0, tbxCustom1.Text.Trim(), tbxCustom2.Text.Trim(), tbxCustom3.Text.Trim(), tbxCustom4.Text.Trim(), tbxCustom5.Text.Trim(), setSignin.SID, int.Parse(ddlAutoAbsent.SelectedValue), int.Parse(ddlAutoAttendLD.SelectedValue) , tbxRemark.Text , int.Parse(ddlSchool.SelectedValue) , ddlSchool.SelectedItem.Text , int.Parse(ddlUser.SelectedValue) , ddlUser.SelectedItem.Text , int.Parse(tbxClassID.Text)) ;
                     Web . InsertSysLog(UserEvent.Update) ;
                     string dictionary = string.Format("{0}‖1", this.tbxTimeRule.Text.Trim());
                     db.Dictionary.setDictionary(dictionary);
-                    Cache.RemoveCache("caDictionary");
+                    swq.Cache.RemoveCache("caDictionary");
                     Web .Goto ( "Class.aspx?ClassID=" + int.Parse ( Request . QueryString [ "ClassID" ] ) ) ;
                 }
             } 
@@ -423,7 +423,7 @@ namespace VELLEREN . Class
             // school 0.
             if (int.Parse ( ddlSchool . SelectedValue ) > 0 )
             {
-                this . ddlClassroom . DataSource = Cache . Fill ( Cache . GetClassroom ( ) , "SchoolID=" + this . ddlSchool . SelectedValue , Rs . Strings . 请选择 ) ;
+                this . ddlClassroom . DataSource = swq.Cache.Fill ( swq.Cache.GetClassroom ( ) , "SchoolID=" + this . ddlSchool . SelectedValue , Rs . Strings . 请选择 ) ;
                 this . ddlClassroom . DataBind ( ) ;
             } 
         } 
@@ -434,8 +434,8 @@ namespace VELLEREN . Class
             // seating figure is read from the cached classroom table.
             if (int.Parse ( ddlClassroom . SelectedValue ) > 0 && Tools.GetInt ( this . tbxPlanCount . Text ) > 0 )
             {
-                int seating = Tools.GetInt(Cache .GetClassroom() .Select("ClassroomID = " + this . ddlClassroom . SelectedValue)[0]["Seating"].ToString());
-                if (Tools.GetInt(this.tbxPlanCount.Text) > seating )
+                int seating = swq.Tools.GetInt(swq.Cache.GetClassroom() .Select("ClassroomID = " + this . ddlClassroom . SelectedValue)[0]["Seating"].ToString());
+                if (swq.Tools.GetInt(this.tbxPlanCount.Text) > seating )
                 {
                     this . labSeatimgMsg . Text = string.Format("注意：此教室最大容纳人数为{0}人，达不到计划人数的要求！", seating);
                 }                
@@ -480,7 +480,7 @@ namespace VELLEREN . Class
             // of the user's school.
             if (this.ddlCourseType.SelectedValue != "0")
             {
-                DataTable dt = Cache.FillSchoolCourses(UserInfo, "CourseTypeID = " + this.ddlCourseType.SelectedValue, Rs.Strings.请选择);
+                DataTable dt = swq.Cache.FillSchoolCourses(UserInfo, "CourseTypeID = " + this.ddlCourseType.SelectedValue, Rs.Strings.请选择);
                 ddlCourse.DataSource = dt;
                 ddlCourse.DataBind();
                 SimpleCode2.DataSource = dt;
@@ -489,7 +489,7 @@ namespace VELLEREN . Class
             {
                 ddlCourse.DataSource = null;
                 ddlCourse.DataBind();
-                SimpleCode2.DataSource = Cache.FillSchoolCourses(UserInfo, "", null);
+                SimpleCode2.DataSource = swq.Cache.FillSchoolCourses(UserInfo, "", null);
             }
         }
 

@@ -1,7 +1,7 @@
 namespace VELLEREN
 {
     using Microsoft.SqlServer.Server;
-    using Rs;
+    using static VELLEREN.SafeConverter;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -10,7 +10,6 @@ namespace VELLEREN
     using System.Web.SessionState;
     using System.Web.UI;
     using System.Web.UI.WebControls;
-    using VELLEREN.DataClip;
 
     public class autoUserInfo : bcUserInfo
     {

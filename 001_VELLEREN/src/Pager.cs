@@ -18,6 +18,10 @@ namespace VELLEREN
     ///</summary> 
     public class Pager
     {
+        /// <summary>
+        /// 每页 20 条
+        /// </summary>
+        public const int PageSize20 = 20;
 
         /// <summary>
         /// 按 VirtualRecord 的分页设置查询当前页的记录

@@ -4,7 +4,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using swq;
+using static VELLEREN.swq;
 using db;
 
 namespace VELLEREN

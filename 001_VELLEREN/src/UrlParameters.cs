@@ -13,7 +13,7 @@ namespace VELLEREN
     /// </summary>
     public class UrlParameters
     {
-        private Dictionary<string, string> ps;
+        protected Dictionary<string, string> ps;
         public UrlParameters()
         {
             ps = new Dictionary<string, string>();

@@ -1,12 +1,12 @@
 using System;
 using System.Data;
 using System.Text;
-using swq;
+using static VELLEREN.swq;
 using NorvoVio;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using VELLEREN.weixin;
-using weixinAPI;
+using static VELLEREN.weixinAPI;
 namespace VELLEREN
 {
 	public class WXDataField
@@ -580,7 +580,7 @@ namespace VELLEREN
 				}
 				if(objValue is DateTime)
 				{
-					objValue = Tools.GetClearTimeZone(objValue);
+					objValue = swq.Tools.GetClearTimeZone(objValue);
 				}
 				// Null and DBNull values become "".
 				return Data.GetString(objValue,"");
@@ -678,7 +678,7 @@ namespace VELLEREN
 						}
 						catch(Exception ex)
 						{
-							Web.SetLog(string.Format("name={0},value={1},sql={2}.",name,value,this.Sql) + ex.ToString());
+							swq.Web.SetLog(string.Format("name={0},value={1},sql={2}.",name,value,this.Sql) + ex.ToString());
 						}
 						// Substitution runs in field order, so text produced by an earlier field
 						// can be matched again by a later placeholder.

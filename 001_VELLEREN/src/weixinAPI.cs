@@ -5,7 +5,6 @@ using System.Web;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
-using Language;
 
 namespace VELLEREN
 {
@@ -540,7 +539,7 @@ namespace VELLEREN
                     {
                         // An unbound student yields an error JSON string instead of message JSON.
                         // Both come back as plain strings.
-                        return VELLEREN.api.JsonTools.GetErrorJson(-1, "未绑定公众号。");
+                        return JsonTools.GetErrorJson(-1, "未绑定公众号。");
                     }
                 }
                 MBMsg.Info info = new MBMsg.Info();

@@ -3,6 +3,7 @@ using Microsoft.Win32;
 using System.Data.SqlClient;
 using System.IO;
 using System.Collections.Generic;
+using UnInstall;
 
 namespace IxtaRex
 {
@@ -183,8 +184,8 @@ namespace IxtaRex
                     Run.IsCreateTargetPath = true;
                 }
                 WebConfig webconfig = new WebConfig(Run.TargetPath + "web.config");
-                webconfig.GetConnectionStrings(Config.SoftName + "_ConnectionString");
-                webconfig.SetConnectionStringsNode(Config.SoftName + "_ConnectionString", string.Format("Server = {0};Database = {1};uid = {2};pwd ={3}", Server, Database, Uid, Password));
+                webconfig.GetConnectionStrings(Run.SoftName + "_ConnectionString");
+                webconfig.SetConnectionStringsNode(Run.SoftName + "_ConnectionString", string.Format("Server = {0};Database = {1};uid = {2};pwd ={3}", Server, Database, Uid, Password));
                 webconfig.Save();              
             }
             catch (Exception ex)
@@ -293,28 +294,28 @@ namespace IxtaRex
             RegistryKey = new RegistryKeyInfo();
             RegistryKey.Type = RegistryType.HKEY_CURRENT_USER;
             RegistryKey.ParentPath = @"Software";
-            RegistryKey.Key = string.Format("{0}{1}", Config.SoftName, Config.VersionID);
+            RegistryKey.Key = string.Format("{0}{1}", Run.SoftName, Run.VersionID);
             RegistryKey.KeyOrValue = KeyOrValue.SubKey;
             Run.RegistryKeys.Add(RegistryKey);
 
             RegistryKey = new RegistryKeyInfo();
             RegistryKey.Type = RegistryType.HKEY_LOCAL_MACHINE;
             RegistryKey.ParentPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
-            RegistryKey.Key = string.Format("{0}{1}", Config.SoftName, Config.VersionID);
+            RegistryKey.Key = string.Format("{0}{1}", Run.SoftName, Run.VersionID);
             RegistryKey.KeyOrValue = KeyOrValue.SubKey;
             Run.RegistryKeys.Add(RegistryKey);
 
             RegistryKey RK = Registry.CurrentUser;
-            RK = Registry.CurrentUser.CreateSubKey(string.Format("Software\\{0}{1}", Config.SoftName, Config.VersionID));
-            RK.SetValue("Version", Config.VersionID);
+            RK = Registry.CurrentUser.CreateSubKey(string.Format("Software\\{0}{1}", Run.SoftName, Run.VersionID));
+            RK.SetValue("Version", Run.VersionID);
             RK.SetValue("UnXmlPath", Run.TargetPath + "Install_Log.config");
             RK.SetValue("UpdateMinute", 120);
             RK.Close();
 
             RK = Registry.LocalMachine;
-            RK = Registry.LocalMachine.CreateSubKey(string.Format("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{0}{1}", Config.SoftName, Config.VersionID));
+            RK = Registry.LocalMachine.CreateSubKey(string.Format("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\{0}{1}", Run.SoftName, Run.VersionID));
             RK.SetValue("DisplayIcon", Run.TargetPath + @"Images\ICO.ico");
-            RK.SetValue("DisplayName", string.Format("{0} {1}", Config.ChineseName, Config.DatabaseType));
+            RK.SetValue("DisplayName", string.Format("{0} {1}", Run.ChineseName, Run.DatabaseType));
             RK.SetValue("UninstallString", Run.TargetPath + "UnInstall.exe");
             RK.Close();
 

@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Windows.Forms;
+using UnInstall;
 
 namespace IxtaRex
 {
@@ -263,6 +266,140 @@ namespace IxtaRex
         {
             get { return _RunEnvionment; }
             set { _RunEnvionment = value; }
+        }
+
+        #region 恢复时由安装日志读出的软件信息
+        private static string _SoftName;
+        private static string _ChineseName;
+        private static string _DeskTopText;
+        private static string _ProgramsText;
+        private static string _VersionID;
+        private static string _ServiceName;
+        private static DatabaseType? _DatabaseType;
+
+        /// <summary>
+        /// 软件主名。Initialize 读过安装日志后取日志中的值，否则取 Setup.ini（Config）的值。
+        /// </summary>
+        public static string SoftName
+        {
+            get { return _SoftName ?? Config.SoftName; }
+            set { _SoftName = value; }
+        }
+
+        /// <summary>
+        /// 软件中文名称。
+        /// </summary>
+        public static string ChineseName
+        {
+            get { return _ChineseName ?? Config.ChineseName; }
+            set { _ChineseName = value; }
+        }
+
+        /// <summary>
+        /// 桌面快捷方式显示的名称。
+        /// </summary>
+        public static string DeskTopText
+        {
+            get { return _DeskTopText ?? Config.DeskTopText; }
+            set { _DeskTopText = value; }
+        }
+
+        /// <summary>
+        /// 开始菜单软件文件夹名称。
+        /// </summary>
+        public static string ProgramsText
+        {
+            get { return _ProgramsText ?? Config.ProgramsText; }
+            set { _ProgramsText = value; }
+        }
+
+        /// <summary>
+        /// 软件版本编号。
+        /// </summary>
+        public static string VersionID
+        {
+            get { return _VersionID ?? Config.VersionID; }
+            set { _VersionID = value; }
+        }
+
+        /// <summary>
+        /// 服务名。
+        /// </summary>
+        public static string ServiceName
+        {
+            get { return _ServiceName ?? Config.ServiceName; }
+            set { _ServiceName = value; }
+        }
+
+        /// <summary>
+        /// 软件连接的数据库。
+        /// </summary>
+        public static DatabaseType DatabaseType
+        {
+            get { return _DatabaseType ?? Config.DatabaseType; }
+            set { _DatabaseType = value; }
+        }
+        #endregion
+
+        /// <summary>
+        /// 从程序目录下的安装日志 Install_Log.config（UnInstallData.Save 所写）读回安装时的选择和
+        /// 建立的文件、目录、快捷方式、注册表项。
+        /// </summary>
+        public static void Initialize()
+        {
+            DataSet ds = UnInstallData.GetDataSet();
+            ds.ReadXml(Application.StartupPath + "\\Install_Log.config", XmlReadMode.IgnoreSchema);
+            DataRow dr = ds.Tables["Base"].Rows[0];
+            SoftName = dr["SoftName"].ToString();
+            ChineseName = dr["ChineseName"].ToString();
+            DeskTopText = dr["DeskTopText"].ToString();
+            ProgramsText = dr["ProgramsText"].ToString();
+            VersionID = dr["VersionID"].ToString();
+            ServiceName = dr["ServiceName"].ToString();
+            DatabaseType = (DatabaseType)Enum.Parse(typeof(DatabaseType), dr["DatabaseType"].ToString());
+            RunEnvionment = (RunEnvionment)Enum.Parse(typeof(RunEnvionment), dr["RunEnvionment"].ToString());
+            VirtualPathType = (VirtualPathType)Enum.Parse(typeof(VirtualPathType), dr["VirtualPathType"].ToString());
+            TargetPath = dr["TargetPath"].ToString();
+            VirtualPath = dr["VirtualPath"].ToString();
+            ServicePort = Convert.ToInt32(dr["ServicePort"]);
+            IsCreateVirtualPath = Convert.ToBoolean(dr["IsCreateVirtualPath"]);
+            IsCreateTargetPath = Convert.ToBoolean(dr["IsCreateTargetPath"]);
+            IsCreateDatabase = Convert.ToBoolean(dr["IsCreateDatabase"]);
+            IsCreateService = Convert.ToBoolean(dr["IsCreateService"]);
+            IsCreateDesktopShortcut = Convert.ToBoolean(dr["IsCreateDesktopShortcut"]);
+            IsCreateProgramsShortcut = Convert.ToBoolean(dr["IsCreateProgramsShortcut"]);
+            IsWriteRegistry = Convert.ToBoolean(dr["IsWriteRegistry"]);
+            SiteRootPath = dr["SiteRootPath"].ToString();
+            SiteID = Convert.ToInt64(dr["SiteID"]);
+            ProgramsPath = dr["ProgramsPath"].ToString();
+
+            InstallFiles = ReadPaths(ds.Tables["Files"]);
+            InstallDirs = ReadPaths(ds.Tables["Dirs"]);
+            DesktopShortcuts = ReadPaths(ds.Tables["DesktopShortcuts"]);
+            ProgramsShortcuts = ReadPaths(ds.Tables["ProgramsShortcuts"]);
+            RegistryKeys = new List<RegistryKeyInfo>();
+            foreach (DataRow row in ds.Tables["RegistryKeys"].Rows)
+            {
+                RegistryKeyInfo info = new RegistryKeyInfo();
+                info.Type = (RegistryType)Enum.Parse(typeof(RegistryType), row["Type"].ToString());
+                info.ParentPath = row["ParentPath"].ToString();
+                info.Key = row["Key"].ToString();
+                info.KeyOrValue = Convert.ToBoolean(row["Value"]) ? KeyOrValue.Value : KeyOrValue.SubKey;
+                RegistryKeys.Add(info);
+            }
+        }
+
+        /// <summary>
+        /// 取出日志中一张路径表的 Path 列。
+        /// </summary>
+        private static List<string> ReadPaths(DataTable dt)
+        {
+            List<string> paths = new List<string>();
+            foreach (DataRow row in dt.Rows)
+            {
+                paths.Add(row["Path"].ToString());
+            }
+            return paths;
         }
     }
 }

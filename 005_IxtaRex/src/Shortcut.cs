@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using WindowsShortcut;
 using System.Data;
+using UnInstall;
 namespace IxtaRex
 {
     /// <summary>
@@ -180,6 +181,16 @@ namespace IxtaRex
                 File.Delete(path);
             }
             path = GetPath(ShortcutType.ProgramsUpdate);
+            if (File.Exists(path))
+            {
+                File.Delete(path);
+            }
+            path = GetPath(ShortcutType.ProgramsNetwork);
+            if (File.Exists(path))
+            {
+                File.Delete(path);
+            }
+            path = GetPath(ShortcutType.ProgramsManger);
             if (File.Exists(path))
             {
                 File.Delete(path);

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using UnInstall;
 namespace IxtaRex
 {
     /// <summary>
@@ -134,7 +135,7 @@ namespace IxtaRex
         /// Builds the empty schema for the log: one settings table plus one path table per kind of
         /// artifact and a table for registry entries.
         /// </summary>
-        private static DataSet GetDataSet()
+        internal static DataSet GetDataSet()
         {
             DataSet ds = new DataSet();
 

@@ -5,6 +5,8 @@ using System.IO;
 using System.Web;
 using System.Windows.Forms;
 using System.Data.SqlClient;
+using IxtaRex;
+using UnInstall;
 
 namespace Restore
 {

@@ -6,6 +6,9 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using CyvaTor;
+using IxtaRex;
+using UnInstall;
 
 namespace Restore
 {
@@ -298,7 +301,7 @@ namespace Restore
                         Thread.Sleep(2000);
                         ServiceInstaller serviceInstaller = new ServiceInstaller();
                         serviceInstaller.UnInstallService(Run.ServiceName);
-                        InstallerTools.KillProcess(Run.TargetPath + @"\bin\WebService.exe");
+                        InstallerTools.KillProcess(Run.TargetPath + @"bin\WebService.exe");
                         lbxInstallerInfo.Items.Insert(0, "服务移除成功。");
                     }
                     catch (Exception eee)

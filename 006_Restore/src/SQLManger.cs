@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using System.Windows.Forms;
 using System.IO;
 using Microsoft.Win32;
+using IxtaRex;
 
 namespace Restore
 {

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Data;
 using System.Windows.Forms;
+using IxtaRex;
+using UnInstall;
 
 
 namespace Restore
@@ -153,6 +155,16 @@ namespace Restore
                 File.Delete(sc);
             }
             sc = GetPath(ShortcutType.ProgramsUpdate);
+            if (File.Exists(sc))
+            {
+                File.Delete(sc);
+            }
+            sc = GetPath(ShortcutType.ProgramsNetwork);
+            if (File.Exists(sc))
+            {
+                File.Delete(sc);
+            }
+            sc = GetPath(ShortcutType.ProgramsManger);
             if (File.Exists(sc))
             {
                 File.Delete(sc);

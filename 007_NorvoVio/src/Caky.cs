@@ -35,13 +35,13 @@ namespace NorvoVio
             if (CakeT != null && CakeT.Attributes.Count > 0)
             {
                 Font f1 = new Font(Style.font_family,
-                             (float)Style.font_size, Style.font_style);
+                             (float)Style.font_size * 25.4f / 72f, Style.font_style, GraphicsUnit.World);
                 Brush b1 = new SolidBrush(Style.color);
                 System.Drawing.StringFormat sf = new System.Drawing.StringFormat();
                 sf.Alignment = Style.text_align;
                 sf.LineAlignment = Style.text_valign;
 
-                String s1 = cakyNode.InnerText;
+                String s1 = CakeT.InnerText;
                 s1 = s1.Replace("&nbsp;", " ");
                 if (Style.Contains(StyleType.width) && Style.Contains(StyleType.height))
                 {

@@ -617,9 +617,65 @@ namespace NorvoVio
                 }
 
                 this.SettingPrinter(doc.SelectSingleNode(".//html/head/pagesetting"));
+                this.paperSize = this.GetPageSize(doc.SelectSingleNode(".//html/head/pagesetting"));
+
+                PrintDocument pd = CreatePrintDocument();
+                pd.Print();
             }
             catch (Exception e) { MessageBox.Show(e.ToString()); Application.Exit(); }
         }
+
+        #region 打印
+        private int printIndex = 0;
+
+        /// <summary>
+        /// 建立打印文档：客户端设置的打印机、文档的纸张大小，页边距以mm数记在Margins中（GetPageMargins按mm读取）
+        /// </summary>
+        private PrintDocument CreatePrintDocument()
+        {
+            PrintDocument pd = new PrintDocument();
+            pd.PrintController = new StandardPrintController();
+            if (!string.IsNullOrEmpty(this.clientSet.PrinterName))
+                pd.PrinterSettings.PrinterName = this.clientSet.PrinterName;
+            if (this.paperSize != null)
+                pd.DefaultPageSettings.PaperSize = this.paperSize;
+            pd.DefaultPageSettings.Margins = new System.Drawing.Printing.Margins((int)pageleft, (int)pageright, (int)pagetop, (int)pagebottom);
+            pd.BeginPrint += new PrintEventHandler(pd_BeginPrint);
+            pd.PrintPage += new PrintPageEventHandler(pd_PrintPage);
+            return pd;
+        }
+
+        private void pd_BeginPrint(object sender, PrintEventArgs e)
+        {
+            printIndex = 0;
+        }
+
+        /// <summary>
+        /// 打印一页：画布原点在打印机可打印区域的左上角，减去打印机硬边距，加上客户端设置的偏移（mm）
+        /// </summary>
+        private void pd_PrintPage(object sender, PrintPageEventArgs ev)
+        {
+            this.SettingMargins = Element.GetPageMargins(ev);
+            this.PhysicalMargins = Element.GetPhysicalMargins(ev);
+            this.AdapterMargins = new Margins();
+            this.AdapterMargins.Left = SettingMargins.Left - PhysicalMargins.Left + clientSet.LeftValue;
+            this.AdapterMargins.Top = SettingMargins.Top - PhysicalMargins.Top + clientSet.TopValue;
+            this.AdapterMargins.Right = SettingMargins.Right - PhysicalMargins.Right - clientSet.LeftValue;
+            this.AdapterMargins.Bottom = SettingMargins.Bottom - PhysicalMargins.Bottom - clientSet.TopValue;
+            this.AdapterMargins.Width = SettingMargins.Width;
+            this.AdapterMargins.Height = SettingMargins.Height;
+
+            //以点为页面单位、按72/25.4缩放，世界单位即为mm（Mono打印时画布是PostScript，文字以点定位；各页共用一个画布，先复原变换）
+            Graphics g = ev.Graphics;
+            g.ResetTransform();
+            g.PageUnit = GraphicsUnit.Point;
+            g.ScaleTransform(72f / 25.4f, 72f / 25.4f);
+            g.TranslateTransform(AdapterMargins.Left - SettingMargins.Left, AdapterMargins.Top - SettingMargins.Top);
+            DrawPage(g, printIndex, this.lineShow);
+            printIndex++;
+            ev.HasMorePages = printIndex < Reports.Count;
+        }
+        #endregion
         
         /// <summary>
         /// 获取安装目录
@@ -658,16 +714,33 @@ namespace NorvoVio
         public Bitmap GetPage(int pageIndex)
         {
             Bitmap bitmap = new Bitmap(this.paperSize.Width, this.paperSize.Height);
+            //纸张大小的单位为1/100英寸，按100dpi作图，页面上的mm与纸张一致
+            bitmap.SetResolution(100, 100);
             if (doc == null)
                 return bitmap;
-
-            XmlNode ps = doc.SelectSingleNode(".//html/head/pagesetting");
 
             using (Graphics g = Graphics.FromImage(bitmap))
             {
                 g.FillRectangle(Brushes.White, new Rectangle(0, 0, this.paperSize.Width, this.paperSize.Height));
 
-                g.PageUnit = GraphicsUnit.Millimeter;
+                //以像素为页面单位、按dpi缩放，世界单位即为mm（Mono的libgdiplus画文字时不换算PageUnit，故不用GraphicsUnit.Millimeter）
+                g.PageUnit = GraphicsUnit.Pixel;
+                g.ScaleTransform(g.DpiX / 25.4f, g.DpiY / 25.4f);
+                DrawPage(g, pageIndex, false);
+            }
+            return bitmap;
+        }
+
+        /// <summary>
+        /// 在画布上画出指定页（画布单位为mm，原点为纸张左上角）
+        /// </summary>
+        /// <param name="g">画布</param>
+        /// <param name="pageIndex">页码索引</param>
+        /// <param name="lineShow">页码上方是否画分隔线</param>
+        private void DrawPage(Graphics g, int pageIndex, bool lineShow)
+        {
+            XmlNode ps = doc.SelectSingleNode(".//html/head/pagesetting");
+            {
                 //设置画图二维质量和效果相关的对象
                 g.TextRenderingHint = TextRenderingHint.AntiAlias;
                 g.SmoothingMode = SmoothingMode.AntiAlias;
@@ -718,13 +791,15 @@ namespace NorvoVio
                         if (pageNoNode != null)
                         {
                             PageNO pn = new PageNO(pageNoNode, pageIndex, pageCount);
-                            RectangleF pagerect = new RectangleF(this.pageleft, this.pagetop, g.VisibleClipBounds.Width - this.pageleft - this.pageright, g.VisibleClipBounds.Height - this.pagetop - this.pagebottom);
-                            pn.Draw(g, pagerect, false);
+                            //纸张大小（1/100英寸）换成mm；Mono打印时画布的VisibleClipBounds为空，不用它
+                            float paperWidth = this.paperSize.Width * 0.254f;
+                            float paperHeight = this.paperSize.Height * 0.254f;
+                            RectangleF pagerect = new RectangleF(this.pageleft, this.pagetop, paperWidth - this.pageleft - this.pageright, paperHeight - this.pagetop - this.pagebottom);
+                            pn.Draw(g, pagerect, lineShow);
                         }
                     }
                 }
             }
-            return bitmap;
         }
 
         private Panel panelPreview;

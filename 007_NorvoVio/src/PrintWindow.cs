@@ -48,8 +48,37 @@ namespace NorvoVio
             }
         }
 
+        /// <summary>
+        /// 查看：载入文本框中的报表，逐页显示GetPage画出的页面；“打印”以ExecPrint打印到客户端设置的打印机
+        /// </summary>
         private void btnPreview_Click(object sender, EventArgs e)
         {
+            print1.LoadXML(tbxBody.Text);
+            Form preview = new Form();
+            preview.Text = "查看（共" + print1.PageCount() + "页）";
+            preview.ClientSize = new System.Drawing.Size(900, 640);
+            preview.AutoScroll = true;
+            Button btnPrint = new Button();
+            btnPrint.Text = "打印";
+            btnPrint.Location = new System.Drawing.Point(10, 10);
+            btnPrint.Click += delegate
+            {
+                print1.LoadXml = tbxBody.Text;
+                print1.ExecPrint(0);
+            };
+            preview.Controls.Add(btnPrint);
+            int x = 10;
+            for (int i = 0; i < print1.PageCount(); i++)
+            {
+                PictureBox page = new PictureBox();
+                page.Image = print1.GetPage(i);
+                page.SizeMode = PictureBoxSizeMode.AutoSize;
+                page.BorderStyle = BorderStyle.FixedSingle;
+                page.Location = new System.Drawing.Point(x, 45);
+                preview.Controls.Add(page);
+                x += page.Image.Width + 10;
+            }
+            preview.ShowDialog(this);
         }
 
         private void button1_Click(object sender, EventArgs e)

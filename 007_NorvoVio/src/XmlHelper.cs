@@ -172,6 +172,9 @@ namespace NorvoVio
             XmlNode xn = null;
             foreach (XmlNode item in xdoc.ChildNodes)
             {
+                //xml声明、注释、处理指令等不是根节点
+                if (item.NodeType != XmlNodeType.Element)
+                    continue;
                 if (item.Name.ToLower().Trim() == name)
                 {
                     xn = item;

@@ -10,9 +10,9 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using NetFwTypeLib;
 using System.Runtime.InteropServices;
-using IniFile;
 using Microsoft.Win32;
 using System.IO;
+using CyvaTor;
 
 namespace NetworkHelper
 {
@@ -53,7 +53,8 @@ namespace NetworkHelper
                 List<Network> list = Networks.GetNetworks();
 
                 // 得到公网IP
-                string internetIP = GetIP("http://service.quametia.example:3366/webapi/myip.aspx", "utf-8");
+                // 服务地址取自设置 MyIpUrl（NetworkHelper.exe.config），没有时用厂商的服务
+                string internetIP = GetIP(System.Configuration.ConfigurationManager.AppSettings["MyIpUrl"] ?? "http://service.quametia.example:3366/webapi/myip.aspx", "utf-8");
                 // "未知" is a sentinel: TestPort returns false for it and the check further down
                 // compares against it, so all three literals must match.
                 if (string.IsNullOrEmpty(internetIP)) internetIP = "未知";

@@ -17,22 +17,20 @@ namespace UnInstall
     {
         private System.ComponentModel.IContainer components = null;
 
+        /// <summary>
+        /// 打印客户端记录安装目录（InstallerPath）的注册表键，在 HKEY_CURRENT_USER\Software 下；
+        /// 与 NorvoVio 的 ClientPrintSet 读取的键相同，先找第一个，再找第二个。
+        /// </summary>
+        private static readonly string[] ClientKeys = { "NorvoVio5.0", "CytaniaClient5.0" };
+
         public UnInstall()
         {
-            // Only the drive letter comes from the registry. For example, an InstallerPath of
-            // "D:\Tools" gives "D:\Program Files\...\". The trailing backslash is needed because
-            // DeleteDll appends the file name directly.
-            string path = GetDriverName() + ":\\Program Files\\QuameTia\\JalleFen\\";
             try
             {
                 // The library is handled first. If the user cancels, no files, shortcuts or
                 // registry keys are removed.
-                if (DeleteDll(path))
+                if (UnInstallClient(GetClientKey()))
                 {
-                    DeleteDir(path);
-                    DeleteProgramsShortcut();
-                    DeleteRegistryKey();
-
                     MessageBox.Show("卸载完成。");
                     Environment.Exit(0);
                 }
@@ -52,17 +50,48 @@ namespace UnInstall
         }
 
         /// <summary>
+        /// 卸载打印客户端：注销并删除 NorvoVio.dll，再删除安装目录（保留卸载程序与配置文件）、
+        /// 快捷方式和注册表键。用户放弃删除 NorvoVio.dll 时返回 false，其余各步不做。
+        /// </summary>
+        /// <param name="keyName">HKEY_CURRENT_USER\Software 下记录安装目录的键名</param>
+        internal static bool UnInstallClient(string keyName)
+        {
+            // The install folder is InstallerPath itself, which ends with a backslash because
+            // DeleteDll appends the file name directly.
+            string path = GetInstallerPath(keyName);
+
+            // 先注销 COM 控件，再删除它的 dll
+            RegAsm(path, 32);
+            if (Environment.Is64BitOperatingSystem) RegAsm(path, 64);
+
+            if (DeleteDll(path))
+            {
+                DeleteDir(path);
+                DeleteProgramsShortcut();
+                DeleteRegistryKey(keyName);
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
         ///注销
         /// </summary>
         /// <param name="path">工作目录</param>
         /// <param name="target">版本</param>
-        private void RegAsm(string path, int target)
+        private static void RegAsm(string path, int target)
         {
             try
             {
                 Process pro = new Process();
-                DirectoryInfo theDirSys = new DirectoryInfo(Environment.SystemDirectory);
-                string WinPath = theDirSys.Parent.FullName;
+                // windir is the parent of the system folder on Windows; on Mono, which has no system
+                // folder, it points at the RegAsm stand-in (stubs/RegAsm).
+                string WinPath = Environment.GetEnvironmentVariable("windir");
+                if (string.IsNullOrEmpty(WinPath))
+                {
+                    DirectoryInfo theDirSys = new DirectoryInfo(Environment.SystemDirectory);
+                    WinPath = theDirSys.Parent.FullName;
+                }
                 //使用RegAsm.exe 程序去注销NorvoVio.dll
                 pro.StartInfo.FileName = WinPath + @"\Microsoft.NET\Framework" + (target == 64 ? "64" : "") + @"\v2.0.50727\RegAsm.exe";
                 pro.StartInfo.Arguments = string.Format(@"/u ""{0}NorvoVio.dll""", path);
@@ -81,7 +110,7 @@ namespace UnInstall
 
 
         // 删除文件夹
-        public void DeleteDir(string path)
+        public static void DeleteDir(string path)
         {
             DirectoryInfo dirInfo = new DirectoryInfo(path);
             // Recursive. Names ending in uninstall.exe, app.config or print.config are kept,
@@ -111,7 +140,7 @@ namespace UnInstall
                 Directory.Delete(dirInfo.FullName, true);
         }
 
-        public bool DeleteDll(string targetPath)
+        public static bool DeleteDll(string targetPath)
         {
             string dllName = targetPath + "NorvoVio.dll";
             try
@@ -148,21 +177,21 @@ namespace UnInstall
         }
 
         // 删除注册表
-        public static void DeleteRegistryKey()
+        public static void DeleteRegistryKey(string keyName)
         {
             RegistryKey key = Registry.CurrentUser;
-            // This must run after GetDriverName, which reads this key. CreateSubKey opens or
+            // This must run after GetInstallerPath, which reads this key. CreateSubKey opens or
             // creates the parent. With false, a missing subkey is not an error, but DeleteSubKey
             // fails if the subkey has child keys.
             key = Registry.CurrentUser.CreateSubKey("Software");
-            key.DeleteSubKey("JalleFen", false);
+            key.DeleteSubKey(keyName, false);
             key.Close();
 
             key = Registry.LocalMachine;
             // Writing under HKEY_LOCAL_MACHINE needs administrator rights. Without them this
             // throws and the constructor shows the message.
             key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall");
-            key.DeleteSubKey("JalleFen", false);
+            key.DeleteSubKey(keyName, false);
             key.Close();
         }
 
@@ -192,17 +221,35 @@ namespace UnInstall
         }
 
         /// <summary>
-        /// Returns the first character of InstallerPath, or "C" when the key or value is absent.
+        /// 第一个存在的打印客户端注册表键名；都不存在时为第一个。
         /// </summary>
-        private object GetDriverName()
+        private static string GetClientKey()
         {
-            string regTreePath = string.Format(@"Software\{0}{1}", "JalleFen", "");
+            foreach (string name in ClientKeys)
+            {
+                RegistryKey regTree = Registry.CurrentUser.OpenSubKey(@"Software\" + name);
+                if (regTree != null)
+                {
+                    regTree.Close();
+                    return name;
+                }
+            }
+            return ClientKeys[0];
+        }
+
+        /// <summary>
+        /// Returns InstallerPath of the key, or the default install folder on drive C when the key
+        /// or value is absent.
+        /// </summary>
+        private static string GetInstallerPath(string keyName)
+        {
+            string regTreePath = string.Format(@"Software\{0}", keyName);
 
             //查询内部版本信息
             RegistryKey skey = Registry.CurrentUser;
             RegistryKey regTree = skey.OpenSubKey(regTreePath);
             object regKeyValue = null;
-            string dirver = "C";
+            string path = "C:\\Program Files\\QuameTia\\JalleFen\\";
 
             if (regTree != null)
             {
@@ -212,11 +259,9 @@ namespace UnInstall
             }
             if (regKeyValue != null)
             {
-                dirver = regKeyValue.ToString();
-
-                dirver = dirver.Substring(0, 1);
+                path = regKeyValue.ToString();
             }
-            return dirver;
+            return path;
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Xml.Linq;
 using System.IO;
 using System.Data.OleDb;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using System.Web.Configuration;
 
 

@@ -7,11 +7,11 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.IO;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 namespace VELLEREN.Admin
 {
-    public partial class ExceptionLog : seltevio.autoUserInfo
+    public partial class ExceptionLog : VELLEREN.autoUserInfo
     {
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -28,7 +28,7 @@ namespace VELLEREN.Admin
             }
             if (!Directory.Exists(path))
             {
-                seltevio.Message.ShowTransfer("日志路径：" + path + " 不存在。");
+                Message.ShowTransfer("日志路径：" + path + " 不存在。");
             }
 
             if (!IsPostBack)

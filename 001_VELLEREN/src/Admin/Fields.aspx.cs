@@ -6,11 +6,11 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 namespace VELLEREN.Admin
 {
-    public partial class Fields : seltevio.autoUserInfo
+    public partial class Fields : VELLEREN.autoUserInfo
     {
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -54,7 +54,7 @@ namespace VELLEREN.Admin
             {
                 GridView1.EditIndex = -1;
                 Bind();
-                seltevio.Web.InsertSysLog(seltevio.UserEvent.Update);
+                seltevio.Web.InsertSysLog(UserEvent.Update);
             }
         }
 

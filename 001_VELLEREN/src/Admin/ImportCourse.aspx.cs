@@ -10,7 +10,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using VELLEREN.Kernel;
-using Rs;
+using static VELLEREN.SafeConverter;
 
 namespace VELLEREN.Admin
 {

@@ -8,7 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data.OleDb;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 namespace VELLEREN.Admin
 {
@@ -52,7 +52,7 @@ namespace VELLEREN.Admin
 
             GridView1.DataSource = bind(record);
             GridView1.DataBind();
-            litPagerButton.Text = seltevio.Pager.PagerButton(record);
+            litPagerButton.Text = Pager.PagerButton(record);
         }
         private DataTable bind(VirtualRecord record)
         {
@@ -91,12 +91,12 @@ namespace VELLEREN.Admin
                 }
                 else
                 {
-                    seltevio.Message.Show("名称已存在。");
+                    Message.Show("名称已存在。");
                 }
             }
             else
             {
-                seltevio.Message.Show(Rs.Messages.名称不能空);
+                Message.Show(Rs.Messages.名称不能空);
             }
         }
 
@@ -144,12 +144,12 @@ namespace VELLEREN.Admin
                     GridView1.EditIndex = -1;
                     seltevio.Cache.RemoveCache("caOtherFee");
                     Bind();
-                    seltevio.Web.InsertSysLog(seltevio.UserEvent.Update);
+                    seltevio.Web.InsertSysLog(UserEvent.Update);
                 }
             }
             else
             {
-                seltevio.Message.Show("名称已存在。");
+                Message.Show("名称已存在。");
             }
         }
 
@@ -195,7 +195,7 @@ namespace VELLEREN.Admin
             {
                 seltevio.Cache.RemoveCache("caOtherFee");
                 Bind();
-                seltevio.Web.InsertSysLog(seltevio.UserEvent.Delete);
+                seltevio.Web.InsertSysLog(UserEvent.Delete);
             }
         }
 

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml.Linq;
-using VELLEREN.DataSetTableAdapters;
 
 namespace VELLEREN.Admin
 {
@@ -57,11 +56,11 @@ namespace VELLEREN.Admin
 
                     this.lbxSelected.Items.Clear();
                     DataTable t = db.GroupUsers.GetUserGroups(Int32.Parse(Request.QueryString["UserID"]));
-                    // EditParams2 gathers the original, added and removed memberships across
+                    // EditParams gathers the original, added and removed memberships across
                     // postbacks and is passed to InsertUserTran/UpdateUserTran. Being kept in
                     // ViewState, it must be serializable.
-                    this.ViewState["EditParams"] = new EditParams2();
-                    EditParams2 param = (EditParams2)this.ViewState["EditParams"];
+                    this.ViewState["EditParams"] = new EditParams();
+                    EditParams param = (EditParams)this.ViewState["EditParams"];
                     foreach (DataRow dr in t.Rows)
                     {
                         ListItem li = new ListItem();
@@ -90,7 +89,7 @@ namespace VELLEREN.Admin
                     this.tbxTrueName.Text = Request.QueryString["TrueName"];
                     this.ddlSchool.Selected(Request.QueryString["SchoolID"]);
                     ddlLockState.SelectedIndex = 1;
-                    this.ViewState["EditParams"] = new EditParams2();
+                    this.ViewState["EditParams"] = new EditParams();
                 }
             }
         }
@@ -109,7 +108,7 @@ namespace VELLEREN.Admin
                 {
                     int result = db.Users.InsertUserTran(this.tbxUserName.Text.Trim(),
                        this.tbxTrueName.Text.Trim(), this.tbxPassword.Text.Trim(), this.ddlUserFace.SelectedValue, swq.Tools.ToDBC(this.tbxPhone.Text),
-                       int.Parse(ddlSchool.SelectedValue), ddlSchool.SelectedItem.Text, int.Parse(ddlLockState.SelectedValue), (EditParams2)ViewState["EditParams"]);
+                       int.Parse(ddlSchool.SelectedValue), ddlSchool.SelectedItem.Text, int.Parse(ddlLockState.SelectedValue), (EditParams)ViewState["EditParams"]);
 
                     swq.Cache.RemoveCache("caUsers");
                     swq.Web.Goto("User.aspx");
@@ -137,7 +136,7 @@ namespace VELLEREN.Admin
                     {
                         db.Users.UpdateUserTran(tbxUserName.Text.Trim(),
                             tbxTrueName.Text.Trim(), tbxPassword.Text.Trim(), ddlUserFace.SelectedValue, swq.Tools.ToDBC(tbxPhone.Text),
-                            int.Parse(ddlSchool.SelectedValue), ddlSchool.SelectedItem.Text, "", int.Parse(ddlLockState.SelectedValue), int.Parse(Request.QueryString["UserID"]), (EditParams2)ViewState["EditParams"]);
+                            int.Parse(ddlSchool.SelectedValue), ddlSchool.SelectedItem.Text, "", int.Parse(ddlLockState.SelectedValue), int.Parse(Request.QueryString["UserID"]), (EditParams)ViewState["EditParams"]);
 
                         swq.Cache.RemoveCache("caUsers");
                         // The purview cache of this user is dropped so that changed memberships
@@ -176,7 +175,7 @@ namespace VELLEREN.Admin
                             _li.Value = school + "$" + int.Parse(li.Value);
                             _li.Selected = false;
                             this.lbxSelected.Items.Add(_li);
-                            EditParams2 param = (EditParams2)ViewState["EditParams"];
+                            EditParams param = (EditParams)ViewState["EditParams"];
                             param.AddNew(_li.Value, 1);
                         }
                     }
@@ -212,7 +211,7 @@ namespace VELLEREN.Admin
                         }
                     }
                     this.lbxSelected.Items.Remove(li);
-                    EditParams2 param = (EditParams2)ViewState["EditParams"];
+                    EditParams param = (EditParams)ViewState["EditParams"];
                     param.AddDel(li.Value, 0);
                 }
             }

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml.Linq;
-using VELLEREN.DataSetTableAdapters;
 using System.Data.SqlClient;
 
 namespace VELLEREN.Admin
@@ -47,10 +46,10 @@ namespace VELLEREN.Admin
                     }
                     this.lbxSelected.Items.Clear();
                     DataTable t = db.GroupUsers.GetUsers(Int32.Parse(Request.QueryString["UserGroupID"]));
-                    // EditParams2 must exist before any add or remove postback, because those
+                    // EditParams must exist before any add or remove postback, because those
                     // handlers cast it from ViewState.
-                    this.ViewState["EditParams"] = new EditParams2();
-                    EditParams2 param = (EditParams2)this.ViewState["EditParams"];
+                    this.ViewState["EditParams"] = new EditParams();
+                    EditParams param = (EditParams)this.ViewState["EditParams"];
                     foreach (DataRow dr in t.Rows)
                     {
                         ListItem li = new ListItem();
@@ -76,7 +75,7 @@ namespace VELLEREN.Admin
                     {
                         this.tbxUserGroupName.Text = Request.QueryString["UserGroupName"];
                     }
-                    this.ViewState["EditParams"] = new EditParams2();
+                    this.ViewState["EditParams"] = new EditParams();
                 }
             }
         }
@@ -97,7 +96,7 @@ namespace VELLEREN.Admin
                 else
                 {
                     db.UserGroup.UpdateUserGroupTran(tbxUserGroupName.Text.Trim(),
-                            tbxRemark.Text.Trim(), int.Parse(Request.QueryString["UserGroupID"]),(EditParams2)ViewState["EditParams"]);
+                            tbxRemark.Text.Trim(), int.Parse(Request.QueryString["UserGroupID"]),(EditParams)ViewState["EditParams"]);
 
                     swq.Cache.RemoveCache("caUserGroup");
                     // The whole purview cache is cleared, because a membership change can affect
@@ -136,7 +135,7 @@ namespace VELLEREN.Admin
                             _li.Value = school + "$" + int.Parse(li.Value);
                             _li.Selected = false;
                             this.lbxSelected.Items.Add(_li);
-                            EditParams2 param = (EditParams2)ViewState["EditParams"];
+                            EditParams param = (EditParams)ViewState["EditParams"];
                             param.AddNew(_li.Value, 0);
                         }
                     }
@@ -170,7 +169,7 @@ namespace VELLEREN.Admin
                         }
                     }
                     this.lbxSelected.Items.Remove(li);
-                    EditParams2 param = (EditParams2)ViewState["EditParams"];
+                    EditParams param = (EditParams)ViewState["EditParams"];
                     param.AddDel(li.Value,0);
                 }
             }

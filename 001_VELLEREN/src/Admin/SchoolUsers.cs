@@ -35,8 +35,8 @@ namespace VELLEREN.Admin
                     lbxSelected.Items.Clear();
 
                     DataTable dt = db.School.GetUsers(int.Parse(Request.QueryString["SchoolID"]));
-                    this.ViewState["EditParams"] = new EditParams2();
-                    EditParams2 ep = (EditParams2)this.ViewState["EditParams"];
+                    this.ViewState["EditParams"] = new EditParams();
+                    EditParams ep = (EditParams)this.ViewState["EditParams"];
 
                     foreach (DataRow dr in dt.Rows)
                     {
@@ -55,7 +55,7 @@ namespace VELLEREN.Admin
                 }
                 else
                 {
-                    this.ViewState["EditParams"] = new EditParams2();
+                    this.ViewState["EditParams"] = new EditParams();
                 }
 
             }
@@ -72,7 +72,7 @@ namespace VELLEREN.Admin
                 }
                 else
                 {
-                    db.School.UpdateSchoolTran((EditParams2)this.ViewState["EditParams"], int.Parse(Request.QueryString["SchoolID"]));
+                    db.School.UpdateSchoolTran((EditParams)this.ViewState["EditParams"], int.Parse(Request.QueryString["SchoolID"]));
 
                     swq.Cache.RemoveUserPurviewCache();
                     swq.Web.InsertSysLog(UserEvent.Update);
@@ -105,7 +105,7 @@ namespace VELLEREN.Admin
                             li2.Value = UserGroupID + "$" + int.Parse(li.Value);
                             li2.Selected = false;
                             this.lbxSelected.Items.Add(li2);
-                            EditParams2 ep = (EditParams2)this.ViewState["EditParams"];
+                            EditParams ep = (EditParams)this.ViewState["EditParams"];
                             ep.AddNew(li2.Value, 0);
                         }
                     }
@@ -139,7 +139,7 @@ namespace VELLEREN.Admin
 
                     this.lbxSelected.Items.Remove(item);
 
-                    EditParams2 ep = (EditParams2)this.ViewState["EditParams"];
+                    EditParams ep = (EditParams)this.ViewState["EditParams"];
                     ep.AddDel(item.Value, 0);
                 }
             }

@@ -18,8 +18,8 @@ namespace VELLEREN.Admin_Tools
         /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
-            CallPurviewGroup(Purviews.PurviewGroup.系统设置权限);
-            CallPurview(Purviews.Purviews.系统_系统管理员_管理员工具);
+            CallPurviewGroup(PurviewGroup.系统设置权限);
+            CallPurview(Purviews.系统_系统管理员_管理员工具);
 
             if (!IsPostBack)
             {

@@ -6,7 +6,7 @@ namespace VELLEREN.Admin_Tools
     using System.Web.UI;
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
-    using swq;
+    using static VELLEREN.swq;
     using System.Web;
 
     public class AnalyzerStudent : autoUserInfo
@@ -39,7 +39,7 @@ namespace VELLEREN.Admin_Tools
         /// </summary>
         private void Bind()
         {
-            int studentID = Tools.GetInt(tbxStudentID.Text);
+            int studentID = swq.Tools.GetInt(tbxStudentID.Text);
 
             gdvStudent.DataSource = db.Student.GetStudent(studentID);
             gdvStudent.DataBind();

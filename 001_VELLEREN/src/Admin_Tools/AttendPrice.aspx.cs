@@ -18,8 +18,8 @@ namespace VELLEREN.Admin_Tools
         {
             // Both the permission group and the specific admin-tool permission are checked before
             // any query-string value is used.
-            CallPurviewGroup(Purviews.PurviewGroup.系统设置权限);
-            CallPurview(Purviews.Purviews.系统_系统管理员_管理员工具);
+            CallPurviewGroup(PurviewGroup.系统设置权限);
+            CallPurview(Purviews.系统_系统管理员_管理员工具);
 
             tbxStudentID.Attributes.Add("onclick", "javascript:void(StudentBox());");
             if (!IsPostBack)

@@ -17,8 +17,8 @@ namespace VELLEREN.Admin_Tools {
         protected System.Web.UI.WebControls.Literal litPagerButton;
 
         protected void Page_Load(object sender, EventArgs e) {
-            CallPurviewGroup(VELLEREN.UserCol.PurviewGroup.系统设置权限);
-            CallPurview(VELLEREN.UserCol.Purviews.系统_系统管理员_管理员工具);
+            CallPurviewGroup(PurviewGroup.系统设置权限);
+            CallPurview(Purviews.系统_系统管理员_管理员工具);
             swq.JScript.wpCalendar();
             tbxStartDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
             tbxEndDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");

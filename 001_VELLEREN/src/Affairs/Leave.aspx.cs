@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.Web.UI.WebControls;
 
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Affairs
 {
@@ -68,7 +68,7 @@ namespace VELLEREN.Affairs
 
             // All filters come from the query string, not the form controls, so paging links that
             // keep the query string also keep the filters.
-            GridView1.DataSource = bind(record, int.Parse(ddlSchool.SelectedValue), Tools.GetInt(Request.QueryString["StudentID"]), Request.QueryString["StudentName"], Request.QueryString["SignInID"]);
+            GridView1.DataSource = bind(record, int.Parse(ddlSchool.SelectedValue), swq.Tools.GetInt(Request.QueryString["StudentID"]), Request.QueryString["StudentName"], Request.QueryString["SignInID"]);
             GridView1.DataBind();
             litPagerButton.Text = Pager.PagerButton(record);
         }

@@ -1,6 +1,6 @@
 using System;
 
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Affairs
 {

@@ -7,7 +7,7 @@ using System.Web.UI.HtmlControls;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Text;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Affairs
 {
@@ -18,7 +18,7 @@ namespace VELLEREN.Affairs
             CallPurviewGroup(PurviewGroup.教务管理权限);
             CallPurview(Purviews.教务_教务_选班处理);
             JScript.wpCalendar();
-            Web.setDictionary(tbxTimeRule, 1);
+            swq.Web.setDictionary(tbxTimeRule, 1);
             tbxStartDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
             tbxEndDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
             tbxExpiryDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
@@ -126,7 +126,7 @@ namespace VELLEREN.Affairs
                 }
                 // A course with a fixed lesson length locks the minutes box to that value; zero or
                 // empty leaves it editable.
-                if (Tools.GetInt(courses.Rows[0]["LessonMinute"]) > 0)
+                if (swq.Tools.GetInt(courses.Rows[0]["LessonMinute"]) > 0)
                 {
                     tbxLessonMinute.Text = courses.Rows[0]["LessonMinute"].ToString();
                     tbxLessonMinute.Enabled = false;
@@ -226,9 +226,9 @@ namespace VELLEREN.Affairs
                     int.Parse(ddlLeaveDepleteLesson.SelectedValue),
                     int.Parse(ddlAutoAttendLD.SelectedValue),
                     int.Parse(ddlAutoAttendLessons.SelectedValue),
-                    Tools.GetInt(tbxUpStart.Text.Trim(), -1),
-                    Tools.GetInt(tbxUpEndAndDownStart.Text.Trim(), -1),
-                    Tools.GetInt(tbxDownEnd.Text.Trim(), -1));
+                    swq.Tools.GetInt(tbxUpStart.Text.Trim(), -1),
+                    swq.Tools.GetInt(tbxUpEndAndDownStart.Text.Trim(), -1),
+                    swq.Tools.GetInt(tbxDownEnd.Text.Trim(), -1));
                 // With auto ID checked the number is recomputed at save time rather than taken
                 // from the disabled box, so a class saved by someone else since the page loaded
                 // does not cause a duplicate.
@@ -245,16 +245,16 @@ namespace VELLEREN.Affairs
                     ddlTeacher.SelectedItem.Text,
                     int.Parse(ddlHeadTeacher.SelectedValue) == 0 ? int.Parse(ddlTeacher.SelectedValue) : int.Parse(ddlHeadTeacher.SelectedValue),
                     int.Parse(ddlHeadTeacher.SelectedValue) == 0 ? ddlTeacher.SelectedItem.Text : ddlHeadTeacher.SelectedItem.Text,
-                    Tools.ToDBC(tbxTimeRule.Text),
+                    swq.Tools.ToDBC(tbxTimeRule.Text),
                     int.Parse(ddlClassroom.SelectedValue),
                     ddlClassroom.SelectedItem.Text,
                     tbxStartDate.Text,
-                    Tools.AllowDBNull(Tools.GetDayMaxTime(tbxEndDate.Text.Trim())),
+                    swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(tbxEndDate.Text.Trim())),
                     1,
-                    Tools.GetInt(tbxLessons.Text),
-                    Tools.AllowDBNull(Tools.GetDayMaxTime(tbxExpiryDate.Text)),
-                    Tools.GetInt(tbxLessonMinute.Text),
-                    Tools.GetDecimal(tbxLessonCommission.Text),
+                    swq.Tools.GetInt(tbxLessons.Text),
+                    swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(tbxExpiryDate.Text)),
+                    swq.Tools.GetInt(tbxLessonMinute.Text),
+                    swq.Tools.GetDecimal(tbxLessonCommission.Text),
                     tbxCustom1.Text.Trim(),
                     tbxCustom2.Text.Trim(),
                     tbxCustom3.Text.Trim(),
@@ -304,8 +304,8 @@ namespace VELLEREN.Affairs
                                     Body = Regex.Replace(Body, "{ *班级名称 *}", drClass["ClassName"].ToString(), RegexOptions.IgnoreCase);
                                     Body = Regex.Replace(Body, "{ *班号 *}", drClass["ClassID"].ToString(), RegexOptions.IgnoreCase);
                                     Body = Regex.Replace(Body, "{ *讲师 *}", drClass["TeacherName"].ToString(), RegexOptions.IgnoreCase);
-                                    Body = Regex.Replace(Body, "{ *开班日期 *}", Tools.GetClearTimeZone(drClass["StartDate"]), RegexOptions.IgnoreCase);
-                                    Body = Regex.Replace(Body, "{ *开课时间 *}", Tools.GetClearTimeZone(drClass["StartDate"]), RegexOptions.IgnoreCase);
+                                    Body = Regex.Replace(Body, "{ *开班日期 *}", swq.Tools.GetClearTimeZone(drClass["StartDate"]), RegexOptions.IgnoreCase);
+                                    Body = Regex.Replace(Body, "{ *开课时间 *}", swq.Tools.GetClearTimeZone(drClass["StartDate"]), RegexOptions.IgnoreCase);
                                     Body = Regex.Replace(Body, "{ *上课规律 *}", drClass["TimeRule"].ToString(), RegexOptions.IgnoreCase);
                                     Body = Regex.Replace(Body, "{ *上课教室 *}", drClass["ClassroomName"].ToString(), RegexOptions.IgnoreCase);
                                     Body = Regex.Replace(Body, "{ *教室 *}", drClass["ClassroomName"].ToString(), RegexOptions.IgnoreCase);
@@ -313,13 +313,13 @@ namespace VELLEREN.Affairs
                                 }
                                 // The delay in minutes comes from the event configuration, not
                                 // from this page.
-                                db.Sending.SendMsg(Tools.GetInt(Request.QueryString["StudentID"]), Body, (int)dr_event["DelayMinute"]);
+                                db.Sending.SendMsg(swq.Tools.GetInt(Request.QueryString["StudentID"]), Body, (int)dr_event["DelayMinute"]);
                             }
                         }
                         catch { }
                 // Returns to the page given in GetUrl after the save, whether or not the message
                 // was sent.
-                Web.Goto("GetUrl2", Request.QueryString["GetUrl"]);
+                swq.Web.Goto("GetUrl2", Request.QueryString["GetUrl"]);
             }
         }
     }

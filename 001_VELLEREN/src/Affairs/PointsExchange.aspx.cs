@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Affairs
 {
@@ -109,7 +109,7 @@ namespace VELLEREN.Affairs
                         ddlStoreroom.Items.Add(li);
                     }
                 }
-                Web.Selected(ddlStoreroom, iStoreroomID);
+                swq.Web.Selected(ddlStoreroom, iStoreroomID);
             }
         }
         protected void btnPost_Click(object sender, EventArgs e)
@@ -151,7 +151,7 @@ namespace VELLEREN.Affairs
             {
                 GridView1.EditIndex = -1;
                 Bind();
-                Web.InsertSysLog(UserEvent.Update);
+                swq.Web.InsertSysLog(UserEvent.Update);
             }
         }
         protected void GridView1_RowCancelingEdit(object sender, GridViewCancelEditEventArgs e)
@@ -165,7 +165,7 @@ namespace VELLEREN.Affairs
             if (db.StuPoints.DeletePointsExchangeTran(ExchangeID))
             {
                 Bind();
-                Web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }
         protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)

@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Affairs
 {
@@ -68,7 +68,7 @@ namespace VELLEREN.Affairs
         protected void btnPost_Click(object sender, EventArgs e)
         {
             Message message = new Message();
-            if (Tools.GetInt(tbxPoints.Text) == 0)
+            if (swq.Tools.GetInt(tbxPoints.Text) == 0)
             {
                 message.Add("积分不能为零！");
             }
@@ -78,7 +78,7 @@ namespace VELLEREN.Affairs
             }
             if (message.CallValidate())
             {
-                db.StuPoints.InsertStuPointsTran(int.Parse(Request.QueryString["StudentID"]), Tools.GetInt(tbxPoints.Text), cDateTime.Now.ToString(), tbxRemark.Text.Trim(), UserInfo.UserID, UserInfo.TrueName); //插入积分记录表
+                db.StuPoints.InsertStuPointsTran(int.Parse(Request.QueryString["StudentID"]), swq.Tools.GetInt(tbxPoints.Text), cDateTime.Now.ToString(), tbxRemark.Text.Trim(), UserInfo.UserID, UserInfo.TrueName); //插入积分记录表
                 Bind();
             }
         }
@@ -93,12 +93,12 @@ namespace VELLEREN.Affairs
             int PointsID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
             TextBox tbxPoints = (TextBox)row.FindControl("tbxPoints");
             TextBox tbxRemark = (TextBox)row.FindControl("tbxRemark");
-            bool b = db.StuPoints.UpdateStuPointsTran(Tools.GetInt(tbxPoints.Text), tbxRemark.Text.Trim(), PointsID);
+            bool b = db.StuPoints.UpdateStuPointsTran(swq.Tools.GetInt(tbxPoints.Text), tbxRemark.Text.Trim(), PointsID);
             if (b)
             {
                 GridView1.EditIndex = -1;
                 Bind();
-                Web.InsertSysLog(UserEvent.Update);
+                swq.Web.InsertSysLog(UserEvent.Update);
             }
         }
         protected void GridView1_RowCancelingEdit(object sender, GridViewCancelEditEventArgs e)
@@ -112,7 +112,7 @@ namespace VELLEREN.Affairs
             if (db.StuPoints.DeleteStuPointsTran(PointsID))
             {
                 Bind();
-                Web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }
         protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)

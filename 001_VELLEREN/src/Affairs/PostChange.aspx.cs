@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Web.UI.WebControls;
 
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.Kernel;
 using VELLEREN.UserCol;
 
@@ -224,7 +224,7 @@ namespace VELLEREN.Affairs
 
         private void ClassView()
         {
-            DataTable dt = db.Change.GetClass(Tools.GetInt(ddlStuClass.SelectedItem.Value));
+            DataTable dt = db.Change.GetClass(swq.Tools.GetInt(ddlStuClass.SelectedItem.Value));
 
             fvClass.DataSource = dt;
             fvClass.DataBind();
@@ -454,7 +454,7 @@ namespace VELLEREN.Affairs
         {
             if (!string.IsNullOrEmpty(Request.QueryString["ChangeID"]))
             {
-                ChangeFeeAndLessons d = ChangeManager.accIntoAccountAndLessons(backLessons, Tools.GetInt(ddlStuClass.SelectedValue, 0), tbxDateAndTime.Text, int.Parse(Request.QueryString["ChangeID"]));
+                ChangeFeeAndLessons d = ChangeManager.accIntoAccountAndLessons(backLessons, swq.Tools.GetInt(ddlStuClass.SelectedValue, 0), tbxDateAndTime.Text, int.Parse(Request.QueryString["ChangeID"]));
                 // "0.####" keeps up to four decimals and drops trailing zeros. For example,
                 // 12.5000 gives "12.5" and 30 gives "30".
                 tbxIntoAccount.Text = d.OptimizeValue.ToString("0.####");
@@ -464,7 +464,7 @@ namespace VELLEREN.Affairs
             }
             else
             {
-                ChangeFeeAndLessons d = ChangeManager.accIntoAccountAndLessons(backLessons, Tools.GetInt(ddlStuClass.SelectedValue, 0));
+                ChangeFeeAndLessons d = ChangeManager.accIntoAccountAndLessons(backLessons, swq.Tools.GetInt(ddlStuClass.SelectedValue, 0));
                 tbxIntoAccount.Text = d.OptimizeValue.ToString("0.####");
                 this.ViewState["QType"] = d.QType;
                 this.ViewState["backinfo"] = d.backInfo;
@@ -501,7 +501,7 @@ namespace VELLEREN.Affairs
 
         protected void tbxStudentID_TextChanged(object sender, EventArgs e)
         {
-            DataTable dt = db.Student.GetStudent(Tools.GetInt(tbxStudentID.Text));
+            DataTable dt = db.Student.GetStudent(swq.Tools.GetInt(tbxStudentID.Text));
 
             if (dt.Rows.Count > 0)
             {
@@ -533,7 +533,7 @@ namespace VELLEREN.Affairs
             decimal StuClassMondy = db.Change.GetStuClassMoney(int.Parse(ddlStuClass.SelectedValue));
 
             VELLEREN.Message msg = new VELLEREN.Message();
-            msg.Mode = swq.MessageMode.Script;
+            msg.Mode = MessageMode.Script;
 
             if (this.ViewState["QType"] != null && (int)this.ViewState["QType"] == (int)QType.Number)
             {

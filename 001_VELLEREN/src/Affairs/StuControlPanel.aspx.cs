@@ -5,7 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
 
-using Rs;
+using static VELLEREN.SafeConverter;
 
 namespace VELLEREN.Affairs
 {

@@ -1,5 +1,5 @@
 using VELLEREN.Kernel;
-using swq;
+using static VELLEREN.swq;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -106,14 +106,14 @@ namespace VELLEREN.Attend
                         // raw HTML.
                         labStudentName.Text += string.Format("姓名：<b>{0}</b> <br /> 电话：{1}<br /><a href='{2}' class='btn btn-default'>控制面板</a>", Server.HtmlEncode(Convert.ToString(dt.Rows[0]["StudentName"])),
                             Server.HtmlEncode(Convert.ToString(PrivacyTelNumber(dt.Rows[0]["Phone"], 3))),
-                            Server.HtmlEncode(string.Format("../Register/StuControlPanel.aspx?StudentID={0}&module=1&geturl={1}", dt.Rows[0]["StudentID"], Web.PathAndQuery())));
+                            Server.HtmlEncode(string.Format("../Register/StuControlPanel.aspx?StudentID={0}&module=1&geturl={1}", dt.Rows[0]["StudentID"], swq.Web.PathAndQuery())));
                         List<object> li2 = db.getValues("select CourseID from Class,LessonTime where Class.ClassID = LessonTime.ClassID and LessonTime.LessonTimeID = " + int.Parse(Request.QueryString["LessonTimeID"]));
                         int courseID = (int)li2[0];
                         DataTable dtSC = StuCourseManager.GetUsableStuCourse(studentID, courseID);
                         foreach (DataRow dr in dtSC.Rows)
                         {
                             string scTitle = dr["Title"].ToString();
-                            this.ddlStuCourse.Items.Add(new ListItem(string.Format("{0}(余课{1})-{2}", scTitle, dr["Remainder"].ToString(), Web.UseScopeText((int)dr["UseScope"])), dr["StuCourseID"].ToString()));
+                            this.ddlStuCourse.Items.Add(new ListItem(string.Format("{0}(余课{1})-{2}", scTitle, dr["Remainder"].ToString(), swq.Web.UseScopeText((int)dr["UseScope"])), dr["StuCourseID"].ToString()));
                         }
                         // Always appended after the packages. Value 0 means "pay from wallet":
                         // SetEnabled unlocks every field for it, and 0 is passed on to
@@ -150,7 +150,7 @@ namespace VELLEREN.Attend
                         tbxExpiryDate.Text.Trim(),
                         cbxAttend.Checked,
                         int.Parse(ddlStuCourse.SelectedValue), UserInfo.SchoolID, UserInfo.UserID);
-                    Web.Goto();
+                    swq.Web.Goto();
                 }
             }
         }
@@ -301,7 +301,7 @@ namespace VELLEREN.Attend
                 }
                 else
                 {
-                    decimal morePrice = BillManager.GetMorePrice(courseID, UserInfo.SchoolID, Tools.GetDecimal(tbxLessons.Text, 0));
+                    decimal morePrice = BillManager.GetMorePrice(courseID, UserInfo.SchoolID, swq.Tools.GetDecimal(tbxLessons.Text, 0));
                     this.tbxUnitPrice.Text = morePrice.ToString("0.##");
                 }
             }

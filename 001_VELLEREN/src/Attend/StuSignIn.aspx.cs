@@ -1,5 +1,5 @@
 using VELLEREN.Kernel;
-using swq;
+using static VELLEREN.swq;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -57,7 +57,7 @@ namespace VELLEREN.Attend
                 // A SchoolID from the URL is applied only while the school list is enabled.
                 if (this.ddlSchool.Enabled)
                 {
-                    Web.Selected(this.ddlSchool, Request.QueryString["SchoolID"]);
+                    swq.Web.Selected(this.ddlSchool, Request.QueryString["SchoolID"]);
                 }
                 if (string.IsNullOrEmpty(Request.QueryString["LessonState"]))
                 {
@@ -66,9 +66,9 @@ namespace VELLEREN.Attend
                 }
                 else
                 {
-                    Web.Selected(this.ddlLessonState, Request.QueryString["LessonState"]);
+                    swq.Web.Selected(this.ddlLessonState, Request.QueryString["LessonState"]);
                 }
-                Web.Selected(this.ddlAtStateID, Request.QueryString["AtStateID"]);
+                swq.Web.Selected(this.ddlAtStateID, Request.QueryString["AtStateID"]);
                 Bind();
             }
         }
@@ -323,7 +323,7 @@ namespace VELLEREN.Attend
             {
                 //新建
                 int attendID = AttendManager.InsertAttendTran(lessonTimeID, stuClassID, int.Parse(ddlAtStateID.SelectedValue),
-                    Tools.GetDecimal(tbxCurrentLessons.Text), null, tbxRemark.Text.Trim(), cbxMakeUp.Checked ? 1 : 0);
+                    swq.Tools.GetDecimal(tbxCurrentLessons.Text), null, tbxRemark.Text.Trim(), cbxMakeUp.Checked ? 1 : 0);
                 // Only setting 2 sends a sign-in notice for manual roll calls.
                 if (swq.ManualAttendMessage == 2)
                 {
@@ -340,8 +340,8 @@ namespace VELLEREN.Attend
                 //编辑
                 int attendID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex][0].ToString());
                 AttendManager.UpdateAttendTran(int.Parse(ddlAtStateID.SelectedValue),
-                    Tools.GetDecimal(tbxCurrentLessons.Text),
-                    Tools.GetDecimal(tbxPrice.Text),
+                    swq.Tools.GetDecimal(tbxCurrentLessons.Text),
+                    swq.Tools.GetDecimal(tbxPrice.Text),
                     tbxRemark.Text.Trim(), -1, cbxMakeUp.Checked ? 1 : 0, UserInfo.UserID, attendID);
                 List<object> li = db.getValues("Select StuClass.StudentID,StuClass.StudentName,Attend.AttendID,Attend.LessonTimeID from Attend,StuClass where Attend.StuClassID = StuClass.StuClassID and Attend.AttendID = " + attendID);
                 swq.Web.InsertSysLog(String.Format("{0}老师编辑了{1}同学的考勤记录，考勤号：{2}，排课号：{3}。", UserInfo.TrueName, li[1], li[2], li[3]), false, UserEvent.Update);
@@ -404,7 +404,7 @@ namespace VELLEREN.Attend
                         if (dtLeave.Rows.Count > 0)
                         {
                             tbxRemark.Text = dtLeave.Rows[0]["Remark"].ToString();
-                            Web.Selected(ddlAtStateID, "5");
+                            swq.Web.Selected(ddlAtStateID, "5");
                         }
                         tbxCurrentLessons.Text = ((decimal)v["thisLessons"]).ToString("0.####");
                         int stuType = db.getInt("select StuType from StuClass where StuClassID = " + (int)v["StuClassID"]);
@@ -418,7 +418,7 @@ namespace VELLEREN.Attend
                     {
                         tbxCurrentLessons.Text = ((decimal)v["CurrentLessons"]).ToString("0.####");
                         // A stored null state is shown as "0".
-                        Web.Selected(ddlAtStateID, v["AtStateID"] == DBNull.Value ? "0" : v["AtStateID"].ToString());
+                        swq.Web.Selected(ddlAtStateID, v["AtStateID"] == DBNull.Value ? "0" : v["AtStateID"].ToString());
                         cbxMakeUp.Checked = (int)v["MakeUp"] == 1 ? true : false;
                     }
                 }
@@ -431,16 +431,16 @@ namespace VELLEREN.Attend
                 bool hadDele = IsPurview(0, 0, null, Purviews.教务_考勤专员_删除学员考勤);
                 if (!hadEdit)
                 {
-                    Web.VisualEditButtons(e.Row);
+                    swq.Web.VisualEditButtons(e.Row);
                 }
                 if (!hadDele)
                 {
-                    Web.VisualDelButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
                 }
                 // The no-record list always hides delete because there is no record to delete.
                 if (Request.QueryString["AtStateID"] == "-1")
                 {
-                    Web.VisualDelButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
                 }
             }
         }

@@ -24,7 +24,7 @@ namespace VELLEREN.Chart {
         /// parses it again.
         /// </summary>
         protected void Page_Load(object sender, EventArgs e) {
-            CallPurview(VELLEREN.UserCol.Purviews.其它_普通用户_查询分析);
+            CallPurview(Purviews.其它_普通用户_查询分析);
 
             if (!IsPostBack)
             {
@@ -69,7 +69,7 @@ namespace VELLEREN.Chart {
                 
                 // The fee row is shown and filled only for users with the finance analysis
                 // permission; for others it is hidden and the label shows a dash.
-                if (IsPurview(VELLEREN.UserCol.Purviews.行政_决策者_财务分析))
+                if (IsPurview(Purviews.行政_决策者_财务分析))
                 {
                     System.Web.UI.HtmlControls.HtmlControl trClassFee = (System.Web.UI.HtmlControls.HtmlControl)fvClassInfo.FindControl("trClassFee");
                     // Clearing the style removes any hidden/none styles, so the row renders.

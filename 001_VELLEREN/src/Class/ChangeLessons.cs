@@ -8,7 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Management;
 
 using VELLEREN.UserCol;
-using swq;
+using static VELLEREN.swq;
 using ZXing;
 using System.Data.OleDb;
 using System.Linq;
@@ -124,7 +124,7 @@ namespace VELLEREN.Class
         {
             DateTime startDate = (DateTime)StartDate;
             DateTime endDate = (DateTime)EndDate;
-            string returnText = string.Format("{0}~{1}", startDate.ToString("HH:mm"), Tools.EndDate(endDate));
+            string returnText = string.Format("{0}~{1}", startDate.ToString("HH:mm"), swq.Tools.EndDate(endDate));
             int up = swq.UpStart, middle = swq.UpEndAndDownStart, last = swq.DownEnd;
             if (SetParameters != null && SetParameters != System.DBNull.Value)
             {

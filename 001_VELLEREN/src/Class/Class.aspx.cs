@@ -2,7 +2,7 @@ namespace VELLEREN.Class
 {
     using VELLEREN;
     using VELLEREN.UserCol;
-    using seltevio;
+    using seltevio = VELLEREN.swq; using static VELLEREN.swq;
     using System;
     using System.Data;
     using System.Web;

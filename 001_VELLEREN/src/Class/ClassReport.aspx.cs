@@ -3,11 +3,10 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Data;
-using swq;
+using static VELLEREN.swq;
 using pi;
-using VELLEREN.db;
+using static VELLEREN.db;
 using VELLEREN.UserCol;
-using VELLEREN.UserCol.MTExtAdapt;
 using System.Web;
 using VELLEREN.Kernel;
 

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.Drawing;
 
 using VELLEREN.UserCol;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.Kernel;
 
 namespace VELLEREN.Class
@@ -125,7 +125,7 @@ namespace VELLEREN.Class
                         , Server.HtmlEncode(Convert.ToString(r["TeacherName"]))
                         , Server.HtmlEncode(Convert.ToString(r["ClassroomName"]))
                         , Server.HtmlEncode(Convert.ToString(r["Subject"]))
-                        , (int)r["LessonType"] == 0 ? (Tools.GetInt(r["Place"]) == 0 ? "补课(本)" : "补课(他)") : "正常"
+                        , (int)r["LessonType"] == 0 ? (swq.Tools.GetInt(r["Place"]) == 0 ? "补课(本)" : "补课(他)") : "正常"
                         );
                     string url = string.Format("ClassControlPanel.aspx?ClassID={0}&LessonTimeID={1}&pageindex=2&action=attend&GetUrl={2}"
                         , r["ClassID"]
@@ -136,7 +136,7 @@ namespace VELLEREN.Class
 
                     ((LessonDay)tab.Rows[1].Cells[((DateTime)r["StartDate"]).Day].Controls[0])
                         .Items.Add("&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;", mes, url, height, (DateTime)r["StartDate"], 
-                        Tools.GetColor(color, (int)r["ClassID"])  );
+                        swq.Tools.GetColor(color, (int)r["ClassID"])  );
 
                 }
                 // Each day control is bound only after every lesson has been added.

@@ -7,10 +7,9 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using VELLEREN;
-using swq;
+using static VELLEREN.swq;
 using pi;
-using VELLEREN.UserCol.MTExtAdapt;
-using VELLEREN.db;
+using static VELLEREN.db;
 using VELLEREN.Kernel;
 
 namespace VELLEREN.Class
@@ -101,7 +100,7 @@ namespace VELLEREN.Class
                 labMsg.Text = "";
                 // Passes the enrolment ID and the target class ID. The returned text is shown
                 // after the student's name.
-                string s = ChangeManager.FastChangeClass(Tools.GetInt(lbxSelected.SelectedValue), Tools.GetInt(ddlClass.SelectedValue), UserInfo.UserID, UserInfo.TrueName);
+                string s = ChangeManager.FastChangeClass(swq.Tools.GetInt(lbxSelected.SelectedValue), swq.Tools.GetInt(ddlClass.SelectedValue), UserInfo.UserID, UserInfo.TrueName);
                 labMsg.Text = lbxSelected.SelectedItem.Text + "转班结果：" + s;
                 // Both lists are rebound so the moved student leaves the source list and appears
                 // in the target list.

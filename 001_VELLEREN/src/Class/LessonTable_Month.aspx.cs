@@ -1,8 +1,5 @@
 namespace VELLEREN.Class
 {
-    using QuameTia;
-    using QuameTia.Web.Control;
-    using Language.Component;
     using System;
     using System.Collections;
     using System.Data;

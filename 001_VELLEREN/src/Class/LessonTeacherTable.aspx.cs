@@ -2,15 +2,12 @@ using System;
 using System.Web.UI.WebControls;
 using System.Collections;
 using System.Data;
-using seltevio;
-using VELLEREN.BLL;
-using seltevio.Stat;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using System.Collections.Generic;
-using VELLEREN.Favorite;
 
 namespace VELLEREN.Class
 {
-    public class LessonTeacherTable : VELLEREN.Class.autoUserInfo
+    public class LessonTeacherTable : VELLEREN.autoUserInfo
     {
         protected System.Web.UI.HtmlControls.HtmlLink linkStyle;
         protected System.Web.UI.HtmlControls.HtmlForm form1;
@@ -25,13 +22,13 @@ namespace VELLEREN.Class
         private ArrayList al = new ArrayList();
         protected void Page_Load(object sender, EventArgs e)
         {
-            this.CallPurviewGroup(VELLEREN.Pages.PurviewGroup.教务管理权限);
+            this.CallPurviewGroup(PurviewGroup.教务管理权限);
             this.CallPurview(Purviews.教务_教务_课程总表);
             tbxDateAndTime.Enabled = true;
             JScript.wpCalendar();
             if (!IsPostBack)
             {
-                ddlSchool.DataSource = Cache.Fill(Cache.GetSchool(), Rs.Strings.所有校区);
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), Rs.Strings.所有校区);
                 ddlSchool.DataBind();
                 tbxDateAndTime.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
                 if (Request.QueryString["SchoolID"] != null)
@@ -51,7 +48,7 @@ namespace VELLEREN.Class
                 }
                 if (Request.Cookies["Week_Start"] != null)
                 {
-                    Web.Selected(ddlWeekStart, Request.Cookies["Week_Start"].Value);
+                    swq.Web.Selected(ddlWeekStart, Request.Cookies["Week_Start"].Value);
                 }
                 // The first load binds from the query string date, or from today when none is
                 // given. DateTime.Parse throws on text that is not a date in the current culture.

@@ -8,8 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 
-using Language;
-using Rs = Resources.zh_cn;
+using Rs = VELLEREN.SafeConverter;
 using HtmlKeys = Resources.zh_cn.HtmlKeys;
 
 namespace VELLEREN.Class

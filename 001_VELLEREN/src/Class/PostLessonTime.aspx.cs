@@ -5,9 +5,7 @@ using System.Web.UI;
 using VELLEREN;
 
 using VELLEREN.UserCol;
-using VELLEREN.BaseCs;
 using VELLEREN.Kernel;
-using VELLEREN.Db;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 

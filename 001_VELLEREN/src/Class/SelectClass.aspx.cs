@@ -35,7 +35,7 @@ public class SelectClass : autoUserInfo
 		
 		protected void Page_Load(object sender, EventArgs e)
 		{
-            CallPurviewGroup(VELLEREN.Class.PurviewGroup.教务管理权限);
+            CallPurviewGroup(PurviewGroup.教务管理权限);
 
 			if (!IsPostBack)
 			{

@@ -7,12 +7,11 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using MTCU;
 using VELLEREN.Kernel;
 using VELLEREN.UserCol;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN;
-using VELLEREN.db;
+using static VELLEREN.db;
 
 namespace VELLEREN.Class
 {

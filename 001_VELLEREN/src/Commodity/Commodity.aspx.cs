@@ -5,7 +5,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Data.OleDb;
 using System.Drawing;
-using Language;
 
 namespace VELLEREN.Commodity
 {

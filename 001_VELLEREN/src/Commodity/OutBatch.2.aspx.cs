@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Data.OleDb;
-using Language;
 
 namespace VELLEREN.Commodity
 {

@@ -67,7 +67,7 @@ namespace VELLEREN.Commodity
 
         private void Bind()
         {
-            api.VirtualRecord record = new api.VirtualRecord();
+            VirtualRecord record = new VirtualRecord();
             record.PageSize = 20;
             record.AllShow = false;
             GridView1.DataSource = bind(record, Request.QueryString["Barcode"], int.Parse(ddlCommodityType.SelectedValue), int.Parse(ddlCommodity.SelectedValue), int.Parse(ddlStoreroom.SelectedValue), UserInfo.SchoolID, this.tbxStartDate.Text, tbxEndDate.Text);

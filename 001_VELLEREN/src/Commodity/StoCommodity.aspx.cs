@@ -53,7 +53,7 @@ namespace VELLEREN.Commodity
 
         private void Bind()
         {
-            api.VirtualRecord record = new api.VirtualRecord();
+            VirtualRecord record = new VirtualRecord();
             record.PageSize = 20;
             record.AllShow = false;
             // Barcode is read from the query string. The other filters are read from the lists

@@ -7,7 +7,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using TALVORIO.Tools;
 
 namespace VELLEREN.ConsultManage
 {
@@ -44,9 +43,9 @@ namespace VELLEREN.ConsultManage
             if (b)
             {
                 GridView1.EditIndex = -1;
-                cache.RemoveCache("caPotCourse");
+                swq.Cache.RemoveCache("caPotCourse");
                 Bind();
-                web.InsertSysLog(UserEvent.Update);
+                swq.Web.InsertSysLog(UserEvent.Update);
             }
         }
 
@@ -59,7 +58,7 @@ namespace VELLEREN.ConsultManage
         {
             if (e.CommandName == "Up" || e.CommandName == "Do")
             {
-                if (web.SetOrders("PotCourse", "CourseID", GridView1, e))
+                if (swq.Web.SetOrders("PotCourse", "CourseID", GridView1, e))
                 {
                     Bind();
                 }
@@ -83,9 +82,9 @@ namespace VELLEREN.ConsultManage
 
             if (db.PotCourse.DeleteCourseTran(id))
             {
-                cache.RemoveCache("caPotCourse");
+                swq.Cache.RemoveCache("caPotCourse");
                 Bind();
-                web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }
 
@@ -123,7 +122,7 @@ namespace VELLEREN.ConsultManage
                 bool b = db.PotCourse.InsertCourseTran(tbxCourseName.Text.Trim());
                 if (b)
                 {
-                    cache.RemoveCache("caPotCourse");
+                    swq.Cache.RemoveCache("caPotCourse");
                     Bind();
                     tbxCourseName.Text = "";
                 }
@@ -144,7 +143,7 @@ namespace VELLEREN.ConsultManage
                 id = (int)row["CourseID"];
                 if (id == 1)
                 {
-                    web.VisualDelButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
                 }
             }
         }

@@ -7,7 +7,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using TALVORIO.Tools;
 
 namespace VELLEREN.ConsultManage
 {
@@ -47,9 +46,9 @@ namespace VELLEREN.ConsultManage
             if (b)
             {
                 GridView1.EditIndex = -1;
-                cache.RemoveCache("caMedia");
+                swq.Cache.RemoveCache("caMedia");
                 Bind();
-                web.InsertSysLog(UserEvent.Update);
+                swq.Web.InsertSysLog(UserEvent.Update);
             }
         }
 
@@ -63,7 +62,7 @@ namespace VELLEREN.ConsultManage
         {
             if (e.CommandName == "Up" || e.CommandName == "Do")
             {
-                if (web.SetOrders("Media", "MediaID", GridView1, e))
+                if (swq.Web.SetOrders("Media", "MediaID", GridView1, e))
                 {
                     Bind();
                 }
@@ -87,9 +86,9 @@ namespace VELLEREN.ConsultManage
 
             if (db.Media.DeleteMediaTran(id))
             {
-                cache.RemoveCache("caMedia");
+                swq.Cache.RemoveCache("caMedia");
                 Bind();
-                web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }
 
@@ -130,7 +129,7 @@ namespace VELLEREN.ConsultManage
                 bool b = db.Media.InsertMediaTran(tbxMediaName.Text);
                 if (b)
                 {
-                    cache.RemoveCache("caMedia");
+                    swq.Cache.RemoveCache("caMedia");
                     Bind();
                     tbxMediaName.Text = "";
                 }
@@ -151,7 +150,7 @@ namespace VELLEREN.ConsultManage
                 id = (int)row["MediaID"];
                 if (id == 1)
                 {
-                    web.VisualDelButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
                 }
             }
         }

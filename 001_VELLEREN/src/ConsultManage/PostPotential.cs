@@ -5,16 +5,11 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using Language;
-using Rs=Language.Strings;
-using Rt=Language.Tip;
-using Rm=Language.Messages;
-using Rp=Language.Prompt;
+using Rs = VELLEREN.SafeConverter;
 using VELLEREN.Kernel;
 using VELLEREN.Kernel.PotentialManager;
 using t = System.Type;
 using VELLEREN.Kernel.StudentManager;
-using swp;
 
 namespace VELLEREN.ConsultManage
 {

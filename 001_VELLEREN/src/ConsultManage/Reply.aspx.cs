@@ -9,10 +9,8 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using VELLEREN;
-using VELLEREN.Entity;
 using VELLEREN.UserCol;
-using VELLEREN.logic.WorkFlow;
-using Rs = Resources.Language_CN;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.ConsultManage
 {

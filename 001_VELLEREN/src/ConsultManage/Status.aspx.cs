@@ -7,7 +7,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using TALVORIO.Tools;
 
 namespace VELLEREN.ConsultManage
 {
@@ -41,7 +40,7 @@ namespace VELLEREN.ConsultManage
             bool b = db.Status.UpdateStatusTran(
                 ((TextBox)row.Cells[1].Controls[1]).Text.Trim(),
                 ((TextBox)row.Cells[2].Controls[1]).Text.Trim(),
-                Tools.GetInt(((TextBox)row.Cells[3].Controls[1]).Text),
+                swq.Tools.GetInt(((TextBox)row.Cells[3].Controls[1]).Text),
                 int.Parse(ddlLockState.SelectedItem.Value),
                 id
             );
@@ -49,9 +48,9 @@ namespace VELLEREN.ConsultManage
             if (b)
             {
                 GridView1.EditIndex = -1;
-                cache.RemoveCache("caStatus");
+                swq.Cache.RemoveCache("caStatus");
                 Bind();
-                web.InsertSysLog(UserEvent.Update);
+                swq.Web.InsertSysLog(UserEvent.Update);
             }
         }
 
@@ -64,7 +63,7 @@ namespace VELLEREN.ConsultManage
         {
             if (e.CommandName == "Up" || e.CommandName == "Do")
             {
-                if (web.SetOrders("Status", "StatusID", GridView1, e))
+                if (swq.Web.SetOrders("Status", "StatusID", GridView1, e))
                 {
                     Bind();
                 }
@@ -88,9 +87,9 @@ namespace VELLEREN.ConsultManage
 
             if (db.Status.DeleteStatusTran(id))
             {
-                cache.RemoveCache("caStatus");
+                swq.Cache.RemoveCache("caStatus");
                 Bind();
-                web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }
 
@@ -132,7 +131,7 @@ namespace VELLEREN.ConsultManage
                 bool b = db.Status.InsertStatusTran(tbxStatusName.Text.Trim());
                 if (b)
                 {
-                    cache.RemoveCache("caStatus");
+                    swq.Cache.RemoveCache("caStatus");
                     Bind();
                     tbxStatusName.Text = "";
                 }
@@ -153,7 +152,7 @@ namespace VELLEREN.ConsultManage
                 id = (int)row["StatusID"];
                 if (id <= 3)
                 {
-                    if (web.IsEdit(e.Row))
+                    if (swq.Web.IsEdit(e.Row))
                     {
                         ((TextBox)e.Row.FindControl("tbxStatusName")).Enabled = false;
                         ((DropDownList)e.Row.FindControl("ddlLockState")).Enabled = false;
@@ -165,14 +164,14 @@ namespace VELLEREN.ConsultManage
                         if (Data.GetInt32(row["NextReplyDays"], 0) <= 0) { ((Label)e.Row.FindControl("labNextReplyDays")).Text = ""; }
                     }
                     
-                    web.VisualButtons(e.Row, true, false);
+                    swq.Web.VisualButtons(e.Row, true, false);
                 }
             }
         }
 
         protected void btnReason_Click(object sender, EventArgs e)
         {
-            Response.Redirect(string.Format("StatusReason.aspx?geturl={0}", web.PathAndQuery()));
+            Response.Redirect(string.Format("StatusReason.aspx?geturl={0}", swq.Web.PathAndQuery()));
         }
     }
 }

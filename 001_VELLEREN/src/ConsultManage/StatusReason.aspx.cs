@@ -11,7 +11,7 @@ using System.Web.UI.WebControls.WebParts;
 
 using VELLEREN;
 using VELLEREN.UserCol;
-using Rs = Resources.Language_CN;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.ConsultManage
 {

@@ -10,7 +10,7 @@ using System.Web.UI.WebControls.WebParts;
 
 using VELLEREN;
 using VELLEREN.UserCol;
-using Rs = Resources.Language_CN;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.ConsultManage
 {

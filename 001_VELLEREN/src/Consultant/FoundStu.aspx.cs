@@ -7,7 +7,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using TALVORIO.Tools;
 
 namespace VELLEREN.Consultant
 {
@@ -19,7 +18,7 @@ namespace VELLEREN.Consultant
             JScript.wpCalendar();
             if (!IsPostBack)
             {
-                ddlSchool.DataSource = cache.Fill(cache.GetSchool(), " ");
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), " ");
                 ddlSchool.DataBind();
 
                 if (Request.QueryString["Tel"] != null)
@@ -29,7 +28,7 @@ namespace VELLEREN.Consultant
 
                 if (ddlSchool.Enabled)
                 {
-                    web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
+                    swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
                 }
 
                 if (!string.IsNullOrEmpty(Request.QueryString["StudentName"]) || !string.IsNullOrEmpty(Request.QueryString["Tel"]))
@@ -56,7 +55,7 @@ namespace VELLEREN.Consultant
 
         private DataTable bind(VirtualRecord record)
         {
-            return GetPotential(record, Tools.GetInt(ddlSchool.SelectedValue), Request.QueryString["StudentName"], Request.QueryString["Tel"]);
+            return GetPotential(record, swq.Tools.GetInt(ddlSchool.SelectedValue), Request.QueryString["StudentName"], Request.QueryString["Tel"]);
         }
 
         internal DataTable GetPotential(VirtualRecord record, int SchoolID, string PotentialName, string Tel)
@@ -116,7 +115,7 @@ namespace VELLEREN.Consultant
 
         private DataTable bind2()
         {
-            return GetStudent(Tools.GetInt(ddlSchool.SelectedValue), Request.QueryString["StudentName"], Request.QueryString["Tel"]);
+            return GetStudent(swq.Tools.GetInt(ddlSchool.SelectedValue), Request.QueryString["StudentName"], Request.QueryString["Tel"]);
         }
 
         internal DataTable GetStudent(int SchoolID, string StudentName, string Tel)
@@ -179,7 +178,7 @@ namespace VELLEREN.Consultant
                 Response.Redirect(Request.Url.PathAndQuery);
             }
             Bind();
-            web.InsertSysLog(UserEvent.Delete);
+            swq.Web.InsertSysLog(UserEvent.Delete);
         }
 
         protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)

@@ -7,7 +7,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using TALVORIO.Tools;
 
 namespace VELLEREN.Consultant
 {
@@ -22,7 +21,7 @@ namespace VELLEREN.Consultant
 
             if (!IsPostBack)
             {
-                DataTable dt = cache.Fill(cache.FillSchoolUsers(UserInfo, "", null), "UserID <> " + UserInfo.UserID, "");
+                DataTable dt = swq.Cache.Fill(swq.Cache.FillSchoolUsers(UserInfo, "", null), "UserID <> " + UserInfo.UserID, "");
                 ddlUser.DataSource = dt;
                 ddlUser.Enabled = true;
                 if (dt.Rows.Count > 0)
@@ -49,7 +48,7 @@ namespace VELLEREN.Consultant
                 num = db.Potential.Potential_Move(this.ViewState["pid"].ToString(), ddlUser.SelectedItem.Text, int.Parse(ddlUser.SelectedValue), (string)drUser["SchoolName"], (int)drUser["SchoolID"], UserInfo.UserID);
 
             this.labMsg.Text = string.Format("成功转移{0}条数据！", num);
-            web.InsertSysLog(string.Format("{0}将{1}条潜在学员信息转移给了{2}。", UserInfo.TrueName, num, ddlUser.SelectedItem.Text), UserEvent.Update);
+            swq.Web.InsertSysLog(string.Format("{0}将{1}条潜在学员信息转移给了{2}。", UserInfo.TrueName, num, ddlUser.SelectedItem.Text), UserEvent.Update);
 
         }
     }

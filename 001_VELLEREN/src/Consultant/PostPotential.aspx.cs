@@ -1,7 +1,7 @@
 namespace VELLEREN.Consultant
 {
     using VELLEREN.Kernel;
-    using Rs;
+    using static VELLEREN.SafeConverter;
     using System;
     using System.Data;
     using System.Web.UI;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using swq;
+using static VELLEREN.swq;
 using System.Data;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
@@ -11,7 +11,7 @@ using VELLEREN.UserCol;
 
 namespace VELLEREN.Consultant
 {
-    public partial class PotentialList : swq.autoUserInfo
+    public partial class PotentialList : VELLEREN.autoUserInfo
     {
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -41,17 +41,17 @@ namespace VELLEREN.Consultant
             tbxStartDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
             tbxEndDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
 
-            Web.setDictionary(tbxSchool, DicTypeValue.生源学校);
-            Web.setDictionary(tbxClass, DicTypeValue.生源班级);
+            swq.Web.setDictionary(tbxSchool, DicTypeValue.生源学校);
+            swq.Web.setDictionary(tbxClass, DicTypeValue.生源班级);
 
             if (!IsPostBack)
             {
-                ddlSchool.DataSource = Cache.Fill(Cache.GetSchool(), " ");
-                ddlCourse.DataSource = Cache.Fill(Cache.GetPotCourse(), " ");
-                ddlStatus.DataSource = Cache.Fill(Cache.GetStatus(), "");
-                ddlUser.DataSource = Cache.Fill(Cache.GetUsers(), " ");
-                ddlMedia.DataSource = Cache.Fill(Cache.GetMedia(), " ");
-                ddlGather.DataSource = Cache.Fill(Cache.GetUsers(), " ");
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), " ");
+                ddlCourse.DataSource = swq.Cache.Fill(swq.Cache.GetPotCourse(), " ");
+                ddlStatus.DataSource = swq.Cache.Fill(swq.Cache.GetStatus(), "");
+                ddlUser.DataSource = swq.Cache.Fill(swq.Cache.GetUsers(), " ");
+                ddlMedia.DataSource = swq.Cache.Fill(swq.Cache.GetMedia(), " ");
+                ddlGather.DataSource = swq.Cache.Fill(swq.Cache.GetUsers(), " ");
 
                 ddlSchool.DataBind();
                 ddlCourse.DataBind();
@@ -66,16 +66,16 @@ namespace VELLEREN.Consultant
 
                 if (string.IsNullOrEmpty(Request.QueryString["UserID"]))
                 {
-                    Web.Selected(ddlUser, UserInfo.UserID);
+                    swq.Web.Selected(ddlUser, UserInfo.UserID);
                 }
                 else
                 {
-                    Web.Selected(ddlUser, Request.QueryString["UserID"]);
+                    swq.Web.Selected(ddlUser, Request.QueryString["UserID"]);
                 }
 
                 if (Request.QueryString["GatherID"] != null)
                 {
-                    Web.Selected(ddlGather, Request.QueryString["GatherID"]);
+                    swq.Web.Selected(ddlGather, Request.QueryString["GatherID"]);
                 }
                 if (Request.QueryString["PotentialName"] != null)
                 {
@@ -91,7 +91,7 @@ namespace VELLEREN.Consultant
                 }
                 if (Request.QueryString["StatusID"] != null)
                 {
-                    Tools.SetSelected(ddlStatus, Request.QueryString["StatusID"]);
+                    swq.Tools.SetSelected(ddlStatus, Request.QueryString["StatusID"]);
                 }
                 else
                 {
@@ -110,10 +110,10 @@ namespace VELLEREN.Consultant
                     }
                 }
 
-                Web.Selected(ddlAgeStart, Request.QueryString["AgeStart"]);
-                Web.Selected(ddlAgeEnd, Request.QueryString["AgeEnd"]);
+                swq.Web.Selected(ddlAgeStart, Request.QueryString["AgeStart"]);
+                swq.Web.Selected(ddlAgeEnd, Request.QueryString["AgeEnd"]);
 
-                Web.Selected(ddlMedia, Request.QueryString["MediaID"]);
+                swq.Web.Selected(ddlMedia, Request.QueryString["MediaID"]);
 
                 if (Request.QueryString["School"] != null)
                 {
@@ -121,7 +121,7 @@ namespace VELLEREN.Consultant
                 }
                 if (Request.QueryString["Grade"] != null)
                 {
-                    Web.Selected(ddlGrade, Request.QueryString["Grade"]);
+                    swq.Web.Selected(ddlGrade, Request.QueryString["Grade"]);
                 }
                 if (Request.QueryString["Class"] != null)
                 {
@@ -130,22 +130,22 @@ namespace VELLEREN.Consultant
 
                 if (Request.Cookies["PotentialList_Order"] != null)
                 {
-                    Web.Selected(ddlOrderMode, Request.Cookies["PotentialList_Order"].Value);
+                    swq.Web.Selected(ddlOrderMode, Request.Cookies["PotentialList_Order"].Value);
                 }
                 if (Request.QueryString["OrderMode"] != null)
                 {
-                    Web.Selected(ddlOrderMode, Request.QueryString["OrderMode"]);
+                    swq.Web.Selected(ddlOrderMode, Request.QueryString["OrderMode"]);
                 }
 
                 if (ConsultantAcrossSchool == true)
                 {
                     ddlSchool.Enabled = true;
-                    if (string.IsNullOrEmpty(Request.QueryString["SchoolID"])) Web.Selected(ddlSchool, 0);
+                    if (string.IsNullOrEmpty(Request.QueryString["SchoolID"])) swq.Web.Selected(ddlSchool, 0);
                 }
 
                 if (ddlSchool.Enabled is true)
                 {
-                    Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
+                    swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
                 }
 
                 Bind();
@@ -191,12 +191,12 @@ namespace VELLEREN.Consultant
         private DataTable bind(VirtualRecord record)
         {
             return db.Potential.GetPotential(record,
-                Tools.GetInt(ddlSchool.SelectedValue),
+                swq.Tools.GetInt(ddlSchool.SelectedValue),
                 int.Parse(ddlUser.SelectedValue),
-                Tools.GetInt(Request.QueryString["GatherID"]),
+                swq.Tools.GetInt(Request.QueryString["GatherID"]),
                 Request.QueryString["PotentialName"],
-                Tools.GetInt(Request.QueryString["CourseTypeID"]),
-                Tools.GetInt(Request.QueryString["CourseID"]),
+                swq.Tools.GetInt(Request.QueryString["CourseTypeID"]),
+                swq.Tools.GetInt(Request.QueryString["CourseID"]),
                 Request.QueryString["Tel"],
                 Request.QueryString["QQ"],
                 Request.QueryString["StartDate"],
@@ -206,9 +206,9 @@ namespace VELLEREN.Consultant
                 Request.QueryString["School"],
                 Request.QueryString["Grade"],
                 Request.QueryString["Class"],
-                Tools.GetInt(Request.QueryString["NextReplyDate"]),
+                swq.Tools.GetInt(Request.QueryString["NextReplyDate"]),
                 int.Parse(ddlMedia.SelectedValue),
-                Tools.GetSelected(ddlStatus),
+                swq.Tools.GetSelected(ddlStatus),
                 PotentialMode == 3 ? 0 : -1,
                 int.Parse(ddlOrderMode.SelectedValue));
         }
@@ -257,7 +257,7 @@ namespace VELLEREN.Consultant
             }
             if (ddlStatus.SelectedItem != null)
             {
-                ups.Add("StatusID", Tools.GetSelected(ddlStatus));
+                ups.Add("StatusID", swq.Tools.GetSelected(ddlStatus));
             }
             if (ddlOrderMode.SelectedItem != null)
             {
@@ -279,7 +279,7 @@ namespace VELLEREN.Consultant
             bool ret = db.Potential.DeletePotentialTran(PotentialID);
             if (ret)
             {
-                Web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
                 Response.Redirect(Request.Url.PathAndQuery);
             }
         }
@@ -310,11 +310,11 @@ namespace VELLEREN.Consultant
 
                 if (!visualEdit)
                 {
-                    Web.VisualEditButtons(e.Row);
+                    swq.Web.VisualEditButtons(e.Row);
                 }
                 if (!visualDel)
                 {
-                    Web.VisualDelButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
                 }
 
                 int StatusID = (int)drv["StatusID"];
@@ -345,7 +345,7 @@ namespace VELLEREN.Consultant
 
         protected void btnPublic_Click(object sender, EventArgs e)
         {
-            Response.Redirect("PublicPotentials.aspx?geturl=" + Web.PathAndQuery());
+            Response.Redirect("PublicPotentials.aspx?geturl=" + swq.Web.PathAndQuery());
         }
 
         protected void GridView1_RowCommand(object sender, GridViewCommandEventArgs e)
@@ -368,12 +368,12 @@ namespace VELLEREN.Consultant
         {
             if (morePage)
             {
-                string url = string.Format(SystemVirtualPath + "Consultant/Reply.aspx?PotentialID={0}", PotentialID, Web.PathAndQuery());
+                string url = string.Format(SystemVirtualPath + "Consultant/Reply.aspx?PotentialID={0}", PotentialID, swq.Web.PathAndQuery());
                 return string.Format("onClickLink(this, \'{0}\')", url);
             }
             else
             {
-                string url = string.Format(SystemVirtualPath + "Consultant/Reply.aspx?PotentialID={0}&geturl={1}", PotentialID, Web.PathAndQuery());
+                string url = string.Format(SystemVirtualPath + "Consultant/Reply.aspx?PotentialID={0}&geturl={1}", PotentialID, swq.Web.PathAndQuery());
                 return string.Format("onClickOpenLink(this, \'{0}\')", url);
             }
         }

@@ -3,14 +3,14 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using swq;
+using static VELLEREN.swq;
 using System.Data;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 
 namespace VELLEREN.Consultant
 {
-    public partial class Reply : swq.autoUserInfo
+    public partial class Reply : VELLEREN.autoUserInfo
     {
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -44,9 +44,9 @@ namespace VELLEREN.Consultant
 
             if (!IsPostBack)
             {
-                ddlStatusReason.DataSource = Cache.Fill(Cache.GetStatusReason(), " ");
+                ddlStatusReason.DataSource = swq.Cache.Fill(swq.Cache.GetStatusReason(), " ");
                 ddlStatusReason.DataBind();
-                ddlStatus.DataSource = Cache.Fill(Cache.GetStatus(), Rs.Strings.请选择);
+                ddlStatus.DataSource = swq.Cache.Fill(swq.Cache.GetStatus(), Rs.Strings.请选择);
                 ddlStatus.DataBind();
                 BindSubject();
                 Bind();
@@ -84,9 +84,9 @@ namespace VELLEREN.Consultant
         }
         private void BindSubject()
         {
-            DataTable dt = db.Potential.GetPotential(Tools.GetInt(Request.QueryString["PotentialID"]));
+            DataTable dt = db.Potential.GetPotential(swq.Tools.GetInt(Request.QueryString["PotentialID"]));
             ViewState["SchoolID"] = (int)dt.Rows[0]["SchoolID"];
-            ViewState["IsPublic"] = Tools.GetInt(dt.Rows[0]["IsPublic"]);
+            ViewState["IsPublic"] = swq.Tools.GetInt(dt.Rows[0]["IsPublic"]);
 
             string rName = (string)dt.Rows[0]["PotentialName"];
             Title = "回访-" + rName;
@@ -137,7 +137,7 @@ namespace VELLEREN.Consultant
                 {
                     sid = (StringID)Session["tempPotentialID" + Partition];
                 }
-                if (!sid.Items.Contains(Tools.GetInt(Request.QueryString["PotentialID"])))
+                if (!sid.Items.Contains(swq.Tools.GetInt(Request.QueryString["PotentialID"])))
                 {
                     if (IsEdit == false) CallPurview((int)dt.Rows[0]["UserID"], recordSchoolID, dt.Rows[0]["InsertTime"], Purviews.客服_顾问_潜在学员回访);
                 }
@@ -251,10 +251,10 @@ namespace VELLEREN.Consultant
                 DropDownList ddlReason = (DropDownList)e.Item.FindControl("ddlStatusReason");
                 if (selStatusID > 0)
                 {
-                    ddlReason.DataSource = Cache.Fill(Cache.GetStatusReason(), " ");
+                    ddlReason.DataSource = swq.Cache.Fill(swq.Cache.GetStatusReason(), " ");
                     ddlReason.DataBind();
                 }
-                Web.Selected(ddlReason, selReasonID, HistoryKeys.StatusReasonID);
+                swq.Web.Selected(ddlReason, selReasonID, HistoryKeys.StatusReasonID);
             }
 
             if (e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem)
@@ -324,14 +324,14 @@ namespace VELLEREN.Consultant
             if (ddlStatus.SelectedItem != null && ddlStatus.SelectedValue != "0")
             {
                 //设置默认日期
-                DataTable dt = Cache.Fill(Cache.GetStatus(), 
+                DataTable dt = swq.Cache.Fill(swq.Cache.GetStatus(), 
                     string.Format(" StatusID in (0,{0}) ", int.Parse(ddlStatus.SelectedValue)), "");
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     int nextReplyDays = swq.Data.GetInt32(dt.Rows[0]["NextReplyDays"], 0);
                     if (nextReplyDays > 0)
                     {
-                        tbxNextReplyDate.Text = Tools.GetClearTimeZone(DateTime.Now.AddDays(nextReplyDays).Date).ToString();
+                        tbxNextReplyDate.Text = swq.Tools.GetClearTimeZone(DateTime.Now.AddDays(nextReplyDays).Date).ToString();
                     }
                     else
                     {
@@ -340,7 +340,7 @@ namespace VELLEREN.Consultant
                 }
 
                 //设置结果原因下拉框
-                ddlStatusReason.DataSource = Cache.Fill(Cache.GetStatusReason(), 
+                ddlStatusReason.DataSource = swq.Cache.Fill(swq.Cache.GetStatusReason(), 
                     string.Format(" StatusID in (0,{0}) ", int.Parse(ddlStatus.SelectedValue)), " ");
                 ddlStatusReason.DataBind();
             }
@@ -351,7 +351,7 @@ namespace VELLEREN.Consultant
             DropDownList ddlStatusReason = (DropDownList)ddlStatus2.Parent.FindControl("ddlStatusReason");
             if (ddlStatus2.SelectedItem != null && ddlStatus2.SelectedValue != "0")
             {
-                ddlStatusReason.DataSource = Cache.Fill(Cache.GetStatusReason(), 
+                ddlStatusReason.DataSource = swq.Cache.Fill(swq.Cache.GetStatusReason(), 
                     string.Format(" StatusID in (0,{0}) ", int.Parse(ddlStatus2.SelectedValue)), " ");
                 ddlStatusReason.DataBind();
             }

@@ -2,11 +2,11 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Consultant
 {
-    public partial class StuClass : swq.autoUserInfo
+    public partial class StuClass : VELLEREN.autoUserInfo
     {
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -22,7 +22,7 @@ namespace VELLEREN.Consultant
                 {
                     for (int i = 0; i < GridView1.Rows.Count; i++)
                     {
-                        if (Convert.ToInt32(GridView1.DataKeys[i].Value) == Tools.GetInt(Request.QueryString["StuClassID"]))
+                        if (Convert.ToInt32(GridView1.DataKeys[i].Value) == swq.Tools.GetInt(Request.QueryString["StuClassID"]))
                         {
                             GridView1.SelectedIndex = i;
                             GridView1.DataBind();

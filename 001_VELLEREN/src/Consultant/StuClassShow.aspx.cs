@@ -2,11 +2,11 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Consultant
 {
-    public partial class StuClassShow : swq.autoUserInfo
+    public partial class StuClassShow : VELLEREN.autoUserInfo
     {
         protected void Page_Load(object sender, EventArgs e)
         {

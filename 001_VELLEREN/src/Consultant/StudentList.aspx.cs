@@ -64,7 +64,7 @@ namespace VELLEREN.Consultant
 
         private void Bind()
         {
-            api.VirtualRecord record = new api.VirtualRecord();
+            VirtualRecord record = new VirtualRecord();
             // The same record goes into the query and then to the pager, so both use one page
             // state of 18 rows.
             record.PageSize = 18;

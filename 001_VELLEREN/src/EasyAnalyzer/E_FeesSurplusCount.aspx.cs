@@ -12,7 +12,7 @@ using System.Web.UI.DataVisualization.Charting;
 using db;
 using db.Library;
 using db.EasyAnalyzer;
-using swq;
+using static VELLEREN.swq;
 namespace VELLEREN.EasyAnalyzer
 {
     public partial class FeeSurplusCount : autoUserInfo

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Web.UI.WebControls;
-using swq;
+using static VELLEREN.swq;
 using System.Data;
-using QuameTia.ZhiXueCUN;
 
 namespace VELLEREN.EasyAnalyzer
 {
@@ -23,7 +22,7 @@ namespace VELLEREN.EasyAnalyzer
 
             if (!IsPostBack)
             {
-                ddlSchool.DataSource = Cache.Fill(Cache.GetSchool(), " ");
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), " ");
                 ddlSchool.DataBind();
 
                 DateTime Now = cDateTime.Now;

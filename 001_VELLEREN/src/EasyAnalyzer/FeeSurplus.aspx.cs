@@ -1,7 +1,5 @@
 namespace VELLEREN.EasyAnalyzer
 {
-    using VELLEREN.Controls;
-    using VELLEREN.DataAccess;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -9,7 +9,7 @@ using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 namespace VELLEREN.Finance
 {
-    public class Attend : VELLEREN.UserCol.autoUserInfo
+    public class Attend : VELLEREN.autoUserInfo
     {
         protected global::System.Web.UI.HtmlControls.HtmlHead Head1;
         protected global::System.Web.UI.HtmlControls.HtmlLink linkStyle;

@@ -13,7 +13,7 @@ using pi;
 
 namespace VELLEREN.Finance
 {
-    public class BillDetails : VELLEREN.UserCol.autoUserInfo
+    public class BillDetails : VELLEREN.autoUserInfo
     {
         protected global::System.Web.UI.HtmlControls.HtmlLink linkStyle;
         protected global::System.Web.UI.HtmlControls.HtmlForm Form1;
@@ -35,7 +35,7 @@ namespace VELLEREN.Finance
             this.CallPurview(Purviews.财务_财务_学员消费管理);
             if (!IsPostBack)
             {
-                int CurrentYear = swq.cDateTime.Now.Year;
+                int CurrentYear = cDateTime.Now.Year;
                 for (int YearIndex = 0; YearIndex < 20; YearIndex++)
                 {
                     // Years span from the current year minus ten to the current year plus nine.
@@ -53,7 +53,7 @@ namespace VELLEREN.Finance
                 // Current year and month are set first. The query-string Year and Month follow and
                 // take precedence when present.
                 swq.Web.Selected(ddlYear, CurrentYear);
-                swq.Web.Selected(ddlMonth, swq.cDateTime.Now.Month);
+                swq.Web.Selected(ddlMonth, cDateTime.Now.Month);
                 swq.Web.Selected(ddlYear, Request.QueryString["Year"]);
 
                 swq.Web.Selected(ddlMonth, Request.QueryString["Month"]);

@@ -31,8 +31,8 @@ namespace VELLEREN.Finance
 
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
-            CallPurviewGroup(Rs.PurviewGroup.财务管理权限);
-            CallPurview(Rs.Purviews.财务_财务_财务统计);
+            CallPurviewGroup(PurviewGroup.财务管理权限);
+            CallPurview(Purviews.财务_财务_财务统计);
             if (!IsPostBack)
 			{
                 labFee.Text = System.Web.HttpUtility.HtmlEncode(Request.QueryString["profit"].ToString());

@@ -28,8 +28,8 @@ namespace VELLEREN.Finance
 
         protected void Page_Load(object sender, System.EventArgs e)
         {
-            CallPurviewGroup(Rs.PurviewGroup.财务管理权限);
-            CallPurview(Rs.Purviews.财务_财务_收支列表);
+            CallPurviewGroup(PurviewGroup.财务管理权限);
+            CallPurview(Purviews.财务_财务_收支列表);
             if (!IsPostBack)
             {
                 // month holds only the month number of the shown month. Cells are compared with it

@@ -3,7 +3,7 @@ using System.Data;
 using System.Collections;
 using System.Text;
 using System.Web;
-using VELLEREN.db;
+using static VELLEREN.db;
 
 namespace VELLEREN.Finance
 {

@@ -10,7 +10,7 @@ using System.Data.OleDb;
 
 namespace VELLEREN.Finance
 {
-    public class LessonTimeDetails : VELLEREN.UserCol.autoUserInfo
+    public class LessonTimeDetails : VELLEREN.autoUserInfo
     {
         protected global::System.Web.UI.HtmlControls.HtmlLink linkStyle;
         protected global::System.Web.UI.HtmlControls.HtmlForm form1;
@@ -37,7 +37,7 @@ namespace VELLEREN.Finance
             swq.JScript.wpCalendar();
             if (!IsPostBack)
             {
-                int CurrentYear = swq.cDateTime.Now.Year;
+                int CurrentYear = cDateTime.Now.Year;
                 // The year list runs from ten years before the current year through nine after it:
                 // for current year Y, Y-10 to Y+9.
                 for (int YearIndex = 0; YearIndex < 20; YearIndex++)
@@ -60,7 +60,7 @@ namespace VELLEREN.Finance
                 // Current year and month are selected first. The query-string Year and Month are
                 // applied after, so they win when the query string gives them.
                 swq.Web.Selected(ddlYear, CurrentYear);
-                swq.Web.Selected(ddlMonth, swq.cDateTime.Now.Month);
+                swq.Web.Selected(ddlMonth, cDateTime.Now.Month);
                 swq.Web.Selected(ddlYear, Request.QueryString["Year"]);
 
                 swq.Web.Selected(ddlMonth, Request.QueryString["Month"]);

@@ -10,7 +10,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using VELLEREN;
 using db;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Finance
 {
@@ -30,7 +30,7 @@ namespace VELLEREN.Finance
                 {
                     ddlCommodity.Items.Add(new ListItem(string.Format("{0} ({1}积分) {2}", dr["CommodityName"], dr["Points"],((int)dr["Amount"] <= 0 ? "无货" : "")), dr["CommodityID"].ToString()));
                 }
-                ddlStoreroom.DataSource = Cache.Fill(Cache.GetStoreroom(), UserInfo.SchoolID > 0 ? string.Format("SchoolID={0}", UserInfo.SchoolID) : "", Rs.Strings.请选择); 
+                ddlStoreroom.DataSource = swq.Cache.Fill(swq.Cache.GetStoreroom(), UserInfo.SchoolID > 0 ? string.Format("SchoolID={0}", UserInfo.SchoolID) : "", Rs.Strings.请选择); 
                 ddlStoreroom.DataBind();
                 if (UserInfo.SchoolID > 0)
                 {
@@ -92,7 +92,7 @@ namespace VELLEREN.Finance
         {
             if (CommodityID > 0)
             {
-                int b = Tools.GetInt(ddlStoreroom.SelectedValue);
+                int b = swq.Tools.GetInt(ddlStoreroom.SelectedValue);
                 ddlStoreroom.Items.Clear();
                 ddlStoreroom.Items.Add(new ListItem(Rs.Strings.请选择,"0"));
                 DataRow[] drs = db.StoCommodity.GetCommoditysInSto(CommodityID).Select(UserInfo.SchoolID > 0 ? string.Format("SchoolID={0}", UserInfo.SchoolID) : "");
@@ -104,7 +104,7 @@ namespace VELLEREN.Finance
                         ddlStoreroom.Items.Add(li);
                     }
                 }
-                Web.Selected(ddlStoreroom, b);
+                swq.Web.Selected(ddlStoreroom, b);
             }
         }
 
@@ -115,7 +115,7 @@ namespace VELLEREN.Finance
             {
                 message.Add("请选择商品！");
             }
-            if (!(Tools.GetInt(tbxAmount.Text) > 0))
+            if (!(swq.Tools.GetInt(tbxAmount.Text) > 0))
             {
                 message.Add("数量输入不正确！");
             }
@@ -129,7 +129,7 @@ namespace VELLEREN.Finance
                 DataTable dt = db.Commodity.GetCommodity(int.Parse(ddlCommodity.SelectedValue));
                 StuPoints.InsertPointsExchangeTran(int.Parse(Request.QueryString["StudentID"]),
                     labStudentName.Text,(int)dt.Rows[0]["Points"],
-                    Tools.GetInt(tbxAmount.Text),
+                    swq.Tools.GetInt(tbxAmount.Text),
                     stoCommodityID,
                     UserInfo.UserID,UserInfo.TrueName);
                 Bind();
@@ -154,13 +154,13 @@ namespace VELLEREN.Finance
 
             TextBox tbxAmount = (TextBox)gr.FindControl("tbxAmount");
 
-            bool theFlag = db.StuPoints.UpdatePointsExchangeTran(Tools.GetInt(tbxAmount.Text),UserInfo.UserID,UserInfo.TrueName, id);
+            bool theFlag = db.StuPoints.UpdatePointsExchangeTran(swq.Tools.GetInt(tbxAmount.Text),UserInfo.UserID,UserInfo.TrueName, id);
                 
                 if (theFlag == true)
                 {
                         GridView1.EditIndex = -1;
                         Bind();
-                        Web.InsertSysLog(UserEvent.Update);
+                        swq.Web.InsertSysLog(UserEvent.Update);
                     
                 }
          }
@@ -177,7 +177,7 @@ namespace VELLEREN.Finance
             if(db.StuPoints.DeletePointsExchangeTran(id))
             {
                 Bind();
-                Web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }  
 

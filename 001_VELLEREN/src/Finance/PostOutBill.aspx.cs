@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using VELLEREN;
-using VELLEREN.CAS;
 
 namespace VELLEREN.Finance
 {

@@ -6,7 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using swq;
+using static VELLEREN.swq;
 using db;
 
 namespace VELLEREN.Finance
@@ -28,8 +28,8 @@ namespace VELLEREN.Finance
 
             if (!IsPostBack)
             {
-                ddlPostSchool.DataSource =  Cache.Fill(Cache.GetSchool(), Rs.Strings.请选择);
-                ddlUser.DataSource = Cache.Fill(Cache.GetUsers(), Rs.Strings.请选择);
+                ddlPostSchool.DataSource =  swq.Cache.Fill(swq.Cache.GetSchool(), Rs.Strings.请选择);
+                ddlUser.DataSource = swq.Cache.Fill(swq.Cache.GetUsers(), Rs.Strings.请选择);
                 ddlPostSchool.DataBind();
                 ddlUser.DataBind();
 
@@ -45,7 +45,7 @@ namespace VELLEREN.Finance
                         ViewState["Amount"] = (int)dt.Rows[0]["Amount"];
                         ViewState["UnitPrice"] = (decimal)dt.Rows[0]["UnitPrice"];
                         ViewState["UnitName"] = dt.Rows[0]["UnitName"].ToString();
-                        ViewState["NextPrice"] = Tools.GetDecimal(dt.Rows[0]["UnitPrice"]).ToString("f2");
+                        ViewState["NextPrice"] = swq.Tools.GetDecimal(dt.Rows[0]["UnitPrice"]).ToString("f2");
                     }
 
                     tbxDateAndTime.Text = DateTime.Now.ToString();
@@ -59,15 +59,15 @@ namespace VELLEREN.Finance
                     if (dt.Rows.Count > 0)
                     {
                         CallPurview(0, (int)dt.Rows[0]["PostSchoolID"], null);
-                        Web.Selected(ddlPostSchool, dt.Rows[0]["PostSchoolID"]);
-                        tbxStartDate.Text = Tools.DateFormat(dt.Rows[0]["StartDate"],"d");
-                        tbxEndDate.Text = Tools.DateFormat(dt.Rows[0]["EndDate"], "d");
+                        swq.Web.Selected(ddlPostSchool, dt.Rows[0]["PostSchoolID"]);
+                        tbxStartDate.Text = swq.Tools.DateFormat(dt.Rows[0]["StartDate"],"d");
+                        tbxEndDate.Text = swq.Tools.DateFormat(dt.Rows[0]["EndDate"], "d");
                         tbxAmount.Text = dt.Rows[0]["Amount"].ToString();
                         tbxDateAndTime.Text = dt.Rows[0]["DateAndTime"].ToString();
-                        tbxNextPrice.Text = Tools.GetDecimal(dt.Rows[0]["NextPrice"]).ToString("f2");
+                        tbxNextPrice.Text = swq.Tools.GetDecimal(dt.Rows[0]["NextPrice"]).ToString("f2");
                         tbxRemark.Text = dt.Rows[0]["Remark"].ToString();
-                        Web.Selected(ddlPostSchool, dt.Rows[0]["PostSchoolID"]);
-                        Web.Selected(ddlUser, dt.Rows[0]["UserID"]);
+                        swq.Web.Selected(ddlPostSchool, dt.Rows[0]["PostSchoolID"]);
+                        swq.Web.Selected(ddlUser, dt.Rows[0]["UserID"]);
                         DataTable bdt = Bill.GetBillItem((int)dt.Rows[0]["BillItemID"]);
                         if (bdt.Rows.Count > 0)
                         {
@@ -83,7 +83,7 @@ namespace VELLEREN.Finance
         protected void btnSave_Click(object sender, EventArgs e)
         {
             Message message = new Message();
-            if (Tools.GetDecimal(tbxNextPrice.Text) <= 0)
+            if (swq.Tools.GetDecimal(tbxNextPrice.Text) <= 0)
             {
                 message.Add("请正确输入续费金额。");
             }
@@ -107,15 +107,15 @@ namespace VELLEREN.Finance
               db.GetValue("Student","StudentName","StudentID",int.Parse(Request.QueryString["StudentID"])).ToString(),
                                     tbxStartDate.Text.Trim(),
                                     tbxEndDate.Text.Trim(),
-                                    Tools.GetInt(tbxAmount.Text),
+                                    swq.Tools.GetInt(tbxAmount.Text),
                                     tbxDateAndTime.Text.Trim(),
-                                    Tools.GetDecimal(tbxNextPrice.Text),
+                                    swq.Tools.GetDecimal(tbxNextPrice.Text),
                                     tbxRemark.Text.Trim(),
                                     int.Parse(ddlPostSchool.SelectedValue),
                                     ddlPostSchool.SelectedItem.Text,
                                     ddlUser.SelectedItem.Text,
                                    int.Parse(ddlUser.SelectedValue));
-                    Web.Goto("GetUrl2", Request.QueryString["GetUrl"]);
+                    swq.Web.Goto("GetUrl2", Request.QueryString["GetUrl"]);
                 }
                 else
                 {
@@ -129,20 +129,20 @@ namespace VELLEREN.Finance
                         id = int.Parse(Request.QueryString["StuFeeItemID"]);
                     }
 
-                    db.StuFeeItem.UpdateStuFeeItemTran(Tools.GetInt(Request.QueryString["BillItemID"]),
+                    db.StuFeeItem.UpdateStuFeeItemTran(swq.Tools.GetInt(Request.QueryString["BillItemID"]),
                                     tbxStartDate.Text.Trim(),
                                     tbxEndDate.Text.Trim(),
-                                    Tools.GetInt(tbxAmount.Text),
+                                    swq.Tools.GetInt(tbxAmount.Text),
                                     tbxDateAndTime.Text.Trim(),
-                                    Tools.GetDecimal(tbxNextPrice.Text),
+                                    swq.Tools.GetDecimal(tbxNextPrice.Text),
                                     tbxRemark.Text.Trim(),
                                     int.Parse(ddlPostSchool.SelectedValue),
                                     ddlPostSchool.SelectedItem.Text,
                                     ddlUser.SelectedItem.Text,
                                    int.Parse(ddlUser.SelectedValue),
                                    id);
-                    Web.InsertSysLog(UserEvent.Update);
-                    Web.Goto("StuFeeItem.aspx?StudentID=" + Request.QueryString["StudentID"]);
+                    swq.Web.InsertSysLog(UserEvent.Update);
+                    swq.Web.Goto("StuFeeItem.aspx?StudentID=" + Request.QueryString["StudentID"]);
                 }
             }
         }
@@ -192,10 +192,10 @@ namespace VELLEREN.Finance
                     tbxStartDate.Text = ((DateTime)dt.Rows[0]["StartDate"]).ToString("d");
                     tbxEndDate.Text = enddate.ToString("d");
                     tbxDateAndTime.Text = dt.Rows[0]["DateAndTime"].ToString();
-                    tbxNextPrice.Text = Tools.GetDecimal(dt.Rows[0]["NextPrice"]).ToString("f2");
+                    tbxNextPrice.Text = swq.Tools.GetDecimal(dt.Rows[0]["NextPrice"]).ToString("f2");
                     tbxRemark.Text = dt.Rows[0]["Remark"].ToString();
-                    Web.Selected(ddlPostSchool, dt.Rows[0]["PostSchoolID"]);
-                    Web.Selected(ddlUser, dt.Rows[0]["UserID"]);
+                    swq.Web.Selected(ddlPostSchool, dt.Rows[0]["PostSchoolID"]);
+                    swq.Web.Selected(ddlUser, dt.Rows[0]["UserID"]);
                 }
             }   
         }      

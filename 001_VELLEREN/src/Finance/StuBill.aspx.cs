@@ -10,7 +10,7 @@ using System.Data.OleDb;
 using System.Web.UI.WebControls;
 using VELLEREN;
 using db;
-using swq;
+using static VELLEREN.swq;
 
 
 namespace VELLEREN.Finance
@@ -42,14 +42,14 @@ namespace VELLEREN.Finance
             if (Bill.DeleteBillTran(id))
             {
                 Bind();
-                Web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }
 
         private void Bind()
         {
 
-            DataTable dt = Bill.GetBills(Tools.GetInt(Request.QueryString["StudentID"]));
+            DataTable dt = Bill.GetBills(swq.Tools.GetInt(Request.QueryString["StudentID"]));
 
             GridView1.DataSource = dt;
             GridView1.DataBind();
@@ -83,8 +83,8 @@ namespace VELLEREN.Finance
                 bool te = IsPurview(0,postSchoolID, null,Purviews.财务_财务_学员消费管理);
                 if (!te)
                 {
-                    Web.VisualEditButtons(e.Row);
-                    Web.VisualDelButtons(e.Row);
+                    swq.Web.VisualEditButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
                 }
             }
         }

@@ -7,9 +7,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using VELLEREN;
-using VELLEREN.ASIST;
-using VELLEREN.CAS;
-using VELLEREN.CES;
 namespace VELLEREN.Finance
 {
     public class StuClass : autoUserInfo

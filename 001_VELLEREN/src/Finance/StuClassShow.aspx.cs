@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using VELLEREN;
-using VELLEREN.CAS;
 namespace VELLEREN.Finance
 {
     public class StuClassShow : autoUserInfo

@@ -7,7 +7,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using VELLEREN;
-using VELLEREN.CAS;
 namespace VELLEREN.Finance
 {
     public class StuControlPanel : autoUserInfo

@@ -8,7 +8,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using db;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Finance
 {
@@ -33,11 +33,11 @@ namespace VELLEREN.Finance
         protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
             int id = System.Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
-            bool to = db.StuFeeItem.DeleteStuFeeItemTran(Tools.GetInt(Request.QueryString["StudentID"]), id);
+            bool to = db.StuFeeItem.DeleteStuFeeItemTran(swq.Tools.GetInt(Request.QueryString["StudentID"]), id);
             if (to)
             {
                 Bind();
-                Web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }       
 

@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using VELLEREN.db;
+using static VELLEREN.db;
 using VELLEREN.Kernel;
 
 namespace VELLEREN.Finance
@@ -53,7 +53,7 @@ namespace VELLEREN.Finance
 
         private DataTable bind(VirtualRecord record, int SchoolID, string key, long BillID)
         {
-            using (OleDbConnection con = new OleDbConnection(db.db.ConnectionString))
+            using (OleDbConnection con = new OleDbConnection(db.ConnectionString))
             {
                 con.Open();
 
@@ -194,7 +194,7 @@ namespace VELLEREN.Finance
         protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
             long BillID = Convert.ToInt64(GridView1.DataKeys[e.RowIndex].Value);
-            string StudentName = db.db.GetValue("Bill", "StudentName", "BillID", BillID).ToString();
+            string StudentName = db.GetValue("Bill", "StudentName", "BillID", BillID).ToString();
             if (BillManager.DeleteBillTran(BillID))
             {
                 Bind();

@@ -22,8 +22,8 @@ namespace VELLEREN.Finance
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            CallPurviewGroup(Rs.PurviewGroup.财务管理权限);
-            CallPurview(Rs.Purviews.财务_财务_财务统计);
+            CallPurviewGroup(PurviewGroup.财务管理权限);
+            CallPurview(Purviews.财务_财务_财务统计);
             if (!IsPostBack)
             {
                 labTitle.Text = (string)db.GetValue("Users", "TrueName", "UserID", int.Parse(Request.QueryString["UserID"]))

@@ -28,8 +28,8 @@ namespace VELLEREN.Finance
 
         protected void Page_Load(object sender, System.EventArgs e)
 		{
-            CallPurviewGroup(Rs.PurviewGroup.财务管理权限);
-            CallPurview(Rs.Purviews.财务_财务_财务统计);
+            CallPurviewGroup(PurviewGroup.财务管理权限);
+            CallPurview(Purviews.财务_财务_财务统计);
             // This is parsed on every request, postbacks included, so the query must always hold a
             // valid today value. The buttons below always supply one.
             DateTime today = DateTime.Parse(Request.QueryString["today"]);

@@ -41,7 +41,7 @@ namespace VELLEREN.Finance
 
         private DataTable bind(VirtualRecord record, int SchoolID)
         {
-            using (OleDbConnection con = new OleDbConnection(db.db.ConnectionString))
+            using (OleDbConnection con = new OleDbConnection(db.ConnectionString))
             {
                 con.Open();
 

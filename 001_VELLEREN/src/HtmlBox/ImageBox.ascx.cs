@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.IO;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.UserCol;
 
 namespace VELLEREN.HtmlBox

@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using System.Web.UI.WebControls;
-using swq;
+using static VELLEREN.swq;
 using pi;
-using VELLEREN.setmodel;
 
 namespace VELLEREN.Kernel
 {

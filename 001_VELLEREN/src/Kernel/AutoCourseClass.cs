@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
-using swq;
+using static VELLEREN.swq;
 using pi;
 
 namespace VELLEREN.Kernel
@@ -230,11 +230,11 @@ namespace VELLEREN.Kernel
                 ErrorManger.Throw("一次不得超过1000课时。");
             }
 
-            List<DateTime> Holidays = Cache.GetHoliday();
+            List<DateTime> Holidays = swq.Cache.GetHoliday();
 
             DateTime fistDate = Convert.ToDateTime(startDate);
             DateTime endTime = DateTime.MaxValue;
-            endDate = Tools.GetDayMaxTime(endDate);
+            endDate = swq.Tools.GetDayMaxTime(endDate);
             if (!string.IsNullOrEmpty(endDate.Trim())) endTime = DateTime.Parse(endDate);
             decimal ls = 0;
             DataTable dtResult = new DataTable();
@@ -278,8 +278,8 @@ namespace VELLEREN.Kernel
                         // PeriodTimeName is split into a start time [0] and an end time [1] and
                         // joined to the short date string. The result is parsed back later with
                         // the same culture.
-                        string newStartDate = fistDate.ToShortDateString() + " " + Tools.SplitTime(dr["PeriodTimeName"].ToString())[0];
-                        string newEndDate = fistDate.ToShortDateString() + " " + Tools.SplitTime(dr["PeriodTimeName"].ToString())[1];
+                        string newStartDate = fistDate.ToShortDateString() + " " + swq.Tools.SplitTime(dr["PeriodTimeName"].ToString())[0];
+                        string newEndDate = fistDate.ToShortDateString() + " " + swq.Tools.SplitTime(dr["PeriodTimeName"].ToString())[1];
 
                         // Only slots starting strictly after startDate are kept. If startDate has
                         // a time of day, earlier slots on that first day are skipped, and so is a
@@ -333,11 +333,11 @@ namespace VELLEREN.Kernel
                 ErrorManger.Throw("一次不得超过1000课时。");
             }
 
-            List<DateTime> Holidays = Cache.GetHoliday();
+            List<DateTime> Holidays = swq.Cache.GetHoliday();
 
             DateTime fistDate = Convert.ToDateTime(startDate);
             DateTime endTime = DateTime.MaxValue;
-            endDate = Tools.GetDayMaxTime(endDate);
+            endDate = swq.Tools.GetDayMaxTime(endDate);
             if (!string.IsNullOrEmpty(endDate.Trim())) endTime = DateTime.Parse(endDate);
             decimal ls = 0;
             DataTable dtResult = new DataTable();
@@ -367,8 +367,8 @@ namespace VELLEREN.Kernel
 
                     foreach (DataRow dr in dataSource.Select(weekFilter))
                     {
-                        string newStartDate = fistDate.ToShortDateString() + " " + Tools.SplitTime(dr["PeriodTimeName"].ToString())[0];
-                        string newEndDate = fistDate.ToShortDateString() + " " + Tools.SplitTime(dr["PeriodTimeName"].ToString())[1];
+                        string newStartDate = fistDate.ToShortDateString() + " " + swq.Tools.SplitTime(dr["PeriodTimeName"].ToString())[0];
+                        string newEndDate = fistDate.ToShortDateString() + " " + swq.Tools.SplitTime(dr["PeriodTimeName"].ToString())[1];
 
                         if (DateTime.Parse(startDate) < DateTime.Parse(newStartDate))
                         {

@@ -1,10 +1,9 @@
 using System;
 using System.Data;
 using System.Data.OleDb;
-using swq;
-using Rs;
-using VELLEREN.db;
-using VELLEREN.Model;
+using static VELLEREN.swq;
+using static VELLEREN.SafeConverter;
+using static VELLEREN.db;
 
 namespace VELLEREN.Kernel
 {

@@ -3,11 +3,9 @@ using System.Text;
 using System.Data;
 using System.Data.OleDb;
 using System.Collections.Generic;
-using VELLEREN.Consts;
-using VELLEREN.db;
+using static VELLEREN.db;
 using VELLEREN.Kernel;
-using seltevio;
-using seltevio.Json;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 namespace VELLEREN.Kernel
 {
@@ -437,7 +435,7 @@ namespace VELLEREN.Kernel
                     // InsertChangeTran resets the state to normal only when the expiry is after
                     // today, so the old enrolment keeps the transfer state 3.
                     if (QType == 2) //发生过期退费
-                        newExpiryDate = Tools.GetClearMaxTime(cDateTime.Now).ToString();
+                        newExpiryDate = swq.Tools.GetClearMaxTime(cDateTime.Now).ToString();
                     //插入退费
                     ChangeID = InsertChangeTran(StuClassID
                             , 3//业务转班 = 3
@@ -457,7 +455,7 @@ namespace VELLEREN.Kernel
                 {
                     // InsertChangeTran commits only on success, so a failure here leaves nothing
                     // to undo. The error is logged and reported through msg.
-                    Web.SetLog(err);
+                    swq.Web.SetLog(err);
                     msg = "转班过程中发生错误：" + err.Message;
                     terminal = true;
                 }
@@ -657,7 +655,7 @@ namespace VELLEREN.Kernel
                     #endregion
                     //插入退费支付
                     int PaymentID = PaymentManager.InsertPayment(Comm, StudentID, StudentName, 6, "业务退费", 0, ""
-                        , Tools.GetDecimal(IntoAccount.ToString()), DateAndTime, Rs.Items.GetScState(ChangeType), Convert.DBNull, SchoolID, SchoolName
+                        , swq.Tools.GetDecimal(IntoAccount.ToString()), DateAndTime, Rs.Items.GetScState(ChangeType), Convert.DBNull, SchoolID, SchoolName
                         , UserID, TrueName, 0, 0);
                     #region 更新班级剩余课时
                     if (QType == 1)
@@ -820,11 +818,11 @@ namespace VELLEREN.Kernel
                     #endregion
                     #region 修改支付类型
                     //考虑到支付项可能多次结算到同一支付项，因此，只有在金额或时间发生改变时，才要修改支付方式
-                    if (LastIntoAccount != (decimal)Tools.GetDecimal(IntoAccount.ToString())
+                    if (LastIntoAccount != (decimal)swq.Tools.GetDecimal(IntoAccount.ToString())
                         || LastDateAndTime != DateTime.Parse(DateAndTime)
                         )
                     {
-                        PaymentManager.UpdatePayment(Comm, Tools.GetDecimal(IntoAccount.ToString())
+                        PaymentManager.UpdatePayment(Comm, swq.Tools.GetDecimal(IntoAccount.ToString())
                             , DateAndTime, LastSchoolID, LastSchoolName, true, PaymentID);
                     }
                     #endregion

@@ -1,4 +1,3 @@
-using Maticsoft.DBUtility;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -5,7 +5,7 @@ using System.Data.OleDb;
 using System.Text;
 using System.Data;
 using System.Web;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Kernel
 {

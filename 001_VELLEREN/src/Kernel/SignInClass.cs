@@ -4,7 +4,7 @@ using System.Text;
 using System.Data;
 using System.Data.OleDb;
 
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Kernel
 {
@@ -99,7 +99,7 @@ namespace VELLEREN.Kernel
                     item.EndDate = (DateTime)drs[i]["EndDate"];
                     // Any nonzero ClassType counts as one-on-one.
                     item.OneVOne = (int)drs[i]["ClassType"] == 0 ? false : true;
-                    item.CreateType = Tools.GetInt(drs[i]["CreateType"]);
+                    item.CreateType = swq.Tools.GetInt(drs[i]["CreateType"]);
                     item.SignOn = drs[i]["SignOn"];
                     item.SignOut = drs[i]["SignOut"];
                     item.ExpiryDate = drs[i]["ExpiryDate"];
@@ -1278,7 +1278,7 @@ namespace VELLEREN.Kernel
         {
             // Only a list that Tools.StrIntArray accepts reaches the SQL text. Anything else
             // returns null before a connection opens.
-            if (!Tools.StrIntArray(LessonTimeID))
+            if (!swq.Tools.StrIntArray(LessonTimeID))
             {
                 return null;
             }
@@ -1331,7 +1331,7 @@ namespace VELLEREN.Kernel
 
             if (!string.IsNullOrEmpty(LessonTimeID))
             {
-                if (Tools.StrIntArray(LessonTimeID))
+                if (swq.Tools.StrIntArray(LessonTimeID))
                 {
                     Att += Data.And(Att) + "LessonTimeID in(" + LessonTimeID + ")";
                 }
@@ -1838,8 +1838,8 @@ namespace VELLEREN.Kernel
             PeriodOfTime x = new PeriodOfTime();
             // swq.MA and swq.AN must each hold an hour and a minute separated by ':'. Without the
             // colon, index [1] throws.
-            DateTime MA = dt.Date.Add(new TimeSpan(Tools.GetInt(swq.MA.Split(':')[0]), Tools.GetInt(swq.MA.Split(':')[1]), 0));
-            DateTime AN = dt.Date.Add(new TimeSpan(Tools.GetInt(swq.AN.Split(':')[0]), Tools.GetInt(swq.AN.Split(':')[1]), 0));
+            DateTime MA = dt.Date.Add(new TimeSpan(swq.Tools.GetInt(swq.MA.Split(':')[0]), swq.Tools.GetInt(swq.MA.Split(':')[1]), 0));
+            DateTime AN = dt.Date.Add(new TimeSpan(swq.Tools.GetInt(swq.AN.Split(':')[0]), swq.Tools.GetInt(swq.AN.Split(':')[1]), 0));
             // Periods are half-open at the top. Example: MA 12:00, AN 18:00. A swipe at 11:59 is
             // period 1 (05:30 to 12:00), 12:00 is period 2 (12:00 to 18:00), and 18:00 is period 3
             // (18:00 to 23:59:59). Before 05:30 the period still starts at 05:30, after the swipe.

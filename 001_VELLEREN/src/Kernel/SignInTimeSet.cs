@@ -1,5 +1,5 @@
 using System;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Kernel
 {
@@ -34,16 +34,16 @@ namespace VELLEREN.Kernel
                 // initial value: -1, and 1 for AutoAttendLessons.
                 if (p.Length >= 8)
                 {
-                    _AutoAbsent = Tools.GetInt(p[0], -1);
-                    _TruancyDepleteLesson = Tools.GetInt(p[1], -1);
-                    _LeaveDepleteLesson = Tools.GetInt(p[2], -1);
-                    _AutoLT = Tools.GetInt(p[3], -1);
+                    _AutoAbsent = swq.Tools.GetInt(p[0], -1);
+                    _TruancyDepleteLesson = swq.Tools.GetInt(p[1], -1);
+                    _LeaveDepleteLesson = swq.Tools.GetInt(p[2], -1);
+                    _AutoLT = swq.Tools.GetInt(p[3], -1);
                     // An unreadable lessons entry falls back to 1 here, while SignInTimeSet reads
                     // it with -1 and then maps -1 to 1, so both classes end at the same value.
-                    _AutoAttendLessons = Tools.GetInt(p[4], 1);
-                    _UpStart = Tools.GetInt(p[5], -1);
-                    _UpEndAndDownStart = Tools.GetInt(p[6], -1);
-                    _DownEnd = Tools.GetInt(p[7], -1);
+                    _AutoAttendLessons = swq.Tools.GetInt(p[4], 1);
+                    _UpStart = swq.Tools.GetInt(p[5], -1);
+                    _UpEndAndDownStart = swq.Tools.GetInt(p[6], -1);
+                    _DownEnd = swq.Tools.GetInt(p[7], -1);
                 }
             }
         }
@@ -181,14 +181,14 @@ namespace VELLEREN.Kernel
                 string[] p = parms.Split('|');
                 if (p.Length >= 8)
                 {
-                    int autoAbsent = Tools.GetInt(p[0], -1);
-                    int truancy = Tools.GetInt(p[1], -1);
-                    int leave = Tools.GetInt(p[2], -1);
-                    int autoLT = Tools.GetInt(p[3], -1);
-                    int attendLessons = Tools.GetInt(p[4], -1);
-                    int upStart = Tools.GetInt(p[5], -1);
-                    int upEnd = Tools.GetInt(p[6], -1);
-                    int downEnd = Tools.GetInt(p[7], -1);
+                    int autoAbsent = swq.Tools.GetInt(p[0], -1);
+                    int truancy = swq.Tools.GetInt(p[1], -1);
+                    int leave = swq.Tools.GetInt(p[2], -1);
+                    int autoLT = swq.Tools.GetInt(p[3], -1);
+                    int attendLessons = swq.Tools.GetInt(p[4], -1);
+                    int upStart = swq.Tools.GetInt(p[5], -1);
+                    int upEnd = swq.Tools.GetInt(p[6], -1);
+                    int downEnd = swq.Tools.GetInt(p[7], -1);
 
                     // Each entry is replaced only when it is not -1; an entry that cannot be read
                     // as a number also comes back as -1, so it falls back to the default too. For

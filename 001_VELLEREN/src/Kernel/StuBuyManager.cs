@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using swq;
+using static VELLEREN.swq;
 using System.Data;
 using System.Data.OleDb;
-using VELLEREN.kernel;
 namespace VELLEREN.Kernel
 {
     public class StuBuyManager

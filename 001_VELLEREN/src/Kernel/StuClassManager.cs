@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.Web;
 using System.Collections.Generic;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 namespace VELLEREN.Kernel
 {
@@ -856,7 +856,7 @@ namespace VELLEREN.Kernel
                     // when the cache has no such row. With id 1, the paid amount passed to
                     // InsertBillTran is Money.
                     PayMethodID = 1;
-                    DataRow PayMethodDR = Cache.GetPayMethod().Rows.Find(PayMethodID);
+                    DataRow PayMethodDR = swq.Cache.GetPayMethod().Rows.Find(PayMethodID);
                     if (PayMethodDR != null)
                     {
                         PayMethodName = (string)PayMethodDR["PayMethodName"];

@@ -1,5 +1,4 @@
-using FastReflectionLib;
-using swq;
+using static VELLEREN.swq;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -7,7 +7,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.MicroSite
 {
@@ -32,7 +32,7 @@ namespace VELLEREN.MicroSite
             record.AllShow = false;
             GridView1.DataSource = bind(record);
             GridView1.DataBind();
-            litPagerButton.Text = VELLEREN.MicroSite.Pager.PagerButton(record);
+            litPagerButton.Text = Pager.PagerButton(record);
         }
 
         private DataTable bind(VirtualRecord record)
@@ -43,7 +43,7 @@ namespace VELLEREN.MicroSite
                 OleDbCommand cm = new OleDbCommand();
                 cm.Connection = cn;
                 cm.CommandText = "SELECT * FROM Slide";
-                DataTable dataTable = VELLEREN.MicroSite.Pager.accRecord(cm, record);
+                DataTable dataTable = Pager.accRecord(cm, record);
                 return dataTable;
             }
         }
@@ -59,7 +59,7 @@ namespace VELLEREN.MicroSite
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
                 DataRowView rowv = (DataRowView)e.Row.DataItem;
-                Web.VisualDelButtons(e.Row);
+                swq.Web.VisualDelButtons(e.Row);
                 
             }
             
@@ -81,7 +81,7 @@ namespace VELLEREN.MicroSite
         {
             if (e.CommandName == "Up" || e.CommandName == "Do")
             {
-                if (Web.SetOrders("Slide",
+                if (swq.Web.SetOrders("Slide",
                     "SlideID",
                     GridView1, e))
                 {

@@ -6,7 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.MicroSite
 {
@@ -24,7 +24,7 @@ namespace VELLEREN.MicroSite
                 {
                     DataTable dtSlide = db.Slide.GetSlide(int.Parse(Request.QueryString["SlideID"]));
                     tbxSlideName.Text = dtSlide.Rows[0]["SlideName"].ToString();
-                    Web.Selected(rblSlideMode, dtSlide.Rows[0]["SlideMode"]);
+                    swq.Web.Selected(rblSlideMode, dtSlide.Rows[0]["SlideMode"]);
                     tbxTitle1.Text = dtSlide.Rows[0]["Title1"].ToString();
                     tbxImage1.Text = dtSlide.Rows[0]["Image1"].ToString();
                     tbxUrl1.Text = dtSlide.Rows[0]["Url1"].ToString();
@@ -40,7 +40,7 @@ namespace VELLEREN.MicroSite
                     tbxTitle5.Text = dtSlide.Rows[0]["Title5"].ToString();
                     tbxImage5.Text = dtSlide.Rows[0]["Image5"].ToString();
                     tbxUrl5.Text = dtSlide.Rows[0]["Url5"].ToString();
-                    Web.Selected(ddlLockSite, dtSlide.Rows[0]["OpenDisplay"]);
+                    swq.Web.Selected(ddlLockSite, dtSlide.Rows[0]["OpenDisplay"]);
                 }
             }
         }
@@ -95,7 +95,7 @@ namespace VELLEREN.MicroSite
                   );
             }
             swq.Cache.RemoveCache("caSlide");
-            Web.Goto(string.Format("SlideList.aspx"));
+            swq.Web.Goto(string.Format("SlideList.aspx"));
         }
 
     }

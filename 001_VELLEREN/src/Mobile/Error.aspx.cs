@@ -4,7 +4,6 @@ using System.Web.Services;
 using System.Web.Security;
 using System.Web.SessionState;
 using VELLEREN;
-using VELLEREN.UserControl;
 using System.Web.UI.HtmlControls;
 
 namespace VELLEREN.Mobile{

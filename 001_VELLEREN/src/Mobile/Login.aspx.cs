@@ -9,10 +9,7 @@ using System.Web.UI.HtmlControls;
 
 using VELLEREN;
 using VELLEREN.UserCol;
-using VELLEREN.Kernel.ErrorManger;
 using VELLEREN.Kernel;
-using VELLEREN.Kernel.Temporal;
-using Language;
 using Newtonsoft.Json;
 
 namespace VELLEREN.Mobile
@@ -88,7 +85,7 @@ namespace VELLEREN.Mobile
             if (cookie != null) DefaultSchool = swq.Tools.GetInt(cookie.Value);
             if (!NormalSchool(DefaultSchool)) DefaultSchool = -1;
 
-            UserPurview upv = Kernel.PurviewData.GetPurviewCache(userid);
+            UserPurview upv = PurviewData.GetPurviewCache(userid);
             if (upv != null && upv.ReadSchools.Items.Count > 0)
             {
                 if (!upv.ReadSchools.Items.Contains(DefaultSchool)) DefaultSchool = -1;

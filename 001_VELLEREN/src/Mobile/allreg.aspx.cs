@@ -3,10 +3,9 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using VELLEREN.Kernel;
 using System.Data.OleDb;
-using swq;
+using static VELLEREN.swq;
 using ZXing;
 using ZXing.Common;
-using Bussiness;
 using pi;
 using System.Data;
 

@@ -1,5 +1,5 @@
 using System.Web;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.Kernel;
 using VELLEREN.api;
 

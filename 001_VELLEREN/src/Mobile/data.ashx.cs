@@ -2,9 +2,9 @@ using System;
 using System.Data;
 using System.Web;
 using VELLEREN.Kernel;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.api;
-using VELLEREN.db;
+using static VELLEREN.db;
 using System.Collections.Generic;
 
 namespace VELLEREN.Mobile
@@ -49,15 +49,15 @@ namespace VELLEREN.Mobile
                         record.AllShow = false;
                         DataTable dt = VELLEREN.db.Class.GetClass(record,
                             0,
-                            Tools.GetInt(context.Request.QueryString["TeacherID"]),
-                            Tools.GetInt(context.Request.QueryString["ClassID"]),
+                            swq.Tools.GetInt(context.Request.QueryString["TeacherID"]),
+                            swq.Tools.GetInt(context.Request.QueryString["ClassID"]),
                             context.Request.QueryString["ClassName"],
-                            Tools.GetInt(context.Request.QueryString["CourseTypeID"]),
-                            Tools.GetInt(context.Request.QueryString["CourseID"]),
-                            Tools.GetInt(context.Request.QueryString["ClassType"] ?? "-1"),
+                            swq.Tools.GetInt(context.Request.QueryString["CourseTypeID"]),
+                            swq.Tools.GetInt(context.Request.QueryString["CourseID"]),
+                            swq.Tools.GetInt(context.Request.QueryString["ClassType"] ?? "-1"),
                             context.Request.QueryString["StartDate"],
                             context.Request.QueryString["EndDate"],
-                            Tools.GetInt(xm_state), 0);
+                            swq.Tools.GetInt(xm_state), 0);
 
                         ClassList classList = new ClassList();
                         classList.errcode = 0;
@@ -84,24 +84,24 @@ namespace VELLEREN.Mobile
                             classinfo.schoolname = dr["SchoolName"].ToString();
                             classinfo.teacherid = (int)dr["TeacherID"];
                             classinfo.teachername = dr["TeacherName"].ToString();
-                            classinfo.headteacherid = Convert.ToInt32(Tools.ISNull(dr["HeadTeacherID"], "0"));
-                            classinfo.headteachername = Tools.ISNull(dr["HeadTeacherName"], "").ToString();
+                            classinfo.headteacherid = Convert.ToInt32(swq.Tools.ISNull(dr["HeadTeacherID"], "0"));
+                            classinfo.headteachername = swq.Tools.ISNull(dr["HeadTeacherName"], "").ToString();
                             classinfo.classroomid = (int)dr["ClassroomID"];
                             classinfo.classroomname = dr["ClassroomName"].ToString();
                             classinfo.startdate = dr["StartDate"].ToString();
-                            classinfo.enddate = Tools.ISNull(dr["EndDate"], "").ToString();
+                            classinfo.enddate = swq.Tools.ISNull(dr["EndDate"], "").ToString();
                             classinfoList.Add(classinfo);
                         }
                         classList.classlist = classinfoList;
 
-                        context.Response.Write(api.JsonTools.GetJson(classList));
+                        context.Response.Write(JsonTools.GetJson(classList));
                         context.Response.End();
                         #endregion
                         break;
                     case "getlessontimelist":
                         #region 取某个班级的课时列表
                         string xm_classid = context.Request.QueryString["classid"] ?? "";
-                        DataTable dtlessontime = VELLEREN.db.LessonTime.GetLessonTimes(Tools.GetInt(xm_classid));
+                        DataTable dtlessontime = VELLEREN.db.LessonTime.GetLessonTimes(swq.Tools.GetInt(xm_classid));
 
                         LessonTimeList lessontimeList = new LessonTimeList();
                         lessontimeList.errcode = 0;
@@ -132,14 +132,14 @@ namespace VELLEREN.Mobile
                             lessontimeinfoList.Add(lessontimeinfo);
                         }
                         lessontimeList.lessontimelist = lessontimeinfoList;
-                        context.Response.Write(api.JsonTools.GetJson(lessontimeList));
+                        context.Response.Write(JsonTools.GetJson(lessontimeList));
                         context.Response.End();
                         #endregion
                         break;
                     case "getlessontime":
                         #region 取某个课时的明细
                         string xm_lessontimeid = context.Request.QueryString["lessontimeid"] ?? "";
-                        DataTable lessontimedr = VELLEREN.db.LessonTime.GetLessonTime(Tools.GetInt(xm_lessontimeid));
+                        DataTable lessontimedr = VELLEREN.db.LessonTime.GetLessonTime(swq.Tools.GetInt(xm_lessontimeid));
 
                         LessonTimeList lessontimeList1 = new LessonTimeList();
                         lessontimeList1.errcode = 0;
@@ -168,14 +168,14 @@ namespace VELLEREN.Mobile
                             lessontimeinfoList1.Add(lessontimeinfo);
                         }
                         lessontimeList1.lessontimelist = lessontimeinfoList1;
-                        context.Response.Write(api.JsonTools.GetJson(lessontimeList1));
+                        context.Response.Write(JsonTools.GetJson(lessontimeList1));
                         context.Response.End();
                         #endregion
                         break;
                     case "getattend":
                         #region 取某个考勤的明细
                         string xm_attendid = context.Request.QueryString["attendid"] ?? "";
-                        DataTable attenddr = JsonData.GetAttend(Tools.GetInt(xm_attendid));
+                        DataTable attenddr = JsonData.GetAttend(swq.Tools.GetInt(xm_attendid));
 
                         AttendList attendList = new AttendList();
                         attendList.errcode = 0;
@@ -198,14 +198,14 @@ namespace VELLEREN.Mobile
                             attendInfoList.Add(attendInfo);
                         }
                         attendList.attendlist = attendInfoList;
-                        context.Response.Write(api.JsonTools.GetJson(attendList));
+                        context.Response.Write(JsonTools.GetJson(attendList));
                         context.Response.End();
                         #endregion
                         break;
                     case "getattendlist":
                         #region 取某个课时的考勤列表
                         string xm_lessontimeid1 = context.Request.QueryString["lessontimeid"] ?? "";
-                        DataTable attendlistdr = JsonData.GetAttendList(Tools.GetInt(xm_lessontimeid1));
+                        DataTable attendlistdr = JsonData.GetAttendList(swq.Tools.GetInt(xm_lessontimeid1));
 
                         AttendList attendlistList = new AttendList();
                         attendlistList.errcode = 0;
@@ -228,7 +228,7 @@ namespace VELLEREN.Mobile
                             attendlistInfoList.Add(attendlistInfo);
                         }
                         attendlistList.attendlist = attendlistInfoList;
-                        context.Response.Write(api.JsonTools.GetJson(attendlistList));
+                        context.Response.Write(JsonTools.GetJson(attendlistList));
                         context.Response.End();
                         #endregion
                         break;
@@ -240,21 +240,21 @@ namespace VELLEREN.Mobile
                         delattend.errmsg = "ok";
                         try
                         {
-                            AttendManager.DeleteAttendTran(Tools.GetInt(xm_attendid1));
+                            AttendManager.DeleteAttendTran(swq.Tools.GetInt(xm_attendid1));
                         }
                         catch (Exception ex)
                         {
                             delattend.errcode = -1008;
                             delattend.errmsg = ex.Message;
                         }
-                        context.Response.Write(api.JsonTools.GetJson(delattend));
+                        context.Response.Write(JsonTools.GetJson(delattend));
                         context.Response.End();
                         #endregion
                         break;
                     case "getattendbook":
                         #region 取某个课时的点名册
                         string xm_lessontimeid2 = context.Request.QueryString["lessontimeid"] ?? "";
-                        DataTable attendbookdr = JsonData.GetAttendBook(Tools.GetInt(xm_lessontimeid2));
+                        DataTable attendbookdr = JsonData.GetAttendBook(swq.Tools.GetInt(xm_lessontimeid2));
 
                         AttendList attendbookList = new AttendList();
                         attendbookList.errcode = 0;
@@ -269,7 +269,7 @@ namespace VELLEREN.Mobile
                             attendbookInfoList.Add(attendbookInfo);
                         }
                         attendbookList.attendlist = attendbookInfoList;
-                        context.Response.Write(api.JsonTools.GetJson(attendbookList));
+                        context.Response.Write(JsonTools.GetJson(attendbookList));
                         context.Response.End();
                         #endregion
                         break;
@@ -296,7 +296,7 @@ namespace VELLEREN.Mobile
                                 string base64_ = base64.Substring(base64.IndexOf(',') + 1);
                                 if (base64_.Length > 0)
                                 {
-                                    string filename = Tools.Md5(base64_.GetHashCode().ToString());
+                                    string filename = swq.Tools.Md5(base64_.GetHashCode().ToString());
                                     string pathandname = "/weixin/downmedia/" + filename + ".jpg";
                                     byte[] img = Convert.FromBase64String(base64_);
                                     System.Drawing.Image image = IO.ByteToImage(img);
@@ -310,7 +310,7 @@ namespace VELLEREN.Mobile
                                     photoRes.filename = filename + ".jpg";
                                     photoRes.errcode = 0;
                                     photoRes.errmsg = "ok";
-                                    context.Response.Write(api.JsonTools.GetJson(photoRes));
+                                    context.Response.Write(JsonTools.GetJson(photoRes));
                                 }
 
                             }
@@ -322,7 +322,7 @@ namespace VELLEREN.Mobile
                         }
                         catch (Exception ex)
                         {
-                            Web.SetLog(ex);
+                            swq.Web.SetLog(ex);
                             context.Response.Write(JsonTools.GetErrorJson(-1, ex.Message));
                         }
                         break;

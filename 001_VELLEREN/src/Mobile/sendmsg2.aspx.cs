@@ -5,11 +5,11 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using swq;
+using static VELLEREN.swq;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.OleDb;
-using weixinAPI;
+using static VELLEREN.weixinAPI;
 
 namespace VELLEREN.Mobile
 {
@@ -28,7 +28,7 @@ namespace VELLEREN.Mobile
             JScript.regRemindJS();
             if (!IsPostBack)
             {//是第一打开页面
-                DataTable dt = Cache.GetWXRemind();
+                DataTable dt = swq.Cache.GetWXRemind();
                 if (Request.QueryString["action"] != null)
                 {
                     switch (Request.QueryString["action"])
@@ -131,12 +131,12 @@ namespace VELLEREN.Mobile
                     var classname = "";
                     if (!string.IsNullOrEmpty(Request.QueryString["classid"]))
                     {
-                        classid = Tools.GetInt(Request.QueryString["classid"]);
+                        classid = swq.Tools.GetInt(Request.QueryString["classid"]);
                         classname = db.GetValue("Class", "ClassName", "ClassID", classid).ToString();
                     }
                     msgid = db.wx_Msgs.InsertMsgsTran(rblMsgType.SelectedItem.Text, msg_text, classid, classname, cDateTime.Now.ToString(), stuIDs.Ids,
-                        1, remindid, Tools.GetInt(Request.QueryString["LessonTimeID"]), Tools.GetInt(hfdArticleType.Value),
-                        tbxArticleContent.Text.Trim(), new swq.StringArr(hfdArticleImages.Value).Ids, hfdVoiceID.Value, Tools.GetInt(ddlArticle.SelectedValue), "", 0,
+                        1, remindid, swq.Tools.GetInt(Request.QueryString["LessonTimeID"]), swq.Tools.GetInt(hfdArticleType.Value),
+                        tbxArticleContent.Text.Trim(), new StringArr(hfdArticleImages.Value).Ids, hfdVoiceID.Value, swq.Tools.GetInt(ddlArticle.SelectedValue), "", 0,
                         UserInfo.SchoolID, UserInfo.UserID);
                 }
 
@@ -146,7 +146,7 @@ namespace VELLEREN.Mobile
                        tbxKeyword3Coder.Text.Trim(), 
                        tbxKeyword4Coder.Text.Trim(), 
                        tbxKeyword5Coder.Text.Trim(), 
-                       tbxArticleContent.Text.Trim(), Tools.GetInt(Request.QueryString["classid"]), UserInfo.SchoolID, UserInfo.UserID, msgid, false);
+                       tbxArticleContent.Text.Trim(), swq.Tools.GetInt(Request.QueryString["classid"]), UserInfo.SchoolID, UserInfo.UserID, msgid, false);
 
                 Message.Show("成功提交" + dt.Rows.Count + "条消息进入队列。",
                     Request.QueryString["geturl"], MessageMode.Script, true, false);

@@ -5,7 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.SessionState;
 using System.Web.Configuration;
 using System.Web.UI.HtmlControls;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Mobile
 {

@@ -3,9 +3,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using VELLEREN.Kernel;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.api;
-using VELLEREN.db;
+using static VELLEREN.db;
 
 namespace VELLEREN.Mobile
 {

@@ -220,8 +220,8 @@ namespace VELLEREN.Personnel
                     this.trGroup.Visible = false;
                     lbxSelected.Items.Clear();
                     DataTable dt2 = db.GroupUsers.GetUserGroups(int.Parse(Request.QueryString["UserID"]));
-                    this.ViewState["EditParams"] = new EditParams2();
-                    EditParams2 editParams = (EditParams2)this.ViewState["EditParams"];
+                    this.ViewState["EditParams"] = new EditParams();
+                    EditParams editParams = (EditParams)this.ViewState["EditParams"];
                     foreach (DataRow dr in dt2.Rows)
                     {
                         lbxSelected.Items.Add(new ListItem((string)dr["UserGroupName"], dr["UserGroupID"].ToString()));
@@ -231,7 +231,7 @@ namespace VELLEREN.Personnel
                 else//添加
                 {
                     CallPurview(Purviews.人事_人事_员工信息录入);
-                    this.ViewState["EditParams"] = new EditParams2();
+                    this.ViewState["EditParams"] = new EditParams();
                 }
             }
         }
@@ -327,7 +327,7 @@ namespace VELLEREN.Personnel
                     int.Parse(rblLockWeb.SelectedValue),
                     int.Parse(ddlFingerState.SelectedValue),
                     tbxFingerCode.Text.Trim(),
-                    (EditParams2)this.ViewState["EditParams"]);
+                    (EditParams)this.ViewState["EditParams"]);
                     try
                     {
                         db.Finger.AddFinger(result, int.Parse(ddlFingerState.SelectedValue), tbxFingerCode.Text.Trim(), 2);
@@ -383,7 +383,7 @@ namespace VELLEREN.Personnel
                     int.Parse(ddlFingerState.SelectedValue),
                     tbxFingerCode.Text.Trim(),
                     int.Parse(Request.QueryString["UserID"]),
-                    (EditParams2)this.ViewState["EditParams"]);
+                    (EditParams)this.ViewState["EditParams"]);
                     try
                     {
                         db.Finger.AddFinger(int.Parse(Request.QueryString["UserID"]), int.Parse(ddlFingerState.SelectedValue), tbxFingerCode.Text.Trim(), 2);
@@ -517,7 +517,7 @@ namespace VELLEREN.Personnel
                             li.Value = up + "$" + int.Parse(item.Value);
                             li.Selected = false;
                             lbxSelected.Items.Add(li);
-                            EditParams2 editParams = (EditParams2)ViewState["EditParams"];
+                            EditParams editParams = (EditParams)ViewState["EditParams"];
                             editParams.AddNew(li.Value, 1);
                         }
                     }
@@ -548,7 +548,7 @@ namespace VELLEREN.Personnel
                         }
                     }
                     lbxSelected.Items.Remove(item);
-                    EditParams2 editParams = (EditParams2)this.ViewState["EditParams"];
+                    EditParams editParams = (EditParams)this.ViewState["EditParams"];
                     editParams.AddDel(item.Value, 0);
                 }
             }

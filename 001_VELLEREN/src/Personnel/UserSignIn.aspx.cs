@@ -10,7 +10,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using VELLEREN;
-using swq;
+using static VELLEREN.swq;
 using System.Collections.Generic;
 
 namespace VELLEREN.Personnel

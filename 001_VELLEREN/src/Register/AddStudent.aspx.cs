@@ -6,14 +6,12 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using swq;
+using static VELLEREN.swq;
 using System.Data.SqlClient;
 using db;
 using db.sql;
 using System.Collections.Generic;
-using Rs = Resources.lang;
-using VELLEREN.Reg.Bll;
-using VELLEREN.ControlModule;
+using Rs = VELLEREN.SafeConverter;
 using System.Linq;
 
 namespace VELLEREN.Register
@@ -42,7 +40,7 @@ namespace VELLEREN.Register
             CallPurviewGroup(PurviewGroup.咨询报名权限);
             CallPurview(Purviews.客服_前台文员_学员选班登记);
 
-            JScript.AddJs("_mt_simple", "var simple=" + Tools.GetInt(Request.QueryString["simple"], 0) + ";");
+            JScript.AddJs("_mt_simple", "var simple=" + swq.Tools.GetInt(Request.QueryString["simple"], 0) + ";");
             if (!string.IsNullOrEmpty(Request.QueryString["simple"]))
             {
                 btnPost.Visible = true;
@@ -102,7 +100,7 @@ namespace VELLEREN.Register
                         labStudentName.Text += string.Format("姓名：<b>{0}</b> <br /> 电话：{1}<br /><a href='{2}' class='btn btn-default'>控制面板</a>",
                             dt.Rows[0]["StudentName"],
                             PrivacyTelNumber(dt.Rows[0]["Phone"], 3),
-                            string.Format("StuControlPanel.aspx?StudentID={0}&geturl={1}", dt.Rows[0]["StudentID"], Web.PathAndQuery()));
+                            string.Format("StuControlPanel.aspx?StudentID={0}&geturl={1}", dt.Rows[0]["StudentID"], swq.Web.PathAndQuery()));
                         BindStuClass(id);
                     }
                 }
@@ -110,15 +108,15 @@ namespace VELLEREN.Register
 
                 if( !string.IsNullOrEmpty(Request.QueryString["StudentID"]) && string.IsNullOrEmpty( Request.QueryString["ClassID"] ) )
                 {
-                    int StudentID = Tools.GetInt(Request.QueryString["StudentID"]);
-                    int ClassID = Tools.GetInt(Request.QueryString["ClassID"]);
+                    int StudentID = swq.Tools.GetInt(Request.QueryString["StudentID"]);
+                    int ClassID = swq.Tools.GetInt(Request.QueryString["ClassID"]);
                     if (StudentID > 0 && ClassID > 0) VELLEREN.Kernel.StuBuyManager.InsertLockClass(ClassID, StudentID);
                 }
             }
             if ((int)ViewState["classcount"] + (int)ViewState["stuclasscount"] > 0)
             {
                 ct.Attributes.Add("data-url", string.Format("../Register/TimeConflict.aspx?StudentID={0}&ClassID={1}&Selects={2}"
-                                , Tools.GetInt(Request.QueryString["StudentID"]), Request.QueryString["ClassID"], Request.QueryString["Selects"]));
+                                , swq.Tools.GetInt(Request.QueryString["StudentID"]), Request.QueryString["ClassID"], Request.QueryString["Selects"]));
                 ct.Visible = true;
             }
             else
@@ -127,7 +125,7 @@ namespace VELLEREN.Register
 
         private void BindClass()
         {
-            int ClassID = Tools.GetInt(Request.QueryString["ClassID"], 0);
+            int ClassID = swq.Tools.GetInt(Request.QueryString["ClassID"], 0);
             StringID classIds = new StringID(Request.QueryString["selects"] ?? "");
             if (ClassID > 0)
             {
@@ -168,7 +166,7 @@ namespace VELLEREN.Register
             {
                 labMsg.Text = "：（关键字至少两个字符！";
             }
-            else if (Tools.IsNumber(tbxStudentID.Text.Trim()) && tbxStudentID.Text.Trim().Length < 5)
+            else if (swq.Tools.IsNumber(tbxStudentID.Text.Trim()) && tbxStudentID.Text.Trim().Length < 5)
             {
                 labMsg.Text = "：（纯数字关键字至少5位以上！";
             }
@@ -214,7 +212,7 @@ namespace VELLEREN.Register
 
         protected void btnAddClass_Click(object sender, EventArgs e)
         {
-            int ClassID = Tools.GetInt(Request.QueryString["ClassID"]);
+            int ClassID = swq.Tools.GetInt(Request.QueryString["ClassID"]);
             StringID selects = new StringID(Request.QueryString["selects"] ?? "");
             if (ClassID > 0)
             {
@@ -226,14 +224,14 @@ namespace VELLEREN.Register
             p.Add("StudentID", Request.QueryString["StudentID"]);
             p.Add("selects", selects.Ids);
             p.Add("simple", Request.QueryString["simple"]);
-            p.Add("geturl", Web.PathAndQuery());
+            p.Add("geturl", swq.Web.PathAndQuery());
             string url = "FoundClass.aspx" + p.Query();
             Response.Redirect(url);
         }
 
         protected void btnPost_Click(object sender, EventArgs e)
         {
-            int ClassID = Tools.GetInt(Request.QueryString["ClassID"], 0);
+            int ClassID = swq.Tools.GetInt(Request.QueryString["ClassID"], 0);
             StringID classIds = new StringID(Request.QueryString["selects"] ?? "");
             if (ClassID > 0)
             {
@@ -280,11 +278,11 @@ namespace VELLEREN.Register
 
                 if ((Request.QueryString["simple"] != null) && (Request.QueryString["simple"] == "1"))
                 {
-                    Response.Redirect(string.Format("StuClass.aspx?StudentID={0}&geturl={1}", StudentID, Web.PathAndQuery()));
+                    Response.Redirect(string.Format("StuClass.aspx?StudentID={0}&geturl={1}", StudentID, swq.Web.PathAndQuery()));
                 }
                 else
                 {
-                    Response.Redirect(string.Format("StuControlPanel.aspx?StudentID={0}&ClassID={1}&PageIndex=4&action=add&geturl={2}", StudentID, classIds.Ids, Web.PathAndQuery()));
+                    Response.Redirect(string.Format("StuControlPanel.aspx?StudentID={0}&ClassID={1}&PageIndex=4&action=add&geturl={2}", StudentID, classIds.Ids, swq.Web.PathAndQuery()));
                 }
             }
         }
@@ -304,7 +302,7 @@ namespace VELLEREN.Register
             }
             else
             {
-                if (ClassID!=null && Tools.GetInt(ClassID) == classId)
+                if (ClassID!=null && swq.Tools.GetInt(ClassID) == classId)
                 {
                     queryString.Remove("ClassID");
                 }
@@ -332,7 +330,7 @@ namespace VELLEREN.Register
 
         protected void btnPay_Click(object sender, EventArgs e)
         {
-            int ClassID = Tools.GetInt(Request.QueryString["ClassID"], 0);
+            int ClassID = swq.Tools.GetInt(Request.QueryString["ClassID"], 0);
             StringID selects = new StringID(Request.QueryString["selects"] ?? "");
             if (ClassID > 0)
             {
@@ -352,12 +350,12 @@ namespace VELLEREN.Register
                 if (Request.QueryString["simple"] == "1")
                 {
                     Response.Redirect(string.Format("PostSellBill.aspx?StudentID={0}&ClassID={1}&geturl={2}"
-                        , Request.QueryString["StudentID"], selects.Ids, Web.PathAndQuery()));
+                        , Request.QueryString["StudentID"], selects.Ids, swq.Web.PathAndQuery()));
                 }
                 else
                 {
                     Response.Redirect(string.Format("StuControlPanel.aspx?StudentID={0}&ClassID={1}&PageIndex=2&action=add&geturl={2}"
-                        , Request.QueryString["StudentID"], selects.Ids, Web.PathAndQuery()));
+                        , Request.QueryString["StudentID"], selects.Ids, swq.Web.PathAndQuery()));
                 }
 
             }

@@ -9,10 +9,6 @@ namespace VELLEREN.Register
     using System.Web.UI.HtmlControls;
     using System.Data.OleDb;
     using System.Data;
-    using sysaren.isp;
-    using sysaren.seltevio;
-    using sysaren;
-    using sysaren.db;
 
     #endregion
 
@@ -60,9 +56,9 @@ namespace VELLEREN.Register
 
             if (!IsPostBack)
             {
-                ddlPostSchool.DataSource = Cache.Fill(Cache.GetSchool(), Rs.Strings.请选择);
+                ddlPostSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), Rs.Strings.请选择);
                 ddlPostSchool.DataBind();
-                ddlUser.DataSource = Cache.Fill(Cache.GetUsers(), Rs.Strings.请选择);
+                ddlUser.DataSource = swq.Cache.Fill(swq.Cache.GetUsers(), Rs.Strings.请选择);
                 ddlUser.DataBind();
 
                 Bind();
@@ -106,13 +102,13 @@ namespace VELLEREN.Register
         protected void btnPost_Click(object sender, EventArgs e)
         {
             Message M = new Message();
-            if (Tools.GetDecimal(tbxLessons.Text) == 0)
+            if (swq.Tools.GetDecimal(tbxLessons.Text) == 0)
             {
                 M.Add("课时不能为零！");
             }
             // Zero and negative lesson counts each add their own message, so only positive counts
             // pass.
-            if (Tools.GetDecimal(tbxLessons.Text) < 0)
+            if (swq.Tools.GetDecimal(tbxLessons.Text) < 0)
             {
                 M.Add("课时不能为负数！");
             }
@@ -142,7 +138,7 @@ namespace VELLEREN.Register
 
                 // StuCourseID must be present and numeric in the query string, or int.Parse
                 // throws.
-                VELLEREN.Kernel.StuCourseManager.BackLessons.InsertBackLessonTran(int.Parse(Request.QueryString["StuCourseID"]), Tools.GetDecimal(tbxLessons.Text), tbxRemark.Text.Trim(), int.Parse(ddlPostSchool.SelectedValue), ddlPostSchool.SelectedItem.Text, int.Parse(ddlUser.SelectedValue), ddlUser.SelectedItem.Text);
+                VELLEREN.Kernel.StuCourseManager.BackLessons.InsertBackLessonTran(int.Parse(Request.QueryString["StuCourseID"]), swq.Tools.GetDecimal(tbxLessons.Text), tbxRemark.Text.Trim(), int.Parse(ddlPostSchool.SelectedValue), ddlPostSchool.SelectedItem.Text, int.Parse(ddlUser.SelectedValue), ddlUser.SelectedItem.Text);
                 
                 Bind();
             }
@@ -195,7 +191,7 @@ namespace VELLEREN.Register
             if (VELLEREN.Kernel.StuCourseManager.BackLessons.DeleteBackLessonTran(ID))
             {
                 Bind();
-                Web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }
 
@@ -224,7 +220,7 @@ namespace VELLEREN.Register
                 if (!EditPrem)
                 {
                     // The grid only offers deleting here, so only the delete button is hidden.
-                    Web.VisualDelButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
                 }
             }
         }

@@ -6,7 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 
 
@@ -36,7 +36,7 @@ namespace VELLEREN.Register
 
         private void Bind()
         {
-            DataTable dt = db.Bill.GetBuyLessons(Tools.GetInt(Request.QueryString["StuClassID"]));
+            DataTable dt = db.Bill.GetBuyLessons(swq.Tools.GetInt(Request.QueryString["StuClassID"]));
             GridView1.DataSource = dt;
             GridView1.DataBind();
         }

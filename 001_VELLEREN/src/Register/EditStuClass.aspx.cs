@@ -6,7 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 using VELLEREN.Kernel;
 
@@ -126,20 +126,20 @@ namespace VELLEREN.Register
 				int ClassType = int.Parse(ddlClass.SelectedItem.Value.Split('$')[2]);
 				QType qType = EditQuantifiedCol1.UIQuantifiedType;//分班类型
 				object lesson = EditQuantifiedCol1.LessonValue;//课时
-				object myDate = Tools.AllowDBNull(Tools.GetDayMaxTime(EditQuantifiedCol1.DateValue));
+				object myDate = swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(EditQuantifiedCol1.DateValue));
 
 
 				// The cast unboxes lesson, so it succeeds only while LessonValue is a decimal.
 				Kernel.StuClassManager.ReStuClassTran(action,(decimal)lesson,myDate,EditQuantifiedCol1.colSyncClassTime.Checked?1:0,StudentStuClassID,int.Parse(Request.QueryString["BillItemID"]));
 
 
-				Web.Goto("GetUrl2", Request.QueryString["GetUrl"]);
+				swq.Web.Goto("GetUrl2", Request.QueryString["GetUrl"]);
 			}
 		}
 
 		private void ClassInfo()
 		{
-			DataTable dt = db.StuClass.GetClass(Tools.GetInt(ddlClass.SelectedItem.Value.Split('$')[1]));
+			DataTable dt = db.StuClass.GetClass(swq.Tools.GetInt(ddlClass.SelectedItem.Value.Split('$')[1]));
 			fvClass.DataSource = dt;
 			fvClass.DataBind();
 			if (dt.Rows.Count > 0)
@@ -155,7 +155,7 @@ namespace VELLEREN.Register
 
 		protected void ddlClass_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			if(ddlClass.SelectedItem!=null && Tools.GetInt(ddlClass.SelectedItem.Value.Split('$')[0])!=0)
+			if(ddlClass.SelectedItem!=null && swq.Tools.GetInt(ddlClass.SelectedItem.Value.Split('$')[0])!=0)
 			{
 				ClassInfo();
 				int StudentStuClassID=int.Parse(ddlClass.SelectedItem.Value.Split('$')[1]);

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Web.Caching;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Register
 {
@@ -24,7 +24,7 @@ namespace VELLEREN.Register
 			{
 				ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), "所有校区");
 				ddlSchool.DataBind();
-				if (ddlSchool.Enabled) Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
+				if (ddlSchool.Enabled) swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
 
 				// The teacher and course type lists depend on the chosen school, so the school
 				// must be selected first.
@@ -46,15 +46,15 @@ namespace VELLEREN.Register
 					ViewState["stuclassid"] = stuclassid;
 				}
 
-				Web.Selected(ddlCourseType, Request.QueryString["CourseTypeID"]);
+				swq.Web.Selected(ddlCourseType, Request.QueryString["CourseTypeID"]);
 				// The course list depends on the course type, so it is rebuilt here after the
 				// course type is chosen and before CourseID is selected; selecting the course
 				// first would find no match.
 				ddlCourseType_SelectedIndexChanged(ddlCourseType, new EventArgs());
-				Web.Selected(ddlCourse, Request.QueryString["CourseID"]);
-				Web.Selected(ddlTeacher, Request.QueryString["TeacherID"]);
-				Web.Selected(ddlClassType, Request.QueryString["ClassType"]);
-				Web.Selected(ddlClassState, Request.QueryString["ClassState"]);
+				swq.Web.Selected(ddlCourse, Request.QueryString["CourseID"]);
+				swq.Web.Selected(ddlTeacher, Request.QueryString["TeacherID"]);
+				swq.Web.Selected(ddlClassType, Request.QueryString["ClassType"]);
+				swq.Web.Selected(ddlClassState, Request.QueryString["ClassState"]);
 				tbxClassID.Text = Request.QueryString["ClassID"];
 				tbxClassName.Text = Request.QueryString["ClassName"];
 
@@ -73,7 +73,7 @@ namespace VELLEREN.Register
 			// teacher, course, type and state filters.
 			if (tbxClassID.Text.Trim().Length > 0)
 			{
-				dtClasses = db.Class.GetClass(Tools.GetInt(tbxClassID.Text), int.Parse(ddlSchool.SelectedValue));
+				dtClasses = db.Class.GetClass(swq.Tools.GetInt(tbxClassID.Text), int.Parse(ddlSchool.SelectedValue));
 			}
 			else if (tbxClassName.Text.Trim().Length > 0)
 			{

@@ -8,7 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Data.OleDb;
 using System.Web.UI.DataVisualization.Charting;
 using System.Drawing.Imaging;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN;
 using VELLEREN.Kernel;
 

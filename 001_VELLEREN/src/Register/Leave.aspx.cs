@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
-using Rs;
+using static VELLEREN.SafeConverter;
 
 namespace VELLEREN.Register
 {

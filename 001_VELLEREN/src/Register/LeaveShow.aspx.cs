@@ -1,5 +1,5 @@
 using System;
-using System.Data; using swq;
+using System.Data; using static VELLEREN.swq;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;

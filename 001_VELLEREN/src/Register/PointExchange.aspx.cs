@@ -9,10 +9,6 @@ namespace VELLEREN.Register
     using System.Web.UI.HtmlControls;
     using System.Data.OleDb;
     using System.Data;
-    using sysaren.isp;
-    using sysaren.seltevio;
-    using sysaren;
-    using sysaren.db;
 
     #endregion
 
@@ -82,7 +78,7 @@ namespace VELLEREN.Register
 
                 // A user tied to a school (SchoolID > 0) sees only that school's storerooms.
                 // SchoolID 0 passes an empty filter and sees all of them.
-                ddlStoreroom.DataSource = Cache.Fill(Cache.GetStoreroom(), UserInfo.SchoolID > 0 ? string.Format("SchoolID={0}", UserInfo.SchoolID) : "", Rs.Strings.请选择);
+                ddlStoreroom.DataSource = swq.Cache.Fill(swq.Cache.GetStoreroom(), UserInfo.SchoolID > 0 ? string.Format("SchoolID={0}", UserInfo.SchoolID) : "", Rs.Strings.请选择);
                 ddlStoreroom.DataBind();
                 if (UserInfo.SchoolID > 0)
                 {
@@ -95,7 +91,7 @@ namespace VELLEREN.Register
                 }
 
                 // The school list uses " " as its first-item text rather than 请选择.
-                ddlSchool.DataSource = Cache.Fill(Cache.GetSchool(), " ");
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), " ");
                 ddlSchool.DataBind();
 
                 Bind();
@@ -174,7 +170,7 @@ namespace VELLEREN.Register
             {
                 // The current storeroom is remembered before the list is rebuilt, so it stays
                 // chosen if it still holds this commodity.
-                int iVal = Tools.GetInt(ddlStoreroom.SelectedValue);
+                int iVal = swq.Tools.GetInt(ddlStoreroom.SelectedValue);
 
                 ddlStoreroom.Items.Clear();
                 ddlStoreroom.Items.Add(new ListItem(Rs.Strings.请选择, "0"));
@@ -191,7 +187,7 @@ namespace VELLEREN.Register
                     }
                 }
 
-                Web.Selected(ddlStoreroom, iVal);
+                swq.Web.Selected(ddlStoreroom, iVal);
             }
         }
 
@@ -213,7 +209,7 @@ namespace VELLEREN.Register
             {
                 M.Add("请选择商品！");
             }
-            if (!(Tools.GetInt(tbxAmount.Text) > 0))
+            if (!(swq.Tools.GetInt(tbxAmount.Text) > 0))
             {
                 M.Add("数量输入不正确！");
             }
@@ -230,7 +226,7 @@ namespace VELLEREN.Register
                 DataTable dt = db.Commodity.GetCommodity(int.Parse(ddlCommodity.SelectedValue));
 
                 // labStudentName.Text holds whatever Bind last wrote into the label.
-                db.StuPoints.InsertPointExchangeTran(int.Parse(Request.QueryString["StudentID"]), labStudentName.Text, (int)dt.Rows[0]["Points"], Tools.GetInt(tbxAmount.Text), StoCommodityID, int.Parse(ddlSchool.SelectedValue), ddlSchool.SelectedItem.Text, UserInfo.UserID, UserInfo.TrueName);
+                db.StuPoints.InsertPointExchangeTran(int.Parse(Request.QueryString["StudentID"]), labStudentName.Text, (int)dt.Rows[0]["Points"], swq.Tools.GetInt(tbxAmount.Text), StoCommodityID, int.Parse(ddlSchool.SelectedValue), ddlSchool.SelectedItem.Text, UserInfo.UserID, UserInfo.TrueName);
 
                 Bind();
                 // Resetting to the placeholder means a repeated click fails validation instead of
@@ -274,7 +270,7 @@ namespace VELLEREN.Register
             TextBox Amount = (TextBox)row.FindControl("tbxAmount");
             TextBox DateAndTime = (TextBox)row.FindControl("tbxDateAndTime");
 
-            bool res = db.StuPoints.UpdatePointExchangeTran(DateAndTime.Text.Trim(), Tools.GetInt(Amount.Text), UserInfo.UserID, UserInfo.TrueName, ID);
+            bool res = db.StuPoints.UpdatePointExchangeTran(DateAndTime.Text.Trim(), swq.Tools.GetInt(Amount.Text), UserInfo.UserID, UserInfo.TrueName, ID);
 
             // The grid leaves edit mode and the log entry is written only when the update reports
             // success.
@@ -283,7 +279,7 @@ namespace VELLEREN.Register
                 GridView1.EditIndex = -1;
                 Bind();
 
-                Web.InsertSysLog(UserEvent.Update);
+                swq.Web.InsertSysLog(UserEvent.Update);
             }
         }
 
@@ -316,7 +312,7 @@ namespace VELLEREN.Register
             if (db.StuPoints.DeletePointExchangeTran(ID))
             {
                 Bind();
-                Web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }
 
@@ -350,11 +346,11 @@ namespace VELLEREN.Register
 
                 if (!EditPrem)
                 {
-                    Web.VisualEditButtons(e.Row);
-                    Web.VisualDelButtons(e.Row);
+                    swq.Web.VisualEditButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
                 }
 
-                if (Web.IsEdit(e.Row))
+                if (swq.Web.IsEdit(e.Row))
                 {
                     // Without this permission the date box is disabled, so the entry date cannot
                     // be changed from the edit row.

@@ -9,10 +9,6 @@ namespace VELLEREN.Register
     using System.Web.UI.HtmlControls;
     using System.Data.OleDb;
     using System.Data;
-    using sysaren.isp;
-    using sysaren.seltevio;
-    using sysaren;
-    using sysaren.db;
 
     #endregion
 
@@ -74,7 +70,7 @@ namespace VELLEREN.Register
 
             if (!IsPostBack)
             {
-                ddlSchool.DataSource = Cache.Fill(Cache.GetSchool(), " ");
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), " ");
                 ddlSchool.DataBind();
 
                 Bind();
@@ -139,7 +135,7 @@ namespace VELLEREN.Register
             }
             // Only zero is refused. Negative values pass, so the same form both adds and deducts,
             // e.g. -20 takes 20 points off.
-            if (Tools.GetInt(tbxPoints.Text) == 0)
+            if (swq.Tools.GetInt(tbxPoints.Text) == 0)
             {
                 M.Add("积分不能为零！");
             }
@@ -152,7 +148,7 @@ namespace VELLEREN.Register
             if (M.CallValidate())
             {
                 // The entry time is the server time at submission, not a user-entered value.
-                db.StuPoints.InsertStuPointTran(int.Parse(Request.QueryString["StudentID"]), Tools.GetInt(tbxPoints.Text), cDateTime.Now.ToString(), tbxRemark.Text.Trim(), int.Parse(ddlSchool.SelectedValue), ddlSchool.SelectedItem.Text, UserInfo.UserID, UserInfo.TrueName);
+                db.StuPoints.InsertStuPointTran(int.Parse(Request.QueryString["StudentID"]), swq.Tools.GetInt(tbxPoints.Text), cDateTime.Now.ToString(), tbxRemark.Text.Trim(), int.Parse(ddlSchool.SelectedValue), ddlSchool.SelectedItem.Text, UserInfo.UserID, UserInfo.TrueName);
                 Bind();
             }
         }
@@ -194,7 +190,7 @@ namespace VELLEREN.Register
 
             // The amount and remark come from the edit row's own text boxes, found by ID in the
             // grid template.
-            bool res = db.StuPoints.UpdateStuPointTran(DateAndTime.Text.Trim(), Tools.GetInt(Points.Text), Remark.Text.Trim(), ID);
+            bool res = db.StuPoints.UpdateStuPointTran(DateAndTime.Text.Trim(), swq.Tools.GetInt(Points.Text), Remark.Text.Trim(), ID);
 
             // Edit mode ends and the log entry is written only when the update succeeds. A failed
             // update leaves the row open.
@@ -202,7 +198,7 @@ namespace VELLEREN.Register
             {
                 GridView1.EditIndex = -1;
                 Bind();
-                Web.InsertSysLog(UserEvent.Update);
+                swq.Web.InsertSysLog(UserEvent.Update);
             }
         }
 
@@ -235,7 +231,7 @@ namespace VELLEREN.Register
             if (db.StuPoints.DeleteStuPointTran(ID))
             {
                 Bind();
-                Web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }
 
@@ -268,11 +264,11 @@ namespace VELLEREN.Register
 
                 if (!EditPrem)
                 {
-                    Web.VisualEditButtons(e.Row);
-                    Web.VisualDelButtons(e.Row);
+                    swq.Web.VisualEditButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
                 }
 
-                if (Web.IsEdit(e.Row))
+                if (swq.Web.IsEdit(e.Row))
                 {
                     // The entry date stays read-only unless the user holds the permission to
                     // change entry dates.

@@ -7,7 +7,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 namespace VELLEREN.Register
 {
@@ -127,7 +127,7 @@ namespace VELLEREN.Register
 			{
 				// The rebuilt list keeps the earlier storeroom selection when that storeroom still
 				// stocks the item.
-				int StoreroomID=Tools.GetInt(ddlStoreroom.SelectedValue);//记住原来选中的项。
+				int StoreroomID=swq.Tools.GetInt(ddlStoreroom.SelectedValue);//记住原来选中的项。
 				ddlStoreroom.Items.Clear();
 				ddlStoreroom.Items.Add(new ListItem(Rs.Strings.请选择,"0"));
 				// An empty filter makes DataTable.Select return all rows, so users not tied to a
@@ -142,7 +142,7 @@ namespace VELLEREN.Register
 						ddlStoreroom.Items.Add(li);
 					}
 				}
-				Web.Selected(ddlStoreroom, StoreroomID);
+				swq.Web.Selected(ddlStoreroom, StoreroomID);
 			}
 		}
 
@@ -153,7 +153,7 @@ namespace VELLEREN.Register
 			{
 				msg.Add("请选择商品！");
 			}
-			if (Tools.GetInt(tbxAmount.Text) <= 0)
+			if (swq.Tools.GetInt(tbxAmount.Text) <= 0)
 			{
 				msg.Add("数量输入不正确！");
 			}
@@ -167,7 +167,7 @@ namespace VELLEREN.Register
 				DataTable dt = db.Commodity.GetCommodity(int.Parse(ddlCommodity.SelectedValue));
 				// The points value comes from the commodity, not from the dropdown text. The
 				// student name is taken from the label.
-				db.StuPoints.InsertPointsExchangeTran(int.Parse(Request.QueryString["StudentID"]), labStudentName.Text, (int)dt.Rows[0]["Points"], Tools.GetInt(tbxAmount.Text), StoCommodityID, UserInfo.UserID, UserInfo.TrueName);
+				db.StuPoints.InsertPointsExchangeTran(int.Parse(Request.QueryString["StudentID"]), labStudentName.Text, (int)dt.Rows[0]["Points"], swq.Tools.GetInt(tbxAmount.Text), StoCommodityID, UserInfo.UserID, UserInfo.TrueName);
 				Bind();
 				// The selection is reset so a second click cannot repeat the same exchange.
 				ddlCommodity.SelectedIndex = 0;
@@ -187,14 +187,14 @@ namespace VELLEREN.Register
 			// This is the grid row's template textbox, which hides the page field of the same
 			// name.
 			TextBox tbxAmount = (TextBox) row.FindControl("tbxAmount");
-			bool bRow = db.StuPoints.UpdatePointsExchangeTran(Tools.GetInt(tbxAmount.Text), UserInfo.UserID, UserInfo.TrueName, PointsExchangeID);
+			bool bRow = db.StuPoints.UpdatePointsExchangeTran(swq.Tools.GetInt(tbxAmount.Text), UserInfo.UserID, UserInfo.TrueName, PointsExchangeID);
 			// If the update reports failure, the row stays in edit mode and nothing is logged.
 			if (bRow)
 			{
 				// Complete edit mode.
 				GridView1.EditIndex = -1;
 				Bind();
-				Web.InsertSysLog(UserEvent.Update);
+				swq.Web.InsertSysLog(UserEvent.Update);
 			}
 		}
 
@@ -209,7 +209,7 @@ namespace VELLEREN.Register
 			if(db.StuPoints.DeletePointsExchangeTran(Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value)))
 			{
 				Bind();
-				Web.InsertSysLog(UserEvent.Delete);
+				swq.Web.InsertSysLog(UserEvent.Delete);
 			}
 		}
 
@@ -240,8 +240,8 @@ namespace VELLEREN.Register
 				}
 				if(!VeditAll)
 				{
-					Web.VisualEditButtons(e.Row);
-					Web.VisualDelButtons(e.Row);
+					swq.Web.VisualEditButtons(e.Row);
+					swq.Web.VisualDelButtons(e.Row);
 				}
 			}
 		}

@@ -6,7 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using swq;
+using static VELLEREN.swq;
 namespace VELLEREN.Register
 {
     public partial class PostLeave : autoUserInfo
@@ -65,10 +65,10 @@ namespace VELLEREN.Register
             if (!IsPostBack)
             {
 
-                ddlUser.DataSource = Cache.Fill(Cache.GetUsers(), Rs.Strings.请选择);
+                ddlUser.DataSource = swq.Cache.Fill(swq.Cache.GetUsers(), Rs.Strings.请选择);
                 ddlUser.DataBind();
 
-                ddlSchool.DataSource = Cache.Fill(Cache.GetSchool(), " ");
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), " ");
                 ddlSchool.DataBind();
 
                 //录入
@@ -105,8 +105,8 @@ namespace VELLEREN.Register
                         tbxStartDate.Text = GetClearTimeZone(dtGoods.Rows[0]["StartDate"]);
                         tbxEndDate.Text = GetClearMaxTime(dtGoods.Rows[0]["EndDate"]);
                         tbxRemark.Text = dtGoods.Rows[0]["Remark"].ToString();
-                        Web.Selected((ListControl)ddlUser, dtGoods.Rows[0]["UserID"], HistoryKeys.UserID);
-                        Web.Selected((ListControl)ddlSchool, dtGoods.Rows[0]["PostSchoolID"], HistoryKeys.SchoolID);
+                        swq.Web.Selected((ListControl)ddlUser, dtGoods.Rows[0]["UserID"], HistoryKeys.UserID);
+                        swq.Web.Selected((ListControl)ddlSchool, dtGoods.Rows[0]["PostSchoolID"], HistoryKeys.SchoolID);
                         // The student is fixed once a leave record exists.
                         tbxStudentID.Enabled = false;
                         tbxStudentName.Enabled = false;
@@ -167,7 +167,7 @@ namespace VELLEREN.Register
                         );
                     if (b)
                     {
-                        Web.Goto("Leave.aspx?module=" + (int)ModuleType);
+                        swq.Web.Goto("Leave.aspx?module=" + (int)ModuleType);
                     }
                 }
                 else
@@ -185,9 +185,9 @@ namespace VELLEREN.Register
                         );
                     if (b)
                     {
-                        Web.Goto("Leave.aspx?module=" + (int)ModuleType);
+                        swq.Web.Goto("Leave.aspx?module=" + (int)ModuleType);
                         // Web.Goto may end the response before this line runs.
-                        Web.InsertSysLog(UserEvent.Update);
+                        swq.Web.InsertSysLog(UserEvent.Update);
                     }
                 }
             }
@@ -242,7 +242,7 @@ namespace VELLEREN.Register
         }
         protected void tbxStudentID_TextChanged(object sender, EventArgs e)
         {
-            DataTable studentTable = db.Student.GetStudent(Tools.GetInt(tbxStudentID.Text));
+            DataTable studentTable = db.Student.GetStudent(swq.Tools.GetInt(tbxStudentID.Text));
             if (studentTable.Rows.Count > 0)
             {
                 // The trimmed id is what goes into the query string, and the current module is not

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using System.Data;
-using VELLEREN.db;
+using static VELLEREN.db;
 using VELLEREN.Kernel;
 
 namespace VELLEREN.Register

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Web.Caching;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Register
 {
@@ -70,8 +70,8 @@ namespace VELLEREN.Register
 					tbxPayed.Text = String.Format("{0:f2}", dt.Rows[0]["Payed"]);
 					tbxRemark.Text = dt.Rows[0]["Remark"].ToString();
 
-					Web.Selected(ddlPostSchool, dt.Rows[0]["PostSchoolID"], HistoryKeys.SchoolID);
-					Web.Selected(ddlUser, dt.Rows[0]["UserID"], HistoryKeys.UserID);
+					swq.Web.Selected(ddlPostSchool, dt.Rows[0]["PostSchoolID"], HistoryKeys.SchoolID);
+					swq.Web.Selected(ddlUser, dt.Rows[0]["UserID"], HistoryKeys.UserID);
 
 					btnPost.Text = "更新";
 				}
@@ -95,10 +95,10 @@ namespace VELLEREN.Register
 				DataTable dt = ( DataTable )this.ViewState["data"];
 				dt.Rows[e.RowIndex]["UnitPrice"] = tbxUnitPrice.Text;
 				dt.Rows[e.RowIndex]["Amount"] = tbxAmount.Text;
-				dt.Rows[e.RowIndex]["Discount"] = Tools.GetDecimal(tbxDiscount.Text);
+				dt.Rows[e.RowIndex]["Discount"] = swq.Tools.GetDecimal(tbxDiscount.Text);
 				// A row's TotalPrice is unit price × amount + discount. For example, 50 × 2 +
 				// (-10) = 90.00.
-				dt.Rows[e.RowIndex]["TotalPrice"] = (Convert.ToDecimal(tbxUnitPrice.Text) * decimal.Parse(tbxAmount.Text) + Tools.GetDecimal(tbxDiscount.Text)).ToString("f2");
+				dt.Rows[e.RowIndex]["TotalPrice"] = (Convert.ToDecimal(tbxUnitPrice.Text) * decimal.Parse(tbxAmount.Text) + swq.Tools.GetDecimal(tbxDiscount.Text)).ToString("f2");
 			}
 			GridView1.EditIndex = -1;
 			Bind();
@@ -192,7 +192,7 @@ namespace VELLEREN.Register
 						                              , Int32.Parse(Request.QueryString["StudentID"])
 						                              , GetNowDateTime(tbxDateAndTime.Text)
 						                              , ( decimal )this.ViewState["total"]
-						                              , Tools.GetDecimal(tbxDiscount.Text)
+						                              , swq.Tools.GetDecimal(tbxDiscount.Text)
 						                              , decimal.Parse(tbxPayed.Text)
 						                              , decimal.Parse(tbxPayed.Text)
 						                              , Decimal.Zero
@@ -215,7 +215,7 @@ namespace VELLEREN.Register
 						}
 						else
 						{
-							Web.Goto("StuBill.aspx?StudentID=" + Request.QueryString["StudentID"] + "&module=" + ( int )ModuleType);
+							swq.Web.Goto("StuBill.aspx?StudentID=" + Request.QueryString["StudentID"] + "&module=" + ( int )ModuleType);
 						}
 					}
 					//执行更新
@@ -226,7 +226,7 @@ namespace VELLEREN.Register
 						bool isSuccess = Kernel.BillManager.UpdateBillTran(false
 							, tbxDateAndTime.Text
 							, ( decimal )this.ViewState["total"]
-							, Tools.GetDecimal(tbxDiscount.Text)
+							, swq.Tools.GetDecimal(tbxDiscount.Text)
 							, decimal.Parse(tbxPayed.Text)
 							, decimal.Parse(tbxPayed.Text)
 							, Decimal.Zero
@@ -242,9 +242,9 @@ namespace VELLEREN.Register
 
 						string studentName = db.GetValue("Bill", "StudentName", "BillID", long.Parse(Request.QueryString["BillID"])).ToString();
 						string remark = String.Format("<员工>于<日期>编辑了{0}号退货单，隶属于学员{1}。", Request.QueryString["BillID"], studentName);
-						Web.InsertSysLog(remark, true, UserEvent.Update);
+						swq.Web.InsertSysLog(remark, true, UserEvent.Update);
 
-						Web.Goto();
+						swq.Web.Goto();
 					}
 				}
 			}
@@ -273,7 +273,7 @@ namespace VELLEREN.Register
 		{
 			if (this.ViewState["total"] is decimal)
 			{
-				tbxPayed.Text = (( decimal )this.ViewState["total"] + Tools.GetDecimal(tbxDiscount.Text)).ToString("f2");
+				tbxPayed.Text = (( decimal )this.ViewState["total"] + swq.Tools.GetDecimal(tbxDiscount.Text)).ToString("f2");
 
 				autoScaleFav();
 			}
@@ -300,8 +300,8 @@ namespace VELLEREN.Register
 			{
 				DataTable bill = ( DataTable )this.ViewState["data"];
 
-				decimal orignPrice = Tools.GetDecimal(tbxTotalPay.Text); //原价
-				decimal discount = Tools.GetDecimal(tbxDiscount.Text); //优惠
+				decimal orignPrice = swq.Tools.GetDecimal(tbxTotalPay.Text); //原价
+				decimal discount = swq.Tools.GetDecimal(tbxDiscount.Text); //优惠
 				decimal discratio = Math.Abs(discount)/orignPrice; //减价比例
 
 				decimal cdiscount = discount;

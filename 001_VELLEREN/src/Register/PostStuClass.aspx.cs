@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using Master;
 using VELLEREN;
 using VELLEREN.Kernel;
 

@@ -5,10 +5,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data;
 using db;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.Kernel;
-using VELLEREN.Utility;
-using VELLEREN.DB;
 
 namespace VELLEREN.Register
 {

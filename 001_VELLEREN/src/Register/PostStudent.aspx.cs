@@ -10,7 +10,6 @@ using System.IO;
 using System.Drawing;
 using System.Drawing.Imaging;
 using VELLEREN;
-using Language;
 
 namespace VELLEREN.Register
 {

@@ -1,6 +1,6 @@
 using System;
-using Rs = VELLEREN.Resource;
-using swq = VELLEREN.Resource.Fun;
+using Rs = VELLEREN.SafeConverter;
+using swq = VELLEREN.swq;
 using db = VELLEREN.Database.DB;
 
 namespace VELLEREN.Register

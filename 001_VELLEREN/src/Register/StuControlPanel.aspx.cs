@@ -2,8 +2,8 @@ using System;
 using System.Data;
 using System.Web;
 using System.Web.UI.WebControls;
-using Rs = VELLEREN.Resource;
-using swq = VELLEREN.Resource.Fun;
+using Rs = VELLEREN.SafeConverter;
+using swq = VELLEREN.swq;
 using pi = VELLEREN.Prototype.Ctrl;
 using db = VELLEREN.Database.DB;
 

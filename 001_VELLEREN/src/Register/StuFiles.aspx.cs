@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Web.UI.WebControls;
 using VELLEREN.Register;
-using VELLEREN.Remind;
 using System.IO;
 using VELLEREN;
 using VELLEREN.HtmlBox;

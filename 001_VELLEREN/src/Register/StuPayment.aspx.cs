@@ -5,9 +5,6 @@ using System.Data;
 using System.Collections.Generic;
 using System.Data.OleDb;
 using VELLEREN;
-using Language;
-using Rs_Messages = Language.Rs.Messages;
-using Rs_Strings = Language.Rs.Strings;
 using VELLEREN.Kernel;
 namespace VELLEREN.Register
 {
@@ -150,7 +147,7 @@ namespace VELLEREN.Register
 
         private void Bind()
         {
-            Pager.VirtualRecord record = new Pager.VirtualRecord();
+            VirtualRecord record = new VirtualRecord();
             // AllShow with a page size of 20 is passed to the pager for the whole receipt list.
             record.PageSize = 20;
             record.AllShow = true;
@@ -165,7 +162,7 @@ namespace VELLEREN.Register
         /// </summary>
         /// <param name="record"></param>
         /// <returns></returns>
-        private DataTable bind(Pager.VirtualRecord record)
+        private DataTable bind(VirtualRecord record)
         {
             using (OleDbConnection pagerMyCon = new OleDbConnection(db.ConnectionString))
             {

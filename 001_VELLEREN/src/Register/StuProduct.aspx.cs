@@ -6,7 +6,7 @@ using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN;
 using cDateTime = System.DateTime;
 
@@ -63,7 +63,7 @@ namespace VELLEREN.Register
 
         void Bind()
         {
-            DataTable dt = db.Bill.GetBillItems(Tools.GetInt(Request.QueryString["StudentID"]));
+            DataTable dt = db.Bill.GetBillItems(swq.Tools.GetInt(Request.QueryString["StudentID"]));
             GridView1.DataSource = dt;
             GridView1.DataBind();
         }
@@ -122,7 +122,7 @@ namespace VELLEREN.Register
                             DropDownList ddlContinueReg = (DropDownList)e.Row.FindControl("ddlContinueReg");
                             // Preselects the stored ContinueReg so saving without a change keeps
                             // it.
-                            Web.Selected(ddlContinueReg, drv["ContinueReg"]);
+                            swq.Web.Selected(ddlContinueReg, drv["ContinueReg"]);
                         }
                         else
                         {
@@ -152,12 +152,12 @@ namespace VELLEREN.Register
 
                                 // GetUrl carries this page's path and query so the target page can
                                 // return here.
-                                hlkState.NavigateUrl = string.Format("StuCourse.aspx?module={0}&StudentID={1}&ProductID={2}&BillItemID={3}&GetUrl={4}", (int)ModuleType, drv["StudentID"], drv["ProductID"], drv["BillItemID"], Web.PathAndQuery());
+                                hlkState.NavigateUrl = string.Format("StuCourse.aspx?module={0}&StudentID={1}&ProductID={2}&BillItemID={3}&GetUrl={4}", (int)ModuleType, drv["StudentID"], drv["ProductID"], drv["BillItemID"], swq.Web.PathAndQuery());
                                 break;
                             case 0:
                                 hlkState.Text = "未创建课时包";
                                 hlkState.CssClass = "btn btn-warning";
-                                hlkState.NavigateUrl = string.Format("PostStuCourse.aspx?module={0}&StudentID={1}&ProductID={2}&BillItemID={3}&GetUrl={4}&geturl2=true", (int)ModuleType, drv["StudentID"], drv["ProductID"], drv["BillItemID"], Web.PathAndQuery());
+                                hlkState.NavigateUrl = string.Format("PostStuCourse.aspx?module={0}&StudentID={1}&ProductID={2}&BillItemID={3}&GetUrl={4}&geturl2=true", (int)ModuleType, drv["StudentID"], drv["ProductID"], drv["BillItemID"], swq.Web.PathAndQuery());
                                 // Finance sees the state but cannot open the page that creates a
                                 // package.
                                 if (ModuleType == ModuleType.Finance)
@@ -190,7 +190,7 @@ namespace VELLEREN.Register
                                 // is hidden entirely, for both states 0 and 1.
                                 if (qtype > 0)
                                 {
-                                    hlkState.NavigateUrl = string.Format("PostStuService.aspx?module={0}&StudentID={1}&ProductID={2}&BillItemID={3}&GetUrl={4}", (int)ModuleType, drv["StudentID"], drv["ProductID"], drv["BillItemID"], Web.PathAndQuery());
+                                    hlkState.NavigateUrl = string.Format("PostStuService.aspx?module={0}&StudentID={1}&ProductID={2}&BillItemID={3}&GetUrl={4}", (int)ModuleType, drv["StudentID"], drv["ProductID"], drv["BillItemID"], swq.Web.PathAndQuery());
                                 }
                                 else
                                 {
@@ -205,7 +205,7 @@ namespace VELLEREN.Register
                                 hlkState.CssClass = "btn btn-success";
                                 if (qtype > 0)
                                 {
-                                    hlkState.NavigateUrl = string.Format("StuService.aspx?module={0}&StudentID={1}&ProductID={2}&BillItemID={3}&GetUrl={4}", (int)ModuleType, drv["StudentID"], drv["ProductID"], drv["BillItemID"], Web.PathAndQuery());
+                                    hlkState.NavigateUrl = string.Format("StuService.aspx?module={0}&StudentID={1}&ProductID={2}&BillItemID={3}&GetUrl={4}", (int)ModuleType, drv["StudentID"], drv["ProductID"], drv["BillItemID"], swq.Web.PathAndQuery());
                                 }
                                 else
                                 {
@@ -291,7 +291,7 @@ namespace VELLEREN.Register
                 // non-numeric value.
                 string StudentName = db.GetValue("Student", "StudentName", "StudentID", int.Parse(Request.QueryString["StudentID"])).ToString();
                 string Loginfo = string.Format("<员工>于<日期>编辑了消费单收费项类型，收费项编号{0}，隶属于学员{1}。", BillItemIDS, StudentName);
-                Web.InsertSysLog(Loginfo, true, UserEvent.Update);
+                swq.Web.InsertSysLog(Loginfo, true, UserEvent.Update);
             }
         }
 
@@ -313,7 +313,7 @@ namespace VELLEREN.Register
             }
             // StudentID is URL-encoded because it is copied straight from the query string; with
             // nothing checked, the page still opens with an empty id list.
-            Response.Redirect(string.Format("PostOutBill.aspx?StudentID={0}&BillItemID={1}&GetUrl={2}", HttpUtility.UrlEncode(Request.QueryString["StudentID"]), s.Ids, Web.PathAndQuery()));
+            Response.Redirect(string.Format("PostOutBill.aspx?StudentID={0}&BillItemID={1}&GetUrl={2}", HttpUtility.UrlEncode(Request.QueryString["StudentID"]), s.Ids, swq.Web.PathAndQuery()));
 
         }
 
@@ -328,7 +328,7 @@ namespace VELLEREN.Register
                 // Reads ServiceState back after the change so the log records the stored result.
                 int billItemState = (int)db.GetValue("BillItem", "ServiceState", "BillItemID", int.Parse(e.CommandArgument.ToString()));
 
-                Web.InsertSysLog(string.Format("{0}将BillItemID={1}状态修改为{2}", UserInfo.TrueName, e.CommandArgument.ToString(), billItemState), UserInfo, UserEvent.Update);
+                swq.Web.InsertSysLog(string.Format("{0}将BillItemID={1}状态修改为{2}", UserInfo.TrueName, e.CommandArgument.ToString(), billItemState), UserInfo, UserEvent.Update);
             }
         }
         protected void GridView1_RowCancelingEdit(object sender, GridViewCancelEditEventArgs e)

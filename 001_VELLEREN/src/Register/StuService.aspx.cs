@@ -6,7 +6,7 @@ using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN;
 using cDateTime = System.DateTime;
 
@@ -86,12 +86,12 @@ namespace VELLEREN.Register
             int StuServiceID = System.Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
             // The name is read before the delete, because the row is gone afterwards.
             string StudentName = db.GetValue("StuService", "StudentName", "StuServiceID", StuServiceID).ToString();
-            bool b = db.StuService.DeleteStuServiceTran(Tools.GetInt(Request.QueryString["StudentID"]), StuServiceID);
+            bool b = db.StuService.DeleteStuServiceTran(swq.Tools.GetInt(Request.QueryString["StudentID"]), StuServiceID);
             if (b)
             {
                 Bind();
                 string Loginfo = string.Format("<员工>于<日期>删除了{0}号服务，隶属于学员{1}。", StuServiceID, StudentName);
-                Web.InsertSysLog(Loginfo, true, UserEvent.Delete);
+                swq.Web.InsertSysLog(Loginfo, true, UserEvent.Delete);
             }
         }
 
@@ -122,8 +122,8 @@ namespace VELLEREN.Register
                 }
                 if (!b)
                 {
-                    Web.VisualEditButtons(e.Row);
-                    Web.VisualDelButtons(e.Row);
+                    swq.Web.VisualEditButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
                 }
             }
 

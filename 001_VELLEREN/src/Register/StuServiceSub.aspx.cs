@@ -6,7 +6,7 @@ using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN;
 using cDateTime = System.DateTime;
 
@@ -69,8 +69,8 @@ namespace VELLEREN.Register
 
             if (!IsPostBack)
             {
-                ddlPostSchool.DataSource = Cache.Fill(Cache.GetSchool(), Rs.Strings.请选择);
-                ddlUser.DataSource = Cache.Fill(Cache.GetUsers(), Rs.Strings.请选择);
+                ddlPostSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), Rs.Strings.请选择);
+                ddlUser.DataSource = swq.Cache.Fill(swq.Cache.GetUsers(), Rs.Strings.请选择);
                 ddlPostSchool.DataBind();
                 ddlUser.DataBind();
 
@@ -101,7 +101,7 @@ namespace VELLEREN.Register
                 }
                 if (dtService.Rows.Count > 0)
                 {
-                    tbxEndDate.Text = Tools.DateFormat(dtService.Rows[0]["EndDate"], "d");
+                    tbxEndDate.Text = swq.Tools.DateFormat(dtService.Rows[0]["EndDate"], "d");
                     tbxAmount.Text = "1";
                     // The amount is set to 1 only after the handler above ran, so the price is
                     // recomputed here.
@@ -109,10 +109,10 @@ namespace VELLEREN.Register
                     tbxDateAndTime.Text = DateTime.Now.ToString();
                     // This runs after that recompute, so the prefilled price is the stored
                     // NextPrice, not average × amount.
-                    tbxBackPrice.Text = Tools.GetDecimal(dtService.Rows[0]["NextPrice"]).ToString("f2");
+                    tbxBackPrice.Text = swq.Tools.GetDecimal(dtService.Rows[0]["NextPrice"]).ToString("f2");
                     tbxRemark.Text = dtService.Rows[0]["Remark"].ToString();
-                    Web.Selected(ddlPostSchool, dtService.Rows[0]["PostSchoolID"]);
-                    Web.Selected(ddlUser, dtService.Rows[0]["UserID"]);
+                    swq.Web.Selected(ddlPostSchool, dtService.Rows[0]["PostSchoolID"]);
+                    swq.Web.Selected(ddlUser, dtService.Rows[0]["UserID"]);
 
                     DataTable dtBillItem = db.Bill.GetBillItem((int)dtService.Rows[0]["BillItemID"]);
                     if (dtBillItem.Rows.Count > 0)
@@ -133,7 +133,7 @@ namespace VELLEREN.Register
             {
                 // The price check runs for every type, so a quantity-based entry also needs a
                 // positive value in this box.
-                if (Tools.GetDecimal(tbxBackPrice.Text) <= 0)
+                if (swq.Tools.GetDecimal(tbxBackPrice.Text) <= 0)
                 {
                     msg.Add("请正确输入续费金额。");
                 }
@@ -176,7 +176,7 @@ namespace VELLEREN.Register
                     {
 
                         // After saving, the page returns to the address passed in GetUrl.
-                        Web.Goto("GetUrl2", Request.QueryString["GetUrl"]);
+                        swq.Web.Goto("GetUrl2", Request.QueryString["GetUrl"]);
                     }
                 }
             }
@@ -240,10 +240,10 @@ namespace VELLEREN.Register
                     rblType.SelectedValue = "1";
                     tbxEndDate.Text = date.ToString("d");
                     tbxDateAndTime.Text = dtStuOtherFee.Rows[0]["DateAndTime"].ToString();
-                    tbxBackPrice.Text = Tools.GetDecimal(dtStuOtherFee.Rows[0]["NextPrice"]).ToString("f2");
+                    tbxBackPrice.Text = swq.Tools.GetDecimal(dtStuOtherFee.Rows[0]["NextPrice"]).ToString("f2");
                     tbxRemark.Text = dtStuOtherFee.Rows[0]["Remark"].ToString();
-                    Web.Selected(ddlPostSchool, dtStuOtherFee.Rows[0]["PostSchoolID"]);
-                    Web.Selected(ddlUser, dtStuOtherFee.Rows[0]["UserID"]);
+                    swq.Web.Selected(ddlPostSchool, dtStuOtherFee.Rows[0]["PostSchoolID"]);
+                    swq.Web.Selected(ddlUser, dtStuOtherFee.Rows[0]["UserID"]);
                 }
             }
         }
@@ -258,7 +258,7 @@ namespace VELLEREN.Register
             {
                 trBackPrice.Visible = true;
                 decimal AveragePrice = db.StuService.GetAveragePrice(int.Parse(Request.QueryString["StuServiceID"]));
-                int Amount = Tools.GetInt(tbxAmount.Text);
+                int Amount = swq.Tools.GetInt(tbxAmount.Text);
                 tbxBackPrice.Text = (AveragePrice * Amount).ToString("f2");
             }
             else
@@ -273,7 +273,7 @@ namespace VELLEREN.Register
             if (int.Parse(rblType.SelectedValue) == 0)
             {
                 decimal AveragePrice = db.StuService.GetAveragePrice(int.Parse(Request.QueryString["StuServiceID"]));
-                int Amount = Tools.GetInt(tbxAmount.Text);
+                int Amount = swq.Tools.GetInt(tbxAmount.Text);
                 tbxBackPrice.Text = (AveragePrice * Amount).ToString("f2");
             }
         }
@@ -321,7 +321,7 @@ namespace VELLEREN.Register
             {
                 Bind();
                 string Loginfo = string.Format("<员工>于<日期>删除了{0}号服务流水单，隶属于服务单号{1}。", StuServiceSubID, Remark);
-                Web.InsertSysLog(Loginfo, false, UserEvent.Delete);
+                swq.Web.InsertSysLog(Loginfo, false, UserEvent.Delete);
             }
         }
         
@@ -366,8 +366,8 @@ namespace VELLEREN.Register
                     bool b = IsPurview(UserID, PostSchoolID, InsertTime);
                     if (!b)
                     {
-                        Web.VisualEditButtons(e.Row);
-                        Web.VisualDelButtons(e.Row);
+                        swq.Web.VisualEditButtons(e.Row);
+                        swq.Web.VisualDelButtons(e.Row);
                     }
                 }
 
@@ -376,8 +376,8 @@ namespace VELLEREN.Register
                     bool b = IsPurview(0, PostSchoolID, null);
                     if (!b)
                     {
-                        Web.VisualEditButtons(e.Row);
-                        Web.VisualDelButtons(e.Row);
+                        swq.Web.VisualEditButtons(e.Row);
+                        swq.Web.VisualDelButtons(e.Row);
                     }
                 }
 
@@ -386,8 +386,8 @@ namespace VELLEREN.Register
                     bool b = IsPurview(0, PostSchoolID, null);
                     if (!b)
                     {
-                        Web.VisualEditButtons(e.Row);
-                        Web.VisualDelButtons(e.Row);
+                        swq.Web.VisualEditButtons(e.Row);
+                        swq.Web.VisualDelButtons(e.Row);
                     }
                 }
 
@@ -400,7 +400,7 @@ namespace VELLEREN.Register
                     // entry's current school.
                     ddlPostSchool.DataSource = seltevio.Cache.Fill(seltevio.Cache.GetSchool(), null);
                     ddlPostSchool.DataBind();
-                    Web.Selected(ddlPostSchool, PostSchoolID, HistoryKeys.SchoolID);
+                    swq.Web.Selected(ddlPostSchool, PostSchoolID, HistoryKeys.SchoolID);
 
                     if (!IsPurview(Purviews.其它_普通用户_允许修改录入日期))
                     {

@@ -1,8 +1,8 @@
 using System;
 using System.Data;
 using System.Web.UI.WebControls;
-using Rs = VELLEREN.Resource;
-using swq = VELLEREN.Resource.Fun;
+using Rs = VELLEREN.SafeConverter;
+using swq = VELLEREN.swq;
 using pi = VELLEREN.Prototype.Ctrl;
 using db = VELLEREN.Database.DB;
 using swqsql = VELLEREN.Database.SQL;

@@ -2,8 +2,8 @@ using System;
 using System.Data;
 using System.Web.UI.WebControls;
 using VELLEREN.UserCol;
-using Rs = VELLEREN.Resource;
-using swq = VELLEREN.Resource.Fun;
+using Rs = VELLEREN.SafeConverter;
+using swq = VELLEREN.swq;
 using db = VELLEREN.Database.DB;
 using mtc = VELLEREN.Database;
 

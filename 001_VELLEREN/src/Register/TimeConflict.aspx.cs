@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
-using Language;
 using VELLEREN;
 namespace VELLEREN.Register
 {

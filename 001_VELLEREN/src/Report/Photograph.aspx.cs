@@ -5,7 +5,7 @@ using System.Web.UI.WebControls;
 
 namespace VELLEREN.Report
 {
-public class Photograph : YunShare.autoUserInfo
+public class Photograph : VELLEREN.autoUserInfo
 {
 	protected void Page_Load(object sender, System.EventArgs e)
 	{

@@ -10,7 +10,7 @@ using System.Security.Policy;
 using System.Security.Permissions;
 using System.Net;
 using System.Web.SessionState;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Report
 {
@@ -157,7 +157,7 @@ public class GetXML : IHttpHandler, IRequiresSessionState
 
         XsltArgumentList argList = new XsltArgumentList();
 
-        DateTime ndt = swq.Tools.cDateTime.Now;
+        DateTime ndt = cDateTime.Now;
         argList.AddParam("SystemName", "", swq.SystemName ?? "");
         argList.AddParam("SchoolName", "", swq.SchoolName ?? "");
         argList.AddParam("TitlePrefix", "", swq.PrintTitlePrefix ?? "");

@@ -6,16 +6,13 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-using Language;
 using System.Data.SqlClient;
 using System.Data.OleDb;
 
-using Edu2;
 using VELLEREN.UserCol;
 
 using VELLEREN.smsInterface;
 
-using cDateTime = Lang.DateTime;
 
 namespace VELLEREN.SMS
 {

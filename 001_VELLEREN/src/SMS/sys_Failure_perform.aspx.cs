@@ -7,10 +7,8 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-using Language;
 using System.Data.OleDb;
 
-using Edu2;
 using VELLEREN.UserCol;
 
 namespace VELLEREN.SMS

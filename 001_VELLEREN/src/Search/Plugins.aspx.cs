@@ -1,4 +1,4 @@
-using swq;
+using static VELLEREN.swq;
 using System;
 using System.Data;
 

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Data;
 using System.Collections;
 using System.Text;
-using swq;
+using static VELLEREN.swq;
 using System.Text.RegularExpressions;
 using System.Globalization;
 

@@ -9,7 +9,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using swq;
+using static VELLEREN.swq;
 namespace VELLEREN.Search
 {
     /// <summary>
@@ -61,9 +61,9 @@ namespace VELLEREN.Search
                 {
                     DataTable dt = db.Search.GetSearch(int.Parse(Request.QueryString["SearchID"]));
                     tbxSearchName.Text = dt.Rows[0]["SearchName"].ToString();
-                    Web.Selected(ddlReportFiles, dt.Rows[0]["Params"]);
-                    Web.Selected(rblLockState, dt.Rows[0]["LockState"]);
-                    Web.Selected(ddlAllow, dt.Rows[0]["Allow"]);
+                    swq.Web.Selected(ddlReportFiles, dt.Rows[0]["Params"]);
+                    swq.Web.Selected(rblLockState, dt.Rows[0]["LockState"]);
+                    swq.Web.Selected(ddlAllow, dt.Rows[0]["Allow"]);
                     SetSelected(dt.Rows[0]["GroupAndUsers"].ToString());
                     tbxRemark.Text = dt.Rows[0]["Remark"].ToString();
                     int SearchID = (int)dt.Rows[0]["SearchID"];

@@ -8,7 +8,7 @@ namespace VELLEREN.Search
 {
     //查询结果列表。
     //=================
-    public class SearchItems : swq.autoUserInfo
+    public class SearchItems : VELLEREN.autoUserInfo
     {
         protected HtmlLink linkStyle;
         protected HtmlForm form1;

@@ -10,7 +10,7 @@ using System.Data.SqlClient;
 using System.Data.OleDb;
 using System.Text.RegularExpressions;
 using System.Text;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN.Search;
 using VELLEREN.Kernel;
 using System.Web.UI.WebControls.WebParts;

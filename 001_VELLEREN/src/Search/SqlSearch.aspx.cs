@@ -6,7 +6,7 @@ using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN;
 using VELLEREN.UserCol;
 using System.Text;

@@ -7,9 +7,9 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using swq;
-using swq.Data;
-using swq.Web;
+using static VELLEREN.swq;
+using static VELLEREN.swq.Data;
+using static VELLEREN.swq.Web;
 
 namespace VELLEREN.Teacher
 {
@@ -51,7 +51,7 @@ namespace VELLEREN.Teacher
                         && TeacherID != UserInfo.UserID
                         && TeacherID2 != UserInfo.UserID)
                 {
-                    swq.Web.Message.Show("非法排课。", MessageMode.Redirect);
+                    Message.Show("非法排课。", MessageMode.Redirect);
                 }
 
                 Bind();
@@ -341,7 +341,7 @@ namespace VELLEREN.Teacher
         protected void btnSave_Click(object sender, EventArgs e)
         {
             db.LessonDegree.UpdateLessonDegreeTran(tbxSubject.Text, tbxCourseRemark.Text.Trim(), int.Parse(Request.QueryString["LessonDegreeID"]));
-            swq.Web.Message.Show("保存成功！", MessageMode.Script);
+            Message.Show("保存成功！", MessageMode.Script);
         }
     }
 }

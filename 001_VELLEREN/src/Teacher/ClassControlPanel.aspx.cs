@@ -6,9 +6,9 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using swq;
-using swq.Data;
-using swq.Web;
+using static VELLEREN.swq;
+using static VELLEREN.swq.Data;
+using static VELLEREN.swq.Web;
 
 namespace VELLEREN.Teacher
 {

@@ -7,9 +7,8 @@ using System.Data;
 using System.Web.UI.WebControls.WebParts;
 using System.Collections;
 using System.Web.UI.HtmlControls;
-using swq;
-using Rs;
-using StuMIS.db;
+using static VELLEREN.swq;
+using static VELLEREN.SafeConverter;
 using System.Security;
 using Microsoft.VisualBasic;
 
@@ -71,7 +70,7 @@ namespace VELLEREN.Teacher
                 // The saved week start is applied before Bind, because Bind reads ddlWeekStart.
                 if (Request.Cookies["Week_Start"] != null)
                 {
-                    Web.Selected(ddlWeekStart, Request.Cookies["Week_Start"].Value);
+                    swq.Web.Selected(ddlWeekStart, Request.Cookies["Week_Start"].Value);
                 }
                 // Binding happens only on first load. Navigation buttons redirect with new query
                 // values instead of rebinding on postback.

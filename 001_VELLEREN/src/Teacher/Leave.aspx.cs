@@ -7,9 +7,9 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using System.Data;
-using swq;
-using swq.Web;
-using swq.Data;
+using static VELLEREN.swq;
+using static VELLEREN.swq.Web;
+using static VELLEREN.swq.Data;
 
 namespace VELLEREN.Teacher
 {

@@ -8,7 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using System.Collections.Generic;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 namespace VELLEREN.Teacher
 {
@@ -155,12 +155,12 @@ namespace VELLEREN.Teacher
 
                     if (!edit)
                     {
-                        Web.VisualEditButtons(e.Row);
+                        swq.Web.VisualEditButtons(e.Row);
 
                     }
                     if (!del)
                     {
-                        Web.VisualDelButtons(e.Row);
+                        swq.Web.VisualDelButtons(e.Row);
 
                     }
                 }
@@ -171,12 +171,12 @@ namespace VELLEREN.Teacher
 
                     if (!edit)
                     {
-                        Web.VisualEditButtons(e.Row);
+                        swq.Web.VisualEditButtons(e.Row);
 
                     }
                     if (!del)
                     {
-                        Web.VisualDelButtons(e.Row);
+                        swq.Web.VisualDelButtons(e.Row);
 
                     }
                 }
@@ -232,7 +232,7 @@ namespace VELLEREN.Teacher
             string logstr = string.Format("<员工>于<日期>删除了{0}号课次，隶属于班级{1}。",
                     LessonDegreeID,
                     ClassName + "(" + Request.QueryString["ClassID"] + ")");
-            Web.InsertSysLog(logstr, true, UserEvent.Delete);
+            swq.Web.InsertSysLog(logstr, true, UserEvent.Delete);
 
         }
         private bool IsHeadTeacher()

@@ -8,8 +8,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using swq;
-using AjaxPro;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Teacher
 {

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN.UserCol;
 
 namespace VELLEREN.Teacher
@@ -100,7 +100,7 @@ namespace VELLEREN.Teacher
                             , ddlUser.SelectedItem.Text, tbxRemark.Text);
                     if (success)
                     {
-                        Web.Goto("Leave.aspx");
+                        swq.Web.Goto("Leave.aspx");
                     }
                 }
                 else
@@ -112,8 +112,8 @@ namespace VELLEREN.Teacher
                         );
                     if (success)
                     {
-                        Web.Goto("Leave.aspx");
-                        Web.InsertSysLog(UserEvent.Update);
+                        swq.Web.Goto("Leave.aspx");
+                        swq.Web.InsertSysLog(UserEvent.Update);
                     }
                 }
             }

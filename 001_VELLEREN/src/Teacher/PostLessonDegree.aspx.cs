@@ -7,7 +7,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using VELLEREN.UserCol;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Teacher
 {
@@ -75,7 +75,7 @@ namespace VELLEREN.Teacher
                     int teacher = (int)ClassInfo["TeacherID"];
                     if (head != this.UserInfo.UserID && teacher != this.UserInfo.UserID)
                     {
-                        swq.Message.Show("非法排课。", MessageMode.Redirect);
+                        Message.Show("非法排课。", MessageMode.Redirect);
                     }
 
                     if (!this.IsPurview(Purviews.教师_教师_给自己排课))

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 namespace VELLEREN.Teacher
 {
@@ -31,7 +31,7 @@ namespace VELLEREN.Teacher
                     tbxFillCount.Text = dt.Rows[0]["FillCount"].ToString();
                     tbxOpinionDate.Text = dt.Rows[0]["OpinionDate"] is DateTime ? dt.Rows[0]["OpinionDate"].ToString() : cDateTime.Now.ToString();
                     tbxScore.Text = string.Format("{0:f2}", dt.Rows[0]["Score"]);
-                    Web.Selected(ddlGrade, dt.Rows[0]["Grade"]);
+                    swq.Web.Selected(ddlGrade, dt.Rows[0]["Grade"]);
                     tbxScore1.Text = string.Format("{0:f2}", dt.Rows[0]["Score1"]);
                     tbxScore2.Text = string.Format("{0:f2}", dt.Rows[0]["Score2"]);
                     tbxScore3.Text = string.Format("{0:f2}", dt.Rows[0]["Score3"]);
@@ -74,7 +74,7 @@ namespace VELLEREN.Teacher
             TextBox tb2 = (TextBox)row.FindControl("tbxScore");
             TextBox tb3 = (TextBox)row.FindControl("tbxRemark");
             int scoreid = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
-            db.Score.UpdateScoreTran(tb0.Text, tb1.Text, Tools.GetDecimal(tb2.Text), tb3.Text, scoreid);
+            db.Score.UpdateScoreTran(tb0.Text, tb1.Text, swq.Tools.GetDecimal(tb2.Text), tb3.Text, scoreid);
 
             string a = string.Format("{0}‖9", tb0.Text.Trim());
             db.Dictionary.setDictionary(a);
@@ -95,13 +95,13 @@ namespace VELLEREN.Teacher
             {
                 GridView1.EditIndex = -1;
                 Bind();
-                Web.InsertSysLog(UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }
         protected void btnAddItem_Click(object sender, EventArgs e)
         {
             if (tbxScoreName.Text.Trim() == "") return;
-            db.Score.InsertScoreTran(tbxScoreName.Text.Trim(), cDateTime.Now.ToString(), Tools.GetDecimal(tbxSubScore.Text), tbxRemark.Text, int.Parse(Request.QueryString["StuClassID"]));
+            db.Score.InsertScoreTran(tbxScoreName.Text.Trim(), cDateTime.Now.ToString(), swq.Tools.GetDecimal(tbxSubScore.Text), tbxRemark.Text, int.Parse(Request.QueryString["StuClassID"]));
 
             string a = string.Format("{0}‖9", tbxScoreName.Text.Trim());
             db.Dictionary.setDictionary(a);
@@ -123,9 +123,9 @@ namespace VELLEREN.Teacher
             {
                 if (tbxOpinionDate.Text.Trim() != "")
                 {
-                    db.StuClass.UpdateStuClassTran((object)Tools.GetDecimal(tbxScore.Text), (object)Tools.GetDecimal(tbxScore1.Text)
-                      , (object)Tools.GetDecimal(tbxScore2.Text), (object)Tools.GetDecimal(tbxScore3.Text), (object)Tools.GetDecimal(tbxScore4.Text)
-                      , (object)Tools.GetDecimal(tbxScore5.Text),
+                    db.StuClass.UpdateStuClassTran((object)swq.Tools.GetDecimal(tbxScore.Text), (object)swq.Tools.GetDecimal(tbxScore1.Text)
+                      , (object)swq.Tools.GetDecimal(tbxScore2.Text), (object)swq.Tools.GetDecimal(tbxScore3.Text), (object)swq.Tools.GetDecimal(tbxScore4.Text)
+                      , (object)swq.Tools.GetDecimal(tbxScore5.Text),
                         (object)tbxOpinionDate.Text, (object)tbxCertName.Text, (object)tbxCertNumber.Text, (object)tbxOpinion.Text, ddlGrade.SelectedValue.Trim() == "" ? Convert.DBNull : ddlGrade.SelectedValue, int.Parse(Request.QueryString["StuClassID"]));
                 }
                 else
@@ -133,8 +133,8 @@ namespace VELLEREN.Teacher
                     db.StuClass.UpdateStuClassTran(Convert.DBNull, Convert.DBNull, Convert.DBNull, Convert.DBNull, Convert.DBNull, Convert.DBNull, Convert.DBNull, Convert.DBNull, Convert.DBNull, Convert.DBNull,
                         Convert.DBNull, int.Parse(Request.QueryString["StuClassID"]));
                 }
-                Web.InsertSysLog(UserEvent.Update);
-                Web.Goto();
+                swq.Web.InsertSysLog(UserEvent.Update);
+                swq.Web.Goto();
             }
         }
     }

@@ -7,7 +7,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
  
 
 namespace VELLEREN.Teacher
@@ -63,7 +63,7 @@ namespace VELLEREN.Teacher
                     // enabled.
                     if (ddlSchool.Enabled)
                     {
-                        Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
+                        swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
                     }
                 }
                 if (Request.QueryString["DateAndTime"] != null)
@@ -160,7 +160,7 @@ namespace VELLEREN.Teacher
                         dr["TeacherName"],
                         dr["ClassroomName"],
                         dr["Subject"],
-                        (int)dr["LessonType"] == 0 ? (Tools.GetInt(dr["Place"]) == 0 ? "补课(本)" : "补课(他)") : "正常"
+                        (int)dr["LessonType"] == 0 ? (swq.Tools.GetInt(dr["Place"]) == 0 ? "补课(本)" : "补课(他)") : "正常"
                         );
                     string LessonUrl = "";
                     int CreateType = (int)dr["CreateType"];

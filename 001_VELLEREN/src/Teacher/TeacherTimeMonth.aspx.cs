@@ -11,8 +11,7 @@ namespace VELLEREN.Teacher
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
     using System.Web.UI.WebControls.WebParts;
-    using VELLEREN.Rs;
-    using seltevio;
+    using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
     /// <summary>
     /// Shows one teacher's month as two table rows: a header row of day numbers and a row of
@@ -33,7 +32,7 @@ namespace VELLEREN.Teacher
 
         protected void Page_Load(object sender, System.EventArgs e)
         {
-            CallPurviewGroup(seltevio.PurviewGroup.老师工作台权限);
+            CallPurviewGroup(PurviewGroup.老师工作台权限);
             CallPurview(Purviews.教师_教师_查看我的课表);
             tbxDateAndTime.Enabled = true;
 
@@ -61,7 +60,7 @@ namespace VELLEREN.Teacher
                 }
                 else
                 {
-                    tbxDateAndTime.Text = seltevio.cDateTime.Now.ToShortDateString();
+                    tbxDateAndTime.Text = cDateTime.Now.ToShortDateString();
                 }
 
                 // Parsed with the current culture, the same one ToShortDateString writes with.

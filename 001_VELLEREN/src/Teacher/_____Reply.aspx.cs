@@ -4,10 +4,8 @@ using System.Web;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
-using Language;
-using Rs = Language.Language;
-using VELLEREN.ErrorLog;
-using swq;
+using Rs = VELLEREN.SafeConverter;
+using static VELLEREN.swq;
 using VELLEREN;
 
 
@@ -55,7 +53,7 @@ namespace VELLEREN.Teacher
 
         private void Bind()
         {
-            swq.VirtualRecord _record = new swq.VirtualRecord();
+            VirtualRecord _record = new VirtualRecord();
             _record.PageSize = 20;
 
             _record.CurrentPageIndex = int.Parse(Request.QueryString["page"] ?? "1") - 1;
@@ -66,7 +64,7 @@ namespace VELLEREN.Teacher
             litPagerButton.Text = Pager.PagerButton(_record);
         }
 
-        private DataTable bind(swq.VirtualRecord record, int StudentID)
+        private DataTable bind(VirtualRecord record, int StudentID)
         {
 
             using (OleDbConnection conn = new OleDbConnection(db.ConnectionString))

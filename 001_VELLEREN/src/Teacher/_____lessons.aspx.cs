@@ -7,9 +7,8 @@ using System.Data.OleDb;
 
 using System.Linq;
 
-using Rs = Language.Language;
-using VELLEREN.ErrorLog;
-using swq;
+using Rs = VELLEREN.SafeConverter;
+using static VELLEREN.swq;
 using System.Web.UI;
 
 namespace VELLEREN.Teacher
@@ -34,7 +33,7 @@ namespace VELLEREN.Teacher
             CallPurviewGroup(PurviewGroup.老师工作台权限);
             if (!IsPostBack)
             {
-                Web.Selected(ddlShowType, Request.QueryString["ShowType"]);
+                swq.Web.Selected(ddlShowType, Request.QueryString["ShowType"]);
                 Bind();
 
                 DataTable dt = db.StuClass.GetStuClass(int.Parse(Request.QueryString["StuClassID"]), KeyName.StuClassID);
@@ -48,7 +47,7 @@ namespace VELLEREN.Teacher
 
         private void Bind()
         {
-            swq.VirtualRecord _record = new swq.VirtualRecord();
+            VirtualRecord _record = new VirtualRecord();
             _record.PageSize = 18;
 
             _record.CurrentPageIndex = int.Parse(Request.QueryString["page"] ?? "1") - 1;
@@ -65,7 +64,7 @@ namespace VELLEREN.Teacher
         /// <summary>
         /// 绑定学管员工录入的考勤
         /// </summary>
-        public static DataTable bind2(swq.VirtualRecord record, int SchoolID, int StudentID, int StuClassID, int ShowType)
+        public static DataTable bind2(VirtualRecord record, int SchoolID, int StudentID, int StuClassID, int ShowType)
         {
             using (OleDbConnection conn = new OleDbConnection(db.ConnectionString))
             {
@@ -251,7 +250,7 @@ namespace VELLEREN.Teacher
         /// <summary>
         /// 绑定老师录入的考勤
         /// </summary>
-        public static DataTable bind(swq.VirtualRecord record, int SchoolID, int StudentID, int StuClassID, int ShowType)
+        public static DataTable bind(VirtualRecord record, int SchoolID, int StudentID, int StuClassID, int ShowType)
         {
             using (OleDbConnection conn = new OleDbConnection(db.ConnectionString))
             {
@@ -491,7 +490,7 @@ namespace VELLEREN.Teacher
                 int AttendID = (rv["AttendID"] == DBNull.Value ? 0 : (int)rv["AttendID"]);
                 if (AttendID == 0)
                 {
-                    Web.VisualDelButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
                 }
 
 
@@ -514,7 +513,7 @@ namespace VELLEREN.Teacher
                 bool flag = IsPurview(0, 0, null,Purviews.教师_教师_删除学员考勤);
                 if (!flag)
                 {
-                    Web.VisualDelButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
                 }
 
 
@@ -536,7 +535,7 @@ namespace VELLEREN.Teacher
             int AttendID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
             db.Attend.DeleteAttendTran(AttendID);
             Bind();
-            Web.InsertSysLog(UserEvent.Delete);
+            swq.Web.InsertSysLog(UserEvent.Delete);
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.IO;
 using System.Net;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Tools
 {

@@ -7,8 +7,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using seltevio;
-using VELLEREN.UserPrivilege;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN.Kernel;
 #endregion
 
@@ -128,7 +127,7 @@ namespace VELLEREN.Tools
                         {
                             TextBox tbxRemark = (TextBox)e.Row.FindControl("tbxRemark");
                             tbxRemark.Text = dt.Rows[0]["Remark"].ToString();
-                            Web.Selected(ddlAtStateID, "5");
+                            swq.Web.Selected(ddlAtStateID, "5");
                         }
                         ddlLessons.SelectedValue = rowDataview["thisLessons"].ToString();
                     }
@@ -265,7 +264,7 @@ namespace VELLEREN.Tools
                 {
                     PlaySound(-2);
                     labMsg.Text = Rs.Messages.出错 + er.Message;
-                    Web.SetLog(UserInfo.TrueName, UserInfo.UserID, Request.UserHostAddress, Request.UrlReferrer == null ? "" : Request.UrlReferrer.ToString(), er);
+                    swq.Web.SetLog(UserInfo.TrueName, UserInfo.UserID, Request.UserHostAddress, Request.UrlReferrer == null ? "" : Request.UrlReferrer.ToString(), er);
                 }
             }
             tbxSignInID.Text = "";
@@ -434,7 +433,7 @@ namespace VELLEREN.Tools
                 case 8: sound = "Sound/outsucceed.wav"; break;
                 case 9: sound = "Sound/invalid.wav"; break;
             }
-            if (Web.CurrentBrowserKernel() == BrowserType.IE)
+            if (swq.Web.CurrentBrowserKernel() == BrowserType.IE)
             {
                 ScriptManager.RegisterStartupScript(this, typeof(string), "___js", "bgsound.src='" + sound + "';", true);
             }

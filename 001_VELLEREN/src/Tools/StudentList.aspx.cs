@@ -3,11 +3,11 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Tools
 {
-public class StudentList : YunShare.autoUserInfo
+public class StudentList : VELLEREN.autoUserInfo
 {
     protected HtmlLink linkStyle;
     protected HtmlForm Form1;

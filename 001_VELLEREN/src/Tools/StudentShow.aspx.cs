@@ -3,11 +3,11 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Tools
 {
-public class StudentShow : YunShare.autoUserInfo
+public class StudentShow : VELLEREN.autoUserInfo
 {
     protected HtmlLink linkStyle;
     protected HtmlForm form1;

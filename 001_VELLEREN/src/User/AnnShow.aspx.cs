@@ -3,7 +3,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.User
 {

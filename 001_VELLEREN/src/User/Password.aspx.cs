@@ -4,7 +4,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.User
 {
@@ -95,7 +95,7 @@ namespace VELLEREN.User
                 }
                 else
                 {
-                    if ( Tools.Md5( this.tbxOldPassword.Text.Trim() ) != db.GetValue( "Users", "Password", "UserID", UserInfo.UserID ).ToString() )
+                    if ( swq.Tools.Md5( this.tbxOldPassword.Text.Trim() ) != db.GetValue( "Users", "Password", "UserID", UserInfo.UserID ).ToString() )
                     {
                         Message.Show( "原始密码不正确。" );
                     }

@@ -1,4 +1,3 @@
-using Chl.utils;
 using System;
 using System.Data.SqlClient;
 using System.Text;
@@ -8,8 +7,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Drawing.Imaging;
 using Chl;
-using VELLEREN.Model;
-using VELLEREN.UserService;
 
 namespace VELLEREN.User
 {
@@ -95,7 +92,7 @@ namespace VELLEREN.User
 				Bind();
 				tbxReportName.Text = "";
 				tbxReportContent.Text = "";
-				Message.Show("提交反馈成功！",Chl.MessageMode.Script);
+				Message.Show("提交反馈成功！",MessageMode.Script);
             }	
 		}
 		

@@ -1,5 +1,3 @@
-using Chl;
-using VELLEREN.Model;
 using System;
 using System.Data;
 using System.Web;
@@ -8,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using Chl.utils;
 using System.Collections.Generic;
 
 namespace VELLEREN.User

@@ -4,7 +4,7 @@ namespace VELLEREN.User
     using System.Data.OleDb;
     using System.Text.RegularExpressions;
     using System.Xml;
-    using seltevio;
+    using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
     public class Reminder : autoUserInfo
     {
@@ -98,7 +98,7 @@ namespace VELLEREN.User
                     // the whole text is used.
                     if (string.IsNullOrEmpty(sql) || sql.Length < 10)
                     {
-                        sql = VELLEREN.db.SearchClass.GetRemind(int.Parse(Request.QueryString["ReminderID"]));
+                        sql = SearchClass.GetRemind(int.Parse(Request.QueryString["ReminderID"]));
                         var strs = System.Text.RegularExpressions.Regex.Split(sql, "==========");
                         if (strs.Length > 1) sql = strs[1];
                     }
@@ -396,7 +396,7 @@ namespace VELLEREN.User
             string sql = (string)ViewState["Sql"];
 
             OleDbCommand cmd = new OleDbCommand();
-            VELLEREN.Kernel.SqlFunction sf = new VELLEREN.Kernel.SqlFunction(sql, this.UserInfo.SchoolID, this.UserInfo.UserID, 0);
+            SqlFunction sf = new SqlFunction(sql, this.UserInfo.SchoolID, this.UserInfo.UserID, 0);
             var count = sf.GetRecordCount(cmd);
             if (count > seltevio.SearchMaxCount)
             {
@@ -457,7 +457,7 @@ namespace VELLEREN.User
                 var dt = ds.Tables[0];
                 if (dt != null && dt.Columns.Contains(VELLEREN.Rs.Strings.学号))
                 {
-                    var sids = new seltevio.StringID();
+                    var sids = new StringID();
                     foreach (DataRow dr in dt.Rows)
                     {
                         // The (int) cast needs the 学号 column to hold integers with no DBNull.
@@ -484,7 +484,7 @@ namespace VELLEREN.User
                 var dt = ds.Tables[0];
                 if (dt != null && dt.Columns.Contains(VELLEREN.Rs.Strings.学号))
                 {
-                    var sids = new seltevio.StringID();
+                    var sids = new StringID();
                     foreach (DataRow dr in dt.Rows)
                     {
                         if (!sids.Items.Contains((int)dr[VELLEREN.Rs.Strings.学号])) sids.Items.Add((int)dr[VELLEREN.Rs.Strings.学号]);
@@ -515,7 +515,7 @@ namespace VELLEREN.User
                 var dt = ds.Tables[0];
                 if (dt != null && dt.Columns.Contains(VELLEREN.Rs.Strings.学号))
                 {
-                    var sids = new seltevio.StringID();
+                    var sids = new StringID();
                     foreach (DataRow dr in dt.Rows)
                     {
                         if (!sids.Items.Contains((int)dr[VELLEREN.Rs.Strings.学号])) sids.Items.Add((int)dr[VELLEREN.Rs.Strings.学号]);

@@ -1,7 +1,7 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using VELLEREN.db;
+using static VELLEREN.db;
 
 namespace VELLEREN.UserCol
 {

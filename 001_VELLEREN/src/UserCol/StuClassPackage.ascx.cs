@@ -7,8 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
-using swq;
-using DataSelect1;
+using static VELLEREN.swq;
 using VELLEREN.Kernel;
 
 namespace VELLEREN.UserCol

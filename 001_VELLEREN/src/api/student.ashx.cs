@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.Text;
 using Newtonsoft.Json.Linq;
-using VELLEREN.db;
+using static VELLEREN.db;
 
 namespace VELLEREN.api
 {

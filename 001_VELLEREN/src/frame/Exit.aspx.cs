@@ -8,7 +8,7 @@ using System.Web.UI.HtmlControls;
 
 namespace VELLEREN.frame
 {
-    public class Exit : VELLEREN.frame.staticUserInfo
+    public class Exit : VELLEREN.staticUserInfo
     {
         protected HtmlLink linkStyle;
         protected HtmlForm form1;

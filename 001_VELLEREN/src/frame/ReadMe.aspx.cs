@@ -11,7 +11,7 @@ using System.Web.UI.HtmlControls;
 
 namespace VELLEREN.frame
 {
-    public class ReadMe : VELLEREN.frame.autoUserInfo
+    public class ReadMe : VELLEREN.autoUserInfo
     {
         protected HtmlLink linkStyle;
         protected HtmlForm form1;
@@ -295,7 +295,7 @@ namespace VELLEREN.frame
                         string contentSql = row["CountSql"].ToString();
                         if (string.IsNullOrEmpty(contentSql) || contentSql.Length < 10)
                         {
-                            contentSql = VELLEREN.Cache.SearchClass.GetRemind((int)row["ReminderID"]);
+                            contentSql = SearchClass.GetRemind((int)row["ReminderID"]);
                             string[] contentSqls = System.Text.RegularExpressions.Regex.Split(contentSql, "==========");
                             contentSql = contentSqls[0];
                         }
@@ -304,7 +304,7 @@ namespace VELLEREN.frame
                             continue;
                         }
 
-                        exrow["NumCount"] = db.Reminder.GetCount(new SqlAttribute.SqlFunctions.SqlFunction(contentSql, UserInfo.SchoolID, UserInfo.UserID, 0).OutSql);
+                        exrow["NumCount"] = db.Reminder.GetCount(new SqlFunction(contentSql, UserInfo.SchoolID, UserInfo.UserID, 0).OutSql);
                         if ((int)exrow["NumCount"] > 0)
                         {
                             exrow["Message"] = string.Format((string)exrow["Message"], "<span style='color:red'>" + exrow["NumCount"] + "</span>");
@@ -331,7 +331,7 @@ namespace VELLEREN.frame
         private void Bind()
         {
             swq.Web.ClearOverdueOnline(10);
-            Pager.VirtualRecord my = new Pager.VirtualRecord();
+            VirtualRecord my = new VirtualRecord();
             my.PageSize = 20;
             my.Mobile = true;
             my.autoPageSize = false;
@@ -342,7 +342,7 @@ namespace VELLEREN.frame
             this.labCount.Text = my.RecordCount.ToString();
         }
 
-        private DataTable bind(Pager.VirtualRecord record)
+        private DataTable bind(VirtualRecord record)
         {
             using (OleDbConnection conn = new OleDbConnection(db.ConnectionString))
             {
@@ -368,7 +368,7 @@ namespace VELLEREN.frame
             string csql = contentSql.ToString();
             if (string.IsNullOrEmpty(csql) || csql.Length < 10)
             {
-                csql = VELLEREN.Cache.SearchClass.GetRemind((int)reminderID);
+                csql = SearchClass.GetRemind((int)reminderID);
                 string[] csqls = System.Text.RegularExpressions.Regex.Split(csql, "==========");
                 if (csqls.Length > 1)
                     csql = csqls[1];
@@ -407,7 +407,7 @@ namespace VELLEREN.frame
 
         private void BindAnn()
         {
-            Pager.VirtualRecord my = new Pager.VirtualRecord();
+            VirtualRecord my = new VirtualRecord();
             my.PageSize = 5;
             my.Mobile = true;
             my.autoPageSize = false;
@@ -418,7 +418,7 @@ namespace VELLEREN.frame
             litPagerButton2.Text = Pager.PagerButton(my);
         }
 
-        private DataTable bindAnn(Pager.VirtualRecord record)
+        private DataTable bindAnn(VirtualRecord record)
         {
             using (OleDbConnection conn = new OleDbConnection(db.ConnectionString))
             {
@@ -512,7 +512,7 @@ namespace VELLEREN.frame
         #region -----------------我的任务
         private void BindTask()
         {
-            Pager.VirtualRecord my = new Pager.VirtualRecord();
+            VirtualRecord my = new VirtualRecord();
             my.PageSize = 5;
             my.PageName = "_p";
             my.AllShow = false;   // 是否显示总页数
@@ -526,7 +526,7 @@ namespace VELLEREN.frame
             litPagerButton3.Text = Pager.PagerButton(my);
         }
 
-        private DataTable bindTask(Pager.VirtualRecord record, string StatusID, int UserID)
+        private DataTable bindTask(VirtualRecord record, string StatusID, int UserID)
         {
             if (string.IsNullOrEmpty(StatusID)) return null;
             if (!swq.Tools.StrIntArray(StatusID)) return null;

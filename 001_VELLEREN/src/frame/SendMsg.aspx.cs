@@ -9,7 +9,6 @@ using System.Net;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
-using VELLEREN.BugService;
 
 namespace VELLEREN.frame
 {

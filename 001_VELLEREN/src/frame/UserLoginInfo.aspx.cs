@@ -1,7 +1,5 @@
 namespace VELLEREN.Frame
 {
-    using VELLEREN.Controls;
-    using VELLEREN.DataAccess;
     using System;
     using System.Data;
     using System.Text;

@@ -101,7 +101,7 @@ namespace VELLEREN.Frame {
         /// Navigation tree for role groups 1, 2 and 3; in simple mode nodes tied to closed roles
         /// are also removed.
         /// </summary>
-        private List<UserCol.PurviewRole> close_Role = null;
+        private List<PurviewRole> close_Role = null;
         protected void Page_Load(object sender, EventArgs e) {
             close_Role = PurviewData.close_Role();
             if (!IsPostBack) {
@@ -151,13 +151,13 @@ namespace VELLEREN.Frame {
                     foreach(System.Web.UI.WebControls.TreeNode t in TreeView1.Nodes){
                         switch (t.Value) {
                             case "gwgzt":
-                                if (close_Role.Contains(VELLEREN.UserCol.PurviewRole.顾问)) {
+                                if (close_Role.Contains(PurviewRole.顾问)) {
                                     Remove1.Add(t);
                                     EdgMngRemove = true;
                                 }
                                 break;
                             case "gwgly":
-                                if (close_Role.Contains(VELLEREN.UserCol.PurviewRole.顾问管理者)) {
+                                if (close_Role.Contains(PurviewRole.顾问管理者)) {
                                     Remove1.Add(t);
                                     EdgMngRemove = true;
                                 }
@@ -198,7 +198,7 @@ namespace VELLEREN.Frame {
         protected System.Web.UI.HtmlControls.HtmlForm form1;
         protected System.Web.UI.WebControls.TreeView TreeView1;
 
-        private List<UserCol.Purviews> close_Pur = null;
+        private List<Purviews> close_Pur = null;
         protected void Page_Load(object sender, EventArgs e) {
             close_Pur = PurviewData.close_Purview();
             if (swq.SimpleMode) {
@@ -206,36 +206,36 @@ namespace VELLEREN.Frame {
                 foreach (System.Web.UI.WebControls.TreeNode t in TreeView1.Nodes) {
                     switch (t.Value) {
                         case "zdgl":
-                            if (close_Pur.Contains(VELLEREN.UserCol.Purviews.系统_系统管理员_字典设置)) {
+                            if (close_Pur.Contains(Purviews.系统_系统管理员_字典设置)) {
                                 Remove1.Add(t);
                             }
                             break;
                         case "xttx":
-                            if (close_Pur.Contains(VELLEREN.UserCol.Purviews.系统_系统管理员_系统提醒)) {
+                            if (close_Pur.Contains(Purviews.系统_系统管理员_系统提醒)) {
                                 Remove1.Add(t);
                             }
                             break;
 
                         case "wxsz":
-                            if (close_Pur.Contains(VELLEREN.UserCol.Purviews.系统_系统管理员_微信管理))
+                            if (close_Pur.Contains(Purviews.系统_系统管理员_微信管理))
                             {
                                 Remove1.Add(t);
                             }
                             break;
                         case "pjgl":
-                            if (close_Pur.Contains(VELLEREN.UserCol.Purviews.系统_系统管理员_评价老师管理))
+                            if (close_Pur.Contains(Purviews.系统_系统管理员_评价老师管理))
                             {
                                 Remove1.Add(t);
                             }
                             break;
                         case "glgj":
-                            if (close_Pur.Contains(VELLEREN.UserCol.Purviews.系统_系统管理员_管理员工具))
+                            if (close_Pur.Contains(Purviews.系统_系统管理员_管理员工具))
                             {
                                 Remove1.Add(t);
                             }
                             break;
                         case "zdgl2":
-                            if (close_Pur.Contains(VELLEREN.UserCol.Purviews.系统_系统管理员_自定义字段管理))
+                            if (close_Pur.Contains(Purviews.系统_系统管理员_自定义字段管理))
                             {
                                 Remove1.Add(t);
                             }
@@ -243,13 +243,13 @@ namespace VELLEREN.Frame {
                         case "sjdr":
                             // The import node goes only when both import permissions are closed;
                             // either one keeps it.
-                            if (close_Pur.Contains(VELLEREN.UserCol.Purviews.系统_系统管理员_正式学员数据导入) && close_Pur.Contains(VELLEREN.UserCol.Purviews.系统_系统管理员_潜在学员数据导入))
+                            if (close_Pur.Contains(Purviews.系统_系统管理员_正式学员数据导入) && close_Pur.Contains(Purviews.系统_系统管理员_潜在学员数据导入))
                             {
                                 Remove1.Add(t);
                             }
                             break;
                         case "sjbf":
-                            if (close_Pur.Contains(VELLEREN.UserCol.Purviews.系统_系统管理员_数据备份))
+                            if (close_Pur.Contains(Purviews.系统_系统管理员_数据备份))
                             {
                                 Remove1.Add(t);
                             }

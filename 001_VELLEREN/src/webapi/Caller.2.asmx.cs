@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Web;
 using System.Web.Services;
-using swq;
+using static VELLEREN.swq;
 using db;
 
 namespace VELLEREN.WebAPI
@@ -24,14 +24,14 @@ namespace VELLEREN.WebAPI
         }
         public int login(string UserName, string Password, decimal Version)
         {
-            DataTable dtSchool = School.GetSchool(Tools.GetInt(UserName));
+            DataTable dtSchool = School.GetSchool(swq.Tools.GetInt(UserName));
             if (dtSchool.Rows.Count > 0)
             {
                 string HardwarePwd = dtSchool.Rows[0]["HardwarePwd"].ToString();
-                if (Tools.Md5(HardwarePwd) == Password)
+                if (swq.Tools.Md5(HardwarePwd) == Password)
                 {
                     HttpContext.Current.Response.Cookies["api_c_UserName" + swq.Partition].Value = Server.UrlEncode(UserName);
-                    HttpContext.Current.Response.Cookies["api_c_Password" + swq.Partition].Value = Tools.Md5(HardwarePwd);
+                    HttpContext.Current.Response.Cookies["api_c_Password" + swq.Partition].Value = swq.Tools.Md5(HardwarePwd);
                     HttpContext.Current.Response.Cookies["api_c_SchoolName" + swq.Partition].Value = Server.UrlEncode(dtSchool.Rows[0]["SchoolName"].ToString());
                     return 1;
                 }
@@ -48,8 +48,8 @@ namespace VELLEREN.WebAPI
             HttpCookie cPassword = HttpContext.Current.Request.Cookies["api_c_Password" + swq.Partition];
             if (cUserName != null && cPassword != null)
             {
-                DataTable dtSchool = School.GetSchool(Tools.GetInt(Server.UrlDecode(cUserName.Value)));
-                if (dtSchool.Rows.Count > 0 && Tools.Md5(dtSchool.Rows[0]["HardwarePwd"].ToString()) == cPassword.Value)
+                DataTable dtSchool = School.GetSchool(swq.Tools.GetInt(Server.UrlDecode(cUserName.Value)));
+                if (dtSchool.Rows.Count > 0 && swq.Tools.Md5(dtSchool.Rows[0]["HardwarePwd"].ToString()) == cPassword.Value)
                 {
                     return true;
                 }

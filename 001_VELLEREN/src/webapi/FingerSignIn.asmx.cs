@@ -12,9 +12,7 @@ using System.Xml.Linq;
 using System.Web.Services;
 using System.Xml.Serialization;
 using System.ComponentModel;
-using QuameTia.EntityBHO;
-using QuameTia.MVPDAO;
-using swq;
+using static VELLEREN.swq;
 
 using System.Web.Services;
 

@@ -7,8 +7,7 @@ using System.Web;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using System.Xml.Linq;
-using XmlTable;
-using swq;
+using static VELLEREN.swq;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 
@@ -701,8 +700,8 @@ namespace VELLEREN.webapi
                     foreach (DataRow dr in dt.Rows)
                     {
                         db.LocalMsg.DeleteAppSending((int)dr["AppMsgID"]);
-                        string str = Tools.EncodeBase64("utf-8", dr["FriendName"].ToString()) + "$" + Tools.EncodeBase64("utf-8", dr["Content"].ToString()) + "$" + Tools.EncodeBase64("utf-8", ((DateTime)dr["DateAndTime"]).ToString("yyyy-MM-dd HH:mm:ss"));
-                        str = Tools.EncodeBase64("utf-8", str);
+                        string str = swq.Tools.EncodeBase64("utf-8", dr["FriendName"].ToString()) + "$" + swq.Tools.EncodeBase64("utf-8", dr["Content"].ToString()) + "$" + swq.Tools.EncodeBase64("utf-8", ((DateTime)dr["DateAndTime"]).ToString("yyyy-MM-dd HH:mm:ss"));
+                        str = swq.Tools.EncodeBase64("utf-8", str);
                         strInfo.Append(str + "$");
                     }
                     swq.Cache.DelAppUser(userid, usertype);

@@ -4,7 +4,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.Services;
-using swq;
+using static VELLEREN.swq;
 using db;
 using System.Data.SqlClient;
 
@@ -31,10 +31,10 @@ namespace VELLEREN.WebAPI
             if (dtSchool.Rows.Count > 0)
             {
                 string HardwarePwd = dtSchool.Rows[0]["HardwarePwd"].ToString();
-                if (Tools.Md5(HardwarePwd) == Password)
+                if (swq.Tools.Md5(HardwarePwd) == Password)
                 {
                     HttpContext.Current.Response.Cookies["api_c_UserName" + swq.Partition].Value = UserName;
-                    HttpContext.Current.Response.Cookies["api_c_Password" + swq.Partition].Value = Tools.Md5(HardwarePwd);
+                    HttpContext.Current.Response.Cookies["api_c_Password" + swq.Partition].Value = swq.Tools.Md5(HardwarePwd);
                     HttpContext.Current.Response.Cookies["api_c_SchoolName" + swq.Partition].Value = dtSchool.Rows[0]["SchoolName"].ToString();
                     return 1;
                 }
@@ -53,7 +53,7 @@ namespace VELLEREN.WebAPI
                 if (int.TryParse(cUserName.Value, out schoolId))
                 {
                     DataTable dtSchool = School.GetSchool(schoolId);
-                    if (dtSchool.Rows.Count > 0 && Tools.Md5(dtSchool.Rows[0]["HardwarePwd"].ToString()) == cPassword.Value)
+                    if (dtSchool.Rows.Count > 0 && swq.Tools.Md5(dtSchool.Rows[0]["HardwarePwd"].ToString()) == cPassword.Value)
                     {
                         return true;
                     }
@@ -118,7 +118,7 @@ namespace VELLEREN.WebAPI
             User.UserFace = dtUser.Rows[0]["UserFace"].ToString();
             User.SchoolID = (int)dtUser.Rows[0]["SchoolID"];
             User.SchoolName = dtUser.Rows[0]["SchoolName"].ToString();
-            User.Password = Tools.Md5_32(dtUser.Rows[0]["Password"].ToString());
+            User.Password = swq.Tools.Md5_32(dtUser.Rows[0]["Password"].ToString());
             User.SessionID = Session.SessionID;
             
             return User;

@@ -4,7 +4,7 @@ using System.Web;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.webapi
 {
@@ -69,7 +69,7 @@ namespace VELLEREN.webapi
       user.UserFace = dtUser.Rows[0]["UserFace"].ToString();
       user.SchoolID = (int)dtUser.Rows[0]["SchoolID"];
       user.SchoolName = dtUser.Rows[0]["SchoolName"].ToString();
-      user.Password = Tools.Md5_32(dtUser.Rows[0]["Password"].ToString());
+      user.Password = swq.Tools.Md5_32(dtUser.Rows[0]["Password"].ToString());
       user.SessionID = Session.SessionID;
       return user;
     }

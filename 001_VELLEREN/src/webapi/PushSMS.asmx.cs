@@ -9,9 +9,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.Services;
 using System.Xml.Serialization;
 using System.ComponentModel;
-using QuameTia.EntityBHO;
-using QuameTia.MVPDAO;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.Kernel;
 
 namespace VELLEREN.webapi

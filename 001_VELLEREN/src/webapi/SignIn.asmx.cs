@@ -10,9 +10,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.Services;
 using System.Xml.Serialization;
 using System.ComponentModel;
-using QuameTia.EntityBHO;
-using QuameTia.MVPDAO;
-using swq;
+using static VELLEREN.swq;
 
 using System.Web.Services;
 

@@ -20,8 +20,8 @@ namespace VELLEREN.WeiXin
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            CallPurviewGroup(Purviews.PurviewGroup.系统设置权限);
-            CallPurview(Purviews.Purviews.系统_系统管理员_微信管理);
+            CallPurviewGroup(PurviewGroup.系统设置权限);
+            CallPurview(Purviews.系统_系统管理员_微信管理);
 
             if (!IsPostBack)
             {
@@ -91,7 +91,7 @@ namespace VELLEREN.WeiXin
             }
             else
             {
-                Message.Show("上传路径或格式不正确。", VELLEREN.Purviews.MessageMode.Script);
+                Message.Show("上传路径或格式不正确。", MessageMode.Script);
             }
         }
 

@@ -1,7 +1,7 @@
 using System.Web;
-using swq;
+using static VELLEREN.swq;
 using Newtonsoft.Json;
-using weixinAPI;
+using static VELLEREN.weixinAPI;
 namespace VELLEREN.weixin
 {
     public class GetAccessToken : IHttpHandler

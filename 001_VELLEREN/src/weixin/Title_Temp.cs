@@ -5,7 +5,7 @@ namespace VELLEREN.weixin
     using System.Linq;
     using System.Text.RegularExpressions;
     using System.Web;
-    using weixinAPI;
+    using static VELLEREN.weixinAPI;
 
     /// <summary>
     /// 这个类提供一些提醒模版ID

@@ -35,7 +35,7 @@ namespace VELLEREN.WeiXin
             string timeStamp = toNow.Ticks.ToString();
             timeStamp = timeStamp.Substring(0, timeStamp.Length - 7);
 
-            string nonceStr = Tools.Md5(System.DateTime.Now.Ticks.ToString());
+            string nonceStr = swq.Tools.Md5(System.DateTime.Now.Ticks.ToString());
 
             string jsApiTicket = GetCacheTicketInfo().ticket;
 
@@ -165,7 +165,7 @@ namespace VELLEREN.WeiXin
 
 
             if (cid_cookie != null)
-                cid = Tools.GetInt(cid_cookie.Value);
+                cid = swq.Tools.GetInt(cid_cookie.Value);
 
             if (openid_cookie != null)
                 openid = Server.UrlDecode(openid_cookie.Value);
@@ -183,7 +183,7 @@ namespace VELLEREN.WeiXin
                 nickname = Server.UrlDecode(nickname_cookie.Value);
 
             if (sex_cookie != null)
-                sex = Tools.GetInt(sex_cookie.Value);
+                sex = swq.Tools.GetInt(sex_cookie.Value);
 
             if (headimgurl_cookie != null)
                 headimgurl = Server.UrlDecode(headimgurl_cookie.Value);
@@ -198,7 +198,7 @@ namespace VELLEREN.WeiXin
                 country = Server.UrlDecode(country_cookie.Value);
 
             if (usertype_cookie != null)
-                usertype = Tools.GetInt(usertype_cookie.Value);
+                usertype = swq.Tools.GetInt(usertype_cookie.Value);
 
 
             CookieInfo cookieinfo = new CookieInfo();
@@ -235,10 +235,10 @@ namespace VELLEREN.WeiXin
                     if (cookieinfo.UserType == 1)//是会员
                     {
                         string c = VGID.ToString() + cookieinfo.CID.ToString() + cookieinfo.OpenID + cookieinfo.UnionID + cDateTime.Now.Ticks.ToString();
-                        c = Math.Abs(Tools.GetHashCode(c)).ToString();
+                        c = Math.Abs(swq.Tools.GetHashCode(c)).ToString();
                         //添加优惠券
                         DataTable dtr = db.Voucher.GetVoucherGroup(VGID);
-                        switch (db.Voucher.InsertVoucherTran(VGID, cookieinfo.CID, cookieinfo.OpenID, cookieinfo.UnionID, cDateTime.Now.ToString(), Tools.GetDecimal(dtr.Rows[0]["Money"]), c, 0, cookieinfo.RecommendID, cookieinfo.NickName, cookieinfo.Sex, cookieinfo.HeadImgUrl, cookieinfo.Province, cookieinfo.City, cookieinfo.Country))
+                        switch (db.Voucher.InsertVoucherTran(VGID, cookieinfo.CID, cookieinfo.OpenID, cookieinfo.UnionID, cDateTime.Now.ToString(), swq.Tools.GetDecimal(dtr.Rows[0]["Money"]), c, 0, cookieinfo.RecommendID, cookieinfo.NickName, cookieinfo.Sex, cookieinfo.HeadImgUrl, cookieinfo.Province, cookieinfo.City, cookieinfo.Country))
                         {
 
                             case -1:
@@ -253,7 +253,7 @@ namespace VELLEREN.WeiXin
                             case 1:
 
                                 db.Voucher.accRecommendTran(VGID, cookieinfo.RecommendID);
-                                Web.Goto();
+                                swq.Web.Goto();
                                 break;
 
                         }

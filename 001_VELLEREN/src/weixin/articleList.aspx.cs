@@ -6,8 +6,8 @@ using System.Web.UI.WebControls;
 #region using
 using System.Data;
 using System.Data.OleDb;
-using swq;
-using weixinAPI;
+using static VELLEREN.swq;
+using static VELLEREN.weixinAPI;
 #endregion
 
 namespace VELLEREN.weixin
@@ -40,7 +40,7 @@ namespace VELLEREN.weixin
             VirtualRecord v_record = new VirtualRecord();
             v_record.PageSize = 20;
             v_record.AllShow = true;
-            this.GridView1.DataSource = bind(v_record, Tools.GetInt(Request.QueryString["classid"]));
+            this.GridView1.DataSource = bind(v_record, swq.Tools.GetInt(Request.QueryString["classid"]));
             this.GridView1.DataBind();
 
             this.litPagerButton.Text = Pager.PagerButton(v_record);
@@ -79,7 +79,7 @@ namespace VELLEREN.weixin
             int key = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
             db.wx_Article.DeleteArticleTran(key);
             Bind();
-            Web.InsertSysLog(UserEvent.Delete);
+            swq.Web.InsertSysLog(UserEvent.Delete);
         }
 
 

@@ -8,7 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Text.RegularExpressions;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN;
 namespace VELLEREN.weixin
 {
@@ -38,7 +38,7 @@ namespace VELLEREN.weixin
                     DataTable dt = db.wx_Article.GetArticle(int.Parse(Request.QueryString["ArticleID"]));
                     tbxArticleName.Text = dt.Rows[0]["ArticleName"].ToString();
                     tbxImage1.Text = dt.Rows[0]["PicUrl"].ToString();
-                    Web.Selected(ddlAction, dt.Rows[0]["Action"]);
+                    swq.Web.Selected(ddlAction, dt.Rows[0]["Action"]);
                     tbxUrl1.Text = dt.Rows[0]["GotoUrl"].ToString();
                     tbxSummarize.Text = dt.Rows[0]["Description"].ToString();
                     tbxContent.Text = dt.Rows[0]["Content"].ToString();
@@ -69,14 +69,14 @@ namespace VELLEREN.weixin
             {
                 if (string.IsNullOrEmpty(Request.QueryString["ArticleID"]))
                 {
-                    db.wx_Article.InsertArticleTran(tbxArticleName.Text, Tools.GetInt(Request.QueryString["classid"]), tbxImage1.Text, int.Parse(ddlAction.SelectedValue), tbxUrl1.Text, tbxSummarize.Text, tbxContent.Text, cDateTime.Now.ToString(), UserInfo.UserID, Tools.GetInt(tbxOrders.Text));
-                    Web.Goto("ArticleList.aspx");
+                    db.wx_Article.InsertArticleTran(tbxArticleName.Text, swq.Tools.GetInt(Request.QueryString["classid"]), tbxImage1.Text, int.Parse(ddlAction.SelectedValue), tbxUrl1.Text, tbxSummarize.Text, tbxContent.Text, cDateTime.Now.ToString(), UserInfo.UserID, swq.Tools.GetInt(tbxOrders.Text));
+                    swq.Web.Goto("ArticleList.aspx");
                 }
                 else
                 {
-                    db.wx_Article.UpdateArticleTran(tbxArticleName.Text, tbxImage1.Text, int.Parse(ddlAction.SelectedValue), tbxUrl1.Text, tbxSummarize.Text, tbxContent.Text, cDateTime.Now.ToString(), UserInfo.UserID, Tools.GetInt(tbxOrders.Text), int.Parse(Request.QueryString["ArticleID"]));
-                    Web.InsertSysLog(UserEvent.Update);
-                    Web.Goto();
+                    db.wx_Article.UpdateArticleTran(tbxArticleName.Text, tbxImage1.Text, int.Parse(ddlAction.SelectedValue), tbxUrl1.Text, tbxSummarize.Text, tbxContent.Text, cDateTime.Now.ToString(), UserInfo.UserID, swq.Tools.GetInt(tbxOrders.Text), int.Parse(Request.QueryString["ArticleID"]));
+                    swq.Web.InsertSysLog(UserEvent.Update);
+                    swq.Web.Goto();
                 }
             }
 

@@ -43,7 +43,7 @@ namespace VELLEREN.weixin
             {
                 if (!userInfo.Login)
                 {
-                    context.Response.Write(api.JsonTools.GetErrorJson(-1, "您尚未登录。"));
+                    context.Response.Write(JsonTools.GetErrorJson(-1, "您尚未登录。"));
                     context.Response.End();
                 }
             }

@@ -1,7 +1,7 @@
 using VELLEREN.api;
-using VELLEREN.db;
+using static VELLEREN.db;
 using VELLEREN.Kernel;
-using swq;
+using static VELLEREN.swq;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -287,15 +287,15 @@ namespace VELLEREN.weixin
                             page.AllShow = false;
 
                             DataTable dt = Class.GetClass(page, 0,
-													Tools.GetInt(context.Request.QueryString["TeacherID"]),
-													Tools.GetInt(context.Request.QueryString["ClassID"]),
+													swq.Tools.GetInt(context.Request.QueryString["TeacherID"]),
+													swq.Tools.GetInt(context.Request.QueryString["ClassID"]),
 													context.Request.QueryString["ClassName"], 
-													Tools.GetInt(context.Request.QueryString["CourseTypeID"]),
-													Tools.GetInt(context.Request.QueryString["CourseID"]),
-                                                    Tools.GetInt(context.Request.QueryString["ClassType"] ?? "-1"),
+													swq.Tools.GetInt(context.Request.QueryString["CourseTypeID"]),
+													swq.Tools.GetInt(context.Request.QueryString["CourseID"]),
+                                                    swq.Tools.GetInt(context.Request.QueryString["ClassType"] ?? "-1"),
 													context.Request.QueryString["StartDate"], 
 													context.Request.QueryString["EndDate"],
-                                                    Tools.GetInt(state), 
+                                                    swq.Tools.GetInt(state), 
                                                     0);
 
                             ClassList list = new ClassList();
@@ -322,12 +322,12 @@ namespace VELLEREN.weixin
                                 info.schoolname = dr["SchoolName"].ToString();
                                 info.teacherid = (int)dr["TeacherID"];
                                 info.teachername = dr["TeacherName"].ToString();
-                                info.headteacherid = Convert.ToInt32(Tools.ISNull(dr["HeadTeacherID"], "0"));
-                                info.headteachername = Tools.ISNull(dr["HeadTeacherName"], "").ToString();
+                                info.headteacherid = Convert.ToInt32(swq.Tools.ISNull(dr["HeadTeacherID"], "0"));
+                                info.headteachername = swq.Tools.ISNull(dr["HeadTeacherName"], "").ToString();
                                 info.classroomid = (int)dr["ClassroomID"];
                                 info.classroomname = dr["ClassroomName"].ToString();
                                 info.startdate = dr["StartDate"].ToString();
-                                info.enddate = Tools.ISNull(dr["EndDate"], "").ToString();
+                                info.enddate = swq.Tools.ISNull(dr["EndDate"], "").ToString();
                                 classlist.Add(info);
                             }
 
@@ -342,7 +342,7 @@ namespace VELLEREN.weixin
                         {
                             string cid = context.Request.QueryString["classid"] ?? "";
 
-                            DataTable dt = LessonTime.GetLessonTimes(Tools.GetInt(cid));
+                            DataTable dt = LessonTime.GetLessonTimes(swq.Tools.GetInt(cid));
 
                             LessonTimeList list = new LessonTimeList();
                             list.errcode = 0;
@@ -384,7 +384,7 @@ namespace VELLEREN.weixin
                         {
                             string id = context.Request.QueryString["lessontimeid"] ?? "";
                             
-                            DataTable dt = LessonTime.GetLessonTime(Tools.GetInt(id));
+                            DataTable dt = LessonTime.GetLessonTime(swq.Tools.GetInt(id));
 
                             LessonTimeList list = new LessonTimeList();
                             list.errcode = 0;
@@ -424,7 +424,7 @@ namespace VELLEREN.weixin
                         {
                             string id = context.Request.QueryString["attendid"] ?? "";
 
-                            DataTable dt = JsonData.GetAttend(Tools.GetInt(id));
+                            DataTable dt = JsonData.GetAttend(swq.Tools.GetInt(id));
 
                             AttendList list = new AttendList();
                             list.errcode = 0;
@@ -443,7 +443,7 @@ namespace VELLEREN.weixin
                                 info.signout = dr["SignOut"].ToString();
                                 info.lessons = (decimal)dr["Lessons"];
                                 info.remark = (string)dr["Remark"];
-                                info.price = Tools.GetDecimal(dr["Price"]);
+                                info.price = swq.Tools.GetDecimal(dr["Price"]);
                                 attendlist.Add(info);
                             }
 
@@ -458,7 +458,7 @@ namespace VELLEREN.weixin
                         {
                             string id = context.Request.QueryString["lessontimeid"] ?? "";
 
-                            DataTable dt = JsonData.GetAttendList(Tools.GetInt(id));
+                            DataTable dt = JsonData.GetAttendList(swq.Tools.GetInt(id));
 
                             AttendList list = new AttendList();
                             list.errcode = 0;
@@ -477,7 +477,7 @@ namespace VELLEREN.weixin
                                 info.signout = dr["SignOut"].ToString();
                                 info.lessons = (decimal)dr["Lessons"];
                                 info.remark = (string)dr["Remark"];
-                                info.price = Tools.GetDecimal(dr["Price"]);
+                                info.price = swq.Tools.GetDecimal(dr["Price"]);
                                 attendlist.Add(info);
                             }
 
@@ -497,7 +497,7 @@ namespace VELLEREN.weixin
                             list.errmsg = "ok";
                             try
                             {
-                                AttendManager.DeleteAttendTran(Tools.GetInt(id));
+                                AttendManager.DeleteAttendTran(swq.Tools.GetInt(id));
                             }
                             catch (Exception ex)
                             {
@@ -514,7 +514,7 @@ namespace VELLEREN.weixin
                         {
                             string lid = context.Request.QueryString["lessontimeid"] ?? "";
 
-                            DataTable dt = JsonData.GetAttendBook(Tools.GetInt(lid));
+                            DataTable dt = JsonData.GetAttendBook(swq.Tools.GetInt(lid));
 
                             AttendList list = new AttendList();
                             list.errcode = 0;
@@ -560,7 +560,7 @@ namespace VELLEREN.weixin
                                     if (base64.Length > 0)
                                     {
                                         string temp = base64.GetHashCode().ToString();
-                                        temp = Tools.Md5(temp);
+                                        temp = swq.Tools.Md5(temp);
                                             
                                         string filepath = "/weixin/downmedia/" + temp + ".jpg";
 

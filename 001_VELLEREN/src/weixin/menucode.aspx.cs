@@ -59,7 +59,7 @@ namespace VELLEREN.weixin
             weixinAPI.Menus.ResponseMenu rm = weixinAPI.Menus.GetMenu();
             if (rm.errcode == 0)
             {
-                tbxCode.Text = VELLEREN.api.JsonTools.GetJson(rm.menu);
+                tbxCode.Text = JsonTools.GetJson(rm.menu);
                 // Keeps the menu as it was loaded, so btnAutoMenu_Click can log it before
                 // overwriting the box.
                 ViewState["menucode"] = tbxCode.Text;

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using System.Text.RegularExpressions;
-using swq;
+using static VELLEREN.swq;
 using m;
 using pi;
 
@@ -37,7 +37,7 @@ namespace VELLEREN.weixin
 
             if (!this.IsPostBack)
             {
-                int msgID = Tools.De_baseID(Request.QueryString["id"]);
+                int msgID = swq.Tools.De_baseID(Request.QueryString["id"]);
                 DataTable dt = db.wx_Msgs.GetMsg(msgID);
                 if (dt == null || dt.Rows.Count == 0)
                 {
@@ -110,7 +110,7 @@ namespace VELLEREN.weixin
                     case 1:
                         if (picurls.Length > 0)
                         {
-                            swq.StringArr picurlsArr = new StringArr(picurls);
+                            StringArr picurlsArr = new StringArr(picurls);
                             StringArr surlsArr = new StringArr();
 
                             if (download == 1 || swq.wx == 1)
@@ -231,7 +231,7 @@ namespace VELLEREN.weixin
             else
             {
                 //新用户
-                int readID = db.wx_Read.InsertReadTran(0,msgID, articleID,swq.cDateTime.Now.ToString(), CID, UserType, openID, swq.cDateTime.Now.ToString(),1);
+                int readID = db.wx_Read.InsertReadTran(0,msgID, articleID,cDateTime.Now.ToString(), CID, UserType, openID, cDateTime.Now.ToString(),1);
 
                 showReContent.Visible = false;
 
@@ -246,7 +246,7 @@ namespace VELLEREN.weixin
                 if (this.tbxReContent.Text.Trim().Length > 0)
                 {
                     //更新回复信息
-                    db.wx_Read.Updatewx_ReadTran(int.Parse(this.rblLevel.SelectedValue), this.tbxReContent.Text, "", "", swq.cDateTime.Now.ToString(), 1,(int)this.ViewState["ReadID"]);
+                    db.wx_Read.Updatewx_ReadTran(int.Parse(this.rblLevel.SelectedValue), this.tbxReContent.Text, "", "", cDateTime.Now.ToString(), 1,(int)this.ViewState["ReadID"]);
 
                     reContent.Visible = false;
                 }

@@ -2,9 +2,8 @@ using System;
 using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Model;
 using VELLEREN;
-using swq;
+using static VELLEREN.swq;
 using System.Data.OleDb;
 
 namespace VELLEREN.weixin
@@ -81,8 +80,8 @@ namespace VELLEREN.weixin
                     }
                 }
                 // Query values restore the last search only on the first request.
-                if (ddlSchool.Enabled) { Web.Selected(ddlSchool, Request.QueryString["SchoolID"]); }
-                if (ddlUser.Enabled) { Web.Selected(ddlUser, Request.QueryString["UserID"]); }
+                if (ddlSchool.Enabled) { swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]); }
+                if (ddlUser.Enabled) { swq.Web.Selected(ddlUser, Request.QueryString["UserID"]); }
 
                 Bind();
             }
@@ -92,7 +91,7 @@ namespace VELLEREN.weixin
         {
             VirtualRecord record = new VirtualRecord();
             record.PageSize = 20; record.AllShow = true;
-            GridView1.DataSource = bind(record, Tools.GetInt(ddlSchool.SelectedValue), Tools.GetInt(ddlUser.SelectedValue));
+            GridView1.DataSource = bind(record, swq.Tools.GetInt(ddlSchool.SelectedValue), swq.Tools.GetInt(ddlUser.SelectedValue));
             GridView1.DataBind();
             litPagerButton.Text = Pager.PagerButton(record);
         }

@@ -7,7 +7,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Xml;
-using VELLEREN.db;
+using static VELLEREN.db;
 using VELLEREN.weixin;
 namespace VELLEREN.weixin
 {

@@ -1,5 +1,5 @@
 using System.Web;
-using weixinAPI;
+using static VELLEREN.weixinAPI;
 using System.Drawing;
 using System.Drawing.Imaging;
 

@@ -32,7 +32,7 @@ namespace VELLEREN.WeiXin
 
         private string cpostData(string openid, string attach, string body, string mch_id, string out_trade_no, string total_fee)
         {
-            string nonce_str = Tools.Md5(System.DateTime.Now.Ticks.ToString());
+            string nonce_str = swq.Tools.Md5(System.DateTime.Now.Ticks.ToString());
             string notify_url = URLAuthority + SystemVirtualPath + "WeiXin/notify.aspx";
 
             return cpostData(wx_appid, openid, attach, body, mch_id, nonce_str, notify_url, out_trade_no, Request.UserHostAddress, total_fee, "JSAPI");
@@ -75,7 +75,7 @@ namespace VELLEREN.WeiXin
                 trade_type);
 
             string signstr = src_str + "&key=" + wx_apikey;
-            string sign = Tools.Md5_32(signstr).ToUpper();
+            string sign = swq.Tools.Md5_32(signstr).ToUpper();
 
 
 
@@ -261,7 +261,7 @@ namespace VELLEREN.WeiXin
                 timeStamp = timeStamp.Substring(0, timeStamp.Length - 7);
 
 
-                string nonceStr = Tools.Md5(System.DateTime.Now.Ticks.ToString());
+                string nonceStr = swq.Tools.Md5(System.DateTime.Now.Ticks.ToString());
 
                 System.Xml.XmlDocument xDoc = new System.Xml.XmlDocument();
                 xDoc.XmlResolver = null;
@@ -289,7 +289,7 @@ namespace VELLEREN.WeiXin
 
                 string signstr = src_str + "&key=" + wx_apikey;
 
-                json.AppendFormat("\"paySign\": \"{0}\"", Tools.Md5_32(signstr).ToUpper());
+                json.AppendFormat("\"paySign\": \"{0}\"", swq.Tools.Md5_32(signstr).ToUpper());
                 json.Append("}");
 
 

@@ -74,7 +74,7 @@ namespace VELLEREN.weixin
 
             string postUrl = "https://api.mch.weixin.qq.com/pay/unifiedorder";
             string contentType = "utf-8";
-            string json = VELLEREN.api.JsonTools.PostData(postUrl, contentType, post_data);
+            string json = JsonTools.PostData(postUrl, contentType, post_data);
 
             if (string.IsNullOrEmpty(json))
             {

@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using swq;
+using static VELLEREN.swq;
 using pi;
 
 namespace VELLEREN.weixin

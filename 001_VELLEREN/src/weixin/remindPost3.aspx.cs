@@ -7,8 +7,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
-using swq;
-using VELLEREN.db;
+using static VELLEREN.swq;
+using static VELLEREN.db;
 
 namespace VELLEREN.weixin
 {
@@ -22,12 +22,12 @@ namespace VELLEREN.weixin
 
             if (!IsPostBack)
             {
-                ddlArticle.DataSource = Cache.Fill(wx_Article.GetArticle(0, UserInfo.UserID), " ");
+                ddlArticle.DataSource = swq.Cache.Fill(wx_Article.GetArticle(0, UserInfo.UserID), " ");
                 ddlArticle.DataTextField = "ArticleName";
                 ddlArticle.DataValueField = "ArticleID";
                 ddlArticle.DataBind();
 
-                Dictionary<string, TemplateClass> dicTemplates = Cache.GetWXTemplate();
+                Dictionary<string, TemplateClass> dicTemplates = swq.Cache.GetWXTemplate();
                 // The template cache reports a failure through an "error" entry instead of
                 // throwing. In that case the list stays empty and the message is shown.
                 if (dicTemplates.ContainsKey("error"))
@@ -52,8 +52,8 @@ namespace VELLEREN.weixin
                 if (string.IsNullOrEmpty(Request.QueryString["remindID"]))
                 {
                     trEvent.Visible = false;
-                    Web.Selected(ddlLockState, 1);
-                    Web.Selected(ddlDetails, 1);
+                    swq.Web.Selected(ddlLockState, 1);
+                    swq.Web.Selected(ddlDetails, 1);
                     BindRemark();                    
                 }
                 else
@@ -75,9 +75,9 @@ namespace VELLEREN.weixin
                     string template_id = dt.Rows[0]["template_id"].ToString();
                     int dtLockState = (int)dt.Rows[0]["LockState"];
                     int dtDetails = (int)dt.Rows[0]["Details"];
-                    Web.Selected(ddlRemindType, RemindType);
-                    Web.Selected(ddlLockState, dtLockState);
-                    Web.Selected(ddlDetails, dtDetails);
+                    swq.Web.Selected(ddlRemindType, RemindType);
+                    swq.Web.Selected(ddlLockState, dtLockState);
+                    swq.Web.Selected(ddlDetails, dtDetails);
                     wxTools.Keyword keyFirst = wxTools.GetKeyword(dt.Rows[0]["firstDATA"]);
                     wxTools.Keyword keyRemark = wxTools.GetKeyword(dt.Rows[0]["remarkDATA"]);
 
@@ -107,7 +107,7 @@ namespace VELLEREN.weixin
                             arrTimes = RemindTime.Split('-');
                         }
                     }
-                    Web.Selected(ddlMaxCount, dt.Rows[0]["MaxRemindCount"]);
+                    swq.Web.Selected(ddlMaxCount, dt.Rows[0]["MaxRemindCount"]);
                     // Any non-zero sms value counts as enabled.
                     cbxSMS.Checked = (int)dt.Rows[0]["sms"]==0?false:true;
                     // The remind ID decides which schedule controls apply. Remind 10 uses a clock
@@ -116,22 +116,22 @@ namespace VELLEREN.weixin
                     switch (dtRemindID)
                     {
                         case 10://课前提醒
-                            Web.Selected(ddlHour, arrTimes[0]);
-                            Web.Selected(ddlMin, arrTimes[1]);
+                            swq.Web.Selected(ddlHour, arrTimes[0]);
+                            swq.Web.Selected(ddlMin, arrTimes[1]);
                             panStartDays1.Visible = false;
                             panHours1.Visible = false;
                             panMaxCount1.Visible = false;
                             break;
                         case 11://班级提醒
-                            Web.Selected(ddlStartDays, StartDays);
-                            Web.Selected(ddlHour, arrTimes[0]);
-                            Web.Selected(ddlMin, arrTimes[1]);
+                            swq.Web.Selected(ddlStartDays, StartDays);
+                            swq.Web.Selected(ddlHour, arrTimes[0]);
+                            swq.Web.Selected(ddlMin, arrTimes[1]);
                             panHours1.Visible = false;
                             panMaxCount1.Visible = false;
                             break;
                         case 12://行为提醒
-                            Web.Selected(ddlHS, arrTimes[0]);
-                            Web.Selected(ddlHE, arrTimes[1]);
+                            swq.Web.Selected(ddlHS, arrTimes[0]);
+                            swq.Web.Selected(ddlHE, arrTimes[1]);
                             panStartDays1.Visible = false;
                             panTimes1.Visible = false;
                             panMaxCount1.Visible = false;
@@ -190,20 +190,20 @@ namespace VELLEREN.weixin
                     tbxKeyword4Color.BackColor = ColorTranslator.FromHtml(key4.Color);
                     tbxKeyword5Color.BackColor = ColorTranslator.FromHtml(key5.Color);
 
-                    Web.Selected(ddlDataType1, key1.DataType);
-                    Web.Selected(ddlDataType2, key2.DataType);
-                    Web.Selected(ddlDataType3, key3.DataType);
-                    Web.Selected(ddlDataType4, key4.DataType);
-                    Web.Selected(ddlDataType5, key5.DataType);
+                    swq.Web.Selected(ddlDataType1, key1.DataType);
+                    swq.Web.Selected(ddlDataType2, key2.DataType);
+                    swq.Web.Selected(ddlDataType3, key3.DataType);
+                    swq.Web.Selected(ddlDataType4, key4.DataType);
+                    swq.Web.Selected(ddlDataType5, key5.DataType);
 
-                    Web.Selected(ddlNum1, key1.Num);
-                    Web.Selected(ddlNum2, key2.Num);
-                    Web.Selected(ddlNum3, key3.Num);
-                    Web.Selected(ddlNum4, key4.Num);
-                    Web.Selected(ddlNum5, key5.Num);
+                    swq.Web.Selected(ddlNum1, key1.Num);
+                    swq.Web.Selected(ddlNum2, key2.Num);
+                    swq.Web.Selected(ddlNum3, key3.Num);
+                    swq.Web.Selected(ddlNum4, key4.Num);
+                    swq.Web.Selected(ddlNum5, key5.Num);
 
 
-                    Web.Selected(ddlTemplates, template_id);
+                    swq.Web.Selected(ddlTemplates, template_id);
 
 
                     // When the first two keyword names are empty, the names come from the cached
@@ -230,7 +230,7 @@ namespace VELLEREN.weixin
                     SetState(template_id);
                     BindRemark();
 
-                    Web.Selected(ddlArticle, dt.Rows[0]["ArticleID"]);
+                    swq.Web.Selected(ddlArticle, dt.Rows[0]["ArticleID"]);
 
                 }
             }
@@ -301,9 +301,9 @@ namespace VELLEREN.weixin
 
                     // The cached remind list is dropped after the write, so later reads load the
                     // saved values instead of stale ones.
-                    Cache.RemoveCache("caWXRemind");
-                    Web.InsertSysLog(UserEvent.Add);
-                    Web.Goto();
+                    swq.Cache.RemoveCache("caWXRemind");
+                    swq.Web.InsertSysLog(UserEvent.Add);
+                    swq.Web.Goto();
                 }
                 else
                 {
@@ -344,9 +344,9 @@ namespace VELLEREN.weixin
                         0, "", maxCount, cbxSMS.Checked?1:0, int.Parse(ddlLockState.SelectedItem.Value), remindID );
 
 
-                    Cache.RemoveCache("caWXRemind");
-                    Web.InsertSysLog(UserEvent.Update);
-                    Web.Goto();
+                    swq.Cache.RemoveCache("caWXRemind");
+                    swq.Web.InsertSysLog(UserEvent.Update);
+                    swq.Web.Goto();
                 }
 
             }
@@ -496,7 +496,7 @@ namespace VELLEREN.weixin
         {
             if (ddlTemplates.SelectedValue != "")
             {
-                Dictionary<string, TemplateClass> dicTemplates = Cache.GetWXTemplate();  
+                Dictionary<string, TemplateClass> dicTemplates = swq.Cache.GetWXTemplate();  
                 // Only a non-empty selection reaches this lookup. The value must still be a key in
                 // the template cache.
                 TemplateClass tc = dicTemplates[ddlTemplates.SelectedValue];
@@ -512,31 +512,31 @@ namespace VELLEREN.weixin
                 // clear both lists.
                 if (tc.TemplateType == 1)
                 {
-                    Web.Selected(ddlDataType1, tc.Key1.DataType);
-                    Web.Selected(ddlDataType2, tc.Key2.DataType);
-                    Web.Selected(ddlDataType3, tc.Key3.DataType);
-                    Web.Selected(ddlDataType4, tc.Key4.DataType);
-                    Web.Selected(ddlDataType5, tc.Key5.DataType);
+                    swq.Web.Selected(ddlDataType1, tc.Key1.DataType);
+                    swq.Web.Selected(ddlDataType2, tc.Key2.DataType);
+                    swq.Web.Selected(ddlDataType3, tc.Key3.DataType);
+                    swq.Web.Selected(ddlDataType4, tc.Key4.DataType);
+                    swq.Web.Selected(ddlDataType5, tc.Key5.DataType);
 
-                    Web.Selected(ddlNum1, tc.Key1.Num);
-                    Web.Selected(ddlNum2, tc.Key2.Num);
-                    Web.Selected(ddlNum3, tc.Key3.Num);
-                    Web.Selected(ddlNum4, tc.Key4.Num);
-                    Web.Selected(ddlNum5, tc.Key5.Num);
+                    swq.Web.Selected(ddlNum1, tc.Key1.Num);
+                    swq.Web.Selected(ddlNum2, tc.Key2.Num);
+                    swq.Web.Selected(ddlNum3, tc.Key3.Num);
+                    swq.Web.Selected(ddlNum4, tc.Key4.Num);
+                    swq.Web.Selected(ddlNum5, tc.Key5.Num);
                 }
                 else
                 {
-                    Web.Selected(ddlDataType1, "");
-                    Web.Selected(ddlDataType2, "");
-                    Web.Selected(ddlDataType3, "");
-                    Web.Selected(ddlDataType4, "");
-                    Web.Selected(ddlDataType5, "");
+                    swq.Web.Selected(ddlDataType1, "");
+                    swq.Web.Selected(ddlDataType2, "");
+                    swq.Web.Selected(ddlDataType3, "");
+                    swq.Web.Selected(ddlDataType4, "");
+                    swq.Web.Selected(ddlDataType5, "");
 
-                    Web.Selected(ddlNum1, "");
-                    Web.Selected(ddlNum2, "");
-                    Web.Selected(ddlNum3, "");
-                    Web.Selected(ddlNum4, "");
-                    Web.Selected(ddlNum5, "");
+                    swq.Web.Selected(ddlNum1, "");
+                    swq.Web.Selected(ddlNum2, "");
+                    swq.Web.Selected(ddlNum3, "");
+                    swq.Web.Selected(ddlNum4, "");
+                    swq.Web.Selected(ddlNum5, "");
 
                 }
 
@@ -568,17 +568,17 @@ namespace VELLEREN.weixin
                 tbxKeyword4Name.Text = "";
                 tbxKeyword5Name.Text = "";
 
-                Web.Selected(ddlDataType1, "");
-                Web.Selected(ddlDataType2, "");
-                Web.Selected(ddlDataType3, "");
-                Web.Selected(ddlDataType4, "");
-                Web.Selected(ddlDataType5, "");
+                swq.Web.Selected(ddlDataType1, "");
+                swq.Web.Selected(ddlDataType2, "");
+                swq.Web.Selected(ddlDataType3, "");
+                swq.Web.Selected(ddlDataType4, "");
+                swq.Web.Selected(ddlDataType5, "");
 
-                Web.Selected(ddlNum1, "");
-                Web.Selected(ddlNum2, "");
-                Web.Selected(ddlNum3, "");
-                Web.Selected(ddlNum4, "");
-                Web.Selected(ddlNum5, "");
+                swq.Web.Selected(ddlNum1, "");
+                swq.Web.Selected(ddlNum2, "");
+                swq.Web.Selected(ddlNum3, "");
+                swq.Web.Selected(ddlNum4, "");
+                swq.Web.Selected(ddlNum5, "");
 
                 tbxKeyword1Name.Enabled = true;
                 tbxKeyword2Name.Enabled = true;
@@ -613,7 +613,7 @@ namespace VELLEREN.weixin
         /// </summary>
         protected void SetState(string TemplateID)
         {
-            Dictionary<string, TemplateClass> dicTemplates = Cache.GetWXTemplate();
+            Dictionary<string, TemplateClass> dicTemplates = swq.Cache.GetWXTemplate();
             if (dicTemplates.ContainsKey(TemplateID))
             {
 

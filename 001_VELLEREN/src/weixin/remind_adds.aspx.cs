@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using swqbll;
 using System.Data;
 using System.Data.SqlClient;
 using System.Text.RegularExpressions;

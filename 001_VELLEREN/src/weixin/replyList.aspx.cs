@@ -6,8 +6,8 @@ using System.Web.UI.WebControls;
 #region using
 using System.Data;
 using System.Data.OleDb;
-using swq;
-using weixinAPI;
+using static VELLEREN.swq;
+using static VELLEREN.weixinAPI;
 #endregion
 
 namespace VELLEREN.weixin
@@ -68,7 +68,7 @@ namespace VELLEREN.weixin
             int key = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
             db.wx_Keyword.DeleteKeywordTran(key);
             Bind();
-            Web.InsertSysLog(UserEvent.Delete);
+            swq.Web.InsertSysLog(UserEvent.Delete);
         }
 
 
@@ -82,7 +82,7 @@ namespace VELLEREN.weixin
                 System.Data.DataRowView dr = (DataRowView)e.Row.DataItem;
                 int keyworid = (int) dr["SysID"];
                 if(keyworid  <= 100)
-                    Web.VisualDelButtons(e.Row);
+                    swq.Web.VisualDelButtons(e.Row);
             }
         }
     }

@@ -8,7 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Text.RegularExpressions;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN;
 
 namespace VELLEREN.weixin
@@ -23,7 +23,7 @@ namespace VELLEREN.weixin
             JScript.RegPath();
             if (!IsPostBack)
             {
-                ddlArticle.DataSource = Cache.Fill(db.wx_Article.GetArticle(0, 0), " ");
+                ddlArticle.DataSource = swq.Cache.Fill(db.wx_Article.GetArticle(0, 0), " ");
                 ddlArticle.DataBind();
 
                 if (string.IsNullOrEmpty(Request.QueryString["KeywordID"]))
@@ -33,8 +33,8 @@ namespace VELLEREN.weixin
                 {
                     DataTable dt = db.wx_Keyword.GetKeyword(int.Parse(Request.QueryString["KeywordID"]));
                     tbxKeywordName.Text = dt.Rows[0]["KeywordName"].ToString();
-                    Web.Selected(ddlAction, dt.Rows[0]["Action"]);
-                    Web.Selected(ddlArticle, dt.Rows[0]["ArticleID"]);
+                    swq.Web.Selected(ddlAction, dt.Rows[0]["Action"]);
+                    swq.Web.Selected(ddlArticle, dt.Rows[0]["ArticleID"]);
                     tbxContent.Text = dt.Rows[0]["Content"].ToString();
 
                     //主页面内置的不可修改
@@ -62,13 +62,13 @@ namespace VELLEREN.weixin
                 if (string.IsNullOrEmpty(Request.QueryString["KeywordID"]))
                 {
                     db.wx_Keyword.InsertKeywordTran(tbxKeywordName.Text, int.Parse(ddlAction.SelectedValue), int.Parse(ddlArticle.SelectedValue), tbxContent.Text, cDateTime.Now.ToString(), UserInfo.UserID);
-                    Web.Goto("replyList.aspx");
+                    swq.Web.Goto("replyList.aspx");
                 }
                 else
                 {
                     db.wx_Keyword.UpdateKeywordTran(tbxKeywordName.Text, int.Parse(ddlAction.SelectedValue), int.Parse(ddlArticle.SelectedValue.ToString()), tbxContent.Text, cDateTime.Now.ToString(), UserInfo.UserID, int.Parse(Request.QueryString["KeywordID"]));
-                    Web.InsertSysLog(UserEvent.Update);
-                    Web.Goto();
+                    swq.Web.InsertSysLog(UserEvent.Update);
+                    swq.Web.Goto();
                 }
             }
 

@@ -8,7 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Text.RegularExpressions;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN;
 
 namespace VELLEREN.weixin

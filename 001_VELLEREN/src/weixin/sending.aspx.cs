@@ -6,9 +6,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using swq;
-using swq.Data;
-using VELLEREN.Payment.Model;
+using static VELLEREN.swq;
+using static VELLEREN.swq.Data;
 using System.Data.OleDb;
 
 namespace VELLEREN.weixin

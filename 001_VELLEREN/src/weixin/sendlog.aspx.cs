@@ -2,9 +2,8 @@ using System;
 using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Model;
 using VELLEREN;
-using swq;
+using static VELLEREN.swq;
 using System.Data.OleDb;
 
 namespace VELLEREN.weixin
@@ -96,10 +95,10 @@ namespace VELLEREN.weixin
                 }
                 // Query values are applied only on the first request. Later postbacks keep the
                 // control state.
-                if (ddlSchool.Enabled) { Web.Selected(ddlSchool, Request.QueryString["SchoolID"]); }
-                if (ddlUser.Enabled) { Web.Selected(ddlUser, Request.QueryString["UserID"]); }
-                Web.Selected(ddlMsgType, Request.QueryString["MsgType"]);
-                Web.Selected(ddlResult, Request.QueryString["Result"]);
+                if (ddlSchool.Enabled) { swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]); }
+                if (ddlUser.Enabled) { swq.Web.Selected(ddlUser, Request.QueryString["UserID"]); }
+                swq.Web.Selected(ddlMsgType, Request.QueryString["MsgType"]);
+                swq.Web.Selected(ddlResult, Request.QueryString["Result"]);
                 if (Request.QueryString["StartDate"] != null) { tbxStartDate.Text = Request.QueryString["StartDate"]; }
                 if (Request.QueryString["EndDate"] != null) { tbxEndDate.Text = Request.QueryString["EndDate"]; }
 

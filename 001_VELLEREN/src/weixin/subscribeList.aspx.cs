@@ -6,8 +6,8 @@ using System.Web.UI.WebControls;
 #region using
 using System.Data;
 using System.Data.OleDb;
-using swq;
-using weixinAPI;
+using static VELLEREN.swq;
+using static VELLEREN.weixinAPI;
 #endregion
 
 namespace VELLEREN.weixin

@@ -10,8 +10,8 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using weixinAPI;
-using swq;
+using static VELLEREN.weixinAPI;
+using static VELLEREN.swq;
 using VELLEREN;
 using System.IO;
 using Newtonsoft.Json;
@@ -109,7 +109,7 @@ namespace VELLEREN.weixin
             tbxWX_MCH_ID.Text = swq.wx_mch_id;
             tbxWX_Token.Text = swq.wx_token;
 
-            Web.Selected(ddlWX, swq.wx);
+            swq.Web.Selected(ddlWX, swq.wx);
         }
 
         private void Save()

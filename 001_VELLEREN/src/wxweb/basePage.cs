@@ -1,4 +1,4 @@
-using swq;
+using static VELLEREN.swq;
 using System.Web;
 using System.Web.SessionState;
 
@@ -17,7 +17,7 @@ namespace VELLEREN.wxweb
             {
                 if (!userInfo.Login)
                 {
-                    context.Response.Write(api.JsonTools.GetErrorJson(-1, "您尚未登录。"));
+                    context.Response.Write(JsonTools.GetErrorJson(-1, "您尚未登录。"));
                     context.Response.End();
                 }
             }

@@ -1,4 +1,4 @@
-using swq;
+using static VELLEREN.swq;
 using System.Security.Cryptography;
 using System.Web;
 using System.Web.SessionState;

@@ -1,4 +1,4 @@
-using swq;
+using static VELLEREN.swq;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -40,11 +40,11 @@ namespace VELLEREN.wxweb
                             vr.PageSize = 10;
                             vr.CurrentPageIndex = int.Parse(context.Request.QueryString["page"] ?? "1") - 1;
                             vr.AllShow = false;
-                            DataTable dt = db.Class.GetClass(vr, 0, Tools.GetInt(context.Request.QueryString["TeacherID"]),
-                                Tools.GetInt(context.Request.QueryString["ClassID"]), context.Request.QueryString["ClassName"],
-                                Tools.GetInt(context.Request.QueryString["CourseTypeID"]), Tools.GetInt(context.Request.QueryString["CourseID"]),
-                                Tools.GetInt(context.Request.QueryString["ClassType"] ?? "-1"),
-                                context.Request.QueryString["StartDate"], context.Request.QueryString["EndDate"], Tools.GetInt(state), 0);
+                            DataTable dt = db.Class.GetClass(vr, 0, swq.Tools.GetInt(context.Request.QueryString["TeacherID"]),
+                                swq.Tools.GetInt(context.Request.QueryString["ClassID"]), context.Request.QueryString["ClassName"],
+                                swq.Tools.GetInt(context.Request.QueryString["CourseTypeID"]), swq.Tools.GetInt(context.Request.QueryString["CourseID"]),
+                                swq.Tools.GetInt(context.Request.QueryString["ClassType"] ?? "-1"),
+                                context.Request.QueryString["StartDate"], context.Request.QueryString["EndDate"], swq.Tools.GetInt(state), 0);
                             ClassList list = new ClassList()
                             {
                                 errcode = 0,
@@ -71,23 +71,23 @@ namespace VELLEREN.wxweb
                                     schoolname = row["SchoolName"].ToString(),
                                     teacherid = (int)row["TeacherID"],
                                     teachername = row["TeacherName"].ToString(),
-                                    headteacherid= Convert.ToInt32(Tools.ISNull(row["HeadTeacherID"], "0")),
-                                    headteachername=Tools.ISNull(row["HeadTeacherName"],"").ToString(),
+                                    headteacherid= Convert.ToInt32(swq.Tools.ISNull(row["HeadTeacherID"], "0")),
+                                    headteachername=swq.Tools.ISNull(row["HeadTeacherName"],"").ToString(),
                                     classroomid = (int)row["ClassroomID"],
                                     classroomname = row["ClassroomName"].ToString(),
                                     startdate = row["StartDate"].ToString(),
-                                    enddate = Tools.ISNull(row["EndDate"], "").ToString()                                    
+                                    enddate = swq.Tools.ISNull(row["EndDate"], "").ToString()                                    
                                 };                                
                                 classlist.Add(info);
                             }
                             list.classlist = classlist;
-                            context.Response.Write(api.JsonTools.GetJson(list));
+                            context.Response.Write(JsonTools.GetJson(list));
                             context.Response.End();
                         } break;
                     case "getlessontimelist"://读取班级课次列表
                         {
                             string classid = context.Request.QueryString["classid"] ?? "";
-                            DataTable dt = db.LessonTime.GetLessonTimes(Tools.GetInt(classid));
+                            DataTable dt = db.LessonTime.GetLessonTimes(swq.Tools.GetInt(classid));
                             LessonTimeList list = new LessonTimeList()
                             {
                                 errcode = 0,
@@ -120,14 +120,14 @@ namespace VELLEREN.wxweb
                                 lessontimelist.Add(info);
                             }
                             list.lessontimelist = lessontimelist;
-                            context.Response.Write(api.JsonTools.GetJson(list));
+                            context.Response.Write(JsonTools.GetJson(list));
                             context.Response.End();
                         }
                         break; 
                     case "getlessontime":
                         {
                             string lessontimeid = context.Request.QueryString["lessontimeid"] ?? "";
-                            DataTable dt = db.LessonTime.GetLessonTime(Tools.GetInt(lessontimeid));
+                            DataTable dt = db.LessonTime.GetLessonTime(swq.Tools.GetInt(lessontimeid));
                             LessonTimeList list = new LessonTimeList()
                             {
                                 errcode = 0,
@@ -158,14 +158,14 @@ namespace VELLEREN.wxweb
                                 lessontimelist.Add(info);
                             }
                             list.lessontimelist = lessontimelist;
-                            context.Response.Write(api.JsonTools.GetJson(list));
+                            context.Response.Write(JsonTools.GetJson(list));
                             context.Response.End();
                         }
                         break; 
                     case "getattend"://单个考勤信息
                         {
                             string attendid = context.Request.QueryString["attendid"] ?? "";
-                            DataTable dt = Kernel.JsonData.GetAttend(Tools.GetInt(attendid));
+                            DataTable dt = Kernel.JsonData.GetAttend(swq.Tools.GetInt(attendid));
                             AttendList list = new AttendList()
                             {
                                 errcode = 0,
@@ -185,19 +185,19 @@ namespace VELLEREN.wxweb
                                     signout = row["SignOut"].ToString(),
                                     lessons = (decimal)row["Lessons"],
                                     remark = (string)row["Remark"],
-                                    price=Tools.GetDecimal(row["Price"])
+                                    price=swq.Tools.GetDecimal(row["Price"])
                                 };
                                 attendlist.Add(info);
                             }
                             list.attendlist = attendlist;
-                            context.Response.Write(api.JsonTools.GetJson(list));
+                            context.Response.Write(JsonTools.GetJson(list));
                             context.Response.End();
                         }
                         break;
                     case "getattendlist"://读取指定课次考勤信息
                         {
                             string lessontimeid = context.Request.QueryString["lessontimeid"] ?? "";
-                            DataTable dt = Kernel.JsonData.GetAttendList(Tools.GetInt(lessontimeid));
+                            DataTable dt = Kernel.JsonData.GetAttendList(swq.Tools.GetInt(lessontimeid));
                             AttendList list = new AttendList()
                             {
                                 errcode = 0,
@@ -217,38 +217,38 @@ namespace VELLEREN.wxweb
                                     signout = row["SignOut"].ToString(),
                                     lessons = (decimal)row["Lessons"],
                                     remark = (string)row["Remark"],
-                                    price = Tools.GetDecimal(row["Price"])
+                                    price = swq.Tools.GetDecimal(row["Price"])
                                 };
                                 attendlist.Add(info);
                             }
                             list.attendlist = attendlist;
-                            context.Response.Write(api.JsonTools.GetJson(list));
+                            context.Response.Write(JsonTools.GetJson(list));
                             context.Response.End();
                         }
                         break;
                     case "delattend"://删除考勤记录
                         {
                             string attendid = context.Request.QueryString["attendid"] ?? "";
-                            api.JsonTools.ResponseInfo resp = new api.JsonTools.ResponseInfo();
+                            JsonTools.ResponseInfo resp = new JsonTools.ResponseInfo();
                             resp.errcode = 0;
                             resp.errmsg = "ok";
                             try
                             {                                
-                                Kernel.AttendManager.DeleteAttendTran(Tools.GetInt(attendid));                                
+                                Kernel.AttendManager.DeleteAttendTran(swq.Tools.GetInt(attendid));                                
                             }
                             catch (Exception e)
                             {
                                 resp.errcode =-1008;
                                 resp.errmsg = e.Message;
                             }
-                            context.Response.Write(api.JsonTools.GetJson(resp));
+                            context.Response.Write(JsonTools.GetJson(resp));
                             context.Response.End();
                         }
                         break;
                     case "getattendbook"://获取点到簿
                         {
                             string lessontimeid = context.Request.QueryString["lessontimeid"] ?? "";
-                            DataTable dt = Kernel.JsonData.GetAttendBook(Tools.GetInt(lessontimeid));
+                            DataTable dt = Kernel.JsonData.GetAttendBook(swq.Tools.GetInt(lessontimeid));
                             AttendList list = new AttendList()
                             {
                                 errcode = 0,
@@ -265,7 +265,7 @@ namespace VELLEREN.wxweb
                                 attendlist.Add(info);
                             }
                             list.attendlist = attendlist;
-                            context.Response.Write(api.JsonTools.GetJson(list));
+                            context.Response.Write(JsonTools.GetJson(list));
                             context.Response.End();
                         }
                         break;
@@ -284,16 +284,16 @@ namespace VELLEREN.wxweb
                 {
                     case "updateattend":
                         {
-                            PostAttend paModel = (PostAttend)api.JsonTools.GetResponseValue(data, new PostAttend());
+                            PostAttend paModel = (PostAttend)JsonTools.GetResponseValue(data, new PostAttend());
                             try
                             {
                                 Kernel.AttendManager.UpdateAttendTran(paModel.atstateid,paModel.lessons,paModel.price, paModel.remark, -1, 1, 0, paModel.attendid);
-                                context.Response.Write(api.JsonTools.GetErrorJson(0, "ok"));
+                                context.Response.Write(JsonTools.GetErrorJson(0, "ok"));
                             }
                             catch (Exception e)
                             {
-                                Web.SetLog(e);
-                                context.Response.Write(api.JsonTools.GetErrorJson(-1, e.Message));
+                                swq.Web.SetLog(e);
+                                context.Response.Write(JsonTools.GetErrorJson(-1, e.Message));
                             }
                         } break;
                     default:
@@ -331,7 +331,7 @@ namespace VELLEREN.wxweb
         /// <summary>
         /// 班级列表数据
         /// </summary>
-        public class ClassList : api.JsonTools.ResponseInfo
+        public class ClassList : JsonTools.ResponseInfo
         {
             public List<ClassInfo> classlist { set; get; }//班级列表
             public string prevurl { set; get; }//上一页
@@ -373,7 +373,7 @@ namespace VELLEREN.wxweb
         /// <summary>
         /// 班级课次列表数据
         /// </summary>
-        public class LessonTimeList : api.JsonTools.ResponseInfo
+        public class LessonTimeList : JsonTools.ResponseInfo
         {
             public List<LessonTimeInfo> lessontimelist { set; get; }
         }
@@ -397,14 +397,14 @@ namespace VELLEREN.wxweb
         /// <summary>
         /// 考勤列表数据
         /// </summary>
-        public class AttendList : api.JsonTools.ResponseInfo
+        public class AttendList : JsonTools.ResponseInfo
         {
             public List<AttendInfo> attendlist { set; get; }
         }
         /// <summary>
         /// 系统用户基本信息
         /// </summary>
-        public class UserInfo : api.JsonTools.ResponseInfo
+        public class UserInfo : JsonTools.ResponseInfo
         {
             public int userid { set; get; }//用户ID
             public string truename { set; get; }//真实姓名
@@ -425,7 +425,7 @@ namespace VELLEREN.wxweb
         /// <summary>
         /// 系统用户列表数据
         /// </summary>
-        public class UserList : api.JsonTools.ResponseInfo
+        public class UserList : JsonTools.ResponseInfo
         {
             public List<UserInfo> userlist { set; get; }
         }
@@ -444,7 +444,7 @@ namespace VELLEREN.wxweb
         /// <summary>
         /// 学校列表数据
         /// </summary>
-        public class SchoolList : api.JsonTools.ResponseInfo
+        public class SchoolList : JsonTools.ResponseInfo
         {
             public List<SchoolInfo> schoollist { set; get; }
         }
@@ -462,7 +462,7 @@ namespace VELLEREN.wxweb
         /// <summary>
         /// 教室列表数据
         /// </summary>
-        public class ClassroomList : api.JsonTools.ResponseInfo
+        public class ClassroomList : JsonTools.ResponseInfo
         {
             public List<ClassroomInfo> classroomlist { set; get; }
         }
@@ -483,14 +483,14 @@ namespace VELLEREN.wxweb
         /// <summary>
         /// 课程列表数据
         /// </summary>
-        public class CourseList : api.JsonTools.ResponseInfo
+        public class CourseList : JsonTools.ResponseInfo
         {
             public List<CourseInfo> courselist { set; get; }
         }
         /// <summary>
         /// 类型数据
         /// </summary>
-        public class Basic : api.JsonTools.ResponseInfo
+        public class Basic : JsonTools.ResponseInfo
         {
             public SelectList User { set; get; }
             public SelectList School { set; get; }
@@ -513,7 +513,7 @@ namespace VELLEREN.wxweb
         /// <summary>
         /// 类型列表数据
         /// </summary>
-        public class SelectList : api.JsonTools.ResponseInfo
+        public class SelectList : JsonTools.ResponseInfo
         {
             public string title { set; get; } //类型标题
             public List<ListItem> items { set; get; }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using System.Management;
+using Win32; // WMI 的替身（stubs/Win32）：Mono 未实现 System.Management
 using Microsoft.Win32;
 using System.Data;
 using System.Text.RegularExpressions;
@@ -103,7 +103,7 @@ namespace CyvaTor
                             Adapter a = adapterCollections[i];
                             if (a.NetConnectionID != null)
                             {
-                                if (a.NetConnectionID == "本地连接" || a.NetConnectionID == "本地連線" || a.NetConnectionID == "Local connection")
+                                if (a.NetConnectionID == "本地连接" || a.NetConnectionID == "本地連線" || a.NetConnectionID == "LOCAL CONNECTION")
                                 {
                                     _localAdapter = a;
                                     isFound = true;

@@ -1,5 +1,5 @@
 using System;
-using System.Management;
+using Win32; // WMI 的替身（stubs/Win32）：Mono 未实现 System.Management
 
 namespace CyvaTor
 {

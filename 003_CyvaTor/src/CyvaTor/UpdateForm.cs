@@ -310,14 +310,14 @@ namespace CyvaTor
                 //内存复制到本地
                 try
                 {
-                    FileStream fs = new FileStream(ssss + "\\" + System.IO.Path.GetFileName(Url), FileMode.OpenOrCreate, FileAccess.Write);
+                    FileStream fs = new FileStream(ssss + "\\" + System.IO.Path.GetFileName(Url), FileMode.Create, FileAccess.Write);
                     fs.Write(btContent, 0, downLoadSize);
                     s.Close();
                     fs.Close();
 
                     if (System.IO.Path.GetExtension(Url).ToLower() == ".telbenia")
                     {
-                        TELBENIA.TELBENIACompress.DeCompress(ssss + "\\" + System.IO.Path.GetFileName(Url), Application.StartupPath);
+                        TELBENIA.TELBENIACompress.DeCompress(ssss + "\\" + System.IO.Path.GetFileName(Url), Application.StartupPath + "\\");
                     }
                     else if (System.IO.Path.GetExtension(Url).ToLower() == ".rar")
                     {

@@ -19,7 +19,7 @@ namespace CyvaTor
             try
             {
                 // Any failure, including a network error, counts as not verified and returns 0.
-                List<string> datas = GetGlobal(string.Format("http://verify.example:3366/update2.0/Verify.aspx?version={0}&softmac={1}&softname{2}&softversion={3}&isreg={4}",swq.MyVersion,"","","","") );
+                List<string> datas = GetGlobal(string.Format("http://verify.example:3366/update2.0/Verify.aspx?version={0}&softmac={1}&softname={2}&softversion={3}&isreg={4}",swq.MyVersion,"","","","") );
                 // Verified only when the first field of the reply is exactly "1".
                 if (datas != null && datas.Count>0 && datas[0]=="1")
                 {

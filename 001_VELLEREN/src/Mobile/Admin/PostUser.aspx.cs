@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using swq;
+using static VELLEREN.swq;
 using System.Web.UI.WebControls;
 using VELLEREN.Mobile.User_Col;
 
@@ -23,17 +23,17 @@ namespace VELLEREN.Mobile.Admin
             ddlUserFace.Attributes.Add("onchange", "Face(this.value);");
             if (!IsPostBack)
             {
-                ddlSchool.DataSource = Cache.Fill(Cache.GetSchool(), null);
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), null);
                 ddlSchool.DataBind();
 
-                lbxUserGroups.DataSource = Cache.GetUserGroup();
+                lbxUserGroups.DataSource = swq.Cache.GetUserGroup();
                 lbxUserGroups.DataTextField = "UserGroupName";
                 lbxUserGroups.DataValueField = "UserGroupID";
                 lbxUserGroups.DataBind();
 
                 // This picker adds a "全局" entry beside the campuses; a group picked with a
                 // non-positive campus ID is shown without a campus name.
-                ddlSchool0.DataSource = Cache.Fill(Cache.GetSchool(), "全局");
+                ddlSchool0.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), "全局");
                 ddlSchool0.DataBind();
 
                 if (!string.IsNullOrEmpty(Request.QueryString["UserID"]))
@@ -46,9 +46,9 @@ namespace VELLEREN.Mobile.Admin
                         __tbxUserName.Text = dtForm.Rows[0]["UserName"].ToString();
                         tbxTrueName.Text = dtForm.Rows[0]["TrueName"].ToString();
                         tbxMobileTel.Text = dtForm.Rows[0]["MobileTel"].ToString();
-                        Web.Selected(ddlUserFace, dtForm.Rows[0]["UserFace"]);
-                        Web.Selected(ddlLockState, dtForm.Rows[0]["LockState"]);
-                        Web.Selected(ddlSchool, dtForm.Rows[0]["SchoolID"]);
+                        swq.Web.Selected(ddlUserFace, dtForm.Rows[0]["UserFace"]);
+                        swq.Web.Selected(ddlLockState, dtForm.Rows[0]["LockState"]);
+                        swq.Web.Selected(ddlSchool, dtForm.Rows[0]["SchoolID"]);
                     }
                     // The assigned-groups list is rebuilt from the database, and the change
                     // tracker is created fresh, so earlier edits never leak into a new edit
@@ -57,8 +57,8 @@ namespace VELLEREN.Mobile.Admin
                     DataTable dtDetail = db.GroupUsers.GetUserGroups(int.Parse(Request.QueryString["UserID"]));
                     // The tracker lives in ViewState so the add and remove buttons can record
                     // changes across postbacks until the save commits them together.
-                    ViewState["EditParams"] = new EditParams2();
-                    EditParams2 ep = (EditParams2)ViewState["EditParams"];
+                    ViewState["EditParams"] = new EditParams();
+                    EditParams ep = (EditParams)ViewState["EditParams"];
                     foreach (DataRow drDetail in dtDetail.Rows)
                     {
                         ListItem li = new ListItem();
@@ -85,11 +85,11 @@ namespace VELLEREN.Mobile.Admin
                     // new user.
                     __tbxUserName.Text = Request.QueryString["UserName"];
                     tbxTrueName.Text = Request.QueryString["TrueName"];
-                    Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
+                    swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
                     // New users start on the second lock-state option by index, not by value, so
                     // reordering the list changes the default.
                     ddlLockState.SelectedIndex = 1;
-                    ViewState["EditParams"] = new EditParams2();
+                    ViewState["EditParams"] = new EditParams();
                 }
             }
         }
@@ -107,10 +107,10 @@ namespace VELLEREN.Mobile.Admin
                 // user.
                 if (string.IsNullOrEmpty(Request.QueryString["UserID"]))
                 {
-                    db.Users.InsertUserTran(__tbxUserName.Text.Trim(), tbxTrueName.Text.Trim(), __tbxPassword.Text.Trim(), ddlUserFace.SelectedValue, Tools.ToDBC(tbxMobileTel.Text) ,
-                        int.Parse(ddlSchool.SelectedValue), ddlSchool.SelectedItem.Text, "", int.Parse(ddlLockState.SelectedValue), (EditParams2)ViewState["EditParams"]);
-                    Cache.RemoveCache("caUsers");
-                    Web.Goto("User.aspx");
+                    db.Users.InsertUserTran(__tbxUserName.Text.Trim(), tbxTrueName.Text.Trim(), __tbxPassword.Text.Trim(), ddlUserFace.SelectedValue, swq.Tools.ToDBC(tbxMobileTel.Text) ,
+                        int.Parse(ddlSchool.SelectedValue), ddlSchool.SelectedItem.Text, "", int.Parse(ddlLockState.SelectedValue), (EditParams)ViewState["EditParams"]);
+                    swq.Cache.RemoveCache("caUsers");
+                    swq.Web.Goto("User.aspx");
                 }
                 else
                 {
@@ -132,15 +132,15 @@ namespace VELLEREN.Mobile.Admin
                     }
                     if(blnCheck)
                     {
-                        db.Users.UpdateUserTran(__tbxUserName.Text.Trim(), tbxTrueName.Text.Trim(), __tbxPassword.Text.Trim(), ddlUserFace.SelectedValue, Tools.ToDBC(tbxMobileTel.Text) ,
+                        db.Users.UpdateUserTran(__tbxUserName.Text.Trim(), tbxTrueName.Text.Trim(), __tbxPassword.Text.Trim(), ddlUserFace.SelectedValue, swq.Tools.ToDBC(tbxMobileTel.Text) ,
                         int.Parse(ddlSchool.SelectedValue), ddlSchool.SelectedItem.Text, "", int.Parse(ddlLockState.SelectedValue),
-                        int.Parse(Request.QueryString["UserID"]), (EditParams2)ViewState["EditParams"]);
-                        Cache.RemoveCache("caUsers");
+                        int.Parse(Request.QueryString["UserID"]), (EditParams)ViewState["EditParams"]);
+                        swq.Cache.RemoveCache("caUsers");
                         // Cached permissions for the edited user are dropped so group changes take
                         // effect on the next request.
-                        Cache.RemoveUserPurviewCache(int.Parse(Request.QueryString["UserID"]));
-                        Web.InsertSysLog(UserEvent.Update);
-                        Web.Goto();
+                        swq.Cache.RemoveUserPurviewCache(int.Parse(Request.QueryString["UserID"]));
+                        swq.Web.InsertSysLog(UserEvent.Update);
+                        swq.Web.Goto();
                     }
                 }
             }
@@ -173,7 +173,7 @@ namespace VELLEREN.Mobile.Admin
                             linew.Value = schoolID + "$" + int.Parse(li.Value);
                             linew.Selected = false;
                             lbxSelected.Items.Add(linew);
-                            EditParams2 ep = (EditParams2)ViewState["EditParams"];
+                            EditParams ep = (EditParams)ViewState["EditParams"];
                             ep.AddNew(linew.Value, NoYes.Yes);
                         }
                     }
@@ -209,7 +209,7 @@ namespace VELLEREN.Mobile.Admin
                         }
                     }
                     lbxSelected.Items.Remove(li);
-                    EditParams2 ep = (EditParams2)ViewState["EditParams"];
+                    EditParams ep = (EditParams)ViewState["EditParams"];
                     ep.AddDel(li.Value, NoYes.No);
                 }
             }

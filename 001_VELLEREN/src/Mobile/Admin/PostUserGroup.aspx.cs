@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using swq;
+using static VELLEREN.swq;
 using System.Web.UI.WebControls;
 using VELLEREN.Mobile.User_Col;
 
@@ -16,7 +16,7 @@ namespace VELLEREN.Mobile.Admin
 
             // Without advanced permission the campus picker is hidden, so additions use its
             // default first entry.
-            if (!Web.AdvancedPurview)
+            if (!swq.AdvancedPurview)
             {
                 btnAddUser.Width = new Unit();
                 btnRemoveUser.Width = new Unit();
@@ -25,12 +25,12 @@ namespace VELLEREN.Mobile.Admin
 
             if (!IsPostBack)
             {
-                lbxUsers.DataSource = Cache.GetUsers();
+                lbxUsers.DataSource = swq.Cache.GetUsers();
                 lbxUsers.DataTextField = "TrueName";
                 lbxUsers.DataValueField = "UserID";
                 lbxUsers.DataBind();
 
-                ddlSchool0.DataSource = Cache.Fill(Cache.GetSchool(), "全局");
+                ddlSchool0.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), "全局");
                 ddlSchool0.DataBind();
 
                 if (!string.IsNullOrEmpty(Request.QueryString["UserGroupID"]))
@@ -44,8 +44,8 @@ namespace VELLEREN.Mobile.Admin
                     // Loads current members; each item value is "campusID$userID", e.g. "0$7" for
                     // user 7 assigned globally.
                     DataTable dtDetail = db.GroupUsers.GetUsers(int.Parse(Request.QueryString["UserGroupID"]));
-                    ViewState["EditParams"] = new EditParams2();
-                    EditParams2 ep = (EditParams2)ViewState["EditParams"];
+                    ViewState["EditParams"] = new EditParams();
+                    EditParams ep = (EditParams)ViewState["EditParams"];
                     foreach (DataRow drDetail in dtDetail.Rows)
                     {
                         ListItem li = new ListItem();
@@ -67,7 +67,7 @@ namespace VELLEREN.Mobile.Admin
                 {
                     if (!string.IsNullOrEmpty(Request.QueryString["UserGroupName"]))
                     { tbxUserGroupName.Text = Request.QueryString["UserGroupName"]; }
-                    ViewState["EditParams"] = new EditParams2();
+                    ViewState["EditParams"] = new EditParams();
                 }
             }
         }
@@ -89,13 +89,13 @@ namespace VELLEREN.Mobile.Admin
                 else
                 {
                     db.UserGroup.UpdateUserGroupTran(tbxUserGroupName.Text.Trim(), tbxRemark.Text.Trim(),
-                        int.Parse(Request.QueryString["UserGroupID"]), (EditParams2)ViewState["EditParams"]);
-                    Cache.RemoveCache("caUserGroup");
+                        int.Parse(Request.QueryString["UserGroupID"]), (EditParams)ViewState["EditParams"]);
+                    swq.Cache.RemoveCache("caUserGroup");
                     // Called with no user ID because a group edit can change permissions for every
                     // member.
-                    Cache.RemoveUserPurviewCache();
-                    Web.InsertSysLog(UserEvent.Update);
-                    Web.Goto();
+                    swq.Cache.RemoveUserPurviewCache();
+                    swq.Web.InsertSysLog(UserEvent.Update);
+                    swq.Web.Goto();
                 }
             }
         }
@@ -123,7 +123,7 @@ namespace VELLEREN.Mobile.Admin
                             linew.Value = schoolID + "$" + int.Parse(li.Value);
                             linew.Selected = false;
                             lbxSelected.Items.Add(linew);
-                            EditParams2 ep = (EditParams2)ViewState["EditParams"];
+                            EditParams ep = (EditParams)ViewState["EditParams"];
                             // Unlike PostUser, new entries here are recorded with NoYes.No; the
                             // save interprets that flag.
                             ep.AddNew(linew.Value, NoYes.No);
@@ -159,7 +159,7 @@ namespace VELLEREN.Mobile.Admin
                         }
                     }
                     lbxSelected.Items.Remove(li);
-                    EditParams2 ep = (EditParams2)ViewState["EditParams"];
+                    EditParams ep = (EditParams)ViewState["EditParams"];
                     ep.AddDel(li.Value, NoYes.No);
                 }
             }

@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using swq;
+using static VELLEREN.swq;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using VELLEREN.Mobile.User_Col;
@@ -30,17 +30,17 @@ namespace VELLEREN.Mobile.Admin
             // the first page, and a non-integer one throws.
             record.CurrentPageIndex = int.Parse(Request.QueryString["page"] ?? "1") - 1;
             record.AllShow = true;
-            record.Mobile = Web.Mobile;
+            record.Mobile = swq.Mobile;
             repBlock.DataSource = bind(record);
             repBlock.DataBind();
             litPagerButton.Text = Pager.PagerButton(record);
 
             // A SchoolCount of 0 or less means no limit; otherwise the add button is disabled once
             // the campus count reaches the limit.
-            if (Web.SchoolCount > 0)
+            if (swq.SchoolCount > 0)
             {
                 int count = db.School.GetSchoolCount();
-                if (count >= Web.SchoolCount) { btnAdd.Enabled = false; }
+                if (count >= swq.SchoolCount) { btnAdd.Enabled = false; }
             }
         }
 
@@ -53,7 +53,7 @@ namespace VELLEREN.Mobile.Admin
                 objCommand.Connection = conn;
                 // Unless locked records are shown, only rows with LockState 1 are listed, in
                 // Orders sequence.
-                objCommand.CommandText = "Select * from School " + (Web.LockedVisible ? "" : " where School.LockState = 1 ") + " order by Orders asc";
+                objCommand.CommandText = "Select * from School " + (swq.LockedVisible ? "" : " where School.LockState = 1 ") + " order by Orders asc";
 
                 DataTable dt = Pager.accRecord(objCommand, record);
                 return dt;
@@ -71,7 +71,7 @@ namespace VELLEREN.Mobile.Admin
                 bool sucess = db.School.InsertSchoolTran(tbxSchoolName.Text.Trim());
                 if (sucess)
                 {
-                    Cache.RemoveCache("caSchool");
+                    swq.Cache.RemoveCache("caSchool");
                     Bind();
                     tbxSchoolName.Text = "";
                 }
@@ -82,10 +82,10 @@ namespace VELLEREN.Mobile.Admin
         private void ValidateSchool()
         {
             //判断非法与否
-            if (Web.SchoolCount > 0)
+            if (swq.SchoolCount > 0)
             {
                 int count = db.School.GetSchoolCount();
-                if (count >= Web.SchoolCount) { Message.ShowTransfer(303, true); }
+                if (count >= swq.SchoolCount) { Message.ShowTransfer(303, true); }
             }
         }
 
@@ -112,12 +112,12 @@ namespace VELLEREN.Mobile.Admin
                 TextBox tbxAddress = (TextBox)e.Item.FindControl("tbxAddress");
                 TextBox tbxHardwarePwd = (TextBox)e.Item.FindControl("tbxHardwarePwd");
                 DropDownList ddlLockState = (DropDownList)e.Item.FindControl("ddlLockState");
-                bool sucess = db.School.UpdateSchoolTran(tbxSchoolName.Text.Trim(), Tools.ToDBC(tbxTel.Text.Trim()), tbxAddress.Text.Trim(), tbxHardwarePwd.Text.Trim(), int.Parse(ddlLockState.SelectedItem.Value), ID);
+                bool sucess = db.School.UpdateSchoolTran(tbxSchoolName.Text.Trim(), swq.Tools.ToDBC(tbxTel.Text.Trim()), tbxAddress.Text.Trim(), tbxHardwarePwd.Text.Trim(), int.Parse(ddlLockState.SelectedItem.Value), ID);
                 if (sucess)
                 {
                     id = -1;
-                    Cache.RemoveCache("caSchool");
-                    Web.InsertSysLog(UserEvent.Update);
+                    swq.Cache.RemoveCache("caSchool");
+                    swq.Web.InsertSysLog(UserEvent.Update);
                 }
             }
             else if (e.CommandName == "Delete")
@@ -126,8 +126,8 @@ namespace VELLEREN.Mobile.Admin
 
                 if (db.School.DeleteSchoolTran(ID))
                 {
-                    Cache.RemoveCache("caSchool");
-                    Web.InsertSysLog(UserEvent.Delete);
+                    swq.Cache.RemoveCache("caSchool");
+                    swq.Web.InsertSysLog(UserEvent.Delete);
                 }
             }
             // Runs after every command, so the repeater is redrawn with the new edit row or data.

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.Mobile.User_Col;
 
 namespace VELLEREN.Mobile.Admin
@@ -22,14 +22,14 @@ namespace VELLEREN.Mobile.Admin
 
             if (!IsPostBack)
             {
-                ddlSchool.DataSource = Cache.Fill(Cache.GetSchool(), Rs.Strings.所有校区);
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), Rs.Strings.所有校区);
                 ddlSchool.DataBind();
 
                 // The campus filter from the query string applies only when the dropdown is
                 // enabled, so a disabled picker keeps its bound default.
                 if (ddlSchool.Enabled && !string.IsNullOrEmpty(Request.QueryString["SchoolID"]))
                 {
-                    Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
+                    swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
                 }
 
                 Bind();
@@ -43,10 +43,10 @@ namespace VELLEREN.Mobile.Admin
             record.PageSize = 20;
             record.CurrentPageIndex = int.Parse(Request.QueryString["page"] ?? "1") - 1;
             record.AllShow = true;
-            record.Mobile = Web.Mobile;
+            record.Mobile = swq.Mobile;
             // Search terms come from the query string, not the text boxes, so paging links keep
             // the filter.
-            repBlock.DataSource = bind(record, Request.QueryString["UserName"], Request.QueryString["TrueName"], Tools.GetInt(ddlSchool.SelectedValue));
+            repBlock.DataSource = bind(record, Request.QueryString["UserName"], Request.QueryString["TrueName"], swq.Tools.GetInt(ddlSchool.SelectedValue));
             repBlock.DataBind();
             litPagerButton.Text = Pager.PagerButton(record);
         }
@@ -79,7 +79,7 @@ namespace VELLEREN.Mobile.Admin
                     where = where + Web.Data.And(where) + "Users.SchoolID = @SchoolID";
                     objCommand.Parameters.Add("@SchoolID", System.Data.OleDb.OleDbType.Integer).Value = SchoolID;
                 }
-                if (!Web.LockedVisible)
+                if (!swq.LockedVisible)
                 {
                     where = where + Web.Data.And(where) + "Users.LockState = 1";
                 }
@@ -102,10 +102,10 @@ namespace VELLEREN.Mobile.Admin
             {
                 if (db.Users.DeleteUserTran(id))
                 {
-                    Cache.RemoveCache("caUsers");
-                    Cache.RemoveUserPurviewCache(id);
+                    swq.Cache.RemoveCache("caUsers");
+                    swq.Cache.RemoveUserPurviewCache(id);
                     Bind();
-                    Web.InsertSysLog(UserEvent.Delete);
+                    swq.Web.InsertSysLog(UserEvent.Delete);
                 }
             }
         }

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.Mobile.User_Col;
 
 namespace VELLEREN.Mobile.Admin
@@ -32,7 +32,7 @@ namespace VELLEREN.Mobile.Admin
             record.PageSize = 20;
             record.CurrentPageIndex = int.Parse(Request.QueryString["page"] ?? "1") - 1;
             record.AllShow = true;
-            record.Mobile = Web.Mobile;
+            record.Mobile = swq.Mobile;
             repBlock.DataSource = bind(record);
             repBlock.DataBind();
             litPagerButton.Text = Pager.PagerButton(record);

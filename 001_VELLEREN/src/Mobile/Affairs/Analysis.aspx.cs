@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-using cDateTime = Lang.DateTime;
 
 using VELLEREN.UserCol;
 using VELLEREN.Mobile.User_Col;

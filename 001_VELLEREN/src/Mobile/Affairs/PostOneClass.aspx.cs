@@ -4,10 +4,10 @@ using System.Data;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using swq;
-using swq.Data;
+using static VELLEREN.swq;
+using static VELLEREN.swq.Data;
 using m;
-using Rs=Language.LangResource;
+using Rs = VELLEREN.SafeConverter;
 using VELLEREN.Mobile.User_Col;
 
 namespace VELLEREN.Mobile.Affairs

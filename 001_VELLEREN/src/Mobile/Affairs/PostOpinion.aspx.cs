@@ -5,10 +5,10 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using VELLEREN.Mobile.User_Col;
-using swq;
-using swq.Data;
+using static VELLEREN.swq;
+using static VELLEREN.swq.Data;
 using m;
-using Rs = Language.LangResource;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Affairs
 {

@@ -6,10 +6,9 @@ using System.Web.UI.HtmlControls;
 using VELLEREN;
 using System.Text.RegularExpressions;
 using System.Data;
-using swq;
+using static VELLEREN.swq;
 using System.Web.SessionState;
 using System.Web.Configuration;
-using VELLEREN.Mobile.MobileCls;
 
 namespace VELLEREN.Mobile.Affairs
 {
@@ -103,7 +102,7 @@ namespace VELLEREN.Mobile.Affairs
 
                     // When editing, every field is reloaded from the saved enrolment. The text
                     // option is switched off because it is only offered for new enrolments.
-                    DataTable stuClassTable = db.StuClass.GetStuClass(int.Parse(Request.QueryString["StuClassID"]), swq.KeyName.StuClassID);
+                    DataTable stuClassTable = db.StuClass.GetStuClass(int.Parse(Request.QueryString["StuClassID"]), KeyName.StuClassID);
 
                     if (stuClassTable.Rows.Count > 0)
                     {
@@ -121,8 +120,8 @@ namespace VELLEREN.Mobile.Affairs
                         // The lessons already attended are kept in ViewState across postbacks.
                         ViewState["CourseProgress"] = (int)stuClassTable.Rows[0]["CourseProgress"];//已学课时
 
-                        Web.Selected(ddlPostSchool, stuClassTable.Rows[0]["PostSchoolID"], swq.HistoryKeys.SchoolID);
-                        Web.Selected(ddlContinueReg, stuClassTable.Rows[0]["ContinueReg"]);
+                        swq.Web.Selected(ddlPostSchool, stuClassTable.Rows[0]["PostSchoolID"], swq.HistoryKeys.SchoolID);
+                        swq.Web.Selected(ddlContinueReg, stuClassTable.Rows[0]["ContinueReg"]);
                         //--获取班级信息
                         ClassInfo();
 
@@ -146,7 +145,7 @@ namespace VELLEREN.Mobile.Affairs
                         QuantifiedCol1.UnitID = UnitID;
                         QuantifiedCol1.TermUnit = UnitName;
                         QuantifiedCol1.ClassType = classType;
-                        QuantifiedCol1.colExpiryDate.Text = Tools.GetClearTimeZone(Tools.GetClearMaxTime(stuClassTable.Rows[0]["ExpiryDate"]));
+                        QuantifiedCol1.colExpiryDate.Text = swq.Tools.GetClearTimeZone(swq.Tools.GetClearMaxTime(stuClassTable.Rows[0]["ExpiryDate"]));
                         QuantifiedCol1.colSyncClassLessons.Checked = ((int)stuClassTable.Rows[0]["SyncClassLessons"] == 0 ? false : true);
                         QuantifiedCol1.colSyncClassTime.Checked = ((int)stuClassTable.Rows[0]["SyncClassTime"] == 0 ? false : true);
 
@@ -155,7 +154,7 @@ namespace VELLEREN.Mobile.Affairs
                         QuantifiedCol1.colProgress.MinNum = Convert.ToInt16(stuClassTable.Rows[0]["CourseProgress"]);
                         QuantifiedCol1.colProgress.MaxNum = Convert.ToInt16(stuClassTable.Rows[0]["Lessons"]);
                         QuantifiedCol1.colMaxLessons.Text = ((int)stuClassTable.Rows[0]["Lessons"] > 0 ? stuClassTable.Rows[0]["Lessons"].ToString() : "");
-                        QuantifiedCol1.colValidDate.Text = Tools.GetClearTimeZone(Tools.GetClearMaxTime(stuClassTable.Rows[0]["ExpiryDate"]));
+                        QuantifiedCol1.colValidDate.Text = swq.Tools.GetClearTimeZone(swq.Tools.GetClearMaxTime(stuClassTable.Rows[0]["ExpiryDate"]));
                         // Item "0" stays first so that an empty amount can still be picked; the
                         // loop then adds 1 to y.
                         QuantifiedCol1.colLessons.Items.Add("0");
@@ -163,11 +162,11 @@ namespace VELLEREN.Mobile.Affairs
                         {
                             QuantifiedCol1.colLessons.Items.Add((i + 1).ToString());
                         }
-                        Web.Selected(QuantifiedCol1.colLessons, stuClassTable.Rows[0]["Lessons"]);
+                        swq.Web.Selected(QuantifiedCol1.colLessons, stuClassTable.Rows[0]["Lessons"]);
 
                         QuantifiedCol1.DataBind();
-                        Web.Selected(ddlScState, stuClassTable.Rows[0]["ScStateID"]);
-                        Web.Selected(ddlUser, stuClassTable.Rows[0]["UserID"]);
+                        swq.Web.Selected(ddlScState, stuClassTable.Rows[0]["ScStateID"]);
+                        swq.Web.Selected(ddlUser, stuClassTable.Rows[0]["UserID"]);
                         cbxSMS.Checked = false;
                         cbxSMS.Enabled = false;
                     }
@@ -246,9 +245,9 @@ namespace VELLEREN.Mobile.Affairs
                     object lessonValue = QuantifiedCol1.LessonValue;
                     // The expiry date is pushed to the end of its day, and an empty date is stored
                     // as a database null.
-                    object dayValue = Tools.AllowDBNull(Tools.GetDayMaxTime(QuantifiedCol1.DataValue));
+                    object dayValue = swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(QuantifiedCol1.DataValue));
 
-                    int stuClassID = db.StuClass.InsertStuClassTran(int.Parse(Request.QueryString["BillItemID"]), Tools.GetInt(Request.QueryString["StudentID"]), (int)ViewState["ClassID"], ViewState["ClassName"].ToString(), base.GetNowDateTime(tbxDateAndTime.Text)
+                    int stuClassID = db.StuClass.InsertStuClassTran(int.Parse(Request.QueryString["BillItemID"]), swq.Tools.GetInt(Request.QueryString["StudentID"]), (int)ViewState["ClassID"], ViewState["ClassName"].ToString(), base.GetNowDateTime(tbxDateAndTime.Text)
                     , (int)qtype, (int)lessonValue, dayValue, (QuantifiedCol1.colSyncClassLessons.Checked ? 1 : 0), (QuantifiedCol1.colSyncClassTime.Checked ? 1 : 0), short.Parse(ddlScState.SelectedValue), int.Parse(ddlContinueReg.SelectedValue), tbxRemark.Text.Trim(), (int)ViewState["SchoolID"], (string)ViewState["SchoolName"], int.Parse(ddlPostSchool.SelectedValue), ddlPostSchool.SelectedItem.Text,
                         int.Parse(ddlUser.SelectedValue), ddlUser.SelectedItem.Text);
 
@@ -281,10 +280,10 @@ namespace VELLEREN.Mobile.Affairs
                                             classRow["TeacherName"].ToString(), RegexOptions.IgnoreCase);
 
                                         contentValue = Regex.Replace(contentValue, @"{ *开班日期 *}",
-                                            Tools.GetClearTimeZone(classRow["StartDate"]), RegexOptions.IgnoreCase);
+                                            swq.Tools.GetClearTimeZone(classRow["StartDate"]), RegexOptions.IgnoreCase);
 
                                         contentValue = Regex.Replace(contentValue, @"{ *开课时间 *}",
-                                            Tools.GetClearTimeZone(classRow["StartDate"]), RegexOptions.IgnoreCase);
+                                            swq.Tools.GetClearTimeZone(classRow["StartDate"]), RegexOptions.IgnoreCase);
 
                                         contentValue = Regex.Replace(contentValue, @"{ *上课规律 *}",
                                             classRow["TimeRule"].ToString(), RegexOptions.IgnoreCase);
@@ -298,7 +297,7 @@ namespace VELLEREN.Mobile.Affairs
                                         contentValue = Regex.Replace(contentValue, @"{ *上课校区 *}",
                                             classRow["SchoolName"].ToString(), RegexOptions.IgnoreCase);
                                     }
-                                    db.Sending.SendMsg(Tools.GetInt(Request.QueryString["StudentID"]), contentValue, (int)sendEventRow["DelayMinute"]);
+                                    db.Sending.SendMsg(swq.Tools.GetInt(Request.QueryString["StudentID"]), contentValue, (int)sendEventRow["DelayMinute"]);
                                 }
                             }
                             catch { }
@@ -320,25 +319,25 @@ namespace VELLEREN.Mobile.Affairs
                     // Whichever source won, a value that is not local falls back to this student's
                     // class list, so the redirect never leaves the site.
                     if (!IsLocalUrl(backUrl))
-                        backUrl = string.Format("StuClass.aspx?StudentID={0}", Tools.GetInt(Request.QueryString["StudentID"]));
+                        backUrl = string.Format("StuClass.aspx?StudentID={0}", swq.Tools.GetInt(Request.QueryString["StudentID"]));
 
-                    Web.GotoUrl(backUrl);
+                    swq.Web.GotoUrl(backUrl);
                 }
                 else
                 {
                     QuantifiedType qtype = QuantifiedCol1.UIQuantifiedType;
                     object lessonValue = QuantifiedCol1.LessonValue;
-                    object dayValue = Tools.AllowDBNull(Tools.GetDayMaxTime(QuantifiedCol1.DataValue));
+                    object dayValue = swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(QuantifiedCol1.DataValue));
 
                     // The update passes the date text as typed, whereas the insert turns it into a
                     // date first; the user moves on only when the update reports success.
-                    bool isSuccess = db.StuClass.UpdateStuClassTran(Tools.GetInt(Request.QueryString["StudentID"]), (int)ViewState["ClassID"], ViewState["ClassName"].ToString(), tbxDateAndTime.Text
+                    bool isSuccess = db.StuClass.UpdateStuClassTran(swq.Tools.GetInt(Request.QueryString["StudentID"]), (int)ViewState["ClassID"], ViewState["ClassName"].ToString(), tbxDateAndTime.Text
                     , (int)qtype, (int)lessonValue, dayValue, (QuantifiedCol1.colSyncClassLessons.Checked ? 1 : 0), (QuantifiedCol1.colSyncClassTime.Checked ? 1 : 0), short.Parse(ddlScState.SelectedValue), int.Parse(ddlContinueReg.SelectedValue), tbxRemark.Text.Trim(), (int)ViewState["SchoolID"], (string)ViewState["SchoolName"], int.Parse(ddlPostSchool.SelectedValue), ddlPostSchool.SelectedItem.Text,
                         int.Parse(ddlUser.SelectedValue), ddlUser.SelectedItem.Text, Convert.ToInt32(Request.QueryString["StuClassID"]));
 
                     if (isSuccess)
                     {
-                        swq.Web.InsertSysLog(swq.UserEvent.Update);
+                        swq.Web.InsertSysLog(UserEvent.Update);
                         swq.Web.Goto("topUrl", string.Format("StuClass.aspx?StudentID={0}", Request.QueryString["StudentID"]));
                     }
                 }

@@ -5,9 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-using Rs = Language.Strings;
-using Rs2 = Lang.Strings;
-using cDateTime = Lang.DateTime;
+using Rs = VELLEREN.SafeConverter;
 
 using VELLEREN.UserCol;
 using VELLEREN.Mobile.User_Col;

@@ -4,10 +4,8 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Data;
 using System.Data.OleDb;
-using swq;
+using static VELLEREN.swq;
 using pi;
-using VELLEREN.UserCol.MTExtAdapt;
-using VELLEREN.Classes.Extensions;
 using VELLEREN.Kernel;
 
 namespace VELLEREN.Mobile.Affairs
@@ -43,7 +41,7 @@ namespace VELLEREN.Mobile.Affairs
         {
             // StudentID goes through int.Parse, so a missing or non-numeric value throws here.
             // ClassID goes through Tools.GetInt instead.
-            DataTable dt=db.LessonTime.Conflict(int.Parse(Request.QueryString["StudentID"]),Tools.GetInt(Request.QueryString["ClassID"]),false);
+            DataTable dt=db.LessonTime.Conflict(int.Parse(Request.QueryString["StudentID"]),swq.Tools.GetInt(Request.QueryString["ClassID"]),false);
             // With no rows the "no conflict" block is shown and the repeater is hidden. Otherwise
             // it is the other way round.
             if (dt.Rows.Count == 0)

@@ -1,12 +1,10 @@
 using System;
 using System.Data;
-using swq;
-using vipAd;
-using mobile.Bll;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Mobile.Class
 {
-    public partial class Attend : mobile.Model.autoUserInfo
+    public partial class Attend : VELLEREN.m.autoUserInfo
     {
         #region 属性
         private DataRow ClassInfo
@@ -130,7 +128,7 @@ namespace VELLEREN.Mobile.Class
                 + ((DateTime)lt.Rows[0]["EndDate"]).ToString("-HH:mm");
 
             int LessonType = (int)lt.Rows[0]["LessonType"];
-            int Place = Tools.GetInt(lt.Rows[0]["Place"]);
+            int Place = swq.Tools.GetInt(lt.Rows[0]["Place"]);
 
             if (LessonType == 0)
             {
@@ -156,7 +154,7 @@ namespace VELLEREN.Mobile.Class
             {
                 int LessonTimeID = int.Parse(Request.QueryString["LessonTimeID"]);
 
-                StringID failids = VELLEREN.Kernel.AttendManager.InsertAttendTran(int.Parse(Request.QueryString["LessonTimeID"]), ids, int.Parse(rblAtStateID.SelectedValue), null, tbxRemark.Text.Trim(), Tools.GetDecimal(tbxLessons.Text, decimal.MinusOne));
+                StringID failids = VELLEREN.Kernel.AttendManager.InsertAttendTran(int.Parse(Request.QueryString["LessonTimeID"]), ids, int.Parse(rblAtStateID.SelectedValue), null, tbxRemark.Text.Trim(), swq.Tools.GetDecimal(tbxLessons.Text, decimal.MinusOne));
 
                 if (ManualAttendMessage == 2)
                 {
@@ -251,7 +249,7 @@ namespace VELLEREN.Mobile.Class
                 System.Web.UI.WebControls.CheckBox cbxMakeUp = (System.Web.UI.WebControls.CheckBox)e.Item.FindControl("cbxMakeUp");
                 System.Web.UI.WebControls.TextBox tbxStuCourseID = (System.Web.UI.WebControls.TextBox)e.Item.FindControl("tbxStuCourseID");
 
-                VELLEREN.Kernel.AttendManager.UpdateAttendTran(int.Parse(ddlAtStateID.SelectedItem.Value), Tools.GetDecimal(tbxLessons.Text), Tools.GetDecimal(tbxPrice.Text), tbxRemark.Text.Trim(), Tools.GetInt(tbxStuCourseID.Text, 0), cbxMakeUp.Checked ? 1 : 0, UserInfo.UserID, AttendID);
+                VELLEREN.Kernel.AttendManager.UpdateAttendTran(int.Parse(ddlAtStateID.SelectedItem.Value), swq.Tools.GetDecimal(tbxLessons.Text), swq.Tools.GetDecimal(tbxPrice.Text), tbxRemark.Text.Trim(), swq.Tools.GetInt(tbxStuCourseID.Text, 0), cbxMakeUp.Checked ? 1 : 0, UserInfo.UserID, AttendID);
                 id = -1;
             }
             else if (e.CommandName == "Delete")

@@ -1,12 +1,11 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using swq;
-using vipAd;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Mobile.Class
 {
-    public partial class Class : mobile.Model.autoUserInfo
+    public partial class Class : VELLEREN.m.autoUserInfo
     {
         protected void Page_Load(object sender, EventArgs e)
         {

@@ -1,12 +1,10 @@
 using System;
 using System.Data;
-using swq;
-using vipAd;
-using mobile.Bll;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Mobile.Class
 {
-    public partial class ClassList : mobile.Model.autoUserInfo
+    public partial class ClassList : VELLEREN.m.autoUserInfo
     {
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -41,28 +39,28 @@ namespace VELLEREN.Mobile.Class
                 }
                 if (Request.Cookies["ClassList_Order"] != null)
                 {
-                    Web.Selected(ddlOrderMode, Request.Cookies["ClassList_Order"].Value);
+                    swq.Web.Selected(ddlOrderMode, Request.Cookies["ClassList_Order"].Value);
                 }
                 if (Request.QueryString["OrderMode"] != null)
                 {
-                    Web.Selected(ddlOrderMode, Request.QueryString["OrderMode"]);
+                    swq.Web.Selected(ddlOrderMode, Request.QueryString["OrderMode"]);
                 }
                 if (Request.Cookies["ClassList_State"] != null)
                 {
-                    Web.Selected(ddlState, Request.Cookies["ClassList_State"].Value);
+                    swq.Web.Selected(ddlState, Request.Cookies["ClassList_State"].Value);
                 }
 
                 if (ddlSchool.Enabled)
                 {
-                    Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
+                    swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
                 }
-                Web.Selected(ddlCourseType, Request.QueryString["CourseTypeID"]);
+                swq.Web.Selected(ddlCourseType, Request.QueryString["CourseTypeID"]);
                 ddlCourseType_SelectedIndexChanged(ddlCourseType, new EventArgs());
 
-                Web.Selected(ddlCourse, Request.QueryString["CourseID"]);
-                Web.Selected(ddlClassType, Request.QueryString["ClassType"]);
-                Web.Selected(ddlTeacher, Request.QueryString["TeacherID"]);
-                Web.Selected(ddlState, Request.QueryString["StateID"]);
+                swq.Web.Selected(ddlCourse, Request.QueryString["CourseID"]);
+                swq.Web.Selected(ddlClassType, Request.QueryString["ClassType"]);
+                swq.Web.Selected(ddlTeacher, Request.QueryString["TeacherID"]);
+                swq.Web.Selected(ddlState, Request.QueryString["StateID"]);
                 if (Request.QueryString["StartDate"] != null)
                 {
                     tbxStartDate.Text = Request.QueryString["StartDate"];
@@ -83,14 +81,14 @@ namespace VELLEREN.Mobile.Class
             vr.Mobile = true;
 
             repBlock.DataSource = db.Class.GetClass(vr,
-            Tools.GetInt(ddlSchool.SelectedValue),
-            Tools.GetInt(Request.QueryString["TeacherID"]),
-            Tools.GetInt(Request.QueryString["ClassID"]),
+            swq.Tools.GetInt(ddlSchool.SelectedValue),
+            swq.Tools.GetInt(Request.QueryString["TeacherID"]),
+            swq.Tools.GetInt(Request.QueryString["ClassID"]),
             Request.QueryString["ClassName"],
 
-            Tools.GetInt(Request.QueryString["CourseTypeID"]),
-            Tools.GetInt(Request.QueryString["CourseID"]),
-            Tools.GetInt(Request.QueryString["ClassType"] ?? "-1"),
+            swq.Tools.GetInt(Request.QueryString["CourseTypeID"]),
+            swq.Tools.GetInt(Request.QueryString["CourseID"]),
+            swq.Tools.GetInt(Request.QueryString["ClassType"] ?? "-1"),
 
             Request.QueryString["StartDate"],
             Request.QueryString["EndDate"],
@@ -210,7 +208,7 @@ namespace VELLEREN.Mobile.Class
                 int ClassID = Convert.ToInt32(e.CommandArgument);
                 db.Class.DeleteClassTran(ClassID);
                 Bind();
-                Web.InsertSysLog(swq.UserEvent.Delete);
+                swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }
     }

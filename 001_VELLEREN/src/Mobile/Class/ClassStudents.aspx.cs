@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Web.UI.WebControls;
 using NorvoVio;
-using Language;
 
 namespace VELLEREN.Mobile.Class
 {

@@ -15,7 +15,7 @@ namespace VELLEREN.Mobile.Class
     /// Classroom list per campus. It has both repeater handlers and GridView handlers, and both
     /// kinds write the "caClassroom" cache key.
     /// </summary>
-    public class Classroom : VELLEREN.Mobile.m.autoUserInfo
+    public class Classroom : VELLEREN.m.autoUserInfo
     {
         protected HtmlLink mobileCss;
         protected HtmlForm Form1;

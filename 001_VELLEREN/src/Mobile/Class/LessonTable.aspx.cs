@@ -3,7 +3,6 @@ namespace VELLEREN.Mobile.Class
     using db;
     using m;
     using VELLEREN.Mobile.User_Col;
-    using NorvoVio.DB.Module;
     using System;
     using System.Collections;
     using System.Data;
@@ -14,7 +13,7 @@ namespace VELLEREN.Mobile.Class
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
     using System.Web.UI.WebControls.WebParts;
-    using swq;
+    using static VELLEREN.swq;
 
     public class LessonTable : autoUserInfo
     {
@@ -64,12 +63,12 @@ namespace VELLEREN.Mobile.Class
 
                 DateTime t;
 
-                t = Tools.GetSunday(d1);
+                t = swq.Tools.GetSunday(d1);
 
                 // The grid opens on the day after GetSunday(d1), which sits under the 周一 column of
                 // the header.
                 DateTime dtBegin = t.AddDays(1);
-                DateTime dtEnd = Tools.GetSunday(d2);
+                DateTime dtEnd = swq.Tools.GetSunday(d2);
                 // Without this, a month ending mid-week would lose its last days, so the last row
                 // is carried on to a full week under 周日.
                 if (dtEnd != d2)

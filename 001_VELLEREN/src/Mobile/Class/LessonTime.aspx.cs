@@ -6,7 +6,7 @@ using System.Text;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using VELLEREN.Kernel;
-using Rs = Language.Language;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Class
 {
@@ -329,7 +329,7 @@ namespace VELLEREN.Mobile.Class
             if (msg.CallValidate())
             {
                 this.VerifyPost();
-                this.CallPurview(0, 0, null, Kernel.Purviews.教务_排课专员_录入排课);
+                this.CallPurview(0, 0, null, Purviews.教务_排课专员_录入排课);
                 DataTable dt = (DataTable)ViewState["ClassInfo"];
                 DataTable ldt = this.GetLessonDates(((DataSet)ViewState["ds"]).Tables[0], tbxStartDate.Text, tbxEndDate.Text, Int32.Parse(ddlLessons.SelectedValue));
                 db.LessonTime.InsertLessonTimeTran(Int32.Parse(Request.QueryString["ClassID"]), ldt, this.UserInfo.UserID);
@@ -403,15 +403,15 @@ namespace VELLEREN.Mobile.Class
             int LeStateID = (int)drv["LeStateID"];
             if (LeStateID == 0)
             {
-                bool ea = IsPurview(0, 0, null, Kernel.Purviews.教务_排课专员_编辑未上课排课);
-                bool ed = IsPurview(0, 0, null, Kernel.Purviews.教务_排课专员_删除未上课排课);
+                bool ea = IsPurview(0, 0, null, Purviews.教务_排课专员_编辑未上课排课);
+                bool ed = IsPurview(0, 0, null, Purviews.教务_排课专员_删除未上课排课);
                 if (!ea) swq.Web.VisualEditButtons(e.Item);
                 if (!ed) swq.Web.VisualDelButtons(e.Item);
             }
             else
             {
-                bool ea = IsPurview(0, 0, null, Kernel.Purviews.教务_排课专员_编辑已上课排课);
-                bool ed = IsPurview(0, 0, null, Kernel.Purviews.教务_排课专员_删除已上课排课);
+                bool ea = IsPurview(0, 0, null, Purviews.教务_排课专员_编辑已上课排课);
+                bool ed = IsPurview(0, 0, null, Purviews.教务_排课专员_删除已上课排课);
                 if (!ea) swq.Web.VisualEditButtons(e.Item);
                 if (!ed) swq.Web.VisualDelButtons(e.Item);
             }

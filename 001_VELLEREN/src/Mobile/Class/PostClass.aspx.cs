@@ -12,7 +12,7 @@ using VELLEREN.Mobile.User_Col;
 
 namespace VELLEREN.Mobile.Class
 {
-    public class PostClass : VELLEREN.Mobile.m.autoUserInfo
+    public class PostClass : VELLEREN.m.autoUserInfo
     {
         protected HtmlLink mobileCss;
         protected HtmlForm form1;

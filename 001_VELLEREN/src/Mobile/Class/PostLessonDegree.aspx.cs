@@ -7,9 +7,8 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Drawing.Imaging;
-using swq.Class;
 using NorvoVio;
-using Rs;
+using static VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Class
 {

@@ -10,9 +10,7 @@ using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using VELLEREN.UserCol;
 
-using Rs = Language.Strings;
-using Rs2 = Lang.Strings;
-using cDateTime = Lang.DateTime;
+using Rs = VELLEREN.SafeConverter;
 
 using VELLEREN.Mobile.User_Col;
 

@@ -15,7 +15,7 @@ namespace VELLEREN.Mobile.Consultant
     /// Mobile list page for advertising media. It works like the course page, with "caMedia" as its
     /// cache key.
     /// </summary>
-    public class Media : VELLEREN.Mobile.m.autoUserInfo
+    public class Media : VELLEREN.m.autoUserInfo
     {
         protected HtmlLink mobileCss;
         protected HtmlForm Form1;

@@ -4,8 +4,7 @@ namespace VELLEREN.Mobile.Consultant
     using System.Web.UI;
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
-    using VELLEREN.db;
-    using VELLEREN.Resources;
+    using static VELLEREN.db;
     using m;
     using VELLEREN.UserCol;
     using VELLEREN.Mobile.User_Col;

@@ -8,12 +8,10 @@ namespace VELLEREN.Mobile.Consultant
     using System.Web.UI.HtmlControls;
     using System.Data.OleDb;
     using VELLEREN.Kernel;
-    using VELLEREN.db;
-    using VELLEREN.Resources;
+    using static VELLEREN.db;
     using m;
     using VELLEREN.UserCol;
     using VELLEREN.Mobile.User_Col;
-    using VELLEREN.Widget;
 
     public partial class ReplyDate : autoUserInfo
     {

@@ -1,13 +1,5 @@
 namespace VELLEREN.Mobile.Finance
 {
-    using com.mysoftware.dordador;
-    using com.mysoftware.dordador.Ageet;
-    using com.mysoftware.dordador.Archive;
-    using com.mysoftware.dordador.Axpsys;
-    using com.mysoftware.dordador.Formal;
-    using com.mysoftware.dordador.Lesson;
-    using com.mysoftware.dordador.System;
-    using Language;
     using VELLEREN.Kernel;
     using VELLEREN.Mobile.User_Col;
     using Newtonsoft.Json.Linq;
@@ -21,21 +13,13 @@ namespace VELLEREN.Mobile.Finance
     using System.Web.UI;
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
-    using swq;
-    using com.mysoftware.dordador;
-    using com.mysoftware.dordador.Ageet;
-    using com.mysoftware.dordador.Archive;
-    using com.mysoftware.dordador.Axpsys;
-    using com.mysoftware.dordador.Formal;
-    using com.mysoftware.dordador.Lesson;
-    using com.mysoftware.dordador.System;
-    using Language;
+    using static VELLEREN.swq;
     using VELLEREN.Mobile.User_Col;
     using System;
     using System.Data;
     using System.Data.OleDb;
     using System.Data.SqlClient;
-    using swq;
+    using static VELLEREN.swq;
     using System.Security.Cryptography;
 
     /// <summary>

@@ -1,13 +1,5 @@
 namespace VELLEREN.Mobile.Finance
 {
-    using com.mysoftware.dordador;
-    using com.mysoftware.dordador.Ageet;
-    using com.mysoftware.dordador.Archive;
-    using com.mysoftware.dordador.Axpsys;
-    using com.mysoftware.dordador.Formal;
-    using com.mysoftware.dordador.Lesson;
-    using com.mysoftware.dordador.System;
-    using Language;
     using VELLEREN.Kernel;
     using VELLEREN.Mobile.User_Col;
     using Newtonsoft.Json.Linq;
@@ -21,21 +13,13 @@ namespace VELLEREN.Mobile.Finance
     using System.Web.UI;
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
-    using swq;
-    using com.mysoftware.dordador;
-    using com.mysoftware.dordador.Ageet;
-    using com.mysoftware.dordador.Archive;
-    using com.mysoftware.dordador.Axpsys;
-    using com.mysoftware.dordador.Formal;
-    using com.mysoftware.dordador.Lesson;
-    using com.mysoftware.dordador.System;
-    using Language;
+    using static VELLEREN.swq;
     using VELLEREN.Mobile.User_Col;
     using System;
     using System.Data;
     using System.Data.OleDb;
     using System.Data.SqlClient;
-    using swq;
+    using static VELLEREN.swq;
     using System.Security.Cryptography;
 
     /// <summary>
@@ -61,7 +45,7 @@ namespace VELLEREN.Mobile.Finance
 
                 //用户只能管理自己的校区
                 if (ddlSchool.Enabled)
-                    Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
+                    swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
 
                 Bind();
             }
@@ -80,7 +64,7 @@ namespace VELLEREN.Mobile.Finance
 
             // BillID comes from the query string through Tools.GetInt64. A value of 0 or less
             // lists all bills.
-            repBlock.DataSource = bind(record, int.Parse(ddlSchool.SelectedValue), Tools.GetInt64(Request.QueryString["BillID"]));
+            repBlock.DataSource = bind(record, int.Parse(ddlSchool.SelectedValue), swq.Tools.GetInt64(Request.QueryString["BillID"]));
 
             repBlock.DataBind();
 
@@ -204,7 +188,7 @@ namespace VELLEREN.Mobile.Finance
                 {
                     Bind();
 
-                    Web.InsertSysLog(UserEvent.Delete);
+                    swq.Web.InsertSysLog(UserEvent.Delete);
                 }
 
             }

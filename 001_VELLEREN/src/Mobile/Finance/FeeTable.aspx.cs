@@ -1,13 +1,5 @@
 namespace VELLEREN.Mobile.Finance
 {
-    using com.mysoftware.dordador;
-    using com.mysoftware.dordador.Ageet;
-    using com.mysoftware.dordador.Archive;
-    using com.mysoftware.dordador.Axpsys;
-    using com.mysoftware.dordador.Formal;
-    using com.mysoftware.dordador.Lesson;
-    using com.mysoftware.dordador.System;
-    using Language;
     using VELLEREN.Kernel;
     using VELLEREN.Mobile.User_Col;
     using Newtonsoft.Json.Linq;
@@ -22,21 +14,13 @@ namespace VELLEREN.Mobile.Finance
     using System.Web.UI;
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
-    using swq;
-    using com.mysoftware.dordador;
-    using com.mysoftware.dordador.Ageet;
-    using com.mysoftware.dordador.Archive;
-    using com.mysoftware.dordador.Axpsys;
-    using com.mysoftware.dordador.Formal;
-    using com.mysoftware.dordador.Lesson;
-    using com.mysoftware.dordador.System;
-    using Language;
+    using static VELLEREN.swq;
     using VELLEREN.Mobile.User_Col;
     using System;
     using System.Data;
     using System.Data.OleDb;
     using System.Data.SqlClient;
-    using swq;
+    using static VELLEREN.swq;
     using System.Security.Cryptography;
     using System.Text;
 
@@ -88,13 +72,13 @@ namespace VELLEREN.Mobile.Finance
                 DateTime end = new DateTime(SelectDateTime.Year, SelectDateTime.Month, DateTime.DaysInMonth(SelectDateTime.Year, SelectDateTime.Month));
 
                 //获取第一天的周日，不存在周日获取上一个周日
-                DateTime first = Tools.GetSunday(start);
+                DateTime first = swq.Tools.GetSunday(start);
 
 
                 //从第一天之后开始查询
                 DateTime Sundayfirst = first.AddDays(1);
 
-                DateTime Sunday = Tools.GetSunday(end);
+                DateTime Sunday = swq.Tools.GetSunday(end);
                 // When end is not the Sunday found, seven days are added so the last row runs on
                 // to a Sunday. Example: a month ending on a Wednesday is padded with Thursday to
                 // Sunday.

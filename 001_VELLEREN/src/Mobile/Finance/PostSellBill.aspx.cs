@@ -3,12 +3,8 @@ using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Text.RegularExpressions;
-using Rs;
-using mtnet;
-using mtnet.DB;
-using EBook;
+using static VELLEREN.SafeConverter;
 using VELLEREN.UserCol;
-using VELLEREN.Model.Bill;
 using VELLEREN.Mobile.User_Col;
 
 namespace VELLEREN.Mobile.Finance

@@ -5,7 +5,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using VELLEREN.Data;
 using VELLEREN.Kernel;
 
 namespace VELLEREN.Mobile.Finance

@@ -6,8 +6,8 @@ using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
 
 using VELLEREN.Kernel;
-using swq;
-using swq.Data;
+using static VELLEREN.swq;
+using static VELLEREN.swq.Data;
 
 namespace VELLEREN.Mobile.Register
 {
@@ -17,7 +17,7 @@ namespace VELLEREN.Mobile.Register
         {
             CallPurviewGroup(PurviewGroup.咨询报名权限);
             CallPurview(Purviews.客服_前台文员_学员选班登记);
-            swq.JScript.AddJs("_mt_simple", "var simple=" + Tools.GetInt(Request.QueryString["simple"], 0) + ";");
+            swq.JScript.AddJs("_mt_simple", "var simple=" + swq.Tools.GetInt(Request.QueryString["simple"], 0) + ";");
 
             SetBackDef("../frame/index.aspx");
             if (!IsPostBack)
@@ -38,22 +38,22 @@ namespace VELLEREN.Mobile.Register
                         }
                         labStudentName.Text += string.Format("姓名：<b>{0}</b> <br /> 电话：{1}<br /><span class='lab_button'><a href='{2}'>控制面板</a></span>",
                             dt.Rows[0]["StudentName"], PrivacyTelNumber(dt.Rows[0]["MobileTel"], 3),
-                            "StudentShow.aspx?StudentID=" + dt.Rows[0]["StudentID"] + "&geturl=" + Web.PathAndQuery());
+                            "StudentShow.aspx?StudentID=" + dt.Rows[0]["StudentID"] + "&geturl=" + swq.Web.PathAndQuery());
                         BindStuClass(StudentID);
                     }
                 }
                 BindClass();
                 if (!string.IsNullOrEmpty(Request.QueryString["StudentID"]) && string.IsNullOrEmpty(Request.QueryString["ClassID"]))
                 {
-                    int stuid = Tools.GetInt(Request.QueryString["StudentID"]);
-                    int classid = Tools.GetInt(Request.QueryString["ClassID"]);
+                    int stuid = swq.Tools.GetInt(Request.QueryString["StudentID"]);
+                    int classid = swq.Tools.GetInt(Request.QueryString["ClassID"]);
                     if (stuid > 0 && classid > 0) db.Student.InsertGrabClass(classid, stuid);
                 }
             }
         }
         private void BindClass()
         {
-            int ClassID = Tools.GetInt(Request.QueryString["ClassID"], 0);
+            int ClassID = swq.Tools.GetInt(Request.QueryString["ClassID"], 0);
             StringID ids = new StringID(Request.QueryString["selects"] ?? "");
             if (ClassID > 0) if (!ids.Items.Contains(ClassID)) { ids.Items.Add(ClassID); }
             if (ids.Items.Count > 0)
@@ -90,7 +90,7 @@ namespace VELLEREN.Mobile.Register
         }
         protected void btnPost_Click(object sender, EventArgs e)
         {
-            int ClassID = Tools.GetInt(Request.QueryString["ClassID"], 0);
+            int ClassID = swq.Tools.GetInt(Request.QueryString["ClassID"], 0);
             StringID ids = new StringID(Request.QueryString["selects"] ?? "");
             if (ClassID > 0) if (!ids.Items.Contains(ClassID)) { ids.Items.Add(ClassID); }
             Message Msg = new Message();
@@ -101,7 +101,7 @@ namespace VELLEREN.Mobile.Register
             }
             if (Msg.CallValidate())
             {
-                Response.Redirect("PostSellBill.aspx?StudentID=" + Request.QueryString["StudentID"] + "&ClassID=" + ids.Ids + "&geturl=" + Web.PathAndQuery());
+                Response.Redirect("PostSellBill.aspx?StudentID=" + Request.QueryString["StudentID"] + "&ClassID=" + ids.Ids + "&geturl=" + swq.Web.PathAndQuery());
             }
         }
 
@@ -165,7 +165,7 @@ namespace VELLEREN.Mobile.Register
             urlP.Add("StudentID", Request.QueryString["StudentID"]);
             urlP.Add("selects", ids.Ids);
             urlP.Add("simple", Request.QueryString["simple"]);
-            urlP.Add("geturl", Web.PathAndQuery());
+            urlP.Add("geturl", swq.Web.PathAndQuery());
             Response.Redirect("FoundClass.aspx" + urlP.Query());
         }
         protected void repBlock_ItemDataBound(object sender, System.Web.UI.WebControls.RepeaterItemEventArgs e)

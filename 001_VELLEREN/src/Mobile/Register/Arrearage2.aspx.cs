@@ -4,10 +4,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using m;
-using swq;
+using static VELLEREN.swq;
 using System.Data.OleDb;
 using System.Data;
-using VELLEREN.Design;
 
 namespace VELLEREN.Mobile.Register
 {

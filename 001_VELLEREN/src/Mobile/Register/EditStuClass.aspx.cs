@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.Kernel;
 using VELLEREN.UserCol;
 
@@ -96,7 +96,7 @@ namespace VELLEREN.Mobile.Register
                 int ClassType = int.Parse(ddlClass.SelectedItem.Value.Split('$')[2]);
                 QType qType = EditQuantifiedCol1.UIQuantifiedType;
                 decimal Number = EditQuantifiedCol1.LessonValue;
-                object EndDate = swq.Tools.AllowDBNull(Tools.GetDayMaxTime(EditQuantifiedCol1.DateValue));
+                object EndDate = swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(EditQuantifiedCol1.DateValue));
                 StuClassManager.ReStuClassTran(
                   int.Parse(ddlContinueReg.SelectedValue),
                   Number,
@@ -104,13 +104,13 @@ namespace VELLEREN.Mobile.Register
                      EditQuantifiedCol1.colSyncClassTime.Checked?1:0
                      ,StuClassID, int.Parse(Request.QueryString["BillItemID"])
                      );
-                Web.Goto("GetUrl2", Request.QueryString["GetUrl"]);
+                swq.Web.Goto("GetUrl2", Request.QueryString["GetUrl"]);
             }
         }
 
         private void ClassInfo()
         {
-            DataTable dt = db.StuClass.GetClass(Tools.GetInt(ddlClass.SelectedItem.Value.Split('$')[1]));
+            DataTable dt = db.StuClass.GetClass(swq.Tools.GetInt(ddlClass.SelectedItem.Value.Split('$')[1]));
             fvClass.DataSource = dt;
             fvClass.DataBind();
 
@@ -124,7 +124,7 @@ namespace VELLEREN.Mobile.Register
         }
         protected void ddlClass_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (ddlClass.SelectedItem != null && Tools.GetInt(ddlClass.SelectedItem.Value.Split('$')[0]) != 0)
+            if (ddlClass.SelectedItem != null && swq.Tools.GetInt(ddlClass.SelectedItem.Value.Split('$')[0]) != 0)
             {
                 ClassInfo();
                 int StuClassID = int.Parse(ddlClass.SelectedItem.Value.Split('$')[1]);

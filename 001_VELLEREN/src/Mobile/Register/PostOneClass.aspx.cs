@@ -9,7 +9,6 @@ using System.Data.Sql;
 using System.Data.SqlClient;
 using VELLEREN.Kernel;
 using VELLEREN.UserCol;
-using VELLEREN.Common;
 using VELLEREN.Mobile.User_Col;
 
 namespace VELLEREN.Mobile.Register

@@ -10,11 +10,8 @@ using System.Web.UI.HtmlControls;
 
 using VELLEREN;
 using VELLEREN.UserCol;
-using Finance;
-using Rs;
-using VELLEREN.CommClass;
+using static VELLEREN.SafeConverter;
 using VELLEREN.Kernel;
-using VELLEREN.SecurityProtect;
 
 namespace VELLEREN.Mobile.Register
 {

@@ -4,7 +4,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Data;
 using System.Text;
-using VELLEREN.Common;
 using VELLEREN.Kernel;
 using VELLEREN.UserCol;
 using VELLEREN.Mobile.User_Col;

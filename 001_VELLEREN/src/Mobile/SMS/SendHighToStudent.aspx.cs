@@ -6,8 +6,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using Rs = QuameTia.IEBHO.Language.Zh_cn;
-using swq;
+using Rs = VELLEREN.SafeConverter;
+using static VELLEREN.swq;
 using System.Collections.Generic;
 using System.Collections;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Mobile.SMS
 {
@@ -20,7 +20,7 @@ namespace VELLEREN.Mobile.SMS
             swq.JScript.CheckLen(tbxContent);
             if (!IsPostBack)
             {
-                Web.Selected(ddlGangway, swq.smsGangway);
+                swq.Web.Selected(ddlGangway, swq.smsGangway);
                 ddlGangway_SelectedIndexChanged(ddlGangway, new EventArgs());
                 cblUsers.DataSource = swq.Cache.FillSchoolUsers(UserInfo, "", "");
                 cblUsers.DataBind();
@@ -35,10 +35,10 @@ namespace VELLEREN.Mobile.SMS
                     else
                     {
                         ddlSmsTemplate.Items.Add(new System.Web.UI.WebControls.ListItem(dr["SmsTemplateName"].ToString() + "(" +
-                            Tools.StrLen(dr["Content"].ToString(), 5) + ")", dr["SmsTemplateID"].ToString()));
+                            swq.Tools.StrLen(dr["Content"].ToString(), 5) + ")", dr["SmsTemplateID"].ToString()));
                     }
                 }
-                tbxDateAndTime.Text = swq.cDateTime.Now.ToString();
+                tbxDateAndTime.Text = cDateTime.Now.ToString();
                 SetNowDateTime(tbxDateAndTime.Text);
 
             }
@@ -65,11 +65,11 @@ namespace VELLEREN.Mobile.SMS
             }
             else
             {
-                string badWord = Tools.SMSIllegalChars(tbxContent.Text.Trim());
+                string badWord = swq.Tools.SMSIllegalChars(tbxContent.Text.Trim());
                 if (!string.IsNullOrEmpty(badWord)) Msg.Add("内容中有禁用词语：" + badWord);
             }
-            List<string> variables = Tools.GetNotTemplateVars(tbxContent.Text.Trim(), null,
-                            Tools.GetSystemTemplateVars());
+            List<string> variables = swq.Tools.GetNotTemplateVars(tbxContent.Text.Trim(), null,
+                            swq.Tools.GetSystemTemplateVars());
             if (variables.Count > 0)
             {
                 StringArr vars = new StringArr();
@@ -118,7 +118,7 @@ namespace VELLEREN.Mobile.SMS
                     sa.SplitChar = ',';
                     foreach (string s in phones)
                     {
-                        string p = Tools.GetPhone(s.Trim());
+                        string p = swq.Tools.GetPhone(s.Trim());
                         if (p != "" && p.Length < 15)
                         {
                             if (!sa.Items.Contains(p)) sa.Items.Add(p);
@@ -150,7 +150,7 @@ namespace VELLEREN.Mobile.SMS
                             }
                         }
                     }
-                    if (Tools.DTemplate(tbxContent.Text.Trim()))
+                    if (swq.Tools.DTemplate(tbxContent.Text.Trim()))
                     {
                         foreach (string str111 in phones)
                         {
@@ -209,9 +209,9 @@ namespace VELLEREN.Mobile.SMS
             foreach (DataRow dr in dt.Rows)
             {
                 int uid = (int)dr["UserID"];
-                string phone = Tools.GetPhone(dr["MobileTel"].ToString().Trim());
+                string phone = swq.Tools.GetPhone(dr["MobileTel"].ToString().Trim());
                 string schoolName = dt.Columns.Contains("SchoolName") ? dr["SchoolName"].ToString() : "";
-                string content = Tools.smsContent(tbxContent.Text, (int)dr["UserID"],
+                string content = swq.Tools.smsContent(tbxContent.Text, (int)dr["UserID"],
                     (string)dr["TrueName"], phone, schoolName);
                 db.LocalMsg.InsertAppSendingTran((int)dr["UserID"],
                     (string)dr["TrueName"], 3, phone,
@@ -230,16 +230,16 @@ namespace VELLEREN.Mobile.SMS
         {
             int sendCount = 0;
             DataTable dt = db.Users.GetUsersMobileTel(sid.Ids);
-            if (Tools.DTemplate(tbxContent.Text.Trim()))
+            if (swq.Tools.DTemplate(tbxContent.Text.Trim()))
             {
                 int SchoolID = (UserInfo.SchoolID > 0 ? UserInfo.SchoolID : (int)VELLEREN.db.GetValue("Users", "SchoolID", "UserID", UserInfo.UserID));
                 foreach (DataRow dr in dt.Rows)
                 {
                     if (dr["MobileTel"] != DBNull.Value && dr["MobileTel"] is string && !string.IsNullOrEmpty((string)dr["MobileTel"]))
                     {
-                        string phone = Tools.GetPhone(dr["MobileTel"].ToString().Trim());
+                        string phone = swq.Tools.GetPhone(dr["MobileTel"].ToString().Trim());
                         string schoolName = dt.Columns.Contains("SchoolName") ? dr["SchoolName"].ToString() : "";
-                        string content = Tools.smsContent(tbxContent.Text, (int)dr["UserID"],
+                        string content = swq.Tools.smsContent(tbxContent.Text, (int)dr["UserID"],
                             (string)dr["TrueName"], phone, schoolName);
                         db.Sending.InsertSendingTran((int)dr["UserID"],
                             (string)dr["TrueName"], phone,
@@ -258,7 +258,7 @@ namespace VELLEREN.Mobile.SMS
                 foreach (DataRow dr in dt.Rows)
                 {
                     string phone = dr["MobileTel"] == DBNull.Value ? "" : (string)dr["MobileTel"];
-                    phone = Tools.GetPhone(phone.Trim());
+                    phone = swq.Tools.GetPhone(phone.Trim());
                     if (phone.Length > 0 && phone.Length < 15)
                     {
                         if (!phoneArr.Items.Contains(phone)) phoneArr.Items.Add(phone);
@@ -302,7 +302,7 @@ namespace VELLEREN.Mobile.SMS
             {
                 DataTable dt = db.SmsTemplate.GetSmsTemplate(int.Parse(ddlSmsTemplate.SelectedValue));
                 tbxContent.Text = dt.Rows[0]["Content"].ToString();
-                Web.Selected(ddlUserLevel, dt.Rows[0]["UserLevel"]);
+                swq.Web.Selected(ddlUserLevel, dt.Rows[0]["UserLevel"]);
             }
         }
         public int RandomDataLevel(string[] targets)

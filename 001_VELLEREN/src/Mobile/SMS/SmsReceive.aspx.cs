@@ -6,8 +6,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using swq;
-using Rs = QuameTia.IEBHO.Language.Zh_cn;
+using static VELLEREN.swq;
+using Rs = VELLEREN.SafeConverter;
 using System.Data.OleDb;
 
 namespace VELLEREN.Mobile.SMS

@@ -10,11 +10,9 @@ using System.Collections.Generic;
 using System.Web.UI.HtmlControls;
 using System.Text.RegularExpressions;
 
-using VELLEREN.Data;
 using VELLEREN.Kernel;
 
 using db = VELLEREN.Data.OleDb.SWQLinker;
-using VELLEREN.Data.OleDb;
 
 namespace VELLEREN.Mobile.Search
 {

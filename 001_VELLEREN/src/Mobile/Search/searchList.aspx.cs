@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data.OleDb;
 using System.Data;
-using VELLEREN.Data;
 using VELLEREN.Kernel;
 
 namespace VELLEREN.Mobile.Search

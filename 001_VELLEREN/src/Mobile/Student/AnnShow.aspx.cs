@@ -5,9 +5,9 @@ using System.Text;
 using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using VELLEREN.db;
+using static VELLEREN.db;
 using System.Text.RegularExpressions;
-using Rs;
+using static VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Student
 {
@@ -72,7 +72,7 @@ namespace VELLEREN.Mobile.Student
                 if (string.IsNullOrEmpty(showContent) || showContent.Length < 10)
                 {
 
-                    showContent = Kernel.SearchClass.GetSearch(int.Parse(Request.QueryString["SearchID"]));
+                    showContent = SearchClass.GetSearch(int.Parse(Request.QueryString["SearchID"]));
 
 
                     //分页录入
@@ -546,8 +546,8 @@ namespace VELLEREN.Mobile.Student
 
 
             /////////有效约课时间
-            if (cdate.Date > VELLEREN.Kernel.cDateTime.Now.Date
-                && cdate.Date <= VELLEREN.Kernel.cDateTime.Now.Date.AddDays(swq.AppointDay))
+            if (cdate.Date > cDateTime.Now.Date
+                && cdate.Date <= cDateTime.Now.Date.AddDays(swq.AppointDay))
             {
                 IsYK = true;
                 swq.JScript.AddJs("_mt_yk", "var __mt_yue = true;");
@@ -675,7 +675,7 @@ namespace VELLEREN.Mobile.Student
                 
                 li.Minute = (int)this.ViewState["LessonMinute"] * int.Parse(ddlLessons.SelectedValue);
                 
-                DateTime t = new DateTime(cdate.Year, cdate.Month, cdate.Day, VELLEREN.Kernel.cDateTime.Now.Hour, VELLEREN.Kernel.cDateTime.Now.Minute, VELLEREN.Kernel.cDateTime.Now.Second);
+                DateTime t = new DateTime(cdate.Year, cdate.Month, cdate.Day, cDateTime.Now.Hour, cDateTime.Now.Minute, cDateTime.Now.Second);
 
                 li.StartDate = t.Minute % 5 == 0 ? t : t.AddMinutes(5 - t.Minute % 5);
                 li.ColorF = "#FF9696";
@@ -882,7 +882,7 @@ namespace VELLEREN.Mobile.Student
                             //通知相关人，预约了课时。
                             string msg = "学生" + StuInfo.StudentName
                                 + string.Format("，于{0}预约了{1}【{4}-{5}】{2}课程，请给予确认。",
-                                    VELLEREN.Kernel.cDateTime.Now.ToString("M月d日HH:mm分"),
+                                    cDateTime.Now.ToString("M月d日HH:mm分"),
                                     li.StartDate.Date.ToString("M月d日"),
                                     this.ViewState["CourseName"],
                                     ddlLessons.SelectedValue,

@@ -10,7 +10,7 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Data.OleDb;
 using VELLEREN.Kernel;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 
 namespace VELLEREN.Mobile.Student

@@ -6,7 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN.Kernel;
 using VELLEREN.Web.UI;
 

@@ -8,7 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN.Kernel;
 using VELLEREN.Web.UI;
 

@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
-using VELLEREN.Education;
 using VELLEREN.Kernel;
 namespace VELLEREN.Mobile.Student
 {

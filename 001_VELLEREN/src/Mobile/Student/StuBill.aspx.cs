@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Web.UI.WebControls;
-using QuameTia.Web;
 
 namespace VELLEREN.Mobile.Student
 

@@ -1,4 +1,3 @@
-using QuameTia.Web;
 using System;
 using System.Data;
 using System.Web;

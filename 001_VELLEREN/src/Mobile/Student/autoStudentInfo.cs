@@ -1,7 +1,7 @@
 using System;
 using System.Web;
 using VELLEREN.Web.UI;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 namespace VELLEREN.Mobile.Student
 {

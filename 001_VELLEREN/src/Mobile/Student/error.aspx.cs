@@ -5,8 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using QuameTia.Web;
-using QuameTia.Windows.Server;
 
 
 namespace VELLEREN.Mobile.Student

@@ -5,7 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN.Web.UI;
 
 

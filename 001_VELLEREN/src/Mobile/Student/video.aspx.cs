@@ -1,6 +1,5 @@
 using System;
 using VELLEREN.Kernel;
-using QuameTia.Web;
 
 namespace VELLEREN.Mobile.Student
 {

@@ -7,7 +7,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.Kernel;
 using System.Reflection;
 using VELLEREN;
@@ -156,7 +156,7 @@ namespace VELLEREN.Mobile.Teacher
             tbxCourseRemark.Text = dt.Rows[0]["Remark"].ToString();
             labDateAndTime.Text = ((DateTime)dt.Rows[0]["StartDate"]).ToString("yyyy-MM-dd HH:mm") + ((DateTime)dt.Rows[0]["EndDate"]).ToString("-HH:mm");
             int rtype = (int)dt.Rows[0]["LessonType"];
-            int ptype = Tools.GetInt(dt.Rows[0]["Place"]);//0(本)1(他)
+            int ptype = swq.Tools.GetInt(dt.Rows[0]["Place"]);//0(本)1(他)
             if (rtype == 0)
             {
                 if(ptype == 0)
@@ -209,7 +209,7 @@ namespace VELLEREN.Mobile.Teacher
                         alNames.Items.Add(name);
                     }
                 }
-                Web.InsertSysLog(string.Format("{0}老师进行了点名操作。考勤对象：{1}，排课号：{2}。", UserInfo.TrueName, alNames.Ids, Request.QueryString["LessonTimeID"]), false, UserEvent.Add);
+                swq.Web.InsertSysLog(string.Format("{0}老师进行了点名操作。考勤对象：{1}，排课号：{2}。", UserInfo.TrueName, alNames.Ids, Request.QueryString["LessonTimeID"]), false, UserEvent.Add);
                 if (fails.Items.Count > 0)
                 {
                     StringArr faNames = new StringArr();
@@ -220,7 +220,7 @@ namespace VELLEREN.Mobile.Teacher
                         if (!faNames.Items.Contains(name))
                             faNames.Items.Add(name);
                     }
-                    Web.InsertSysLog(string.Format("{0}老师进行了点名操作。考勤失败人员对象：{1}，排课号：{2}。", UserInfo.TrueName, faNames.Ids, Request.QueryString["LessonTimeID"]), false, UserEvent.Add);
+                    swq.Web.InsertSysLog(string.Format("{0}老师进行了点名操作。考勤失败人员对象：{1}，排课号：{2}。", UserInfo.TrueName, faNames.Ids, Request.QueryString["LessonTimeID"]), false, UserEvent.Add);
                     Message.Show("以下同学课时已上完或钱包余额不足：" + faNames.Ids + "。", MessageMode.Script);
                 }
             }
@@ -302,7 +302,7 @@ namespace VELLEREN.Mobile.Teacher
                 string startDate = dt.Rows[0]["StartDate"].ToString();
                 string studentName = dt.Rows[0]["StudentName"].ToString();
                 string actionLog = string.Format("<员工>于<日期>编辑了{0}号考勤，隶属于学员：{1}，班级：{2}，上课时间：{3}。", i, studentName, className, startDate);
-                Web.InsertSysLog(actionLog, false, UserEvent.Update);
+                swq.Web.InsertSysLog(actionLog, false, UserEvent.Update);
                 #endregion
             }           
             else if (e.CommandName == "Delete")
@@ -318,7 +318,7 @@ namespace VELLEREN.Mobile.Teacher
                 AttendManager.DeleteAttendTran(i);
                 BindStudents();
                 string actionLog = string.Format("<员工>于<日期>删除了{0}号考勤，隶属于学员：{1}，班级：{2}，上课时间：{3}。", i, studentName, className, startDate);
-                Web.InsertSysLog(actionLog, false, UserEvent.Delete);
+                swq.Web.InsertSysLog(actionLog, false, UserEvent.Delete);
                 #endregion
             }
             Bind();

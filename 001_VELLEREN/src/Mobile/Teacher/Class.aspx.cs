@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using VELLEREN;
-using swq;
+using static VELLEREN.swq;
 using System.Data.OleDb;
 
 namespace VELLEREN.Mobile.Teacher

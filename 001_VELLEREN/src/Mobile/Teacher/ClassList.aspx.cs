@@ -2,7 +2,7 @@ using System;
 using System.Web;
 using System.Web.UI.WebControls;
 using VELLEREN;
-using swq;
+using static VELLEREN.swq;
 namespace VELLEREN.Mobile.Teacher
 {
     public partial class ClassList : m.autoUserInfo
@@ -18,8 +18,8 @@ namespace VELLEREN.Mobile.Teacher
             if (!IsPostBack)
             {
                 //校区
-                ddlSchool.DataSource = Cache.Fill(Cache.GetSchool(), " ");
-                ddlCourseType.DataSource = Cache.FillSchoolCourseType(UserInfo, "", " ");
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), " ");
+                ddlCourseType.DataSource = swq.Cache.FillSchoolCourseType(UserInfo, "", " ");
                 ddlSchool.DataBind();
                 ddlCourseType.DataBind();
                 if (Request.QueryString["ClassID"] != null)
@@ -32,31 +32,31 @@ namespace VELLEREN.Mobile.Teacher
                 }
                 if (Request.Cookies["ClassList_Order"] != null)
                 {
-                    Web.Selected(ddlOrderMode, Request.Cookies["ClassList_Order"].Value);
+                    swq.Web.Selected(ddlOrderMode, Request.Cookies["ClassList_Order"].Value);
                 }
                 if (Request.QueryString["OrderMode"] != null)
                 {
-                    Web.Selected(ddlOrderMode, Request.QueryString["OrderMode"]);
+                    swq.Web.Selected(ddlOrderMode, Request.QueryString["OrderMode"]);
                 }
                 if (Request.Cookies["ClassList_State"] != null)
                 {
-                    Web.Selected(ddlState, Request.Cookies["ClassList_State"].Value);
+                    swq.Web.Selected(ddlState, Request.Cookies["ClassList_State"].Value);
                 }
                 if (ddlSchool.Enabled)
                 {
                     #region
 
-                    Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
+                    swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
                     #endregion
                 }
-                Web.Selected(ddlCourseType, Request.QueryString["CourseTypeID"]);
+                swq.Web.Selected(ddlCourseType, Request.QueryString["CourseTypeID"]);
                 ddlCourseType_SelectedIndexChanged(ddlCourseType, new EventArgs());
-                Web.Selected(ddlCourse,Request.QueryString["CourseID"]);
-                Web.Selected(ddlClassType, Request.QueryString["ClassType"]);
+                swq.Web.Selected(ddlCourse,Request.QueryString["CourseID"]);
+                swq.Web.Selected(ddlClassType, Request.QueryString["ClassType"]);
                 if (!string.IsNullOrEmpty(Request.QueryString["StateID"]))
-                    Web.Selected(ddlState, Request.QueryString["StateID"]);
+                    swq.Web.Selected(ddlState, Request.QueryString["StateID"]);
                 else
-                    Web.Selected(ddlState, 0);
+                    swq.Web.Selected(ddlState, 0);
                 if (Request.QueryString["StartDate"] != null)
                 {
                     tbxStartDate.Text = Request.QueryString["StartDate"];
@@ -78,7 +78,7 @@ namespace VELLEREN.Mobile.Teacher
             vRecord.Mobile = true;
             //班级
 
-            repBlock.DataSource = db.Class.GetClass(vRecord, Tools.GetInt(ddlSchool.SelectedValue), UserInfo.UserID, Tools.GetInt(Request.QueryString["ClassID"]), Request.QueryString["ClassName"], Tools.GetInt(Request.QueryString["CourseTypeID"]), Tools.GetInt(Request.QueryString["CourseID"]), Tools.GetInt(Request.QueryString["ClassType"] ?? "-1"), Request.QueryString["StartDate"], Request.QueryString["EndDate"], int.Parse(ddlState.SelectedValue), int.Parse(ddlOrderMode.SelectedValue));
+            repBlock.DataSource = db.Class.GetClass(vRecord, swq.Tools.GetInt(ddlSchool.SelectedValue), UserInfo.UserID, swq.Tools.GetInt(Request.QueryString["ClassID"]), Request.QueryString["ClassName"], swq.Tools.GetInt(Request.QueryString["CourseTypeID"]), swq.Tools.GetInt(Request.QueryString["CourseID"]), swq.Tools.GetInt(Request.QueryString["ClassType"] ?? "-1"), Request.QueryString["StartDate"], Request.QueryString["EndDate"], int.Parse(ddlState.SelectedValue), int.Parse(ddlOrderMode.SelectedValue));
             repBlock.DataBind();
             litPagerButton.Text = Pager.PagerButton(vRecord);
             //班级
@@ -119,11 +119,11 @@ namespace VELLEREN.Mobile.Teacher
         {
             if (ddlCourseType.SelectedValue == "0")
             {
-                ddlCourse.DataSource = Cache.FillSchoolCourses(UserInfo, "", " ");
+                ddlCourse.DataSource = swq.Cache.FillSchoolCourses(UserInfo, "", " ");
             }
             else
             {
-                ddlCourse.DataSource = Cache.FillSchoolCourses(UserInfo, "CourseTypeID=" + Tools.GetInt(ddlCourseType.SelectedValue), " ");
+                ddlCourse.DataSource = swq.Cache.FillSchoolCourses(UserInfo, "CourseTypeID=" + swq.Tools.GetInt(ddlCourseType.SelectedValue), " ");
             }
             ddlCourse.DataBind();
         }

@@ -10,7 +10,7 @@ using System.Web.UI.WebControls.WebParts;
 using VELLEREN;
 using VELLEREN.pi;
 using System.Collections.Generic;
-using swq;
+using static VELLEREN.swq;
 using VELLEREN.Kernel;
 using VELLEREN.Web;
 

@@ -206,7 +206,7 @@ namespace VELLEREN.Mobile.Teacher
                 VELLEREN.Kernel.LesssonTimeManager.DeleteLessonTimeTran(int.Parse(Request.QueryString["ClassID"]), id);
                 Bind();
                 string className = db.GetValue("Class", "ClassName", "ClassID", int.Parse(Request.QueryString["ClassID"])).ToString();
-                swq.Web.InsertSysLog(string.Format("{0}老师删除了一节课。班级：{1}({2})，排课号：{3}。", UserInfo.TrueName, className, Request.QueryString["ClassID"], id), false, swq.global.UserEvent.Delete);
+                swq.Web.InsertSysLog(string.Format("{0}老师删除了一节课。班级：{1}({2})，排课号：{3}。", UserInfo.TrueName, className, Request.QueryString["ClassID"], id), false, UserEvent.Delete);
             }
         }
 
@@ -238,7 +238,7 @@ namespace VELLEREN.Mobile.Teacher
             CallPurview(Purviews.教师_教师_删除未上课排课);
             VELLEREN.Kernel.LesssonTimeManager.DeleteLessonTimesTran(int.Parse(Request.QueryString["ClassID"]), true);
             Bind();
-            swq.Web.InsertSysLog(string.Format("{0}老师清除了未上课的排课信息。班号：{1}。", UserInfo.TrueName, Request.QueryString["ClassID"]), false, swq.global.UserEvent.Delete);
+            swq.Web.InsertSysLog(string.Format("{0}老师清除了未上课的排课信息。班号：{1}。", UserInfo.TrueName, Request.QueryString["ClassID"]), false, UserEvent.Delete);
         }
     }
 }

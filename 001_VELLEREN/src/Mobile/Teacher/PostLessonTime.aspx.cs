@@ -3,9 +3,9 @@ using System.Data;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using seltevio;
+using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN.Kernel;
-using Rs;
+using static VELLEREN.SafeConverter;
 using VELLEREN.UserCol;
 
 namespace VELLEREN.Mobile.Teacher
@@ -48,8 +48,8 @@ namespace VELLEREN.Mobile.Teacher
 
                 // The class's teacher and head teacher are the defaults. On edit they are
                 // overwritten by the lesson's own values.
-                Web.Selected(ddlTeacher, dt.Rows[0]["TeacherID"]);
-                Web.Selected(ddlAssistant, dt.Rows[0]["HeadTeacherID"]);
+                swq.Web.Selected(ddlTeacher, dt.Rows[0]["TeacherID"]);
+                swq.Web.Selected(ddlAssistant, dt.Rows[0]["HeadTeacherID"]);
                 // The teacher is chosen by the page, not the user.
                 ddlTeacher.Enabled = false;
                 ExtraLessons1.Visible = false;
@@ -61,7 +61,7 @@ namespace VELLEREN.Mobile.Teacher
                 {
                     rblLessonType.SelectedIndex = 0;
                     tbxStartDate.Text = cDateTime.Now.ToShortDateString();
-                    Web.Selected(ddlClassroom, ClassInfo["ClassroomID"]);
+                    swq.Web.Selected(ddlClassroom, ClassInfo["ClassroomID"]);
                     ddlPeriodTime.Enabled = true;
                     CallPurview(0, 0, null, Purviews.教师_教师_给自己班级排课);
 
@@ -83,14 +83,14 @@ namespace VELLEREN.Mobile.Teacher
                     DataTable dtLessonTime = db.LessonTime.GetLessonTime((int)seltevio.Tools.GetInt(Request.QueryString["LessonTimeID"]));
                     tbxSubject.Text = dtLessonTime.Rows[0]["Subject"].ToString();
                     tbxStartDate.Text = ((DateTime)dtLessonTime.Rows[0]["StartDate"]).ToShortDateString();
-                    Web.Selected(ddlPeriodTime, seltevio.Tools.GetPeriodTime((DateTime)dtLessonTime.Rows[0]["StartDate"], (DateTime)dtLessonTime.Rows[0]["EndDate"]), HistoryKeys.Add);
+                    swq.Web.Selected(ddlPeriodTime, seltevio.Tools.GetPeriodTime((DateTime)dtLessonTime.Rows[0]["StartDate"], (DateTime)dtLessonTime.Rows[0]["EndDate"]), HistoryKeys.Add);
                     tbxLessons.Text = ((decimal)dtLessonTime.Rows[0]["Lessons"]).ToString("0.##");
-                    Web.Selected(rblLessonType, dtLessonTime.Rows[0]["LessonType"]);
-                    Web.Selected(ddlClassroom, dtLessonTime.Rows[0]["ClassroomID"], HistoryKeys.ClassroomID);
-                    Web.Selected(ddlTeacher, dtLessonTime.Rows[0]["TeacherID"], HistoryKeys.UserID);
-                    Web.Selected(ddlAssistant, dtLessonTime.Rows[0]["AssistantID"], HistoryKeys.UserID);
+                    swq.Web.Selected(rblLessonType, dtLessonTime.Rows[0]["LessonType"]);
+                    swq.Web.Selected(ddlClassroom, dtLessonTime.Rows[0]["ClassroomID"], HistoryKeys.ClassroomID);
+                    swq.Web.Selected(ddlTeacher, dtLessonTime.Rows[0]["TeacherID"], HistoryKeys.UserID);
+                    swq.Web.Selected(ddlAssistant, dtLessonTime.Rows[0]["AssistantID"], HistoryKeys.UserID);
                     tbxRemark.Text = dtLessonTime.Rows[0]["Remark"].ToString();
-                    Web.Selected(ddlUser, dtLessonTime.Rows[0]["UserID"], HistoryKeys.UserID);
+                    swq.Web.Selected(ddlUser, dtLessonTime.Rows[0]["UserID"], HistoryKeys.UserID);
 
                     int LeStateID = (int)dtLessonTime.Rows[0]["LeStateID"];
                     if (LeStateID == 0)
@@ -144,11 +144,11 @@ namespace VELLEREN.Mobile.Teacher
                 DateTime EndDate = (DateTime)dt.Rows[0]["EndDate"];
                 tbxSubject.Text = dt.Rows[0]["Subject"].ToString();
                 tbxStartDate.Text = StartDate.ToString("d");
-                Web.Selected(ddlPeriodTime, seltevio.Tools.GetPeriodTime(StartDate, EndDate), HistoryKeys.Add);
+                swq.Web.Selected(ddlPeriodTime, seltevio.Tools.GetPeriodTime(StartDate, EndDate), HistoryKeys.Add);
                 tbxLessons.Text = ((decimal)dt.Rows[0]["Lessons"]).ToString("0.##");
-                Web.Selected(ddlTeacher, dt.Rows[0]["TeacherID"]);
-                Web.Selected(ddlAssistant, dt.Rows[0]["AssistantID"]);
-                Web.Selected(ddlClassroom, dt.Rows[0]["ClassroomID"]);
+                swq.Web.Selected(ddlTeacher, dt.Rows[0]["TeacherID"]);
+                swq.Web.Selected(ddlAssistant, dt.Rows[0]["AssistantID"]);
+                swq.Web.Selected(ddlClassroom, dt.Rows[0]["ClassroomID"]);
             }
         }
 
@@ -281,8 +281,8 @@ namespace VELLEREN.Mobile.Teacher
                     // Otherwise the form stays as it is.
                     if (t)
                     {
-                        Web.InsertSysLog(string.Format("{0}老师手工增加了一节课。班号：{1}，类型：{2}。", UserInfo.TrueName, Request.QueryString["ClassID"], rblLessonType.SelectedValue), false, UserEvent.Add);
-                        Web.Goto();
+                        swq.Web.InsertSysLog(string.Format("{0}老师手工增加了一节课。班号：{1}，类型：{2}。", UserInfo.TrueName, Request.QueryString["ClassID"], rblLessonType.SelectedValue), false, UserEvent.Add);
+                        swq.Web.Goto();
                     }
                 }
                 else
@@ -301,8 +301,8 @@ namespace VELLEREN.Mobile.Teacher
                     // Progress for this lesson is recounted after every edit, since its date or
                     // hours may have changed.
                     ProgressManager.Recount_LessonTimeProgress(int.Parse(Request.QueryString["LessonTimeID"]));
-                    Web.InsertSysLog(string.Format("{0}老师编辑了一节课。班号：{1}，类型：{2}，排课号：{3}。", UserInfo.TrueName, Request.QueryString["ClassID"], rblLessonType.SelectedValue, Request.QueryString["LessonTimeID"]), false, UserEvent.Update);
-                    Web.Goto();
+                    swq.Web.InsertSysLog(string.Format("{0}老师编辑了一节课。班号：{1}，类型：{2}，排课号：{3}。", UserInfo.TrueName, Request.QueryString["ClassID"], rblLessonType.SelectedValue, Request.QueryString["LessonTimeID"]), false, UserEvent.Update);
+                    swq.Web.Goto();
                 }
             }
         }
@@ -331,7 +331,7 @@ namespace VELLEREN.Mobile.Teacher
             // End time is start plus hours times minutes per lesson, truncated to whole minutes.
             // Example: 1.5 × 45 = 67.5, which becomes 67 minutes.
             DateTime endTime = startTime.AddMinutes((int)(seltevio.Tools.GetDecimal(tbxLessons.Text) * Convert.ToInt32(ClassInfo["LessonMinute"])));
-            Web.Selected(ddlPeriodTime, seltevio.Tools.GetPeriodTime(startTime, endTime), HistoryKeys.Add);
+            swq.Web.Selected(ddlPeriodTime, seltevio.Tools.GetPeriodTime(startTime, endTime), HistoryKeys.Add);
         }
 
         protected void rblLessonType_SelectedIndexChanged(object sender, EventArgs e)

@@ -2,9 +2,8 @@ namespace VELLEREN.Mobile.Teacher
 {
     using VELLEREN;
     using VELLEREN.Kernel;
-    using VELLEREN.Data;
     using VELLEREN.UserCol;
-    using swq;
+    using static VELLEREN.swq;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -4,9 +4,9 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using VELLEREN.UserCol;
 
-using swq;
+using static VELLEREN.swq;
 using System.Collections;
-using VELLEREN.db;
+using static VELLEREN.db;
 using System.Drawing;
 
 
@@ -42,7 +42,7 @@ namespace VELLEREN.Mobile.Teacher
                 {
                     if (ddlSchool.Enabled)
                     {
-                        Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
+                        swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
                     }
                 }
 
@@ -156,7 +156,7 @@ namespace VELLEREN.Mobile.Teacher
                         dr["TeacherName"],
                         dr["ClassroomName"],
                         dr["Subject"],
-                        (int)dr["LessonType"] == 0 ? Tools.GetInt(dr["Place"]) == 0 ? "补课(本)" : "补课(他)" : "正常"
+                        (int)dr["LessonType"] == 0 ? swq.Tools.GetInt(dr["Place"]) == 0 ? "补课(本)" : "补课(他)" : "正常"
                         );
                     string href = "";
                     // These casts require the columns to be non-null ints. A DBNull value throws.

@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using VELLEREN.UserCol;
-using Rs = Language.Language;
+using Rs = VELLEREN.SafeConverter;
 using m;
 
 namespace VELLEREN.Mobile.Tools

@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Collections.Generic;
 using System.Data.OleDb;
-using VELLEREN.Data;
 using VELLEREN.Kernel;
 using VELLEREN.Mobile.User_Col;
 

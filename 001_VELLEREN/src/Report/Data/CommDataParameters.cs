@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using VELLEREN.WebAPI.dbAPI;
 using IDbDataParameter = VELLEREN.WebAPI.dbAPI.IDbDataParameter;
 
 namespace VELLEREN.Report.Data

@@ -8,7 +8,7 @@ using System.Web.UI.WebControls;
 
 using System.Threading;
 
-using swq;
+using static VELLEREN.swq;
 
 namespace VELLEREN.Web.UI
 {

@@ -1,0 +1,450 @@
+-- 001 共用核心：用户组与权限、菜单、缓存的基础数据表（swq.Cache）及其初始数据。
+-- 用户组的 Purview/PurviewGroup/PurviewRole 为以“|”分隔的 0/1 标志串，第 n 项对应编号 n 的权限、权限组、角色。
+
+CREATE TABLE PurviewGroup (
+    PurviewGroupID int NOT NULL PRIMARY KEY,
+    PurviewGroupName nvarchar(50) NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    SimpleClose int NOT NULL DEFAULT 0
+);
+CREATE TABLE Role (
+    RoleID int NOT NULL PRIMARY KEY,
+    RoleName nvarchar(50) NOT NULL,
+    PurviewGroupID int NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    SimpleClose int NOT NULL DEFAULT 0
+);
+CREATE TABLE Purview (
+    PurviewID int NOT NULL PRIMARY KEY,
+    PurviewName nvarchar(50) NOT NULL,
+    PurviewGroupID int NOT NULL,
+    RoleID int NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    SimpleClose int NOT NULL DEFAULT 0
+);
+CREATE TABLE UserGroup (
+    UserGroupID int IDENTITY(1,1) PRIMARY KEY,
+    UserGroupName nvarchar(50) NOT NULL,
+    Purview nvarchar(1000) NULL,
+    PurviewGroup nvarchar(200) NULL,
+    PurviewRole nvarchar(200) NULL,
+    UserCount int NOT NULL DEFAULT 0,
+    Remark nvarchar(200) NULL,
+    Orders int NOT NULL DEFAULT 0
+);
+CREATE TABLE GroupUsers (
+    GroupUsersID int IDENTITY(1,1) PRIMARY KEY,
+    UserGroupID int NOT NULL,
+    UserID int NOT NULL,
+    SchoolID int NOT NULL DEFAULT 0
+);
+CREATE TABLE Menu (
+    ID int NOT NULL PRIMARY KEY,
+    parentid int NOT NULL DEFAULT 0,
+    Name nvarchar(50) NOT NULL,
+    Url nvarchar(200) NULL,
+    Target nvarchar(50) NULL,
+    SelectAction int NOT NULL DEFAULT 0,
+    PurviewGroupID int NOT NULL DEFAULT 0,
+    PurviewID int NOT NULL DEFAULT 0,
+    Orders int NOT NULL DEFAULT 0
+);
+CREATE TABLE Classroom (
+    ClassroomID int IDENTITY(1,1) PRIMARY KEY,
+    ClassroomName nvarchar(50) NOT NULL,
+    SchoolID int NOT NULL DEFAULT 0,
+    Seating int NOT NULL DEFAULT 0,
+    Remark nvarchar(200) NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE Media (
+    MediaID int IDENTITY(1,1) PRIMARY KEY,
+    MediaName nvarchar(50) NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE Storeroom (
+    StoreroomID int IDENTITY(1,1) PRIMARY KEY,
+    StoreroomName nvarchar(50) NOT NULL,
+    SchoolID int NOT NULL DEFAULT 0,
+    Tel nvarchar(50) NULL,
+    Address nvarchar(200) NULL,
+    Sell int NOT NULL DEFAULT 1,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE PayMethod (
+    PayMethodID int NOT NULL PRIMARY KEY,
+    PayMethodName nvarchar(50) NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE CourseType (
+    CourseTypeID int IDENTITY(1,1) PRIMARY KEY,
+    CourseTypeName nvarchar(50) NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE Course (
+    CourseID int IDENTITY(1,1) PRIMARY KEY,
+    CourseName nvarchar(50) NOT NULL,
+    CourseTypeID int NOT NULL DEFAULT 0,
+    UnitName nvarchar(20) NULL,
+    Price money NOT NULL DEFAULT 0,
+    Remark nvarchar(200) NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE PotCourse (
+    PotCourseID int IDENTITY(1,1) PRIMARY KEY,
+    PotCourseName nvarchar(50) NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE Status (
+    StatusID int IDENTITY(1,1) PRIMARY KEY,
+    StatusName nvarchar(50) NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE StatusReason (
+    StatusReasonID int IDENTITY(1,1) PRIMARY KEY,
+    StatusReasonName nvarchar(50) NOT NULL,
+    StatusID int NOT NULL DEFAULT 0,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE CommodityType (
+    CommodityTypeID int IDENTITY(1,1) PRIMARY KEY,
+    CommodityTypeName nvarchar(50) NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE Unit (
+    UnitID int IDENTITY(1,1) PRIMARY KEY,
+    UnitName nvarchar(20) NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE Provider (
+    ProviderID int IDENTITY(1,1) PRIMARY KEY,
+    ProviderName nvarchar(50) NOT NULL,
+    LinkMan nvarchar(50) NULL,
+    Tel nvarchar(50) NULL,
+    Address nvarchar(200) NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE StuRole (
+    StuRoleID int IDENTITY(1,1) PRIMARY KEY,
+    StuRoleName nvarchar(50) NOT NULL,
+    DefaultRole int NOT NULL DEFAULT 0,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE PeriodTimeGroup (
+    PeriodTimeGroupID int IDENTITY(1,1) PRIMARY KEY,
+    PeriodTimeGroupName nvarchar(50) NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE PeriodTime (
+    PeriodTimeID int IDENTITY(1,1) PRIMARY KEY,
+    PeriodTimeName nvarchar(50) NOT NULL,
+    PeriodTimeGroupID int NOT NULL DEFAULT 0,
+    StartTime nvarchar(10) NULL,
+    EndTime nvarchar(10) NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE OtherFeeUnit (
+    OtherFeeUnitID int IDENTITY(1,1) PRIMARY KEY,
+    OtherFeeUnitName nvarchar(20) NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE OtherFee (
+    OtherFeeID int IDENTITY(1,1) PRIMARY KEY,
+    OtherFeeName nvarchar(50) NOT NULL,
+    QType int NOT NULL DEFAULT 0,
+    UnitName nvarchar(20) NULL,
+    Price money NOT NULL DEFAULT 0,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE FeeItem (
+    FeeItemID int IDENTITY(1,1) PRIMARY KEY,
+    FeeItemName nvarchar(50) NOT NULL,
+    Price money NOT NULL DEFAULT 0,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE Account (
+    AccountID int IDENTITY(1,1) PRIMARY KEY,
+    AccountName nvarchar(50) NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE IncomeClass (
+    IncomeClassID int IDENTITY(1,1) PRIMARY KEY,
+    IncomeClassName nvarchar(50) NOT NULL,
+    IncomeType int NOT NULL DEFAULT 0,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE Reward (
+    RewardID int IDENTITY(1,1) PRIMARY KEY,
+    RewardName nvarchar(50) NOT NULL,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE SendEvent (
+    SendEventID int NOT NULL PRIMARY KEY,
+    SendEventName nvarchar(50) NOT NULL,
+    Content nvarchar(500) NULL,
+    State int NOT NULL DEFAULT 0
+);
+CREATE TABLE Dictionary (
+    DictionaryID int IDENTITY(1,1) PRIMARY KEY,
+    DictionaryName nvarchar(100) NOT NULL,
+    DictionaryType int NOT NULL DEFAULT 0,
+    Orders int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+CREATE TABLE Holiday (
+    HolidayID int IDENTITY(1,1) PRIMARY KEY,
+    HolidayDate datetime NOT NULL,
+    Remark nvarchar(50) NULL
+);
+
+-- 权限组、角色、权限
+INSERT INTO PurviewGroup (PurviewGroupID, PurviewGroupName, Orders, SimpleClose) VALUES (1, N'咨询报名权限', 1, 0);
+INSERT INTO PurviewGroup (PurviewGroupID, PurviewGroupName, Orders, SimpleClose) VALUES (2, N'老师工作台权限', 2, 0);
+INSERT INTO PurviewGroup (PurviewGroupID, PurviewGroupName, Orders, SimpleClose) VALUES (3, N'教务管理权限', 3, 0);
+INSERT INTO PurviewGroup (PurviewGroupID, PurviewGroupName, Orders, SimpleClose) VALUES (4, N'财务管理权限', 4, 0);
+INSERT INTO PurviewGroup (PurviewGroupID, PurviewGroupName, Orders, SimpleClose) VALUES (5, N'仓库管理权限', 5, 0);
+INSERT INTO PurviewGroup (PurviewGroupID, PurviewGroupName, Orders, SimpleClose) VALUES (6, N'人事管理权限', 6, 0);
+INSERT INTO PurviewGroup (PurviewGroupID, PurviewGroupName, Orders, SimpleClose) VALUES (7, N'行政管理权限', 7, 0);
+INSERT INTO PurviewGroup (PurviewGroupID, PurviewGroupName, Orders, SimpleClose) VALUES (8, N'媒体管理权限', 8, 0);
+INSERT INTO PurviewGroup (PurviewGroupID, PurviewGroupName, Orders, SimpleClose) VALUES (9, N'系统设置权限', 9, 0);
+INSERT INTO PurviewGroup (PurviewGroupID, PurviewGroupName, Orders, SimpleClose) VALUES (10, N'其它权限', 10, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (1, N'顾问', 1, 1, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (2, N'前台文员', 1, 2, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (3, N'顾问管理者', 1, 3, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (4, N'教师', 2, 4, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (5, N'教务', 3, 5, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (6, N'排课专员', 3, 6, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (7, N'考勤专员', 3, 7, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (8, N'财务', 4, 8, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (9, N'仓管', 5, 9, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (10, N'人事', 6, 10, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (11, N'决策者', 7, 11, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (12, N'报表开发者', 7, 12, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (13, N'媒体用户', 8, 13, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (14, N'媒体管理员', 8, 14, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (15, N'系统管理员', 9, 15, 0);
+INSERT INTO Role (RoleID, RoleName, PurviewGroupID, Orders, SimpleClose) VALUES (16, N'普通用户', 10, 16, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (1, N'我的正式学员', 1, 1, 1, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (2, N'潜在信息占有', 1, 1, 2, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (3, N'潜在信息赠与', 1, 1, 3, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (4, N'潜在信息释放', 1, 1, 4, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (5, N'潜在回访删除', 1, 1, 5, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (6, N'潜在回访编辑', 1, 1, 6, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (7, N'潜在学员删除', 1, 1, 7, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (8, N'潜在学员回访', 1, 1, 8, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (9, N'潜在学员登记', 1, 1, 9, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (10, N'潜在学员编辑', 1, 1, 10, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (11, N'今日上课', 1, 2, 11, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (12, N'优惠券发放', 1, 2, 12, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (13, N'学员报名查询', 1, 2, 13, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (14, N'学员报名登记', 1, 2, 14, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (15, N'学员收费登记', 1, 2, 15, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (16, N'学员文件上传', 1, 2, 16, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (17, N'学员积分增加', 1, 2, 17, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (18, N'学员积分管理', 1, 2, 18, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (19, N'学员请假登记', 1, 2, 19, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (20, N'学员课时包增加', 1, 2, 20, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (21, N'学员课时包编辑', 1, 2, 21, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (22, N'学员课时包退课增加', 1, 2, 22, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (23, N'学员退货办理', 1, 2, 23, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (24, N'学员退货登记', 1, 2, 24, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (25, N'学员选班登记', 1, 2, 25, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (26, N'开班信息查询', 1, 2, 26, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (27, N'添加学员修改电话', 1, 2, 27, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (28, N'咨询信息删除', 1, 3, 28, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (29, N'咨询信息查询', 1, 3, 29, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (30, N'咨询信息编辑', 1, 3, 30, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (31, N'咨询回访删除', 1, 3, 31, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (32, N'咨询回访查看', 1, 3, 32, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (33, N'咨询回访编辑', 1, 3, 33, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (34, N'咨询课程设置', 1, 3, 34, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (35, N'回访咨询信息', 1, 3, 35, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (36, N'客户状态设置', 1, 3, 36, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (37, N'广告媒体设置', 1, 3, 37, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (38, N'潜在资源分配', 1, 3, 38, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (39, N'删除学员考勤', 2, 4, 39, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (40, N'删除已上课排课', 2, 4, 40, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (41, N'删除未上课排课', 2, 4, 41, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (42, N'删除自己已上课排课', 2, 4, 42, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (43, N'删除自己未上课排课', 2, 4, 43, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (44, N'学员请假登记', 2, 4, 44, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (45, N'查看我的班级', 2, 4, 45, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (46, N'查看我的课表', 2, 4, 46, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (47, N'给学员考勤', 2, 4, 47, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (48, N'给学员评分', 2, 4, 48, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (49, N'给学员请假', 2, 4, 49, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (50, N'给自己学员考勤', 2, 4, 50, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (51, N'给自己排课', 2, 4, 51, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (52, N'给自己班级排课', 2, 4, 52, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (53, N'编辑学员考勤', 2, 4, 53, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (54, N'编辑已上课排课', 2, 4, 54, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (55, N'编辑未上课排课', 2, 4, 55, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (56, N'编辑自己已上课排课', 2, 4, 56, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (57, N'编辑自己未上课排课', 2, 4, 57, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (58, N'设置学员课堂表现', 2, 4, 58, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (59, N'今日上课', 3, 5, 59, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (60, N'假日设置', 3, 5, 60, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (61, N'学员报名删除', 3, 5, 61, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (62, N'学员报名查询', 3, 5, 62, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (63, N'学员报名编辑', 3, 5, 63, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (64, N'学员文件管理', 3, 5, 64, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (65, N'学员积分兑换管理', 3, 5, 65, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (66, N'学员积分管理', 3, 5, 66, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (67, N'学员编辑', 3, 5, 67, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (68, N'学员评分管理', 3, 5, 68, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (69, N'学员请假管理', 3, 5, 69, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (70, N'学员课时包管理', 3, 5, 70, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (71, N'学员课时包退课管理', 3, 5, 71, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (72, N'学员选班处理', 3, 5, 72, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (73, N'异动处理', 3, 5, 73, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (74, N'排课管理', 3, 5, 74, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (75, N'插班上课', 3, 5, 75, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (76, N'教室管理', 3, 5, 76, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (77, N'时间段设置', 3, 5, 77, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (78, N'班级删除', 3, 5, 78, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (79, N'班级开设', 3, 5, 79, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (80, N'班级浏览', 3, 5, 80, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (81, N'班级编辑', 3, 5, 81, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (82, N'请假处理', 3, 5, 82, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (83, N'课程总表', 3, 5, 83, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (84, N'选班处理', 3, 5, 84, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (85, N'删除已上课排课', 3, 6, 85, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (86, N'删除未上课排课', 3, 6, 86, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (87, N'录入排课', 3, 6, 87, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (88, N'编辑已上课排课', 3, 6, 88, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (89, N'编辑未上课排课', 3, 6, 89, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (90, N'删除学员考勤', 3, 7, 90, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (91, N'录入学员考勤', 3, 7, 91, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (92, N'编辑学员考勤', 3, 7, 92, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (93, N'学员充值管理', 4, 8, 93, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (94, N'学员消费管理', 4, 8, 94, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (95, N'学员积分兑换管理', 4, 8, 95, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (96, N'学员积分管理', 4, 8, 96, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (97, N'帐户设置', 4, 8, 97, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (98, N'收支列表', 4, 8, 98, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (99, N'欠费查看', 4, 8, 99, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (100, N'财务统计', 4, 8, 100, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (101, N'账目分类', 4, 8, 101, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (102, N'产品分类', 5, 9, 102, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (103, N'产品单位', 5, 9, 103, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (104, N'仓库设置', 5, 9, 104, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (105, N'供应商管理', 5, 9, 105, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (106, N'入库管理', 5, 9, 106, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (107, N'商品管理', 5, 9, 107, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (108, N'库存报警', 5, 9, 108, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (109, N'损溢管理', 5, 9, 109, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (110, N'调拨管理', 5, 9, 110, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (111, N'退回管理', 5, 9, 111, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (112, N'领用管理', 5, 9, 112, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (113, N'员工信息录入', 6, 10, 113, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (114, N'员工信息编辑', 6, 10, 114, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (115, N'员工考勤', 6, 10, 115, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (116, N'奖罚类型设置', 6, 10, 116, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (117, N'财务分析', 7, 11, 117, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (118, N'超级分析器', 7, 11, 118, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (119, N'SQL查询', 7, 12, 119, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (120, N'报表管理', 7, 12, 120, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (121, N'数据集', 7, 12, 121, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (122, N'查询管理', 7, 12, 122, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (123, N'默认报表', 7, 12, 123, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (124, N'查看微信发送回馈', 8, 13, 124, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (125, N'查看微信发送日志', 8, 13, 125, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (126, N'查看正在发送微信', 8, 13, 126, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (127, N'微信优惠券管理', 8, 14, 127, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (128, N'微信图文管理', 8, 14, 128, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (129, N'微信基础设置', 8, 14, 129, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (130, N'微信扫生二维码', 8, 14, 130, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (131, N'微信普通二维码', 8, 14, 131, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (132, N'微信消息模板', 8, 14, 132, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (133, N'微信端广告板', 8, 14, 133, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (134, N'微信签到设置', 8, 14, 134, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (135, N'微信绑定管理', 8, 14, 135, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (136, N'手机短信管理', 8, 14, 136, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (137, N'查看微信发送回馈', 8, 14, 137, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (138, N'查看微信发送日志', 8, 14, 138, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (139, N'查看正在发送微信', 8, 14, 139, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (140, N'系统公告管理', 8, 14, 140, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (141, N'发送短信给员工', 8, 13, 141, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (142, N'发送短信给学员', 8, 13, 142, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (143, N'查看发送失败的短信', 8, 13, 143, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (144, N'查看正在发送短信', 8, 13, 144, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (145, N'查看发送失败的短信', 8, 14, 145, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (146, N'查看发送成功的短信', 8, 14, 146, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (147, N'短信事件设置', 8, 14, 147, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (148, N'其它收费', 9, 15, 148, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (149, N'基础参数', 9, 15, 149, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (150, N'字典设置', 9, 15, 150, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (151, N'安全策略', 9, 15, 151, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (152, N'微信管理', 9, 15, 152, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (153, N'收费方式', 9, 15, 153, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (154, N'收费项设置', 9, 15, 154, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (155, N'数据备份', 9, 15, 155, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (156, N'数据管理', 9, 15, 156, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (157, N'校区管理', 9, 15, 157, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (158, N'正式学员数据导入', 9, 15, 158, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (159, N'潜在学员数据导入', 9, 15, 159, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (160, N'用户管理', 9, 15, 160, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (161, N'管理员工具', 9, 15, 161, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (162, N'系统信息', 9, 15, 162, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (163, N'系统提醒', 9, 15, 163, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (164, N'系统清理', 9, 15, 164, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (165, N'自定义字段管理', 9, 15, 165, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (166, N'评价老师管理', 9, 15, 166, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (167, N'课程管理', 9, 15, 167, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (168, N'允许API调用', 10, 16, 168, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (169, N'允许修改录入日期', 10, 16, 169, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (170, N'密码修改', 10, 16, 170, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (171, N'帐号修改', 10, 16, 171, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (172, N'打印文件', 10, 16, 172, 0);
+INSERT INTO Purview (PurviewID, PurviewName, PurviewGroupID, RoleID, Orders, SimpleClose) VALUES (173, N'查询分析', 10, 16, 173, 0);
+
+-- 管理员组（全部权限），内置管理员（UserID 1）属于此组，全局（校区 0）
+INSERT INTO UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) VALUES (N'管理员', '1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1', '1|1|1|1|1|1|1|1|1|1', '1|1|1|1|1|1|1|1|1|1|1|1|1|1|1|1', 1, N'', 1);
+INSERT INTO GroupUsers (UserGroupID, UserID, SchoolID) VALUES (1, 1, 0);
+
+-- 菜单：顶层为权限组
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (1, 0, N'咨询报名', '', '', 1, 1, 0, 1);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2, 0, N'老师工作台', '', '', 1, 2, 0, 2);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (3, 0, N'教务管理', '', '', 1, 3, 0, 3);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (4, 0, N'财务管理', '', '', 1, 4, 0, 4);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (5, 0, N'仓库管理', '', '', 1, 5, 0, 5);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (6, 0, N'人事管理', '', '', 1, 6, 0, 6);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (7, 0, N'行政管理', '', '', 1, 7, 0, 7);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (8, 0, N'媒体管理', '', '', 1, 8, 0, 8);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (9, 0, N'系统设置', '', '', 1, 9, 0, 9);
+
+-- 页面需要的基础数据
+INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (1, N'现金', 1, 1);
+INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (2, N'刷卡', 2, 1);
+INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (3, N'转账', 3, 1);
+INSERT INTO CourseType (CourseTypeName, Orders, LockState) VALUES (N'默认类别', 1, 1);
+INSERT INTO StuRole (StuRoleName, DefaultRole, Orders, LockState) VALUES (N'普通学员', 1, 1, 1);
+INSERT INTO Status (StatusName, Orders, LockState) VALUES (N'一般', 1, 1);
+INSERT INTO Status (StatusName, Orders, LockState) VALUES (N'有意向', 2, 1);
+INSERT INTO Status (StatusName, Orders, LockState) VALUES (N'已报名', 3, 1);
+INSERT INTO Media (MediaName, Orders, LockState) VALUES (N'网络', 1, 1);
+INSERT INTO Media (MediaName, Orders, LockState) VALUES (N'传单', 2, 1);
+INSERT INTO Media (MediaName, Orders, LockState) VALUES (N'朋友介绍', 3, 1);
+INSERT INTO OtherFeeUnit (OtherFeeUnitName, Orders, LockState) VALUES (N'个', 1, 1);
+INSERT INTO Unit (UnitName, Orders, LockState) VALUES (N'个', 1, 1);

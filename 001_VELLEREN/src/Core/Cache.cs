@@ -1,0 +1,425 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Web;
+
+namespace VELLEREN
+{
+    public static partial class swq
+    {
+        /// <summary>
+        /// 缓存的基础数据表（校区、员工、教室、课程……）。键为“ca表名”加站点分区，数据改动后以 RemoveCache 清除。
+        /// 返回的表是缓存中的同一个对象：列表控件请经 Fill 取副本。
+        /// </summary>
+        public static class Cache
+        {
+            #region 缓存读写
+
+            /// <summary>
+            /// 缓存时间（分钟）
+            /// </summary>
+            private const int Minutes = 30;
+
+            /// <summary>
+            /// 取缓存的表，没有时执行 SQL 并以 KeyField 为主键缓存
+            /// </summary>
+            private static DataTable Get(string key, string sql, string KeyField)
+            {
+                string k = key + swq.Partition;
+                DataTable dt = HttpRuntime.Cache[k] as DataTable;
+                if (dt == null)
+                {
+                    dt = pi.db.getDT(sql);
+                    if (dt == null) return new DataTable();
+                    if (!string.IsNullOrEmpty(KeyField) && dt.Columns.Contains(KeyField))
+                    {
+                        dt.PrimaryKey = new DataColumn[] { dt.Columns[KeyField] };
+                    }
+                    HttpRuntime.Cache.Insert(k, dt, null, DateTime.Now.AddMinutes(Minutes), System.Web.Caching.Cache.NoSlidingExpiration);
+                }
+                return dt;
+            }
+
+            /// <summary>
+            /// 清除一个缓存（如 "caSchool"）
+            /// </summary>
+            public static void RemoveCache(string key)
+            {
+                HttpRuntime.Cache.Remove(key + swq.Partition);
+            }
+
+            /// <summary>
+            /// 清除一个用户的权限缓存
+            /// </summary>
+            public static void RemoveUserPurviewCache(int UserID)
+            {
+                PurviewData.RemoveCache(UserID);
+            }
+
+            /// <summary>
+            /// 清除全部用户的权限缓存
+            /// </summary>
+            public static void RemoveUserPurviewCache()
+            {
+                PurviewData.RemoveCache(-1);
+            }
+
+            #endregion
+
+            #region 列表数据源
+
+            /// <summary>
+            /// 表的副本
+            /// </summary>
+            public static DataTable Fill(DataTable dt)
+            {
+                return Fill(dt, null, null);
+            }
+
+            /// <summary>
+            /// 表的副本，FirstItem 不为空时在最前加一行（文字列为 FirstItem，数字列为 0），如“请选择”
+            /// </summary>
+            public static DataTable Fill(DataTable dt, string FirstItem)
+            {
+                return Fill(dt, null, FirstItem);
+            }
+
+            /// <summary>
+            /// 按 Filter 筛选出的副本，FirstItem 不为空时在最前加一行（文字列为 FirstItem，数字列为 0）
+            /// </summary>
+            public static DataTable Fill(DataTable dt, string Filter, string FirstItem)
+            {
+                DataTable r = dt.Clone();
+                DataRow[] rows = string.IsNullOrEmpty(Filter) ? dt.Select() : dt.Select(Filter);
+                if (!string.IsNullOrEmpty(FirstItem))
+                {
+                    DataRow first = r.NewRow();
+                    foreach (DataColumn c in r.Columns)
+                    {
+                        if (c.DataType == typeof(string)) first[c] = FirstItem;
+                        else if (c.DataType == typeof(int) || c.DataType == typeof(long) || c.DataType == typeof(short) || c.DataType == typeof(decimal) || c.DataType == typeof(double) || c.DataType == typeof(byte)) first[c] = 0;
+                        else if (c.DataType == typeof(bool)) first[c] = false;
+                    }
+                    r.Rows.Add(first);
+                }
+                foreach (DataRow dr in rows) r.ImportRow(dr);
+                return r;
+            }
+
+            /// <summary>
+            /// 当前用户所在校区的员工（全局时为全部员工）
+            /// </summary>
+            public static DataTable FillSchoolUsers(UserInfo ui, string Filter)
+            {
+                return FillSchoolUsers(ui.SchoolID, Filter, null);
+            }
+
+            /// <summary>
+            /// 当前用户所在校区的员工（全局时为全部员工）
+            /// </summary>
+            public static DataTable FillSchoolUsers(UserInfo ui, string Filter, string FirstItem)
+            {
+                return FillSchoolUsers(ui.SchoolID, Filter, FirstItem);
+            }
+
+            /// <summary>
+            /// 某校区的员工（0 为全部员工），只含未锁定的
+            /// </summary>
+            public static DataTable FillSchoolUsers(int SchoolID, string Filter, string FirstItem)
+            {
+                string f = "LockState = 1";
+                if (SchoolID > 0) f += " and SchoolID = " + SchoolID;
+                if (!string.IsNullOrEmpty(Filter)) f += " and (" + Filter + ")";
+                return Fill(GetUsers(), f, FirstItem);
+            }
+
+            /// <summary>
+            /// 当前用户所在校区开设的课程
+            /// </summary>
+            public static DataTable FillSchoolCourses(UserInfo ui, string Filter, string FirstItem)
+            {
+                return FillSchoolCourses(ui.SchoolID, Filter, FirstItem);
+            }
+
+            /// <summary>
+            /// 某校区开设的课程（School.Courses 所列；0 或未列时为全部课程），只含未锁定的
+            /// </summary>
+            public static DataTable FillSchoolCourses(int SchoolID, string Filter, string FirstItem)
+            {
+                string f = "LockState = 1";
+                string ids = SchoolCourses(SchoolID);
+                if (ids != "") f += " and CourseID in (" + ids + ")";
+                if (!string.IsNullOrEmpty(Filter)) f += " and (" + Filter + ")";
+                return Fill(GetCourse(), f, FirstItem);
+            }
+
+            /// <summary>
+            /// 当前用户所在校区开设课程的课程类别
+            /// </summary>
+            public static DataTable FillSchoolCourseType(UserInfo ui, string Filter, string FirstItem)
+            {
+                return FillSchoolCourseType(ui.SchoolID, Filter, FirstItem);
+            }
+
+            /// <summary>
+            /// 某校区开设课程的课程类别（0 为全部类别）
+            /// </summary>
+            public static DataTable FillSchoolCourseType(int SchoolID, string Filter, string FirstItem)
+            {
+                string f = "";
+                string ids = SchoolCourses(SchoolID);
+                if (ids != "")
+                {
+                    StringID types = new StringID();
+                    foreach (DataRow dr in GetCourse().Select("CourseID in (" + ids + ")"))
+                    {
+                        int t = Convert.ToInt32(dr["CourseTypeID"]);
+                        if (!types.Items.Contains(t)) types.Items.Add(t);
+                    }
+                    f = types.Items.Count > 0 ? "CourseTypeID in (" + types.Ids + ")" : "CourseTypeID = -1";
+                }
+                if (!string.IsNullOrEmpty(Filter)) f += (f == "" ? "" : " and ") + "(" + Filter + ")";
+                return Fill(GetCourseType(), f, FirstItem);
+            }
+
+            /// <summary>
+            /// 校区开设的课程编号（逗号分隔，校区 0 或未设置时为空）
+            /// </summary>
+            private static string SchoolCourses(int SchoolID)
+            {
+                if (SchoolID <= 0) return "";
+                DataRow dr = GetSchool().Rows.Find(SchoolID);
+                if (dr == null || !dr.Table.Columns.Contains("Courses")) return "";
+                StringID ids = new StringID(dr["Courses"].ToString().Trim(','));
+                return ids.Ids;
+            }
+
+            #endregion
+
+            #region 基础数据表
+
+            /// <summary>
+            /// 校区
+            /// </summary>
+            public static DataTable GetSchool()
+            {
+                return Get("caSchool", "select * from School order by SchoolID", "SchoolID");
+            }
+
+            /// <summary>
+            /// 员工
+            /// </summary>
+            public static DataTable GetUsers()
+            {
+                return Get("caUsers", "select * from Users order by UserID", "UserID");
+            }
+
+            /// <summary>
+            /// 员工组
+            /// </summary>
+            public static DataTable GetUserGroup()
+            {
+                return Get("caUserGroup", "select UserGroupID, UserGroupName, Orders from UserGroup order by Orders", "UserGroupID");
+            }
+
+            /// <summary>
+            /// 教室
+            /// </summary>
+            public static DataTable GetClassroom()
+            {
+                return Get("caClassroom", "select * from Classroom order by Orders", "ClassroomID");
+            }
+
+            /// <summary>
+            /// 广告媒体
+            /// </summary>
+            public static DataTable GetMedia()
+            {
+                return Get("caMedia", "select * from Media order by Orders", "MediaID");
+            }
+
+            /// <summary>
+            /// 仓库
+            /// </summary>
+            public static DataTable GetStoreroom()
+            {
+                return Get("caStoreroom", "select * from Storeroom order by Orders", "StoreroomID");
+            }
+
+            /// <summary>
+            /// 收费方式
+            /// </summary>
+            public static DataTable GetPayMethod()
+            {
+                return Get("caPayMethod", "select * from PayMethod order by Orders", "PayMethodID");
+            }
+
+            /// <summary>
+            /// 课程
+            /// </summary>
+            public static DataTable GetCourse()
+            {
+                return Get("caCourse", "select * from Course order by Orders", "CourseID");
+            }
+
+            /// <summary>
+            /// 课程类别
+            /// </summary>
+            public static DataTable GetCourseType()
+            {
+                return Get("caCourseType", "select * from CourseType order by Orders", "CourseTypeID");
+            }
+
+            /// <summary>
+            /// 咨询课程
+            /// </summary>
+            public static DataTable GetPotCourse()
+            {
+                return Get("caPotCourse", "select * from PotCourse order by Orders", "PotCourseID");
+            }
+
+            /// <summary>
+            /// 客户状态
+            /// </summary>
+            public static DataTable GetStatus()
+            {
+                return Get("caStatus", "select * from Status order by Orders", "StatusID");
+            }
+
+            /// <summary>
+            /// 客户状态原因
+            /// </summary>
+            public static DataTable GetStatusReason()
+            {
+                return Get("caStatusReason", "select * from StatusReason order by Orders", "StatusReasonID");
+            }
+
+            /// <summary>
+            /// 产品分类
+            /// </summary>
+            public static DataTable GetCommodityType()
+            {
+                return Get("caCommodityType", "select * from CommodityType order by Orders", "CommodityTypeID");
+            }
+
+            /// <summary>
+            /// 产品单位
+            /// </summary>
+            public static DataTable GetUnit()
+            {
+                return Get("caUnit", "select * from Unit order by Orders", "UnitID");
+            }
+
+            /// <summary>
+            /// 供应商
+            /// </summary>
+            public static DataTable GetProvider()
+            {
+                return Get("caProvider", "select * from Provider order by Orders", "ProviderID");
+            }
+
+            /// <summary>
+            /// 学员角色
+            /// </summary>
+            public static DataTable GetStuRole()
+            {
+                return Get("caStuRole", "select * from StuRole order by Orders", "StuRoleID");
+            }
+
+            /// <summary>
+            /// 上课时间段
+            /// </summary>
+            public static DataTable GetPeriodTime()
+            {
+                return Get("caPeriodTime", "select * from PeriodTime order by Orders", "PeriodTimeID");
+            }
+
+            /// <summary>
+            /// 上课时间段分组
+            /// </summary>
+            public static DataTable GetPeriodTimeGroup()
+            {
+                return Get("caPeriodTimeGroup", "select * from PeriodTimeGroup order by Orders", "PeriodTimeGroupID");
+            }
+
+            /// <summary>
+            /// 辅料单位
+            /// </summary>
+            public static DataTable GetOtherFeeUnit()
+            {
+                return Get("caOtherFeeUnit", "select * from OtherFeeUnit order by Orders", "OtherFeeUnitID");
+            }
+
+            /// <summary>
+            /// 收费项目
+            /// </summary>
+            public static DataTable GetFeeItem()
+            {
+                return Get("caFeeItem", "select * from FeeItem order by Orders", "FeeItemID");
+            }
+
+            /// <summary>
+            /// 帐户
+            /// </summary>
+            public static DataTable GetAccount()
+            {
+                return Get("caAccount", "select * from Account order by Orders", "AccountID");
+            }
+
+            /// <summary>
+            /// 账目分类
+            /// </summary>
+            public static DataTable GetIncomeClass()
+            {
+                return Get("caIncomeClass", "select * from IncomeClass order by Orders", "IncomeClassID");
+            }
+
+            /// <summary>
+            /// 奖罚类型
+            /// </summary>
+            public static DataTable GetReward()
+            {
+                return Get("caReward", "select * from Reward order by Orders", "RewardID");
+            }
+
+            /// <summary>
+            /// 短信事件
+            /// </summary>
+            public static DataTable GetSendEvent()
+            {
+                return Get("caSendEvent", "select * from SendEvent order by SendEventID", "SendEventID");
+            }
+
+            /// <summary>
+            /// 字典（全部类别）
+            /// </summary>
+            public static DataTable GetDictionary()
+            {
+                return Get("caDictionary", "select * from Dictionary order by DictionaryType, Orders", "DictionaryID");
+            }
+
+            /// <summary>
+            /// 某类别的字典
+            /// </summary>
+            public static DataTable GetDictionary(int DictionaryType)
+            {
+                return Fill(GetDictionary(), "DictionaryType = " + DictionaryType, null);
+            }
+
+            /// <summary>
+            /// 假日
+            /// </summary>
+            public static List<DateTime> GetHoliday()
+            {
+                List<DateTime> r = new List<DateTime>();
+                foreach (DataRow dr in Get("caHoliday", "select * from Holiday order by HolidayDate", "HolidayID").Rows)
+                {
+                    r.Add(Convert.ToDateTime(dr["HolidayDate"]).Date);
+                }
+                return r;
+            }
+
+            #endregion
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System.Data;
+using System.IO;
+using System.Text;
+
+namespace VELLEREN
+{
+    /// <summary>
+    /// 查询结果与选中编号的临时文件（导出、批量操作时在回发之间保存）
+    /// </summary>
+    public class Data2File
+    {
+        /// <summary>
+        /// 把数据集连同架构写入 XML 文件
+        /// </summary>
+        public static void Write(DataSet ds, string FileName)
+        {
+            string dir = Path.GetDirectoryName(FileName);
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir)) Directory.CreateDirectory(dir);
+            ds.WriteXml(FileName, XmlWriteMode.WriteSchema);
+        }
+
+        /// <summary>
+        /// 读回 Write 写的数据集；文件不存在时返回空数据集
+        /// </summary>
+        public static DataSet Read(string FileName)
+        {
+            DataSet ds = new DataSet();
+            if (File.Exists(FileName)) ds.ReadXml(FileName, XmlReadMode.ReadSchema);
+            return ds;
+        }
+
+        /// <summary>
+        /// 把文字写入文件
+        /// </summary>
+        public static void WriteFile(string Text, string FileName)
+        {
+            string dir = Path.GetDirectoryName(FileName);
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir)) Directory.CreateDirectory(dir);
+            File.WriteAllText(FileName, Text ?? "", Encoding.UTF8);
+        }
+
+        /// <summary>
+        /// 读回 WriteFile 写的文字；文件不存在时返回空串
+        /// </summary>
+        public static string ReadFile(string FileName)
+        {
+            return File.Exists(FileName) ? File.ReadAllText(FileName, Encoding.UTF8) : "";
+        }
+    }
+}

@@ -1,0 +1,16 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="VELLEREN.Mobile.frame.Exit" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <meta charset="utf-8" />
+    <meta name="viewport" content="width=device-width, initial-scale=1" />
+    <title>退出</title>
+    <link id="mobileCss" runat="server" rel="stylesheet" type="text/css" href="~/Mobile/css/mobile.css" />
+</head>
+<body>
+    <form id="form1" runat="server">
+        <p><asp:Label ID="labMessage" runat="server"></asp:Label></p>
+        <p><a href="../Login.aspx">重新登录</a></p>
+    </form>
+</body>
+</html>

@@ -1,0 +1,24 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="VELLEREN.Frame.StoreroomLeft" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server">
+    <meta charset="utf-8" />
+    <title></title>
+    <link id="linkStyle" runat="server" rel="stylesheet" type="text/css" href="~/App_Themes/Default/left.css" />
+</head>
+<body>
+    <form id="form1" runat="server">
+        <asp:TreeView ID="TreeView1" runat="server" ShowLines="false" ExpandDepth="1">
+            <Nodes>
+                <asp:TreeNode Text="仓库" Value="ck" SelectAction="Expand" Expanded="false">
+                    <asp:TreeNode Text="产品" NavigateUrl="../Commodity/Commodity.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="入库" NavigateUrl="../Commodity/InBatch.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="出库" NavigateUrl="../Commodity/OutBatch.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="库存预警" NavigateUrl="../Commodity/CommodityWarn.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                </asp:TreeNode>
+                <asp:TreeNode Text="查询" Value="search" SelectAction="Expand"></asp:TreeNode>
+            </Nodes>
+        </asp:TreeView>
+    </form>
+</body>
+</html>

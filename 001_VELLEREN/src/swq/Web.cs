@@ -1,0 +1,320 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace VELLEREN
+{
+    public static partial class swq
+    {
+        /// <summary>
+        /// 页面帮助：列表定位、跳转、表格按钮、异常日志
+        /// </summary>
+        public static partial class Web
+        {
+            #region 列表定位
+            static string ToValue(object value)
+            {
+                if (value == null || value is DBNull) return "";
+                if (value is bool) return (bool)value ? "1" : "0";
+                return value.ToString().Trim();
+            }
+
+            /// <summary>
+            /// 选中值等于 value 的项，没有此项时不选中任何项
+            /// </summary>
+            public static void Selected(ListControl list, object value)
+            {
+                string v = ToValue(value);
+                list.ClearSelection();
+                ListItem item = list.Items.FindByValue(v);
+                if (item != null) item.Selected = true;
+            }
+
+            /// <summary>
+            /// 选中值等于 value 的项；列表中已没有此值（如已删除或锁定的历史记录）时加入此值再选中
+            /// </summary>
+            public static void Selected(ListControl list, object value, HistoryKeys key)
+            {
+                Selected(list, value, value, true);
+            }
+
+            /// <summary>
+            /// 选中值等于 value 的项；没有此项且 add 为 true 时加入以 text 为文字的项再选中
+            /// </summary>
+            public static void Selected(ListControl list, object value, object text, bool add)
+            {
+                string v = ToValue(value);
+                Selected(list, v);
+                if (list.Items.FindByValue(v) == null && add && v != "")
+                {
+                    ListItem item = new ListItem(ToValue(text), v);
+                    list.Items.Add(item);
+                    item.Selected = true;
+                }
+            }
+            #endregion
+
+            #region 跳转
+            /// <summary>
+            /// 当前地址（路径与查询字符串，已编码），用作返回地址参数 geturl
+            /// </summary>
+            public static string PathAndQuery()
+            {
+                return HttpUtility.UrlEncode(HttpContext.Current.Request.Url.PathAndQuery);
+            }
+
+            /// <summary>
+            /// 当前页面的返回地址参数 geturl（已编码）
+            /// </summary>
+            public static string topPathAndQuery()
+            {
+                return HttpUtility.UrlEncode(HttpContext.Current.Request.QueryString["geturl"] ?? "");
+            }
+
+            /// <summary>
+            /// 返回：转到 geturl 参数指定的地址，没有时重新载入当前页
+            /// </summary>
+            public static void Goto()
+            {
+                HttpRequest request = HttpContext.Current.Request;
+                string url = request.QueryString["geturl"];
+                Goto(string.IsNullOrEmpty(url) ? request.Url.PathAndQuery : url);
+            }
+
+            /// <summary>
+            /// 转到地址（相对站点根目录的地址自动加上虚拟目录）
+            /// </summary>
+            public static void Goto(string url)
+            {
+                if (!url.StartsWith("/") && !url.StartsWith(".") && !url.StartsWith("http", StringComparison.OrdinalIgnoreCase) && !url.StartsWith("~") && url.IndexOf(".aspx", StringComparison.OrdinalIgnoreCase) > 0 && url.Contains("/"))
+                {
+                    url = SystemVirtualPath + url;
+                }
+                HttpContext.Current.Response.Redirect(url);
+            }
+
+            /// <summary>
+            /// 调用父框架中的函数（如 topUrl）转到地址，不在框架中时直接转到
+            /// </summary>
+            public static void Goto(string frameFunction, string url)
+            {
+                string u = HttpUtility.JavaScriptStringEncode(url);
+                string f = HttpUtility.JavaScriptStringEncode(frameFunction);
+                HttpContext.Current.Response.Write(string.Format("<script type=\"text/javascript\">if(parent && parent!=window && parent['{0}']) parent['{0}']('{1}'); else location.href='{1}';</script>", f, u));
+                HttpContext.Current.Response.End();
+            }
+
+            /// <summary>
+            /// 转到地址，并带上当前页面的返回地址参数
+            /// </summary>
+            public static void GotoUrl(string url)
+            {
+                string back = HttpContext.Current.Request.QueryString["geturl"];
+                if (!string.IsNullOrEmpty(back))
+                {
+                    url += (url.Contains("?") ? "&" : "?") + "geturl=" + HttpUtility.UrlEncode(back);
+                }
+                HttpContext.Current.Response.Redirect(url);
+            }
+            #endregion
+
+            #region 表格按钮
+            static void HideCommand(Control container, string commandName)
+            {
+                foreach (Control c in container.Controls)
+                {
+                    IButtonControl b = c as IButtonControl;
+                    if (b != null && string.Equals(b.CommandName, commandName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        c.Visible = false;
+                    }
+                    if (c.HasControls()) HideCommand(c, commandName);
+                }
+            }
+
+            /// <summary>
+            /// 隐藏行中的删除按钮（CommandName 为 Delete）
+            /// </summary>
+            public static void VisualDelButtons(Control row)
+            {
+                HideCommand(row, "Delete");
+            }
+
+            /// <summary>
+            /// 隐藏行中的编辑按钮（CommandName 为 Edit）
+            /// </summary>
+            public static void VisualEditButtons(Control row)
+            {
+                HideCommand(row, "Edit");
+            }
+
+            /// <summary>
+            /// 隐藏行中的查看按钮（CommandName 为 Select）
+            /// </summary>
+            public static void VisualShowButtons(Control row)
+            {
+                HideCommand(row, "Select");
+            }
+
+            /// <summary>
+            /// 按权限显示行中的删除与编辑按钮：没有权限的隐藏
+            /// </summary>
+            public static void VisualButtons(Control row, bool del, bool edit)
+            {
+                if (!del) VisualDelButtons(row);
+                if (!edit) VisualEditButtons(row);
+            }
+
+            /// <summary>
+            /// 行是否处于编辑状态
+            /// </summary>
+            public static bool IsEdit(GridViewRow row)
+            {
+                return (row.RowState & DataControlRowState.Edit) == DataControlRowState.Edit;
+            }
+
+            /// <summary>
+            /// 按表头文字显示或隐藏表格列
+            /// </summary>
+            public static void ColumnVisible(GridView grid, string headerText, bool visible)
+            {
+                foreach (DataControlField field in grid.Columns)
+                {
+                    if (field.HeaderText == headerText) field.Visible = visible;
+                }
+            }
+            #endregion
+
+            #region 其它
+            /// <summary>
+            /// 当前浏览器类型
+            /// </summary>
+            public static BrowserType CurrentBrowser()
+            {
+                string agent = (HttpContext.Current.Request.UserAgent ?? "").ToLower();
+                if (agent.Contains("360se")) return BrowserType.se360;
+                if (agent.Contains("metasr")) return BrowserType.SouGou;
+                if (agent.Contains("msie") || agent.Contains("trident")) return BrowserType.IE;
+                return BrowserType.Other;
+            }
+
+            /// <summary>
+            /// 当前浏览器内核类型（IE 内核或其它）
+            /// </summary>
+            public static BrowserType CurrentBrowserKernel()
+            {
+                string agent = (HttpContext.Current.Request.UserAgent ?? "").ToLower();
+                return (agent.Contains("msie") || agent.Contains("trident")) ? BrowserType.IE : BrowserType.Other;
+            }
+
+            /// <summary>
+            /// 图片数据转为 data: 地址
+            /// </summary>
+            public static string GetBase64Photo(byte[] photo)
+            {
+                if (photo == null || photo.Length == 0) return "";
+                return "data:image/jpeg;base64," + Convert.ToBase64String(photo);
+            }
+
+            /// <summary>
+            /// 课时包适用范围的文字
+            /// </summary>
+            public static string UseScopeText(int useScope)
+            {
+                switch (useScope)
+                {
+                    case 0:
+                        return "全部课程";
+                    case 1:
+                        return "本班课程";
+                    case 2:
+                        return "指定课程";
+                    case 3:
+                        return "指定单价";
+                    default:
+                        return "";
+                }
+            }
+
+            /// <summary>
+            /// 学员姓名后的状态标记：新学员、课时不足、已过期
+            /// </summary>
+            public static string StuNameState(bool isNew, int qType, decimal lessons, decimal progress, object expiryDate)
+            {
+                StringBuilder sb = new StringBuilder();
+                if (isNew) sb.Append("<span class=\"label label-success\">新</span>");
+                if (qType == 0 && lessons - progress <= 0) sb.Append("<span class=\"label label-danger\">课时不足</span>");
+                if (expiryDate is DateTime && (DateTime)expiryDate < cDateTime.Now) sb.Append("<span class=\"label label-warning\">已过期</span>");
+                return sb.ToString();
+            }
+
+            /// <summary>
+            /// 当前请求是否来自本站页面（Referer 的主机与当前主机相同）
+            /// </summary>
+            public static bool WithinRequest()
+            {
+                HttpRequest request = HttpContext.Current.Request;
+                return request.UrlReferrer != null && string.Equals(request.UrlReferrer.Host, request.Url.Host, StringComparison.OrdinalIgnoreCase);
+            }
+            #endregion
+
+            #region 异常日志
+            /// <summary>
+            /// 写入异常日志（站点 Log 目录下按日期命名的 .log 文件，异常日志页面列出）
+            /// </summary>
+            public static void SetLog(string message)
+            {
+                try
+                {
+                    string dir = System.IO.Path.Combine(SystemPhysicalPath, "Log");
+                    if (!Directory.Exists(dir)) Directory.CreateDirectory(dir);
+                    string file = System.IO.Path.Combine(dir, cDateTime.Now.ToString("yyyy-MM-dd") + ".log");
+                    lock (typeof(Web))
+                    {
+                        File.AppendAllText(file, cDateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\r\n" + message + "\r\n\r\n", Encoding.UTF8);
+                    }
+                }
+                catch (IOException)
+                {
+                }
+                catch (UnauthorizedAccessException)
+                {
+                }
+            }
+
+            /// <summary>
+            /// 写入异常日志
+            /// </summary>
+            public static void SetLog(Exception exception)
+            {
+                if (exception == null) return;
+                string url = "";
+                if (HttpContext.Current != null)
+                {
+                    try
+                    {
+                        url = HttpContext.Current.Request.Url.ToString() + "\r\n";
+                    }
+                    catch (HttpException)
+                    {
+                    }
+                }
+                SetLog(url + exception.ToString());
+            }
+
+            /// <summary>
+            /// 写入异常日志，并返回写入的内容（错误页用作问题报告）
+            /// </summary>
+            public static string SetLog(string userName, int userID, string ip, string url, Exception exception)
+            {
+                string text = string.Format("用户：{0}({1})\r\nIP：{2}\r\n地址：{3}\r\n{4}", userName, userID, ip, url, exception);
+                SetLog(text);
+                return text;
+            }
+            #endregion
+        }
+    }
+}

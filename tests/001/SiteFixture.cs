@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using Mono.Data.Sqlite;
+
+namespace Tests
+{
+    /// <summary>
+    /// 001 的站点：以 001_VELLEREN/start.sh 在空闲端口、新数据目录上启动，测试后停止。
+    /// </summary>
+    public sealed class SiteFixture : IDisposable
+    {
+        public readonly int Port;
+        public readonly string DataDir;
+        private readonly string runDir;
+        private readonly string script;
+
+        public SiteFixture()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "001_VELLEREN", "start.sh"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            script = Path.Combine(dir, "001_VELLEREN", "start.sh");
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            Port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            string tmp = Path.Combine(Path.GetTempPath(), "site001-" + Guid.NewGuid().ToString("N"));
+            DataDir = Path.Combine(tmp, "data");
+            runDir = Path.Combine(tmp, "run");
+            Run("start");
+            // 第一个请求要编译页面，给足时间
+            DateTime end = DateTime.Now.AddSeconds(180);
+            while (true)
+            {
+                try
+                {
+                    if (new SiteClient(this).Get("Login.aspx").Contains("tbxUserName")) break;
+                }
+                catch (WebException)
+                {
+                }
+                if (DateTime.Now > end) throw new Exception("001 的站点没有启动：" + File.ReadAllText(Path.Combine(runDir, "logs", "fastcgi.out")));
+                System.Threading.Thread.Sleep(1000);
+            }
+        }
+
+        /// <summary>
+        /// 在站点的数据库上执行一条 SQL
+        /// </summary>
+        public object Sql(string sql)
+        {
+            using (SqliteConnection c = new SqliteConnection("Data Source=" + Path.Combine(DataDir, "VELLEREN.db")))
+            {
+                c.Open();
+                using (SqliteCommand cmd = new SqliteCommand(sql, c))
+                {
+                    return cmd.ExecuteScalar();
+                }
+            }
+        }
+
+        private void Run(string action)
+        {
+            ProcessStartInfo p = new ProcessStartInfo("bash", "\"" + script + "\" " + action);
+            p.UseShellExecute = false;
+            p.EnvironmentVariables["PORT"] = Port.ToString();
+            p.EnvironmentVariables["DATA_DIR"] = DataDir;
+            p.EnvironmentVariables["RUN_DIR"] = runDir;
+            using (Process proc = Process.Start(p))
+            {
+                proc.WaitForExit(300000);
+                if (action == "start" && proc.ExitCode != 0) throw new Exception("start.sh start 失败：" + proc.ExitCode);
+            }
+        }
+
+        public void Dispose()
+        {
+            Run("stop");
+            try { Directory.Delete(Path.GetDirectoryName(DataDir), true); } catch (IOException) { }
+        }
+    }
+
+    /// <summary>
+    /// 像浏览器一样访问站点：保存 cookie，跟随跳转，回发时带上页面的隐藏字段。
+    /// </summary>
+    public sealed class SiteClient
+    {
+        private readonly SiteFixture site;
+        private readonly CookieContainer cookies = new CookieContainer();
+        public string Url = "";
+        public string Body = "";
+
+        public SiteClient(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        public string Get(string path)
+        {
+            return Send(new Uri("http://127.0.0.1:" + site.Port + "/" + path), null);
+        }
+
+        /// <summary>
+        /// 以当前页面的隐藏字段加上 fields 回发当前页面
+        /// </summary>
+        public string Post(Dictionary<string, string> fields)
+        {
+            Dictionary<string, string> form = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(Body, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+            {
+                form[m.Groups[1].Value] = HttpUtility.HtmlDecode(m.Groups[2].Value);
+            }
+            foreach (KeyValuePair<string, string> f in fields) form[f.Key] = f.Value;
+            StringBuilder sb = new StringBuilder();
+            foreach (KeyValuePair<string, string> f in form)
+            {
+                sb.Append(sb.Length == 0 ? "" : "&").Append(HttpUtility.UrlEncode(f.Key)).Append('=').Append(HttpUtility.UrlEncode(f.Value));
+            }
+            return Send(new Uri(Url), sb.ToString());
+        }
+
+        /// <summary>
+        /// 以登录页登录
+        /// </summary>
+        public string Login(string userName, string password)
+        {
+            Get("Login.aspx");
+            return Post(new Dictionary<string, string> { { "tbxUserName", userName }, { "tbxPassword", password }, { "btnSubmit", "登 录" } });
+        }
+
+        private string Send(Uri uri, string post)
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(uri);
+                req.CookieContainer = cookies;
+                req.AllowAutoRedirect = false;
+                req.Timeout = 180000;
+                if (post != null)
+                {
+                    req.Method = "POST";
+                    req.ContentType = "application/x-www-form-urlencoded";
+                    byte[] b = Encoding.UTF8.GetBytes(post);
+                    using (Stream s = req.GetRequestStream()) s.Write(b, 0, b.Length);
+                }
+                HttpWebResponse res;
+                try
+                {
+                    res = (HttpWebResponse)req.GetResponse();
+                }
+                catch (WebException ex) when (ex.Response != null)
+                {
+                    res = (HttpWebResponse)ex.Response;
+                }
+                using (res)
+                {
+                    string location = res.Headers["Location"];
+                    if ((int)res.StatusCode >= 300 && (int)res.StatusCode < 400 && location != null)
+                    {
+                        uri = new Uri(uri, location);
+                        post = null;
+                        continue;
+                    }
+                    using (StreamReader r = new StreamReader(res.GetResponseStream(), Encoding.UTF8))
+                    {
+                        Url = uri.ToString();
+                        Body = r.ReadToEnd();
+                        if ((int)res.StatusCode >= 500) throw new Exception(uri + " 服务器错误：" + Body);
+                        return Body;
+                    }
+                }
+            }
+            throw new Exception("跳转过多：" + uri);
+        }
+    }
+}
