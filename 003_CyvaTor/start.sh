@@ -17,6 +17,10 @@ start)
     # 更新程序在站点目录中运行：它检查 bin/VELLEREN.dll 与 web.config，补丁包解到这里
     cp "$OUT"/*.exe "$OUT"/*.dll "$OUT"/*.config "$OUT"/libuser32.so "$SITE/"
     sed -i "s#http://127.0.0.1:[0-9]*/#http://127.0.0.1:$PORT/#" "$SITE/CyvaTor.exe.config"
+    # 程序找的是 web.config（Windows 不分大小写）；站点中的 Web.config 以链接提供
+    if [ ! -e "$SITE/web.config" ] && [ -e "$SITE/Web.config" ]; then
+        ln -s Web.config "$SITE/web.config"
+    fi
     # 示例补丁包：VELLEREN_9.001.telbenia（比已装版本新），内容为一个说明文件
     if ! ls "$PACKS"/*.telbenia >/dev/null 2>&1; then
         mkdir -p "$RUN/pack"

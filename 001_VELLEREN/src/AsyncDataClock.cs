@@ -79,16 +79,16 @@ namespace VELLEREN
                     {
                         switch (iDataType)
                         {
-                            case (int)AsyncDataType.ClassProgress:
+                            case (int)AsyncUpdate.AsynDataType.StuClassProgress:
                                 AsyncClass.StuClassProgress(iKeyID);
                                 break;
-                            case (int)AsyncDataType.ClassLessonProgress:
+                            case (int)AsyncUpdate.AsynDataType.LessonTimeProgress:
                                 AsyncClass.LessonTimeProgress(iKeyID);
                                 break;
-                            case (int)AsyncDataType.DownMedia:
+                            case (int)AsyncUpdate.AsynDataType.DownWXMedia:
                                 iResult = AsyncClass.DownWXMedia(iKeyID, iErrors);
                                 break;
-                            case (int)AsyncDataType.BillTran:
+                            case (int)AsyncUpdate.AsynDataType.DeleteBill:
                                 // Failures here are logged and swallowed, so the job always counts
                                 // as finished and is never retried.
                                 try
@@ -105,7 +105,7 @@ namespace VELLEREN
                                     swq.Web.SetLog(ex.ToString());
                                 }
                                 break;
-                            case (int)AsyncDataType.LessonAutoAbsent:
+                            case (int)AsyncUpdate.AsynDataType.AutoAttend:
                                 int tLessonTimeID = iKeyID;
                                 DataTable dtSign = SearchManager.GetNotSignStudent(tLessonTimeID);
 

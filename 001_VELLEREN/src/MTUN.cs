@@ -798,7 +798,7 @@ namespace VELLEREN
                 }
                 else
                 {
-                    ViewState["Online"] = string.Format(VELLEREN.Rs.Messages.当前在线, "<label class='online_num'>" + db.Online.GetOnlines().ToString() + "</label>");
+                    ViewState["Online"] = string.Format(SafeConverter.Messages.当前在线, "<label class='online_num'>" + db.Online.GetOnlines().ToString() + "</label>");
                 }
                 ViewState["PoweredBy"] += "Powered By:<div class='mt'></div> <A href=\"http://www.quametia.example\" target=\"_blank\">" + swq.SoftName + " v" + swq.Version + " " + swq.VersionType + " </A>";
             }

@@ -144,7 +144,7 @@ namespace VELLEREN
                                     // System queries open the shared search page by SearchID;
                                     // every other type is treated as a plug-in whose Params value
                                     // becomes the path under ../PlugIns/.
-                                    if ((int)dr["SearchType"] == (int)SearchType.System)
+                                    if ((int)dr["SearchType"] == (int)SearchClass.SearchType.System)
                                         searchnode.ChildNodes.Add(new TreeNode(string.Format(str_nodetext, (string)dr["SearchName"]), "", str_imgurl,
                                            string.Format(str_resultpage, dr["SearchID"]),
                                            str_target));

@@ -111,11 +111,16 @@ namespace NorvoVio
                     Mark(StyleType.height, isNull);
                     break;
                 case "padding":
-                    string[] p = v.Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    //一到四个长度；类样式中的空格已被去掉，如“1mm2mm”
+                    List<string> p = new List<string>();
+                    foreach (Match pm in Regex.Matches(v, @"[0-9.]+(mm|cm|px|pt)?"))
+                        p.Add(pm.Value);
+                    if (p.Count == 0)
+                        p.Add("0");
                     float top = isNull ? 0 : GetLength(p[0]);
-                    float right = isNull || p.Length < 2 ? top : GetLength(p[1]);
-                    float bottom = isNull || p.Length < 3 ? top : GetLength(p[2]);
-                    float left = isNull || p.Length < 4 ? right : GetLength(p[3]);
+                    float right = isNull || p.Count < 2 ? top : GetLength(p[1]);
+                    float bottom = isNull || p.Count < 3 ? top : GetLength(p[2]);
+                    float left = isNull || p.Count < 4 ? right : GetLength(p[3]);
                     Set("padding-top", isNull ? value : top.ToString(CultureInfo.InvariantCulture));
                     Set("padding-right", isNull ? value : right.ToString(CultureInfo.InvariantCulture));
                     Set("padding-bottom", isNull ? value : bottom.ToString(CultureInfo.InvariantCulture));

@@ -80,6 +80,7 @@ namespace Tests
             string webConfig = Path.Combine(root, "web.config");
             string binDir = Path.Combine(root, "bin");
             bool hadBin = Directory.Exists(binDir);
+            bool hadUpdate = Directory.Exists(Path.Combine(root, "Update"));
             string packName = "VELLEREN_9.5.telbenia";
             string downloaded = Path.Combine(root, "Update", packName);
             string configFile = Path.Combine(packs, "Tests003.config");
@@ -152,6 +153,10 @@ namespace Tests
                 {
                     Directory.Delete(binDir, true);
                 }
+                if (!hadUpdate)
+                {
+                    Directory.Delete(Path.Combine(root, "Update"), true);
+                }
                 Directory.Delete(packs, true);
                 Directory.Delete(src, true);
             }
@@ -197,7 +202,6 @@ namespace Tests
     {
         public string[] Run()
         {
-            throw new Exception("DBG " + swq.DefaultUrl + "|" + swq.DefaultUrl + "|" + AppDomain.CurrentDomain.SetupInformation.ConfigurationFile + "|" + File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile).Substring(0, 200));
             Default d = new Default();
             UpdateForm f = new UpdateForm();
             f.Owner = d;

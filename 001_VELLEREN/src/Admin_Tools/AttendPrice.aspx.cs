@@ -62,7 +62,7 @@ namespace VELLEREN.Admin_Tools
             // The text must parse as an integer; anything else throws FormatException, since the
             // click handler only rejects blank input.
             int i = int.Parse(tbxStudentID.Text);
-            gdvStuClass.DataSource = db.StuClass.GetStuClass(i, db.StuClass.KeyName.StudentID);
+            gdvStuClass.DataSource = db.StuClass.GetStuClass(i, KeyName.StudentID);
             gdvStuClass.DataBind();
         }
 

@@ -203,7 +203,9 @@ CREATE TABLE SendEvent (
     SendEventID int NOT NULL PRIMARY KEY,
     SendEventName nvarchar(50) NOT NULL,
     Content nvarchar(500) NULL,
-    State int NOT NULL DEFAULT 0
+    State int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 0,
+    DelayMinute int NOT NULL DEFAULT 0
 );
 CREATE TABLE Dictionary (
     DictionaryID int IDENTITY(1,1) PRIMARY KEY,
@@ -448,3 +450,108 @@ INSERT INTO Media (MediaName, Orders, LockState) VALUES (N'传单', 2, 1);
 INSERT INTO Media (MediaName, Orders, LockState) VALUES (N'朋友介绍', 3, 1);
 INSERT INTO OtherFeeUnit (OtherFeeUnitName, Orders, LockState) VALUES (N'个', 1, 1);
 INSERT INTO Unit (UnitName, Orders, LockState) VALUES (N'个', 1, 1);
+
+-- 短信队列与发送记录（SMSSend、db.Sending、db.SMSAPI）；DateAndTime 为发送时间，未到时不发
+CREATE TABLE Sending (
+    smsID int IDENTITY(1,1) PRIMARY KEY,
+    ClientID int NOT NULL DEFAULT 0,
+    ClientName nvarchar(50) NULL,
+    TargetNo nvarchar(50) NOT NULL,
+    Content nvarchar(1000) NOT NULL,
+    DateAndTime datetime NOT NULL,
+    Errors int NOT NULL DEFAULT 0,
+    ErrorNum int NOT NULL DEFAULT 0,
+    DataLevel int NOT NULL DEFAULT 0,
+    UserLevel int NOT NULL DEFAULT 0,
+    BatchAmount int NOT NULL DEFAULT 1,
+    UserID int NOT NULL DEFAULT 0,
+    TrueName nvarchar(50) NULL,
+    SchoolID int NULL,
+    EventID int NOT NULL DEFAULT 0
+);
+CREATE TABLE SendLog (
+    SendLogID int IDENTITY(1,1) PRIMARY KEY,
+    smsID int NOT NULL,
+    ClientID int NOT NULL DEFAULT 0,
+    ClientName nvarchar(50) NULL,
+    TargetNo nvarchar(50) NOT NULL,
+    Content nvarchar(1000) NOT NULL,
+    Result int NOT NULL DEFAULT 0,
+    ErrorNum int NOT NULL DEFAULT 0,
+    DataLevel int NOT NULL DEFAULT 0,
+    UserLevel int NOT NULL DEFAULT 0,
+    BatchAmount int NOT NULL DEFAULT 1,
+    UserID int NOT NULL DEFAULT 0,
+    TrueName nvarchar(50) NULL,
+    SchoolID int NOT NULL DEFAULT 0,
+    ReturnValue1 int NOT NULL DEFAULT 0,
+    ReturnValue2 int NOT NULL DEFAULT 0,
+    ReturnValue3 int NOT NULL DEFAULT 0,
+    EventID int NOT NULL DEFAULT 0,
+    SendTime datetime NOT NULL
+);
+
+-- 微信发送队列与发送记录（WXSend）；Json 为完整的模板消息体
+CREATE TABLE wx_Sending (
+    msgID int IDENTITY(1,1) PRIMARY KEY,
+    StudentID int NOT NULL DEFAULT 0,
+    UserID int NOT NULL DEFAULT 0,
+    Json nvarchar(4000) NOT NULL,
+    Errors int NOT NULL DEFAULT 0,
+    ErrMsg nvarchar(200) NULL,
+    DateAndTime datetime NULL
+);
+CREATE TABLE wx_SendLog (
+    SendLogID int IDENTITY(1,1) PRIMARY KEY,
+    msgID int NOT NULL,
+    StudentID int NOT NULL DEFAULT 0,
+    UserID int NOT NULL DEFAULT 0,
+    Json nvarchar(4000) NOT NULL,
+    Result int NOT NULL DEFAULT 0,
+    Msg nvarchar(200) NULL,
+    SendTime datetime NOT NULL
+);
+
+-- 微信提醒设置（swq.Cache.GetWXRemind）：Keyword1..5 为“值$颜色$名称$类型$序号”
+CREATE TABLE wx_Remind (
+    RemindID int NOT NULL PRIMARY KEY,
+    RemindName nvarchar(50) NOT NULL,
+    RemindType int NOT NULL DEFAULT 0,
+    template_id nvarchar(100) NULL,
+    First nvarchar(200) NULL,
+    Keyword1 nvarchar(200) NULL,
+    Keyword2 nvarchar(200) NULL,
+    Keyword3 nvarchar(200) NULL,
+    Keyword4 nvarchar(200) NULL,
+    Keyword5 nvarchar(200) NULL,
+    Remark nvarchar(200) NULL,
+    Content nvarchar(1000) NULL,
+    Details int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1
+);
+
+-- 自定义查询（swq.Cache.GetSearch）：SetGroup 为以逗号分隔的部门编号（bcUserInfo.DataGroupType）
+CREATE TABLE Search (
+    SearchID int IDENTITY(1,1) PRIMARY KEY,
+    SearchName nvarchar(100) NOT NULL,
+    SearchType int NOT NULL DEFAULT 0,
+    Params nvarchar(200) NULL,
+    Content ntext NULL,
+    ShowContent ntext NULL,
+    SetGroup nvarchar(100) NULL,
+    LockState int NOT NULL DEFAULT 1,
+    Remark nvarchar(200) NULL,
+    Allow int NOT NULL DEFAULT 1,
+    GroupAndUsers nvarchar(1000) NULL
+);
+
+-- 异步任务队列（AsyncDataClock、Kernel.AsyncUpdate）：DataType 见 AsyncUpdate.AsynDataType
+CREATE TABLE AsynUpdate (
+    DataType int NOT NULL,
+    KeyID int NOT NULL,
+    Action int NOT NULL DEFAULT 0,
+    DateAndTime datetime NOT NULL,
+    UserID int NOT NULL DEFAULT 0,
+    Errors int NOT NULL DEFAULT 0,
+    PRIMARY KEY (DataType, KeyID)
+);

@@ -420,6 +420,102 @@ namespace VELLEREN
             }
 
             #endregion
+
+            #region 短信、微信与查询
+
+            /// <summary>
+            /// 短信队列中是否有已到发送时间的短信（键 caExistSMS；发出一批后与事件时钟每分钟清除）
+            /// </summary>
+            public static bool ExistSMS
+            {
+                get
+                {
+                    string k = "caExistSMS" + swq.Partition;
+                    object o = HttpRuntime.Cache[k];
+                    if (o == null)
+                    {
+                        o = pi.db.getInt("select count(*) from Sending where DateAndTime <= @Now", true,
+                            pi.db.Param("@Now", System.Data.OleDb.OleDbType.DBTimeStamp, cDateTime.Now)) > 0;
+                        HttpRuntime.Cache.Insert(k, o, null, DateTime.Now.AddMinutes(Minutes), System.Web.Caching.Cache.NoSlidingExpiration);
+                    }
+                    return (bool)o;
+                }
+            }
+
+            /// <summary>
+            /// 异步任务队列 AsynUpdate 中是否有任务（键 caExistAsynData）；入队时设为 true，取空一批时设为 false
+            /// </summary>
+            public static bool ExistAsynData
+            {
+                get
+                {
+                    object o = HttpRuntime.Cache["caExistAsynData" + swq.Partition];
+                    if (o == null)
+                    {
+                        o = pi.db.getInt("select count(*) from AsynUpdate") > 0;
+                        ExistAsynData = (bool)o;
+                    }
+                    return (bool)o;
+                }
+                set
+                {
+                    HttpRuntime.Cache.Insert("caExistAsynData" + swq.Partition, value, null, DateTime.Now.AddMinutes(Minutes), System.Web.Caching.Cache.NoSlidingExpiration);
+                }
+            }
+
+            /// <summary>
+            /// 微信提醒设置（以 RemindID 为主键）
+            /// </summary>
+            public static DataTable GetWXRemind()
+            {
+                return Get("caWXRemind", "select * from wx_Remind order by RemindID", "RemindID");
+            }
+
+            /// <summary>
+            /// 公众号的模板消息，键为模板编号；取不到时只有键 "error"。学校公众号（wx 为 2）读本号的模板，否则读厂商平台的
+            /// </summary>
+            public static Dictionary<string, weixin.TemplateClass> GetWXTemplate()
+            {
+                string k = "caWXTemplate" + swq.Partition;
+                Dictionary<string, weixin.TemplateClass> d = HttpRuntime.Cache[k] as Dictionary<string, weixin.TemplateClass>;
+                if (d == null)
+                {
+                    d = weixinAPI.Template.GetTemplateList(swq.wx == 2);
+                    if (!d.ContainsKey("error"))
+                    {
+                        HttpRuntime.Cache.Insert(k, d, null, DateTime.Now.AddMinutes(Minutes), System.Web.Caching.Cache.NoSlidingExpiration);
+                    }
+                }
+                return d;
+            }
+
+            /// <summary>
+            /// 全部自定义查询
+            /// </summary>
+            public static DataTable GetSearch()
+            {
+                return Get("caSearch", "select * from Search order by SearchID", "SearchID");
+            }
+
+            /// <summary>
+            /// 设给某部门（SetGroup 为以逗号分隔的部门编号，见 DataGroupType）的自定义查询
+            /// </summary>
+            public static DataTable GetSearch(int DataGroup)
+            {
+                DataTable all = GetSearch();
+                DataTable dt = all.Clone();
+                string g = DataGroup.ToString();
+                foreach (DataRow dr in all.Rows)
+                {
+                    if (Array.IndexOf(Convert.ToString(dr["SetGroup"]).Split(','), g) >= 0)
+                    {
+                        dt.ImportRow(dr);
+                    }
+                }
+                return dt;
+            }
+
+            #endregion
         }
     }
 }

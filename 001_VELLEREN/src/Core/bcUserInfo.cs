@@ -216,6 +216,14 @@ namespace VELLEREN
         }
 
         /// <summary>
+        /// 检查权限组（模块，编号见 PurviewGroup），没有时转到错误页
+        /// </summary>
+        public void CallPurviewGroup(int group)
+        {
+            CallPurviewGroup((PurviewGroup)group);
+        }
+
+        /// <summary>
         /// 检查数据所在校区是否为当前用户可操作的校区
         /// </summary>
         public void VSchool(KeyName kn, long KeyID)
@@ -244,6 +252,31 @@ namespace VELLEREN
         #endregion
 
         #region 模块
+
+        /// <summary>
+        /// 部门（左侧菜单页与自定义查询的 SetGroup），编号与权限组 PurviewGroup 相同
+        /// </summary>
+        public enum DataGroupType
+        {
+            /// <summary>客服</summary>
+            Service = 1,
+            /// <summary>老师工作台</summary>
+            Teacher = 2,
+            /// <summary>教务</summary>
+            Affairs = 3,
+            /// <summary>财务</summary>
+            Finance = 4,
+            /// <summary>仓库</summary>
+            Storeroom = 5,
+            /// <summary>人事</summary>
+            Personnel = 6,
+            /// <summary>行政</summary>
+            Policy = 7,
+            /// <summary>短信与媒体</summary>
+            Sms = 8,
+            /// <summary>系统</summary>
+            System = 9
+        }
 
         private ModuleType? _ModuleType;
 
@@ -353,27 +386,6 @@ namespace VELLEREN
             if (!Chl.State || (swq.RegType == 1 && swq.Host != Chl.MacAddress))
             {
                 Chl.Initialization();
-            }
-        }
-
-        #endregion
-
-        #region 导出
-
-        /// <summary>
-        /// Excel 导出（pi.Excel）及单元格文字处理
-        /// </summary>
-        public class ExportExcel : pi.Excel
-        {
-            /// <summary>
-            /// 去掉 HTML 标记，换行标记换成换行符
-            /// </summary>
-            public static string GetText(string html)
-            {
-                if (string.IsNullOrEmpty(html)) return "";
-                string t = Regex.Replace(html, @"<br\s*/?>", "\n", RegexOptions.IgnoreCase);
-                t = Regex.Replace(t, "<[^>]*>", "");
-                return HttpUtility.HtmlDecode(t);
             }
         }
 

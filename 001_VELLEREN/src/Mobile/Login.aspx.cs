@@ -10,6 +10,7 @@ using System.Web.UI.HtmlControls;
 using VELLEREN;
 using VELLEREN.UserCol;
 using VELLEREN.Kernel;
+using static VELLEREN.Kernel.ErrorManger;
 using Newtonsoft.Json;
 
 namespace VELLEREN.Mobile

@@ -214,7 +214,7 @@ namespace VELLEREN.Register
 
                 //可选择的转班班级
                 int StudentId = int.Parse(Request.QueryString["StudentID"]);
-                ddlSourceClass.DataSource = StuClass.GetStuClass(0, StudentId);
+                ddlSourceClass.DataSource = db.StuClass.GetStuClass(0, StudentId);
                 ddlSourceClass.DataBind();
                 // Inserted after DataBind so the binding does not wipe it. "0" is read as no
                 // source class on submit.

@@ -255,7 +255,7 @@ namespace VELLEREN.UserCol
             jsCode = jsCode.Replace("{4}", Rendering);
             jsCode = jsCode.Replace("{5}", __valretec_SCROLLPOSITIONY.ClientID);
             // "true" only when swq.Web.CurrentBrowser reports ie or se360.
-            jsCode = jsCode.Replace("{6}", ((swq.Web.CurrentBrowser() == BrowserType.ie || (swq.Web.CurrentBrowser() == BrowserType.se360))) ? "true" : "false");
+            jsCode = jsCode.Replace("{6}", ((swq.Web.CurrentBrowser() == BrowserType.IE || (swq.Web.CurrentBrowser() == BrowserType.se360))) ? "true" : "false");
 
 
 

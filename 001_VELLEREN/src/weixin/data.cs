@@ -286,7 +286,7 @@ namespace VELLEREN.weixin
                             page.CurrentPageIndex = int.Parse(context.Request.QueryString["page"] ?? "1") - 1;
                             page.AllShow = false;
 
-                            DataTable dt = Class.GetClass(page, 0,
+                            DataTable dt = db.Class.GetClass(page, 0,
 													swq.Tools.GetInt(context.Request.QueryString["TeacherID"]),
 													swq.Tools.GetInt(context.Request.QueryString["ClassID"]),
 													context.Request.QueryString["ClassName"], 

@@ -29,20 +29,14 @@ namespace CyvaTor
         public const string DllName = "VELLEREN.dll";
 
         /// <summary>
-        /// 官方更新服务地址（配置项 DefaultUrl）
+        /// 官方更新服务地址（配置项 DefaultUrl，启动时读入）
         /// </summary>
-        public static string DefaultUrl
-        {
-            get { return ConfigurationManager.AppSettings["DefaultUrl"]; }
-        }
+        public static readonly string DefaultUrl = ConfigurationManager.AppSettings["DefaultUrl"];
 
         /// <summary>
-        /// 镜像服务器地址格式，{0} 为主机名（配置项 UrlFormat）
+        /// 镜像服务器地址格式，{0} 为主机名（配置项 UrlFormat，启动时读入）
         /// </summary>
-        public static string UrlFormat
-        {
-            get { return ConfigurationManager.AppSettings["UrlFormat"]; }
-        }
+        public static readonly string UrlFormat = ConfigurationManager.AppSettings["UrlFormat"];
 
         /// <summary>
         /// 已安装产品的版本：bin 下主程序集的文件版本

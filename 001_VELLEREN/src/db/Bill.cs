@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.OleDb;
+using VELLEREN.Kernel;
+
+namespace VELLEREN
+{
+    public partial class db
+    {
+        #region 账单
+        /// <summary>
+        /// 账单表与消费明细表
+        /// </summary>
+        public class Bill
+        {
+            /// <summary>
+            /// 获取账单
+            /// </summary>
+            public static DataTable GetBill(long BillID)
+            {
+                return Query("Select * from Bill where BillID = @BillID", Param("@BillID", OleDbType.BigInt, BillID));
+            }
+
+            /// <summary>
+            /// 学员的账单，新的在前
+            /// </summary>
+            public static DataTable GetBills(int StudentID)
+            {
+                return Query("Select * from Bill where StudentID = @StudentID order by DateAndTime desc, BillID desc", Param("@StudentID", OleDbType.Integer, StudentID));
+            }
+
+            /// <summary>
+            /// 学员未付清的账单
+            /// </summary>
+            public static DataTable GetNotFinishedBills(int StudentID)
+            {
+                return Query("Select * from Bill where StudentID = @StudentID and Payed < Payables order by DateAndTime desc", Param("@StudentID", OleDbType.Integer, StudentID));
+            }
+
+            /// <summary>
+            /// 获取一条消费明细及其账单的学员、日期、校区、录入员；TotalPrice 为单价×数量－优惠
+            /// </summary>
+            public static DataTable GetBillItem(int BillItemID)
+            {
+                return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice, Bill.StudentID, Bill.StudentName, Bill.DateAndTime, Bill.PostSchoolID, Bill.PostSchoolName, Bill.UserID, Bill.TrueName, Bill.BillTypeID from BillItem, Bill where BillItem.BillID = Bill.BillID and BillItem.BillItemID = @BillItemID",
+                    Param("@BillItemID", OleDbType.Integer, BillItemID));
+            }
+
+            /// <summary>
+            /// 账单的消费明细
+            /// </summary>
+            public static DataTable GetBillItems(long BillID)
+            {
+                return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice from BillItem where BillID = @BillID order by BillItemID",
+                    Param("@BillID", OleDbType.BigInt, BillID));
+            }
+
+            /// <summary>
+            /// 学员的消费明细；BillItemIDs 为以逗号分隔的明细编号，空时为全部
+            /// </summary>
+            public static DataTable GetBillItems(int StudentID, string BillItemIDs)
+            {
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                ps.Add(Param("@StudentID", OleDbType.Integer, StudentID));
+                string sql = "Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.StudentName from BillItem, Bill where BillItem.BillID = Bill.BillID and Bill.StudentID = @StudentID";
+                if (!string.IsNullOrEmpty(BillItemIDs))
+                {
+                    List<string> marks = new List<string>();
+                    foreach (string s in BillItemIDs.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        marks.Add("@ID" + marks.Count);
+                        ps.Add(Param("@ID" + (marks.Count - 1), OleDbType.Integer, int.Parse(s.Trim())));
+                    }
+                    if (marks.Count > 0) sql += " and BillItem.BillItemID in (" + string.Join(",", marks.ToArray()) + ")";
+                }
+                return Query(sql + " order by BillItem.BillItemID", ps.ToArray());
+            }
+
+            /// <summary>
+            /// 为选班购买课时的消费明细
+            /// </summary>
+            public static DataTable GetBuyLessons(int StuClassID)
+            {
+                return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.TrueName from BillItem, Bill where BillItem.BillID = Bill.BillID and BillItem.ProductType = 1 and BillItem.ServiceID = @StuClassID order by Bill.DateAndTime",
+                    Param("@StuClassID", OleDbType.Integer, StuClassID));
+            }
+
+            /// <summary>
+            /// 选班所购课时的平均单价（(单价×数量－优惠)÷数量），没有消费时取选班的单价
+            /// </summary>
+            public static decimal GetAverageUnitPrice(int StuClassID)
+            {
+                List<object> v = getValues("Select sum(UnitPrice * Amount - Discount), sum(Amount) from BillItem where ProductType = 1 and ServiceID = @StuClassID", true, Param("@StuClassID", OleDbType.Integer, StuClassID));
+                if (v != null && v.Count == 2 && v[1] != DBNull.Value && Convert.ToDecimal(v[1]) != 0)
+                    return Math.Round(Convert.ToDecimal(v[0]) / Convert.ToDecimal(v[1]), 2);
+                object p = GetValue("StuClass", "UnitPrice", "StuClassID", StuClassID);
+                return p is decimal ? (decimal)p : 0;
+            }
+
+            /// <summary>
+            /// 某日账单号的最大值（账单号为 yyyyMMdd 后接 6 位序号），当日没有账单时为 MinBillID
+            /// </summary>
+            public static long GetMaxBillID(int Day, long MinBillID)
+            {
+                object o = getValue("Select max(BillID) from Bill where BillID >= @Min and BillID <= @Max", true,
+                    Param("@Min", OleDbType.BigInt, MinBillID),
+                    Param("@Max", OleDbType.BigInt, (long)Day * 1000000 + 999999));
+                return o == null || o == DBNull.Value ? MinBillID : Convert.ToInt64(o);
+            }
+
+            /// <summary>
+            /// 新建账单（BillManager.InsertBillTran）；Paid 为 true 时按应付金额全额付清，返回账单号
+            /// </summary>
+            public static long InsertBillTran(bool IsSell, long BillID, int StudentID, string DateAndTime, decimal Pay, decimal Discount, decimal Payables, string Remark, int PostSchoolID, string PostSchoolName, int UserID, string TrueName, bool Paid, string PayMethodName, DataTable dataCurrent)
+            {
+                BillManager.InsertBillTran(IsSell, BillID, StudentID, DateAndTime, Pay, Discount, Payables, Paid ? Payables : 0, 0, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, 0, PayMethodName, dataCurrent);
+                return BillID;
+            }
+
+            /// <summary>
+            /// 修改账单（BillManager.UpdateBillTran）：总额、优惠、实付；应付为总额－优惠，付款方式不变
+            /// </summary>
+            public static bool UpdateBillTran(bool IsSell, string DateAndTime, decimal Pay, decimal Discount, decimal ThenPaid, string Remark, int PostSchoolID, string PostSchoolName, int UserID, string TrueName, long BillID, DataTable dataCurrent)
+            {
+                List<object> pm = getValues("Select PayMethodID, PayMethodName from Bill where BillID = @BillID", true, Param("@BillID", OleDbType.BigInt, BillID));
+                int PayMethodID = pm != null && pm.Count > 0 ? Convert.ToInt32(pm[0]) : 0;
+                string PayMethodName = pm != null && pm.Count > 1 ? pm[1].ToString() : "";
+                return BillManager.UpdateBillTran(IsSell, DateAndTime, Pay, Discount, Pay - Discount, ThenPaid, 0, PayMethodID, PayMethodName, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, BillID, dataCurrent);
+            }
+
+            /// <summary>
+            /// 删除账单（BillManager.DeleteBillTran）
+            /// </summary>
+            public static bool DeleteBillTran(long BillID)
+            {
+                return BillManager.DeleteBillTran(BillID);
+            }
+
+            /// <summary>
+            /// 增加账单的打印次数
+            /// </summary>
+            public static void PrintCount(int Increment, long BillID)
+            {
+                exc("Update Bill set PrintCount = PrintCount + @Increment where BillID = @BillID",
+                    Param("@Increment", OleDbType.Integer, Increment), Param("@BillID", OleDbType.BigInt, BillID));
+            }
+
+            /// <summary>
+            /// 设置消费明细的服务状态
+            /// </summary>
+            public static void BillItemState(int BillItemID, int ServiceState)
+            {
+                exc("Update BillItem set ServiceState = @ServiceState where BillItemID = @BillItemID",
+                    Param("@ServiceState", OleDbType.Integer, ServiceState), Param("@BillItemID", OleDbType.Integer, BillItemID));
+            }
+
+            /// <summary>
+            /// 设置消费明细的续报标志
+            /// </summary>
+            public static bool UpdateContinueReg(int ContinueReg, int BillItemID)
+            {
+                return exc("Update BillItem set ContinueReg = @ContinueReg where BillItemID = @BillItemID",
+                    Param("@ContinueReg", OleDbType.Integer, ContinueReg), Param("@BillItemID", OleDbType.Integer, BillItemID)) > 0;
+            }
+        }
+        #endregion
+    }
+}

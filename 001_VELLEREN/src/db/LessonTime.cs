@@ -1,0 +1,341 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.OleDb;
+using VELLEREN.Kernel;
+
+namespace VELLEREN
+{
+    public partial class db
+    {
+        #region 排课
+        /// <summary>
+        /// 排课（上课时间）表
+        /// </summary>
+        public class LessonTime
+        {
+            /// <summary>
+            /// 排课及其班级、教室的字段
+            /// </summary>
+            const string Fields = "Select LessonTime.*, Class.ClassName, Class.SchoolID, Class.SchoolName, Class.CourseID, Class.CourseName, Class.ClassType, Class.HeadTeacherID, Class.HeadTeacherName, Class.LessonMinute, Class.SetParameters, Class.TimeRule, Class.CourseProgress, Class.ArrangeLessons, Classroom.ClassroomName from (LessonTime left join Class on LessonTime.ClassID = Class.ClassID) left join Classroom on LessonTime.ClassroomID = Classroom.ClassroomID";
+
+            /// <summary>
+            /// 期间条件：StartDate 在 [Start, End] 内
+            /// </summary>
+            static string Between(string Start, string End, List<OleDbParameter> ps)
+            {
+                ps.Add(Param("@Start", OleDbType.DBTimeStamp, DateTime.Parse(Start)));
+                ps.Add(Param("@End", OleDbType.DBTimeStamp, DateTime.Parse(End)));
+                return " where LessonTime.StartDate >= @Start and LessonTime.StartDate <= @End";
+            }
+
+            /// <summary>
+            /// 获取一次排课
+            /// </summary>
+            public static DataTable GetLessonTime(int LessonTimeID)
+            {
+                return Query(Fields + " where LessonTime.LessonTimeID = @LessonTimeID", Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
+            }
+
+            /// <summary>
+            /// 校区期间内的排课（校区为 0 时不限）
+            /// </summary>
+            public static DataTable GetLessonTime(string StartDate, string EndDate, int SchoolID)
+            {
+                return GetLessonTime(StartDate, EndDate, SchoolID, 0, 0);
+            }
+
+            /// <summary>
+            /// 校区、老师期间内的排课（为 0 时不限）
+            /// </summary>
+            public static DataTable GetLessonTime(string StartDate, string EndDate, int SchoolID, int TeacherID)
+            {
+                return GetLessonTime(StartDate, EndDate, SchoolID, TeacherID, 0);
+            }
+
+            /// <summary>
+            /// 校区、老师、教室期间内的排课（为 0 时不限）
+            /// </summary>
+            public static DataTable GetLessonTime(string StartDate, string EndDate, int SchoolID, int TeacherID, int ClassroomID)
+            {
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                string sql = Fields + Between(StartDate, EndDate, ps);
+                if (SchoolID > 0) { sql += " and Class.SchoolID = @SchoolID"; ps.Add(Param("@SchoolID", OleDbType.Integer, SchoolID)); }
+                if (TeacherID > 0)
+                {
+                    sql += " and (LessonTime.TeacherID = @TeacherID or LessonTime.AssistantID = @AssistantID)";
+                    ps.Add(Param("@TeacherID", OleDbType.Integer, TeacherID));
+                    ps.Add(Param("@AssistantID", OleDbType.Integer, TeacherID));
+                }
+                if (ClassroomID > 0) { sql += " and LessonTime.ClassroomID = @ClassroomID"; ps.Add(Param("@ClassroomID", OleDbType.Integer, ClassroomID)); }
+                return Query(sql + " order by LessonTime.StartDate", ps.ToArray());
+            }
+
+            /// <summary>
+            /// 校区期间内的排课，按上课时间排序
+            /// </summary>
+            public static DataTable GetLessonTime_time(string StartDate, string EndDate, int SchoolID)
+            {
+                return GetLessonTime(StartDate, EndDate, SchoolID, 0, 0);
+            }
+
+            /// <summary>
+            /// 按创建方式（-1 为不限）取校区、老师期间内的排课
+            /// </summary>
+            public static DataTable GetLessonTime_CreateType(string StartDate, string EndDate, int SchoolID, int TeacherID, int CreateType)
+            {
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                string sql = Fields + Between(StartDate, EndDate, ps);
+                if (SchoolID > 0) { sql += " and Class.SchoolID = @SchoolID"; ps.Add(Param("@SchoolID", OleDbType.Integer, SchoolID)); }
+                if (TeacherID > 0) { sql += " and LessonTime.TeacherID = @TeacherID"; ps.Add(Param("@TeacherID", OleDbType.Integer, TeacherID)); }
+                if (CreateType >= 0) { sql += " and LessonTime.CreateType = @CreateType"; ps.Add(Param("@CreateType", OleDbType.Integer, CreateType)); }
+                return Query(sql + " order by LessonTime.StartDate", ps.ToArray());
+            }
+
+            /// <summary>
+            /// 班级期间内的排课
+            /// </summary>
+            public static DataTable GetLessonTime_ForClass(string StartDate, string EndDate, int ClassID)
+            {
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                string sql = Fields + Between(StartDate, EndDate, ps) + " and LessonTime.ClassID = @ClassID";
+                ps.Add(Param("@ClassID", OleDbType.Integer, ClassID));
+                return Query(sql + " order by LessonTime.StartDate", ps.ToArray());
+            }
+
+            /// <summary>
+            /// 学员期间内的排课（StuClassID 为 0 时为学员全部在读的选班）
+            /// </summary>
+            public static DataTable GetLessonTime_ForStuClass(string StartDate, string EndDate, int StudentID, int StuClassID)
+            {
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                string sql = "Select LessonTime.*, Class.ClassName, Class.SchoolName, Classroom.ClassroomName, StuClass.StuClassID, StuClass.StudentID, StuClass.StudentName from ((LessonTime inner join StuClass on LessonTime.ClassID = StuClass.ClassID) left join Class on LessonTime.ClassID = Class.ClassID) left join Classroom on LessonTime.ClassroomID = Classroom.ClassroomID"
+                    + Between(StartDate, EndDate, ps) + " and StuClass.StudentID = @StudentID and StuClass.ScStateID = 1";
+                ps.Add(Param("@StudentID", OleDbType.Integer, StudentID));
+                if (StuClassID > 0) { sql += " and StuClass.StuClassID = @StuClassID"; ps.Add(Param("@StuClassID", OleDbType.Integer, StuClassID)); }
+                return Query(sql + " order by LessonTime.StartDate", ps.ToArray());
+            }
+
+            /// <summary>
+            /// 学员期间内的课表
+            /// </summary>
+            public static DataTable GetLessonTime_fast(string StartDate, string EndDate, int StudentID)
+            {
+                return GetLessonTime_ForStuClass(StartDate, EndDate, StudentID, 0);
+            }
+
+            /// <summary>
+            /// 学员某一选班期间内的课表
+            /// </summary>
+            public static DataTable GetLessonTime_fast_forStuClass(string StartDate, string EndDate, int StudentID, int StuClassID)
+            {
+                return GetLessonTime_ForStuClass(StartDate, EndDate, StudentID, StuClassID);
+            }
+
+            /// <summary>
+            /// 老师（或助教）期间内的课表
+            /// </summary>
+            public static DataTable GetLessonTime_fast(string StartDate, string EndDate, int SchoolID, int TeacherID)
+            {
+                return GetLessonTime(StartDate, EndDate, SchoolID, TeacherID, 0);
+            }
+
+            /// <summary>
+            /// 某天要上课的学员（选班状态为 ScStateID），供上课提醒
+            /// </summary>
+            public static DataTable GetLessonTime_Today(DateTime Day, int ScStateID)
+            {
+                return Query("Select LessonTime.*, Class.ClassName, Class.SchoolID, Class.SchoolName, Classroom.ClassroomName, StuClass.StuClassID, StuClass.StudentID, StuClass.StudentName, Student.Phone, Student.SignInSMS from (((LessonTime inner join StuClass on LessonTime.ClassID = StuClass.ClassID) inner join Student on StuClass.StudentID = Student.StudentID) left join Class on LessonTime.ClassID = Class.ClassID) left join Classroom on LessonTime.ClassroomID = Classroom.ClassroomID where LessonTime.StartDate >= @Start and LessonTime.StartDate < @End and StuClass.ScStateID = @ScStateID order by LessonTime.StartDate",
+                    Param("@Start", OleDbType.DBTimeStamp, Day.Date),
+                    Param("@End", OleDbType.DBTimeStamp, Day.Date.AddDays(1)),
+                    Param("@ScStateID", OleDbType.Integer, ScStateID));
+            }
+
+            /// <summary>
+            /// 班级的全部排课
+            /// </summary>
+            public static DataTable GetLessonTimes(int ClassID)
+            {
+                return Query(Fields + " where LessonTime.ClassID = @ClassID order by LessonTime.StartDate", Param("@ClassID", OleDbType.Integer, ClassID));
+            }
+
+            /// <summary>
+            /// 校区期间内的排课；SortType 1 按教室、2 按老师，其它按上课时间
+            /// </summary>
+            public static DataTable GetLessonTimes(string StartDate, string EndDate, int SchoolID, int SortType)
+            {
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                string sql = Fields + Between(StartDate, EndDate, ps);
+                if (SchoolID > 0) { sql += " and Class.SchoolID = @SchoolID"; ps.Add(Param("@SchoolID", OleDbType.Integer, SchoolID)); }
+                sql += SortType == 1 ? " order by LessonTime.ClassroomID, LessonTime.StartDate" : SortType == 2 ? " order by LessonTime.TeacherID, LessonTime.StartDate" : " order by LessonTime.StartDate";
+                return Query(sql, ps.ToArray());
+            }
+
+            /// <summary>
+            /// 校区某天的排课
+            /// </summary>
+            public static DataTable GetLessonTimes_sc(DateTime Day, int SchoolID)
+            {
+                return GetLessonTime(Day.Date.ToString(), Day.Date.AddDays(1).AddSeconds(-1).ToString(), SchoolID, 0, 0);
+            }
+
+            /// <summary>
+            /// 老师某天的排课
+            /// </summary>
+            public static DataTable GetLessonTimes_t(DateTime Day, int TeacherID)
+            {
+                return GetLessonTime(Day.Date.ToString(), Day.Date.AddDays(1).AddSeconds(-1).ToString(), 0, TeacherID, 0);
+            }
+
+            /// <summary>
+            /// 班级今天以前的排课数（分页时定位到今天）
+            /// </summary>
+            public static int GetTodayLDTopCount(int ClassID)
+            {
+                return getInt("Select count(*) from LessonTime where ClassID = @ClassID and StartDate < @Today", true,
+                    Param("@ClassID", OleDbType.Integer, ClassID), Param("@Today", OleDbType.DBTimeStamp, DateTime.Today));
+            }
+
+            /// <summary>
+            /// 老师在期间内已有的排课（时间冲突）
+            /// </summary>
+            public static DataTable Conflict(int TeacherID, string StartDate, string EndDate)
+            {
+                return Query(Fields + " where (LessonTime.TeacherID = @TeacherID or LessonTime.AssistantID = @AssistantID) and LessonTime.StartDate < @End and LessonTime.EndDate > @Start order by LessonTime.StartDate",
+                    Param("@TeacherID", OleDbType.Integer, TeacherID),
+                    Param("@AssistantID", OleDbType.Integer, TeacherID),
+                    Param("@End", OleDbType.DBTimeStamp, DateTime.Parse(EndDate)),
+                    Param("@Start", OleDbType.DBTimeStamp, DateTime.Parse(StartDate)));
+            }
+
+            /// <summary>
+            /// 学员在读班级与要选的班级的上课时间冲突
+            /// </summary>
+            public static DataTable Conflict(int StudentID, int ClassID, bool AllDate)
+            {
+                return Conflict(StudentID, ClassID, null, AllDate);
+            }
+
+            /// <summary>
+            /// 学员在读班级与要选的班级（ClassID 及以逗号分隔的 Selects）的上课时间冲突；AllDate 为 false 时只看今后的课
+            /// </summary>
+            public static DataTable Conflict(int StudentID, int ClassID, string Selects, bool AllDate)
+            {
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                List<string> marks = new List<string>();
+                List<int> ids = new List<int>();
+                if (ClassID > 0) ids.Add(ClassID);
+                if (!string.IsNullOrEmpty(Selects))
+                    foreach (string s in Selects.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        int id;
+                        if (int.TryParse(s.Trim(), out id) && id > 0 && !ids.Contains(id)) ids.Add(id);
+                    }
+                string sql = "Select a.LessonTimeID, a.ClassID, ca.ClassName, a.StartDate, a.EndDate, b.LessonTimeID as ConflictLessonTimeID, b.ClassID as ConflictClassID, cb.ClassName as ConflictClassName, b.StartDate as ConflictStartDate, b.EndDate as ConflictEndDate from LessonTime a, LessonTime b, Class ca, Class cb where a.ClassID = ca.ClassID and b.ClassID = cb.ClassID and a.ClassID <> b.ClassID and a.StartDate < b.EndDate and b.StartDate < a.EndDate and a.ClassID in (Select ClassID from StuClass where StudentID = @StudentID and ScStateID = 1)";
+                ps.Add(Param("@StudentID", OleDbType.Integer, StudentID));
+                if (ids.Count == 0) return Query(sql + " and 1 = 0", ps.ToArray());
+                foreach (int id in ids)
+                {
+                    marks.Add("@C" + marks.Count);
+                    ps.Add(Param(marks[marks.Count - 1], OleDbType.Integer, id));
+                }
+                sql += " and b.ClassID in (" + string.Join(",", marks.ToArray()) + ")";
+                if (!AllDate) { sql += " and b.StartDate >= @Now"; ps.Add(Param("@Now", OleDbType.DBTimeStamp, DateTime.Now)); }
+                return Query(sql + " order by a.StartDate", ps.ToArray());
+            }
+
+            /// <summary>
+            /// 学员选这个班级是否有上课时间冲突
+            /// </summary>
+            public static bool IsConflict(int StudentID, int ClassID, bool AllDate)
+            {
+                return Conflict(StudentID, ClassID, null, AllDate).Rows.Count > 0;
+            }
+
+            /// <summary>
+            /// 按排课参数表（StartDate、EndDate、Lessons、TeacherID、TeacherName、AssistantID、AssistantName、ClassroomID、Subject）为班级批量排课，计为已排课时
+            /// </summary>
+            public static void InsertLessonTimeTran(int ClassID, DataTable Lessons, int UserID)
+            {
+                RunTran(Comm =>
+                {
+                    foreach (DataRow dr in Lessons.Rows)
+                    {
+                        object aid = dr["AssistantID"];
+                        LesssonTimeManager.InsertLessonTime(Comm, ClassID, dr["Subject"].ToString(), dr["StartDate"].ToString(), dr["EndDate"].ToString(), Convert.ToDecimal(dr["Lessons"]), 1,
+                            Convert.ToInt32(dr["TeacherID"]), dr["TeacherName"].ToString(),
+                            aid is int && (int)aid > 0 ? aid : DBNull.Value, aid is int && (int)aid > 0 ? dr["AssistantName"] : DBNull.Value,
+                            swq.Data.GetInt32(dr["ClassroomID"], 0), "", DBNull.Value, DBNull.Value, UserID, 0, 0);
+                    }
+                    ProgressManager.Recount_ArrangeLessons(Comm, ClassID);
+                    ProgressManager.Recount_ClassEndDate(Comm, ClassID);
+                    return true;
+                });
+            }
+
+            /// <summary>
+            /// 修改排课的主题与备注
+            /// </summary>
+            public static void UpdateLessonTimeTran(string Subject, string Remark, int LessonTimeID)
+            {
+                exc("Update LessonTime set Subject = @Subject, Remark = @Remark where LessonTimeID = @LessonTimeID",
+                    Param("@Subject", OleDbType.VarWChar, 200, Subject), Param("@Remark", OleDbType.VarWChar, 500, Remark), Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
+            }
+
+            /// <summary>
+            /// 修改排课的主题、备注与视频地址
+            /// </summary>
+            public static void UpdateLessonTimeTran(string Subject, string Remark, string VideoUrl, int LessonTimeID)
+            {
+                exc("Update LessonTime set Subject = @Subject, Remark = @Remark, VideoUrl = @VideoUrl where LessonTimeID = @LessonTimeID",
+                    Param("@Subject", OleDbType.VarWChar, 200, Subject), Param("@Remark", OleDbType.VarWChar, 500, Remark), Param("@VideoUrl", OleDbType.VarWChar, 500, VideoUrl), Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
+            }
+
+            /// <summary>
+            /// 把排课改到另一天（时刻不变），并重算班级结课日期
+            /// </summary>
+            public static void UpdateLessonTimeDateTran(string ToDate, int LessonTimeID)
+            {
+                DateTime day = DateTime.Parse(ToDate).Date;
+                RunTran(Comm =>
+                {
+                    List<object> v = getValues(Comm, "Select StartDate, EndDate, ClassID from LessonTime where LessonTimeID = @LessonTimeID", true, Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
+                    if (v.Count == 0) return false;
+                    DateTime s = Convert.ToDateTime(v[0]), e = Convert.ToDateTime(v[1]);
+                    exc(Comm, "Update LessonTime set StartDate = @StartDate, EndDate = @EndDate where LessonTimeID = @LessonTimeID", true,
+                        Param("@StartDate", OleDbType.DBTimeStamp, day + s.TimeOfDay),
+                        Param("@EndDate", OleDbType.DBTimeStamp, day.AddDays((e.Date - s.Date).Days) + e.TimeOfDay),
+                        Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
+                    ProgressManager.Recount_ClassEndDate(Comm, Convert.ToInt32(v[2]));
+                    return true;
+                });
+            }
+
+            /// <summary>
+            /// 设置排课的创建方式状态
+            /// </summary>
+            public static void SetCreateTypeState(int LessonTimeID, int CreateTypeState)
+            {
+                exc("Update LessonTime set CreateTypeState = @CreateTypeState where LessonTimeID = @LessonTimeID",
+                    Param("@CreateTypeState", OleDbType.Integer, CreateTypeState), Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
+            }
+
+            /// <summary>
+            /// 重算班级已排课时（ProgressManager.Recount_ArrangeLessons）
+            /// </summary>
+            public static void accArrangeLessons(OleDbCommand Comm, int ClassID)
+            {
+                ProgressManager.Recount_ArrangeLessons(Comm, ClassID);
+            }
+
+            /// <summary>
+            /// 重算班级结课日期（ProgressManager.Recount_ClassEndDate）
+            /// </summary>
+            public static void accClassEndDate(OleDbCommand Comm, int ClassID)
+            {
+                ProgressManager.Recount_ClassEndDate(Comm, ClassID);
+            }
+        }
+        #endregion
+    }
+}
