@@ -6,7 +6,7 @@ namespace VELLEREN
     /// <summary>
     /// 正常签到表目的是将时间画成建成多个集合
     /// </summary>
-    public class SignInRows
+    public partial class SignInRows
     {
         /// <summary>
         /// Items are kept in the order they were added. GetLastAttended and GetLastItem rely on
@@ -217,7 +217,7 @@ namespace VELLEREN
             return result;
         }
 
-        public class Item
+        public partial class Item
         {
             /// <summary>
             /// 备课ID
@@ -320,7 +320,7 @@ namespace VELLEREN
             public bool Attended = false;
             public int AttendID=0;
             public bool OneVOne = false;
-            public bool CreateType = false;
+            public int CreateType = 0;
             public object SignOn = DBNull.Value;
             public object SignOut = DBNull.Value;
             /// <summary>

@@ -97,7 +97,7 @@ namespace VELLEREN
                     si.QuantifiedType = (int)drs[i]["QuantifiedType"];
                     // The per-lesson sign-in windows are parsed from the SetParameters text. The
                     // modes pass the global swq window values to Start, End and Current.
-                    swq.Data.ClassAttendSet cas = new swq.Data.ClassAttendSet(drs[i]["SetParameters"].ToString());
+                    Kernel.ClassSignInTimeSet cas = new Kernel.ClassSignInTimeSet(drs[i]["SetParameters"].ToString());
                     si.UpStart = cas.UpStart;
                     si.UpEndAndDownStart = cas.UpEndAndDownStart;
                     si.DownEnd = cas.DownEnd;

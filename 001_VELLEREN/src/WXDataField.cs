@@ -1,4 +1,5 @@
 using System;
+using Rs = VELLEREN.SafeConverter;
 using System.Data;
 using System.Text;
 using static VELLEREN.swq;
@@ -228,7 +229,7 @@ namespace VELLEREN
                         whereSql = @"from Student,Bill
                                             where 
                                             Student.StudentID = Bill.StudentID
-                                            and Bill.BillID = " + (Convert.ToInt32(swq.Sys.Version.DatabaseType) == 0 ? "'" + keyid + "'" : keyid.ToString());
+                                            and Bill.BillID = " + (Convert.ToInt32(swq.DatabaseType) == 0 ? "'" + keyid + "'" : keyid.ToString());
                         break;
                     }										
 				case DataType.ClassReminder:
@@ -353,7 +354,7 @@ namespace VELLEREN
             // null, so GetValue yields "".
             if (keyid > 0)
             {
-                DataTable dt = Pub.db.getDT(sql);
+                DataTable dt = pi.db.getDT(sql);
                 // Values are filled only when exactly one row matches. With zero or several rows
                 // the table is still returned, but all placeholders resolve to "".
                 if (dt != null && dt.Rows.Count == 1)
@@ -453,16 +454,16 @@ namespace VELLEREN
 										// o1 sums lessons of normal lessons (LessonType 0) with
 										// states 1–3, and o2 sums lessons of LessonType 1 with
 										// states 4–5. A NULL sum (no rows) counts as 0.
-										object o1 = Pub.db.getValue("Select SUM(LessonTime.Lessons) from LessonTime,Attend where LessonTime.LessonTimeID = Attend.LessonTimeID and Attend.AtStateID in (1,2,3) and LessonTime.LessonType = 0 and Attend.StuClassID = " + dr["StuClassID"]);
-										object o2 = Pub.db.getValue("Select SUM(LessonTime.Lessons) from LessonTime,Attend where LessonTime.LessonTimeID = Attend.LessonTimeID and Attend.AtStateID in (4,5) and LessonTime.LessonType = 1 and Attend.StuClassID = " + dr["StuClassID"]);
+										object o1 = pi.db.getValue("Select SUM(LessonTime.Lessons) from LessonTime,Attend where LessonTime.LessonTimeID = Attend.LessonTimeID and Attend.AtStateID in (1,2,3) and LessonTime.LessonType = 0 and Attend.StuClassID = " + dr["StuClassID"]);
+										object o2 = pi.db.getValue("Select SUM(LessonTime.Lessons) from LessonTime,Attend where LessonTime.LessonTimeID = Attend.LessonTimeID and Attend.AtStateID in (4,5) and LessonTime.LessonType = 1 and Attend.StuClassID = " + dr["StuClassID"]);
 										// The result is o2 - o1 and can be negative. For example,
 										// o2 = 3 and o1 = 2 gives "1".
 										return (Data.GetDecimal(o2,0)-Data.GetDecimal(o1,0)).ToString();
 									}
 								case "减缺剩余课时":
 									{
-										object o1 = Pub.db.getValue("Select SUM(LessonTime.Lessons) from LessonTime,Attend where LessonTime.LessonTimeID = Attend.LessonTimeID and Attend.AtStateID in (1,2,3) and LessonTime.LessonType = 0 and Attend.StuClassID = " + dr["StuClassID"]);
-										object o2 = Pub.db.getValue("Select SUM(LessonTime.Lessons) from LessonTime,Attend where LessonTime.LessonTimeID = Attend.LessonTimeID and Attend.AtStateID in (4,5) and LessonTime.LessonType = 1 and Attend.StuClassID = " + dr["StuClassID"]);
+										object o1 = pi.db.getValue("Select SUM(LessonTime.Lessons) from LessonTime,Attend where LessonTime.LessonTimeID = Attend.LessonTimeID and Attend.AtStateID in (1,2,3) and LessonTime.LessonType = 0 and Attend.StuClassID = " + dr["StuClassID"]);
+										object o2 = pi.db.getValue("Select SUM(LessonTime.Lessons) from LessonTime,Attend where LessonTime.LessonTimeID = Attend.LessonTimeID and Attend.AtStateID in (4,5) and LessonTime.LessonType = 1 and Attend.StuClassID = " + dr["StuClassID"]);
 										decimal t3 = Data.GetDecimal(o1,0);
 										decimal t4 = Data.GetDecimal(o2,0);
 										decimal t2 = (decimal)dr["Lessons"]-(decimal)dr["CourseProgress"];

@@ -34,10 +34,10 @@ namespace VELLEREN.PlugIns
             if (!IsPostBack)
             {
 
-                ddlSchool.DataSource = SiteContext.Cache.Fill(SiteContext.Cache.GetSchool(), "所有校区");
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), "所有校区");
                 ddlSchool.DataBind();
 
-                ddlKC.DataSource = SiteContext.Cache.FillSchoolCourses(this.UserInfo, "", "所有课程");
+                ddlKC.DataSource = swq.Cache.FillSchoolCourses(this.UserInfo, "", "所有课程");
                 ddlKC.DataBind();
 
                 for (int i = DateTime.Now.Year - 10; i < DateTime.Now.Year + 10; i++)
@@ -143,7 +143,7 @@ where StuClass.ClassID = Class.ClassID
             int iSJ;
             int.TryParse(ddlSJ.SelectedValue, out iSJ);
 
-            if (SiteContext.DatabaseType == DatabaseType.SqlServer)
+            if (swq.DatabaseType == DatabaseType.SqlServer)
                 sWhere += getwa(sWhere) + "DatePart(year, Class.StartDate) =" + iSJ;
             else
                 sWhere += getwa(sWhere) + "Format(Class.StartDate, 'yyyy')='" + iSJ + "'";
@@ -153,11 +153,11 @@ where StuClass.ClassID = Class.ClassID
             // with " and ".
             sSql += (string.IsNullOrEmpty(sWhere) ? "" : " and " + sWhere);
 
-            DataTable dt = DataAccess.getDT(sSql, null).Copy();
+            DataTable dt = pi.db.getDT(sSql, null).Copy();
 
             // Loads attendance rows with the same campus, course and year filter, so the Min, Max
             // and Sum calls below see only lessons of classes in the selection.
-            DataTable dtAttend = DataAccess.getDT(@"Select 
+            DataTable dtAttend = pi.db.getDT(@"Select 
     Attend.StuClassID ,Attend.Lessons , LessonTime.StartDate
     from Attend,LessonTime, Class
  where LessonTime.LessonTimeID = Attend.LessonTimeID and  Class.ClassID= LessonTime.ClassID " + (string.IsNullOrEmpty(sWhere) ? "" : " and " + sWhere) + " order by LessonTime.StartDate asc ", null);
@@ -173,16 +173,15 @@ where StuClass.ClassID = Class.ClassID
 
                 dr["课程结束日期"] = dtAttend.Compute("Max(StartDate)", "StuClassID = " + StuClassID);
 
-                // The months are always those of the current calendar year, not of the year chosen
-                // in ddlSJ.
+                // The months are those of the year chosen in ddlSJ.
                 for (int i = 0; i < 12; i++)
                 {
                     int Ymonth = i + 1;
                     // The upper bound is the last day of the month plus one day, so each range is
                     // half-open, e.g. from 2/1 up to but not including 3/1.
-                    int DaysInMonth = DateTime.DaysInMonth(DateTime.Now.Year, Ymonth);
-                    DateTime nowDateStart = new DateTime(DateTime.Now.Year, Ymonth, 1);
-                    DateTime nowDate = new DateTime(DateTime.Now.Year, Ymonth, DaysInMonth);
+                    int DaysInMonth = DateTime.DaysInMonth(iSJ, Ymonth);
+                    DateTime nowDateStart = new DateTime(iSJ, Ymonth, 1);
+                    DateTime nowDate = new DateTime(iSJ, Ymonth, DaysInMonth);
                     string GetYmonth = GetYue(Ymonth);
                     // The dates are given as culture-formatted strings inside the filter
                     // expression, and the sum is DBNull for months with no lessons.
@@ -257,7 +256,7 @@ where StuClass.ClassID = Class.ClassID
         public static void CreateExcel(System.Data.DataTable dt, int SheetID, int StartRow, string mbFileName, string saveFileName, string title, string downtitle)
         {
 
-            string FilePath = SiteContext.SystemPhysicalPath + "PlugIns\\Templet\\" + mbFileName;
+            string FilePath = swq.SystemPhysicalPath + "PlugIns\\Templet\\" + mbFileName;
             System.IO.FileStream file = new System.IO.FileStream(FilePath, System.IO.FileMode.Open);
             NPOI.SS.UserModel.IWorkbook workbook = new NPOI.HSSF.UserModel.HSSFWorkbook(file);
             file.Close();
@@ -284,7 +283,7 @@ where StuClass.ClassID = Class.ClassID
                         dtColumnIndex++;
                     }
                 }
-                using (System.IO.FileStream filestream = new System.IO.FileStream(SiteContext.SystemPhysicalPath + "Temp\\" + saveFileName, System.IO.FileMode.Create))
+                using (System.IO.FileStream filestream = new System.IO.FileStream(swq.SystemPhysicalPath + "Temp\\" + saveFileName, System.IO.FileMode.Create))
                 {
                     workbook.Write(filestream);
                     filestream.Close();
@@ -297,7 +296,7 @@ where StuClass.ClassID = Class.ClassID
                 resp.ContentEncoding = System.Text.Encoding.UTF8;
                 resp.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(downtitle + ".xls"));
 
-                resp.WriteFile(SiteContext.SystemPhysicalPath + "Temp\\" + saveFileName);
+                resp.WriteFile(swq.SystemPhysicalPath + "Temp\\" + saveFileName);
                 resp.End();
 
             }
@@ -318,7 +317,7 @@ where StuClass.ClassID = Class.ClassID
                 {
                     // The data starts at row index 2 of the chuqinbiao.xls template, and the
                     // output file name is unique to each user.
-                    CreateExcel(dt, 0, 2, "chuqinbiao.xls", "chuqinbiao" + this.UserInfo.UserID + ".xls", SiteContext.SystemName + "出勤表", "出勤表");
+                    CreateExcel(dt, 0, 2, "chuqinbiao.xls", "chuqinbiao" + this.UserInfo.UserID + ".xls", swq.SystemName + "出勤表", "出勤表");
                 }
             }
 

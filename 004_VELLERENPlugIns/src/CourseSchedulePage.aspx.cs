@@ -33,10 +33,10 @@ namespace VELLEREN.PlugIns
 
                 // The "所有校区" entry is assumed to carry a value that is not positive, so Bind adds
                 // no campus filter when it is selected.
-                ddlSchool.DataSource = SiteContext.Cache.Fill(SiteContext.Cache.GetSchool(), "所有校区");
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), "所有校区");
                 ddlSchool.DataBind();
 
-                ddlKC.DataSource = SiteContext.Cache.FillSchoolCourses(this.UserInfo, "", "所有课程");
+                ddlKC.DataSource = swq.Cache.FillSchoolCourses(this.UserInfo, "", "所有课程");
                 ddlKC.DataBind();
 
                 // Offers the ten years before the current one through nine years after it; the
@@ -93,7 +93,7 @@ from Class
 
             // Only SQL Server gets DatePart; every other database type gets Format() compared as a
             // four-digit string, so the year is quoted in that branch.
-            if (SiteContext.DatabaseType == DatabaseType.SqlServer)
+            if (swq.DatabaseType == DatabaseType.SqlServer)
                 sWhere += getwa(sWhere) + "DatePart(year, Class.StartDate) =" + iNian;
             else
                 sWhere += getwa(sWhere) + "Format(Class.StartDate, 'yyyy')='" + iNian + "'";
@@ -104,11 +104,11 @@ from Class
 
             // The row loop below writes into the 学员姓名 column, so it works on a copy of the
             // returned table.
-            DataTable dt = DataAccess.getDT(sSql, null).Copy();
+            DataTable dt = pi.db.getDT(sSql, null).Copy();
 
             // The same filter is reused so that only students of the listed classes are loaded;
             // ScStateID=1 limits the list to active enrolments.
-            DataTable dtStuClass = DataAccess.getDT("Select  StuClass.ClassID,StuClass.StudentID as 学员编号,StuClass.StudentName as 学员姓名 from StuClass,Class where StuClass.ClassID=Class.ClassID  and StuClass.ScStateID=1  " + (string.IsNullOrEmpty(sWhere) ? "" : " and " + sWhere), null);
+            DataTable dtStuClass = pi.db.getDT("Select  StuClass.ClassID,StuClass.StudentID as 学员编号,StuClass.StudentName as 学员姓名 from StuClass,Class where StuClass.ClassID=Class.ClassID  and StuClass.ScStateID=1  " + (string.IsNullOrEmpty(sWhere) ? "" : " and " + sWhere), null);
             foreach (DataRow dr in dt.Rows)
             {
                 int ClassID = (int)dr["班级编号"];
@@ -191,7 +191,7 @@ from Class
                     // them as dates.
                     case "System.DateTime":
                         cell.SetCellType(NPOI.SS.UserModel.CellType.String);
-                        cell.SetCellValue(SiteContext.Tools.GetClearTimeZone(value));
+                        cell.SetCellValue(swq.Tools.GetClearTimeZone(value));
                         break;
                     default:
                         cell.SetCellType(NPOI.SS.UserModel.CellType.String);
@@ -208,7 +208,7 @@ from Class
         public static void CreateExcel(System.Data.DataTable dt, int SheetID, int StartRow, string mbFileName, string saveFileName, string title, string downtitle)
         {
 
-            string FilePath = SiteContext.SystemPhysicalPath + "PlugIns\\Templet\\" + mbFileName;
+            string FilePath = swq.SystemPhysicalPath + "PlugIns\\Templet\\" + mbFileName;
             System.IO.FileStream file = new System.IO.FileStream(FilePath, System.IO.FileMode.Open);
             NPOI.SS.UserModel.IWorkbook workbook = new NPOI.HSSF.UserModel.HSSFWorkbook(file);
             file.Close();
@@ -237,7 +237,7 @@ from Class
                         dtColumnIndex++;
                     }
                 }
-                using (System.IO.FileStream filestream = new System.IO.FileStream(SiteContext.SystemPhysicalPath + "Temp\\" + saveFileName, System.IO.FileMode.Create))
+                using (System.IO.FileStream filestream = new System.IO.FileStream(swq.SystemPhysicalPath + "Temp\\" + saveFileName, System.IO.FileMode.Create))
                 {
                     workbook.Write(filestream);
                     filestream.Close();
@@ -252,7 +252,7 @@ from Class
                 // The file name is URL-encoded so that non-ASCII names survive in the header.
                 resp.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(downtitle + ".xls"));
 
-                resp.WriteFile(SiteContext.SystemPhysicalPath + "Temp\\" + saveFileName);
+                resp.WriteFile(swq.SystemPhysicalPath + "Temp\\" + saveFileName);
                 // Response.End ends the request by throwing ThreadAbortException, which the catch
                 // below also intercepts.
                 resp.End();
@@ -275,7 +275,7 @@ from Class
                 {
                     // The data rows start at row index 2, below the template's title and header
                     // rows; each user has a separate Temp file.
-                    CreateExcel(dt, 0, 2, "kechengbiao.xls", "kcb" + this.UserInfo.UserID + ".xls", SiteContext.SystemName + "课程表", "课程表");
+                    CreateExcel(dt, 0, 2, "kechengbiao.xls", "kcb" + this.UserInfo.UserID + ".xls", swq.SystemName + "课程表", "课程表");
                 }
             }
 

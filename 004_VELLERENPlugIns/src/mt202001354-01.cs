@@ -15,7 +15,6 @@ using NPOI.HSSF.Util;
 using NPOI.POIFS.FileSystem;
 using NPOI.SS.UserModel;
 using NPOI.SS.Util;
-using static VELLEREN.models;
 using NPOI.XSSF.Model;
 using NPOI.XSSF.UserModel;
 using NPOI.SS.Formula.Functions;
@@ -42,7 +41,7 @@ namespace VELLEREN.PlugIns
         string[] classtype = new string[] { "一对一", "一对二", "三人班", "小班课" };
         protected void Page_Load(object sender, EventArgs e)
         {
-            SiteContext.JScript.wpCalendar();
+            swq.JScript.wpCalendar();
             tbxStartDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
             tbxEndDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
 
@@ -52,9 +51,9 @@ namespace VELLEREN.PlugIns
                 tbxStartDate.Text = new DateTime(nowtime.Year, nowtime.Month, 1).ToString("d");
                 tbxEndDate.Text = new DateTime(nowtime.Year, nowtime.Month, DateTime.DaysInMonth(nowtime.Year, nowtime.Month)).ToString("d");
 
-                ddlSchool.DataSource = SiteContext.Cache.Fill(SiteContext.Cache.GetSchool(), "所有校区");
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), "所有校区");
                 ddlSchool.DataBind();
-                ddlTeacher.DataSource = SiteContext.Cache.FillSchoolUsers(UserInfo, "", " ");
+                ddlTeacher.DataSource = swq.Cache.FillSchoolUsers(UserInfo, "", " ");
                 ddlTeacher.DataBind();
                 Bind();
             }
@@ -76,41 +75,41 @@ namespace VELLEREN.PlugIns
             int SchoolID = Convert.ToInt32(ddlSchool.SelectedValue);
             if (SchoolID > 0)
             {
-                // SiteContext.Data.And returns the joiner only when wherestr already has text, so
+                // swq.Data.And returns the joiner only when wherestr already has text, so
                 // the first condition gets no leading "and".
-                wherestr += SiteContext.Data.And(wherestr) + "Class.SchoolID=" + SchoolID;
+                wherestr += swq.Data.And(wherestr) + "Class.SchoolID=" + SchoolID;
             }
             int TeacherID = Convert.ToInt32(ddlTeacher.SelectedValue);
             if (TeacherID > 0)
             {
-                wherestr += SiteContext.Data.And(wherestr) + "LessonTime.TeacherID=" + TeacherID;
+                wherestr += swq.Data.And(wherestr) + "LessonTime.TeacherID=" + TeacherID;
             }
             if (!string.IsNullOrEmpty(tbxStartDate.Text.Trim()))
             {
                 DateTime dtstart = DateTime.Parse(tbxStartDate.Text);
-                if (SiteContext.DatabaseType == DatabaseType.SQLServer)
+                if (swq.DatabaseType == DatabaseType.SqlServer)
                 {
-                    wherestr += SiteContext.Data.And(wherestr) + "LessonTime.StartDate>='" + dtstart.Date + "'";
+                    wherestr += swq.Data.And(wherestr) + "LessonTime.StartDate>='" + dtstart.Date + "'";
                 }
                 else
                 {
-                    wherestr += SiteContext.Data.And(wherestr) + "LessonTime.StartDate>=#" + dtstart.Date + "#";
+                    wherestr += swq.Data.And(wherestr) + "LessonTime.StartDate>=#" + dtstart.Date + "#";
                 }
             }
             if (!string.IsNullOrEmpty(tbxEndDate.Text.Trim()))
             {
                 DateTime dtend = DateTime.Parse(tbxEndDate.Text);
-                if (SiteContext.DatabaseType == DatabaseType.SQLServer)
+                if (swq.DatabaseType == DatabaseType.SqlServer)
                 {
                     // The end date is moved to the next midnight and compared with <, so lessons
                     // on the last chosen day are included whatever their time of day. The SQL
                     // Server branch quotes the date and the other branch wraps it in #, Access
                     // style.
-                    wherestr += SiteContext.Data.And(wherestr) + "LessonTime.EndDate<'" + dtend.AddDays(1).Date + "'";
+                    wherestr += swq.Data.And(wherestr) + "LessonTime.EndDate<'" + dtend.AddDays(1).Date + "'";
                 }
                 else
                 {
-                    wherestr += SiteContext.Data.And(wherestr) + "LessonTime.EndDate<#" + dtend.AddDays(1).Date + "#";
+                    wherestr += swq.Data.And(wherestr) + "LessonTime.EndDate<#" + dtend.AddDays(1).Date + "#";
                 }
             }
 
@@ -118,7 +117,7 @@ namespace VELLEREN.PlugIns
             // and " rather than a where.
             sql += string.IsNullOrEmpty(wherestr) ? "" : " and " + wherestr;
             sql += " group by Class.CourseName,Class.CourseID";
-            DataTable dt = DataAccess.getDT(sql).Copy();
+            DataTable dt = pi.db.getDT(sql).Copy();
             // These three columns are parsed from CourseName after the query, because the grade,
             // subject and class type are encoded in the name rather than stored as fields.
             dt.Columns.Add("年级", typeof(string));
@@ -189,7 +188,7 @@ namespace VELLEREN.PlugIns
                     // makes row n hold grade n. A course whose name matches no grade gets "" from
                     // getNJ, and Substring(0,2) then throws.
                     int rowindex = int.Parse(nj.Substring(0,2));
-                    npt.Rows[rowindex][kc] = SiteContext.Data.GetDecimal(npt.Rows[rowindex][kc], 0) + price;
+                    npt.Rows[rowindex][kc] = swq.Data.GetDecimal(npt.Rows[rowindex][kc], 0) + price;
                 }
             }
             foreach (string kc in coures)
@@ -212,7 +211,7 @@ namespace VELLEREN.PlugIns
                 // overwritten below.
                 for (int i=1;i <npt.Columns.Count;i++)
                 {
-                    hj += SiteContext.Data.GetDecimal(dr[npt.Columns[i]], 0);
+                    hj += swq.Data.GetDecimal(dr[npt.Columns[i]], 0);
                 }
                 dr[npt.Columns.Count - 1] = hj;
             }
@@ -307,7 +306,7 @@ namespace VELLEREN.PlugIns
                     break;
                 case "System.DateTime":
                     cell.SetCellType(CellType.String);
-                    cell.SetCellValue(SiteContext.Tools.GetClearTimeZone(value));
+                    cell.SetCellValue(swq.Tools.GetClearTimeZone(value));
                     break;
                 default:
                     cell.SetCellType(CellType.String);
@@ -325,7 +324,7 @@ namespace VELLEREN.PlugIns
         public static void CreateExcel(System.Data.DataTable dt, int SheetID, int StartRow, string mbFileName, string saveFileName, string title, string downtitle)
         {
 
-            FileStream stream = new FileStream(SiteContext.SystemPhysicalPath + @"PlugIns\Templet\" + mbFileName, FileMode.Open);
+            FileStream stream = new FileStream(swq.SystemPhysicalPath + @"PlugIns\Templet\" + mbFileName, FileMode.Open);
             IWorkbook wk = new HSSFWorkbook(stream);
             stream.Close();
             try
@@ -347,7 +346,7 @@ namespace VELLEREN.PlugIns
                     }
 
                 }
-                using (FileStream stm = new FileStream(SiteContext.SystemPhysicalPath + @"Temp\" + saveFileName, FileMode.Create))
+                using (FileStream stm = new FileStream(swq.SystemPhysicalPath + @"Temp\" + saveFileName, FileMode.Create))
                 {
                     wk.Write(stm);
                     stm.Close();
@@ -358,7 +357,7 @@ namespace VELLEREN.PlugIns
                 response.ContentEncoding = Encoding.UTF8;
                 response.AppendHeader("Content-Disposition", "attachment;filename="
                     + HttpUtility.UrlEncode(downtitle + ".xls"));
-                response.WriteFile(SiteContext.SystemPhysicalPath + @"Temp\" + saveFileName);
+                response.WriteFile(swq.SystemPhysicalPath + @"Temp\" + saveFileName);
                 response.End();
 
 
@@ -379,7 +378,7 @@ namespace VELLEREN.PlugIns
                 DataTable dt = ds.Tables[0];
                 if (ds != null)
                 {
-                    CreateExcel(dt, 0, 2, @"mt20201354_01.xls", "mt20201354_01_" + UserInfo.UserID + ".xls", SiteContext.SystemName + "学员考勤消费表", "学员考勤消费表");
+                    CreateExcel(dt, 0, 2, @"mt20201354_01.xls", "mt20201354_01_" + UserInfo.UserID + ".xls", swq.SystemName + "学员考勤消费表", "学员考勤消费表");
                 }
             }
         }
@@ -401,7 +400,7 @@ namespace VELLEREN.PlugIns
         protected void Page_Load(object sender, EventArgs e)
         {
             ddlNian.Visible = false;
-            SiteContext.JScript.wpCalendar();
+            swq.JScript.wpCalendar();
             tbxStartDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
             tbxEndDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
 
@@ -411,9 +410,9 @@ namespace VELLEREN.PlugIns
                 tbxStartDate.Text = new DateTime(nowtime.Year, nowtime.Month, 1).ToString("d");
                 tbxEndDate.Text = new DateTime(nowtime.Year, nowtime.Month, DateTime.DaysInMonth(nowtime.Year, nowtime.Month)).ToString("d");
 
-                ddlSchool.DataSource = SiteContext.Cache.Fill(SiteContext.Cache.GetSchool(), "所有校区");
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), "所有校区");
                 ddlSchool.DataBind();
-                ddlTeacher.DataSource = SiteContext.Cache.FillSchoolUsers(UserInfo, "", " ");
+                ddlTeacher.DataSource = swq.Cache.FillSchoolUsers(UserInfo, "", " ");
                 ddlTeacher.DataBind();
 
                 // The year list covers ten years back and nine ahead. The list is hidden on every
@@ -474,7 +473,7 @@ and Attend.AtStateID in (1,2)
             if (!string.IsNullOrEmpty(tbxStartDate.Text.Trim()))
             {
                 DateTime dtstart = DateTime.Parse(tbxStartDate.Text);
-                if (SiteContext.DatabaseType == DatabaseType.SQLServer)
+                if (swq.DatabaseType == DatabaseType.SqlServer)
                 {
                     where += getwa(where) + "LessonTime.StartDate>='" + dtstart.Date + "'";
                 }
@@ -486,7 +485,7 @@ and Attend.AtStateID in (1,2)
             if (!string.IsNullOrEmpty(tbxEndDate.Text.Trim()))
             {
                 DateTime dtend = DateTime.Parse(tbxEndDate.Text);
-                if (SiteContext.DatabaseType == DatabaseType.SQLServer)
+                if (swq.DatabaseType == DatabaseType.SqlServer)
                 {
                     where += getwa(where) + "LessonTime.EndDate<'" + dtend.AddDays(1).Date + "'";
                 }
@@ -502,7 +501,7 @@ group by LessonTime.LessonTimeID,Class.SchoolName,Class.ClassID,Class.ClassName,
 Class.Custom1,LessonTime.EndDate,LessonTime.FactCount,LessonTime.Lessons 
 order by LessonTime.TeacherID,LessonTime.StartDate asc 
 ";
-            DataTable dt = DataAccess.getDT(allSql).Copy();
+            DataTable dt = pi.db.getDT(allSql).Copy();
 
             // The make-up query takes the same campus, teacher and date filter as the main query,
             // so it applies to the make-up lesson's own teacher and dates, not those of the lesson
@@ -524,15 +523,15 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
                                                             and Attend.AtStateID in (1, 2) " + (string.IsNullOrEmpty(where) ? "" : " and " + where);
             buKeSql += @"group by LessonTime.ToLessonTimeID, LessonTime.FactCount";
 
-            DataTable bukeLesson = DataAccess.getDT(buKeSql);
+            DataTable bukeLesson = pi.db.getDT(buKeSql);
 
             decimal totalKSF = 0;
 
 
             foreach (DataRow dr in dt.Rows)
             {
-                decimal baodi = SiteContext.Tools.GetDecimal(dr["保底金额"]);
-                int lessons = SiteContext.Tools.GetInt(dr["本节课课时"]);
+                decimal baodi = swq.Tools.GetDecimal(dr["保底金额"]);
+                int lessons = swq.Tools.GetInt(dr["本节课课时"]);
                 // The guaranteed minimum is stored per lesson hour in Custom1, so it is multiplied
                 // by this lesson's hours. Example: 50 per hour for 2 hours gives 100.
                 dr["保底金额"] = baodi * lessons;
@@ -545,18 +544,18 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
                 {
                     for (int i = 0; i < bukearr.Length; i++)
                     {
-                        int lesson = SiteContext.Tools.GetInt(bukearr[i]["出勤课时数量"]);
-                        int facount = SiteContext.Tools.GetInt(bukearr[i]["补课人数"]);
-                        decimal fee = SiteContext.Tools.GetDecimal(dr["班级每课时提成金额"]);
+                        int lesson = swq.Tools.GetInt(bukearr[i]["出勤课时数量"]);
+                        int facount = swq.Tools.GetInt(bukearr[i]["补课人数"]);
+                        decimal fee = swq.Tools.GetDecimal(dr["班级每课时提成金额"]);
 
-                        dr["总出勤人数"] = SiteContext.Tools.GetInt(dr["总出勤人数"]) + facount;
-                        dr["他班补课出勤课时数量"] = SiteContext.Tools.GetInt(dr["他班补课出勤课时数量"]) + lesson;
-                        dr["总出勤课时数量"] = SiteContext.Tools.GetInt(dr["总出勤课时数量"]) + lesson;
-                        dr["课时费"] = SiteContext.Tools.GetDecimal(dr["课时费"]) + lesson * fee;
+                        dr["总出勤人数"] = swq.Tools.GetInt(dr["总出勤人数"]) + facount;
+                        dr["他班补课出勤课时数量"] = swq.Tools.GetInt(dr["他班补课出勤课时数量"]) + lesson;
+                        dr["总出勤课时数量"] = swq.Tools.GetInt(dr["总出勤课时数量"]) + lesson;
+                        dr["课时费"] = swq.Tools.GetDecimal(dr["课时费"]) + lesson * fee;
                     }
                 }
 
-                decimal ksf = SiteContext.Data.GetDecimal(dr["课时费"], 0);
+                decimal ksf = swq.Data.GetDecimal(dr["课时费"], 0);
                 // An empty minimum is treated as 0 so that it never raises the pay.
                 string baodiStrs = dr["保底金额"].ToString() ?? "";
                 if (baodiStrs.Trim() == "")
@@ -564,7 +563,7 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
                     baodiStrs = "0";
                 }
 
-                decimal baodiToF = SiteContext.Tools.GetDecimal(baodiStrs);
+                decimal baodiToF = swq.Tools.GetDecimal(baodiStrs);
                 // The pay is raised to the minimum only when it falls below it. Example: 3 hours
                 // at 20 gives 60, and a minimum of 100 makes the pay 100. The total always uses
                 // the value after this step.
@@ -585,7 +584,7 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
         }
 
         /// <summary>
-        /// Returns the joiner only once a condition exists, the same as SiteContext.Data.And.
+        /// Returns the joiner only once a condition exists, the same as swq.Data.And.
         /// </summary>
         private string getwa(string where)
         {
@@ -644,7 +643,7 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
                     break;
                 case "System.DateTime":
                     cell.SetCellType(CellType.String);
-                    cell.SetCellValue(SiteContext.Tools.GetClearTimeZone(value));
+                    cell.SetCellValue(swq.Tools.GetClearTimeZone(value));
                     break;
                 default:
                     cell.SetCellType(CellType.String);
@@ -656,7 +655,7 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
         public static void CreateExcel(System.Data.DataTable dt, int SheetID, int StartRow, string mbFileName, string saveFileName, string title, string downtitle)
         {
 
-            FileStream stream = new FileStream(SiteContext.SystemPhysicalPath + @"PlugIns\Templet\" + mbFileName, FileMode.Open);
+            FileStream stream = new FileStream(swq.SystemPhysicalPath + @"PlugIns\Templet\" + mbFileName, FileMode.Open);
             IWorkbook wk = new HSSFWorkbook(stream);
             stream.Close();
             try
@@ -677,7 +676,7 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
                     }
 
                 }
-                using (FileStream stm = new FileStream(SiteContext.SystemPhysicalPath + @"Temp\" + saveFileName, FileMode.Create))
+                using (FileStream stm = new FileStream(swq.SystemPhysicalPath + @"Temp\" + saveFileName, FileMode.Create))
                 {
                     wk.Write(stm);
                     stm.Close();
@@ -688,7 +687,7 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
                 response.ContentEncoding = Encoding.UTF8;
                 response.AppendHeader("Content-Disposition", "attachment;filename="
                     + HttpUtility.UrlEncode(downtitle + ".xls"));
-                response.WriteFile(SiteContext.SystemPhysicalPath + @"Temp\" + saveFileName);
+                response.WriteFile(swq.SystemPhysicalPath + @"Temp\" + saveFileName);
                 response.End();
 
 
@@ -707,7 +706,7 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
                 DataTable dt = ds.Tables[0];
                 if (ds != null)
                 {
-                    CreateExcel(dt, 0, 2, @"kechengbiao.xls", "kcb" + UserInfo.UserID + ".xls", SiteContext.SystemName + "课程表", "课程表");
+                    CreateExcel(dt, 0, 2, @"kechengbiao.xls", "kcb" + UserInfo.UserID + ".xls", swq.SystemName + "课程表", "课程表");
                 }
             }
         }

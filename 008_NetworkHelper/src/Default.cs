@@ -53,7 +53,7 @@ namespace NetworkHelper
                 List<Network> list = Networks.GetNetworks();
 
                 // 得到公网IP
-                // 服务地址取自设置 MyIpUrl（NetworkHelper.exe.config），没有时用厂商的服务
+                // 服务地址取自设置 MyIpUrl（NetHelper.exe.config），没有时用厂商的服务
                 string internetIP = GetIP(System.Configuration.ConfigurationManager.AppSettings["MyIpUrl"] ?? "http://service.quametia.example:3366/webapi/myip.aspx", "utf-8");
                 // "未知" is a sentinel: TestPort returns false for it and the check further down
                 // compares against it, so all three literals must match.

@@ -221,7 +221,7 @@ namespace VELLEREN.Affairs
                 // Runs only after all field messages pass; the parses below depend on the
                 // validated dropdowns being non-zero.
                 VerifyPost();
-                swq.Data.ClassAttendSet cas = new swq.Data.ClassAttendSet(int.Parse(ddlAutoAbsent.SelectedValue),
+                Kernel.ClassSignInTimeSet cas = new Kernel.ClassSignInTimeSet(int.Parse(ddlAutoAbsent.SelectedValue),
                     int.Parse(ddlAbsentDepleteLesson.SelectedValue),
                     int.Parse(ddlLeaveDepleteLesson.SelectedValue),
                     int.Parse(ddlAutoAttendLD.SelectedValue),

@@ -438,8 +438,9 @@ INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID,
 
 -- 页面需要的基础数据
 INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (1, N'现金', 1, 1);
-INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (2, N'刷卡', 2, 1);
-INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (3, N'转账', 3, 1);
+INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (2, N'钱包', 2, 1);
+INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (3, N'微信', 3, 1);
+INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (4, N'支付宝', 4, 1);
 INSERT INTO CourseType (CourseTypeName, Orders, LockState) VALUES (N'默认类别', 1, 1);
 INSERT INTO StuRole (StuRoleName, DefaultRole, Orders, LockState) VALUES (N'普通学员', 1, 1, 1);
 INSERT INTO Status (StatusName, Orders, LockState) VALUES (N'一般', 1, 1);
@@ -450,46 +451,6 @@ INSERT INTO Media (MediaName, Orders, LockState) VALUES (N'传单', 2, 1);
 INSERT INTO Media (MediaName, Orders, LockState) VALUES (N'朋友介绍', 3, 1);
 INSERT INTO OtherFeeUnit (OtherFeeUnitName, Orders, LockState) VALUES (N'个', 1, 1);
 INSERT INTO Unit (UnitName, Orders, LockState) VALUES (N'个', 1, 1);
-
--- 短信队列与发送记录（SMSSend、db.Sending、db.SMSAPI）；DateAndTime 为发送时间，未到时不发
-CREATE TABLE Sending (
-    smsID int IDENTITY(1,1) PRIMARY KEY,
-    ClientID int NOT NULL DEFAULT 0,
-    ClientName nvarchar(50) NULL,
-    TargetNo nvarchar(50) NOT NULL,
-    Content nvarchar(1000) NOT NULL,
-    DateAndTime datetime NOT NULL,
-    Errors int NOT NULL DEFAULT 0,
-    ErrorNum int NOT NULL DEFAULT 0,
-    DataLevel int NOT NULL DEFAULT 0,
-    UserLevel int NOT NULL DEFAULT 0,
-    BatchAmount int NOT NULL DEFAULT 1,
-    UserID int NOT NULL DEFAULT 0,
-    TrueName nvarchar(50) NULL,
-    SchoolID int NULL,
-    EventID int NOT NULL DEFAULT 0
-);
-CREATE TABLE SendLog (
-    SendLogID int IDENTITY(1,1) PRIMARY KEY,
-    smsID int NOT NULL,
-    ClientID int NOT NULL DEFAULT 0,
-    ClientName nvarchar(50) NULL,
-    TargetNo nvarchar(50) NOT NULL,
-    Content nvarchar(1000) NOT NULL,
-    Result int NOT NULL DEFAULT 0,
-    ErrorNum int NOT NULL DEFAULT 0,
-    DataLevel int NOT NULL DEFAULT 0,
-    UserLevel int NOT NULL DEFAULT 0,
-    BatchAmount int NOT NULL DEFAULT 1,
-    UserID int NOT NULL DEFAULT 0,
-    TrueName nvarchar(50) NULL,
-    SchoolID int NOT NULL DEFAULT 0,
-    ReturnValue1 int NOT NULL DEFAULT 0,
-    ReturnValue2 int NOT NULL DEFAULT 0,
-    ReturnValue3 int NOT NULL DEFAULT 0,
-    EventID int NOT NULL DEFAULT 0,
-    SendTime datetime NOT NULL
-);
 
 -- 微信发送队列与发送记录（WXSend）；Json 为完整的模板消息体
 CREATE TABLE wx_Sending (

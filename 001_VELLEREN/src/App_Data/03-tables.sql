@@ -257,6 +257,7 @@ CREATE TABLE BillItem (
     SellID int NOT NULL DEFAULT 0,
     ContinueReg int NOT NULL DEFAULT 0,
     ServiceState int NOT NULL DEFAULT 0,
+    Profit money NOT NULL DEFAULT 0,
     Remark nvarchar(500) NULL
 );
 CREATE TABLE Payment (
@@ -297,6 +298,19 @@ CREATE TABLE Change (
     Remark nvarchar(500) NULL,
     PaymentID int NOT NULL DEFAULT 0
 );
+CREATE TABLE Leave (
+    LeaveID int IDENTITY(1,1) PRIMARY KEY,
+    StudentID int NOT NULL,
+    StudentName nvarchar(50) NULL,
+    DateAndTime datetime NULL,
+    StartDate datetime NOT NULL,
+    EndDate datetime NOT NULL,
+    PostSchoolID int NOT NULL DEFAULT 0,
+    PostSchoolName nvarchar(50) NULL,
+    UserID int NOT NULL DEFAULT 0,
+    TrueName nvarchar(50) NULL,
+    Remark nvarchar(500) NULL
+);
 CREATE TABLE LessonTime (
     LessonTimeID int IDENTITY(1,1) PRIMARY KEY,
     ClassID int NOT NULL,
@@ -307,12 +321,12 @@ CREATE TABLE LessonTime (
     LessonType int NOT NULL DEFAULT 0,
     TeacherID int NOT NULL DEFAULT 0,
     TeacherName nvarchar(50) NULL,
-    AssistantID int NOT NULL DEFAULT 0,
+    AssistantID int NULL,
     AssistantName nvarchar(50) NULL,
     ClassroomID int NOT NULL DEFAULT 0,
     Remark nvarchar(500) NULL,
     Place nvarchar(200) NULL,
-    ToLessonTimeID int NOT NULL DEFAULT 0,
+    ToLessonTimeID int NULL,
     LeStateID int NOT NULL DEFAULT 0,
     ExeAbsent int NOT NULL DEFAULT 0,
     FactCount int NOT NULL DEFAULT 0,
@@ -409,6 +423,8 @@ CREATE TABLE Potential (
     ConsultDate datetime NULL,
     StatusID int NOT NULL DEFAULT 0,
     StatusName nvarchar(50) NULL,
+    StatusReasonID int NULL,
+    StatusReasonName nvarchar(50) NULL,
     Remark nvarchar(1000) NULL,
     NextReplyDate datetime NULL,
     Gatherers nvarchar(50) NULL,
@@ -425,19 +441,93 @@ CREATE TABLE Potential (
     TrueName nvarchar(50) NULL,
     SchoolID int NOT NULL DEFAULT 0,
     SchoolName nvarchar(50) NULL,
+    AcquisitionMode int NOT NULL DEFAULT 0,
     ImportBatchID int NOT NULL DEFAULT 0,
     InsertTime datetime NULL
 );
 CREATE TABLE Reply (
     ReplyID int IDENTITY(1,1) PRIMARY KEY,
     PotentialID int NOT NULL DEFAULT 0,
-    StudentID int NOT NULL DEFAULT 0,
-    Subject nvarchar(200) NULL,
-    ReplyTypeID int NOT NULL DEFAULT 0,
-    Content nvarchar(2000) NULL,
     DateAndTime datetime NULL,
-    NextReplyDate datetime NULL,
+    Content nvarchar(2000) NULL,
     StatusID int NOT NULL DEFAULT 0,
+    StatusName nvarchar(50) NULL,
+    StatusReasonID int NULL,
+    StatusReasonName nvarchar(50) NULL,
+    NextReplyDate datetime NULL,
     UserID int NOT NULL DEFAULT 0,
     TrueName nvarchar(50) NULL
+);
+CREATE TABLE Reminder (
+    ReminderID int IDENTITY(1,1) PRIMARY KEY,
+    Title nvarchar(100) NOT NULL,
+    Message nvarchar(500) NULL,
+    CountSql nvarchar(4000) NULL,
+    ContentSql nvarchar(4000) NULL,
+    NavigateUrl nvarchar(500) NULL,
+    Target nvarchar(50) NULL,
+    LockState int NOT NULL DEFAULT 1,
+    Remark nvarchar(500) NULL,
+    Allow int NOT NULL DEFAULT 0,
+    GroupAndUsers nvarchar(2000) NULL,
+    Orders int NOT NULL DEFAULT 0
+);
+CREATE TABLE wx_Msgs (
+    msgID int IDENTITY(1,1) PRIMARY KEY,
+    Title nvarchar(100) NULL,
+    Content nvarchar(4000) NULL,
+    ClassID int NOT NULL DEFAULT 0,
+    ClassName nvarchar(100) NULL,
+    DateAndTime datetime NULL,
+    StudentIDs nvarchar(4000) NULL,
+    State int NOT NULL DEFAULT 0,
+    MsgType int NOT NULL DEFAULT 0,
+    LessonTimeID int NOT NULL DEFAULT 0,
+    ArticleType int NOT NULL DEFAULT 0,
+    ArticleContent nvarchar(4000) NULL,
+    PicUrls nvarchar(2000) NULL,
+    VoiceID nvarchar(200) NULL,
+    ArticleID int NOT NULL DEFAULT 0,
+    Url nvarchar(500) NULL,
+    DownLoad int NOT NULL DEFAULT 0,
+    SchoolID int NOT NULL DEFAULT 0,
+    UserID int NOT NULL DEFAULT 0
+);
+CREATE TABLE Sending (
+    smsID int IDENTITY(1,1) PRIMARY KEY,
+    ClientID int NOT NULL DEFAULT 0,
+    ClientName nvarchar(50) NULL,
+    TargetNo nvarchar(50) NOT NULL,
+    Content nvarchar(1000) NOT NULL,
+    DateAndTime datetime NOT NULL,
+    Errors int NOT NULL DEFAULT 0,
+    ErrorNum int NOT NULL DEFAULT 0,
+    DataLevel int NOT NULL DEFAULT 0,
+    UserLevel int NOT NULL DEFAULT 0,
+    BatchAmount int NOT NULL DEFAULT 1,
+    UserID int NOT NULL DEFAULT 0,
+    TrueName nvarchar(50) NULL,
+    SchoolID int NULL,
+    EventID int NOT NULL DEFAULT 0
+);
+CREATE TABLE SendLog (
+    SendLogID int IDENTITY(1,1) PRIMARY KEY,
+    smsID int NOT NULL,
+    ClientID int NOT NULL DEFAULT 0,
+    ClientName nvarchar(50) NULL,
+    TargetNo nvarchar(50) NOT NULL,
+    Content nvarchar(1000) NOT NULL,
+    Result int NOT NULL DEFAULT 0,
+    ErrorNum int NOT NULL DEFAULT 0,
+    DataLevel int NOT NULL DEFAULT 0,
+    UserLevel int NOT NULL DEFAULT 0,
+    BatchAmount int NOT NULL DEFAULT 1,
+    UserID int NOT NULL DEFAULT 0,
+    TrueName nvarchar(50) NULL,
+    SchoolID int NOT NULL DEFAULT 0,
+    ReturnValue1 int NOT NULL DEFAULT 0,
+    ReturnValue2 int NOT NULL DEFAULT 0,
+    ReturnValue3 int NOT NULL DEFAULT 0,
+    EventID int NOT NULL DEFAULT 0,
+    SendTime datetime NOT NULL
 );

@@ -29,7 +29,7 @@ namespace VELLEREN.Class
             swq.JScript.wpCalendar();
             tbxStartDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
 
-            ExtraLessons1.Selected += new UserCol.ExtraLessons.LessonDegreeSelectedEventHandler(ExtraLessons1_Selected);
+            ExtraLessons1.Selected += new UserCol.ExtraLessons.LessonTimeSelectedEventHandler(ExtraLessons1_Selected);
             ExtraLessons1.SchoolID = UserInfo.SchoolID;
             // Lists are filled and bound only on first load; postbacks keep the selections from
             // ViewState, and rebinding would reset them.
@@ -113,11 +113,11 @@ namespace VELLEREN.Class
         /// Copying the chosen session fills the form with its date, times, length, teacher,
         /// assistant and room; an ID of 0 or less leaves the form as it is.
         /// </summary>
-        private void ExtraLessons1_Selected(object sender, UserCol.ExtraLessons.LessonDegreeSelectedEventArgs e)
+        private void ExtraLessons1_Selected(object sender, UserCol.ExtraLessons.LessonTimeSelectedEventArgs e)
         {
-            if (e.LessonDegreeID > 0)
+            if (e.SelectedLessonTimeID > 0)
             {
-                DataTable ldTb = db.LessonDegree.GetLessonDegree(e.LessonDegreeID);
+                DataTable ldTb = db.LessonDegree.GetLessonDegree(e.SelectedLessonTimeID);
 
                 DateTime std = (DateTime)ldTb.Rows[0]["StartDate"];
                 DateTime etd = (DateTime)ldTb.Rows[0]["EndDate"];

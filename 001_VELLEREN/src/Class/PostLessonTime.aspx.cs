@@ -8,6 +8,7 @@ using VELLEREN.UserCol;
 using VELLEREN.Kernel;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
+using seltevio = VELLEREN.swq;
 
 namespace VELLEREN.Class {
     public class PostLessonTime : VELLEREN.autoUserInfo {

@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.ComponentModel;
+using seltevio = VELLEREN.swq;
 
 namespace VELLEREN.HtmlBox
 {

@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Web.UI.WebControls;
 using static VELLEREN.swq;
-using pi;
 
 namespace VELLEREN.Kernel
 {

@@ -4,6 +4,7 @@ using System.Data.OleDb;
 using System.Linq;
 using System.Web;
 using System.Data;
+using seltevio = VELLEREN.swq;
 
 namespace VELLEREN.Kernel
 {

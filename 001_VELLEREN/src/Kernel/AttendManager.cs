@@ -9,6 +9,8 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.Hosting;
 using System.Data.OleDb;
+using SignItem = VELLEREN.SignInRows.Item;
+using Rs = VELLEREN.SafeConverter;
 
 
 
@@ -248,7 +250,7 @@ namespace VELLEREN.Kernel
                                 DataRow[] drs = dtLeave.Select("StudentID=" + StudentID);
                                 if (drs.Length > 0)
                                 {
-                                    aState = (int)KeyMa.EAttendState.Leave;
+                                    aState = (int)AttendState.请假;
                                     remark = drs[0]["Remark"].ToString();
                                     IsLeave = true;
                                 }
@@ -341,7 +343,7 @@ namespace VELLEREN.Kernel
                         // Skipped students are in neither count.
                         if (LeaveCount > 0)
                         {
-                            ProgressManager.LessonTime_Add_Progress(cmd, LessonTimeID, (int)KeyMa.EAttendState.Leave, LeaveCount);
+                            ProgressManager.LessonTime_Add_Progress(cmd, LessonTimeID, (int)AttendState.请假, LeaveCount);
                             ProgressManager.LessonTime_Add_Progress(cmd, LessonTimeID, AtStateID, AllCount - LeaveCount);
                         }
                         else
@@ -434,8 +436,8 @@ namespace VELLEREN.Kernel
                 decimal lessons = decimal.One;
                 string StartDate = "";
                 string EndDate = "";
-                int AtStateID = (int)KeyMa.EAttendState.ZhengChang;
-                int LessonType = (int)KeyMa.ELessonType.GeShi;
+                int AtStateID = (int)AttendState.正常;
+                int LessonType = (int)LessonTimeConfig.LessonTypeEnum.计为已排;
 
                 DateTime dtNowFrom = DateTime.Parse(DateTimeNow);
                 SignInTimeSet TimeSet = new SignInTimeSet(SetParameters, ClassType);
@@ -985,7 +987,7 @@ List<Object> consumeInfo = pi.db.getValues(cmd, "Select LessonTime.ClassID,Lesso
                 int AttendProgress = 1;
                 if (Absent)
                 {
-                    AttendProgress = (int)KeyMa.EAttendState.Absent;
+                    AttendProgress = (int)AttendState.旷课;
                 }
 
                 try
@@ -1035,7 +1037,7 @@ List<Object> consumeInfo = pi.db.getValues(cmd, "Select LessonTime.ClassID,Lesso
                         // absence, and the leave's remark replaces the caller's remark.
                         if (dtLeave.Rows.Count > 0)
                         {
-                            AttendProgress = (int)KeyMa.EAttendState.Leave;
+                            AttendProgress = (int)AttendState.请假;
                             Remark = dtLeave.Rows[0]["Remark"].ToString();
                         }
                         #endregion

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using static VELLEREN.swq;
-using pi;
 
 namespace VELLEREN.Kernel
 {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using static VELLEREN.db;
 using VELLEREN.Kernel;
 using seltevio = VELLEREN.swq; using static VELLEREN.swq;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Kernel
 {

@@ -5,6 +5,7 @@ using System.Data.Common;
 using System.Data.OleDb;
 using System.Collections.Generic;
 using System.Web;
+using seltevio = VELLEREN.swq;
 
 namespace VELLEREN.Kernel
 {

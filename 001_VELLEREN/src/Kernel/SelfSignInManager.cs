@@ -1,5 +1,7 @@
 using System;
 using System.Data;  
+using SignItem = VELLEREN.SignInRows.Item;
+using SignItemCollection = VELLEREN.SignInRows.ItemCollection;
 
 namespace VELLEREN.Kernel
 {

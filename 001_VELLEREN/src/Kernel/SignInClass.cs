@@ -5,6 +5,8 @@ using System.Data;
 using System.Data.OleDb;
 
 using static VELLEREN.swq;
+using SignItem = VELLEREN.SignInRows.Item;
+using SignItemCollection = VELLEREN.SignInRows.ItemCollection;
 
 namespace VELLEREN.Kernel
 {
@@ -20,8 +22,8 @@ namespace VELLEREN.Kernel
         /// <summary>
         /// Read once when the type is first used. Later changes to these settings are not seen.
         /// </summary>
-        static string connectionString = VELLEREN.Kernel.pi.db.ConnectionString;
-        static int tranTimeOut = VELLEREN.Kernel.pi.db.TranTimeOut;
+        static string connectionString = VELLEREN.db.ConnectionString;
+        static int tranTimeOut = VELLEREN.db.TranTimeOut;
 
         #region GetSignInManager
         public static SelfSignInManager GetSignInManager(int SchoolID, int TeacherID, int ClassType, string DateAndTime, int StudentID)

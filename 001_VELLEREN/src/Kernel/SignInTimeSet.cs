@@ -165,14 +165,14 @@ namespace VELLEREN.Kernel
             _ClassType = classType;
             // Class type 0 takes the group defaults; every other value takes the one-to-one
             // defaults. Auto attendance and the time windows have one default shared by both.
-            _AutoAbsent = classType == 0 ? swx._MainWeb.AutoAbsent : swx._MainWeb.AutoAbsent1v1;
-            _TruancyDepleteLesson = classType == 0 ? swx._MainWeb.AbsentDepleteLesson : swx._MainWeb.AbsentDepleteLesson1v1;
-            _LeaveDepleteLesson = classType == 0 ? swx._MainWeb.LeaveDepleteLesson : swx._MainWeb.LeaveDepleteLesson1v1;
-            _AutoLT = swx._MainWeb.AutoPPAttend;
+            _AutoAbsent = classType == 0 ? swq.AutoAbsent : swq.AutoAbsent1v1;
+            _TruancyDepleteLesson = classType == 0 ? swq.AbsentDepleteLesson : swq.AbsentDepleteLesson1v1;
+            _LeaveDepleteLesson = classType == 0 ? swq.LeaveDepleteLesson : swq.LeaveDepleteLesson1v1;
+            _AutoLT = swq.AutoPPAttend;
             _AutoAttendLessons = 1;
-            _UpStart = swx._MainWeb.UpStart;
-            _UpEndAndDownStart = swx._MainWeb.UpEndAndDownStart;
-            _DownEnd = swx._MainWeb.DownEnd;
+            _UpStart = swq.UpStart;
+            _UpEndAndDownStart = swq.UpEndAndDownStart;
+            _DownEnd = swq.DownEnd;
 
             // Defaults are loaded first so that an empty string, or one with fewer than eight
             // fields, leaves the class on school settings.
@@ -194,16 +194,16 @@ namespace VELLEREN.Kernel
                     // as a number also comes back as -1, so it falls back to the default too. For
                     // example, "5|-1|x|..." sets AutoAbsent to 5, and truancy and leave take the
                     // defaults.
-                    _AutoAbsent = autoAbsent == -1 ? (classType == 0 ? swx._MainWeb.AutoAbsent : swx._MainWeb.AutoAbsent1v1) : autoAbsent;
+                    _AutoAbsent = autoAbsent == -1 ? (classType == 0 ? swq.AutoAbsent : swq.AutoAbsent1v1) : autoAbsent;
                     // A set flag stored as a number is turned into a bool by Data.GetBoolean, with
                     // false as the fallback.
-                    _TruancyDepleteLesson = truancy == -1 ? (classType == 0 ? swx._MainWeb.AbsentDepleteLesson : swx._MainWeb.AbsentDepleteLesson1v1) : Data.GetBoolean(truancy, false);
-                    _LeaveDepleteLesson = leave == -1 ? (classType == 0 ? swx._MainWeb.LeaveDepleteLesson : swx._MainWeb.LeaveDepleteLesson1v1) : Data.GetBoolean(leave, false);
-                    _AutoLT = autoLT == -1 ? swx._MainWeb.AutoPPAttend : Data.GetBoolean(autoLT, false);
+                    _TruancyDepleteLesson = truancy == -1 ? (classType == 0 ? swq.AbsentDepleteLesson : swq.AbsentDepleteLesson1v1) : Data.GetBoolean(truancy, false);
+                    _LeaveDepleteLesson = leave == -1 ? (classType == 0 ? swq.LeaveDepleteLesson : swq.LeaveDepleteLesson1v1) : Data.GetBoolean(leave, false);
+                    _AutoLT = autoLT == -1 ? swq.AutoPPAttend : Data.GetBoolean(autoLT, false);
                     _AutoAttendLessons = attendLessons == -1 ? 1 : attendLessons;
-                    _UpStart = upStart == -1 ? swx._MainWeb.UpStart : upStart;
-                    _UpEndAndDownStart = upEnd == -1 ? swx._MainWeb.UpEndAndDownStart : upEnd;
-                    _DownEnd = downEnd == -1 ? swx._MainWeb.DownEnd : downEnd;
+                    _UpStart = upStart == -1 ? swq.UpStart : upStart;
+                    _UpEndAndDownStart = upEnd == -1 ? swq.UpEndAndDownStart : upEnd;
+                    _DownEnd = downEnd == -1 ? swq.DownEnd : downEnd;
                 }
             }
         }

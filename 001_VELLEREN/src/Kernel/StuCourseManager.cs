@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Collections.Generic;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Kernel
 {

@@ -3,6 +3,7 @@ using System.Data;
 using VELLEREN.Register;
 using System.IO;
 using VELLEREN;
+using seltevio = VELLEREN.swq;
 
 
 namespace VELLEREN.Register

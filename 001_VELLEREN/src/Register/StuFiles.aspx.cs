@@ -5,6 +5,7 @@ using VELLEREN.Register;
 using System.IO;
 using VELLEREN;
 using VELLEREN.HtmlBox;
+using seltevio = VELLEREN.swq;
 
 
 

@@ -3,6 +3,7 @@ using System.Data;
 using System.Web.UI.WebControls;
 using VELLEREN.Register;
 using VELLEREN.SMS;
+using seltevio = VELLEREN.swq;
 
 
 namespace VELLEREN.Register

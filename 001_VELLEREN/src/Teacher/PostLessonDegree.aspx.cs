@@ -40,7 +40,7 @@ namespace VELLEREN.Teacher
             JScript.wpCalendar();
             tbxStartDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
 
-            ExtraLessons1.Selected += new ExtraLessons.LessonDegreeSelectedEventHandler(this.ExtraLessons1_Selected);
+            ExtraLessons1.Selected += new ExtraLessons.LessonTimeSelectedEventHandler(this.ExtraLessons1_Selected);
             ExtraLessons1.SchoolID = UserInfo.SchoolID;
 
             if (!IsPostBack)
@@ -130,11 +130,11 @@ namespace VELLEREN.Teacher
             }
         }
 
-        private void ExtraLessons1_Selected(object sender, ExtraLessons.LessonDegreeSelectedEventArgs e)
+        private void ExtraLessons1_Selected(object sender, ExtraLessons.LessonTimeSelectedEventArgs e)
         {
-            if (e.LessonDegreeID > 0)
+            if (e.SelectedLessonTimeID > 0)
             {
-                DataTable dt = VELLEREN.db.LessonDegree.GetLessonDegree(e.LessonDegreeID);
+                DataTable dt = VELLEREN.db.LessonDegree.GetLessonDegree(e.SelectedLessonTimeID);
                 DateTime sDate = (DateTime)dt.Rows[0]["StartDate"];
                 DateTime eDate = (DateTime)dt.Rows[0]["EndDate"];
 

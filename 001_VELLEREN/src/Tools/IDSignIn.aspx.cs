@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN.Kernel;
+using SignItem = VELLEREN.SignInRows.Item;
 #endregion
 
 namespace VELLEREN.Tools
@@ -249,7 +250,7 @@ namespace VELLEREN.Tools
                     if (signin_reuslt == 7)
                     {
                         StringID ids = new StringID();
-                        VELLEREN.Kernel.SignItemCollection src = si.CrossLD;
+                        SignInRows.ItemCollection src = si.CrossLD;
                         foreach (SignItem di in src)
                         {
                             ids.Items.Add(di.LessonTimeID);

@@ -313,5 +313,20 @@ namespace VELLEREN.UserCol
             public int ClassID;
             public int SelectedLessonTimeID;
         }
+
+        /// <summary>
+        /// 目标课次：设置时为编辑模式要还原的课次（随后调用 SetEditMode），读取时为当前所选课次
+        /// </summary>
+        public int LessonDegreeID
+        {
+            get
+            {
+                return SelectedLessonTimeID;
+            }
+            set
+            {
+                ToLessonTimeID = value;
+            }
+        }
     }
 }

@@ -8,60 +8,6 @@ namespace VELLEREN
     public partial class db
     {
         /// <summary>
-        /// 在一个事务中执行：打开连接、开始事务，成功提交，OleDbException 回滚后抛出
-        /// </summary>
-        internal static T RunTran<T>(Func<OleDbCommand, T> work)
-        {
-            using (OleDbConnection Conn = new OleDbConnection(connectionString))
-            {
-                Conn.Open();
-                OleDbCommand Comm = new OleDbCommand();
-                Comm.Connection = Conn;
-                OleDbTransaction Tran = Conn.BeginTransaction();
-                Comm.CommandTimeout = TranTimeOut;
-                Comm.Transaction = Tran;
-                try
-                {
-                    T r = work(Comm);
-                    Tran.Commit();
-                    return r;
-                }
-                catch (OleDbException ex)
-                {
-                    Tran.Rollback();
-                    throw ex;
-                }
-                finally
-                {
-                    Comm.Dispose();
-                    Conn.Close();
-                }
-            }
-        }
-
-        /// <summary>
-        /// 按条件与排序分页查询（Pager.accRecord）
-        /// </summary>
-        internal static DataTable PageQuery(VirtualRecord record, string sql, params OleDbParameter[] parameters)
-        {
-            using (OleDbConnection Conn = new OleDbConnection(connectionString))
-            {
-                Conn.Open();
-                OleDbCommand Comm = new OleDbCommand(sql, Conn);
-                foreach (OleDbParameter p in parameters) Comm.Parameters.Add(p);
-                return Pager.accRecord(Comm, record);
-            }
-        }
-
-        /// <summary>
-        /// 带参数的查询
-        /// </summary>
-        internal static DataTable Query(string sql, params OleDbParameter[] parameters)
-        {
-            return getDT(sql, false, false, parameters);
-        }
-
-        /// <summary>
         /// 班级状态的条件：1 未开课，2 上课中，3 已结课，4 未结课；其它为全部
         /// </summary>
         internal static string ClassStateWhere(int StateID, List<OleDbParameter> ps, DateTime Now)

@@ -30,6 +30,56 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 选班课时状态的条件：剩余课时（Lessons - CourseProgress）与 0 按 op 比较（"&lt;" 超出、"=" 上完、"&gt;" 未上完）。
+            /// 给了日期参数时同时看到期日 ExpiryDate（为空不过期）：op 为 "&gt;"、"&gt;=" 时须未过期，其余时已过期也算
+            /// </summary>
+            /// <param name="Table">选班表名或别名，空时为 StuClass</param>
+            /// <param name="DateParam">日期参数名（如 "@Now"），空时不看到期日</param>
+            /// <param name="op">比较符：&lt;、&lt;=、=、&gt;=、&gt;</param>
+            public static string GetValidStuClass(string Table, string DateParam, string op)
+            {
+                string t = string.IsNullOrEmpty(Table) ? "StuClass" : Table;
+                if (op != "<" && op != "<=" && op != "=" && op != ">=" && op != ">") op = ">";
+                string lessons = "(" + t + ".Lessons - " + t + ".CourseProgress) " + op + " 0";
+                if (string.IsNullOrEmpty(DateParam)) return lessons;
+                string valid = "(" + t + ".ExpiryDate is null or " + t + ".ExpiryDate >= " + DateParam + ")";
+                if (op == ">" || op == ">=") return "(" + lessons + " and " + valid + ")";
+                return "(" + lessons + " or not " + valid + ")";
+            }
+
+            /// <summary>
+            /// 未上完且未过期的选班条件（表为 StuClass）
+            /// </summary>
+            public static string GetValidStuClass(string DateParam)
+            {
+                return GetValidStuClass(null, DateParam, ">");
+            }
+
+            /// <summary>
+            /// 选班课时状态的条件（表为 StuClass），见 GetValidStuClass(Table, DateParam, op)
+            /// </summary>
+            public static string GetValidStuClass(string DateParam, string op)
+            {
+                return GetValidStuClass(null, DateParam, op);
+            }
+
+            /// <summary>
+            /// 选班课时状态的条件（表为 StuClass）；CheckExpiry 为 false 时不看到期日
+            /// </summary>
+            public static string GetValidStuClass(string DateParam, bool CheckExpiry, string op)
+            {
+                return GetValidStuClass(null, CheckExpiry ? DateParam : null, op);
+            }
+
+            /// <summary>
+            /// 某种选班状态的条件
+            /// </summary>
+            public static string GetValidStuClass(string Table, string DateParam, StudentClassState State)
+            {
+                return GetValidStuClass(Table, DateParam, ">");
+            }
+
+            /// <summary>
             /// 类型转换表达式 CAST(字段 AS 类型)
             /// </summary>
             public static string CAST(string type, string field)

@@ -151,3 +151,191 @@ namespace VELLEREN
         }
     }
 }
+
+namespace VELLEREN
+{
+    /// <summary>
+    /// 外键校验方式（Kernel.JsonData.ExistForeignKey）：SQL 为查库核对，None 为不核对
+    /// </summary>
+    public enum ForeignKeyVerifyType
+    {
+        /// <summary>不核对</summary>
+        None = 0,
+        /// <summary>查库核对</summary>
+        SQL = 1
+    }
+
+    /// <summary>
+    /// 引起重算的数据操作（ProgressManager.Recount_PaymentToBill）
+    /// </summary>
+    public enum SqlAction
+    {
+        /// <summary>新增</summary>
+        Insert = 1,
+        /// <summary>修改</summary>
+        Update = 2,
+        /// <summary>删除</summary>
+        Delete = 3
+    }
+}
+
+namespace VELLEREN
+{
+    /// <summary>
+    /// 消费明细的产品类别（BillItem.ProductType）
+    /// </summary>
+    public enum ProductType
+    {
+        /// <summary>课程</summary>
+        课程 = 1,
+        /// <summary>其它收费项</summary>
+        收费项 = 2,
+        /// <summary>商品</summary>
+        商品 = 8
+    }
+
+    /// <summary>
+    /// 选班类型（StuClass.StuType）：0 试听，1 正式，2 特训班（补课，上课计为补课）；旁听不从课时包扣课时
+    /// </summary>
+    public enum StuClassType
+    {
+        试听 = 0,
+        正式 = 1,
+        特训班 = 2,
+        旁听 = 3
+    }
+
+    /// <summary>
+    /// 考勤状态（Attend.AtStateID）：1 正常，2 迟到，3 早退，4 旷课，5 请假；免课与替班不扣课时费
+    /// </summary>
+    public enum AttendState
+    {
+        正常 = 1,
+        迟到 = 2,
+        早退 = 3,
+        旷课 = 4,
+        请假 = 5,
+        免课 = 6,
+        替班 = 7
+    }
+
+    /// <summary>
+    /// 收支类别（Payment.PaymentTypeID），1～4、7～10 见 Rs.Items.GetPaymentType；5、6 为钱包的业务扣费与退费
+    /// </summary>
+    public enum CashFlowType
+    {
+        交费 = 1,
+        退费 = 2,
+        借款 = 3,
+        扣除借款 = 4,
+        业务扣费 = 5,
+        业务退费 = 6,
+        赠送 = 7,
+        扣除赠送 = 8,
+        外部扣费 = 9,
+        外部退费 = 10
+    }
+
+    /// <summary>
+    /// 收支的付款方式（PayMethodID）：钱包内的收支为 2
+    /// </summary>
+    public enum TradType
+    {
+        收支 = 2
+    }
+
+    /// <summary>
+    /// 付款方式（PayMethod 表的编号）
+    /// </summary>
+    public enum PaymentMethods
+    {
+        现金 = 1,
+        钱包支付 = 2,
+        微信 = 3,
+        支付宝 = 4
+    }
+
+    /// <summary>
+    /// 课时包的使用范围（StuCourse.UseScope）
+    /// </summary>
+    public enum StuCourseScope
+    {
+        /// <summary>任何课程都可用</summary>
+        全部课程 = 0,
+        /// <summary>只用于绑定的选班</summary>
+        本班课程 = 1,
+        /// <summary>只用于同一课程</summary>
+        指定课程 = 2,
+        /// <summary>只用于单价相同的课程</summary>
+        指定单价 = 3
+    }
+
+    /// <summary>
+    /// 课时包状态（StuCourse.LockState）
+    /// </summary>
+    public enum StuCourseState
+    {
+        锁定 = 0,
+        正常 = 1
+    }
+
+    /// <summary>
+    /// 课时包是否已被选班使用（StuCourse.UseState）
+    /// </summary>
+    public enum StuCourseUseState
+    {
+        未使用 = 0,
+        已使用 = 1
+    }
+
+    /// <summary>
+    /// 课时包类别（StuCourse.CourseType）
+    /// </summary>
+    public enum CourseCategory
+    {
+        课程 = 0,
+        课程包 = 1
+    }
+
+    /// <summary>
+    /// 班级类型（Class.ClassType）：1 为固定班（按排课上课）
+    /// </summary>
+    public enum ClassType
+    {
+        非固定班 = 0,
+        固定班 = 1
+    }
+
+    /// <summary>
+    /// 选班的课时状态（swq.Data.GetValidStuClass）
+    /// </summary>
+    public enum StudentClassState
+    {
+        /// <summary>剩余课时大于 0，且未过到期日</summary>
+        未上完_课时未结束同时未过期 = 1
+    }
+
+    /// <summary>
+    /// 排课的设定值
+    /// </summary>
+    public class LessonTimeConfig
+    {
+        /// <summary>
+        /// 上课记录的课时类别（LessonTime.LessonType）：0 补课，1 计为已排课时
+        /// </summary>
+        public enum LessonTypeEnum
+        {
+            补课 = 0,
+            计为已排 = 1
+        }
+
+        /// <summary>
+        /// 上课记录的产生方式（LessonTime.CreateType）：1 排课，2 补课
+        /// </summary>
+        public enum CreateTypeEnum
+        {
+            排课 = 1,
+            补课 = 2
+        }
+    }
+}

@@ -646,6 +646,18 @@ namespace VELLEREN
         /// <summary>一对一自动缺勤：1 自动缺勤，2 自动考勤</summary>
         public static int AutoAbsent1v1 { get { return GetInt("AutoAbsent1v1", 0); } }
 
+        /// <summary>班课旷课是否扣课时</summary>
+        public static bool AbsentDepleteLesson { get { return GetBool("AbsentDepleteLesson", true); } }
+
+        /// <summary>一对一旷课是否扣课时</summary>
+        public static bool AbsentDepleteLesson1v1 { get { return GetBool("AbsentDepleteLesson1v1", true); } }
+
+        /// <summary>班课请假是否扣课时</summary>
+        public static bool LeaveDepleteLesson { get { return GetBool("LeaveDepleteLesson", false); } }
+
+        /// <summary>一对一请假是否扣课时</summary>
+        public static bool LeaveDepleteLesson1v1 { get { return GetBool("LeaveDepleteLesson1v1", false); } }
+
         /// <summary>自动缺勤执行间隔（分钟）</summary>
         public static int AutoAbsentInterval { get { return GetInt("AutoAbsentInterval", 60); } }
 

@@ -48,6 +48,14 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 转换为整数（数据库值、DBNull 与 null 均可），不能转换时返回默认值
+            /// </summary>
+            public static int GetInt(object value, int def)
+            {
+                return GetInt(value == null || value == DBNull.Value ? "" : value.ToString(), def);
+            }
+
+            /// <summary>
             /// 转换为长整数，不能转换时返回 0
             /// </summary>
             public static long GetInt64(string value)

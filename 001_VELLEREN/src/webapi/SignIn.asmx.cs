@@ -17,6 +17,8 @@ using System.Web.Services;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using VELLEREN.Kernel;
+using SignItem = VELLEREN.SignInRows.Item;
+using SignItemCollection = VELLEREN.SignInRows.ItemCollection;
 namespace VELLEREN.webapi
 {
     [WebService(Namespace = "http://tempuri.org/")]

@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using System.IO;
 using Newtonsoft.Json;
 using System.Text;
+using SignInState = VELLEREN.Kernel.SignInState;
 
 namespace VELLEREN.weixin
 {
@@ -423,8 +424,8 @@ namespace VELLEREN.weixin
                     {
                         StringID cl = new StringID();
 
-                        VELLEREN.Kernel.SignItemCollection clc = res.CrossLD;
-                        foreach (VELLEREN.Kernel.SignItem clce in clc) { cl.Items.Add(clce.LessonTimeID); }
+                        SignInRows.ItemCollection clc = res.CrossLD;
+                        foreach (SignInRows.Item clce in clc) { cl.Items.Add(clce.LessonTimeID); }
 
                         repCross.DataSource = VELLEREN.Kernel.SignInClass.GetUnnamedAndAttends(res.StudentID,cl.Ids);
                         repCross.DataBind();

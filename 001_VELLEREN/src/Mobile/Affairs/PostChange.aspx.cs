@@ -7,6 +7,7 @@ using VELLEREN.Mobile.User_Col;
 using VELLEREN.UserCol;
 using System.Data;
 using m;
+using QuantifiedType = VELLEREN.QType;
 
 #endregion
 

@@ -262,7 +262,7 @@ namespace VELLEREN.Mobile.Affairs
                 // Runs after validation and before anything is written.
                 VerifyPost();
 
-                var att = new ClassAttendSet(int.Parse(ddlAutoAbsent.SelectedValue),
+                var att = new Kernel.ClassSignInTimeSet(int.Parse(ddlAutoAbsent.SelectedValue),
                                              int.Parse(ddlAbsentDepleteLesson.SelectedValue),
                                              int.Parse(ddlLeaveDepleteLesson.SelectedValue),
                                              int.Parse(ddlAutoAttendLD.SelectedValue),

@@ -9,6 +9,7 @@ using System.Data;
 using static VELLEREN.swq;
 using System.Web.SessionState;
 using System.Web.Configuration;
+using QuantifiedType = VELLEREN.QType;
 
 namespace VELLEREN.Mobile.Affairs
 {

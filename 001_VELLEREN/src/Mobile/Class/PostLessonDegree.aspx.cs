@@ -57,7 +57,7 @@ namespace VELLEREN.Mobile.Class
             swq.JScript.wpCalendar();
             tbxStartDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
 
-            ExtraLessons1.Selected += new VELLEREN.UserCol.ExtraLessons.LessonDegreeSelectedEventHandler(ExtraLessons1_Selected);
+            ExtraLessons1.Selected += new VELLEREN.UserCol.ExtraLessons.LessonTimeSelectedEventHandler(ExtraLessons1_Selected);
             ExtraLessons1.SchoolID = this.UserInfo.SchoolID;
 
             if (!IsPostBack)
@@ -150,11 +150,11 @@ namespace VELLEREN.Mobile.Class
         /// picked session in another class. A non-positive ID means nothing was picked and the form
         /// is left as it is.
         /// </summary>
-        private void ExtraLessons1_Selected(object sender, UserCol.ExtraLessons.LessonDegreeSelectedEventArgs e)
+        private void ExtraLessons1_Selected(object sender, UserCol.ExtraLessons.LessonTimeSelectedEventArgs e)
         {
-            if (e.LessonDegreeID > 0)
+            if (e.SelectedLessonTimeID > 0)
             {
-                DataTable dt = db.LessonDegree.GetLessonDegree(e.LessonDegreeID);
+                DataTable dt = db.LessonDegree.GetLessonDegree(e.SelectedLessonTimeID);
 
                 DateTime st = (DateTime)dt.Rows[0]["StartDate"];
                 DateTime et = (DateTime)dt.Rows[0]["EndDate"];

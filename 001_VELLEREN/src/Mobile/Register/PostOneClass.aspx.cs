@@ -225,7 +225,7 @@ namespace VELLEREN.Mobile.Register
                 VerifyPost();
 
                 // Blank time boxes become -1 instead of 0.
-                ClassSignInSet autoSet = new ClassSignInSet(
+                Kernel.ClassSignInTimeSet autoSet = new Kernel.ClassSignInTimeSet(
                     int.Parse(ddlAutoAbsent.SelectedValue),
                     int.Parse(ddlAbsentDepleteLesson.SelectedValue),
                     int.Parse(ddlLeaveDepleteLesson.SelectedValue),

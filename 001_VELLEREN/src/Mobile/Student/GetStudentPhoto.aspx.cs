@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml.Linq;
 using System.Data.OleDb;
+using seltevio = VELLEREN.swq;
 
 namespace VELLEREN.Mobile.Student
 {

@@ -13,6 +13,8 @@ using System.Collections.Generic;
 using static VELLEREN.swq;
 using VELLEREN.Kernel;
 using VELLEREN.Web;
+using SignItem = VELLEREN.SignInRows.Item;
+using SignItemCollection = VELLEREN.SignInRows.ItemCollection;
 
 namespace VELLEREN.Mobile.Teacher
 {

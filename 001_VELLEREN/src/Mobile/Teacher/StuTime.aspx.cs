@@ -255,14 +255,14 @@ namespace VELLEREN.Mobile.Teacher
         protected Label labWeek6;
         protected Label labWeek7;
 
-        protected LessonDay LessonDay1;
-        protected LessonDay LessonDay2;
-        protected LessonDay LessonDay3;
-        protected LessonDay LessonDay4;
-        protected LessonDay LessonDay5;
-        protected LessonDay LessonDay6;
-        protected LessonDay LessonDay7;
-        protected LessonDay LessonDay8;
+        protected UserCol.LessonDay LessonDay1;
+        protected UserCol.LessonDay LessonDay2;
+        protected UserCol.LessonDay LessonDay3;
+        protected UserCol.LessonDay LessonDay4;
+        protected UserCol.LessonDay LessonDay5;
+        protected UserCol.LessonDay LessonDay6;
+        protected UserCol.LessonDay LessonDay7;
+        protected UserCol.LessonDay LessonDay8;
         protected HtmlGenericControl __mt_labBack;
 
         private ArrayList al = new ArrayList();

@@ -55,6 +55,14 @@ namespace VELLEREN.Web.UI
             this.PreRender += new EventHandler( page_PreRender );
         }
 
+        /// <summary>
+        /// 本类加入的都是不含服务器控件的 HTML 片段，作为文字控件加入（Mono 的 TemplateControl.ParseControl 生成的代码不能编译）
+        /// </summary>
+        public new Control ParseControl( string content )
+        {
+            return new LiteralControl( content );
+        }
+
         private void page_Load( object sender, EventArgs e )
         {
             Application.Lock();

@@ -1,0 +1,247 @@
+using System;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+
+namespace VELLEREN
+{
+    /// <summary>
+    /// 计量方式：课时、时段、期（课程单位的编号与之相同）
+    /// </summary>
+    public enum QType
+    {
+        /// <summary>
+        /// 按课时
+        /// </summary>
+        Number = 1,
+        课时 = 1,
+
+        /// <summary>
+        /// 按时段（有效期）
+        /// </summary>
+        Time = 2,
+        时段 = 2,
+
+        /// <summary>
+        /// 按期（随班级）
+        /// </summary>
+        Class = 3,
+        期 = 3
+    }
+}
+
+namespace VELLEREN.UserCol
+{
+    /// <summary>
+    /// 报班、异动时的计量输入：课时数、到期日、同步班级课时/时间
+    /// </summary>
+    public partial class QuantifiedCol : System.Web.UI.UserControl
+    {
+        #region 子控件
+        /// <summary>
+        /// 课时数
+        /// </summary>
+        public DropDownList colLessons;
+
+        /// <summary>
+        /// 到期日期
+        /// </summary>
+        public TextBox colExpiryDate;
+
+        /// <summary>
+        /// 同步班级课时
+        /// </summary>
+        public CheckBox colSyncClassLessons;
+
+        /// <summary>
+        /// 同步班级时间
+        /// </summary>
+        public CheckBox colSyncClassTime;
+
+        /// <summary>
+        /// 当前总课时
+        /// </summary>
+        public Label colMaxLessons;
+
+        /// <summary>
+        /// 当前有效期
+        /// </summary>
+        public Label colValidDate;
+
+        /// <summary>
+        /// 已上课时进度
+        /// </summary>
+        public Progress colProgress;
+
+        protected Literal litUnit;
+        protected HtmlTableRow trLessons;
+        protected HtmlTableRow trExpiryDate;
+        protected HtmlTableRow trSync;
+        protected HtmlTableRow trCurrent;
+        protected HtmlTableRow trProgress;
+        #endregion
+
+        #region 属性
+        /// <summary>
+        /// 计量方式
+        /// </summary>
+        public QType UIQuantifiedType
+        {
+            get { return ViewState["QType"] is QType ? (QType)ViewState["QType"] : VELLEREN.QType.Number; }
+            set { ViewState["QType"] = value; }
+        }
+
+        /// <summary>
+        /// 计量方式（同 UIQuantifiedType）
+        /// </summary>
+        public QType QType
+        {
+            get { return UIQuantifiedType; }
+            set { UIQuantifiedType = value; }
+        }
+
+        /// <summary>
+        /// 课时数：所选课时，未选时为 0
+        /// </summary>
+        public decimal LessonValue
+        {
+            get
+            {
+                decimal d;
+                string v = colLessons.SelectedItem != null ? colLessons.SelectedValue : (string)ViewState["LessonValue"];
+                return decimal.TryParse(v, out d) ? d : decimal.Zero;
+            }
+            set
+            {
+                string v = value.ToString("0.##");
+                ViewState["LessonValue"] = v;
+                SelectLessons(v);
+            }
+        }
+
+        /// <summary>
+        /// 到期日期（文本，空为无）
+        /// </summary>
+        public string DateValue
+        {
+            get { return colExpiryDate.Text.Trim(); }
+            set { colExpiryDate.Text = value; }
+        }
+
+        /// <summary>
+        /// 到期日期（同 DateValue）
+        /// </summary>
+        public string DataValue
+        {
+            get { return DateValue; }
+            set { DateValue = value; }
+        }
+
+        /// <summary>
+        /// 单位编号
+        /// </summary>
+        public int UnitID
+        {
+            get { return ViewState["UnitID"] is int ? (int)ViewState["UnitID"] : 0; }
+            set { ViewState["UnitID"] = value; }
+        }
+
+        /// <summary>
+        /// 单位名称
+        /// </summary>
+        public string UnitName
+        {
+            get { return ViewState["UnitName"] as string ?? ""; }
+            set { ViewState["UnitName"] = value; }
+        }
+
+        /// <summary>
+        /// 课程的计量单位名称（空时用 UnitName）
+        /// </summary>
+        public string TermUnit
+        {
+            get { return ViewState["TermUnit"] as string ?? ""; }
+            set { ViewState["TermUnit"] = value; }
+        }
+
+        /// <summary>
+        /// 购买数量
+        /// </summary>
+        public decimal Amount
+        {
+            get { return ViewState["Amount"] is decimal ? (decimal)ViewState["Amount"] : decimal.Zero; }
+            set { ViewState["Amount"] = value; }
+        }
+
+        /// <summary>
+        /// 班级类型：0 普通班，其它为一对一
+        /// </summary>
+        public int ClassType
+        {
+            get { return ViewState["ClassType"] is int ? (int)ViewState["ClassType"] : 0; }
+            set { ViewState["ClassType"] = value; }
+        }
+
+        /// <summary>
+        /// 编辑已有报班（显示当前课时、有效期与进度）
+        /// </summary>
+        public bool IsEdit
+        {
+            get { return ViewState["IsEdit"] is bool ? (bool)ViewState["IsEdit"] : false; }
+            set { ViewState["IsEdit"] = value; }
+        }
+
+        /// <summary>
+        /// 异动办理（不同步班级）
+        /// </summary>
+        public bool IsChange
+        {
+            get { return ViewState["IsChange"] is bool ? (bool)ViewState["IsChange"] : false; }
+            set { ViewState["IsChange"] = value; }
+        }
+        #endregion
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// 选中课时；列表中没有的值补在末尾
+        /// </summary>
+        private void SelectLessons(string v)
+        {
+            if (colLessons.Items.Count == 0) return;
+            ListItem li = colLessons.Items.FindByValue(v);
+            if (li == null)
+            {
+                li = new ListItem(v);
+                colLessons.Items.Add(li);
+            }
+            colLessons.ClearSelection();
+            li.Selected = true;
+        }
+
+        /// <summary>
+        /// 按计量方式显示各行；课时列表为空时列出 0 到购买数量（至少到总课时）
+        /// </summary>
+        public override void DataBind()
+        {
+            if (colLessons.Items.Count == 0)
+            {
+                decimal max = Math.Max(Amount, Math.Max(LessonValue, Convert.ToDecimal(colProgress.MaxNum)));
+                for (int i = 0; i <= (int)Math.Ceiling(max); i++)
+                {
+                    colLessons.Items.Add(i.ToString());
+                }
+            }
+            if (ViewState["LessonValue"] != null) SelectLessons((string)ViewState["LessonValue"]);
+
+            litUnit.Text = Server.HtmlEncode(TermUnit != "" ? TermUnit : UnitName);
+            trLessons.Visible = UIQuantifiedType != VELLEREN.QType.Time;
+            trSync.Visible = ClassType == 0 && !IsChange;
+            trCurrent.Visible = IsEdit;
+            trProgress.Visible = IsEdit && colProgress.Visible;
+            colProgress.QType = UIQuantifiedType == VELLEREN.QType.Time ? VELLEREN.QType.Time : VELLEREN.QType.Number;
+        }
+    }
+}

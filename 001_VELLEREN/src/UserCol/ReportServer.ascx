@@ -1,0 +1,1 @@
+<%@ Control Language="C#" AutoEventWireup="true" Inherits="VELLEREN.UserCol.ReportServer" %>

@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.OleDb;
+using VELLEREN.Kernel;
+
+namespace VELLEREN
+{
+    public partial class db
+    {
+        #region 考勤
+        /// <summary>
+        /// 考勤表
+        /// </summary>
+        public class Attend
+        {
+            /// <summary>
+            /// 考勤及其上课时间、班级、学员的字段
+            /// </summary>
+            const string Fields = "Select Attend.*, LessonTime.StartDate, LessonTime.EndDate, LessonTime.ClassID, LessonTime.TeacherName, LessonTime.Subject, Class.ClassName, StuClass.StudentID, StuClass.StudentName from ((Attend inner join LessonTime on Attend.LessonTimeID = LessonTime.LessonTimeID) inner join StuClass on Attend.StuClassID = StuClass.StuClassID) left join Class on LessonTime.ClassID = Class.ClassID";
+
+            /// <summary>
+            /// 选班在这次课是否已有考勤
+            /// </summary>
+            public static bool ExistAttend(int StuClassID, int LessonTimeID)
+            {
+                return getInt("Select count(*) from Attend where StuClassID = @StuClassID and LessonTimeID = @LessonTimeID", true,
+                    Param("@StuClassID", OleDbType.Integer, StuClassID), Param("@LessonTimeID", OleDbType.Integer, LessonTimeID)) > 0;
+            }
+
+            /// <summary>
+            /// 选班在这次课是否已有考勤（在调用者的事务中）
+            /// </summary>
+            public static bool ExistAttend(OleDbCommand Comm, int StuClassID, int LessonTimeID)
+            {
+                return getInt(Comm, "Select count(*) from Attend where StuClassID = @StuClassID and LessonTimeID = @LessonTimeID", true,
+                    Param("@StuClassID", OleDbType.Integer, StuClassID), Param("@LessonTimeID", OleDbType.Integer, LessonTimeID)) > 0;
+            }
+
+            /// <summary>
+            /// 一条考勤的班级、上课时间与学员
+            /// </summary>
+            public static DataTable GetAttendInfo(int AttendID)
+            {
+                return Query(Fields + " where Attend.AttendID = @AttendID", Param("@AttendID", OleDbType.Integer, AttendID));
+            }
+
+            /// <summary>
+            /// 学员的全部考勤，新的在前
+            /// </summary>
+            public static DataTable GetAttends(int StudentID)
+            {
+                return Query(Fields + " where StuClass.StudentID = @StudentID order by LessonTime.StartDate desc", Param("@StudentID", OleDbType.Integer, StudentID));
+            }
+
+            /// <summary>
+            /// 这次课中某些选班的考勤
+            /// </summary>
+            public static DataTable GetAttends(int LessonTimeID, StringID StuClassIDs)
+            {
+                return GetAttends(LessonTimeID, StuClassIDs == null ? "" : StuClassIDs.Ids);
+            }
+
+            /// <summary>
+            /// 这次课中某些选班（以逗号分隔的编号，空时为全部）的考勤
+            /// </summary>
+            public static DataTable GetAttends(int LessonTimeID, string StuClassIDs)
+            {
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                ps.Add(Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
+                string sql = Fields + " where Attend.LessonTimeID = @LessonTimeID";
+                List<string> marks = new List<string>();
+                foreach (string s in (StuClassIDs ?? "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int id;
+                    if (!int.TryParse(s.Trim(), out id)) continue;
+                    marks.Add("@S" + marks.Count);
+                    ps.Add(Param(marks[marks.Count - 1], OleDbType.Integer, id));
+                }
+                if (marks.Count > 0) sql += " and Attend.StuClassID in (" + string.Join(",", marks.ToArray()) + ")";
+                return Query(sql + " order by StuClass.StudentName", ps.ToArray());
+            }
+
+            /// <summary>
+            /// 考勤所属学员的资料（photo 为 true 时含照片）
+            /// </summary>
+            public static DataTable GetStudent(int AttendID, bool photo)
+            {
+                return Query("Select Student.StudentID, Student.StudentName, Student.Sex, Student.Phone, Student.SchoolName" + (photo ? ", Student.Photo" : "") + ", Attend.AttendID, Attend.AtStateID, Attend.SignOn, Attend.SignOut, Class.ClassName from ((Attend inner join StuClass on Attend.StuClassID = StuClass.StuClassID) inner join Student on StuClass.StudentID = Student.StudentID) left join Class on StuClass.ClassID = Class.ClassID where Attend.AttendID = @AttendID",
+                    Param("@AttendID", OleDbType.Integer, AttendID));
+            }
+
+            /// <summary>
+            /// 学员的资料（photo 为 true 时含照片）
+            /// </summary>
+            public static DataTable GetStudent2(int StudentID, bool photo)
+            {
+                return Query("Select StudentID, StudentName, Sex, Phone, SchoolName" + (photo ? ", Photo" : "") + " from Student where StudentID = @StudentID",
+                    Param("@StudentID", OleDbType.Integer, StudentID));
+            }
+
+            /// <summary>
+            /// 这次课可录考勤的学员（在读的选班）；IsFinish 为 true 时去掉课时已上完的，IsDouble 为 true 时去掉已有考勤的
+            /// </summary>
+            public static DataTable GetStudent(int LessonTimeID, bool NormalState, bool IsFinish, bool IsDouble)
+            {
+                string sql = "Select StuClass.StuClassID, StuClass.StudentID, StuClass.StudentName, StuClass.Lessons, StuClass.CourseProgress, StuClass.ScStateID from StuClass, LessonTime where StuClass.ClassID = LessonTime.ClassID and LessonTime.LessonTimeID = @LessonTimeID";
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                ps.Add(Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
+                if (NormalState) sql += " and StuClass.ScStateID = 1";
+                if (IsFinish) sql += " and StuClass.CourseProgress < StuClass.Lessons";
+                if (IsDouble)
+                {
+                    sql += " and StuClass.StuClassID not in (Select StuClassID from Attend where LessonTimeID = @LessonTimeID2)";
+                    ps.Add(Param("@LessonTimeID2", OleDbType.Integer, LessonTimeID));
+                }
+                return Query(sql + " order by StuClass.StudentName", ps.ToArray());
+            }
+
+            /// <summary>
+            /// 为这次课所有在读、尚无考勤的学员记同一种考勤（AttendManager.InsertAttendTran）
+            /// </summary>
+            public static void InsertAttendTran(int LessonTimeID, int AtStateID)
+            {
+                StringID sid = new StringID();
+                foreach (DataRow dr in GetStudent(LessonTimeID, true, false, true).Rows) sid.Items.Add((int)dr["StuClassID"]);
+                if (sid.Items.Count > 0)
+                    AttendManager.InsertAttendTran(LessonTimeID, sid, AtStateID, DateTime.Now.ToString(), "");
+            }
+
+            /// <summary>
+            /// 为这次课中选中的学员（学号）记考勤（AttendManager.InsertAttendTran）
+            /// </summary>
+            public static void InsertAttendTran(int LessonTimeID, StringID StudentIDs, int AtStateID, string Remark)
+            {
+                StringID sid = new StringID();
+                foreach (DataRow dr in GetStudent(LessonTimeID, false, false, false).Rows)
+                    if (StudentIDs.Items.Contains((int)dr["StudentID"])) sid.Items.Add((int)dr["StuClassID"]);
+                if (sid.Items.Count > 0)
+                    AttendManager.InsertAttendTran(LessonTimeID, sid, AtStateID, DateTime.Now.ToString(), Remark);
+            }
+
+            /// <summary>
+            /// 修改考勤的状态、课时与备注，单价、课时包与补课不变（AttendManager.UpdateAttendTran）
+            /// </summary>
+            public static void UpdateAttendTran(int AtStateID, int Lessons, string Remark, int AttendID)
+            {
+                List<object> v = getValues("Select Price, StuCourseID, MakeUp from Attend where AttendID = @AttendID", true, Param("@AttendID", OleDbType.Integer, AttendID));
+                if (v.Count == 0) return;
+                AttendManager.UpdateAttendTran(AtStateID, Lessons, Convert.ToDecimal(v[0]), Remark, Convert.ToInt32(v[1]), Convert.ToInt32(v[2]), 0, AttendID);
+            }
+
+            /// <summary>
+            /// 删除考勤（AttendManager.DeleteAttendTran）
+            /// </summary>
+            public static void DeleteAttendTran(int AttendID)
+            {
+                AttendManager.DeleteAttendTran(AttendID);
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Data.OleDb;
+
+namespace VELLEREN
+{
+    public partial class db
+    {
+        #region 手机版工作台
+        /// <summary>
+        /// 手机版工作台的待办计数（校区为 0 时不限）
+        /// </summary>
+        public class Mobile
+        {
+            /// <summary>
+            /// 数出满足条件的行；校区大于 0 时再加 SchoolID 条件
+            /// </summary>
+            static decimal Count(string sql, int SchoolID, params OleDbParameter[] parameters)
+            {
+                List<OleDbParameter> ps = new List<OleDbParameter>(parameters);
+                if (SchoolID > 0)
+                {
+                    sql += " and SchoolID = @SchoolID";
+                    ps.Add(Param("@SchoolID", OleDbType.Integer, SchoolID));
+                }
+                return getInt(sql, true, ps.ToArray());
+            }
+
+            /// <summary>
+            /// 客服待办：{ 今天及以前应回访的潜在学员数, 今天及以前应回访的学员数 }
+            /// </summary>
+            public static List<decimal> GetServiceReminder(int SchoolID, int UserID)
+            {
+                DateTime end = DateTime.Today.AddDays(1);
+                List<decimal> r = new List<decimal>();
+                r.Add(Count("Select count(*) from Potential where NextReplyDate < @End and UserID = @UserID", SchoolID,
+                    Param("@End", OleDbType.DBTimeStamp, end), Param("@UserID", OleDbType.Integer, UserID)));
+                r.Add(Count("Select count(*) from Student where NextReplyDate < @End and UserID = @UserID", SchoolID,
+                    Param("@End", OleDbType.DBTimeStamp, end), Param("@UserID", OleDbType.Integer, UserID)));
+                return r;
+            }
+
+            /// <summary>
+            /// 教务待办：{ 未结课、排课课时不足的班级数, 剩余课时不足 2 的在读选班数 }
+            /// </summary>
+            public static List<decimal> GetAffairsReminder(int SchoolID)
+            {
+                List<decimal> r = new List<decimal>();
+                r.Add(Count("Select count(*) from Class where ArrangeLessons < Lessons and (EndDate is null or EndDate >= @Today)", SchoolID,
+                    Param("@Today", OleDbType.DBTimeStamp, DateTime.Today)));
+                r.Add(Count("Select count(*) from StuClass where ScStateID = 1 and Lessons - CourseProgress < 2", SchoolID));
+                return r;
+            }
+        }
+        #endregion
+    }
+}

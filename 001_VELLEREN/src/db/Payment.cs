@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.OleDb;
+using VELLEREN.Kernel;
+
+namespace VELLEREN
+{
+    public partial class db
+    {
+        #region 收支
+        /// <summary>
+        /// 学员收支（钱包）表
+        /// </summary>
+        public class Payment
+        {
+            /// <summary>
+            /// 付款方式名称对应的编号，没有时为 0
+            /// </summary>
+            static int PayMethodID(string PayMethodName)
+            {
+                return getInt("Select PayMethodID from PayMethod where PayMethodName = @PayMethodName", true, Param("@PayMethodName", OleDbType.VarWChar, 50, PayMethodName ?? ""));
+            }
+
+            /// <summary>
+            /// 校区期间内的收支（校区为 0 时不限）
+            /// </summary>
+            public static DataTable GetPayment(string StartDate, string EndDate, int SchoolID)
+            {
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                ps.Add(Param("@StartDate", OleDbType.DBTimeStamp, DateTime.Parse(StartDate)));
+                ps.Add(Param("@EndDate", OleDbType.DBTimeStamp, DateTime.Parse(EndDate)));
+                string sql = "Select * from Payment where DateAndTime >= @StartDate and DateAndTime <= @EndDate";
+                if (SchoolID > 0) { sql += " and PostSchoolID = @SchoolID"; ps.Add(Param("@SchoolID", OleDbType.Integer, SchoolID)); }
+                return Query(sql + " order by DateAndTime", ps.ToArray());
+            }
+
+            /// <summary>
+            /// 学员的收支，新的在前
+            /// </summary>
+            public static DataTable GetPayments(int StudentID)
+            {
+                return Query("Select * from Payment where StudentID = @StudentID order by DateAndTime desc, PaymentID desc", Param("@StudentID", OleDbType.Integer, StudentID));
+            }
+
+            /// <summary>
+            /// 登记收支（PaymentManager.InsertPaymentTran），返回收支编号
+            /// </summary>
+            public static int InsertPaymentTran(int StudentID, string StudentName, int PaymentTypeID, string PaymentTypeName, string PayMethodName, decimal PayMoney, string DateAndTime, string Remark, object CreditExpiration, int PostSchoolID, string PostSchoolName, int UserID, string TrueName)
+            {
+                return PaymentManager.InsertPaymentTran(StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID(PayMethodName), PayMethodName, PayMoney, DateAndTime, Remark, CreditExpiration, PostSchoolID, PostSchoolName, UserID, TrueName, 0, PaymentCreateType.默认);
+            }
+
+            /// <summary>
+            /// 修改收支（PaymentManager.UpdatePaymentTran）；信用到期日为空时为 DBNull
+            /// </summary>
+            public static bool UpdatePaymentTran(decimal PayMoney, string PayMethodName, string DateAndTime, string Remark, string CreditExpiration, int PostSchoolID, string PostSchoolName, bool editLock, int PaymentID)
+            {
+                return PaymentManager.UpdatePaymentTran(PayMoney, PayMethodID(PayMethodName), PayMethodName, DateAndTime, Remark, string.IsNullOrEmpty(CreditExpiration) ? (object)DBNull.Value : CreditExpiration, PostSchoolID, PostSchoolName, editLock, PaymentID);
+            }
+
+            /// <summary>
+            /// 删除收支（PaymentManager.DeletePaymentTran）
+            /// </summary>
+            public static bool DeletePaymentTran(int PaymentID)
+            {
+                return PaymentManager.DeletePaymentTran(Convert.ToInt32(GetValue("Payment", "StudentID", "PaymentID", PaymentID)), PaymentID);
+            }
+
+            /// <summary>
+            /// 增加收据的打印次数
+            /// </summary>
+            public static void PrintCount(int Increment, int PaymentID)
+            {
+                exc("Update Payment set PrintCount = PrintCount + @Increment where PaymentID = @PaymentID",
+                    Param("@Increment", OleDbType.Integer, Increment), Param("@PaymentID", OleDbType.Integer, PaymentID));
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.OleDb;
+
+namespace VELLEREN
+{
+    /// <summary>
+    /// 各表类共用的事务、查询、分页与按列插入/修改
+    /// </summary>
+    public partial class db
+    {
+        /// <summary>
+        /// 在一个事务中执行：打开连接、开始事务，成功提交，OleDbException 回滚后抛出
+        /// </summary>
+        internal static T RunTran<T>(Func<OleDbCommand, T> work)
+        {
+            using (OleDbConnection Conn = new OleDbConnection(connectionString))
+            {
+                Conn.Open();
+                OleDbCommand Comm = new OleDbCommand();
+                Comm.Connection = Conn;
+                OleDbTransaction Tran = Conn.BeginTransaction();
+                Comm.CommandTimeout = TranTimeOut;
+                Comm.Transaction = Tran;
+                try
+                {
+                    T r = work(Comm);
+                    Tran.Commit();
+                    return r;
+                }
+                catch (OleDbException ex)
+                {
+                    Tran.Rollback();
+                    throw ex;
+                }
+                finally
+                {
+                    Comm.Dispose();
+                    Conn.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// 不指定类型的参数，按值的类型传递（null 为 DBNull）；列名以 Date、Time 结尾或为 Birthday 时，文字按日期传递（空为 DBNull）
+        /// </summary>
+        internal static OleDbParameter ParamOf(string name, object value)
+        {
+            if (value is string && (name.EndsWith("Date") || name.EndsWith("Time") || name == "@Birthday"))
+            {
+                DateTime d;
+                value = DateTime.TryParse((string)value, out d) ? (object)d : DBNull.Value;
+            }
+            OleDbParameter p = new OleDbParameter();
+            p.ParameterName = name;
+            p.Value = value ?? DBNull.Value;
+            return p;
+        }
+
+        /// <summary>
+        /// 在调用者的事务中插入一行：Columns 以逗号分隔，Values 与之一一对应
+        /// </summary>
+        internal static int InsertRow(OleDbCommand Comm, string Table, string Columns, params object[] Values)
+        {
+            string[] cols = Columns.Split(',');
+            List<OleDbParameter> ps = new List<OleDbParameter>();
+            for (int i = 0; i < cols.Length; i++) ps.Add(ParamOf("@" + cols[i].Trim(), Values[i]));
+            return exc(Comm, "Insert into " + Table + "(" + Columns + ")values(@" + string.Join(",@", Array.ConvertAll(cols, c => c.Trim())) + ")", true, ps.ToArray());
+        }
+
+        /// <summary>
+        /// 在调用者的事务中修改一行：Columns 以逗号分隔，Values 与之一一对应，最后一个值为 KeyField 的值
+        /// </summary>
+        internal static int UpdateRow(OleDbCommand Comm, string Table, string Columns, string KeyField, params object[] Values)
+        {
+            string[] cols = Columns.Split(',');
+            List<OleDbParameter> ps = new List<OleDbParameter>();
+            for (int i = 0; i < cols.Length; i++) ps.Add(ParamOf("@" + cols[i].Trim(), Values[i]));
+            ps.Add(ParamOf("@" + KeyField, Values[cols.Length]));
+            return exc(Comm, "Update " + Table + " set " + string.Join(", ", Array.ConvertAll(cols, c => c.Trim() + " = @" + c.Trim())) + " where " + KeyField + " = @" + KeyField, true, ps.ToArray());
+        }
+
+        /// <summary>
+        /// 按条件与排序分页查询（Pager.accRecord）
+        /// </summary>
+        internal static DataTable PageQuery(VirtualRecord record, string sql, params OleDbParameter[] parameters)
+        {
+            using (OleDbConnection Conn = new OleDbConnection(connectionString))
+            {
+                Conn.Open();
+                OleDbCommand Comm = new OleDbCommand(sql, Conn);
+                foreach (OleDbParameter p in parameters) Comm.Parameters.Add(p);
+                return Pager.accRecord(Comm, record);
+            }
+        }
+
+        /// <summary>
+        /// 带参数的查询
+        /// </summary>
+        internal static DataTable Query(string sql, params OleDbParameter[] parameters)
+        {
+            return getDT(sql, false, false, parameters);
+        }
+    }
+}
