@@ -20,6 +20,7 @@ using VELLEREN . Class ;
 using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN . UserCol ;
 using VELLEREN . Kernel ;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN . Class
 {

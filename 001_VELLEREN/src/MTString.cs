@@ -1,6 +1,7 @@
 using System;
 using System.Web.Security;
 using System.Data;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN
 {

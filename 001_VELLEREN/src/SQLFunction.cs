@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Data.OleDb;
 using System.Data;
+using Rs = VELLEREN.SafeConverter;
 
 
 

@@ -377,7 +377,7 @@ namespace VELLEREN
 
                     Comm.CommandText = Con;
 
-                    DataTable D = db.Pager.accRecord(Comm, record);
+                    DataTable D = Pager.accRecord(Comm, record);
 
                     return D;
                 }

@@ -9,6 +9,7 @@ using System.Drawing;
 using System.Web;
 using System.Text;
 using System.Xml;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN
 {
@@ -123,7 +124,8 @@ namespace VELLEREN
 
         public void Chart(DataTable dt, int chartType)
         {
-            Chart Chart1 = (Chart)this.FindControl("Chart1");
+            // 命名空间 VELLEREN.Chart（Chart/Affairs_Class.cs）遮住了图表控件类 Chart，故写全名
+            System.Web.UI.DataVisualization.Charting.Chart Chart1 = (System.Web.UI.DataVisualization.Charting.Chart)this.FindControl("Chart1");
             if (Chart1 == null) return;
             if (!dt.Columns.Contains("ChartText")) return;
             if (!dt.Columns.Contains("ChartValue")) return;

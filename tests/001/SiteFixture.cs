@@ -45,7 +45,12 @@ namespace Tests
                 catch (WebException)
                 {
                 }
-                if (DateTime.Now > end) throw new Exception("001 的站点没有启动：" + File.ReadAllText(Path.Combine(runDir, "logs", "fastcgi.out")));
+                if (DateTime.Now > end)
+                {
+                    // 构造失败时 xunit 不调用 Dispose，这里先停下站点
+                    Dispose();
+                    throw new Exception("001 的站点没有启动（登录页打不开）");
+                }
                 System.Threading.Thread.Sleep(1000);
             }
         }
@@ -112,9 +117,10 @@ namespace Tests
         public string Post(Dictionary<string, string> fields)
         {
             Dictionary<string, string> form = new Dictionary<string, string>();
-            foreach (Match m in Regex.Matches(Body, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+            foreach (Match m in Regex.Matches(Body, "<input type=\"hidden\"[^>]*>"))
             {
-                form[m.Groups[1].Value] = HttpUtility.HtmlDecode(m.Groups[2].Value);
+                Match n = Regex.Match(m.Value, "name=\"([^\"]+)\""), v = Regex.Match(m.Value, "value=\"([^\"]*)\"");
+                if (n.Success) form[n.Groups[1].Value] = v.Success ? HttpUtility.HtmlDecode(v.Groups[1].Value) : "";
             }
             foreach (KeyValuePair<string, string> f in fields) form[f.Key] = f.Value;
             StringBuilder sb = new StringBuilder();
@@ -131,7 +137,20 @@ namespace Tests
         public string Login(string userName, string password)
         {
             Get("Login.aspx");
-            return Post(new Dictionary<string, string> { { "tbxUserName", userName }, { "tbxPassword", password }, { "btnSubmit", "登 录" } });
+            // 验证码（UserCol/ValidateCode）：Cookie 中为验证码的 16 位 MD5，与 GetCode.ashx 写入的相同
+            cookies.Add(new Cookie("ValationNo_", Md5("ab12"), "/", "127.0.0.1"));
+            return Post(new Dictionary<string, string> { { "tbxUserName", userName }, { "tbxPassword", password }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnSubmit", "登 录" } });
+        }
+
+        /// <summary>
+        /// 16 位 MD5（与密码、验证码的存法相同）
+        /// </summary>
+        public static string Md5(string text)
+        {
+            using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").Substring(8, 16).ToLower();
+            }
         }
 
         private string Send(Uri uri, string post)

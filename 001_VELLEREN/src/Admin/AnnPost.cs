@@ -8,6 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Text.RegularExpressions;
 using VELLEREN.HtmlBox;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Admin
 {

@@ -13,6 +13,7 @@ using System.IO;
 using System.Data.OleDb;
 using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using System.Web.Configuration;
+using Rs = VELLEREN.SafeConverter;
 
 
 

@@ -11,6 +11,7 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 using VELLEREN.Kernel;
 using static VELLEREN.SafeConverter;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Admin
 {

@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data.OleDb;
 using seltevio = VELLEREN.swq; using static VELLEREN.swq;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Admin
 {

@@ -10,6 +10,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml.Linq;
 using System.Data.SqlClient;
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Admin
 {
     public partial class PostReminder : autoUserInfo

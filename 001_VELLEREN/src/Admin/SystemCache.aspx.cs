@@ -10,6 +10,7 @@ using System.Web.Caching;
 
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Admin
 {

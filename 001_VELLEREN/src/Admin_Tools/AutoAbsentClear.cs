@@ -1,4 +1,5 @@
 using System;
+using Rs = VELLEREN.SafeConverter;
 
 
 namespace VELLEREN.Admin_Tools {

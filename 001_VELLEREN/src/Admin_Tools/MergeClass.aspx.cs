@@ -2,6 +2,7 @@ using System;
 using System.Web.UI.WebControls;
 using System.IO;
 using Newtonsoft.Json;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Admin_Tools
 {

@@ -47,7 +47,7 @@ namespace VELLEREN.Admin_Tools
             // A non-numeric student ID throws here.
             int studentID = int.Parse(tbxStudentID.Text);
             // This local hides the db class; that class is reached through VELLEREN.db below.
-            SignInSDK.SignInDb db = SignInSDK.GetSignInDb(VELLEREN.db.UserInfo.SchoolID, -1, cDateTime.Now.ToString(), studentID);
+            SignInSDK.SignInDb db = SignInSDK.GetSignInDb(UserInfo.SchoolID, -1, cDateTime.Now.ToString(), studentID);
             TableRow tr = new TableRow();
             TableCell tc = new TableCell();
             tc.Text = "班号";

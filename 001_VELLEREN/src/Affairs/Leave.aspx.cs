@@ -4,6 +4,7 @@ using System.Data.OleDb;
 using System.Web.UI.WebControls;
 
 using static VELLEREN.swq;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Affairs
 {

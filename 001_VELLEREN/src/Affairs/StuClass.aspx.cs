@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
+using Rs = VELLEREN.SafeConverter;
 
 
 namespace VELLEREN.Affairs

@@ -516,3 +516,22 @@ CREATE TABLE AsynUpdate (
     Errors int NOT NULL DEFAULT 0,
     PRIMARY KEY (DataType, KeyID)
 );
+
+-- 课程的阶梯价与套餐价（swq.Cache.GetCoursePrice）
+CREATE TABLE CoursePrice (
+    CoursePriceID int IDENTITY(1,1) PRIMARY KEY,
+    CourseID int NOT NULL,
+    SchoolID int NOT NULL DEFAULT 0,
+    CoursePriceName nvarchar(50) NULL,
+    StartAmount money NOT NULL DEFAULT 0,
+    EndAmount money NOT NULL DEFAULT 0,
+    UnitPrice money NOT NULL DEFAULT 0
+);
+
+-- 短信事件（SMSEvent）；LockState 为 0，启用后才发送
+INSERT INTO SendEvent (SendEventID, SendEventName, Content, State, LockState, DelayMinute) VALUES (1, N'签到', N'', 0, 0, 0);
+INSERT INTO SendEvent (SendEventID, SendEventName, Content, State, LockState, DelayMinute) VALUES (2, N'签退', N'', 0, 0, 0);
+INSERT INTO SendEvent (SendEventID, SendEventName, Content, State, LockState, DelayMinute) VALUES (3, N'录入学员信息后', N'', 0, 0, 0);
+INSERT INTO SendEvent (SendEventID, SendEventName, Content, State, LockState, DelayMinute) VALUES (4, N'录入选班信息后', N'', 0, 0, 0);
+INSERT INTO SendEvent (SendEventID, SendEventName, Content, State, LockState, DelayMinute) VALUES (5, N'录入充值信息后', N'', 0, 0, 0);
+INSERT INTO SendEvent (SendEventID, SendEventName, Content, State, LockState, DelayMinute) VALUES (6, N'录入消费信息后', N'', 0, 0, 0);

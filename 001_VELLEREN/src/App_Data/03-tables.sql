@@ -531,3 +531,125 @@ CREATE TABLE SendLog (
     EventID int NOT NULL DEFAULT 0,
     SendTime datetime NOT NULL
 );
+CREATE TABLE StuPoints (
+    StuPointID int IDENTITY(1,1) PRIMARY KEY,
+    StudentID int NOT NULL,
+    Points int NOT NULL DEFAULT 0,
+    DateAndTime datetime NULL,
+    Remark nvarchar(500) NULL,
+    PostSchoolID int NOT NULL DEFAULT 0,
+    PostSchoolName nvarchar(50) NULL,
+    UserID int NOT NULL DEFAULT 0,
+    TrueName nvarchar(50) NULL,
+    InsertTime datetime NULL
+);
+CREATE TABLE PointExchange (
+    PointExchangeID int IDENTITY(1,1) PRIMARY KEY,
+    StudentID int NOT NULL,
+    StudentName nvarchar(50) NULL,
+    Points int NOT NULL DEFAULT 0,
+    Amount int NOT NULL DEFAULT 0,
+    StoCommodityID int NOT NULL DEFAULT 0,
+    PostSchoolID int NOT NULL DEFAULT 0,
+    PostSchoolName nvarchar(50) NULL,
+    UserID int NOT NULL DEFAULT 0,
+    TrueName nvarchar(50) NULL,
+    DateAndTime datetime NULL,
+    InsertTime datetime NULL
+);
+CREATE TABLE PointsExchange (
+    ExchangeID int IDENTITY(1,1) PRIMARY KEY,
+    StudentID int NOT NULL,
+    StudentName nvarchar(50) NULL,
+    Points int NOT NULL DEFAULT 0,
+    Amount int NOT NULL DEFAULT 0,
+    StoCommodityID int NOT NULL DEFAULT 0,
+    UserID int NOT NULL DEFAULT 0,
+    TrueName nvarchar(50) NULL,
+    DateAndTime datetime NULL
+);
+CREATE TABLE wx_CouponGroup (
+    CouponGroupID int IDENTITY(1,1) PRIMARY KEY,
+    CouponGroupName nvarchar(100) NOT NULL,
+    StartDate datetime NOT NULL,
+    EndDate datetime NOT NULL,
+    Amount int NOT NULL DEFAULT 0,
+    Progress int NOT NULL DEFAULT 0,
+    AmountOfMoney money NOT NULL DEFAULT 0,
+    MaxBuyMoney money NOT NULL DEFAULT 0,
+    Cover nvarchar(500) NULL,
+    Succeed nvarchar(500) NULL,
+    Fail nvarchar(500) NULL,
+    TakeType int NOT NULL DEFAULT 0,
+    Remark nvarchar(500) NULL,
+    DateAndTime datetime NULL,
+    UserID int NOT NULL DEFAULT 0,
+    Orders int NOT NULL DEFAULT 0
+);
+CREATE TABLE wx_Coupon (
+    CouponID int IDENTITY(1,1) PRIMARY KEY,
+    CouponGroupID int NOT NULL DEFAULT 0,
+    StudentID int NOT NULL DEFAULT 0,
+    DateAndTime datetime NULL,
+    AmountOfMoney money NOT NULL DEFAULT 0,
+    MaxBuyMoney money NOT NULL DEFAULT 0,
+    StartDate datetime NULL,
+    EndDate datetime NULL,
+    AddType int NOT NULL DEFAULT 0,
+    State int NOT NULL DEFAULT 0,
+    Openid nvarchar(100) NULL,
+    Remark nvarchar(500) NULL,
+    BillID bigint NOT NULL DEFAULT 0
+);
+CREATE TABLE StuService (
+    StuServiceID int IDENTITY(1,1) PRIMARY KEY,
+    OtherFeeID int NOT NULL DEFAULT 0,
+    StudentID int NOT NULL,
+    StudentName nvarchar(50) NULL,
+    LastBillItemID int NOT NULL DEFAULT 0,
+    QType int NOT NULL DEFAULT 0,
+    StartDate datetime NULL,
+    EndDate datetime NULL,
+    Amount money NOT NULL DEFAULT 0,
+    DateAndTime datetime NULL,
+    NextPrice money NOT NULL DEFAULT 0,
+    Remark nvarchar(500) NULL,
+    PostSchoolID int NOT NULL DEFAULT 0,
+    PostSchoolName nvarchar(50) NULL,
+    TrueName nvarchar(50) NULL,
+    UserID int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1,
+    InsertTime datetime NULL
+);
+CREATE TABLE StuServiceSub (
+    StuServiceSubID int IDENTITY(1,1) PRIMARY KEY,
+    StuServiceID int NOT NULL,
+    SubType int NOT NULL DEFAULT 0,
+    Amount money NOT NULL DEFAULT 0,
+    NextPrice money NOT NULL DEFAULT 0,
+    DateAndTime datetime NULL,
+    EndDate datetime NULL,
+    Remark nvarchar(500) NULL,
+    UserID int NOT NULL DEFAULT 0,
+    TrueName nvarchar(50) NULL,
+    PostSchoolID int NOT NULL DEFAULT 0,
+    PostSchoolName nvarchar(50) NULL,
+    InsertTime datetime NULL
+);
+CREATE TABLE FingerLog (
+    FingerLogID int IDENTITY(1,1) PRIMARY KEY,
+    KeyID int NOT NULL,
+    KeyType int NOT NULL DEFAULT 1,
+    FingerState int NOT NULL DEFAULT 0,
+    FingerCode nvarchar(2000) NULL,
+    DateAndTime datetime NOT NULL
+);
+CREATE TABLE FaceLog (
+    FaceLogID int IDENTITY(1,1) PRIMARY KEY,
+    KeyID int NOT NULL,
+    KeyType int NOT NULL DEFAULT 1,
+    Name nvarchar(50) NULL,
+    Photo image NULL,
+    State int NOT NULL DEFAULT 1,
+    DateAndTime datetime NOT NULL
+);

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Web.UI.WebControls;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Class
 {

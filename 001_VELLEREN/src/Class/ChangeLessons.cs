@@ -13,6 +13,7 @@ using ZXing;
 using System.Data.OleDb;
 using System.Linq;
 using System.Net.Mail;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Class
 {

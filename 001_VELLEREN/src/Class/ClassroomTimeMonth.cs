@@ -12,6 +12,7 @@ using System.Drawing;
 using VELLEREN.UserCol;
 using static VELLEREN.swq;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Class
 {

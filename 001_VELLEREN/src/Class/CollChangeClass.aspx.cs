@@ -11,6 +11,7 @@ using static VELLEREN.swq;
 using pi;
 using static VELLEREN.db;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Class
 {

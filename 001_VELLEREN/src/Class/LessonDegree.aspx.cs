@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using System.Data;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Class
 {

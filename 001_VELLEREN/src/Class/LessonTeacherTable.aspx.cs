@@ -4,6 +4,7 @@ using System.Collections;
 using System.Data;
 using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using System.Collections.Generic;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Class
 {

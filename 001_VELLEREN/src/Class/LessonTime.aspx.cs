@@ -13,6 +13,7 @@ using System.Data.OleDb;
 using VELLEREN;
 using VELLEREN.Class;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 
 
 namespace VELLEREN.Class

@@ -6,6 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Class
 {

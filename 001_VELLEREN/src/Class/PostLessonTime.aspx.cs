@@ -9,6 +9,7 @@ using VELLEREN.Kernel;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using seltevio = VELLEREN.swq;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Class {
     public class PostLessonTime : VELLEREN.autoUserInfo {

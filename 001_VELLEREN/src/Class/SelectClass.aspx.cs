@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.Linq;
 using System.Web.UI.WebControls;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Class;
 

@@ -13,6 +13,7 @@ using VELLEREN.UserCol;
 using static VELLEREN.swq;
 using VELLEREN;
 using static VELLEREN.db;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Class
 {

@@ -9,6 +9,7 @@ using System.Drawing;
 using VELLEREN.UserCol;
 using System.Data;
 using System.Resources;
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Class
 {
 	/// <summary>

@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Data.OleDb;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Commodity
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Text;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Commodity
 {

@@ -8,6 +8,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using VELLEREN;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Commodity
 {

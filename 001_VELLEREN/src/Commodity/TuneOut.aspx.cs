@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml.Linq;
 using VELLEREN;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Commodity
 {

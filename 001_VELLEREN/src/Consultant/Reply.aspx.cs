@@ -7,6 +7,7 @@ using static VELLEREN.swq;
 using System.Data;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Consultant
 {

@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Consultant
 {

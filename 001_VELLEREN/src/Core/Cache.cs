@@ -490,6 +490,14 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 课程的阶梯价与套餐价（CoursePriceName 为空的是按数量的阶梯价，EndAmount 为 0 不设上限；SchoolID 为 0 的各校通用）
+            /// </summary>
+            public static DataTable GetCoursePrice()
+            {
+                return Get("caCoursePrice", "select * from CoursePrice order by CourseID, SchoolID, StartAmount", "CoursePriceID");
+            }
+
+            /// <summary>
             /// 全部自定义查询
             /// </summary>
             public static DataTable GetSearch()
@@ -515,6 +523,21 @@ namespace VELLEREN
                 return dt;
             }
 
+            #endregion
+        }
+
+        public static partial class Web
+        {
+            #region 短信事件
+            /// <summary>
+            /// 短信事件是否启用：短信开启，且事件在 SendEvent 表中、LockState 为 1
+            /// </summary>
+            public static bool SMSEvent(VELLEREN.SMSEvent e)
+            {
+                if (!swq.SMSState) return false;
+                System.Data.DataRow dr = swq.Cache.GetSendEvent().Rows.Find((int)e);
+                return dr != null && Convert.ToInt32(dr["LockState"]) == 1;
+            }
             #endregion
         }
     }

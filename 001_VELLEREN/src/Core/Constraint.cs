@@ -19,6 +19,34 @@ namespace VELLEREN
             }
             #endregion
 
+            #region 学员
+            /// <summary>
+            /// 删除学员前检查：仍有选班、课时包、消费单或收支记录时抛出异常
+            /// </summary>
+            public static bool DelStudent(System.Data.OleDb.OleDbCommand Comm, int StudentID)
+            {
+                List<string> tables = new List<string>();
+                tables.Add("选班表∫StuClass∫StudentID");
+                tables.Add("课时包表∫StuCourse∫StudentID");
+                tables.Add("消费单表∫Bill∫StudentID");
+                tables.Add("收支表∫Payment∫StudentID");
+                return ExeDelete(Comm, tables, StudentID);
+            }
+            #endregion
+
+            #region 选班
+            /// <summary>
+            /// 删除选班前检查：仍有考勤记录或课程消费明细（BillItem.ServiceID 为选班编号，ProductType 为 1）时抛出异常
+            /// </summary>
+            public static bool DelStuClass(System.Data.OleDb.OleDbCommand Comm, int StuClassID)
+            {
+                List<string> tables = new List<string>();
+                tables.Add("考勤表∫Attend∫StuClassID");
+                tables.Add("消费明细表∫BillItem∫ServiceID∫ProductType=1");
+                return ExeDelete(Comm, tables, StuClassID);
+            }
+            #endregion
+
             #region 付款方式
             /// <summary>
             /// 删除付款方式前检查：收款记录仍引用它时抛出异常

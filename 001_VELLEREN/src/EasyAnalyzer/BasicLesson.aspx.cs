@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web.UI.WebControls;
 using static VELLEREN.swq;
 using System.Data;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.EasyAnalyzer
     {

@@ -7,6 +7,7 @@ using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using System.Data;
 using System.Web.Configuration;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Finance
 {

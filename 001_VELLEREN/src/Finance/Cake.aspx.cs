@@ -4,6 +4,7 @@ using System.Data.OleDb;
 
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Finance
 {

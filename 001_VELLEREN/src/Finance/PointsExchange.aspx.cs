@@ -11,6 +11,7 @@ using System.Web.UI.HtmlControls;
 using VELLEREN;
 using db;
 using static VELLEREN.swq;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Finance
 {

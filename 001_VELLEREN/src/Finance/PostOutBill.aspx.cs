@@ -6,6 +6,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using VELLEREN;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Finance
 {

@@ -8,6 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using static VELLEREN.swq;
 using db;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Finance
 {

@@ -9,6 +9,7 @@ using System.Data;
 using System.Text.RegularExpressions;
 using System.Web.SessionState;
 using System.Data.OleDb;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Finance
 {

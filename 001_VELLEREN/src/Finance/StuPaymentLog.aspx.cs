@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using System.Data.OleDb;
 using System.Data;
 using System.Web.Configuration;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Finance
 {

@@ -1,3 +1,4 @@
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Finance
 {
     using System;

@@ -1035,7 +1035,7 @@ namespace VELLEREN.Kernel
                             //退卡业务使用异步刷新，因为可能发生连续退费，频繁计算成本
                             if (seltevio.AsynAttendFee)
                             {
-                                VELLEREN.db.AsynUpdate.InsertAsynUpdate(Comm, 1, StuClassID);
+                                AsynUpdate.InsertAsynUpdate(Comm, 1, StuClassID);
                             }
                             else
                             {

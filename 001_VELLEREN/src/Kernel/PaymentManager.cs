@@ -127,7 +127,7 @@ namespace VELLEREN.Kernel
         internal static int InsertPayment(System.Data.OleDb.OleDbCommand Comm, int StudentID, string StudentName, int PaymentTypeID, string PaymentTypeName
                                     , int PayMethodID, string PayMethodName, decimal PayMoney, string DateAndTime
                                     , string Remark, object CreditExpiration, int PostSchoolID, string PostSchoolName, int UserID
-                                    , string TrueName, int RelaPaymentID, long BillID, PaymentCreateType CreateType)
+                                    , string TrueName, int RelaPaymentID, long BillID, PaymentCreateType CreateType = PaymentCreateType.默认)
         {
             // This runs before the insert, so every earlier payment of the student gets LockState
             // 0. Amount edits on those rows are then refused unless the caller passes editLock.

@@ -10,6 +10,7 @@ using System.Web.UI.HtmlControls;
 using System.Text;
 
 using VELLEREN;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Web;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile
 {

@@ -8,6 +8,7 @@ using ZXing;
 using ZXing.Common;
 using pi;
 using System.Data;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile
 {

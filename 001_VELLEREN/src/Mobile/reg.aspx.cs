@@ -10,6 +10,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using VELLEREN;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile
 {

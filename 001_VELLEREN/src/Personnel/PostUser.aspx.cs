@@ -6,6 +6,7 @@ using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Personnel
 {
@@ -112,7 +113,7 @@ namespace VELLEREN.Personnel
             if (!IsPostBack)
             {
                 this.Form.DefaultFocus = this.tbxTrueName.ClientID;
-                ddlSchool.DataSource = VELLEREN.swq.Cache.Fill(VELLEREN.swq.Cache.GetSchool(), VELLEREN.Rs.Strings.请选择);
+                ddlSchool.DataSource = VELLEREN.swq.Cache.Fill(VELLEREN.swq.Cache.GetSchool(), Rs.Strings.请选择);
                 this.lbxUserGroups.DataSource = VELLEREN.swq.Cache.GetUserGroup();
                 this.lbxUserGroups.DataTextField = "UserGroupName"; this.lbxUserGroups.DataValueField = "UserGroupID";
                 this.ddlSchool0.DataSource = VELLEREN.swq.Cache.Fill(VELLEREN.swq.Cache.GetSchool(), "全局");
@@ -246,28 +247,28 @@ namespace VELLEREN.Personnel
 
             if (tbxTrueName.Text.Trim() == "")
             {
-                message.Add(VELLEREN.Rs.Messages.请输入姓名);
+                message.Add(Rs.Messages.请输入姓名);
             }
             if (rblSex.SelectedItem == null)
             {
-                message.Add(VELLEREN.Rs.Messages.请选择性别);
+                message.Add(Rs.Messages.请选择性别);
             }
             if ((ddlSchool.SelectedItem == null) || (ddlSchool.SelectedValue == "0"))
             {
-                message.Add(VELLEREN.Rs.Messages.请选择校区);
+                message.Add(Rs.Messages.请选择校区);
             }
 
             if (tbxBirthday.Text.Trim() == "")
             {
-                message.Add(VELLEREN.Rs.Messages.请输入出生日期);
+                message.Add(Rs.Messages.请输入出生日期);
             }
             if (tbxComeDate.Text.Trim() == "")
             {
-                message.Add(VELLEREN.Rs.Messages.请输入任聘日期);
+                message.Add(Rs.Messages.请输入任聘日期);
             }
             if (rblPluralist.SelectedItem == null)
             {
-                message.Add(VELLEREN.Rs.Messages.请选择是否兼职);
+                message.Add(Rs.Messages.请选择是否兼职);
             }
             if (rblIsTeacher.SelectedItem == null)
             {
@@ -283,7 +284,7 @@ namespace VELLEREN.Personnel
             }
             if (rblLockWeb.SelectedItem == null)
             {
-                message.Add(VELLEREN.Rs.Messages.请选择是否网站提取);
+                message.Add(Rs.Messages.请选择是否网站提取);
             }
 
             if (message.CallValidate())

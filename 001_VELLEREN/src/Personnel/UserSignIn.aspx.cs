@@ -12,6 +12,7 @@ using System.Web.UI.WebControls.WebParts;
 using VELLEREN;
 using static VELLEREN.swq;
 using System.Collections.Generic;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Personnel
 {

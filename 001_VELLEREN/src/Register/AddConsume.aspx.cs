@@ -10,6 +10,7 @@ using System.Data;
 using System.Data.OleDb;
 using VELLEREN;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Register
 {

@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Register
 {

@@ -11,6 +11,7 @@ using System.Drawing.Imaging;
 using static VELLEREN.swq;
 using VELLEREN;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Register
 {

@@ -8,6 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using static VELLEREN.SafeConverter;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Register
 {

@@ -1,3 +1,4 @@
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Register
 {
     #region Imports

@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using seltevio = VELLEREN.swq; using static VELLEREN.swq;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Register
 {

@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using static VELLEREN.swq;
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Register
 {
     public partial class PostLeave : autoUserInfo

@@ -3,6 +3,7 @@ using System.Text;
 using System.Data;
 using static VELLEREN.db;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Register
 {

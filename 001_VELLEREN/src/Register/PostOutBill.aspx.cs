@@ -8,6 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Web.Caching;
 using static VELLEREN.swq;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Register
 {

@@ -7,6 +7,7 @@ using System.Data;
 using db;
 using static VELLEREN.swq;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Register
 {

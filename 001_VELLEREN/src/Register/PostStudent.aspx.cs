@@ -10,6 +10,7 @@ using System.IO;
 using System.Drawing;
 using System.Drawing.Imaging;
 using VELLEREN;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Register
 {

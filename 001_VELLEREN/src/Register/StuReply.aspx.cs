@@ -4,6 +4,7 @@ using System.Web.UI.WebControls;
 using VELLEREN.Register;
 using VELLEREN.SMS;
 using seltevio = VELLEREN.swq;
+using Rs = VELLEREN.SafeConverter;
 
 
 namespace VELLEREN.Register

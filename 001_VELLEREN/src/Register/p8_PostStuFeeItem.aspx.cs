@@ -3,6 +3,7 @@ using System.Data;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using VELLEREN;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Register
 {

@@ -12,6 +12,7 @@ using System.Text.RegularExpressions;
 using VELLEREN.smsInterface;
 using System.Data.SqlClient;
 using System.Data.OleDb;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.SMS
 {

@@ -10,6 +10,7 @@ using System.Text;
 using static VELLEREN.swq;
 using System.Text.RegularExpressions;
 using System.Globalization;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Search
 {

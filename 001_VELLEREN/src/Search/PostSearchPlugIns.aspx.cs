@@ -10,6 +10,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using static VELLEREN.swq;
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Search
 {
     /// <summary>

@@ -18,6 +18,7 @@ using System.Web.UI.DataVisualization.Charting;
 using System.Drawing;
 using VELLEREN.UserCol;
 using System.Xml;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Search
 {

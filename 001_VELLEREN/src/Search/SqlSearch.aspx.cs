@@ -12,6 +12,7 @@ using VELLEREN.UserCol;
 using System.Text;
 using System.Xml;
 using System.Globalization;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Search
 {

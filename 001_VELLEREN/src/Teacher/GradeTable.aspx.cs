@@ -11,6 +11,7 @@ using static VELLEREN.swq;
 using static VELLEREN.SafeConverter;
 using System.Security;
 using Microsoft.VisualBasic;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Teacher
 {

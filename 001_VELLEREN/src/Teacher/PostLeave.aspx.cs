@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN.UserCol;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Teacher
 {

@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Drawing;
+using Rs = VELLEREN.SafeConverter;
 
 
 namespace VELLEREN.Teacher
@@ -59,7 +60,7 @@ namespace VELLEREN.Teacher
             // query parameters, so every change of week arrives here as a fresh request.
             if (!IsPostBack)
             {
-                 ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), VELLEREN.Rs.Strings.所有校区);
+                 ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), Rs.Strings.所有校区);
                  ddlSchool.DataBind();
 
                 tbxDateAndTime.Attributes.Add("onfocus", "javascript:return showCalendar(this);");

@@ -1,3 +1,4 @@
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Teacher
 {
     //教师月课表

@@ -10,6 +10,7 @@ using System.Web.UI.WebControls.WebParts;
 using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN.Kernel;
 using SignItem = VELLEREN.SignInRows.Item;
+using Rs = VELLEREN.SafeConverter;
 #endregion
 
 namespace VELLEREN.Tools

@@ -5,6 +5,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Collections.Generic;
 using VELLEREN;
+using Rs = VELLEREN.SafeConverter;
 
 
 namespace VELLEREN.Tools

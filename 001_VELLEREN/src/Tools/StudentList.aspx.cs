@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using static VELLEREN.swq;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Tools
 {

@@ -9,7 +9,7 @@
 <body>
     <form id="Form1" runat="server">
         <p><asp:Label ID="labTrueName" runat="server"></asp:Label>　用户组：<asp:Label ID="labUserGroupName" runat="server"></asp:Label>
-            <span id="__mt_labBack" runat="server"><a href="javascript:history.back()">返回</a></span></p>
+            <span id="__mt_labBack" runat="server" class="btn btn-default" onclick="history.back()">返回</span></p>
         <asp:Repeater ID="repGroup" runat="server" OnItemDataBound="repGroup_ItemDataBound">
             <ItemTemplate>
                 <div id="class1" runat="server" visible='<%# GetGroupVisible((int)Eval("PurviewGroupID")) %>'>

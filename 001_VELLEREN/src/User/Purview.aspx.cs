@@ -14,7 +14,7 @@ namespace VELLEREN.User
     /// Shows the signed-in user's permissions. In simple mode it hides closed modules and roles and
     /// greys out closed permissions.
     /// </summary>
-    public class Purview : autoUserInfo
+    public partial class Purview : autoUserInfo
     {
         protected HtmlLink linkStyle;
         protected HtmlForm Form1;

@@ -1,3 +1,4 @@
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.User
 {                                //提醒
     using System.Data;
@@ -76,7 +77,7 @@ namespace VELLEREN.User
                     // The query is enabled only when LockState is exactly 1.
                     if (((int)obj) != 1)
                     {
-                        Message.Show(VELLEREN.Rs.Messages.查询已禁用);
+                        Message.Show(Rs.Messages.查询已禁用);
                     }
 
                     labTitle.Text = dt.Rows[0]["Title"].ToString();
@@ -159,10 +160,10 @@ namespace VELLEREN.User
                 System.Web.UI.WebControls.HyperLinkField imghlf = new System.Web.UI.WebControls.HyperLinkField();
                 var fields = ShowKeys.ToArray();
 
-                imghlf.HeaderText = VELLEREN.Rs.Strings.明细;
+                imghlf.HeaderText = Rs.Strings.明细;
                 //设置链接url中显示的字段
                 imghlf.DataNavigateUrlFields = fields;
-                imghlf.Text = VELLEREN.Rs.Strings.明细;
+                imghlf.Text = Rs.Strings.明细;
 
                 imghlf.ItemStyle.CssClass = "color_white";
 
@@ -380,7 +381,7 @@ namespace VELLEREN.User
                     // The log entry is written before CreateExcel because that method ends the
                     // response.
                     var str = string.Format("<员工>于<日期>导出提醒【{0}】数据{1}条。", labTitle.Text, dt.Rows.Count);
-                    seltevio.Web.InsertSysLog(str, true, VELLEREN.Rs.UserEvent.Search);
+                    seltevio.Web.InsertSysLog(str, true, Rs.UserEvent.Search);
                     this.CreateExcel(ds, string.Format("Reminder{0}.xls", int.Parse(Request.QueryString["ReminderID"])));
                 }
             }
@@ -455,14 +456,14 @@ namespace VELLEREN.User
             if (ds != null)
             {
                 var dt = ds.Tables[0];
-                if (dt != null && dt.Columns.Contains(VELLEREN.Rs.Strings.学号))
+                if (dt != null && dt.Columns.Contains(Rs.Strings.学号))
                 {
                     var sids = new StringID();
                     foreach (DataRow dr in dt.Rows)
                     {
                         // The (int) cast needs the 学号 column to hold integers with no DBNull.
                         // Duplicate student numbers are added once, in first-seen order.
-                        if (!sids.Items.Contains((int)dr[VELLEREN.Rs.Strings.学号])) sids.Items.Add((int)dr[VELLEREN.Rs.Strings.学号]);
+                        if (!sids.Items.Contains((int)dr[Rs.Strings.学号])) sids.Items.Add((int)dr[Rs.Strings.学号]);
                     }
                     // The session entry tells the send page which file holds the ID list, so it is
                     // set before the redirect.
@@ -482,12 +483,12 @@ namespace VELLEREN.User
             if (ds != null)
             {
                 var dt = ds.Tables[0];
-                if (dt != null && dt.Columns.Contains(VELLEREN.Rs.Strings.学号))
+                if (dt != null && dt.Columns.Contains(Rs.Strings.学号))
                 {
                     var sids = new StringID();
                     foreach (DataRow dr in dt.Rows)
                     {
-                        if (!sids.Items.Contains((int)dr[VELLEREN.Rs.Strings.学号])) sids.Items.Add((int)dr[VELLEREN.Rs.Strings.学号]);
+                        if (!sids.Items.Contains((int)dr[Rs.Strings.学号])) sids.Items.Add((int)dr[Rs.Strings.学号]);
                     }
                     Session["Search" + seltevio.Partition] = this.text_temp_filename;
                     Data2File.WriteFile(sids.Ids, text_temp_filename);
@@ -513,12 +514,12 @@ namespace VELLEREN.User
             if (ds != null)
             {
                 var dt = ds.Tables[0];
-                if (dt != null && dt.Columns.Contains(VELLEREN.Rs.Strings.学号))
+                if (dt != null && dt.Columns.Contains(Rs.Strings.学号))
                 {
                     var sids = new StringID();
                     foreach (DataRow dr in dt.Rows)
                     {
-                        if (!sids.Items.Contains((int)dr[VELLEREN.Rs.Strings.学号])) sids.Items.Add((int)dr[VELLEREN.Rs.Strings.学号]);
+                        if (!sids.Items.Contains((int)dr[Rs.Strings.学号])) sids.Items.Add((int)dr[Rs.Strings.学号]);
                     }
                     Session["Search" + seltevio.Partition] = this.text_temp_filename;
                     Data2File.WriteFile(sids.Ids, text_temp_filename);

@@ -81,6 +81,11 @@ namespace VELLEREN.UserCol
         protected HtmlTableRow trProgress;
         #endregion
 
+        /// <summary>
+        /// 本次请求所设、尚未在列表中选中的课时
+        /// </summary>
+        private string pendingLessonValue;
+
         #region 属性
         /// <summary>
         /// 计量方式
@@ -108,13 +113,13 @@ namespace VELLEREN.UserCol
             get
             {
                 decimal d;
-                string v = colLessons.SelectedItem != null ? colLessons.SelectedValue : (string)ViewState["LessonValue"];
+                string v = pendingLessonValue ?? (colLessons.SelectedItem != null ? colLessons.SelectedValue : null);
                 return decimal.TryParse(v, out d) ? d : decimal.Zero;
             }
             set
             {
                 string v = value.ToString("0.##");
-                ViewState["LessonValue"] = v;
+                pendingLessonValue = v;
                 SelectLessons(v);
             }
         }
@@ -206,14 +211,29 @@ namespace VELLEREN.UserCol
         }
 
         /// <summary>
-        /// 选中课时；列表中没有的值补在末尾
+        /// 课时列表是否为本控件按数量列出的（页面自己填的列表不重列）
+        /// </summary>
+        private bool AutoItems
+        {
+            get { return colLessons.Items.Count == 0 || (ViewState["AutoItems"] as string) == ItemsKey(); }
+        }
+
+        private string ItemsKey()
+        {
+            string[] values = new string[colLessons.Items.Count];
+            for (int i = 0; i < values.Length; i++) values[i] = colLessons.Items[i].Value;
+            return string.Join(",", values);
+        }
+
+        /// <summary>
+        /// 选中课时；页面自己填的列表中没有的值补在末尾，本控件列出的列表待 DataBind 时重列
         /// </summary>
         private void SelectLessons(string v)
         {
-            if (colLessons.Items.Count == 0) return;
             ListItem li = colLessons.Items.FindByValue(v);
             if (li == null)
             {
+                if (AutoItems) return;
                 li = new ListItem(v);
                 colLessons.Items.Add(li);
             }
@@ -222,19 +242,25 @@ namespace VELLEREN.UserCol
         }
 
         /// <summary>
-        /// 按计量方式显示各行；课时列表为空时列出 0 到购买数量（至少到总课时）
+        /// 按计量方式显示各行；课时列表由本控件列出时，列 0 到购买数量、总课时、所设课时中最大者
         /// </summary>
         public override void DataBind()
         {
-            if (colLessons.Items.Count == 0)
+            if (AutoItems)
             {
-                decimal max = Math.Max(Amount, Math.Max(LessonValue, Convert.ToDecimal(colProgress.MaxNum)));
+                decimal value;
+                decimal.TryParse(pendingLessonValue, out value);
+                decimal max = Math.Max(Amount, Math.Max(value, Convert.ToDecimal(colProgress.MaxNum)));
+                colLessons.Items.Clear();
                 for (int i = 0; i <= (int)Math.Ceiling(max); i++)
                 {
                     colLessons.Items.Add(i.ToString());
                 }
+                if (value != decimal.Truncate(value)) colLessons.Items.Add(value.ToString("0.##"));
+                ViewState["AutoItems"] = ItemsKey();
             }
-            if (ViewState["LessonValue"] != null) SelectLessons((string)ViewState["LessonValue"]);
+            if (pendingLessonValue != null) SelectLessons(pendingLessonValue);
+            pendingLessonValue = null;
 
             litUnit.Text = Server.HtmlEncode(TermUnit != "" ? TermUnit : UnitName);
             trLessons.Visible = UIQuantifiedType != VELLEREN.QType.Time;

@@ -11,6 +11,7 @@ using VELLEREN;
 using VELLEREN.Kernel;
 using Newtonsoft.Json;
 using System.Data.SqlClient;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.api
 {

@@ -39,9 +39,9 @@ namespace VELLEREN
         public class Class
         {
             /// <summary>
-            /// 班级列表所读的字段（含科目系列、教室座位数）
+            /// 班级列表所读的字段（含科目系列、科目的计量单位 UnitID、教室座位数）
             /// </summary>
-            const string Fields = "Select Class.*, Course.CourseTypeID, CourseType.CourseTypeName, Course.UnitName, Classroom.Seating from ((Class left join Course on Class.CourseID = Course.CourseID) left join CourseType on Course.CourseTypeID = CourseType.CourseTypeID) left join Classroom on Class.ClassroomID = Classroom.ClassroomID";
+            const string Fields = "Select Class.*, Course.CourseTypeID, CourseType.CourseTypeName, Course.UnitID, Course.UnitName, Classroom.Seating from ((Class left join Course on Class.CourseID = Course.CourseID) left join CourseType on Course.CourseTypeID = CourseType.CourseTypeID) left join Classroom on Class.ClassroomID = Classroom.ClassroomID";
 
             /// <summary>
             /// 获取班级信息

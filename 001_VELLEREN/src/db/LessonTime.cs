@@ -117,6 +117,21 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 学员的上课记录（起止日期为空时不限）；Attended 为 true 时只取学员已有考勤的课
+            /// </summary>
+            public static DataTable GetLessonTime_All(int StudentID, string StartDate, string EndDate, bool Attended)
+            {
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                string sql = "Select LessonTime.*, Class.ClassName, StuClass.StuClassID from (LessonTime inner join StuClass on LessonTime.ClassID = StuClass.ClassID) left join Class on LessonTime.ClassID = Class.ClassID where StuClass.StudentID = @StudentID";
+                ps.Add(Param("@StudentID", OleDbType.Integer, StudentID));
+                DateTime d;
+                if (DateTime.TryParse(StartDate, out d)) { sql += " and LessonTime.StartDate >= @Start"; ps.Add(Param("@Start", OleDbType.DBTimeStamp, d)); }
+                if (DateTime.TryParse(EndDate, out d)) { sql += " and LessonTime.StartDate < @End"; ps.Add(Param("@End", OleDbType.DBTimeStamp, d.Date.AddDays(1))); }
+                if (Attended) sql += " and exists (Select AttendID from Attend where Attend.LessonTimeID = LessonTime.LessonTimeID and Attend.StuClassID = StuClass.StuClassID)";
+                return Query(sql + " order by LessonTime.StartDate desc", ps.ToArray());
+            }
+
+            /// <summary>
             /// 学员期间内的课表
             /// </summary>
             public static DataTable GetLessonTime_fast(string StartDate, string EndDate, int StudentID)

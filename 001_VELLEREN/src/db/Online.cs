@@ -90,6 +90,23 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 记下在线用户本次活动的时间与页面；该会话没有在线记录时登记一条，返回是否已有记录
+            /// </summary>
+            public static bool UpdateOnlineTran(string SessionID, int UserID, string UserName, string UserFace, string Title, string IP)
+            {
+                int n = exc("Update Online set UpdateTime = @UpdateTime, Title = @Title where SessionID = @SessionID and UserID = @UserID",
+                    Param("@UpdateTime", OleDbType.DBTimeStamp, cDateTime.Now),
+                    Param("@Title", OleDbType.VarWChar, Title ?? ""),
+                    Param("@SessionID", OleDbType.VarWChar, SessionID),
+                    Param("@UserID", OleDbType.Integer, UserID));
+                if (n == 0)
+                {
+                    InsertOnlineTran(SessionID, UserID, UserName, UserFace, Title, IP, cDateTime.Now.ToString(), false);
+                }
+                return n > 0;
+            }
+
+            /// <summary>
             /// 当前在线人数
             /// </summary>
             public static int GetOnlines()

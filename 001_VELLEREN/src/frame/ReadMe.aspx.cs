@@ -11,7 +11,7 @@ using System.Web.UI.HtmlControls;
 
 namespace VELLEREN.frame
 {
-    public class ReadMe : VELLEREN.autoUserInfo
+    public partial class ReadMe : VELLEREN.autoUserInfo
     {
         protected HtmlLink linkStyle;
         protected HtmlForm form1;

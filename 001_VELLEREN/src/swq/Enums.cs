@@ -339,3 +339,68 @@ namespace VELLEREN
         }
     }
 }
+
+namespace VELLEREN
+{
+    /// <summary>
+    /// 收费页的产品类别（同 ProductType 的值）
+    /// </summary>
+    public enum PType
+    {
+        Course = 1,
+        OtherFee = 2,
+        Commodity = 8
+    }
+
+    /// <summary>
+    /// 移动端收费页的产品类别（同 ProductType 的值）
+    /// </summary>
+    public enum ProductTypes
+    {
+        课程 = 1,
+        其他费用 = 2,
+        商品 = 8
+    }
+
+    /// <summary>
+    /// 是否（存为 1/0 的选项）
+    /// </summary>
+    public enum OptionsOfEnum
+    {
+        否 = 0,
+        是 = 1
+    }
+
+    /// <summary>
+    /// 是否（存为 1/0 的选项）
+    /// </summary>
+    public enum NoYes
+    {
+        No = 0,
+        Yes = 1
+    }
+
+    /// <summary>
+    /// 指纹状态：学员表 FingerState 为 0（未定义）或 1（已录入）；指纹日志中 0 为删除（指纹码为空），1 为新添，2 为修改
+    /// </summary>
+    public enum FingerState
+    {
+        未定义 = 0,
+        删除 = 0,
+        新添 = 1,
+        编辑指纹信息 = 2
+    }
+
+    /// <summary>
+    /// 短信事件（SendEvent 表的编号）；事件的 LockState 为 1 时才发送
+    /// </summary>
+    public enum SMSEvent
+    {
+        签到 = 1,
+        签退 = 2,
+        录入学员信息后 = 3,
+        录入选班信息后 = 4,
+        录入充值信息后 = 5,
+        录入消费信息后 = 6
+    }
+}

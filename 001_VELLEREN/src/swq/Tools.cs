@@ -48,6 +48,30 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 学员的默认密码：填了密码时用所填的；否则按设置 StuDefaultPassword：1 生日（yyyyMMdd），2 学号，
+            /// 3 手机号后六位（不足六位时用电话后六位）；都取不到时为空
+            /// </summary>
+            public static string GetStuDefPassword(int StudentID, string Password, object Birthday, string Mobile, string Tel)
+            {
+                if (!string.IsNullOrEmpty(Password) || swq.StuDefaultPassword <= 0) return Password ?? "";
+                switch (swq.StuDefaultPassword)
+                {
+                    case 1:
+                        DateTime d;
+                        return DateTime.TryParse(Convert.ToString(Birthday).Trim(), out d) ? d.ToString("yyyyMMdd") : "";
+                    case 2:
+                        return StudentID.ToString();
+                    case 3:
+                        string m = ToDBC((Mobile ?? "").Trim());
+                        if (m.Length >= 6) return m.Substring(m.Length - 6, 6);
+                        string t = ToDBC((Tel ?? "").Trim());
+                        if (t.Length >= 6) return t.Substring(t.Length - 6, 6);
+                        return "";
+                }
+                return "";
+            }
+
+            /// <summary>
             /// 转换为整数（数据库值、DBNull 与 null 均可），不能转换时返回默认值
             /// </summary>
             public static int GetInt(object value, int def)

@@ -57,6 +57,17 @@ namespace VELLEREN
             }
             #endregion
 
+            #region 字典
+            /// <summary>
+            /// 文本框取得焦点时打开某类字典（页面上的 UserCol/Dictionary 控件的 OpenDictionarys），选中的词填入文本框
+            /// </summary>
+            public static void setDictionary(TextBox tbx, int DictionaryType)
+            {
+                tbx.Attributes["onfocus"] = "OpenDictionarys(this," + DictionaryType + ")";
+                tbx.Attributes["onblur"] = "CloseDictionarys()";
+            }
+            #endregion
+
             #region 跳转
             /// <summary>
             /// 当前地址（路径与查询字符串，已编码），用作返回地址参数 geturl

@@ -39,7 +39,7 @@ namespace VELLEREN.WebAPI
                     db.SMSReceive.MobileTelSource source = db.SMSReceive.GetMobileTelSource(Mobile, ClientID);
                     string sName = db.Users.GetUser(UserID).Rows[0]["TrueName"].ToString();
                     string xMsg = "手机用户" + (string.IsNullOrEmpty(source.ClientName) ? Mobile : source.ClientName) + "给您回复了，内容是：" + Msg;
-                    db.AppClient.InsertAppSendingTran(UserID, sName, 3, "", xMsg, cDateTime.Now.ToString(), 0, 0, 1, 0, "系统消息", 0, 0, 0);
+                    db.LocalMsg.InsertAppSendingTran(UserID, sName, 3, "", xMsg, cDateTime.Now.ToString(), 0, 0, 1, 0, "系统消息", 0, 0, 0);
                     return 1;
                 }
                 else
@@ -58,7 +58,7 @@ namespace VELLEREN.WebAPI
             if (smsAccount == swq.smsAccount && smsPassword == swq.smsPassword)
             {
                 string sName = db.Users.GetUser(UserID).Rows[0]["TrueName"].ToString();
-                db.AppClient.InsertAppSendingTran(UserID, sName, 3, "", Msg, dateAndTime, 0, 0, 1, 0, "系统消息", 0, 0, 0);
+                db.LocalMsg.InsertAppSendingTran(UserID, sName, 3, "", Msg, dateAndTime, 0, 0, 1, 0, "系统消息", 0, 0, 0);
                 return 1;
             }
             else

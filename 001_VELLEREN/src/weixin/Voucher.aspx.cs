@@ -325,7 +325,7 @@ namespace VELLEREN.WeiXin
                 }
                 else
                 {
-                    menu.AccessToken ats = menu.GetCacheAccessToken(7200, swq.wx_appid, swq.wx_secret);
+                    weixinAPI.AccessToken ats = weixinAPI.GetCacheAccessToken();
                     string url = string.Format("https://api.weixin.qq.com/cgi-bin/ticket/getticket?access_token={0}&type=jsapi", ats.access_token);
                     string content = GetData(url, "mt_weixin");
                     at = GetTicketInfo(content);

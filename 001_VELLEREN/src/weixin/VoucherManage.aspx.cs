@@ -304,7 +304,7 @@ namespace VELLEREN.WeiXin
                 }
                 else
                 {
-                    menu.AccessToken accessToken = menu.GetCacheAccessToken(7200, wx_appid, wx_secret);
+                    weixinAPI.AccessToken accessToken = weixinAPI.GetCacheAccessToken();
 
                     string jsapi_url = string.Format("https://api.weixin.qq.com/cgi-bin/ticket/getticket?access_token={0}&type=jsapi", accessToken.access_token);
                     string jsons = GetData(jsapi_url, "mt_weixin");

@@ -10,6 +10,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Text.RegularExpressions;
 using static VELLEREN.swq;
 using VELLEREN;
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.weixin
 {
     public partial class articlePost : autoUserInfo

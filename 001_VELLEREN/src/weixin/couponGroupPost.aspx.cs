@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using System.Text.RegularExpressions;
 using VELLEREN.api;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.weixin
 {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Web.UI.WebControls;
-using Menu = weixinAPI.Menus.Menu;
-using ResponseTopMenu = weixinAPI.Menus.ResponseTopMenu;
-using ResponseMenu = weixinAPI.Menus.ResponseMenu;
-using ResponseInfo = weixinAPI.ResponseInfo;
+using Menu = VELLEREN.weixinAPI.Menus.Menu;
+using ResponseTopMenu = VELLEREN.weixinAPI.Menus.ResponseTopMenu;
+using ResponseMenu = VELLEREN.weixinAPI.Menus.ResponseMenu;
+using ResponseInfo = VELLEREN.weixinAPI.ResponseInfo;
 
 namespace VELLEREN.weixin
 {

@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using VELLEREN;
 using static VELLEREN.swq;
 using System.Data.OleDb;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.weixin
 {

@@ -18,6 +18,11 @@ namespace VELLEREN.WeiXin
         protected TextBox tbxPassword;
         protected Button btnPost;
 
+        /// <summary>
+        /// 手机验证码的发送次数（键为 acode，即 openid 的哈希值），weixin/sendvsms 读写
+        /// </summary>
+        public static System.Collections.Generic.Dictionary<int, int> opens = new System.Collections.Generic.Dictionary<int, int>();
+
         protected void Page_Load(object sender, EventArgs e)
         {
 

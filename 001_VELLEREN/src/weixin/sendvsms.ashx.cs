@@ -17,11 +17,11 @@ namespace VELLEREN.weixin
             // send and no log.
             int acode = int.Parse(context.Request.QueryString["acode"] ?? "0");
             
-            if (oauth_response.opens.ContainsKey(acode))
+            if (WeiXin.oauth_response.opens.ContainsKey(acode))
             {
                 // More than 20 sends counted for this acode stops further codes; the attempt is
                 // only logged.
-                if (oauth_response.opens[acode] > 20)
+                if (WeiXin.oauth_response.opens[acode] > 20)
                 {
                     swq.Web.SetLog("验证码发送超量。" + wui.Openid);
                 }
@@ -59,7 +59,7 @@ namespace VELLEREN.weixin
 
                             // The counter grows only after a send, so rejected or unknown-phone
                             // requests do not use up the 20.
-                            oauth_response.opens[acode]++;
+                            WeiXin.oauth_response.opens[acode]++;
                         }
                         else
                         {

@@ -9,6 +9,7 @@ using System.IO;
 using Newtonsoft.Json;
 using System.Text;
 using SignInState = VELLEREN.Kernel.SignInState;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.weixin
 {

@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 
 using static VELLEREN.swq;
 using VELLEREN.Mobile.User_Col;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Admin
 {

@@ -8,6 +8,7 @@ using VELLEREN.UserCol;
 using System.Data;
 using System.Text;
 using m;
+using Rs = VELLEREN.SafeConverter;
 #endregion
 
 namespace VELLEREN.Mobile.Affairs

@@ -8,6 +8,7 @@ using VELLEREN.UserCol;
 using System.Data;
 using m;
 using QuantifiedType = VELLEREN.QType;
+using Rs = VELLEREN.SafeConverter;
 
 #endregion
 

@@ -10,6 +10,7 @@ using static VELLEREN.swq;
 using System.Web.SessionState;
 using System.Web.Configuration;
 using QuantifiedType = VELLEREN.QType;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Affairs
 {

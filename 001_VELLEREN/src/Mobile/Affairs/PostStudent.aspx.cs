@@ -4,6 +4,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Data;
 using System.Text;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Affairs
 {

@@ -9,6 +9,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.DataVisualization.Charting;
 using VELLEREN;
 using VELLEREN.Mobile.User_Col;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Class
 {

@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 using System.Drawing.Imaging;
 using NorvoVio;
 using static VELLEREN.SafeConverter;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Class
 {

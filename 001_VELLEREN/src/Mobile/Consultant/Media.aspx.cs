@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using VELLEREN.Mobile.User_Col;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Consultant
 {

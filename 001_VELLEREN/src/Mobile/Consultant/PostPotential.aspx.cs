@@ -1,9 +1,11 @@
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Mobile.Consultant
 {
     using System;
     using System.Web.UI;
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
+    using Unit = System.Web.UI.WebControls.Unit;
     using static VELLEREN.db;
     using m;
     using VELLEREN.UserCol;

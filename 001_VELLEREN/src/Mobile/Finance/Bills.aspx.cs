@@ -1,3 +1,4 @@
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Mobile.Finance
 {
     using VELLEREN.Kernel;

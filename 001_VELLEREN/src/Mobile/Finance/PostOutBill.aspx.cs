@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using VELLEREN.Mobile.User_Col;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Finance
 {

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using static VELLEREN.SafeConverter;
 using VELLEREN.UserCol;
 using VELLEREN.Mobile.User_Col;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Finance
 {

@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using static VELLEREN.swq;
 using VELLEREN.Kernel;
 using VELLEREN.UserCol;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Register
 {

@@ -10,6 +10,7 @@ using System.Data.SqlClient;
 using VELLEREN.Kernel;
 using VELLEREN.UserCol;
 using VELLEREN.Mobile.User_Col;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Register
 {

@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using VELLEREN.UserCol;
+using Rs = VELLEREN.SafeConverter;
 
 
 namespace VELLEREN.Mobile.Register

@@ -12,6 +12,7 @@ using VELLEREN;
 using VELLEREN.UserCol;
 using static VELLEREN.SafeConverter;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Register
 {

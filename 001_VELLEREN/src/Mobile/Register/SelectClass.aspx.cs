@@ -7,6 +7,7 @@ using System.Text;
 using VELLEREN.Kernel;
 using VELLEREN.UserCol;
 using VELLEREN.Mobile.User_Col;
+using Rs = VELLEREN.SafeConverter;
 
 
 namespace VELLEREN.Mobile.Register

@@ -10,6 +10,7 @@ using System.Data.OleDb;
 using m = VELLEREN.PageMessage;
 using VELLEREN;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Mobile.Register
 {
     public partial class StuPayment : m.autoUserInfo

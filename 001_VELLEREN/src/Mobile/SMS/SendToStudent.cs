@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.SMS
 {

@@ -15,6 +15,7 @@ using VELLEREN.UserCol;
 using System.Web.UI.DataVisualization.Charting;
 using System.Drawing;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Mobile.Search
 {
     public partial class Search : m.autoUserInfo

@@ -13,6 +13,7 @@ using System.Text.RegularExpressions;
 using VELLEREN.Kernel;
 
 using db = VELLEREN.Data.OleDb.SWQLinker;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Search
 {

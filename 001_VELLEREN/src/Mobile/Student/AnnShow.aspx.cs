@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using static VELLEREN.db;
 using System.Text.RegularExpressions;
 using static VELLEREN.SafeConverter;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Student
 {

@@ -4,6 +4,7 @@ using System.Data.OleDb;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Student
 {

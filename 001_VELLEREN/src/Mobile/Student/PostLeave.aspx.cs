@@ -8,6 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Mobile.Student
 {
     public partial class PostLeave : autoStudentInfo

@@ -13,6 +13,7 @@ using System.Xml;
 using System.Data.OleDb; 
 using VELLEREN.UserCol;
 using VELLEREN.Kernel;
+using Rs = VELLEREN.SafeConverter;
 namespace VELLEREN.Mobile.Student
 {
     public partial class Search : autoStudentInfo
@@ -163,7 +164,7 @@ namespace VELLEREN.Mobile.Student
                             dllUser.DataBind();
                             panelParams.Controls.Add(dllUser);
                             //选人控件
-                            SimpleCode codeUser = (SimpleCode)this.Page.LoadControl("../UserCol/SimpleCode.ascx");
+                            SimpleCode codeUser = (SimpleCode)this.Page.LoadControl("../../UserCol/SimpleCode.ascx");
                             codeUser.ID = "SimpleCode1";
                             codeUser.UsersControlID = "ddlUser";
                             codeUser.CodeType = CodeType.Users;

@@ -15,6 +15,7 @@ using VELLEREN.Kernel;
 using VELLEREN.Web;
 using SignItem = VELLEREN.SignInRows.Item;
 using SignItemCollection = VELLEREN.SignInRows.ItemCollection;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Teacher
 {
@@ -168,7 +169,7 @@ namespace VELLEREN.Mobile.Teacher
                 catch (Exception ex)
                 {
                     PlaySound(-2);
-                    labMsg.Text = VELLEREN.Rs.Messages.出错 + ex.Message;
+                    labMsg.Text = Rs.Messages.出错 + ex.Message;
                     swq.Web.SetLog(UserInfo.TrueName, UserInfo.UserID, Request.UserHostAddress, Request.UrlReferrer.ToString(), ex);
                 }
             }
@@ -239,7 +240,7 @@ namespace VELLEREN.Mobile.Teacher
         {
             if (tbxSignInID.Text.Trim() == "")
             {
-                labMsg.Text = VELLEREN.Rs.Messages.请输入卡号;
+                labMsg.Text = Rs.Messages.请输入卡号;
                 PlaySound(-3);
                 ScriptManager.RegisterStartupScript(this, this.GetType(), "__sw_FocusState", "FocusState = true;", true);
                 ScriptManager.RegisterStartupScript(this, this.GetType(), "__sw_Focus", "Focus();", true);

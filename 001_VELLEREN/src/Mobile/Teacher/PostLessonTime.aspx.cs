@@ -7,6 +7,7 @@ using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN.Kernel;
 using static VELLEREN.SafeConverter;
 using VELLEREN.UserCol;
+using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Teacher
 {

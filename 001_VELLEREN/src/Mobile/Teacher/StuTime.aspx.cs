@@ -8,6 +8,7 @@ using static VELLEREN.swq;
 using System.Collections;
 using static VELLEREN.db;
 using System.Drawing;
+using Rs = VELLEREN.SafeConverter;
 
 
 namespace VELLEREN.Mobile.Teacher

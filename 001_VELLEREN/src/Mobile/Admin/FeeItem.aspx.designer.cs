@@ -1,0 +1,21 @@
+namespace VELLEREN.Mobile.Admin
+{
+    public partial class FeeItem
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected global::VELLEREN.Mobile.User_Col.col_Header col_Header1;
+
+        protected global::System.Web.UI.WebControls.TextBox tbxFeeItemName;
+
+        protected global::System.Web.UI.WebControls.TextBox tbxPrice;
+
+        protected global::System.Web.UI.WebControls.Button btnAdd;
+
+        protected global::System.Web.UI.WebControls.Repeater repBlock;
+
+        protected global::System.Web.UI.WebControls.GridView GridView1;
+
+        protected global::System.Web.UI.WebControls.Literal litPagerButton;
+    }
+}

@@ -1,0 +1,9 @@
+namespace VELLEREN.weixin
+{
+    public partial class articleShow
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected global::System.Web.UI.WebControls.Literal litContent;
+    }
+}

@@ -1,0 +1,15 @@
+namespace VELLEREN.weixin
+{
+    public partial class subscribeList
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlLink linkStyle;
+
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected global::System.Web.UI.WebControls.Button btnClear;
+
+        protected global::System.Web.UI.WebControls.GridView GridView1;
+
+        protected global::System.Web.UI.WebControls.Literal litPagerButton;
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using System.Data;
+using System.IO;
+using VELLEREN;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 咨询登记与回访：db.Potential 的 *Tran 在新建的 SQLite 库上往返
+    /// </summary>
+    public class DbPotentialTests
+    {
+        /// <summary>
+        /// 以 App_Data 的 SQL 文件新建一个库（经 SQL Server 替身）
+        /// </summary>
+        private static void NewDatabase()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "db-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("SqliteDataPath", dir);
+            string appData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "001_VELLEREN", "src", "App_Data");
+            foreach (string f in Directory.GetFiles(appData, "*.sql"))
+            {
+                foreach (string stmt in File.ReadAllText(f).Split(new[] { ";\n", ";\r\n" }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    string sql = string.Join("\n", Array.FindAll(stmt.Split('\n'), l => !l.TrimStart().StartsWith("--"))).Trim();
+                    if (sql != "") pi.db.exc1(sql);
+                }
+            }
+        }
+
+        [Fact]
+        public void ReplyUpdatesThePotentialAndDeletingItUndoesThat()
+        {
+            NewDatabase();
+            Assert.True(db.Potential.InsertPotentialTran("李四", 0, "", 0, "2026-03-01 10:00:00", 1, "妈妈", "", DBNull.Value, 0, DBNull.Value,
+                "", "13900000000", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", 1, "网络", 1, "一般", "",
+                DBNull.Value, "", 0, "", 1, "系统管理员", 1, "总校", 0));
+            int id = db.GetMaxID("Potential", "PotentialID");
+            Assert.Equal(1, db.Potential.GetCallerPotential("13900000000").Tables[0].Rows.Count);
+
+            db.Potential.InsertReplyTran(id, "2026-03-02 09:00:00", "约了试听", 2, "有意向", DBNull.Value, DBNull.Value, 1, "系统管理员", "2026-03-05");
+            DataRow p = db.Potential.GetPotential(id).Rows[0];
+            Assert.Equal(2, (int)p["StatusID"]);
+            Assert.Equal(1, (int)p["ReCount"]);
+            Assert.Equal("约了试听", p["LastPostContent"]);
+            Assert.Equal(new DateTime(2026, 3, 5), (DateTime)p["NextReplyDate"]);
+
+            Assert.True(db.Potential.DeleteReplyTran(db.GetMaxID("Reply", "ReplyID")));
+            p = db.Potential.GetPotential(id).Rows[0];
+            Assert.Equal(0, (int)p["ReCount"]);
+            Assert.Equal(DBNull.Value, p["LastPostContent"]);
+        }
+    }
+}
