@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Data;
-using db;
+using static VELLEREN.db;
 
 namespace VELLEREN
 {

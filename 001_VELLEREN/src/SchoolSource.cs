@@ -1,6 +1,5 @@
 using System.Data.OleDb;
 using System.Data;
-using pi;
 
 
 namespace VELLEREN

@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using static VELLEREN.swq;
-using db;
+using static VELLEREN.db;
 
 namespace VELLEREN
 {

@@ -133,7 +133,8 @@ namespace System.Data.OleDb
                 {
                     file = DatabaseFiles.GetDatabaseFile(connectionString);
                     Directory.CreateDirectory(Path.GetDirectoryName(file));
-                    inner = new SqliteConnection("Data Source=" + file);
+                    // Journal Mode=Wal：Mono 的 Open 默认执行 journal_mode=Delete，库中另有事务时会因锁失败
+                    inner = new SqliteConnection("Data Source=" + file + ";Journal Mode=Wal");
                     inner.Open();
                     // 等待别的连接放开锁（最多 30 秒）；WAL 使读不被写挡住
                     using (SqliteCommand c = new SqliteCommand("PRAGMA busy_timeout = 30000; PRAGMA journal_mode = WAL", inner))

@@ -12,12 +12,19 @@ namespace Tests
     public class CoreDatabase
     {
         private static bool _ready;
+        private static string _dir;
 
         public static void Ensure()
         {
-            if (_ready) return;
+            // 数据目录是进程级的环境变量，别的测试类会改它：每次都指回本库
+            if (_ready)
+            {
+                Environment.SetEnvironmentVariable("SqliteDataPath", _dir);
+                return;
+            }
             string dir = Path.Combine(Path.GetTempPath(), "core-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
+            _dir = dir;
             Environment.SetEnvironmentVariable("SqliteDataPath", dir);
             string appData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "001_VELLEREN", "src", "App_Data");
             foreach (string f in Directory.GetFiles(appData, "*.sql"))
@@ -32,6 +39,15 @@ namespace Tests
         }
     }
 
+    /// <summary>
+    /// 共用一个库的 Core* 测试不与别的测试并行（数据目录是进程级设置）
+    /// </summary>
+    [CollectionDefinition("001 核心库", DisableParallelization = true)]
+    public class CoreDatabaseCollection
+    {
+    }
+
+    [Collection("001 核心库")]
     public class CoreDbTests
     {
         [Fact]
@@ -57,6 +73,47 @@ namespace Tests
         }
     }
 
+    [Collection("001 核心库")]
+    public class CoreConstraintTests
+    {
+        [Fact]
+        public void PayMethodInUseIsKeptAndFreeOneIsDeleted()
+        {
+            CoreDatabase.Ensure();
+            pi.db.exc1("Insert into Payment (StudentID, PayMethodID, PayMethodName, PayMoney) values (1, 3, '微信', 10)");
+            Assert.ThrowsAny<Exception>(() => db.PayMethod.DeletePayMethodTran(3));
+            Assert.Equal(1, db.GetCount("PayMethod", "PayMethodID", 3));
+            Assert.True(db.PayMethod.DeletePayMethodTran(4));
+            Assert.Equal(0, db.GetCount("PayMethod", "PayMethodID", 4));
+        }
+    }
+
+    [Collection("001 核心库")]
+    public class CoreStudentRuleTests
+    {
+        [Fact]
+        public void DefaultPasswordFollowsTheSetting()
+        {
+            // 未设置 StuDefaultPassword（0）时不生成；填了密码时总用所填的
+            Assert.Equal("", swq.Tools.GetStuDefPassword(20260001, "", "2010-05-03", "13812345678", ""));
+            Assert.Equal("abc", swq.Tools.GetStuDefPassword(20260001, "abc", "2010-05-03", "13812345678", ""));
+        }
+
+        [Fact]
+        public void ValidEnrolmentNeedsLessonsLeftAndNoExpiry()
+        {
+            CoreDatabase.Ensure();
+            pi.db.exc1("Insert into StuClass (StudentID, ClassID, Lessons, CourseProgress, ExpiryDate) values (7001, 1, 10, 4, '2000-01-01')");
+            pi.db.exc1("Insert into StuClass (StudentID, ClassID, Lessons, CourseProgress, ExpiryDate) values (7002, 1, 10, 4, NULL)");
+            pi.db.exc1("Insert into StuClass (StudentID, ClassID, Lessons, CourseProgress, ExpiryDate) values (7003, 1, 10, 10, NULL)");
+            string valid = "select count(*) from StuClass where StudentID between 7001 and 7003 and " + swq.Data.GetValidStuClass("@Now");
+            Assert.Equal(1, pi.db.getInt(valid, true, pi.db.Param("@Now", OleDbType.DBTimeStamp, DateTime.Now)));
+            string done = "select count(*) from StuClass where StudentID between 7001 and 7003 and " + swq.Data.GetValidStuClass(null, null, "=");
+            Assert.Equal(1, pi.db.getInt(done));
+        }
+    }
+
+    [Collection("001 核心库")]
     public class CoreCacheTests
     {
         [Fact]
@@ -73,6 +130,7 @@ namespace Tests
         }
     }
 
+    [Collection("001 核心库")]
     public class CorePurviewTests
     {
         [Fact]
@@ -82,7 +140,7 @@ namespace Tests
             UserPurview admin = PurviewData.GetPurviewCache(1);
             int p = (int)Purviews.系统_系统管理员_用户管理;
             Assert.Equal(1, admin.Purview.Items[p - 1]);
-            Assert.Contains(0, admin.ReadSchools.Items);
+            Assert.True(admin.ReadSchools.Items.Contains(0));
 
             UserPurview nobody = PurviewData.GetPurviewCache(4242);
             Assert.Equal(0, nobody.Purview.Items.Count);

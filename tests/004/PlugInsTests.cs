@@ -48,6 +48,13 @@ namespace Tests
             site.Sql(string.Format("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, LeStateID, FactCount) values (9001, '{0:yyyy-MM-dd HH:mm:ss}', '{1:yyyy-MM-dd HH:mm:ss}', 2, 1, 1, '系统管理员', 1, 1)", lesson, lesson.AddHours(2)));
             long lessonTimeID = (long)site.Sql("select max(LessonTimeID) from LessonTime");
             site.Sql(string.Format("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values ({0}, {1}, 1, 2, 100)", lessonTimeID, stuClassID));
+            // 上一年开的班，三月上过一节 2 课时的课
+            site.Sql(string.Format("insert into Class (ClassID, ClassName, CourseID, CourseName, TeacherID, TeacherName, StartDate, LessonFee, SchoolID, SchoolName) values (9002, '语文一班', {0}, '05年级语文一对一', 1, '系统管理员', '{1}-03-01 00:00:00', 20, 1, '总校')", courseID, lesson.Year - 1));
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, Lessons, CourseProgress, ScStateID, SchoolID) values (2, '李四', 9002, '语文一班', 10, 2, 1, 1)");
+            stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
+            site.Sql(string.Format("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, LeStateID, FactCount) values (9002, '{0}-03-02 10:00:00', '{0}-03-02 12:00:00', 2, 1, 1, '系统管理员', 1, 1)", lesson.Year - 1));
+            lessonTimeID = (long)site.Sql("select max(LessonTimeID) from LessonTime");
+            site.Sql(string.Format("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values ({0}, {1}, 1, 2, 100)", lessonTimeID, stuClassID));
         }
 
         /// <summary>
@@ -85,19 +92,23 @@ namespace Tests
             SiteClient c = Open("AttendancePage.aspx");
             Assert.Contains("张三", c.Body);
             Assert.Contains("正常", c.Body);
+            Assert.DoesNotContain("李四", c.Body);
+
+            // 上一年：只有那年开的班，各月是那一年的
+            c.Post(new Dictionary<string, string> { { "ddlSJ", (lesson.Year - 1).ToString() }, { "btnCX", "查 询" } });
+            Assert.Contains("李四", c.Body);
+            Assert.DoesNotContain("张三", c.Body);
 
             ISheet sheet = Export(c, "btnExport1", "chuqinbiao1.xls");
             Assert.EndsWith("出勤表", sheet.GetRow(0).GetCell(0).StringCellValue);
             IRow row = sheet.GetRow(2);
-            Assert.Equal("张三", row.GetCell(1).StringCellValue);
+            Assert.Equal("李四", row.GetCell(1).StringCellValue);
             Assert.Equal("正常", row.GetCell(5).StringCellValue);
-            // 一月在第 10 列（J），本月的出勤 2 课时
-            Assert.Equal("2", row.GetCell(8 + lesson.Month).ToString().Split('.')[0]);
+            // 一月在第 10 列（J）：三月出勤 2 课时，剩余 8 课时
+            Assert.Equal(2.0, row.GetCell(11).NumericCellValue);
+            Assert.Equal("", row.GetCell(12).ToString());
+            Assert.Equal("8", row.GetCell(21).ToString().Split('.')[0]);
             Assert.Null(sheet.GetRow(3));
-
-            // 上一年：本班不是那年开的，没有行
-            c.Post(new Dictionary<string, string> { { "ddlSJ", (lesson.Year - 1).ToString() }, { "btnCX", "查 询" } });
-            Assert.DoesNotContain("张三", c.Body);
         }
 
         [Fact]

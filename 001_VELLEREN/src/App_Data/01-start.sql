@@ -114,7 +114,8 @@ CREATE TABLE Ann (
     Content nvarchar(4000) NULL,
     DateAndTime datetime NOT NULL,
     TrueName nvarchar(50) NULL,
-    UserID int NOT NULL DEFAULT 0
+    UserID int NOT NULL DEFAULT 0,
+    BrowseNum int NOT NULL DEFAULT 0
 );
 CREATE TABLE Task (
     TaskID int IDENTITY(1,1) PRIMARY KEY,

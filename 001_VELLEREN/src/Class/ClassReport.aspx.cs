@@ -4,7 +4,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Data;
 using static VELLEREN.swq;
-using pi;
 using static VELLEREN.db;
 using VELLEREN.UserCol;
 using System.Web;

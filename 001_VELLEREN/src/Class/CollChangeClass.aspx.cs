@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using VELLEREN;
 using static VELLEREN.swq;
-using pi;
 using static VELLEREN.db;
 using VELLEREN.Kernel;
 using Rs = VELLEREN.SafeConverter;

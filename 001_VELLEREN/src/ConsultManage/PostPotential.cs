@@ -7,9 +7,9 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using Rs = VELLEREN.SafeConverter;
 using VELLEREN.Kernel;
-using VELLEREN.Kernel.PotentialManager;
+using static VELLEREN.Kernel.PotentialManager;
 using t = System.Type;
-using VELLEREN.Kernel.StudentManager;
+using static VELLEREN.Kernel.StudentManager;
 
 namespace VELLEREN.ConsultManage
 {

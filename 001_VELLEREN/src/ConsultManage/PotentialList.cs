@@ -8,8 +8,8 @@ using System.Web.UI.HtmlControls;
 using Rs = VELLEREN.SafeConverter;
 using t = System.Type;
 using VELLEREN.Kernel;
-using VELLEREN.Kernel.StudentManager;
-using VELLEREN.Kernel.PotentialManager;
+using static VELLEREN.Kernel.StudentManager;
+using static VELLEREN.Kernel.PotentialManager;
 
 namespace VELLEREN.ConsultManage
 {

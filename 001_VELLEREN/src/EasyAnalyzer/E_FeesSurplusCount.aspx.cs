@@ -9,9 +9,7 @@ using System.Web.UI.HtmlControls;
 using System.Collections.Generic;
 
 using System.Web.UI.DataVisualization.Charting;
-using db;
-using db.Library;
-using db.EasyAnalyzer;
+using static VELLEREN.db;
 using static VELLEREN.swq;
 namespace VELLEREN.EasyAnalyzer
 {

@@ -42,7 +42,7 @@ namespace VELLEREN.Finance
 
                 // GetCakes takes no school, so campus filtering is done below through the set of
                 // campus users.
-                DataTable data = Cake.GetCakes(minDay.ToString("d"), maxDay.ToString("d"));
+                DataTable data = db.Cake.GetCakes(minDay.ToString("d"), maxDay.ToString("d"));
 
                 // Only recipients among the campus users are listed and counted in the total.
                 StringID sUsers = new StringID();

@@ -7,7 +7,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using static VELLEREN.swq;
-using db;
+using static VELLEREN.db;
 using System.Data.SqlClient;
 
 namespace VELLEREN.Finance

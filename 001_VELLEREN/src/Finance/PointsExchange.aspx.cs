@@ -9,7 +9,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using VELLEREN;
-using db;
+using static VELLEREN.db;
 using static VELLEREN.swq;
 using Rs = VELLEREN.SafeConverter;
 

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using static VELLEREN.swq;
-using db;
+using static VELLEREN.db;
 using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Finance

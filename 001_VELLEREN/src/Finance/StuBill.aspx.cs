@@ -9,7 +9,7 @@ using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 using System.Web.UI.WebControls;
 using VELLEREN;
-using db;
+using static VELLEREN.db;
 using static VELLEREN.swq;
 
 

@@ -6,7 +6,6 @@ using System.Data.OleDb;
 using static VELLEREN.swq;
 using ZXing;
 using ZXing.Common;
-using pi;
 using System.Data;
 using Rs = VELLEREN.SafeConverter;
 

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using VELLEREN;
-using pi;
 using VELLEREN.Kernel;
 namespace VELLEREN.Mobile
 {

@@ -4,7 +4,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data;
-using db;
+using static VELLEREN.db;
 using static VELLEREN.swq;
 using VELLEREN.Kernel;
 using Rs = VELLEREN.SafeConverter;

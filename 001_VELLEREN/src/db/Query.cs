@@ -11,7 +11,7 @@ namespace VELLEREN
     public partial class db
     {
         /// <summary>
-        /// 在一个事务中执行：打开连接、开始事务，成功提交，OleDbException 回滚后抛出
+        /// 在一个事务中执行：打开连接、开始事务，成功提交，出错时回滚后抛出
         /// </summary>
         internal static T RunTran<T>(Func<OleDbCommand, T> work)
         {
@@ -29,10 +29,10 @@ namespace VELLEREN
                     Tran.Commit();
                     return r;
                 }
-                catch (OleDbException ex)
+                catch
                 {
                     Tran.Rollback();
-                    throw ex;
+                    throw;
                 }
                 finally
                 {

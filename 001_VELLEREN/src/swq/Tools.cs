@@ -763,5 +763,19 @@ namespace VELLEREN
             }
             #endregion
         }
+
+        /// <summary>
+        /// 文件读写
+        /// </summary>
+        public static class IO
+        {
+            /// <summary>
+            /// 读出文件的全部字节
+            /// </summary>
+            public static byte[] FileToBytes(string FileName)
+            {
+                return System.IO.File.ReadAllBytes(FileName);
+            }
+        }
     }
 }

@@ -3,7 +3,7 @@ using System.Data;
 using System.Web;
 using System.Web.Services;
 using static VELLEREN.swq;
-using db;
+using static VELLEREN.db;
 
 namespace VELLEREN.WebAPI
 {

@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.Services;
 using static VELLEREN.swq;
-using db;
+using static VELLEREN.db;
 using System.Data.SqlClient;
 
 namespace VELLEREN.WebAPI

@@ -6,7 +6,6 @@ namespace VELLEREN.webapi
     using System.Data;
     using System.Web;
     using System.Web.Services;
-    using pi;
 
     [WebService(Namespace="http://tempuri.org/")]
     [WebServiceBinding(ConformsTo=WsiProfiles.BasicProfile1_1)]

@@ -9,7 +9,6 @@ namespace VELLEREN.webapi
     using System.Web.UI.WebControls;
     using System.Web.UI.WebControls.WebParts;
     using System.Collections.Generic;
-    using pi;
     using System.Web.Services;
     using System.ComponentModel;
 

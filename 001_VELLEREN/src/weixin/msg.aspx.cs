@@ -3,7 +3,6 @@ using System.Data;
 using System.Text.RegularExpressions;
 using static VELLEREN.swq;
 using m;
-using pi;
 
 namespace VELLEREN.weixin
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using static VELLEREN.swq;
-using pi;
 
 namespace VELLEREN.weixin
 {

@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using System.Data;
 using System.Data.OleDb;
 using static VELLEREN.swq;
-using pi;
 using VELLEREN.Kernel;
 
 namespace VELLEREN.Mobile.Affairs

@@ -1,6 +1,6 @@
 namespace VELLEREN.Mobile.Class
 {
-    using db;
+    using static VELLEREN.db;
     using m;
     using VELLEREN.Mobile.User_Col;
     using System;

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using VELLEREN;
-using VELLEREN.pi;
 using System.Collections.Generic;
 using static VELLEREN.swq;
 using VELLEREN.Kernel;
