@@ -653,3 +653,12 @@ CREATE TABLE FaceLog (
     State int NOT NULL DEFAULT 1,
     DateAndTime datetime NOT NULL
 );
+CREATE TABLE SignLog (
+    SignLogID int IDENTITY(1,1) PRIMARY KEY,
+    DateAndTime datetime NOT NULL,
+    SignInID nvarchar(50) NULL,
+    KeyID int NOT NULL DEFAULT 0,
+    IsEmp int NOT NULL DEFAULT 0,
+    State int NOT NULL DEFAULT 0,
+    AttendID int NOT NULL DEFAULT 0
+);

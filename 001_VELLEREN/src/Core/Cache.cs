@@ -498,6 +498,14 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 工作台提醒（启用的）
+            /// </summary>
+            public static DataTable GetReminder()
+            {
+                return Get("caReminder", "select * from Reminder where LockState = 1 order by Orders, ReminderID", "ReminderID");
+            }
+
+            /// <summary>
             /// 全部自定义查询
             /// </summary>
             public static DataTable GetSearch()

@@ -28,6 +28,22 @@ namespace VELLEREN
                 DataTable dt = Query("Select SearchID from Search where Params = @Params", Param("@Params", OleDbType.VarWChar, FileName));
                 return dt.Rows.Count == 0 ? 0 : (int)dt.Rows[0]["SearchID"];
             }
+
+            /// <summary>
+            /// 以调用方命令中的参数执行查询语句（SqlFunction 代入后的语句），返回结果集
+            /// </summary>
+            public static DataSet ExeSql(OleDbCommand Comm, string sql)
+            {
+                DataSet ds = new DataSet();
+                using (OleDbConnection conn = new OleDbConnection(connectionString))
+                {
+                    Comm.Connection = conn;
+                    Comm.CommandText = sql;
+                    new OleDbDataAdapter(Comm).Fill(ds);
+                    Comm.Connection = null;
+                }
+                return ds;
+            }
         }
         #endregion
     }

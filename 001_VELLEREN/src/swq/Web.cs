@@ -272,6 +272,20 @@ namespace VELLEREN
             }
             #endregion
 
+            #region 微信时钟
+            /// <summary>
+            /// 启动微信发送时钟（未启动时），间隔为 seconds 秒
+            /// </summary>
+            public static void StartWXClock(int seconds)
+            {
+                if (WXSend.Timer == null)
+                {
+                    new WXSend();
+                }
+                WXSend.Timer.Interval = Math.Max(1, seconds) * 1000;
+            }
+            #endregion
+
             #region 异常日志
             /// <summary>
             /// 写入异常日志（站点 Log 目录下按日期命名的 .log 文件，异常日志页面列出）
