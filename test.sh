@@ -6,7 +6,7 @@ export MONO_IOMAP=all
 dotnet build VELLEREN.sln -nologo -v:q -clp:NoSummary
 cd tests/bin/Debug
 set +e
-mono xunit.console.exe Tests.dll -noshadow -nologo 2>&1 | tee xunit.log
+mono xunit.console.exe Tests.dll -noshadow -nologo -parallel none 2>&1 | tee xunit.log
 rc=${PIPESTATUS[0]}
 set -e
 line=$(grep -E 'Total: [0-9]+' xunit.log | tail -1)

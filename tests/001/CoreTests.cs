@@ -70,6 +70,12 @@ namespace Tests
             DataTable dt = db.OtherFee.GetOtherFee(id);
             Assert.Equal("资料费", dt.Rows[0]["OtherFeeName"]);
             Assert.Equal(12.5m, Convert.ToDecimal(dt.Rows[0]["Price"]));
+
+            Assert.True(db.OtherFee.UpdateOtherFeeTran("教材费", 20m, 0, id));
+            dt = db.OtherFee.GetOtherFee(id);
+            Assert.Equal("教材费", dt.Rows[0]["OtherFeeName"]);
+            Assert.Equal(20m, (decimal)dt.Rows[0]["Price"]);
+            Assert.Equal(0, (int)dt.Rows[0]["LockState"]);
         }
     }
 

@@ -362,6 +362,46 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 站点主程序集（bin 下本程序集文件）的 32 位 MD5，用来辨认所装的版本
+            /// </summary>
+            public static string GetDllCode()
+            {
+                try
+                {
+                    string file = typeof(swq).Assembly.Location;
+                    using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+                    using (FileStream fs = File.OpenRead(file))
+                    {
+                        return BitConverter.ToString(md5.ComputeHash(fs)).Replace("-", "").ToLower();
+                    }
+                }
+                catch (Exception)
+                {
+                    return "";
+                }
+            }
+
+            /// <summary>
+            /// 取服务器消息（纯文字，不做 UBB 转换）；取不到时返回 "error:" 加原因
+            /// </summary>
+            public static string GetMTMsg_NotUBB(string url, string key)
+            {
+                try
+                {
+                    using (System.Net.WebClient wc = new System.Net.WebClient())
+                    {
+                        wc.Encoding = Encoding.UTF8;
+                        wc.Headers.Add("User-Agent", key);
+                        return wc.DownloadString(url);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    return "error:" + ex.Message;
+                }
+            }
+
+            /// <summary>
             /// 32 位 MD5（小写）
             /// </summary>
             public static string Md5_32(string value)
