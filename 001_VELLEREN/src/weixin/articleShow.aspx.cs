@@ -10,11 +10,10 @@ using System.Web.UI.WebControls.WebParts;
 using System.Text.RegularExpressions;
 using static VELLEREN.swq;
 using VELLEREN;
-using m;
 
 namespace VELLEREN.weixin
 {
-    public partial class articleShow :staticUserInfo
+    public partial class articleShow :m.staticUserInfo
     {
         protected void Page_Load(object sender, EventArgs e)
         {

@@ -2,11 +2,10 @@ using System;
 using System.Data;
 using System.Text.RegularExpressions;
 using static VELLEREN.swq;
-using m;
 
 namespace VELLEREN.weixin
 {
-    public class msg : staticUserInfo
+    public class msg : m.staticUserInfo
     {
         protected System.Web.UI.HtmlControls.HtmlForm form1;
         protected System.Web.UI.WebControls.Literal litContent;

@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using VELLEREN.Mobile.User_Col;
 using VELLEREN.UserCol;
 using System.Data;
-using m;
 using QuantifiedType = VELLEREN.QType;
 using Rs = VELLEREN.SafeConverter;
 
@@ -14,7 +13,7 @@ using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Affairs
 {
-  public partial class EditStuClass : autoUserInfo
+  public partial class EditStuClass : m.autoUserInfo
   { 
     protected void Page_Load(object sender, EventArgs e)
     {

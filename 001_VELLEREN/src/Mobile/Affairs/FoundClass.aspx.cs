@@ -7,13 +7,12 @@ using VELLEREN.Mobile.User_Col;
 using VELLEREN.UserCol;
 using System.Data;
 using System.Text;
-using m;
 using Rs = VELLEREN.SafeConverter;
 #endregion
 
 namespace VELLEREN.Mobile.Affairs
 {
-  public partial class FoundClass : autoUserInfo
+  public partial class FoundClass : m.autoUserInfo
   {
 
     protected void Page_Load(object sender, EventArgs e)

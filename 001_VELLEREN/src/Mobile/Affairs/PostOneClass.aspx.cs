@@ -6,13 +6,12 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using static VELLEREN.swq;
 using static VELLEREN.swq.Data;
-using m;
 using Rs = VELLEREN.SafeConverter;
 using VELLEREN.Mobile.User_Col;
 
 namespace VELLEREN.Mobile.Affairs
 {
-    public partial class PostOneClass : autoUserInfo
+    public partial class PostOneClass : m.autoUserInfo
     {
         /// <summary>
         /// Runs on every request, postbacks included, so the permission checks, calendar hooks and

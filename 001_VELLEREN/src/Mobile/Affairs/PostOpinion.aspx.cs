@@ -7,12 +7,11 @@ using System.Web.UI.WebControls;
 using VELLEREN.Mobile.User_Col;
 using static VELLEREN.swq;
 using static VELLEREN.swq.Data;
-using m;
 using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Affairs
 {
-    public partial class PostOpinion : autoUserInfo
+    public partial class PostOpinion : m.autoUserInfo
     {
         protected void Page_Load(object sender, EventArgs e)
         {

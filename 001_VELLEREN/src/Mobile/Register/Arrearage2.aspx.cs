@@ -3,14 +3,13 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using m;
 using static VELLEREN.swq;
 using System.Data.OleDb;
 using System.Data;
 
 namespace VELLEREN.Mobile.Register
 {
-    public class Arrearage2 : autoUserInfo
+    public class Arrearage2 : m.autoUserInfo
     {
 
         protected System.Web.UI.HtmlControls.HtmlLink mobileCss;

@@ -7,14 +7,13 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using VELLEREN.UserCol;
 using Rs = VELLEREN.SafeConverter;
-using m;
 
 namespace VELLEREN.Mobile.Tools
 {
     /// <summary>
     /// 课程教师
     /// </summary>
-    public class LessonTeacherTable : autoUserInfo
+    public class LessonTeacherTable : m.autoUserInfo
     {
         // 控件声明
         protected HtmlLink mobileCss;

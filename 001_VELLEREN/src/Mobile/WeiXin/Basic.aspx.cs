@@ -1,14 +1,13 @@
 using System;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using m;
 
 namespace VELLEREN.Mobile.WeiXin
 {
     /// <summary>
     /// 微信基础配置
     /// </summary>
-    public class Basic : autoUserInfo
+    public class Basic : m.autoUserInfo
     {
         // 控件声明
         protected HtmlLink mobileCss;
