@@ -418,6 +418,12 @@ namespace VELLEREN
         /// <summary>打印客户端最低版本</summary>
         public static string ClientControlVersion { get { return GetString("ClientControlVersion", "1.0.0.0"); } }
 
+        /// <summary>打印方式：0 浏览器插件，1 本地打印程序</summary>
+        public static VELLEREN.UserCol.PrintType PrintType { get { return (VELLEREN.UserCol.PrintType)GetInt("PrintType", (int)VELLEREN.UserCol.PrintType.LocalBHO); } }
+
+        /// <summary>列表打印的打印模式（交给打印插件的 printmode 参数）</summary>
+        public static int PrintMode { get { return GetInt("PrintMode", 0); } }
+
         /// <summary>报表控件扩展名</summary>
         public static string SilverExtension { get { return GetString("SilverExtension", ".xap"); } }
 

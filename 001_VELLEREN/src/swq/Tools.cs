@@ -181,6 +181,15 @@ namespace VELLEREN
             {
                 return (value == null || value is DBNull) ? replace : value;
             }
+
+            /// <summary>
+            /// 取数值作除数：为空时取 0；AllowZero 为 false 时，零或负数取 1
+            /// </summary>
+            public static decimal ISNull(object value, bool AllowZero)
+            {
+                decimal d = (value == null || value is DBNull) ? decimal.Zero : Convert.ToDecimal(value);
+                return !AllowZero && d <= decimal.Zero ? decimal.One : d;
+            }
             #endregion
 
             #region 字符串

@@ -124,7 +124,7 @@ namespace VELLEREN.WebAPI
         [WebMethod(Description = "根据学号、密码返回默认手机号。")]
         public string GetMobileTel(int StudentID, string Password)
         {
-            string returnValuw = db.Student.GetMobileTel(StudentID, Password);
+            string returnValuw = db.Student.GetPhone(StudentID, Password);
             return returnValuw;
         }
     }

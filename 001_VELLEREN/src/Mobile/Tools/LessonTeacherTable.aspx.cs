@@ -649,7 +649,7 @@ namespace VELLEREN.Mobile.Tools
         {
             List<Row> rows = new List<Row>();
             Row tmpRow = null;
-            DataTable dt = db.LessonDegree.GetLessonDegree(StartDate, EndDate, SchoolID, TeacherID);
+            DataTable dt = db.LessonTime.GetLessonTime(StartDate, EndDate, SchoolID, TeacherID);
             foreach (DataRow dr in dt.Rows)
             {
                 if (tmpRow == null)

@@ -1,0 +1,219 @@
+using System;
+using System.Data;
+using System.Data.OleDb;
+using System.Web.Script.Serialization;
+
+namespace VELLEREN
+{
+    public static partial class swq
+    {
+        /// <summary>
+        /// 系统消息：按 SendEvent 表的设置把事件通知放入短信发送队列（Sending），微信通知放入 wx_Sending 队列
+        /// </summary>
+        public static class SystemMsg
+        {
+            #region 事件短信
+            /// <summary>
+            /// 事件启用时，取 SendEvent 的内容与延迟分钟，给学员排队一条事件短信；返回是否已排队
+            /// </summary>
+            static bool SendEvent(SMSEvent e, int StudentID, string Extra)
+            {
+                if (StudentID <= 0 || !swq.Web.SMSEvent(e)) return false;
+                DataRow dr = swq.Cache.GetSendEvent().Rows.Find((int)e);
+                string content = Convert.ToString(dr["Content"]);
+                if (string.IsNullOrEmpty(content)) content = Convert.ToString(dr["SendEventName"]);
+                content = content.Replace("{时间}", DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
+                if (!string.IsNullOrEmpty(Extra)) content += Extra;
+                db.Sending.Send(StudentID, content, swq.Tools.GetInt(dr["DelayMinute"]) * 60, (int)e);
+                return true;
+            }
+
+            /// <summary>
+            /// 签到通知
+            /// </summary>
+            public static void Event_SignIn(int StudentID, int AttendID, string SignType, byte[] Photo, int SchoolID, int UserID)
+            {
+                SendEvent(SMSEvent.签到, StudentID, string.IsNullOrEmpty(SignType) ? "" : "（" + SignType + "）");
+            }
+
+            /// <summary>
+            /// 签到通知，SendSMS 为 false 时不发
+            /// </summary>
+            public static void Event_SignIn(int StudentID, int AttendID, string SignType, byte[] Photo, bool SendSMS, int SchoolID, int UserID)
+            {
+                if (SendSMS) Event_SignIn(StudentID, AttendID, SignType, Photo, SchoolID, UserID);
+            }
+
+            /// <summary>
+            /// 签退通知；签到后尚未发出的签到短信先撤回
+            /// </summary>
+            public static void Event_SignOut(int StudentID, int AttendID, string SignType, byte[] Photo, int SchoolID, int UserID)
+            {
+                if (!swq.Web.SMSEvent(SMSEvent.签退)) return;
+                db.Sending.delDelayEventSMS(StudentID);
+                SendEvent(SMSEvent.签退, StudentID, string.IsNullOrEmpty(SignType) ? "" : "（" + SignType + "）");
+            }
+
+            /// <summary>
+            /// 签到通知（刷卡机等无校区、操作员时）
+            /// </summary>
+            public static void Event_SignIn(int StudentID, int AttendID, string SignType)
+            {
+                Event_SignIn(StudentID, AttendID, SignType, null, 0, 0);
+            }
+
+            /// <summary>
+            /// 签退通知（刷卡机等无校区、操作员时）
+            /// </summary>
+            public static void Event_SignOut(int StudentID, int AttendID, string SignType)
+            {
+                Event_SignOut(StudentID, AttendID, SignType, null, 0, 0);
+            }
+
+            /// <summary>
+            /// 学员注册（录入学员信息后）通知
+            /// </summary>
+            public static void Event_Reg(int StudentID, int SchoolID, int UserID)
+            {
+                SendEvent(SMSEvent.录入学员信息后, StudentID, "");
+            }
+
+            /// <summary>
+            /// 选班通知，返回是否已排队
+            /// </summary>
+            public static bool Event_StuClass(int ClassID, int StudentID)
+            {
+                return Event_StuClass(ClassID, StudentID, 0, 0);
+            }
+
+            /// <summary>
+            /// 选班通知，返回是否已排队
+            /// </summary>
+            public static bool Event_StuClass(int ClassID, int StudentID, int SchoolID, int UserID)
+            {
+                object name = pi.db.getValue("select ClassName from Class where ClassID = @ClassID", true,
+                    pi.db.Param("@ClassID", OleDbType.Integer, ClassID));
+                return SendEvent(SMSEvent.录入选班信息后, StudentID, name == null || name is DBNull ? "" : "（" + name + "）");
+            }
+
+            /// <summary>
+            /// 充值通知
+            /// </summary>
+            public static void Event_Payment(int PaymentID, string PayType, string PayMethod, decimal Money, int StudentID)
+            {
+                Event_Payment(PaymentID, PayType, PayMethod, Money, StudentID, 0, 0);
+            }
+
+            /// <summary>
+            /// 充值通知
+            /// </summary>
+            public static void Event_Payment(int PaymentID, string PayType, string PayMethod, decimal Money, int StudentID, int SchoolID, int UserID)
+            {
+                SendEvent(SMSEvent.录入充值信息后, StudentID, "（" + PayType + " " + PayMethod + " " + Money.ToString("0.##") + "元）");
+            }
+
+            /// <summary>
+            /// 消费通知，返回是否已排队
+            /// </summary>
+            public static bool Event_Bill(long BillID, decimal TotalPay, decimal Discount, decimal Payables, int StudentID)
+            {
+                return Event_Bill(BillID, TotalPay, Discount, Payables, StudentID, 0, 0);
+            }
+
+            /// <summary>
+            /// 消费通知，返回是否已排队
+            /// </summary>
+            public static bool Event_Bill(long BillID, decimal TotalPay, decimal Discount, decimal Payables, int StudentID, int SchoolID, int UserID)
+            {
+                return SendEvent(SMSEvent.录入消费信息后, StudentID, "（应付" + Payables.ToString("0.##") + "元）");
+            }
+            #endregion
+
+            #region 直接发送
+            /// <summary>
+            /// 给学员排队一条短信（立即发送）
+            /// </summary>
+            public static void Send_Student(int StudentID, string Content)
+            {
+                db.Sending.Send(StudentID, Content, 0, 0);
+            }
+
+            /// <summary>
+            /// 给手机号排队一条验证码短信
+            /// </summary>
+            public static void Send_VCode(string Phone, int Code)
+            {
+                db.Sending.InsertSendingTran(0, "", Phone, "验证码：" + Code, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), 1, 1, 1, 0, "系统", 0);
+            }
+            #endregion
+
+            #region 微信
+            /// <summary>
+            /// 把一条消息体放入 wx_Sending 队列，由微信时钟发出
+            /// </summary>
+            static void QueueJson(int StudentID, int UserID, string Json)
+            {
+                pi.db.exc("insert into wx_Sending (StudentID, UserID, Json, DateAndTime) values (@StudentID, @UserID, @Json, @DateAndTime)", true,
+                    pi.db.Param("@StudentID", OleDbType.Integer, StudentID),
+                    pi.db.Param("@UserID", OleDbType.Integer, UserID),
+                    pi.db.Param("@Json", OleDbType.VarWChar, Json),
+                    pi.db.Param("@DateAndTime", OleDbType.Date, DateTime.Now));
+            }
+
+            /// <summary>
+            /// 给学员排队一条模板消息；学员未绑定公众号时不排队，返回是否已排队
+            /// </summary>
+            static bool QueueStudent(int StudentID, string TemplateID, string First, string Keyword1, string Keyword2, string Keyword3, string Keyword4, string Remark)
+            {
+                string touser;
+                if (!weixinAPI.MBMsg.IsBind(out touser, StudentID)) return false;
+                QueueJson(StudentID, 0, weixinAPI.MBMsg.PublicJson(true, "", StudentID, TemplateID, First, Keyword1, Keyword2, Keyword3, Keyword4, Remark));
+                return true;
+            }
+
+            /// <summary>
+            /// 公众号群发通知：按提醒类型（wx_Remind）的模板给表中每个学员（StudentID 列）排队一条模板消息；
+            /// SendSMS 为 true 时同时排队一条短信
+            /// </summary>
+            public static void Send_PublicAnn(DataTable dt, int RemindID, string Keyword1, string Keyword2, string Keyword3, string Keyword4, string Keyword5, string Content, int ClassID, int SchoolID, int UserID, int MsgID, bool SendSMS)
+            {
+                object tempid = pi.db.getValue("select template_id from wx_Remind where RemindID = @RemindID", true,
+                    pi.db.Param("@RemindID", OleDbType.Integer, RemindID));
+                string remark = string.IsNullOrEmpty(Keyword5) ? Content : Keyword5 + " " + Content;
+                foreach (DataRow dr in dt.Rows)
+                {
+                    int sid = swq.Tools.GetInt(dr["StudentID"]);
+                    QueueStudent(sid, Convert.ToString(tempid), Keyword1, Keyword2, Keyword3, Keyword4, remark, "");
+                    if (SendSMS) Send_Student(sid, Keyword1 + " " + remark);
+                }
+            }
+
+            /// <summary>
+            /// 微信通知：消息体放入 wx_Sending 队列，由微信时钟发出
+            /// </summary>
+            public static class WeiXin
+            {
+                /// <summary>
+                /// 给学员发微信通知（学员未绑定公众号时不发）
+                /// </summary>
+                public static void Send_MsgToStudent(string Title, string First, string Msg, int StudentID, int SchoolID, int UserID)
+                {
+                    QueueStudent(StudentID, "", First, Title, Msg, DateTime.Now.ToString("yyyy-MM-dd HH:mm"), "", "");
+                }
+
+                /// <summary>
+                /// 给老师（用户）发微信通知
+                /// </summary>
+                public static void Send_MsgToUser(string Title, string First, string Msg, int ToUserID, int SchoolID, int UserID)
+                {
+                    QueueJson(0, ToUserID, new JavaScriptSerializer().Serialize(new
+                    {
+                        msgtype = "text",
+                        text = new { content = Title + "\n" + First + "\n" + Msg }
+                    }));
+                }
+            }
+            #endregion
+        }
+    }
+}
