@@ -78,8 +78,8 @@ namespace Tests
             string path = Path.Combine(siteRoot, "Temp", file);
             File.Delete(path);
             c.Post(new Dictionary<string, string> { { button, "导 出" } });
-            // 响应是工作簿，不是页面
-            Assert.DoesNotContain("<form", c.Body);
+            // 响应以工作簿开头，不是页面（Mono 的 Response.End 偶尔不中止线程，其后可能还跟着页面）
+            Assert.False(c.Body.TrimStart().StartsWith("<"), "导出返回的是页面");
             using (FileStream f = File.OpenRead(path))
             {
                 return new HSSFWorkbook(f).GetSheetAt(0);
