@@ -15,7 +15,7 @@ DB_FILE="$DATA_DIR/VELLEREN.db"
 export MONO_IOMAP=all
 
 stop() {
-    for p in nginx fastcgi; do
+    for p in nginx fastcgi xvfb; do
         if [ -f "$RUN/$p.pid" ]; then
             kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true
             rm -f "$RUN/$p.pid"
@@ -56,6 +56,8 @@ http {
         listen 127.0.0.1:$PORT;
         root $SITE;
         index Default.aspx default.aspx;
+        # 页面转向 Error.aspx（MTUN.cs），文件名为 error.aspx；IIS 不分大小写，这里同样对上
+        rewrite ^/Error\.aspx\$ /error.aspx last;
         location ~ /(bin|obj|App_Data)/ { deny all; }
         location ~* \.config$ { deny all; }
         location / {
@@ -69,8 +71,17 @@ http {
     }
 }
 EOF
+    # 打印预览（Report/GetPreview）以 WinForms 的打印引擎画页，要有 X 显示：没有 DISPLAY 时起一个 Xvfb
+    if [ -z "$DISPLAY" ] && command -v Xvfb >/dev/null; then
+        rm -f "$RUN/xvfb.display"
+        Xvfb -displayfd 3 -nolisten tcp 3> "$RUN/xvfb.display" > "$RUN/logs/xvfb.out" 2>&1 &
+        echo $! > "$RUN/xvfb.pid"
+        for i in $(seq 1 50); do [ -s "$RUN/xvfb.display" ] && break; sleep 0.1; done
+        export DISPLAY=":$(cat "$RUN/xvfb.display")"
+    fi
     cd "$SITE"
-    SqliteDataPath="$DATA_DIR" nohup fastcgi-mono-server4 /applications=/:"$SITE" /socket=unix:"$RUN/fcgi.sock" \
+    # 页面的编译结果放在本次运行的目录（TMPDIR），同一站点目录上的几个站点不共用 /tmp 下的编译目录
+    SqliteDataPath="$DATA_DIR" TMPDIR="$RUN/tmp" nohup fastcgi-mono-server4 /applications=/:"$SITE" /socket=unix:"$RUN/fcgi.sock" \
         /logfile="$RUN/logs/fastcgi.log" /loglevels=Standard > "$RUN/logs/fastcgi.out" 2>&1 &
     echo $! > "$RUN/fastcgi.pid"
     for i in $(seq 1 100); do [ -S "$RUN/fcgi.sock" ] && break; sleep 0.1; done

@@ -275,7 +275,7 @@ namespace VELLEREN
                         int StuClassID = db.StuClass.InsertStuClassTran(BillItemID, StudentID, ClassID, ClassName, cDateTime.Now.ToString(), ExpiryDate == System.Convert.DBNull ? 1 : 2,
                          Lessons, ExpiryDate, 0, 0, 1, 1, "自助选班", SchoolID, SchoolName, SchoolID, SchoolName, UserID, TrueName);
 
-                        db.Student.ClearGrabClass(ClassID, StudentID);
+                        Kernel.StuBuyManager.ClearLockClass(ClassID, StudentID);
                     }
                     catch (Exception ex)
                     {
@@ -680,7 +680,7 @@ namespace VELLEREN
                         // Per-lesson refunds price each returned lesson at the price of the
                         // purchase row it came from. Rows are consumed in the order returned,
                         // until backLessons lessons are counted.
-                        DataTable dt = db.Attend.GetBackLessonInfo(StuClassID, backLessons);
+                        DataTable dt = Kernel.LessonPriceManger.GetBackLessonInfo(StuClassID, backLessons);
                         cp.backinfo = dt;
                         int l = backLessons;
                         decimal sumpri = 0;
@@ -889,7 +889,7 @@ namespace VELLEREN
                 #region 按课
                 case 2:
 
-                    DataTable dt = db.Attend.GetBackLessonInfo(StuClassID, backLesson);
+                    DataTable dt = Kernel.LessonPriceManger.GetBackLessonInfo(StuClassID, backLesson);
                     _Rtn.backInfo = dt;
                     int l = backLesson;
                     decimal sumpri = 0;

@@ -15,7 +15,7 @@ using System . Web . Configuration ;
 using System . Web . UI ;
 using System . Web . UI . WebControls ;
 using System . Web . UI . HtmlControls ;
-using VELLEREN . db ;
+using static VELLEREN.db;
 using VELLEREN . Class ;
 using seltevio = VELLEREN.swq; using static VELLEREN.swq;
 using VELLEREN . UserCol ;
@@ -24,6 +24,7 @@ using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN . Class
 {
+    using Web = VELLEREN.swq.Web; using Tools = VELLEREN.swq.Tools; using Unit = System.Web.UI.WebControls.Unit;
     /// <summary>
     /// Page for opening a new class or editing an existing one. A missing or empty ClassID query
     /// string means add mode, and any other value means edit mode. Every branch below decides
@@ -34,7 +35,7 @@ namespace VELLEREN . Class
         protected HtmlLink linkStyle ;
         protected HtmlForm form1 ;
         protected ScriptManager ScriptManager1 ;
-        protected Ann Ann1 ;
+        protected UserCol.Ann Ann1 ;
         protected TextBox tbxClassID ;
         protected CheckBox cbxAutoID ;
         protected TextBox tbxClassName ;
@@ -89,7 +90,7 @@ namespace VELLEREN . Class
         protected Button btnSubmit ;
         protected HtmlGenericControl __mt_labBack ;
         protected UpdatePanel up ;
-        protected Dictionary Dictionary1 ;
+        protected UserCol.Dictionary Dictionary1 ;
 
         protected void Page_Load ( object sender , EventArgs e )
         {
@@ -364,7 +365,7 @@ namespace VELLEREN . Class
             // Only when VersionType is 0 and a class is being added, the total class count must
             // stay below MaxClassCount. For example, with a limit of 50 and 50 existing classes
             // the save is refused.
-            if (VersionType == 0 && string.IsNullOrEmpty(Request.QueryString["ClassID"]) )
+            if (swq.VersionType == 0 && string.IsNullOrEmpty(Request.QueryString["ClassID"]) )
             {
                 if (!( db.GetCount("Class") < MaxClassCount) )
                 {

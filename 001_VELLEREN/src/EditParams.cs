@@ -13,7 +13,7 @@ namespace VELLEREN
         /// Only the first value for a key is kept. Every call also clears all pending new, edit and
         /// delete entries, so originals go in before any changes are recorded.
         /// </summary>
-        public void AddOriginal(int key, object o)
+        public void AddOriginal(object key, object o)
         {
             //首先确定添加到原始值中：
             if (!originalitems.ContainsKey(key)) originalitems.Add(key,o);
@@ -28,7 +28,7 @@ namespace VELLEREN
         /// <summary>
         /// A key that is already an original counts as an edit, not as new.
         /// </summary>
-        public void AddNew(int key, object o)
+        public void AddNew(object key, object o)
         {
             Clear(key);
 
@@ -54,7 +54,7 @@ namespace VELLEREN
         /// For a key that is not an original, only the pending entry is removed. Adding and then
         /// deleting an item leaves nothing.
         /// </summary>
-        public void AddDel(int key,object o)
+        public void AddDel(object key,object o)
         {
             Clear(key);
 
@@ -72,7 +72,7 @@ namespace VELLEREN
         /// For a key that is not an original, nothing is recorded and any pending new entry is
         /// dropped.
         /// </summary>
-        public void AddEdit(int key, object o)
+        public void AddEdit(object key, object o)
         {
             Clear(key);
 
@@ -89,7 +89,7 @@ namespace VELLEREN
         /// <summary>
         /// Keeps each key in at most one queue, so the last operation wins.
         /// </summary>
-        private void Clear(int key)
+        private void Clear(object key)
         {        //每次添加参数列表前，得先清空编辑和删除队列中的此项信息，
 
             //然后再添加：实现参数队列的添加，修改，删除保留最后一次操作的原则
@@ -101,8 +101,8 @@ namespace VELLEREN
             if (newitems.ContainsKey(key)) newitems.Remove(key);
         }
 
-        private Dictionary<int, object> newitems = new Dictionary<int, object>();
-        public Dictionary<int, object> NewItems
+        private Dictionary<object, object> newitems = new Dictionary<object, object>();
+        public Dictionary<object, object> NewItems
         {
             get
             {
@@ -111,8 +111,8 @@ namespace VELLEREN
         }
 
 
-        private Dictionary<int, object> edititems = new Dictionary<int, object>();
-        public Dictionary<int, object> EditItems
+        private Dictionary<object, object> edititems = new Dictionary<object, object>();
+        public Dictionary<object, object> EditItems
         {
             get
             {
@@ -120,8 +120,8 @@ namespace VELLEREN
             }
         }
 
-        private Dictionary<int, object> delitems = new Dictionary<int, object>();
-        public Dictionary<int, object> DelItems
+        private Dictionary<object, object> delitems = new Dictionary<object, object>();
+        public Dictionary<object, object> DelItems
         {
             get
             {
@@ -129,6 +129,6 @@ namespace VELLEREN
             }
         }
 
-        private Dictionary<int, object> originalitems = new Dictionary<int, object>();
+        private Dictionary<object, object> originalitems = new Dictionary<object, object>();
     }
 }

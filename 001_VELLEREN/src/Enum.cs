@@ -156,7 +156,15 @@ namespace VELLEREN
     {
         Script,
         Redirect,
-        Transfer
+        Transfer,
+        /// <summary>
+        /// 提示框，关闭后留在本页（同 Script）
+        /// </summary>
+        InformationClose,
+        /// <summary>
+        /// 提示框，由用户自行点击关闭（同 Script）
+        /// </summary>
+        SelfClick
     }
 
 

@@ -200,7 +200,7 @@ namespace VELLEREN
         {
             if (this.msgs.Count > 0)
             {
-				if( this._Mode == MessageMode.Script )
+				if( this._Mode == MessageMode.Script || this._Mode == MessageMode.InformationClose || this._Mode == MessageMode.SelfClick )
 				{
 					string msg = "";
 					for( int i=0;i<this.msgs.Count;i++)

@@ -308,6 +308,26 @@ namespace VELLEREN
                 }
             }
 
+            /// <summary>
+            /// 在调用者的事务中记下会话的最新消息：未读数、双方头像、最后时间与内容
+            /// </summary>
+            internal static void UpdateAppTopic(OleDbCommand Comm, int NewCount, string FriendFace, string MyFace, string LastPostTime, string LastContent, int AppTopicID)
+            {
+                exc(Comm, "Update AppTopic set NewCount = @NewCount, FriendFace = @FriendFace, MyFace = @MyFace, LastPostTime = @LastPostTime, LastContent = @LastContent where AppTopicID = @AppTopicID", true,
+                    Param("@NewCount", OleDbType.Integer, NewCount), Param("@FriendFace", OleDbType.VarWChar, FriendFace ?? ""), Param("@MyFace", OleDbType.VarWChar, MyFace ?? ""),
+                    Param("@LastPostTime", OleDbType.DBTimeStamp, System.DateTime.Parse(LastPostTime)), Param("@LastContent", OleDbType.VarWChar, LastContent ?? ""),
+                    Param("@AppTopicID", OleDbType.Integer, AppTopicID));
+            }
+
+            /// <summary>
+            /// 在调用者的事务中插入一条消息
+            /// </summary>
+            internal static void InsertAppMsg(OleDbCommand Comm, int AppTopicID, int FriendID, string FriendName, int FriendType, string FriendFace, int MyID, string MyName, int MyType, string MyFace, string PostTime, string PostContent, int ReadState, int MsgType)
+            {
+                InsertRow(Comm, "AppMsg", "AppTopicID,FriendID,FriendName,FriendType,FriendFace,MyID,MyName,MyType,MyFace,PostTime,PostContent,ReadState,MsgType",
+                    AppTopicID, FriendID, FriendName, FriendType, FriendFace, MyID, MyName, MyType, MyFace, System.DateTime.Parse(PostTime), PostContent, ReadState, MsgType);
+            }
+
         }
         #endregion
     }

@@ -35,13 +35,15 @@ namespace VELLEREN
                 cmd.Transaction = otran;
                 try
                 {
-                    SignInSDK.SignInDb SD = SignInSDK.GetSignInDb(cmd, SchoolID, ClassType, DateAndTime, StudentID);
+                    VELLEREN.Kernel.SelfSignInManager SD = VELLEREN.Kernel.SignInClass.GetSignInManager(cmd, SchoolID, 0, ClassType, DateAndTime, StudentID);
 
 
                     // FoundStart is only called when the sign-in data has periods.
-                    if (SD.LD.Items.Count > 0)
+                    if (SD.Items.Count > 0)
                     {
-                        SignInRows.ItemCollection ii = SD.LD.FoundStart(_Test);
+                        SignInRows LD = new SignInRows();
+                        foreach (SignInRows.Item i in SD.Items) LD.Items.Add(i);
+                        SignInRows.ItemCollection ii = LD.FoundStart(_Test);
 
                         foreach(SignInRows.Item i in ii){
                             Response.Write(i.StartDate + " " + i.EndDate + "<br />");

@@ -36,6 +36,7 @@ namespace VELLEREN
                         // one, so 12 becomes 13.
                         int Max = GetMaxID(Comm, "Storeroom", "StoreroomID") + 1;
                         int StoreroomID = InsertStoreroom(Comm, StoreroomName, Max, SchoolID);
+                        db.StoCommodity.autoStoreroom(Comm, StoreroomID, StoreroomName);
 
                         Tran.Commit();
                         return true;

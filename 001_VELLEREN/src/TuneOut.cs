@@ -90,7 +90,7 @@ namespace VELLEREN
                         {
                             // A missing destination row is created so the transfer has a target
                             // row to credit.
-                            tStoCommodityID = db.StoCommodity.InsertStoCommodity(Comm, CommodityID, CommodityName, ToStoreroomID, ToStoreroomName);
+                            tStoCommodityID = db.StoCommodity.autoStoCommodity(Comm, CommodityID, CommodityName, ToStoreroomID, ToStoreroomName);
                         }
 
                         // The record is written before the stock moves, and all of it commits or

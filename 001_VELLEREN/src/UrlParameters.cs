@@ -11,7 +11,7 @@ namespace VELLEREN
     /// Render-XHTML1.0 TS-2012-03-02
     /// Version-6.0.5.25729 
     /// </summary>
-    public class UrlParameters
+    public class UrlParameters : System.Collections.IEnumerable
     {
         protected Dictionary<string, string> ps;
         public UrlParameters()
@@ -46,12 +46,12 @@ namespace VELLEREN
         /// </summary>
         /// <param name="name"></param>
         /// <param name="value"></param>
-        public void Add(string name, object value)
+        public UrlParameters Add(string name, object value)
         {
             // Empty names, null, DBNull and values that are blank after trimming are skipped. A
             // name already present makes Dictionary.Add throw ArgumentException.
-            if (string.IsNullOrEmpty(name)) return;
-            if (value == null || value is DBNull) return;
+            if (string.IsNullOrEmpty(name)) return this;
+            if (value == null || value is DBNull) return this;
             string Value = "";
             if (value is ListItem)
             {
@@ -70,10 +70,18 @@ namespace VELLEREN
             Value = Value.Trim();
             if (Value.Length > 0)
                 ps.Add(name, Value);
+            return this;
         }
         public void Clear()
         {
             ps.Clear();
+        }
+        /// <summary>
+        /// 枚举参数（集合初始值设定项 new UrlParameters { { "名", 值 } } 经 Add 添加）
+        /// </summary>
+        public System.Collections.IEnumerator GetEnumerator()
+        {
+            return ps.GetEnumerator();
         }
         /// <summary>
         /// Render Url

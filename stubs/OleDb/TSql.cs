@@ -1,6 +1,6 @@
 // 替身（stubs/OleDb）：把代码中的 T-SQL 改写成 SQLite 能执行的 SQL，并按 SQL Server 的类型还原结果值。
 // 改写：TOP n → LIMIT n（TOP n PERCENT 去掉）、ISNULL → ifnull、DATEPART/DATEADD/DATEDIFF 的日期部分加引号、
-// 字符串间的 + → ||、N'..' → '..'、建表时的 IDENTITY(1,1) 与 (max)；@名称 与 ? 参数换成按位置编号的 SQLite 参数。
+// 字符串间的 + → ||、N'..' → '..'、建表时的 IDENTITY(1,1) 与 (max)、BACKUP DATABASE → VACUUM INTO；@名称 与 ? 参数换成按位置编号的 SQLite 参数。
 // 另在 SQLite 中注册 LEN、STR、GETDATE、DATEADD、DATEDIFF、DATEPART。
 using System;
 using System.Collections.Generic;
@@ -147,6 +147,26 @@ namespace Stubs
         #region 改写
 
         /// <summary>
+        /// BACKUP DATABASE 库名 TO DISK = 文件 [WITH …] → VACUUM INTO 文件（把整个库写成一个新的 SQLite 文件）
+        /// </summary>
+        private static void Backup(List<Tok> t, int i)
+        {
+            int eq = i;
+            while (eq < t.Count && !t[eq].IsPunct("=")) eq++;
+            if (eq >= t.Count) return;
+            for (int k = i; k <= eq; k++) t[k].Text = "";
+            t[i].Text = "VACUUM INTO ";
+            for (int k = eq + 1; k < t.Count; k++)
+            {
+                if (t[k].Is("with"))
+                {
+                    for (int m = k; m < t.Count; m++) t[m].Text = "";
+                    break;
+                }
+            }
+        }
+
+        /// <summary>
         /// 把 T-SQL 改写为 SQLite 的 SQL。placeholders 依次收到每个参数位置的名称（? 为 null），
         /// 返回前由 bind 给出该位置对应的 SQLite 参数名。hints 收到结果列名 → 按表达式推断的类型。
         /// </summary>
@@ -184,6 +204,10 @@ namespace Stubs
                     if (w == "isnull" && call)
                     {
                         tok.Text = "ifnull";
+                    }
+                    else if (w == "backup" && Prev(t, i) < 0)
+                    {
+                        Backup(t, i);
                     }
                     else if ((w == "datepart" || w == "dateadd" || w == "datediff" || w == "datename") && call)
                     {

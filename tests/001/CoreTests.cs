@@ -22,12 +22,22 @@ namespace Tests
                 Environment.SetEnvironmentVariable("SqliteDataPath", _dir);
                 return;
             }
-            string dir = Path.Combine(Path.GetTempPath(), "core-tests-" + Guid.NewGuid().ToString("N"));
+            _dir = NewDatabase();
+            _ready = true;
+        }
+
+        /// <summary>
+        /// 以 App_Data 的 SQL 文件（与 start.sh 一样按文件名顺序）在新的数据目录中建一个库，并让 OleDb 替身指向它
+        /// </summary>
+        public static string NewDatabase()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "db-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            _dir = dir;
             Environment.SetEnvironmentVariable("SqliteDataPath", dir);
             string appData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "001_VELLEREN", "src", "App_Data");
-            foreach (string f in Directory.GetFiles(appData, "*.sql"))
+            string[] files = Directory.GetFiles(appData, "*.sql");
+            Array.Sort(files, StringComparer.Ordinal);
+            foreach (string f in files)
             {
                 foreach (string stmt in File.ReadAllText(f).Split(new[] { ";\n", ";\r\n" }, StringSplitOptions.RemoveEmptyEntries))
                 {
@@ -35,7 +45,7 @@ namespace Tests
                     if (sql != "") pi.db.exc1(sql);
                 }
             }
-            _ready = true;
+            return dir;
         }
     }
 

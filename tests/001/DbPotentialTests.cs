@@ -11,29 +11,10 @@ namespace Tests
     /// </summary>
     public class DbPotentialTests
     {
-        /// <summary>
-        /// 以 App_Data 的 SQL 文件新建一个库（经 SQL Server 替身）
-        /// </summary>
-        private static void NewDatabase()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "db-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable("SqliteDataPath", dir);
-            string appData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "001_VELLEREN", "src", "App_Data");
-            foreach (string f in Directory.GetFiles(appData, "*.sql"))
-            {
-                foreach (string stmt in File.ReadAllText(f).Split(new[] { ";\n", ";\r\n" }, StringSplitOptions.RemoveEmptyEntries))
-                {
-                    string sql = string.Join("\n", Array.FindAll(stmt.Split('\n'), l => !l.TrimStart().StartsWith("--"))).Trim();
-                    if (sql != "") pi.db.exc1(sql);
-                }
-            }
-        }
-
         [Fact]
         public void ReplyUpdatesThePotentialAndDeletingItUndoesThat()
         {
-            NewDatabase();
+            CoreDatabase.NewDatabase();
             Assert.True(db.Potential.InsertPotentialTran("李四", 0, "", 0, "2026-03-01 10:00:00", 1, "妈妈", "", DBNull.Value, 0, DBNull.Value,
                 "", "13900000000", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", 1, "网络", 1, "一般", "",
                 DBNull.Value, "", 0, "", 1, "系统管理员", 1, "总校", 0));

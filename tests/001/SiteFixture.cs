@@ -77,6 +77,9 @@ namespace Tests
             p.EnvironmentVariables["PORT"] = Port.ToString();
             p.EnvironmentVariables["DATA_DIR"] = DataDir;
             p.EnvironmentVariables["RUN_DIR"] = runDir;
+            // ASP.NET 的编译临时目录（Path.GetTempPath 下按站点路径命名）各站点分开，同时运行的站点互不删改
+            Directory.CreateDirectory(Path.Combine(runDir, "aspnet"));
+            p.EnvironmentVariables["TMPDIR"] = Path.Combine(runDir, "aspnet");
             using (Process proc = Process.Start(p))
             {
                 proc.WaitForExit(300000);
@@ -98,8 +101,14 @@ namespace Tests
     {
         private readonly SiteFixture site;
         private readonly CookieContainer cookies = new CookieContainer();
+        /// <summary>登录后的 cookie（上传文件等自行发送的请求用）</summary>
+        public CookieContainer Cookies { get { return cookies; } }
         public string Url = "";
         public string Body = "";
+        /// <summary>
+        /// 不为空时作为请求的 Referer（如 Report/SilverReport 只回应从统计页打开的请求）
+        /// </summary>
+        public string Referer;
 
         public SiteClient(SiteFixture site)
         {
@@ -160,6 +169,7 @@ namespace Tests
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(uri);
                 req.CookieContainer = cookies;
                 req.AllowAutoRedirect = false;
+                if (Referer != null) req.Referer = Referer;
                 req.Timeout = 180000;
                 if (post != null)
                 {

@@ -32,14 +32,19 @@ namespace Tests
         }
 
         /// <summary>
-        /// 四个插件查询（SearchType 1，Params 为页面文件），一个班（课程名含年级、科目、班型），一名在读学员，本月一节 2 课时的课与出勤
+        /// 四个插件查询（SearchType 1，Params 为页面文件），由管理员在 001 的“登记插件”页（Search/PostSearchPlugIns）登记，出现在教务（3）；
+        /// 一个班（课程名含年级、科目、班型），一名在读学员，本月一节 2 课时的课与出勤
         /// </summary>
         private void Seed()
         {
+            SiteClient admin = new SiteClient(site);
+            admin.Login("admin", "admin");
             foreach (string[] s in new[] { new[] { "出勤表", "AttendancePage.aspx" }, new[] { "课程表", "CourseSchedulePage.aspx" }, new[] { "学员考勤消费表", "mt202001354-01.aspx" }, new[] { "老师课时费", "ClassFeeReport.aspx" } })
             {
-                site.Sql("insert into Search (SearchName, SearchType, Params, SetGroup, LockState, Allow, GroupAndUsers) values ('" + s[0] + "', 1, '" + s[1] + "', '3', 1, 0, '')");
+                admin.Get("Search/PostSearchPlugIns.aspx");
+                admin.Post(new Dictionary<string, string> { { "tbxSearchName", s[0] }, { "ddlReportFiles", s[1] }, { "cblSetGroup$2", "3" }, { "ddlAllow", "0" }, { "rblLockState", "1" }, { "tbxRemark", "" }, { "btnSubmit", "提 交" } });
             }
+            Assert.Equal(4L, site.Sql("select count(*) from Search where SearchType = 1 and SetGroup = '3'"));
             site.Sql("insert into Course (CourseName, CourseTypeID, Price, Orders, LockState) values ('05年级数学一对一', 1, 100, 1, 1)");
             long courseID = (long)site.Sql("select max(CourseID) from Course");
             site.Sql(string.Format("insert into Class (ClassID, ClassName, CourseID, CourseName, TeacherID, TeacherName, StartDate, LessonFee, Custom1, Custom4, StuCount, SchoolID, SchoolName) values (9001, '数学一班', {0}, '05年级数学一对一', 1, '系统管理员', '{1}-01-10 00:00:00', 20, '50', '一对一', 1, 1, '总校')", courseID, lesson.Year));

@@ -63,7 +63,7 @@ namespace VELLEREN.Admin
             // example, list.xlsx uploaded by user 7 is saved as list_7_<timestamp>.xls; ".xls" is
             // always used whatever the uploaded extension.
             string newFileName = now.ToString("yyyy-MM-dd(HH.mm,ss)");
-            string savefile = Path.GetFileNameWithoutExtension(fuExcel.FileName) + "_" + UserInfo.UserID + "_" + newFileName + ".xls";
+            string savefile = System.IO.Path.GetFileNameWithoutExtension(fuExcel.FileName) + "_" + UserInfo.UserID + "_" + newFileName + ".xls";
             fpath = seltevio.SystemPhysicalPath + "Temp/" + savefile;
 
             //file copy

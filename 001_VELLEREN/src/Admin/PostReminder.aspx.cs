@@ -59,9 +59,9 @@ namespace VELLEREN.Admin
                     this.tbxCountSql.Text = sqlz;
                     this.tbxContentSql.Text = sqlk;
                     this.tbxNavigateUrl.Text = rtb.Rows[0]["NavigateUrl"].ToString();
-                    this.rblLockState.Selected(rtb.Rows[0]["LockState"]);
+                    swq.Web.Selected(this.rblLockState, rtb.Rows[0]["LockState"]);
                     this.tbxTarget.Text = rtb.Rows[0]["Target"].ToString();
-                    this.ddlAllow.Selected(rtb.Rows[0]["Allow"]);
+                    swq.Web.Selected(this.ddlAllow, rtb.Rows[0]["Allow"]);
                     this.SetSelected(rtb.Rows[0]["GroupAndUsers"].ToString());
                     this.tbxRemark.Text = rtb.Rows[0]["Remark"].ToString();
                 }

@@ -37,7 +37,7 @@ namespace VELLEREN.Admin
                 // school (SchoolID > 0) is fixed to that school.
                 this.ddlSchool0.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), "全部（全局）");
                 this.ddlSchool0.DataBind();
-                this.ddlSchool0.Selected(UserInfo.SchoolID);
+                swq.Web.Selected(this.ddlSchool0, UserInfo.SchoolID);
                 if (UserInfo.SchoolID > 0) this.ddlSchool0.Enabled = false;
 
                 if (!string.IsNullOrEmpty(Request.QueryString["UserID"]))
@@ -48,10 +48,10 @@ namespace VELLEREN.Admin
                     {
                         this.tbxUserName.Text = dt.Rows[0]["UserName"].ToString();
                         this.tbxTrueName.Text = dt.Rows[0]["TrueName"].ToString();
-                        this.ddlUserFace.Selected(dt.Rows[0]["UserFace"]);
+                        swq.Web.Selected(this.ddlUserFace, dt.Rows[0]["UserFace"]);
                         this.tbxPhone.Text = dt.Rows[0]["Phone"].ToString();
-                        this.ddlLockState.Selected(dt.Rows[0]["LockState"]);
-                        this.ddlSchool.Selected(dt.Rows[0]["SchoolID"]);
+                        swq.Web.Selected(this.ddlLockState, dt.Rows[0]["LockState"]);
+                        swq.Web.Selected(this.ddlSchool, dt.Rows[0]["SchoolID"]);
                     }
 
                     this.lbxSelected.Items.Clear();
@@ -87,7 +87,7 @@ namespace VELLEREN.Admin
                     // to the second entry.
                     this.tbxUserName.Text = Request.QueryString["UserName"];
                     this.tbxTrueName.Text = Request.QueryString["TrueName"];
-                    this.ddlSchool.Selected(Request.QueryString["SchoolID"]);
+                    swq.Web.Selected(this.ddlSchool, Request.QueryString["SchoolID"]);
                     ddlLockState.SelectedIndex = 1;
                     this.ViewState["EditParams"] = new EditParams();
                 }

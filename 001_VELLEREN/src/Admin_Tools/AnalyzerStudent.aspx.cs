@@ -248,7 +248,7 @@ namespace VELLEREN.Admin_Tools
             // "sid$<number>", which the code below turns into a redirect carrying that number in
             // the query string.
             this.tbxStudentID.Attributes.Add("onclick", "javascript:void(StudentBox());");
-            string strArg = this.Request.Params.Get(this.postEventArgumentID);
+            string strArg = this.Request.Params.Get(postEventArgumentID);
             if (!string.IsNullOrEmpty(strArg))
             {
                 string[] argv = strArg.Split('$');

@@ -33,7 +33,7 @@ namespace VELLEREN.Admin_Tools
             // server backup fails, no data is moved.
             if (result)
             {
-                swq.Web.InsertSysLog(string.Format("{0}合并校区前备份了数据库。", UserInfo.TrueName), UserEvent.Update, true, true);
+                swq.Web.InsertSysLog(string.Format("{0}合并校区前备份了数据库。", UserInfo.TrueName), UserEvent.Update, true);
                 int res = db.Class.MergeClass(int.Parse(ddlSourceSchool.SelectedValue), int.Parse(ddlTargetSchool.SelectedValue));
                 labMsg.Text = string.Format("成功转移{0}条数据！", res);
                 // Only placeholders 1 to 3 are used, so the log text holds the count and the two

@@ -47,7 +47,7 @@ namespace VELLEREN.Admin_Tools
             // A non-numeric student ID throws here.
             int studentID = int.Parse(tbxStudentID.Text);
             // This local hides the db class; that class is reached through VELLEREN.db below.
-            SignInSDK.SignInDb db = SignInSDK.GetSignInDb(UserInfo.SchoolID, -1, cDateTime.Now.ToString(), studentID);
+            VELLEREN.Kernel.SelfSignInManager db = VELLEREN.Kernel.SignInClass.GetSignInManager(UserInfo.SchoolID, 0, -1, cDateTime.Now.ToString(), studentID);
             TableRow tr = new TableRow();
             TableCell tc = new TableCell();
             tc.Text = "班号";
@@ -79,8 +79,7 @@ namespace VELLEREN.Admin_Tools
             tc = new TableCell();
             tc.Text = "考勤触发排课";
             tr.Cells.Add(tc);
-            SignInRows ldRows = db.LD;
-            foreach (SignInRows.Item Item in ldRows.Items)
+            foreach (SignInRows.Item Item in db.Items)
             {
                 tr = new TableRow();
                 tc = new TableCell();

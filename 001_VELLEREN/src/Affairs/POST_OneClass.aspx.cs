@@ -215,7 +215,7 @@ namespace VELLEREN.Affairs
             if (ddlPostSchool.SelectedItem == null || ddlPostSchool.SelectedItem.Value == "0") m.Add(Rs.Messages.请选择报名点);
             // Custom-version installs cap the total number of classes, checked only when no
             // ClassID is in the query string.
-            if (swq.VersionType == Version.Custom && string.IsNullOrEmpty(Request.QueryString["ClassID"]))
+            if (swq.VersionType == VersionType.Trial && string.IsNullOrEmpty(Request.QueryString["ClassID"]))
                 if (!(db.GetCount("Class") < swq.MaxClassCount)) m.Add(Rs.Messages.班级数超);
             if (m.CallValidate())
             {

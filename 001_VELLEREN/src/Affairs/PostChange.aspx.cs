@@ -455,7 +455,7 @@ namespace VELLEREN.Affairs
         {
             if (!string.IsNullOrEmpty(Request.QueryString["ChangeID"]))
             {
-                ChangeFeeAndLessons d = ChangeManager.accIntoAccountAndLessons(backLessons, swq.Tools.GetInt(ddlStuClass.SelectedValue, 0), tbxDateAndTime.Text, int.Parse(Request.QueryString["ChangeID"]));
+                Kernel.ChangeFeeAndLessons d = ChangeManager.accIntoAccountAndLessons(backLessons, swq.Tools.GetInt(ddlStuClass.SelectedValue, 0), tbxDateAndTime.Text, int.Parse(Request.QueryString["ChangeID"]));
                 // "0.####" keeps up to four decimals and drops trailing zeros. For example,
                 // 12.5000 gives "12.5" and 30 gives "30".
                 tbxIntoAccount.Text = d.OptimizeValue.ToString("0.####");
@@ -465,7 +465,7 @@ namespace VELLEREN.Affairs
             }
             else
             {
-                ChangeFeeAndLessons d = ChangeManager.accIntoAccountAndLessons(backLessons, swq.Tools.GetInt(ddlStuClass.SelectedValue, 0));
+                Kernel.ChangeFeeAndLessons d = ChangeManager.accIntoAccountAndLessons(backLessons, swq.Tools.GetInt(ddlStuClass.SelectedValue, 0));
                 tbxIntoAccount.Text = d.OptimizeValue.ToString("0.####");
                 this.ViewState["QType"] = d.QType;
                 this.ViewState["backinfo"] = d.backInfo;

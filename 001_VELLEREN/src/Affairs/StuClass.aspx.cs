@@ -29,7 +29,7 @@ namespace VELLEREN.Affairs
                 this.Menu1.Items.Add("PostLeave.aspx?StudentID={1}&GetURL=" + swq.Web.PathAndQuery(), Rs.Items.请假);
                 this.Menu1.Items.Add("PostChange.aspx?ChangeType=3&StuClassID={0}&GetURL=" + swq.Web.PathAndQuery(), Rs.Items.转班);
                 this.Menu1.Items.Add("PostChange.aspx?ChangeType=4&StuClassID={0}&GetURL=" + swq.Web.PathAndQuery(), Rs.Items.休学);
-                this.Menu1.Items.Add("PostChange.aspx?ChangeType=5&StuClassID={0}&GetURL=" + swq.Web.PathAndQuery(), Rs.Items.退学);
+                this.Menu1.Items.Add("PostChange.aspx?ChangeType=5&StuClassID={0}&GetURL=" + swq.Web.PathAndQuery(), Rs.Items.退班);
                 this.Menu1.Items.Add("PostChange.aspx?ChangeType=6&StuClassID={0}&GetURL=" + swq.Web.PathAndQuery(), Rs.Items.弃学);
                 this.Menu1.DataBind();
 

@@ -103,8 +103,8 @@ CREATE TABLE Course (
     LockState int NOT NULL DEFAULT 1
 );
 CREATE TABLE PotCourse (
-    PotCourseID int IDENTITY(1,1) PRIMARY KEY,
-    PotCourseName nvarchar(50) NOT NULL,
+    CourseID int IDENTITY(1,1) PRIMARY KEY,
+    CourseName nvarchar(50) NOT NULL,
     Orders int NOT NULL DEFAULT 0,
     LockState int NOT NULL DEFAULT 1
 );

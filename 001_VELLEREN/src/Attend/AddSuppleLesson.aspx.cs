@@ -109,7 +109,7 @@ namespace VELLEREN.Attend
                             Server.HtmlEncode(string.Format("../Register/StuControlPanel.aspx?StudentID={0}&module=1&geturl={1}", dt.Rows[0]["StudentID"], swq.Web.PathAndQuery())));
                         List<object> li2 = db.getValues("select CourseID from Class,LessonTime where Class.ClassID = LessonTime.ClassID and LessonTime.LessonTimeID = " + int.Parse(Request.QueryString["LessonTimeID"]));
                         int courseID = (int)li2[0];
-                        DataTable dtSC = StuCourseManager.GetUsableStuCourse(studentID, courseID);
+                        DataTable dtSC = StuCourseManager.GetUsableStuCourse(studentID, courseID, 0);
                         foreach (DataRow dr in dtSC.Rows)
                         {
                             string scTitle = dr["Title"].ToString();

@@ -88,7 +88,7 @@ namespace VELLEREN.Class
 		/// </summary>
 		DataTable bind(VirtualRecord record, int SchoolID, int ClassType, string ClassName)
 		{
-			using (OleDbConnection con = new OleDbConnection(this.db.ConnectionString))
+			using (OleDbConnection con = new OleDbConnection(db.ConnectionString))
 			{
 				con.Open();
 				OleDbCommand cmd = new OleDbCommand();

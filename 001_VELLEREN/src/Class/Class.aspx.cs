@@ -129,4 +129,13 @@ namespace VELLEREN.Class
             }
         }
     }
+
+    /// <summary>
+    /// 班级类型（Class.ClassType）：1 为个人培训（一对一）
+    /// </summary>
+    public enum Types
+    {
+        班级培训 = 0,
+        个人培训 = 1
+    }
 }

@@ -354,7 +354,7 @@ namespace VELLEREN.Class
         /// </summary>
         public string GetClassColor(int ClassIndex)
         {
-            return swq.Tools.GetColor(this.colors,ClassIndex-1);
+            return System.Drawing.ColorTranslator.ToHtml(swq.Tools.GetColor(this.colors,ClassIndex-1));
         }
 
         /// <summary>

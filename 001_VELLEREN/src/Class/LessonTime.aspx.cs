@@ -14,6 +14,7 @@ using VELLEREN;
 using VELLEREN.Class;
 using VELLEREN.Kernel;
 using Rs = VELLEREN.SafeConverter;
+using Msg = VELLEREN.MessageMode;
 
 
 namespace VELLEREN.Class

@@ -9,7 +9,6 @@ using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
 
 using Rs = VELLEREN.SafeConverter;
-using HtmlKeys = Resources.zh_cn.HtmlKeys;
 
 namespace VELLEREN.Class
 {

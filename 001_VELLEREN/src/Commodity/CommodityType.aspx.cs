@@ -138,7 +138,7 @@ namespace VELLEREN.Commodity
                 }
                 return;
             }
-            this.Message.Show(Rs.Messages.名称不能空);
+            Message.Show(Rs.Messages.名称不能空);
         }
 
         protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)

@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 using System.Data.OleDb;
 using System.Data;
 using System.Web.UI.HtmlControls;
-using api;
+using VELLEREN.api;
 
 namespace VELLEREN.Commodity
 {

@@ -90,9 +90,9 @@ namespace VELLEREN.Commodity
 					tbxDateAndTime.Text = dt.Rows[0]["DateAndTime"] == Convert.DBNull 
                         ? cDateTime.Now.ToString() 
                         : dt.Rows[0]["DateAndTime"].ToString();
-					swq.Web.Selected(ddlProvider, dt.Rows[0]["ProviderID"], autoUserInfo.HistoryKeys.ProviderID);
+					swq.Web.Selected(ddlProvider, dt.Rows[0]["ProviderID"], HistoryKeys.ProviderID);
 					tbxRemark.Text = dt.Rows[0]["Remark"].ToString();
-                    swq.Web.Selected(ddlUser, dt.Rows[0]["UserID"], autoUserInfo.HistoryKeys.UserID);
+                    swq.Web.Selected(ddlUser, dt.Rows[0]["UserID"], HistoryKeys.UserID);
 
                     Int32 btid = (Int32)dt.Rows[0]["BatchTypeID"];
                     if (btid == 1)

@@ -109,7 +109,7 @@ namespace VELLEREN.ConsultManage
                 conn.Open();
                 OleDbCommand comm = new OleDbCommand();
                 comm.Connection = conn;
-                comm.CommandText = "Select * from PotCourse " + (!AppConfig.LockedVisible ? " where PotCourse.LockState = 1 " : "") + " order by Orders asc";
+                comm.CommandText = "Select * from PotCourse " + (!swq.LockedVisible ? " where PotCourse.LockState = 1 " : "") + " order by Orders asc";
                 DataTable dt = Pager.accRecord(comm, record);
                 return dt;
             }

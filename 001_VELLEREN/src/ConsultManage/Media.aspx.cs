@@ -115,7 +115,7 @@ namespace VELLEREN.ConsultManage
 
                 OleDbCommand comm = new OleDbCommand();
                 comm.Connection = conn;
-                comm.CommandText = "Select * from Media " + (!AppConfig.LockedVisible ? " where Media.LockState = 1 " : "") + " order by Orders asc";
+                comm.CommandText = "Select * from Media " + (!swq.LockedVisible ? " where Media.LockState = 1 " : "") + " order by Orders asc";
 
                 DataTable dt = Pager.accRecord(comm, record);
 

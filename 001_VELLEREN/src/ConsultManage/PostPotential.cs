@@ -115,15 +115,15 @@ namespace VELLEREN.ConsultManage
                 switch (postEventArgument)
                 {
                     case "sxmt":
-                        ddlMedia.DataSource = swq.Cache.Fill(swq.Cache.GetMedia(), Rs.请选择);
+                        ddlMedia.DataSource = swq.Cache.Fill(swq.Cache.GetMedia(), Rs.Strings.请选择);
                         ddlMedia.DataBind();
                         break;
                     case "sxkc":
-                        ddlCourse.DataSource = swq.Cache.Fill(swq.Cache.GetPotCourse(), Rs.请选择);
+                        ddlCourse.DataSource = swq.Cache.Fill(swq.Cache.GetPotCourse(), Rs.Strings.请选择);
                         ddlCourse.DataBind();
                         break;
                     case "sxzt":
-                        ddlStatus.DataSource = swq.Cache.Fill(swq.Cache.GetStatus(), Rs.请选择);
+                        ddlStatus.DataSource = swq.Cache.Fill(swq.Cache.GetStatus(), Rs.Strings.请选择);
                         ddlStatus.DataBind();
                         break;
                 }
@@ -181,12 +181,12 @@ namespace VELLEREN.ConsultManage
                 // The lists are bound before the record is loaded so that the Selected calls below
                 // can find the stored ids. btnPost_Click requires a value other than "0" for
                 // school, media, course, user and status, but never checks ddlGather.
-                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), Rs.请选择);
-                ddlCourse.DataSource = swq.Cache.Fill(swq.Cache.GetPotCourse(), Rs.请选择);
-                ddlStatus.DataSource = swq.Cache.Fill(swq.Cache.GetStatus(), Rs.请选择);
+                ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), Rs.Strings.请选择);
+                ddlCourse.DataSource = swq.Cache.Fill(swq.Cache.GetPotCourse(), Rs.Strings.请选择);
+                ddlStatus.DataSource = swq.Cache.Fill(swq.Cache.GetStatus(), Rs.Strings.请选择);
                 // With swq.MediaDef set, the media list is built without the 请选择 entry.
-                ddlMedia.DataSource = swq.Cache.Fill(swq.Cache.GetMedia(), swq.MediaDef ? "" : Rs.请选择);
-                ddlUser.DataSource = swq.Cache.Fill(swq.Cache.GetUsers(), Rs.请选择);
+                ddlMedia.DataSource = swq.Cache.Fill(swq.Cache.GetMedia(), swq.MediaDef ? "" : Rs.Strings.请选择);
+                ddlUser.DataSource = swq.Cache.Fill(swq.Cache.GetUsers(), Rs.Strings.请选择);
                 ddlGather.DataSource = swq.Cache.Fill(swq.Cache.GetUsers(), " ");
 
                 ddlSchool.DataBind();
@@ -267,29 +267,29 @@ namespace VELLEREN.ConsultManage
             // parses SelectedItem.Value.
             if (ddlSchool.SelectedItem == null || ddlSchool.SelectedItem.Value == "0")
             {
-                message.Add(Rm.请选择校区);
+                message.Add(Rs.Messages.请选择校区);
             }
             if (tbxDateAndTime.Text.Trim() == "")
             {
-                message.Add(Rm.请输入日期);
+                message.Add(Rs.Messages.请输入日期);
             }
             if (ddlMedia.SelectedItem == null || ddlMedia.SelectedItem.Value == "0")
             {
-                message.Add(Rm.请选择获知广告的方式);
+                message.Add(Rs.Messages.请选择获知广告的方式);
             }
             if (ddlCourse.SelectedItem == null || ddlCourse.SelectedItem.Value == "0")
             {
-                message.Add(Rm.请选择课程);
+                message.Add(Rs.Messages.请选择课程);
             }
             if (ddlUser.SelectedValue == "0")
             {
-                message.Add(Rm.请选择录入员);
+                message.Add(Rs.Messages.请选择录入员);
             }
             // At least one of tbxTel and tbxPhone must be filled. Any other contact field alone is
             // not enough.
             if (tbxTel.Text.Trim() == "" && tbxPhone.Text.Trim() == "")
             {
-                message.Add(Rm.电话或手机至少填写一个);
+                message.Add(Rs.Messages.电话或手机至少填写一个);
             }
             if (ddlStatus.SelectedValue == "0")
             {

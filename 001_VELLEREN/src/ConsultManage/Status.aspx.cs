@@ -157,11 +157,11 @@ namespace VELLEREN.ConsultManage
                         ((TextBox)e.Row.FindControl("tbxStatusName")).Enabled = false;
                         ((DropDownList)e.Row.FindControl("ddlLockState")).Enabled = false;
 
-                        if (Data.GetInt32(row["NextReplyDays"], 0) <= 0) { ((TextBox)e.Row.FindControl("tbxNextReplyDays")).Text = ""; }
+                        if (swq.Data.GetInt32(row["NextReplyDays"], 0) <= 0) { ((TextBox)e.Row.FindControl("tbxNextReplyDays")).Text = ""; }
                     }
                     else
                     {
-                        if (Data.GetInt32(row["NextReplyDays"], 0) <= 0) { ((Label)e.Row.FindControl("labNextReplyDays")).Text = ""; }
+                        if (swq.Data.GetInt32(row["NextReplyDays"], 0) <= 0) { ((Label)e.Row.FindControl("labNextReplyDays")).Text = ""; }
                     }
                     
                     swq.Web.VisualButtons(e.Row, true, false);

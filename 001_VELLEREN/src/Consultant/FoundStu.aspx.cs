@@ -15,7 +15,7 @@ namespace VELLEREN.Consultant
         protected void Page_Load(object sender, EventArgs e)
         {
             CallPurviewGroup(PurviewGroup.咨询报名权限);
-            JScript.wpCalendar();
+            swq.JScript.wpCalendar();
             if (!IsPostBack)
             {
                 ddlSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), " ");
@@ -74,12 +74,12 @@ namespace VELLEREN.Consultant
                 }
                 if (!string.IsNullOrEmpty(PotentialName))  // 组合姓名条件
                 {
-                    where += Data.And(where) + " Potential.PotentialName = @PotentialName";
+                    where += swq.Data.And(where) + " Potential.PotentialName = @PotentialName";
                     comm.Parameters.Add("@PotentialName", OleDbType.VarChar, 50).Value = PotentialName;
                 }
                 if (!string.IsNullOrEmpty(Tel))  // 组合电话条件
                 {
-                    where += Data.And(where) + "(Potential.Tel = @Tel or Potential.Phone = @Tel or Potential.Tel1 = @Tel or Potential.Tel2 = @Tel or Potential.Tel3 = @Tel)";
+                    where += swq.Data.And(where) + "(Potential.Tel = @Tel or Potential.Phone = @Tel or Potential.Tel1 = @Tel or Potential.Tel2 = @Tel or Potential.Tel3 = @Tel)";
                     comm.Parameters.Add("@Tel", OleDbType.VarChar, 50).Value = Tel;
                 }
                 where = "Select Potential.* from Potential" + (string.IsNullOrEmpty(where) ? "" : " where " + where) + " order by Potential.DateAndTime desc";
@@ -91,7 +91,7 @@ namespace VELLEREN.Consultant
                 {
                     ids.Items.Add((int)dr["PotentialID"]);
                 }
-                this.Session["tempPotentialID" + AppConfig.Partition] = ids;
+                this.Session["tempPotentialID" + swq.Partition] = ids;
 
                 return dt;
             }
@@ -135,12 +135,12 @@ namespace VELLEREN.Consultant
                 }
                 if (!string.IsNullOrEmpty(StudentName))  // 组合姓名条件
                 {
-                    where += Data.And(where) + " Student.StudentName = @StudentName";
+                    where += swq.Data.And(where) + " Student.StudentName = @StudentName";
                     comm.Parameters.Add("@StudentName", OleDbType.VarChar, 50).Value = StudentName;
                 }
                 if (!string.IsNullOrEmpty(Tel))  // 组合电话条件
                 {
-                    where += Data.And(where) + "(Student.Tel = @Tel or Student.Phone = @Tel or Student.Tel1 = @Tel or Student.Tel2 = @Tel or Student.Tel3 = @Tel or Student.FatherPhone = @Tel or Student.MotherPhone = @Tel)";
+                    where += swq.Data.And(where) + "(Student.Tel = @Tel or Student.Phone = @Tel or Student.Tel1 = @Tel or Student.Tel2 = @Tel or Student.Tel3 = @Tel or Student.FatherPhone = @Tel or Student.MotherPhone = @Tel)";
                     comm.Parameters.Add("@Tel", OleDbType.VarChar, 50).Value = Tel;
                 }
                 where = "Select Student.* from Student" + (string.IsNullOrEmpty(where) ? "" : " where " + where) + " order by Student.DateAndTime desc";

@@ -228,7 +228,7 @@ namespace VELLEREN.Consultant
             this.tbxNextReplyDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
             swq.Web.setDictionary(this.tbxClass, 4);
             swq.Web.setDictionary(this.tbxSchool, 8);
-            string str = base.Request.Params.Get(base.postEventArgumentID);
+            string str = base.Request.Params.Get(postEventArgumentID);
             if (!string.IsNullOrEmpty(str))
             {
                 switch (str)

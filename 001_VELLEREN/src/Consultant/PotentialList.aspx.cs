@@ -41,8 +41,8 @@ namespace VELLEREN.Consultant
             tbxStartDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
             tbxEndDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
 
-            swq.Web.setDictionary(tbxSchool, DicTypeValue.生源学校);
-            swq.Web.setDictionary(tbxClass, DicTypeValue.生源班级);
+            swq.Web.setDictionary(tbxSchool, 8);
+            swq.Web.setDictionary(tbxClass, 4);
 
             if (!IsPostBack)
             {

@@ -15,7 +15,7 @@ namespace VELLEREN.Consultant
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            VersionType versionType = VersionType;
+            VersionType versionType = swq.VersionType;
 
             switch (versionType)
             {

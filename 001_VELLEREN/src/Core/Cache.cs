@@ -46,6 +46,7 @@ namespace VELLEREN
             public static void RemoveCache(string key)
             {
                 HttpRuntime.Cache.Remove(key + swq.Partition);
+                HttpRuntime.Cache.Remove("caLastBaseDbDate" + swq.Partition);
             }
 
             /// <summary>
@@ -89,8 +90,16 @@ namespace VELLEREN
             /// </summary>
             public static DataTable Fill(DataTable dt, string Filter, string FirstItem)
             {
+                return Fill(dt, Filter, null, FirstItem);
+            }
+
+            /// <summary>
+            /// 按 Filter 筛选、按 Sort 排序的副本，FirstItem 不为空时在最前加一行
+            /// </summary>
+            public static DataTable Fill(DataTable dt, string Filter, string Sort, string FirstItem)
+            {
                 DataTable r = dt.Clone();
-                DataRow[] rows = string.IsNullOrEmpty(Filter) ? dt.Select() : dt.Select(Filter);
+                DataRow[] rows = dt.Select(string.IsNullOrEmpty(Filter) ? null : Filter, string.IsNullOrEmpty(Sort) ? null : Sort);
                 if (!string.IsNullOrEmpty(FirstItem))
                 {
                     DataRow first = r.NewRow();
@@ -275,7 +284,7 @@ namespace VELLEREN
             /// </summary>
             public static DataTable GetPotCourse()
             {
-                return Get("caPotCourse", "select * from PotCourse order by Orders", "PotCourseID");
+                return Get("caPotCourse", "select * from PotCourse order by Orders", "CourseID");
             }
 
             /// <summary>
@@ -348,6 +357,14 @@ namespace VELLEREN
             public static DataTable GetOtherFeeUnit()
             {
                 return Get("caOtherFeeUnit", "select * from OtherFeeUnit order by Orders", "OtherFeeUnitID");
+            }
+
+            /// <summary>
+            /// 系统计价单位（UnitType 1 课程、2 收费项目）
+            /// </summary>
+            public static DataTable GetSysUnit()
+            {
+                return Get("caSysUnit", "select * from SysUnit order by Orders", "UnitID");
             }
 
             /// <summary>
@@ -464,6 +481,83 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 最后登记人脸的时间（键 caLastFaceDate；人脸变动后清除）；没有人脸日志时为 DateTime.MinValue
+            /// </summary>
+            public static DateTime LastFaceDate
+            {
+                get { return LastLogDate("caLastFaceDate", "select max(DateAndTime) from FaceLog"); }
+            }
+
+            /// <summary>
+            /// 最后登记指纹的时间（键 caLastFingerDate；指纹变动后清除）
+            /// </summary>
+            public static DateTime LastFingerDate
+            {
+                get { return LastLogDate("caLastFingerDate", "select max(DateAndTime) from FingerLog"); }
+            }
+
+            /// <summary>
+            /// 基础数据（校区、课程、媒体、状态……）最后更新的时间：RemoveCache 清除基础数据缓存时一并清除，再读时取当前时间
+            /// </summary>
+            public static DateTime LastBaseDbDate
+            {
+                get
+                {
+                    string k = "caLastBaseDbDate" + swq.Partition;
+                    object o = HttpRuntime.Cache[k];
+                    if (o == null)
+                    {
+                        o = cDateTime.Now;
+                        HttpRuntime.Cache.Insert(k, o);
+                    }
+                    return (DateTime)o;
+                }
+            }
+
+            /// <summary>
+            /// 某人（UserType：1 学员、3 用户）是否有待取的推送消息（键 caAppUser；排队新消息时清除）
+            /// </summary>
+            public static bool ExistAppUser(int UserID, int UserType)
+            {
+                string k = AppUserKey(UserID, UserType);
+                object o = HttpRuntime.Cache[k];
+                if (o == null)
+                {
+                    o = pi.db.getInt("select count(*) from AppSending where ToID = @ToID and ToType = @ToType", true,
+                        pi.db.Param("@ToID", System.Data.OleDb.OleDbType.Integer, UserID), pi.db.Param("@ToType", System.Data.OleDb.OleDbType.Integer, UserType)) > 0;
+                    HttpRuntime.Cache.Insert(k, o, null, DateTime.Now.AddMinutes(Minutes), System.Web.Caching.Cache.NoSlidingExpiration);
+                }
+                return (bool)o;
+            }
+
+            /// <summary>
+            /// 记下某人的推送消息已取完
+            /// </summary>
+            public static void DelAppUser(int UserID, int UserType)
+            {
+                HttpRuntime.Cache.Insert(AppUserKey(UserID, UserType), false, null, DateTime.Now.AddMinutes(Minutes), System.Web.Caching.Cache.NoSlidingExpiration);
+            }
+
+            internal static string AppUserKey(int UserID, int UserType)
+            {
+                return "caAppUser" + UserType + "_" + UserID + swq.Partition;
+            }
+
+            private static DateTime LastLogDate(string key, string sql)
+            {
+                string k = key + swq.Partition;
+                object o = HttpRuntime.Cache[k];
+                if (o == null)
+                {
+                    object v = pi.db.getValue(sql);
+                    DateTime d;
+                    o = v is DateTime ? (DateTime)v : (v != null && DateTime.TryParse(v.ToString(), out d) ? d : DateTime.MinValue);
+                    HttpRuntime.Cache.Insert(k, o, null, DateTime.Now.AddMinutes(Minutes), System.Web.Caching.Cache.NoSlidingExpiration);
+                }
+                return (DateTime)o;
+            }
+
+            /// <summary>
             /// 微信提醒设置（以 RemindID 为主键）
             /// </summary>
             public static DataTable GetWXRemind()
@@ -531,6 +625,55 @@ namespace VELLEREN
                 return dt;
             }
 
+            #endregion
+
+            #region 打印队列
+            /// <summary>
+            /// 某校区某类型（0 为任意类型）的打印队列中是否有文档（键 caPrintFiles_校区；打印客户端轮询，提交时置位，取走后清除再从 Printing 表读）
+            /// </summary>
+            public static bool ExistPrintFiles(int SchoolID, int DocType)
+            {
+                string k = "caPrintFiles_" + SchoolID + swq.Partition;
+                Dictionary<int, bool> d = HttpRuntime.Cache[k] as Dictionary<int, bool>;
+                if (d == null)
+                {
+                    d = new Dictionary<int, bool>();
+                    HttpRuntime.Cache.Insert(k, d, null, DateTime.Now.AddMinutes(Minutes), System.Web.Caching.Cache.NoSlidingExpiration);
+                }
+                lock (d)
+                {
+                    bool b;
+                    if (!d.TryGetValue(DocType, out b))
+                    {
+                        b = db.Print.GetPrinting(SchoolID, DocType).Rows.Count > 0;
+                        d[DocType] = b;
+                    }
+                    return b;
+                }
+            }
+
+            /// <summary>
+            /// 提交了一个文档到打印队列
+            /// </summary>
+            public static void AddPrintFiles(int SchoolID, int DocType)
+            {
+                ExistPrintFiles(SchoolID, DocType);
+                Dictionary<int, bool> d = HttpRuntime.Cache["caPrintFiles_" + SchoolID + swq.Partition] as Dictionary<int, bool>;
+                if (d == null) return;
+                lock (d)
+                {
+                    d[DocType] = true;
+                    d[0] = true;
+                }
+            }
+
+            /// <summary>
+            /// 打印客户端取走了文档：清除该校区的标记，下次从 Printing 表读
+            /// </summary>
+            public static void DelPrintFiles(int SchoolID, int DocType)
+            {
+                HttpRuntime.Cache.Remove("caPrintFiles_" + SchoolID + swq.Partition);
+            }
             #endregion
         }
 

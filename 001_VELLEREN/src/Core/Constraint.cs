@@ -47,6 +47,16 @@ namespace VELLEREN
             }
             #endregion
 
+            #region 仓库
+            /// <summary>
+            /// 删除仓库前检查：仓库中的库存商品仍被进货、消费、积分兑换、报损、调拨或领用引用时抛出异常
+            /// </summary>
+            public static bool DelStoreroom(System.Data.OleDb.OleDbCommand Comm, int StoreroomID)
+            {
+                return DelStoreroom_StoCommodity(Comm, StoreroomID);
+            }
+            #endregion
+
             #region 付款方式
             /// <summary>
             /// 删除付款方式前检查：收款记录仍引用它时抛出异常

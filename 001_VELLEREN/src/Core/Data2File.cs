@@ -10,10 +10,19 @@ namespace VELLEREN
     public class Data2File
     {
         /// <summary>
+        /// 只给文件名（如 dsEasyAnalyzer_01_1.tmp）时，文件在站点的 Temp 目录中
+        /// </summary>
+        private static string TempFile(string FileName)
+        {
+            return Path.IsPathRooted(FileName) ? FileName : Path.Combine(swq.SystemPhysicalPath + "Temp", FileName);
+        }
+
+        /// <summary>
         /// 把数据集连同架构写入 XML 文件
         /// </summary>
         public static void Write(DataSet ds, string FileName)
         {
+            FileName = TempFile(FileName);
             string dir = Path.GetDirectoryName(FileName);
             if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir)) Directory.CreateDirectory(dir);
             ds.WriteXml(FileName, XmlWriteMode.WriteSchema);
@@ -24,6 +33,7 @@ namespace VELLEREN
         /// </summary>
         public static DataSet Read(string FileName)
         {
+            FileName = TempFile(FileName);
             DataSet ds = new DataSet();
             if (File.Exists(FileName)) ds.ReadXml(FileName, XmlReadMode.ReadSchema);
             return ds;
@@ -34,6 +44,7 @@ namespace VELLEREN
         /// </summary>
         public static void WriteFile(string Text, string FileName)
         {
+            FileName = TempFile(FileName);
             string dir = Path.GetDirectoryName(FileName);
             if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir)) Directory.CreateDirectory(dir);
             File.WriteAllText(FileName, Text ?? "", Encoding.UTF8);
@@ -44,6 +55,7 @@ namespace VELLEREN
         /// </summary>
         public static string ReadFile(string FileName)
         {
+            FileName = TempFile(FileName);
             return File.Exists(FileName) ? File.ReadAllText(FileName, Encoding.UTF8) : "";
         }
     }

@@ -11,22 +11,22 @@ namespace VELLEREN
     public class SearchClass
     {
         /// <summary>
-        /// 查询类型
+        /// 查询类型（Search.SearchType）：0 为以 SQL 定义、由 Search.aspx 打开的查询，1 为链接到 PlugIns 下页面的插件
         /// </summary>
         public enum SearchType
         {
             /// <summary>
             /// SQL 查询
             /// </summary>
-            Sql = 1,
+            Sql = 0,
             /// <summary>
-            /// 链接
+            /// 链接（插件页）
             /// </summary>
-            Url = 2,
+            Url = 1,
             /// <summary>
-            /// 系统查询
+            /// 系统查询（即 SQL 查询）
             /// </summary>
-            System = 3
+            System = 0
         }
 
         /// <summary>

@@ -33,6 +33,16 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 用户的角色是否给了某项权限
+            /// </summary>
+            public bool PurviewRoleContains(Purviews purview)
+            {
+                StringID p = PurviewInfo.Purview;
+                int i = (int)purview;
+                return i > 0 && i <= p.Items.Count && p.Items[i - 1] == 1;
+            }
+
+            /// <summary>
             /// 是否有某权限组（模块，编号从 1 起）
             /// </summary>
             public bool PurviewGroupContains(int PurviewGroupID)

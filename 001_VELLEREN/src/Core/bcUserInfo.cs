@@ -108,6 +108,14 @@ namespace VELLEREN
         }
 
         /// <summary>
+        /// 本次回发的事件参数（__EVENTARGUMENT），没有时为 null
+        /// </summary>
+        protected string _eventArgument
+        {
+            get { return Request.Params.Get(postEventArgumentID); }
+        }
+
+        /// <summary>
         /// 是否有此权限
         /// </summary>
         public bool IsPurview(Purviews purview)
@@ -180,6 +188,14 @@ namespace VELLEREN
         public void CallPurview(Purviews purview)
         {
             if (!IsPurview(purview)) Refuse("您没有此项权限：" + purview.ToString());
+        }
+
+        /// <summary>
+        /// 检查结果为 false 时以这段文字转到错误页
+        /// </summary>
+        public void CallPurview(bool allow, string text)
+        {
+            if (!allow) Refuse(text);
         }
 
         /// <summary>

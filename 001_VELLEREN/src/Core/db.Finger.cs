@@ -15,6 +15,7 @@ namespace VELLEREN
                 exc(Comm, "Insert into FingerLog(KeyID, KeyType, FingerState, FingerCode, DateAndTime)values(@KeyID, @KeyType, @FingerState, @FingerCode, @DateAndTime)", true,
                     Param("@KeyID", OleDbType.Integer, KeyID), Param("@KeyType", OleDbType.Integer, KeyType), Param("@FingerState", OleDbType.Integer, FingerState),
                     Param("@FingerCode", OleDbType.VarWChar, 2000, FingerCode ?? ""), Param("@DateAndTime", OleDbType.DBTimeStamp, DateTime.Now));
+                System.Web.HttpRuntime.Cache.Remove("caLastFingerDate" + swq.Partition);
             }
         }
     }

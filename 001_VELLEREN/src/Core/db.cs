@@ -58,6 +58,18 @@ namespace VELLEREN
         }
 
         /// <summary>
+        /// Access 数据库文件在站点内的路径（取连接字符串的 Data Source，|DataDirectory| 即 App_Data）
+        /// </summary>
+        public static string FileName
+        {
+            get
+            {
+                System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(ConnectionString, @"Data Source\s*=\s*([^;]+)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                return m.Success ? m.Groups[1].Value.Trim().Replace("|DataDirectory|", "App_Data/") : "";
+            }
+        }
+
+        /// <summary>
         /// 事务命令超时（秒），appSettings 的 TranTimeOut，默认 300
         /// </summary>
         public static int TranTimeOut

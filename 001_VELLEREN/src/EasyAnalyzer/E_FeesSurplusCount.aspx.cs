@@ -117,7 +117,7 @@ namespace VELLEREN.EasyAnalyzer
         {
      
             DataTable dt = null;
-            dt = TeacherLessons.Get04(int.Parse(ddlSchool.SelectedValue),int.Parse(ddlClassType.SelectedValue));
+            dt = db.EasyAnalyzer.TeacherLessons.Get04(int.Parse(ddlSchool.SelectedValue),int.Parse(ddlClassType.SelectedValue));
 
             DataSet ds = dt.DataSet;
             // The result is cached on disk so sorting and export reuse it without querying again.

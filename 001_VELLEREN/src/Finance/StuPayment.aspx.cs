@@ -311,7 +311,7 @@ namespace VELLEREN.Finance
                             // is already saved.
                             try
                             {
-                                DataRow row = swq.Cache.GetSendEvent().Rows.Find((int)SendEvent.录入充值信息后);
+                                DataRow row = swq.Cache.GetSendEvent().Rows.Find((int)SMSEvent.录入充值信息后);
                                 if (row != null && (int)row["LockState"] == 1)
                                 {
                                     string Content = (string)row["Content"];

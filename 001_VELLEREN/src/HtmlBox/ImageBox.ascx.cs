@@ -8,6 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.IO;
 using static VELLEREN.swq;
+using Path = System.IO.Path;
 using VELLEREN.UserCol;
 
 namespace VELLEREN.HtmlBox

@@ -749,6 +749,21 @@ namespace VELLEREN.Kernel
 
         #endregion
 
+        #region GetPackage 课程的价格套餐
+        /// <summary>
+        /// 课程在校区的价格套餐（PackageID、PackageName、UnitPrice，主键 PackageID）：PackageID 0 为课程的标准单价，
+        /// 其余为 CoursePrice 中本课程、全部校区（SchoolID 0）或该校区的套餐价
+        /// </summary>
+        public static DataTable GetPackage(int CourseID, int SchoolID)
+        {
+            DataTable dt = VELLEREN.db.Query("Select 0 as PackageID, CourseName as PackageName, UnitPrice from Course where CourseID = @CourseID" +
+                " union all Select CoursePriceID as PackageID, CoursePriceName as PackageName, UnitPrice from CoursePrice where CourseID = @CourseID2 and (SchoolID = 0 or SchoolID = @SchoolID)",
+                VELLEREN.db.Param("@CourseID", OleDbType.Integer, CourseID), VELLEREN.db.Param("@CourseID2", OleDbType.Integer, CourseID), VELLEREN.db.Param("@SchoolID", OleDbType.Integer, SchoolID));
+            dt.PrimaryKey = new DataColumn[] { dt.Columns["PackageID"] };
+            return dt;
+        }
+        #endregion
+
         #region DeleteBill 删除订单
         /// <summary>
         /// 删除订单

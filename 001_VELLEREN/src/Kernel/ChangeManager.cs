@@ -544,7 +544,7 @@ namespace VELLEREN.Kernel
                     else
                     {
                         int newFirstBillItemID = pi.db.getInt("Select BillItemID from BillItem where BillID = @BillID", true, pi.db.Param("@BillID", OleDbType.BigInt, BillID));
-                        newStuClassID = StuClassManager.InsertStuClassTran(newFirstBillItemID
+                        newStuClassID = db.StuClass.InsertStuClassTran(newFirstBillItemID
                                 , StudentID
                                 , ToClassID
                                 , ClassName

@@ -956,6 +956,36 @@ namespace VELLEREN.Kernel
         }
 
         /// <summary>
+        /// 以一笔消费明细续报已有的选班：课时加上 Lessons，有效期改为 ExpiryDate（DBNull 时不改），续报标记记为 ContinueReg，
+        /// 最近消费明细记为 BillItemID 且该明细记为服务于此选班；SyncTime 为 1 时班级的结课日期同步为此有效期
+        /// </summary>
+        public static bool ReStuClassTran(int ContinueReg, decimal Lessons, object ExpiryDate, int SyncTime, int StuClassID, int BillItemID)
+        {
+            return db.RunTran(Comm =>
+            {
+                DataTable dt = pi.db.getDT(Comm, "Select ClassID, StudentID from StuClass where StuClassID = @StuClassID", false, true,
+                    pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
+                if (dt.Rows.Count == 0)
+                    ErrorManger.Throw(string.Format("选班号为{0}的选班不存在。", StuClassID));
+                bool expiry = ExpiryDate != null && !Convert.IsDBNull(ExpiryDate);
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                ps.Add(pi.db.Param("@Lessons", OleDbType.Currency, Lessons));
+                ps.Add(pi.db.Param("@ContinueReg", OleDbType.Integer, ContinueReg));
+                ps.Add(pi.db.Param("@LastBillItemID", OleDbType.Integer, BillItemID));
+                if (expiry) ps.Add(pi.db.Param("@ExpiryDate", OleDbType.DBTimeStamp, ExpiryDate));
+                ps.Add(pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
+                pi.db.exc(Comm, "Update StuClass set Lessons = Lessons + @Lessons, ContinueReg = @ContinueReg, LastBillItemID = @LastBillItemID"
+                    + (expiry ? ", ExpiryDate = @ExpiryDate" : "") + " where StuClassID = @StuClassID", true, ps.ToArray());
+                if (BillItemID > 0)
+                    pi.db.exc(Comm, "Update BillItem set ServiceID = @ServiceID, ServiceState = 1 where BillItemID = @BillItemID", true,
+                        pi.db.Param("@ServiceID", OleDbType.Integer, StuClassID), pi.db.Param("@BillItemID", OleDbType.Integer, BillItemID));
+                if (expiry)
+                    db.StuClass.SyncClass(Comm, (int)dt.Rows[0]["ClassID"], 0, ExpiryDate, 0, SyncTime);
+                return true;
+            });
+        }
+
+        /// <summary>
         /// 插入学员选班（属于一对一班级，事务,同时插入班级表的记录和选班表的记录）
         /// </summary>
         /// <param name="StuCourseID">课程包编号</param>

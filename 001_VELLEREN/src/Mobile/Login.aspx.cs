@@ -243,7 +243,7 @@ namespace VELLEREN.Mobile
 
                     FaceManager.delFace(UserID.ToString());
 
-                    swq.Web.Goto("student/index.aspx");
+                    swq.Web.Goto("Student/index.aspx");
 
                 }
             }

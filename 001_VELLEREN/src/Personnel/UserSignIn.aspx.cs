@@ -211,7 +211,7 @@ namespace VELLEREN.Personnel
         public string GetClassColor(int ClassIndex)
         {
             // ClassIndex is 1-based, so index 1 maps to colors[0].
-            return swq.Tools.GetColor(colors, ClassIndex - 1);
+            return System.Drawing.ColorTranslator.ToHtml(swq.Tools.GetColor(colors, ClassIndex - 1));
         }
 
         //多个班的班级 班级和颜色一一对应

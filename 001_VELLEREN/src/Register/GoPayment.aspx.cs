@@ -237,7 +237,7 @@ namespace VELLEREN.Register
 
                     // The returned paymentid is what the text notice and the receipt prompt refer
                     // to.
-                    int paymentid = PaymentManager.GoPaymentTran(int.Parse(labStudentID.Text), labStudentName.Text, (int)PaymentType.交费, "交费",
+                    int paymentid = PaymentManager.GoPaymentTran(int.Parse(labStudentID.Text), labStudentName.Text, (int)CashFlowType.交费, "交费",
                         int.Parse(ddlPayMethod.SelectedValue), ddlPayMethod.SelectedValue == "0" ? "" : ddlPayMethod.SelectedItem.Text,
                         swq.Tools.GetDecimal(tbxPayMoney.Text), GetNowDateTime(tbxDateAndTime.Text), tbxRemark.Text, DBNull.Value,
                         int.Parse(ddlPostSchool.SelectedValue), ddlPostSchool.SelectedItem.Text,

@@ -196,7 +196,7 @@ namespace VELLEREN.Register
                         b = false;
                         break;
                     case ModuleType.Finance:
-                        b = IsPurview(Rows.学员.已录入信息的资料保护, SchoolID);
+                        b = IsPurview(UserID, SchoolID, InsertTime);
                         break;
                 }
                 if (!b)

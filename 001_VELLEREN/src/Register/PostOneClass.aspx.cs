@@ -226,7 +226,7 @@ namespace VELLEREN.Register
                 ddlStuCourse_SelectedIndexChanged(ddlStuCourse, new EventArgs());
 
                 //建议的编号
-                tbxClassID.Text = Class.GetMaxClassID(cDateTime.Now.Year).ToString();
+                tbxClassID.Text = db.Class.GetMaxClassID(cDateTime.Now.Year).ToString();
                 DataTable dtStudent = Student.GetStudent(int.Parse(Request.QueryString["StudentID"]));
 
             }
@@ -279,7 +279,7 @@ namespace VELLEREN.Register
             if (ddlPostSchool.SelectedItem == null || ddlPostSchool.SelectedItem.Value == "0") { msg.Add(Rs.Messages.请选择报名点); }
 
             //班级数量限制
-            if (swq.VersionType == VersionType.基础版 && string.IsNullOrEmpty(Request.QueryString["ClassID"]))
+            if (swq.VersionType == VersionType.Trial && string.IsNullOrEmpty(Request.QueryString["ClassID"]))
             {
                 if (!(db.GetCount("Class") < swq.MaxClassCount))
                 {
@@ -314,7 +314,7 @@ namespace VELLEREN.Register
                     );
 
                 //不自动编号则已输入为主
-                int ClassID = cbxAutoID.Checked ? Class.GetMaxClassID(cDateTime.Now.Year) : int.Parse(tbxClassID.Text);
+                int ClassID = cbxAutoID.Checked ? db.Class.GetMaxClassID(cDateTime.Now.Year) : int.Parse(tbxClassID.Text);
                 int NewClassID = StuClassManager.InsertOneClassTran(
                     int.Parse(ddlStuCourse.SelectedValue)
                     , int.Parse(Request.QueryString["StudentID"])

@@ -9,7 +9,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml.Linq;
-using pi = VELLEREN.Kernel.pi;
+using pi = VELLEREN.pi;
 using VELLEREN.Kernel;
 using Rs = VELLEREN.SafeConverter;
 
@@ -731,7 +731,7 @@ namespace VELLEREN.Register
 
                         if (!string.IsNullOrEmpty(logerr))
                         {
-                            VELLEREN.Kernel.Message.Show("完成但处理班级时有错误。" + logerr, MessageMode.Redirect);
+                            VELLEREN.Message.Show("完成但处理班级时有错误。" + logerr, MessageMode.Redirect);
                         }
 
                         // Scan payment skips the SMS and printing, and instead goes to the payment

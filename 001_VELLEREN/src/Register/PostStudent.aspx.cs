@@ -549,7 +549,7 @@ namespace VELLEREN.Register
                 msg.Add(Rs.Messages.请选择录入员);
             if (tbxTel.Text.Trim() == "" && tbxPhone.Text.Trim() == "")
                 msg.Add(Rs.Messages.电话或手机至少填写一个);
-            if (swq.VersionType == VersionType.Free && string.IsNullOrEmpty(Request.QueryString["StudentID"]))
+            if (swq.VersionType == VersionType.Trial && string.IsNullOrEmpty(Request.QueryString["StudentID"]))
             {
                 if (db.GetCount("Student") >= swq.MaxStudentCount)
                     msg.Add(Rs.Messages.学员数超);

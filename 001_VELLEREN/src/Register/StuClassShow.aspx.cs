@@ -1,7 +1,7 @@
 using System;
 using Rs = VELLEREN.SafeConverter;
 using swq = VELLEREN.swq;
-using db = VELLEREN.Database.DB;
+using db = VELLEREN.db;
 
 namespace VELLEREN.Register
 {

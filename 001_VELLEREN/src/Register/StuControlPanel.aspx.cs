@@ -4,8 +4,8 @@ using System.Web;
 using System.Web.UI.WebControls;
 using Rs = VELLEREN.SafeConverter;
 using swq = VELLEREN.swq;
-using pi = VELLEREN.Prototype.Ctrl;
-using db = VELLEREN.Database.DB;
+using pi = VELLEREN.pi;
+using db = VELLEREN.db;
 
 namespace VELLEREN.Register
 {

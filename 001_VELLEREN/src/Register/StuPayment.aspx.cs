@@ -75,19 +75,19 @@ namespace VELLEREN.Register
                 
                 Application.Lock();
 
-                swq.Data.Remove(newTable, (int)PayMethod.钱包);
+                swq.Data.Remove(newTable, (int)PaymentMethods.钱包支付);
                 if (!swq.StuWXSM)
-                    swq.Data.Remove(newTable, (int)PayMethod.微信收明);
-                swq.Data.Remove(newTable, (int)PayMethod.免费);
-                swq.Data.Remove(newTable, (int)PayMethod.其它);
+                    swq.Data.Remove(newTable, (int)PaymentMethods.微信);
+                swq.Data.Remove(newTable, (int)PaymentMethods.免费);
+                swq.Data.Remove(newTable, (int)PaymentMethods.其它);
 
                 Application.UnLock();
 
                 ddlPayMethod.DataSource = swq.Cache.Fill(newTable, "");
                 ddlPayMethod.DataBind();
-                ddlPostSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), Rs_Strings.请选择);
+                ddlPostSchool.DataSource = swq.Cache.Fill(swq.Cache.GetSchool(), SafeConverter.Strings.请选择);
                 ddlPostSchool.DataBind();
-                ddlUser.DataSource = swq.Cache.Fill(swq.Cache.GetUsers(), Rs_Strings.请选择);
+                ddlUser.DataSource = swq.Cache.Fill(swq.Cache.GetUsers(), SafeConverter.Strings.请选择);
                 ddlUser.DataBind();
                 // The posted date is read back through GetNowDateTime when the receipt is
                 // inserted.
@@ -209,10 +209,10 @@ namespace VELLEREN.Register
                 case 2:
                 case 3:
                     System.Data.DataTable dta = swq.Cache.GetPayMethod().Copy();
-                    swq.Data.Remove(dta, (int)PayMethod.钱包);
-                    swq.Data.Remove(dta, (int)PayMethod.微信收明);
-                    swq.Data.Remove(dta, (int)PayMethod.免费);
-                    swq.Data.Remove(dta, (int)PayMethod.其它);
+                    swq.Data.Remove(dta, (int)PaymentMethods.钱包支付);
+                    swq.Data.Remove(dta, (int)PaymentMethods.微信);
+                    swq.Data.Remove(dta, (int)PaymentMethods.免费);
+                    swq.Data.Remove(dta, (int)PaymentMethods.其它);
                     Application.UnLock();
 
                     ddlPayMethod.DataSource = swq.Cache.Fill(dta, "");
@@ -230,8 +230,8 @@ namespace VELLEREN.Register
                     System.Data.DataTable dtb = swq.Cache.GetPayMethod().Copy();
                     Application.Lock();
 
-                    swq.Data.Remove(dtb, (int)PayMethod.钱包);
-                    swq.Data.Remove(dtb, (int)PayMethod.其它);
+                    swq.Data.Remove(dtb, (int)PaymentMethods.钱包支付);
+                    swq.Data.Remove(dtb, (int)PaymentMethods.其它);
                     Application.UnLock();
 
                     ddlPayMethod.DataSource = swq.Cache.Fill(dtb, "");
@@ -268,7 +268,7 @@ namespace VELLEREN.Register
 
             if (ddlPostSchool.SelectedItem == null || ddlPostSchool.SelectedItem.Value == "0")
             {
-                msg.Add(Rs_Messages.请选择校区);
+                msg.Add(SafeConverter.Messages.请选择校区);
 
             }
 
@@ -339,7 +339,7 @@ namespace VELLEREN.Register
             }
 
 
-            if (ddlPaymentType.SelectedValue == ((int)PaymentType.赠送).ToString() && !swq.GiveEnabled)
+            if (ddlPaymentType.SelectedValue == ((int)CashFlowType.赠送).ToString() && !swq.GiveEnabled)
             {
                 msg.Add("系统当前设置不允许赠送。");
             }
@@ -347,7 +347,7 @@ namespace VELLEREN.Register
             // Credit cap: recorded CreditMoney plus this amount must not exceed CreditStuMax; a
             // cap of 0 or less turns the check off. Example: cap 1000, used 800, new 300 gives
             // 1100, which is rejected.
-            if (ddlPaymentType.SelectedValue == ((int)PaymentType.信用充值).ToString())
+            if (ddlPaymentType.SelectedValue == ((int)CashFlowType.借款).ToString())
             {
                 if (Math.Abs(payMoney) > 0)
                 {
@@ -368,7 +368,7 @@ namespace VELLEREN.Register
             // Gift cap: GiveMoney already given plus this gift must not exceed the summed PayMoney
             // of types 1 and 2 times GivePercent, a fraction shown as a percent. Example: sum 2000
             // at 0.1 allows 200, so 150 given plus 60 is rejected.
-            if (ddlPaymentType.SelectedValue == ((int)PaymentType.赠送).ToString())
+            if (ddlPaymentType.SelectedValue == ((int)CashFlowType.赠送).ToString())
             {
                
                 if (Math.Abs(payMoney) > 0)
@@ -614,10 +614,10 @@ namespace VELLEREN.Register
                             else
                             {
                                 System.Data.DataTable dataTable = swq.Cache.GetPayMethod().Copy();
-                                swq.Data.Remove(dataTable, (int)PayMethod.钱包);
-                                swq.Data.Remove(dataTable, (int)PayMethod.微信收明);
-                                swq.Data.Remove(dataTable, (int)PayMethod.免费);
-                                swq.Data.Remove(dataTable, (int)PayMethod.其它);
+                                swq.Data.Remove(dataTable, (int)PaymentMethods.钱包支付);
+                                swq.Data.Remove(dataTable, (int)PaymentMethods.微信);
+                                swq.Data.Remove(dataTable, (int)PaymentMethods.免费);
+                                swq.Data.Remove(dataTable, (int)PaymentMethods.其它);
 
                                 ddlPayMethod.DataSource = swq.Cache.Fill(dataTable, "");
                                 ddlPayMethod.DataBind();

@@ -147,7 +147,7 @@ namespace VELLEREN.Register
                 int schoolid = (int)this.ViewState["SchoolID"];
                 object dtime = (DateTime)dr["InsertTime"];
 
-                if (UserInfo.UserGroupContains(UserGroup.管理员))
+                if (UserInfo.UserGroupContains(GroupID.Admin))
                 {
                     userid = 0;
                     dtime = null;

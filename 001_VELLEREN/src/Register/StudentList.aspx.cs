@@ -3,10 +3,8 @@ using System.Data;
 using System.Web.UI.WebControls;
 using Rs = VELLEREN.SafeConverter;
 using swq = VELLEREN.swq;
-using pi = VELLEREN.Prototype.Ctrl;
-using db = VELLEREN.Database.DB;
-using swqsql = VELLEREN.Database.SQL;
-using mtc = VELLEREN.Database;
+using pi = VELLEREN.pi;
+using db = VELLEREN.db;
 
 namespace VELLEREN.Register
 {

@@ -4,8 +4,7 @@ using System.Web.UI.WebControls;
 using VELLEREN.UserCol;
 using Rs = VELLEREN.SafeConverter;
 using swq = VELLEREN.swq;
-using db = VELLEREN.Database.DB;
-using mtc = VELLEREN.Database;
+using db = VELLEREN.db;
 
 namespace VELLEREN.Register 
 {

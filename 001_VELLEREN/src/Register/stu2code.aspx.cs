@@ -13,7 +13,7 @@ namespace VELLEREN.Register
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            this.twoCode.Style["background-image"] = "../mobile/qrcode.ashx?width=350&height=350&studentid=" + int.Parse(this.Request.QueryString["studentid"]) + "&content=" + Server.UrlEncode(swq.Tools.BindCode(int.Parse(this.Request.QueryString["studentid"]))) + "&s=" + cDateTime.Now.Ticks;
+            this.twoCode.Style["background-image"] = "../mobile/qrcode.ashx?width=350&height=350&studentid=" + int.Parse(this.Request.QueryString["studentid"]) + "&content=" + Server.UrlEncode(new MTString().BindCode(int.Parse(this.Request.QueryString["studentid"]))) + "&s=" + cDateTime.Now.Ticks;
             DataTable student = db.Student.GetStudent(int.Parse(this.Request.QueryString["studentid"]));
             if (swq.wx == 1)
             {

@@ -1446,7 +1446,7 @@ namespace VELLEREN.Report
                     if (series.ChartType == System.Web.UI.DataVisualization.Charting.SeriesChartType.Column ||
                         series.ChartType == System.Web.UI.DataVisualization.Charting.SeriesChartType.Bar)
                     {
-                        point.Color = color[n];
+                        point.Color = swq.Tools.GetColor(color, n);
                     }
 
                     if (!string.IsNullOrEmpty(eyeValue))

@@ -314,7 +314,7 @@ namespace VELLEREN.SMS
 
                     if (si.CallValidate())
                     {
-                        int datalevel = (int)DataLevel.潜在用户;
+                        int datalevel = (int)DataLevel.潜在学员;
                         // Only rows with a non-empty phone can be sampled. The column name goes
                         // into the filter expression without quoting.
                         DataRow[] drs = dt.Select(string.Format("{0} <> '' and {0} is not null", clientMobileTelField));

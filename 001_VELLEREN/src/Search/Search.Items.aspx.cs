@@ -37,5 +37,13 @@ namespace VELLEREN.Search
             }
         }
         public int SearchID = 0;
+
+        /// <summary>
+        /// 查询的图标：系统查询（SearchType 0）为 SQL 图标，插件与应用为插件图标
+        /// </summary>
+        private string GetSqlIcoUrl(object SearchType, object Source)
+        {
+            return Convert.ToInt32(SearchType) == 0 ? "../Images/leftico/icon_sql.gif" : "../Images/leftico/icon_plugins.gif";
+        }
     }
 }

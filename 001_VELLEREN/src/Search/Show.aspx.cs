@@ -72,7 +72,7 @@ namespace VELLEREN.Search
                                 break;
                         }
                     }
-                    SqlFunction sf = new SqlFunction(sp.Sql, swq.Tools.GetInt(Request.QueryString["SchoolID"]), UserInfo.UserID);
+                    SqlFunction sf = new SqlFunction(sp.Sql, swq.Tools.GetInt(Request.QueryString["SchoolID"]), UserInfo.UserID, 0);
                     // The count is taken first, so nothing is fetched when it exceeds
                     // SearchMaxCount.
                     if (sf.GetRecordCount(cmd) > swq.SearchMaxCount)

@@ -346,4 +346,20 @@ namespace VELLEREN.Teacher
             }
         }
     }
+
+    /// <summary>
+    /// 排课的上课类型（LessonTime.LessonType）：0 时要选所补的课
+    /// </summary>
+    public enum LessonType
+    {
+        常规课 = 0
+    }
+
+    /// <summary>
+    /// 补课的上课地点（ExtraLessons.Place）：1 为在其他班级的课堂中
+    /// </summary>
+    public enum LessonPlace
+    {
+        其中课堂 = 1
+    }
 }

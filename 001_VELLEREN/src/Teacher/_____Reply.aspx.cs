@@ -111,7 +111,7 @@ namespace VELLEREN.Teacher
             {
                 VerifyPost();
                 int studentID = int.Parse(Request.QueryString["StudentID"]);
-                DateTime dt = GetNowDateTime(tbxDateAndTime.Text);
+                string dt = GetNowDateTime(tbxDateAndTime.Text);
 
                 db.Student.InsertStuReplyTran(studentID, dt, tbxContent.Text, UserInfo.UserID, UserInfo.TrueName, tbxNextReplyDate.Text);
 

@@ -91,7 +91,7 @@ namespace VELLEREN.Teacher
                 }
                 if (ShowType == 0)
                 {
-                    if (DatabaseType.SqlServer != DatabaseType)//如果是access首开，就分2次数据库连接做出来。
+                    if (DatabaseType.SqlServer != swq.DatabaseType)//如果是access首开，就分2次数据库连接做出来。
                     {
                         strWhere = @"Select * from
                                        (Select 
@@ -274,7 +274,7 @@ namespace VELLEREN.Teacher
                 if (StuClassID > 0)
                 {
                     //SQL
-                    if (DatabaseType == DatabaseType.SqlServer && TopLoop > 0)//常规的
+                    if (swq.DatabaseType == DatabaseType.SqlServer && TopLoop > 0)//常规的
                     {
                         strWhere += Data.And(strWhere) + "tb.StuClassID = @StuClassID";
                     }
@@ -286,7 +286,7 @@ namespace VELLEREN.Teacher
                 }
                 if (ShowType == 0)
                 {
-                    if (DatabaseType != DatabaseType.SqlServer)//如果是access首开，就分2次数据库连接做出来。
+                    if (swq.DatabaseType != DatabaseType.SqlServer)//如果是access首开，就分2次数据库连接做出来。
                     {
                         strWhere = @"Select * from
                                        (Select 

@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Drawing.Imaging;
-using Chl;
 
 namespace VELLEREN.User
 {
@@ -43,7 +42,7 @@ namespace VELLEREN.User
 
 		protected void btnPost_Click(object sender, System.EventArgs e)
 		{
-            VELLEREN.Model.Message _msg = new Message();
+            Message _msg = new Message();
 			// Both fields are checked on the trimmed text, so whitespace-only input is rejected.
 			// Each empty field adds its own message before validation runs.
 			if (tbxReportName.Text.Trim() == "")

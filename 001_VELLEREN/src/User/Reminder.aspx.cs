@@ -381,7 +381,7 @@ namespace VELLEREN.User
                     // The log entry is written before CreateExcel because that method ends the
                     // response.
                     var str = string.Format("<员工>于<日期>导出提醒【{0}】数据{1}条。", labTitle.Text, dt.Rows.Count);
-                    seltevio.Web.InsertSysLog(str, true, Rs.UserEvent.Search);
+                    seltevio.Web.InsertSysLog(str, true, UserEvent.Search);
                     this.CreateExcel(ds, string.Format("Reminder{0}.xls", int.Parse(Request.QueryString["ReminderID"])));
                 }
             }

@@ -2,6 +2,7 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using static VELLEREN.db;
+using Unit = System.Web.UI.WebControls.Unit;
 
 namespace VELLEREN.UserCol
 {

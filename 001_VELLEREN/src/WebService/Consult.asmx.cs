@@ -5,7 +5,6 @@ using System.Web.Services;
 using System.Web.Script.Services;
 using System.Data;
 
-using VELLEREN.Report.Data;
 
 namespace VELLEREN.WebService
 {

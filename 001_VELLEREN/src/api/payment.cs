@@ -410,7 +410,7 @@ namespace VELLEREN.api
 
                 if (StudentID > 0)
                 {
-                    int newid = VELLEREN.Kernel.PaymentManager.InsertPaymentTran(StudentID, stun, PaymentType, sptype, PayMethodID, pmd, PayMoney, cDateTime.Now.ToString(), Remark, PaymentType == 3 ? (object)CreditExpiration : DBNull.Value, SchoolID, schn, UserID, uname, 0);
+                    int newid = VELLEREN.Kernel.PaymentManager.InsertPaymentTran(StudentID, stun, PaymentType, sptype, PayMethodID, pmd, PayMoney, cDateTime.Now.ToString(), Remark, PaymentType == 3 ? (object)CreditExpiration : DBNull.Value, SchoolID, schn, UserID, uname, 0, PaymentCreateType.默认);
 
                     pm.paymentid = newid;
                     if (sms == -1) { if (swq.SMSSelectBox) { sms = 1; } }

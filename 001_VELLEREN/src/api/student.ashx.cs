@@ -421,7 +421,7 @@ namespace VELLEREN.api
                             info.c_teacherid    = (int)dr["c_TeacherID"];                   //班主ID
                             info.c_teachername  = dr["c_TeacherName"].ToString();           //班主
                             info.c_headteacherid    = swq.Data.GetInt32(dr["c_HeadTeacherID"], 0);             //指导老师ID
-                            info.c_headteachername  = swq.Tools.ISNull(dr["c_HeadTeacherName"], "");            //指导老师
+                            info.c_headteachername  = swq.Tools.ISNull(dr["c_HeadTeacherName"], "").ToString();            //指导老师
                             info.c_classtype    = (int)dr["c_ClassType"];                   //课程性质
                             info.c_lessons      = (decimal)dr["c_Lessons"];                 //计划课时数
                             info.c_progress     = (decimal)dr["c_Progress"];                //课耗进度

@@ -15,9 +15,9 @@ namespace VELLEREN
         public class Attend
         {
             /// <summary>
-            /// 考勤及其上课时间、班级、学员的字段
+            /// 考勤及其上课时间、班级、学员的字段；中文列（学号、姓名、家庭作业、剩余课时、到期时间、课堂表现）是按考勤发短信时内容模板的变量
             /// </summary>
-            const string Fields = "Select Attend.*, LessonTime.StartDate, LessonTime.EndDate, LessonTime.ClassID, LessonTime.TeacherName, LessonTime.Subject, Class.ClassName, StuClass.StudentID, StuClass.StudentName from ((Attend inner join LessonTime on Attend.LessonTimeID = LessonTime.LessonTimeID) inner join StuClass on Attend.StuClassID = StuClass.StuClassID) left join Class on LessonTime.ClassID = Class.ClassID";
+            const string Fields = "Select Attend.*, LessonTime.StartDate, LessonTime.EndDate, LessonTime.ClassID, LessonTime.TeacherName, LessonTime.Subject, Class.ClassName, StuClass.StudentID, StuClass.StudentName, StuClass.StudentID as [学号], StuClass.StudentName as [姓名], LessonTime.Remark as [家庭作业], (StuClass.Lessons - StuClass.CourseProgress) as [剩余课时], StuClass.ExpiryDate as [到期时间], Attend.Remark as [课堂表现] from ((Attend inner join LessonTime on Attend.LessonTimeID = LessonTime.LessonTimeID) inner join StuClass on Attend.StuClassID = StuClass.StuClassID) left join Class on LessonTime.ClassID = Class.ClassID";
 
             /// <summary>
             /// 选班在这次课是否已有考勤

@@ -15,11 +15,11 @@ namespace VELLEREN
         public class Bill
         {
             /// <summary>
-            /// 获取账单
+            /// 获取账单（带学员的钱包余额 AvailableMoney）
             /// </summary>
             public static DataTable GetBill(long BillID)
             {
-                return Query("Select * from Bill where BillID = @BillID", Param("@BillID", OleDbType.BigInt, BillID));
+                return Query("Select Bill.*, Student.AvailableMoney from Bill left join Student on Bill.StudentID = Student.StudentID where Bill.BillID = @BillID", Param("@BillID", OleDbType.BigInt, BillID));
             }
 
             /// <summary>

@@ -55,11 +55,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 新建商品
+            /// 新建商品，并在各仓库建它的库存行
             /// </summary>
             public static void InsertCommodityTran(string CommodityName, int CommodityTypeID, string CommodityTypeName, string UnitName, decimal PurchasePrice, decimal UnitPrice, string Specification, int WarnAmount, int AllowPoints, int Points, string Remark, int LockState, string Barcode)
             {
-                RunTran(Comm => exc(Comm, "Insert into Commodity(CommodityName, CommodityTypeID, CommodityTypeName, UnitName, PurchasePrice, UnitPrice, Specification, WarnAmount, AllowPoints, Points, Remark, LockState, Barcode, Orders)" +
+                RunTran(Comm => { exc(Comm, "Insert into Commodity(CommodityName, CommodityTypeID, CommodityTypeName, UnitName, PurchasePrice, UnitPrice, Specification, WarnAmount, AllowPoints, Points, Remark, LockState, Barcode, Orders)" +
                     "values(@CommodityName, @CommodityTypeID, @CommodityTypeName, @UnitName, @PurchasePrice, @UnitPrice, @Specification, @WarnAmount, @AllowPoints, @Points, @Remark, @LockState, @Barcode, @Orders)", true,
                     Param("@CommodityName", OleDbType.VarWChar, 100, CommodityName),
                     Param("@CommodityTypeID", OleDbType.Integer, CommodityTypeID),
@@ -74,7 +74,11 @@ namespace VELLEREN
                     Param("@Remark", OleDbType.VarWChar, 500, Remark),
                     Param("@LockState", OleDbType.Integer, LockState),
                     Param("@Barcode", OleDbType.VarWChar, 50, Barcode),
-                    Param("@Orders", OleDbType.Integer, GetMaxID(Comm, "Commodity", "CommodityID") + 1)));
+                    Param("@Orders", OleDbType.Integer, GetMaxID(Comm, "Commodity", "CommodityID") + 1));
+                    // 新商品在每个仓库都有一行库存（数量 0），进货、领用等按仓库选它
+                    StoCommodity.autoStoCommodity(Comm, GetMaxID(Comm, "Commodity", "CommodityID"), CommodityName);
+                    return true;
+                });
             }
 
             /// <summary>

@@ -20,6 +20,7 @@ namespace VELLEREN
                 exc("Insert into FaceLog(KeyID, KeyType, Name, Photo, State, DateAndTime)values(@KeyID, @KeyType, @Name, @Photo, @State, @DateAndTime)",
                     Param("@KeyID", OleDbType.Integer, KeyID), Param("@KeyType", OleDbType.Integer, KeyType), Param("@Name", OleDbType.VarWChar, 50, Name ?? ""),
                     Param("@Photo", OleDbType.Binary, (object)Photo ?? DBNull.Value), Param("@State", OleDbType.Integer, State), Param("@DateAndTime", OleDbType.DBTimeStamp, DateTime.Now));
+                System.Web.HttpRuntime.Cache.Remove("caLastFaceDate" + swq.Partition);
             }
 
             /// <summary>

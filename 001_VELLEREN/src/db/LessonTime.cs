@@ -148,6 +148,14 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 校区期间内的课表（校区为 0 时不限）
+            /// </summary>
+            public static DataTable GetLessonTime_fast_forSchool(string StartDate, string EndDate, int SchoolID)
+            {
+                return GetLessonTime(StartDate, EndDate, SchoolID, 0, 0);
+            }
+
+            /// <summary>
             /// 老师（或助教）期间内的课表
             /// </summary>
             public static DataTable GetLessonTime_fast(string StartDate, string EndDate, int SchoolID, int TeacherID)
@@ -349,6 +357,100 @@ namespace VELLEREN
             public static void accClassEndDate(OleDbCommand Comm, int ClassID)
             {
                 ProgressManager.Recount_ClassEndDate(Comm, ClassID);
+            }
+        }
+        #endregion
+
+        #region 排课（旧名）
+        /// <summary>
+        /// 排课的旧名：LessonDegree 即 LessonTime 表（库中的 LessonDegree 视图见 App_Data/12-class.sql）
+        /// </summary>
+        public class LessonDegree : LessonTime
+        {
+            /// <summary>
+            /// 获取一次排课（带 LessonDegreeID、ToLessonDegreeID 列）
+            /// </summary>
+            public static DataTable GetLessonDegree(int LessonDegreeID)
+            {
+                return Query("Select LessonDegree.*, Classroom.ClassroomName from LessonDegree left join Classroom on LessonDegree.ClassroomID = Classroom.ClassroomID where LessonDegree.LessonDegreeID = @LessonDegreeID",
+                    Param("@LessonDegreeID", OleDbType.Integer, LessonDegreeID));
+            }
+
+            /// <summary>
+            /// 班级的排课，分页
+            /// </summary>
+            public static DataTable GetLessonDegree(ref VirtualRecord record, int ClassID)
+            {
+                using (OleDbConnection Conn = new OleDbConnection(ConnectionString))
+                {
+                    Conn.Open();
+                    OleDbCommand Comm = new OleDbCommand("Select LessonDegree.*, Classroom.ClassroomName from LessonDegree left join Classroom on LessonDegree.ClassroomID = Classroom.ClassroomID where LessonDegree.ClassID = @ClassID order by LessonDegree.StartDate", Conn);
+                    Comm.Parameters.Add("@ClassID", OleDbType.Integer).Value = ClassID;
+                    return Pager.accRecord(Comm, record);
+                }
+            }
+
+            /// <summary>
+            /// 按排课参数表批量排课（表中无 TeacherName 时按 TeacherID 取老师姓名）
+            /// </summary>
+            public static void InsertLessonDegreeTran(int ClassID, DataTable Lessons, int UserID)
+            {
+                if (!Lessons.Columns.Contains("TeacherName"))
+                {
+                    Lessons.Columns.Add("TeacherName", typeof(string));
+                    foreach (DataRow dr in Lessons.Rows)
+                        dr["TeacherName"] = Convert.ToString(GetValue("Users", "TrueName", "UserID", dr["TeacherID"]));
+                }
+                InsertLessonTimeTran(ClassID, Lessons, UserID);
+            }
+
+            /// <summary>
+            /// 添加一次排课（LesssonTimeManager.InsertLessonTimeTran，助教为 0 时不设）
+            /// </summary>
+            public static bool InsertLessonDegreeTran(int ClassID, string Subject, string StartDate, string EndDate, int Lessons, int LessonType, int TeacherID,
+                int AssistantID, string AssistantName, int ClassroomID, string Remark, object Place, object ToLessonDegreeID, int UserID)
+            {
+                return LesssonTimeManager.InsertLessonTimeTran(ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID,
+                    Convert.ToString(GetValue("Users", "TrueName", "UserID", TeacherID)),
+                    AssistantID > 0 ? (object)AssistantID : DBNull.Value, AssistantID > 0 ? (object)AssistantName : DBNull.Value,
+                    ClassroomID, Remark, Place, ToLessonDegreeID, UserID, 0, 0);
+            }
+
+            /// <summary>
+            /// 修改一次排课（LesssonTimeManager.UpdateLessonTimeTran）
+            /// </summary>
+            public static bool UpdateLessonDegreeTran(int ClassID, string Subject, string StartDate, string EndDate, int Lessons, int LessonType, int TeacherID,
+                int AssistantID, string AssistantName, int ClassroomID, string Remark, object Place, object ToLessonDegreeID, int UserID, int LessonDegreeID)
+            {
+                LesssonTimeManager.UpdateLessonTimeTran(ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID,
+                    Convert.ToString(GetValue("Users", "TrueName", "UserID", TeacherID)),
+                    AssistantID > 0 ? (object)AssistantID : DBNull.Value, AssistantID > 0 ? (object)AssistantName : DBNull.Value,
+                    ClassroomID, Remark, Place, ToLessonDegreeID, UserID, LessonDegreeID);
+                return true;
+            }
+
+            /// <summary>
+            /// 修改排课的主题与备注
+            /// </summary>
+            public static void UpdateLessonDegreeTran(string Subject, string Remark, int LessonDegreeID)
+            {
+                UpdateLessonTimeTran(Subject, Remark, LessonDegreeID);
+            }
+
+            /// <summary>
+            /// 删除班级全部未上课的排课
+            /// </summary>
+            public static void DeleteLessonDegreesTran(int ClassID)
+            {
+                LesssonTimeManager.DeleteLessonTimesTran(ClassID, false);
+            }
+
+            /// <summary>
+            /// 删除一次排课
+            /// </summary>
+            public static void DeleteLessonDegreeTran(int ClassID, int LessonDegreeID)
+            {
+                LesssonTimeManager.DeleteLessonTimeTran(ClassID, LessonDegreeID);
             }
         }
         #endregion

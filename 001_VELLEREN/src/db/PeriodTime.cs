@@ -18,8 +18,8 @@ namespace VELLEREN
                 return RunTran(Comm =>
                 {
                     int Orders = GetMaxID(Comm, "PeriodTime", "PeriodTimeID") + 1;
-                    exc(Comm, "Insert into PeriodTime(PeriodTimeName, PeriodTimeGroupID, StartTime, EndTime, Orders, LockState)values(@PeriodTimeName, @PeriodTimeGroupID, @StartTime, @EndTime, @Orders, 1)", true,
-                        Param("@PeriodTimeName", OleDbType.VarWChar, StartTime + "~" + EndTime), Param("@PeriodTimeGroupID", OleDbType.Integer, PeriodTimeGroupID),
+                    exc(Comm, "Insert into PeriodTime(PeriodTimeName, PeriodTimeGroupID, GroupType, StartTime, EndTime, Orders, LockState)values(@PeriodTimeName, @PeriodTimeGroupID, @GroupType, @StartTime, @EndTime, @Orders, 1)", true,
+                        Param("@PeriodTimeName", OleDbType.VarWChar, StartTime + "~" + EndTime), Param("@PeriodTimeGroupID", OleDbType.Integer, PeriodTimeGroupID), Param("@GroupType", OleDbType.Integer, PeriodTimeGroupID),
                         Param("@StartTime", OleDbType.VarWChar, StartTime), Param("@EndTime", OleDbType.VarWChar, EndTime), Param("@Orders", OleDbType.Integer, Orders));
                     return true;
                 });
@@ -32,8 +32,8 @@ namespace VELLEREN
             {
                 return RunTran(Comm =>
                 {
-                    exc(Comm, "Update PeriodTime set PeriodTimeName = @PeriodTimeName, PeriodTimeGroupID = @PeriodTimeGroupID, StartTime = @StartTime, EndTime = @EndTime where PeriodTimeID = @PeriodTimeID", true,
-                        Param("@PeriodTimeName", OleDbType.VarWChar, StartTime + "~" + EndTime), Param("@PeriodTimeGroupID", OleDbType.Integer, PeriodTimeGroupID),
+                    exc(Comm, "Update PeriodTime set PeriodTimeName = @PeriodTimeName, PeriodTimeGroupID = @PeriodTimeGroupID, GroupType = @GroupType, StartTime = @StartTime, EndTime = @EndTime where PeriodTimeID = @PeriodTimeID", true,
+                        Param("@PeriodTimeName", OleDbType.VarWChar, StartTime + "~" + EndTime), Param("@PeriodTimeGroupID", OleDbType.Integer, PeriodTimeGroupID), Param("@GroupType", OleDbType.Integer, PeriodTimeGroupID),
                         Param("@StartTime", OleDbType.VarWChar, StartTime), Param("@EndTime", OleDbType.VarWChar, EndTime), Param("@PeriodTimeID", OleDbType.Integer, PeriodTimeID));
                     return true;
                 });

@@ -144,8 +144,8 @@ namespace VELLEREN
             {
                 return RunTran(Comm =>
                 {
-                    InsertRow(Comm, "Potential", InfoColumns + ",Origin,AcquisitionMode,InsertTime",
-                        PotentialName, CourseID, CourseName, DateAndTime, Sex, Appellation, FreeTimes, Birthday, OldStudent, StudentID, Tel, Phone, Tel1, Tel2, Tel3, QQ, WeiXin, Email, HomeAddress, PostCode, School, Grade, Class, Custom1, Custom2, Custom3, Custom4, Custom5, TimeRule, MediaID, MediaName, StatusID, StatusName, Remark, NextReplyDate, Gatherers, GatherID, GatherName, UserID, TrueName, SchoolID, SchoolName, Origin, AcquisitionMode, DateTime.Now);
+                    InsertRow(Comm, "Potential", InfoColumns + ",Origin,AcquisitionMode,InsertTime,LastPostTime",
+                        PotentialName, CourseID, CourseName, DateAndTime, Sex, Appellation, FreeTimes, Birthday, OldStudent, StudentID, Tel, Phone, Tel1, Tel2, Tel3, QQ, WeiXin, Email, HomeAddress, PostCode, School, Grade, Class, Custom1, Custom2, Custom3, Custom4, Custom5, TimeRule, MediaID, MediaName, StatusID, StatusName, Remark, NextReplyDate, Gatherers, GatherID, GatherName, UserID, TrueName, SchoolID, SchoolName, Origin, AcquisitionMode, DateTime.Now, DateTime.Now);
                     return true;
                 });
             }
@@ -164,9 +164,9 @@ namespace VELLEREN
             public static void InsertPotential(OleDbCommand Comm, string PotentialName, int CourseID, string CourseName, int Origin, string DateAndTime, int Sex, string Appellation, string FreeTimes, object Birthday, int OldStudent, object StudentID, string Tel, string Phone, string Tel1, string Tel2, string Tel3, string QQ, string WeiXin, string Email, string HomeAddress, string PostCode, string School, string Grade, string Class, string Custom1, string Custom2, string Custom3, string Custom4, string Custom5, string TimeRule, int MediaID, string MediaName, int ConsultantID, string ConsultantName, string ConsultDate, string Remark, int StatusID, string StatusName, string LastPostContent, object NextReplyDate, string Gatherers, int GatherID, string GatherName, int UserID, string TrueName, int SchoolID, string SchoolName, int AcquisitionMode, int ImportBatchID)
             {
                 DateTime cd;
-                InsertRow(Comm, "Potential", InfoColumns + ",Origin,AcquisitionMode,ConsultantID,ConsultantName,ConsultDate,LastPostContent,ImportBatchID,InsertTime",
+                InsertRow(Comm, "Potential", InfoColumns + ",Origin,AcquisitionMode,ConsultantID,ConsultantName,ConsultDate,LastPostContent,ImportBatchID,InsertTime,LastPostTime",
                     PotentialName, CourseID, CourseName, DateAndTime, Sex, Appellation, FreeTimes, Birthday, OldStudent, StudentID, Tel, Phone, Tel1, Tel2, Tel3, QQ, WeiXin, Email, HomeAddress, PostCode, School, Grade, Class, Custom1, Custom2, Custom3, Custom4, Custom5, TimeRule, MediaID, MediaName, StatusID, StatusName, Remark, NextReplyDate, Gatherers, GatherID, GatherName, UserID, TrueName, SchoolID, SchoolName, Origin, AcquisitionMode,
-                    ConsultantID, ConsultantName, DateTime.TryParse(ConsultDate, out cd) ? (object)cd : DBNull.Value, LastPostContent, ImportBatchID, DateTime.Now);
+                    ConsultantID, ConsultantName, DateTime.TryParse(ConsultDate, out cd) ? (object)cd : DBNull.Value, LastPostContent, ImportBatchID, DateTime.Now, DateTime.Now);
             }
 
             /// <summary>
@@ -296,7 +296,7 @@ namespace VELLEREN
                 int count = getInt(Comm, "Select count(*) from Reply where PotentialID = @PotentialID", true, Param("@PotentialID", OleDbType.Integer, PotentialID));
                 List<object> last = getValues(Comm, "Select top 1 ReplyID, TrueName, DateAndTime, Content, NextReplyDate from Reply where PotentialID = @PotentialID order by DateAndTime desc, ReplyID desc", true, Param("@PotentialID", OleDbType.Integer, PotentialID));
                 if (last.Count == 0)
-                    exc(Comm, "Update Potential set ReCount = 0, LastPostID = null, LastPostName = null, LastPostTime = null, LastPostContent = null where PotentialID = @PotentialID", true, Param("@PotentialID", OleDbType.Integer, PotentialID));
+                    exc(Comm, "Update Potential set ReCount = 0, LastPostID = null, LastPostName = null, LastPostTime = InsertTime, LastPostContent = null where PotentialID = @PotentialID", true, Param("@PotentialID", OleDbType.Integer, PotentialID));
                 else
                     UpdateRow(Comm, "Potential", "ReCount,LastPostID,LastPostName,LastPostTime,LastPostContent,NextReplyDate", "PotentialID", count, last[0], last[1], last[2], last[3], last[4], PotentialID);
             }
@@ -310,8 +310,8 @@ namespace VELLEREN
                 object next = DateTime.TryParse(NextReplyDate, out nd) ? (object)nd : DBNull.Value;
                 RunTran(Comm =>
                 {
-                    InsertRow(Comm, "Reply", "PotentialID,DateAndTime,Content,StatusID,StatusName,StatusReasonID,StatusReasonName,NextReplyDate,UserID,TrueName",
-                        PotentialID, DateTime.Parse(DateAndTime), Content, StatusID, StatusName, StatusReasonID, StatusReasonName, next, UserID, TrueName);
+                    InsertRow(Comm, "Reply", "PotentialID,DateAndTime,Content,StatusID,StatusName,StatusReasonID,StatusReasonName,NextReplyDate,UserID,TrueName,InsertTime",
+                        PotentialID, DateTime.Parse(DateAndTime), Content, StatusID, StatusName, StatusReasonID, StatusReasonName, next, UserID, TrueName, DateTime.Now);
                     UpdateRow(Comm, "Potential", "StatusID,StatusName,StatusReasonID,StatusReasonName", "PotentialID", StatusID, StatusName, StatusReasonID, StatusReasonName, PotentialID);
                     accLastPost(Comm, PotentialID);
                     return true;

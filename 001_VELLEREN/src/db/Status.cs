@@ -31,7 +31,7 @@ namespace VELLEREN
                 return RunTran(Comm =>
                 {
                     Constraint.UpdateStatus(Comm, StatusID, StatusName);
-                    UpdateRow(Comm, "Status", "StatusName,Remark,Days,LockState", "StatusID", StatusName, Remark, Days, LockState, StatusID);
+                    UpdateRow(Comm, "Status", "StatusName,Remark,NextReplyDays,LockState", "StatusID", StatusName, Remark, Days, LockState, StatusID);
                     return true;
                 });
             }

@@ -41,7 +41,7 @@ namespace VELLEREN
                     case KeyName.StuCourseID: where = "StuClass.StuCourseID = @KeyID"; break;
                     default: where = "StuClass.StuClassID = @KeyID"; break;
                 }
-                return Query("Select StuClass.*, Class.CourseID, Class.CourseName, Class.ClassType, Class.TeacherID, Class.TeacherName, Class.TimeRule, Class.StartDate, Class.EndDate, Course.UnitID from (StuClass left join Class on StuClass.ClassID = Class.ClassID) left join Course on Class.CourseID = Course.CourseID where " + where + " order by StuClass.DateAndTime desc",
+                return Query("Select StuClass.*, Class.CourseID, Class.CourseName, Class.ClassType, Class.TeacherID, Class.TeacherName, Class.TimeRule, Class.StartDate, Class.EndDate, Course.UnitID, Course.UnitName from (StuClass left join Class on StuClass.ClassID = Class.ClassID) left join Course on Class.CourseID = Course.CourseID where " + where + " order by StuClass.DateAndTime desc",
                     Param("@KeyID", OleDbType.Integer, KeyID));
             }
 
@@ -159,14 +159,22 @@ namespace VELLEREN
             /// </summary>
             public static int InsertStuClassTran(int BillItemID, int StudentID, int ClassID, string ClassName, string DateAndTime, int QType, int Lessons, object ExpiryDate, int SyncLessons, int SyncTime, int ScStateID, int ContinueReg, string Remark, int SchoolID, string SchoolName, int PostSchoolID, string PostSchoolName, int UserID, string TrueName)
             {
+                return InsertStuClassTran(BillItemID, StudentID, ClassID, ClassName, DateAndTime, QType, (decimal)Lessons, ExpiryDate, SyncLessons, SyncTime, ScStateID, DBNull.Value, ContinueReg, Remark, SchoolID, SchoolName, PostSchoolID, PostSchoolName, UserID, TrueName);
+            }
+
+            /// <summary>
+            /// 按消费明细为学员选班，并记下已上课时 CourseProgress（DBNull 为 0）；返回选班编号
+            /// </summary>
+            public static int InsertStuClassTran(int BillItemID, int StudentID, int ClassID, string ClassName, string DateAndTime, int QType, decimal Lessons, object ExpiryDate, int SyncLessons, int SyncTime, int ScStateID, object CourseProgress, int ContinueReg, string Remark, int SchoolID, string SchoolName, int PostSchoolID, string PostSchoolName, int UserID, string TrueName)
+            {
                 return RunTran(Comm =>
                 {
                     if (getInt(Comm, "Select count(*) from StuClass where StudentID = @StudentID and ClassID = @ClassID", true, Param("@StudentID", OleDbType.Integer, StudentID), Param("@ClassID", OleDbType.Integer, ClassID)) > 0)
                         throw new Exception(string.Format("学员已在班号为{0}的班级中。", ClassID));
                     string StudentName = GetValue(Comm, "Student", "StudentName", "StudentID", StudentID).ToString();
                     decimal UnitPrice = BillItemID > 0 ? Convert.ToDecimal(getValue(Comm, "Select UnitPrice from BillItem where BillItemID = @BillItemID", true, Param("@BillItemID", OleDbType.Integer, BillItemID)) ?? 0m) : 0m;
-                    exc(Comm, "Insert into StuClass(StudentID, StudentName, UnitPrice, ClassID, ClassName, DateAndTime, ExpiryDate, QType, Lessons, ScStateID, ContinueReg, LastBillItemID, Remark, SchoolID, SchoolName, PostSchoolID, PostSchoolName, UserID, TrueName)" +
-                        "values(@StudentID, @StudentName, @UnitPrice, @ClassID, @ClassName, @DateAndTime, @ExpiryDate, @QType, @Lessons, @ScStateID, @ContinueReg, @LastBillItemID, @Remark, @SchoolID, @SchoolName, @PostSchoolID, @PostSchoolName, @UserID, @TrueName)", true,
+                    exc(Comm, "Insert into StuClass(StudentID, StudentName, UnitPrice, ClassID, ClassName, DateAndTime, ExpiryDate, QType, Lessons, CourseProgress, ScStateID, ContinueReg, LastBillItemID, Remark, SchoolID, SchoolName, PostSchoolID, PostSchoolName, UserID, TrueName)" +
+                        "values(@StudentID, @StudentName, @UnitPrice, @ClassID, @ClassName, @DateAndTime, @ExpiryDate, @QType, @Lessons, @CourseProgress, @ScStateID, @ContinueReg, @LastBillItemID, @Remark, @SchoolID, @SchoolName, @PostSchoolID, @PostSchoolName, @UserID, @TrueName)", true,
                         Param("@StudentID", OleDbType.Integer, StudentID),
                         Param("@StudentName", OleDbType.VarWChar, 50, StudentName),
                         Param("@UnitPrice", OleDbType.Currency, UnitPrice),
@@ -175,7 +183,8 @@ namespace VELLEREN
                         Param("@DateAndTime", OleDbType.DBTimeStamp, DateAndTime),
                         Param("@ExpiryDate", OleDbType.DBTimeStamp, ExpiryDate ?? DBNull.Value),
                         Param("@QType", OleDbType.Integer, QType),
-                        Param("@Lessons", OleDbType.Currency, (decimal)Lessons),
+                        Param("@Lessons", OleDbType.Currency, Lessons),
+                        Param("@CourseProgress", OleDbType.Currency, CourseProgress == null || Convert.IsDBNull(CourseProgress) ? 0m : Convert.ToDecimal(CourseProgress)),
                         Param("@ScStateID", OleDbType.Integer, ScStateID),
                         Param("@ContinueReg", OleDbType.Integer, ContinueReg),
                         Param("@LastBillItemID", OleDbType.Integer, BillItemID),
@@ -201,11 +210,11 @@ namespace VELLEREN
             /// <summary>
             /// 一对一班级随选班同步课时与结课日期
             /// </summary>
-            static void SyncClass(OleDbCommand Comm, int ClassID, int Lessons, object ExpiryDate, int SyncLessons, int SyncTime)
+            internal static void SyncClass(OleDbCommand Comm, int ClassID, decimal Lessons, object ExpiryDate, int SyncLessons, int SyncTime)
             {
                 if (SyncLessons == 1)
                     exc(Comm, "Update Class set Lessons = @Lessons where ClassID = @ClassID", true,
-                        Param("@Lessons", OleDbType.Currency, (decimal)Lessons), Param("@ClassID", OleDbType.Integer, ClassID));
+                        Param("@Lessons", OleDbType.Currency, Lessons), Param("@ClassID", OleDbType.Integer, ClassID));
                 if (SyncTime == 1)
                     exc(Comm, "Update Class set EndDate = @EndDate where ClassID = @ClassID", true,
                         Param("@EndDate", OleDbType.DBTimeStamp, ExpiryDate ?? DBNull.Value), Param("@ClassID", OleDbType.Integer, ClassID));

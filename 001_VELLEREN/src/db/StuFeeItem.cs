@@ -48,12 +48,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 添加
+            /// 添加；成功时为 true
             /// </summary>
-            public static void InsertStuFeeItemTran(int FeeItemID, int BillItemID, int StudentID, string StudentName, string StartDate, string EndDate, int Amount, string DateAndTime, decimal NextPrice, string Remark, int PostSchoolID, string PostSchoolName, string TrueName, int UserID)
+            public static bool InsertStuFeeItemTran(int FeeItemID, int BillItemID, int StudentID, string StudentName, string StartDate, string EndDate, int Amount, string DateAndTime, decimal NextPrice, string Remark, int PostSchoolID, string PostSchoolName, string TrueName, int UserID)
             {
-                RunTran(Comm => InsertRow(Comm, "StuFeeItem", "FeeItemID,BillItemID,StudentID,StudentName,StartDate,EndDate,Amount,DateAndTime,NextPrice,Remark,PostSchoolID,PostSchoolName,TrueName,UserID",
-                    FeeItemID, BillItemID, StudentID, StudentName, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, TrueName, UserID));
+                return RunTran(Comm => InsertRow(Comm, "StuFeeItem", "FeeItemID,BillItemID,StudentID,StudentName,StartDate,EndDate,Amount,DateAndTime,NextPrice,Remark,PostSchoolID,PostSchoolName,TrueName,UserID",
+                    FeeItemID, BillItemID, StudentID, StudentName, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, TrueName, UserID) > 0);
             }
 
             /// <summary>

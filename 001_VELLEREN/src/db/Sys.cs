@@ -26,6 +26,45 @@ namespace VELLEREN
             {
                 exc("Update SysInfo set LastClearDate = @Date", Param("@Date", OleDbType.DBTimeStamp, cDateTime.Now));
             }
+
+            /// <summary>
+            /// 删除一条系统日志
+            /// </summary>
+            public static bool DeleteSysLog(int SysLogID)
+            {
+                return exc("Delete from SysLog where SysLogID = @SysLogID", Param("@SysLogID", OleDbType.Integer, SysLogID)) > 0;
+            }
+
+            /// <summary>
+            /// 清空系统日志
+            /// </summary>
+            public static bool DeleteSysLog()
+            {
+                exc("Delete from SysLog");
+                return true;
+            }
+
+            /// <summary>
+            /// 把数据库完整备份到服务器上的文件
+            /// </summary>
+            public static bool Backup(string FileName)
+            {
+                string name;
+                using (OleDbConnection conn = new OleDbConnection(connectionString))
+                {
+                    name = conn.Database;
+                }
+                exc("BACKUP DATABASE [" + name + "] TO DISK = @FileName WITH INIT", Param("@FileName", OleDbType.VarWChar, FileName));
+                return true;
+            }
+
+            /// <summary>
+            /// 记下备份的时间
+            /// </summary>
+            public static void UpdateLastBackupDate()
+            {
+                exc("Update SysInfo set LastBackupDate = @Date", Param("@Date", OleDbType.DBTimeStamp, cDateTime.Now));
+            }
         }
     }
 

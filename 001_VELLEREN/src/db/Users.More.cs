@@ -19,6 +19,16 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 若干员工（以逗号分隔的工号）的 UserID、TrueName、MobileTel（手机号）、SchoolName
+            /// </summary>
+            public static DataTable GetUsersMobileTel(string UserIDs)
+            {
+                StringID sid = new StringID(UserIDs);
+                if (sid.Items.Count == 0) return getDT("Select UserID, TrueName, Phone as MobileTel, SchoolName from Users where 1 = 0", false, true);
+                return getDT("Select UserID, TrueName, Phone as MobileTel, SchoolName from Users where UserID in (" + sid.Ids + ") order by UserID", false, true);
+            }
+
+            /// <summary>
             /// 全部员工工号（导入时校验工号是否存在）
             /// </summary>
             public static StringID GetUserID()
@@ -63,6 +73,26 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 与 ExistUser 同，密码可为明文或用户表所存的 16 位 MD5（同学员的 ExistStudent）
+            /// </summary>
+            public static string autoExistUser(int UserID, string Password)
+            {
+                return ExistUser(UserID, swq.Tools.Md5(Password ?? "")) ?? ExistUser(UserID, Password);
+            }
+
+            /// <summary>
+            /// 员工所存的密码；没有此员工（或手机号不符）时为 null
+            /// </summary>
+            public static string GetPassword(int UserID, string Phone = null)
+            {
+                DataTable dt = Phone == null
+                    ? getDT("Select Password from Users where UserID = @UserID", false, true, Param("@UserID", OleDbType.Integer, UserID))
+                    : getDT("Select Password from Users where UserID = @UserID and Phone = @Phone", false, true,
+                        Param("@UserID", OleDbType.Integer, UserID), Param("@Phone", OleDbType.VarWChar, Phone));
+                return dt.Rows.Count > 0 ? dt.Rows[0]["Password"].ToString() : null;
+            }
+
+            /// <summary>
             /// 校区中已登记指纹且未锁定的员工（考勤机用）
             /// </summary>
             public static DataTable GetUserFinger(int SchoolID)
@@ -88,6 +118,79 @@ namespace VELLEREN
                 return getDT("Select UserID, UserName, TrueName, Phone, SchoolID, SchoolName, UserType" + (face ? ", Photo" : "")
                     + " from Users where UserID = @UserID", false, true,
                     Param("@UserID", OleDbType.Integer, UserID));
+            }
+
+            /// <summary>
+            /// 校区中有照片且未锁定的员工工号（人脸考勤同步用）
+            /// </summary>
+            public static DataTable GetUserIDS(int SchoolID)
+            {
+                return getDT("Select UserID from Users where SchoolID = @SchoolID and LockState = 1 and Photo is not null", false, true,
+                    Param("@SchoolID", OleDbType.Integer, SchoolID));
+            }
+
+            /// <summary>
+            /// 员工照片；没有时为 null
+            /// </summary>
+            public static byte[] GetPhoto(int UserID)
+            {
+                return getValue("Select Photo from Users where UserID = @UserID", true,
+                    Param("@UserID", OleDbType.Integer, UserID)) as byte[];
+            }
+
+            /// <summary>
+            /// 手机号为 Phone 的员工数
+            /// </summary>
+            public static int ExistPhone(string Phone)
+            {
+                return getInt("Select count(*) from Users where Phone = @Phone", true, Param("@Phone", OleDbType.VarWChar, 50, Phone ?? ""));
+            }
+
+            /// <summary>
+            /// 手机号为 Phone 的未锁定员工
+            /// </summary>
+            public static DataTable GetUsersPhone(string Phone)
+            {
+                return getDT("Select UserID, TrueName, Phone, SchoolID from Users where Phone = @Phone and LockState = 1 order by UserID", false, true,
+                    Param("@Phone", OleDbType.VarWChar, 50, Phone ?? ""));
+            }
+
+            /// <summary>
+            /// 某类员工（Users.UserType：1 管理员、2 坐席/顾问、3 教师、4 教学管理），SchoolID 大于 0 时只取该校区的，均为未锁定的
+            /// </summary>
+            public static DataTable GetRoleUsers(int SchoolID, int UserType)
+            {
+                if (SchoolID > 0)
+                    return getDT("Select UserID, TrueName from Users where LockState = 1 and UserType = @UserType and SchoolID = @SchoolID order by Orders, UserID", false, true,
+                        Param("@UserType", OleDbType.Integer, UserType), Param("@SchoolID", OleDbType.Integer, SchoolID));
+                return getDT("Select UserID, TrueName from Users where LockState = 1 and UserType = @UserType order by Orders, UserID", false, true,
+                    Param("@UserType", OleDbType.Integer, UserType));
+            }
+
+            /// <summary>
+            /// 某类员工及其自 EndTime 以来跟进的潜在学员数 ServiceNum（自动分配顾问时取最少的）
+            /// </summary>
+            public static DataTable GetRoleUsers(string EndTime, int UserType, int SchoolID)
+            {
+                string sql = "Select UserID, TrueName, (Select count(*) from Potential where Potential.UserID = Users.UserID and Potential.DateAndTime >= @EndTime) as ServiceNum from Users where LockState = 1 and UserType = @UserType";
+                if (SchoolID > 0)
+                    return getDT(sql + " and SchoolID = @SchoolID order by Orders, UserID", false, true,
+                        Param("@EndTime", OleDbType.DBTimeStamp, DateTime.Parse(EndTime)), Param("@UserType", OleDbType.Integer, UserType), Param("@SchoolID", OleDbType.Integer, SchoolID));
+                return getDT(sql + " order by Orders, UserID", false, true,
+                    Param("@EndTime", OleDbType.DBTimeStamp, DateTime.Parse(EndTime)), Param("@UserType", OleDbType.Integer, UserType));
+            }
+
+            /// <summary>
+            /// 员工信息（考勤终端显示用）；photo 为 false 时不带照片 Photo
+            /// </summary>
+            public static DataTable GetUser(int UserID, bool photo)
+            {
+                DataTable dt = GetUser(UserID);
+                if (!photo && dt.Columns.Contains("Photo"))
+                {
+                    dt.Columns.Remove("Photo");
+                }
+                return dt;
             }
         }
     }

@@ -15,6 +15,16 @@
                     <asp:TreeNode Text="入库" NavigateUrl="../Commodity/InBatch.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="出库" NavigateUrl="../Commodity/OutBatch.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="库存预警" NavigateUrl="../Commodity/CommodityWarn.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="库存" NavigateUrl="../Commodity/StoCommodity.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="领用" NavigateUrl="../Commodity/UseCommodity.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="调拨" NavigateUrl="../Commodity/TuneOut.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="报损" NavigateUrl="../Commodity/Scrapped.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                </asp:TreeNode>
+                <asp:TreeNode Text="设置" Value="sz" SelectAction="Expand" Expanded="false">
+                    <asp:TreeNode Text="仓库" NavigateUrl="../Commodity/Storeroom.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="供应商" NavigateUrl="../Commodity/AddProvider.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="商品分类" NavigateUrl="../Commodity/CommodityType.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="单位" NavigateUrl="../Commodity/Unit.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
                 <asp:TreeNode Text="查询" Value="search" SelectAction="Expand"></asp:TreeNode>
             </Nodes>

@@ -30,11 +30,16 @@
                 <asp:TreeNode Text="数据导入" Value="sjdr" SelectAction="Expand" Expanded="false">
                     <asp:TreeNode Text="学员导入" NavigateUrl="../Admin/ExcelImport2.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="班级导入" NavigateUrl="../Admin/ImportClass.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="课程导入" NavigateUrl="../Admin/ImportCourse.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
                 <asp:TreeNode Text="系统日志" Value="xtrz" SelectAction="Expand" Expanded="false">
                     <asp:TreeNode Text="系统日志" NavigateUrl="../Admin/SysLog.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="异常日志" NavigateUrl="../Admin/ExceptionLog.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="系统缓存" NavigateUrl="../Admin/SystemCache.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                </asp:TreeNode>
+                <asp:TreeNode Text="查询管理" Value="cxgl" SelectAction="Expand" Expanded="false">
+                    <asp:TreeNode Text="查询与插件" NavigateUrl="../Search/SearchList.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="SQL 查询" NavigateUrl="../Search/SqlSearch.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
                 <asp:TreeNode Text="查询" Value="search" SelectAction="Expand"></asp:TreeNode>
             </Nodes>

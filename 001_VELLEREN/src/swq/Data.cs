@@ -110,7 +110,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 转换为布尔值（1/0、true/false），空值或不能转换时返回默认值
+            /// 转换为布尔值（数值非零为 true，如考勤状态 AtStateID；true/false），空值或不能转换时返回默认值
             /// </summary>
             public static bool GetBoolean(object value, bool def)
             {
@@ -119,6 +119,8 @@ namespace VELLEREN
                 string s = value.ToString().Trim().ToLower();
                 if (s == "1" || s == "true") return true;
                 if (s == "0" || s == "false") return false;
+                decimal n;
+                if (decimal.TryParse(s, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out n)) return n != 0;
                 return def;
             }
 

@@ -252,7 +252,10 @@ namespace VELLEREN
         现金 = 1,
         钱包支付 = 2,
         微信 = 3,
-        支付宝 = 4
+        支付宝 = 4,
+        /// <summary>免费：不记收支（BillManager 中 3、5 不生成付款记录）</summary>
+        免费 = 5,
+        其它 = 6
     }
 
     /// <summary>
@@ -402,5 +405,72 @@ namespace VELLEREN
         录入选班信息后 = 4,
         录入充值信息后 = 5,
         录入消费信息后 = 6
+    }
+
+    /// <summary>
+    /// 内置用户组编号（UserGroup 表）
+    /// </summary>
+    public static class GroupID
+    {
+        /// <summary>管理员组</summary>
+        public const int Admin = 1;
+    }
+
+    /// <summary>
+    /// 站内消息与推送的对象类型（AppSending.ToType、AppTopic.MyType）
+    /// </summary>
+    public enum OfUserType
+    {
+        学生 = 1,
+        用户 = 3
+    }
+
+    /// <summary>
+    /// 推送消息的类别：短信回复与系统消息推给用户（值同 OfUserType.用户）
+    /// </summary>
+    public static class AppType
+    {
+        public const int Sms = 3;
+    }
+
+    /// <summary>
+    /// 接口与页面的错误码（JsonTools.GetError 的 errcode；Message.Show 显示其名称）
+    /// </summary>
+    public enum ErrorCode
+    {
+        成功 = 0,
+        参数不正确 = 40002,
+        权限不足 = 40003,
+        数据不存在 = 40004
+    }
+
+    /// <summary>
+    /// 消息的来源：Admin 为给员工的通知（短信的 DataLevel 为发送员工，推送的优先级），Eng 为推送对象是员工（同 OfUserType.用户）
+    /// </summary>
+    public enum SendFrom
+    {
+        Admin = 2,
+        Eng = 3
+    }
+
+    /// <summary>
+    /// 推送消息的发送方式
+    /// </summary>
+    public enum SendType
+    {
+        Default = 0
+    }
+
+    /// <summary>
+    /// 微信用户的类型（Cookie usertype_ 与 wx_Binds.UserType 的值，同 swq.UserType；未绑定的关注者为 0）
+    /// </summary>
+    public static class MTenum
+    {
+        public enum MT用户类型
+        {
+            关注用户 = 0,
+            教工 = 1,
+            学生 = 2
+        }
     }
 }

@@ -333,6 +333,18 @@ namespace VELLEREN
         /// <summary>是否启用插件</summary>
         public static bool PlugIns { get { return GetBool("PlugIns", true); } }
 
+        /// <summary>课时包可选的使用范围（逗号分隔：1 本班课程、2 指定课程、3 指定单价）</summary>
+        public static StringID StuCourseMode { get { return new StringID(GetString("StuCourseMode", "1,2,3")); } }
+
+        /// <summary>已有学员的班级是否仍可改课程</summary>
+        public static bool ChangeClassCourse { get { return GetBool("ChangeClassCourse", false); } }
+
+        /// <summary>教务是否看得到单价、优惠与金额列</summary>
+        public static bool AffairsColumnVisible { get { return GetBool("AffairsColumnVisible", true); } }
+
+        /// <summary>退费金额略超（0.1 以内）选班余额时是否自动改为余额</summary>
+        public static bool autoChangeMoney { get { return GetBool("autoChangeMoney", true); } }
+
         /// <summary>资源调试模式</summary>
         public static bool RsDebug { get { return GetBool("RsDebug", false); } }
 
@@ -579,6 +591,9 @@ namespace VELLEREN
 
         /// <summary>公众号二维码说明</summary>
         public static string wx_2coderemark { get { return GetString("wx_2coderemark", ""); } }
+
+        /// <summary>微信 JS-SDK 的 jsapi_ticket 接口地址（如 https://api.weixin.qq.com/cgi-bin/ticket/getticket）；为空时不取 ticket</summary>
+        public static string wx_TicketUrl { get { return GetString("wx_TicketUrl", ""); } }
 
         /// <summary>打印单据是否显示二维码</summary>
         public static bool ShowQRCode { get { return GetBool("ShowQRCode", false); } }

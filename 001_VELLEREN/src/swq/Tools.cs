@@ -140,6 +140,24 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 桌面快捷方式（.url 文件）的内容：指向 host（如 http://主机:端口）下本系统的首页
+            /// </summary>
+            public static string CreateShortcut(string host)
+            {
+                return "[InternetShortcut]\r\nURL=" + (host ?? "").TrimEnd('/') + SystemVirtualPath + "\r\n";
+            }
+
+            /// <summary>
+            /// 是否为只读的查询语句：以 select 开头，且不含 insert、update、delete 等修改数据或结构的指令
+            /// </summary>
+            public static bool IsSelect(string sql)
+            {
+                string s = (sql ?? "").Trim();
+                return Regex.IsMatch(s, @"^select\b", RegexOptions.IgnoreCase)
+                    && !Regex.IsMatch(s, @"\b(insert|update|delete|drop|alter|create|truncate|exec|execute|grant|revoke|into)\b", RegexOptions.IgnoreCase);
+            }
+
+            /// <summary>
             /// 是否为数值
             /// </summary>
             public static bool IsDecimal(string value)
@@ -221,6 +239,16 @@ namespace VELLEREN
             {
                 if (string.IsNullOrEmpty(value) || value.Length <= length) return value ?? "";
                 return value.Substring(0, length) + "...";
+            }
+
+            /// <summary>
+            /// 文字加上括号，如“备注”为“(备注)”；已有括号的不再加
+            /// </summary>
+            public static string AddBrackets(string text)
+            {
+                string s = (text ?? "").Trim();
+                if (s.StartsWith("(") && s.EndsWith(")")) return s;
+                return "(" + s + ")";
             }
 
             /// <summary>
@@ -686,6 +714,15 @@ namespace VELLEREN
             {
                 return colors[Math.Abs(index) % colors.Count];
             }
+
+            /// <summary>
+            /// 网页颜色（如 #ff0000）按不透明度百分比取颜色
+            /// </summary>
+            public static Color GetColor(string HtmlColor, int Percent)
+            {
+                Color c = ColorTranslator.FromHtml(HtmlColor);
+                return Color.FromArgb(Math.Max(0, Math.Min(255, Percent * 255 / 100)), c);
+            }
             #endregion
 
             #region 短信模板
@@ -718,7 +755,7 @@ namespace VELLEREN
                 List<string> r = new List<string>();
                 foreach (string v in GetTemplateVars(content))
                 {
-                    if (!columns.Contains(v) && !systemVars.Contains(v)) r.Add(v);
+                    if ((columns == null || !columns.Contains(v)) && !systemVars.Contains(v)) r.Add(v);
                 }
                 return r;
             }
@@ -729,6 +766,33 @@ namespace VELLEREN
             public static bool DTemplate(string content)
             {
                 return GetTemplateVars(content).Count > 0;
+            }
+
+            /// <summary>
+            /// 以系统变量（日期、时间、学校名称、校区名称、员工姓名）填入发给员工的内容；SchoolName 为收件人的校区，TrueName 为收件人的姓名
+            /// </summary>
+            public static string smsContent(string content, int UserID, string TrueName, string Phone, string SchoolName)
+            {
+                if (string.IsNullOrEmpty(content)) return content;
+                content = Regex.Replace(content, "{ *日期 *}", cDateTime.Now.ToShortDateString());
+                content = Regex.Replace(content, "{ *时间 *}", cDateTime.Now.ToShortTimeString());
+                content = Regex.Replace(content, "{ *学校名称 *}", swq.SchoolName ?? "");
+                content = Regex.Replace(content, "{ *校区名称 *}", SchoolName ?? "");
+                return Regex.Replace(content, "{ *员工姓名 *}", TrueName ?? "");
+            }
+
+            /// <summary>
+            /// 事件短信中的营销用语（以“、”连接），没有时返回空字符串；事件名称中的词语不算
+            /// </summary>
+            public static string SMSEventIllegalChars(string content, int SendEventID)
+            {
+                string name = Convert.ToString(db.GetValue("SendEvent", "SendEventName", "SendEventID", SendEventID));
+                List<string> r = new List<string>();
+                foreach (string w in new string[] { "优惠", "促销", "打折", "折扣", "特价", "免费", "报名", "招生", "抽奖", "红包" })
+                {
+                    if ((content ?? "").Contains(w) && !name.Contains(w)) r.Add(w);
+                }
+                return string.Join("、", r.ToArray());
             }
             #endregion
 
@@ -810,6 +874,18 @@ namespace VELLEREN
                     }
                 }
             }
+
+            /// <summary>
+            /// 读出二维码图片文件中的文字；认不出时为空串
+            /// </summary>
+            public static string DecodeQR_CODE(string FileName)
+            {
+                using (Bitmap bmp = new Bitmap(FileName))
+                {
+                    ZXing.Result r = new ZXing.BarcodeReader().Decode(bmp);
+                    return r == null ? "" : r.Text;
+                }
+            }
             #endregion
         }
 
@@ -824,6 +900,14 @@ namespace VELLEREN
             public static byte[] FileToBytes(string FileName)
             {
                 return System.IO.File.ReadAllBytes(FileName);
+            }
+
+            /// <summary>
+            /// 字节转为图片
+            /// </summary>
+            public static System.Drawing.Image ByteToImage(byte[] bytes)
+            {
+                return System.Drawing.Image.FromStream(new MemoryStream(bytes));
             }
         }
     }

@@ -42,7 +42,7 @@ namespace VELLEREN
                 using (OleDbConnection conn = new OleDbConnection(db.ConnectionString))
                 {
                     conn.Open();
-                    OleDbCommand cmd = new OleDbCommand("select UserID, UserName, TrueName, Password, SchoolID, SchoolName from Users where UserID = @UserID and LockState = 1", conn);
+                    OleDbCommand cmd = new OleDbCommand("select UserID, UserName, TrueName, Password, UserFace, SchoolID, SchoolName from Users where UserID = @UserID and LockState = 1", conn);
                     cmd.Parameters.Add("@UserID", OleDbType.Integer).Value = userID;
                     new OleDbDataAdapter(cmd).Fill(dt);
                 }

@@ -121,7 +121,7 @@ namespace VELLEREN
 
             #region 排序与在线用户
             /// <summary>
-            /// 表格中的上移（CommandName Up）、下移（Down）命令：与相邻行交换 Orders 值。处理了命令时返回 true
+            /// 表格中的上移（CommandName Up）、下移（Do）命令：与相邻行交换 Orders 值。处理了命令时返回 true
             /// </summary>
             /// <param name="table">表名</param>
             /// <param name="keyField">主键字段</param>
@@ -130,7 +130,7 @@ namespace VELLEREN
             public static bool SetOrders(string table, string keyField, GridView grid, GridViewCommandEventArgs e)
             {
                 bool up = string.Equals(e.CommandName, "Up", StringComparison.OrdinalIgnoreCase);
-                bool down = string.Equals(e.CommandName, "Down", StringComparison.OrdinalIgnoreCase);
+                bool down = string.Equals(e.CommandName, "Do", StringComparison.OrdinalIgnoreCase) || string.Equals(e.CommandName, "Down", StringComparison.OrdinalIgnoreCase);
                 if (!up && !down) return false;
                 int index = Tools.GetInt(e.CommandArgument == null ? "" : e.CommandArgument.ToString(), -1);
                 int other = up ? index - 1 : index + 1;

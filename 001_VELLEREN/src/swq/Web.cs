@@ -96,13 +96,13 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 转到地址（相对站点根目录的地址自动加上虚拟目录）
+            /// 转到地址（相对地址以当前页面所在目录为准，如手机登录页的 student/index.aspx 即 Mobile/student/index.aspx）
             /// </summary>
             public static void Goto(string url)
             {
                 if (!url.StartsWith("/") && !url.StartsWith(".") && !url.StartsWith("http", StringComparison.OrdinalIgnoreCase) && !url.StartsWith("~") && url.IndexOf(".aspx", StringComparison.OrdinalIgnoreCase) > 0 && url.Contains("/"))
                 {
-                    url = SystemVirtualPath + url;
+                    url = VirtualPathUtility.Combine(HttpContext.Current.Request.Path, url);
                 }
                 HttpContext.Current.Response.Redirect(url);
             }
@@ -270,6 +270,18 @@ namespace VELLEREN
                 HttpRequest request = HttpContext.Current.Request;
                 return request.UrlReferrer != null && string.Equals(request.UrlReferrer.Host, request.Url.Host, StringComparison.OrdinalIgnoreCase);
             }
+
+            /// <summary>
+            /// 本页只能从 page 页面（如 studentlist.aspx）进入：来源页面不是它时抛出异常
+            /// </summary>
+            public static void CallFromPage(string page)
+            {
+                Uri referrer = HttpContext.Current.Request.UrlReferrer;
+                if (referrer == null || !WithinRequest() || !string.Equals(System.IO.Path.GetFileName(referrer.AbsolutePath), page, StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new Exception("请从 " + page + " 页面进入本页。");
+                }
+            }
             #endregion
 
             #region 微信时钟
@@ -283,6 +295,17 @@ namespace VELLEREN
                     new WXSend();
                 }
                 WXSend.Timer.Interval = Math.Max(1, seconds) * 1000;
+            }
+
+            /// <summary>
+            /// 启动按设置开启而尚未运行的各时钟：短信发送、微信发送、提醒、异步数据
+            /// </summary>
+            public static void Clock()
+            {
+                if (SMSState && (smsSendMode == 1 || smsSendMode == 2) && SMSSend.Timer == null) new SMSSend();
+                if (wx > 0 && WXSend.Timer == null) new WXSend();
+                if (eventClock && EventClock.Timer == null) new EventClock();
+                if (AsyncDataClock.Timer == null) new AsyncDataClock();
             }
             #endregion
 

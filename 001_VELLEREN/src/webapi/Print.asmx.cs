@@ -51,7 +51,7 @@ namespace VELLEREN.webapi
     [WebMethod(Description="获取打印报表。")]
     string GetReport(int ReportID, string KeyID, int UserID, string Password32, int SchoolID, string SchoolName)
     {
-      DataTable dtUser = db.Users.GetUser32Pwd(UserID, Password32);
+      DataTable dtUser = swq.Users.GetUser32Pwd(UserID, Password32);
       UserInfo userInfo = UserCookie(dtUser);
       userInfo.SchoolID = SchoolID;
       userInfo.SchoolName = SchoolName;

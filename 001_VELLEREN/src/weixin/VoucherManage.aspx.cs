@@ -13,6 +13,8 @@ using System.IO;
 
 
 
+using static VELLEREN.swq;
+
 namespace VELLEREN.WeiXin
 {
     public partial class VoucherManage : autoUserInfo
@@ -311,7 +313,7 @@ namespace VELLEREN.WeiXin
 
                     ticket = GetTicketInfo(jsons);
 
-                    HttpRuntime.Cache.Insert(cacheKey, ticket, null, Cache.NoAbsoluteExpiration, new TimeSpan(0, 0, 7200));
+                    HttpRuntime.Cache.Insert(cacheKey, ticket, null, System.Web.Caching.Cache.NoAbsoluteExpiration, new TimeSpan(0, 0, 7200));
 
                     return ticket;
                 }

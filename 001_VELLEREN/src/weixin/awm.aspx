@@ -10,7 +10,7 @@
     <form id="form1" runat="server">
         <table>
             <tr><td>校区：</td><td><asp:DropDownList ID="ddlSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList></td></tr>
-            <tr><td>意向课程：</td><td><asp:DropDownList ID="ddlCourse" runat="server" DataTextField="PotCourseName" DataValueField="PotCourseID"></asp:DropDownList></td></tr>
+            <tr><td>意向课程：</td><td><asp:DropDownList ID="ddlCourse" runat="server" DataTextField="CourseName" DataValueField="CourseID"></asp:DropDownList></td></tr>
             <tr><td>渠道：</td><td><asp:DropDownList ID="ddlMedia" runat="server" DataTextField="MediaName" DataValueField="MediaID"></asp:DropDownList></td></tr>
             <tr><td>员工：</td><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
             <tr><td>尺寸：</td><td><asp:DropDownList ID="ddlCC" runat="server">

@@ -49,7 +49,7 @@ namespace VELLEREN.weixin
         {
             if (UserType == (int)swq.UserType.员工)
             {
-                DataTable dt = db.Users.GetUserForUserID(cid);
+                DataTable dt = db.Users.GetUser(cid);
                 if (Convert.ToInt32(dt.Rows[0]["LockState"]) == 0)
                     return -2;
                 else

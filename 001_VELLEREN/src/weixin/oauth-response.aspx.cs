@@ -359,7 +359,7 @@ namespace VELLEREN.WeiXin
         }
         protected void btnPost_Click(object sender, EventArgs e)
         {
-            int userId = db.Users.ExistUser(tbxUserName.Text.ToString(), swq.Tools.Md5(tbxPassword.Text.ToString().Trim()));
+            int userId = db.Users.UserAPILogin(tbxUserName.Text.ToString(), swq.Tools.Md5(tbxPassword.Text.ToString().Trim()));
             if (userId>0)
             {
                 u u = (u)ViewState["UserInfo"];

@@ -12,6 +12,8 @@ using System.Net;
 using System.Web.Caching;
 using System.IO;
 
+using static VELLEREN.swq;
+
 namespace VELLEREN.WeiXin
 {
     public partial class payment : VELLEREN.Mobile.Student.autoStudentInfo
@@ -202,7 +204,7 @@ namespace VELLEREN.WeiXin
 
                     accessToken = GetAccessToken(jsons);
 
-                    HttpRuntime.Cache.Insert(cacheKey, accessToken, null, Cache.NoAbsoluteExpiration, new TimeSpan(0, 0, 7200));
+                    HttpRuntime.Cache.Insert(cacheKey, accessToken, null, System.Web.Caching.Cache.NoAbsoluteExpiration, new TimeSpan(0, 0, 7200));
 
                     return accessToken;
                 }

@@ -64,25 +64,25 @@ namespace VELLEREN.Mobile.Admin
                 // can decide on a separator before the first term.
                 if (!string.IsNullOrEmpty(userName))
                 {
-                    where = where + Web.Data.And(where) + "Users.UserName like @UserName";
+                    where = where + swq.Data.And(where) + "Users.UserName like @UserName";
                     // OleDb binds parameters by position, so they must be added in the same order
                     // the conditions are appended.
                     objCommand.Parameters.Add("@UserName", System.Data.OleDb.OleDbType.VarChar).Value = "%" + userName + "%";
                 }
                 if (!string.IsNullOrEmpty(trueName))
                 {
-                    where = where + Web.Data.And(where) + "Users.TrueName like @TrueName";
+                    where = where + swq.Data.And(where) + "Users.TrueName like @TrueName";
                     objCommand.Parameters.Add("@TrueName", System.Data.OleDb.OleDbType.VarChar).Value = "%" + trueName + "%";
                 }
                 // A campus value of 0 or less applies no campus filter.
                 if (SchoolID > 0)
                 {
-                    where = where + Web.Data.And(where) + "Users.SchoolID = @SchoolID";
+                    where = where + swq.Data.And(where) + "Users.SchoolID = @SchoolID";
                     objCommand.Parameters.Add("@SchoolID", System.Data.OleDb.OleDbType.Integer).Value = SchoolID;
                 }
                 if (!swq.LockedVisible)
                 {
-                    where = where + Web.Data.And(where) + "Users.LockState = 1";
+                    where = where + swq.Data.And(where) + "Users.LockState = 1";
                 }
 
                 objCommand.CommandText = "Select Users.* from Users " + (where == null ? "" : " where " + where) + " order by UserID desc";

@@ -147,7 +147,7 @@ namespace VELLEREN.Mobile.Affairs
       int Lessons = swq.Tools.GetInt(QuantifiedCol1.colLessons.SelectedValue);
       decimal UsedMoney = swq.Tools.GetDecimal(tbxIntoAccount.Text);
       decimal maxMoney = db.Change.GetStuClassMoney(Int32.Parse(Request.QueryString["StuClassID"]));
-      int maxLessons = db.Change.GetStuClassLessons(Int32.Parse(Request.QueryString["StuClassID"]));
+      decimal maxLessons = db.Change.GetStuClassLessons(Int32.Parse(Request.QueryString["StuClassID"]));
       var msg = new Message(true);
       if (ddlUser.SelectedValue == "0")
         msg.Add(Rs.Messages.请选择录入员);

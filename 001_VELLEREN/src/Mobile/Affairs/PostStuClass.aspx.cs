@@ -122,7 +122,7 @@ namespace VELLEREN.Mobile.Affairs
                         // The lessons already attended are kept in ViewState across postbacks.
                         ViewState["CourseProgress"] = (int)stuClassTable.Rows[0]["CourseProgress"];//已学课时
 
-                        swq.Web.Selected(ddlPostSchool, stuClassTable.Rows[0]["PostSchoolID"], swq.HistoryKeys.SchoolID);
+                        swq.Web.Selected(ddlPostSchool, stuClassTable.Rows[0]["PostSchoolID"], HistoryKeys.SchoolID);
                         swq.Web.Selected(ddlContinueReg, stuClassTable.Rows[0]["ContinueReg"]);
                         //--获取班级信息
                         ClassInfo();

@@ -58,6 +58,7 @@ namespace VELLEREN.Mobile.Affairs
             UrlParameters ps = new UrlParameters();
             ps.Add("DateAndTime", cDateTime.Now.ToString());
             ps.Add("Mode", "");
+            ps.Add("TeacherID", Request.QueryString["TeacherID"]);
             ps.Go();
         }
 
@@ -67,6 +68,7 @@ namespace VELLEREN.Mobile.Affairs
             UrlParameters ps = new UrlParameters();
             ps.Add("DateAndTime", tbxDateAndTime.Text);
             ps.Add("Mode", "");
+            ps.Add("TeacherID", Request.QueryString["TeacherID"]);
             ps.Go();
         }
         protected void btnDown_Click(object sender, EventArgs e)
@@ -76,6 +78,7 @@ namespace VELLEREN.Mobile.Affairs
             UrlParameters ps = new UrlParameters();
             ps.Add("DateAndTime", tbxDateAndTime.Text);
             ps.Add("Mode", "");
+            ps.Add("TeacherID", Request.QueryString["TeacherID"]);
             ps.Go();
         }
 

@@ -106,7 +106,7 @@ namespace VELLEREN.Mobile.Affairs
 
                     Comm.CommandText = s;
 
-                    DataTable dt = pi.Pager.accRecord(Comm, record);
+                    DataTable dt = VELLEREN.Pager.accRecord(Comm, record);
                     return dt;
                 }
                 else return null;

@@ -35,11 +35,11 @@ namespace VELLEREN.Mobile.Class
                 ReportControl1.Location = 4;
                 if (Request.Cookies["ClassStudents_Order"] != null)
                 {
-                    ddlOrderMode.Selected(Request.Cookies["ClassStudents_Order"].Value);
+                    swq.Web.Selected(ddlOrderMode, Request.Cookies["ClassStudents_Order"].Value);
                 }
                 if (Request.QueryString["OrderMode"] != null)
                 {
-                    ddlOrderMode.Selected(Request.QueryString["OrderMode"]);
+                    swq.Web.Selected(ddlOrderMode, Request.QueryString["OrderMode"]);
                 }
 
                 Bind();

@@ -1,7 +1,7 @@
 namespace VELLEREN.Mobile.Class
 {
     using static VELLEREN.db;
-    using m;
+    using static VELLEREN.m;
     using VELLEREN.Mobile.User_Col;
     using System;
     using System.Collections;
@@ -78,7 +78,7 @@ namespace VELLEREN.Mobile.Class
 
                 // The end bound is pushed to 23:59:59 so lessons on the last grid day are fetched
                 // too.
-                DataTable dt = LessonTime.GetLessonTime_fast_forSchool(dtBegin.ToString(), dtEnd.ToString("d") + " 23:59:59", UserInfo.SchoolID);
+                DataTable dt = db.LessonTime.GetLessonTime_fast_forSchool(dtBegin.ToString(), dtEnd.ToString("d") + " 23:59:59", UserInfo.SchoolID);
 
                 StringBuilder sb = new StringBuilder();
 

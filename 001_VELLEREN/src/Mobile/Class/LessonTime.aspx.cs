@@ -168,8 +168,8 @@ namespace VELLEREN.Mobile.Class
             this.fvClass.DataSource = dtClass;
             fvClass.DataBind();
             ddlWeek.SelectedValue = ((DateTime?)dtClass.Rows[0]["StartDate"]).Value.DayOfWeek.ToString("d");//默认排课日为开课日
-            ddlTeacher.Selected(dtClass.Rows[0]["TeacherID"]);
-            ddlClassroom.Selected(dtClass.Rows[0]["ClassroomID"]);
+            swq.Web.Selected(ddlTeacher, dtClass.Rows[0]["TeacherID"]);
+            swq.Web.Selected(ddlClassroom, dtClass.Rows[0]["ClassroomID"]);
 
             Progress1.MaxNum = Convert.ToDecimal(dtClass.Rows[0]["Lessons"]);
             Progress1.MinNum = Convert.ToDecimal(dtClass.Rows[0]["ArrangeLessons"]);

@@ -295,7 +295,7 @@ namespace VELLEREN.Mobile.Class
             // The class cap applies only to new classes in the trial version. The count is taken
             // before the insert, so a new class is allowed only while the current count is
             // strictly below MaxClassCount.
-            if (swq.VersionType == VersionTypes.网络试用版 && string.IsNullOrEmpty(Request.QueryString["ClassID"]))
+            if (swq.VersionType == VersionType.Trial && string.IsNullOrEmpty(Request.QueryString["ClassID"]))
                 if (!(db.GetCount("Class") < swq.MaxClassCount))
                     mes.Add(Rs.Messages.班级数超);
             // Saving happens only when CallValidate returns true.

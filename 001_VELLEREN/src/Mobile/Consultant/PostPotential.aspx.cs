@@ -7,12 +7,11 @@ namespace VELLEREN.Mobile.Consultant
     using System.Web.UI.WebControls;
     using Unit = System.Web.UI.WebControls.Unit;
     using static VELLEREN.db;
-    using m;
     using VELLEREN.UserCol;
     using VELLEREN.Mobile.User_Col;
     using VELLEREN.Kernel;
 
-    public partial class PostPotential : autoUserInfo
+    public partial class PostPotential : m.autoUserInfo
     {
         protected HtmlLink mobileCss;
         protected HtmlForm Form1;

@@ -9,11 +9,10 @@ namespace VELLEREN.Mobile.Consultant
     using System.Data.OleDb;
     using VELLEREN.Kernel;
     using static VELLEREN.db;
-    using m;
     using VELLEREN.UserCol;
     using VELLEREN.Mobile.User_Col;
 
-    public partial class ReplyDate : autoUserInfo
+    public partial class ReplyDate : m.autoUserInfo
     {
         protected HtmlLink mobileCss;
         protected HtmlForm Form1;

@@ -341,7 +341,7 @@ namespace VELLEREN.Mobile.Finance
 										content = Regex.Replace(content, "{ *类型 *}", "充值", RegexOptions.IgnoreCase);
 										content = Regex.Replace(content, "{ *金额 *}", this.tbxPayed.Text, RegexOptions.IgnoreCase);
 										
-										db.Sending.SendMsg(this.swq.Tools.GetInt(Request.QueryString["StudentID"]), content, (int)dr["DelayMinute"]);
+										db.Sending.SendMsg(swq.Tools.GetInt(Request.QueryString["StudentID"]), content, (int)dr["DelayMinute"]);
 									}
 								}
 								catch{}
@@ -360,7 +360,7 @@ namespace VELLEREN.Mobile.Finance
 										content = Regex.Replace(content, "{ *优惠金额 *}", this.tbxFavourable.Text, RegexOptions.IgnoreCase);
 										content = Regex.Replace(content, "{ *实扣金额 *}", this.tbxPayed.Text, RegexOptions.IgnoreCase);
 										
-										db.Sending.SendMsg(this.swq.Tools.GetInt(Request.QueryString["StudentID"]), content, (int)dr["DelayMinute"]);
+										db.Sending.SendMsg(swq.Tools.GetInt(Request.QueryString["StudentID"]), content, (int)dr["DelayMinute"]);
 									}
 								}
 								catch{}
@@ -376,7 +376,7 @@ namespace VELLEREN.Mobile.Finance
 						}
 						else
 						{
-							this.swq.Web.Goto("StuBill.aspx?StudentID="+Request.QueryString["StudentID"]);
+							swq.Web.Goto("StuBill.aspx?StudentID="+Request.QueryString["StudentID"]);
 						}
 
 					}

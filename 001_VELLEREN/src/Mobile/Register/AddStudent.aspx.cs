@@ -47,7 +47,7 @@ namespace VELLEREN.Mobile.Register
                 {
                     int stuid = swq.Tools.GetInt(Request.QueryString["StudentID"]);
                     int classid = swq.Tools.GetInt(Request.QueryString["ClassID"]);
-                    if (stuid > 0 && classid > 0) db.Student.InsertGrabClass(classid, stuid);
+                    if (stuid > 0 && classid > 0) Kernel.StuBuyManager.InsertLockClass(classid, stuid);
                 }
             }
         }

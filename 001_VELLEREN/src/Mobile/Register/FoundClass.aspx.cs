@@ -52,7 +52,7 @@ namespace VELLEREN.Mobile.Register
         }
         private void Bind()
         {
-            StuClassManager.ClearGrabClass();
+            StuBuyManager.ClearLockClass(swq.PayMinutes);
 
             bool isOneClass = swq.Data.GetBoolean(ViewState["isOneClass"], false);
 

@@ -216,7 +216,7 @@ namespace VELLEREN.Mobile.Register
 
             // The class limit applies only to the 普通 version and only when no ClassID is in the
             // query string.
-            if (swq.VersionType == VersionType.普通 && string.IsNullOrEmpty(Request.QueryString["ClassID"]))
+            if (swq.VersionType == VersionType.Trial && string.IsNullOrEmpty(Request.QueryString["ClassID"]))
             {
                 if (db.GetCount("Class") >= swq.MaxClassCount) msg.Add(Rs.Messages.班级数超);
             }

@@ -263,7 +263,7 @@ namespace VELLEREN.Mobile.Register
 
                     // ClassName, SchoolID and SchoolName come from ViewState, where ClassInfo last
                     // set them.
-                    int nStuClassID = VELLEREN.Kernel.StuClassManager.InsertStuClassTran(
+                    int nStuClassID = db.StuClass.InsertStuClassTran(
                         int.Parse(Request.QueryString["BillItemID"]),   //缴费单子项
                         swq.Tools.GetInt(Request.QueryString["StudentID"]),  //学员ID
                         (int)this.ViewState["ClassID"], //班级

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.OleDb;
-using m = VELLEREN.PageMessage;
+using m = VELLEREN.m;
 using VELLEREN;
 using VELLEREN.Kernel;
 using Rs = VELLEREN.SafeConverter;

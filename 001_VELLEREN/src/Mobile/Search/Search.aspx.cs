@@ -312,7 +312,7 @@ namespace VELLEREN.Mobile.Search
                     sqlstr = sqlstr.Substring(0, indexRemoveOrder);
                 }
             }
-            SqlFunction SqlFun = new SqlFunction("select top 1 * from (" + sqlstr + ") as mtb", SchoolID, UserInfo.UserID);
+            SqlFunction SqlFun = new SqlFunction("select top 1 * from (" + sqlstr + ") as mtb", SchoolID, UserInfo.UserID, 0);
             DataSet dss = SqlFun.GetNewSourse(cmd);
             DataTable dt = dss.Tables[0];
             SaveColumns(dt);
@@ -649,7 +649,7 @@ namespace VELLEREN.Mobile.Search
                 }
             }
 
-            SqlFunction SqlFun = new SqlFunction(p.Sql, SchoolID, UserInfo.UserID);
+            SqlFunction SqlFun = new SqlFunction(p.Sql, SchoolID, UserInfo.UserID, 0);
             if (SqlFun.GetRecordCount(cmd) > swq.SearchMaxCount)
             {
                 ErrorManger.Throw("查询数据量过大。", false);

@@ -12,7 +12,7 @@ using System.Text.RegularExpressions;
 
 using VELLEREN.Kernel;
 
-using db = VELLEREN.Data.OleDb.SWQLinker;
+using db = VELLEREN.db;
 using Rs = VELLEREN.SafeConverter;
 
 namespace VELLEREN.Mobile.Search

@@ -24,7 +24,7 @@ namespace VELLEREN.Mobile.Student
         {
             if (!IsPostBack)
             {
-                Ann.accBrowseNum(int.Parse(Request.QueryString["AnnID"]));
+                db.Ann.accBrowseNum(int.Parse(Request.QueryString["AnnID"]));
 
                 System.Data.DataTable dt = db.Ann.GetAnn(int.Parse(Request.QueryString["AnnID"]));
 
@@ -449,7 +449,7 @@ namespace VELLEREN.Mobile.Student
 
                     Session["Search" + swq.Partition] = text_temp_filename;
 
-                    VELLEREN.Kernel.Data2File.WriteFile(si.Ids, text_temp_filename);
+                    VELLEREN.Data2File.WriteFile(si.Ids, text_temp_filename);
 
                     Response.Redirect("../media/sms/SendToStudent.aspx?geturl=" + swq.Web.PathAndQuery());
                 }
@@ -497,7 +497,7 @@ namespace VELLEREN.Mobile.Student
 
                     Session["Search" + swq.Partition] = text_temp_filename;
 
-                    VELLEREN.Kernel.Data2File.WriteFile(si.Ids, text_temp_filename);
+                    VELLEREN.Data2File.WriteFile(si.Ids, text_temp_filename);
 
                     Response.Redirect("../weixin/wxsend.aspx?geturl=" + swq.Web.PathAndQuery());
                 }
@@ -588,7 +588,7 @@ namespace VELLEREN.Mobile.Student
 
                 ddlTeacher.DataSource = swq.Cache.FillSchoolUsers((int)dt_class.Rows[0]["SchoolID"], swq.FilterUsers ? "IsTeacher=1" : "", "");
                 ddlTeacher.DataBind();
-                swq.Web.Selected(ddlTeacher, dt_class.Rows[0]["TeacherID"], Rs.HistoryKeys.UserID);
+                swq.Web.Selected(ddlTeacher, dt_class.Rows[0]["TeacherID"], HistoryKeys.UserID);
 
                 BindBG();
 
@@ -814,7 +814,7 @@ namespace VELLEREN.Mobile.Student
             }
             else
             {
-                DataTable dt = VELLEREN.db.StuClass.GetStuClass(stuClassID, Data.KeyName.StuClassID);
+                DataTable dt = VELLEREN.db.StuClass.GetStuClass(stuClassID, KeyName.StuClassID);
                 DataRow dr = dt.Rows[0];
 
                 int type = (int)dr["ClassType"];
@@ -902,7 +902,7 @@ namespace VELLEREN.Mobile.Student
                     }
                     else
                     {
-                        Message.Show("主讲老师此时段已被占用，请另外选择合适时间。", Rs.MessageMode.Script, true, true);
+                        Message.Show("主讲老师此时段已被占用，请另外选择合适时间。", MessageMode.Script, true, true);
 
                         li.Minute = (int)this.ViewState["LessonMinute"] * int.Parse(ddlLessons.SelectedValue);
                         li.Text = li.StartDate.ToString("HH:mm") + " -- " + li.StartDate.AddMinutes(li.Minute).ToString("HH:mm");

@@ -92,7 +92,7 @@ namespace VELLEREN.Mobile.Student
                     int count = int.Parse(billID.ToString().Substring(4));
                     if (seltevio.AsynCount)
                     {
-                        AsyncUpdate.InsertAsynUpdate(AsyncUpdate.AsynDataType.Bill, count, DateTime.Now.AddMinutes(seltevio.PayMinutes).ToString());   //清除半小时未支付的账单;
+                        AsyncUpdate.InsertAsynUpdate(AsyncUpdate.AsynDataType.DeleteBill, count, DateTime.Now.AddMinutes(seltevio.PayMinutes).ToString());   //清除半小时未支付的账单;
                     }
                     //跳转到微信支付页面
                     if (!Request.UserAgent.ToLower().Contains("micromessenger"))

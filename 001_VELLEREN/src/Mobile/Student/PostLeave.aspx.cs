@@ -101,7 +101,7 @@ namespace VELLEREN.Mobile.Student
         /// </summary>
         protected void btnGoto_Click(object sender, EventArgs e)
         {
-            Common.Message msg = new Common.Message(true);
+            Message msg = new Message(true);
             if (tbxContent.Text.Trim() == "")
             {
                 msg.Add(Rs.Messages.请输入内容);
@@ -134,7 +134,7 @@ namespace VELLEREN.Mobile.Student
                     }
                     else
                     {
-                        Common.Message.Show("一门课程最大请假课时数为" + swq.LeaveMaxLessons + "。",true);
+                        Message.Show("一门课程最大请假课时数为" + swq.LeaveMaxLessons + "。",true);
                     }
                 }
             }

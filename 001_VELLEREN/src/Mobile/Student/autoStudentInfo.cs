@@ -83,7 +83,7 @@ namespace VELLEREN.Mobile.Student
                 }
                 else
                 {
-                    string fn = seltevio.SystemPhysicalPath + @"mobile/student/themes/face.jpg";
+                    string fn = seltevio.SystemPhysicalPath + @"Mobile/Student/themes/face.jpg";
                     byte[] b = seltevio.IO.FileToBytes(fn);
                     string face = "data:image/jpeg;base64," + Convert.ToBase64String(b);
                     return face;

@@ -22,7 +22,7 @@ namespace VELLEREN.Mobile.Teacher
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!UserInfo.PurviewGroupContains(GroupNames.教师))
+            if (!UserInfo.PurviewGroupContains((int)PurviewGroup.老师工作台权限))
             {
                 Message.Show("非法登录。", MessageMode.Redirect, true);
             }

@@ -127,7 +127,7 @@ namespace VELLEREN.Mobile.Teacher
 
                 }
 
-                var dt1 = LessonTime.GetLessonTime_CreateType(date_start, date_end, int.Parse(ddlSchool.SelectedValue), UserInfo.UserID, -1);
+                var dt1 = db.LessonTime.GetLessonTime_CreateType(date_start, date_end, int.Parse(ddlSchool.SelectedValue), UserInfo.UserID, -1);
                 foreach (DataRow dr in dt1.Rows)
                 {
                     #region 事件

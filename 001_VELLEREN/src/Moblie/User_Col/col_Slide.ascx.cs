@@ -30,7 +30,7 @@ namespace VELLEREN.Moblie.User_Col
 
             if (SlideID > 0)
             {
-                DataTable dtSlide = VELLEREN.MicroSite.db.Slide.GetSlide(SlideID);
+                DataTable dtSlide = VELLEREN.db.Slide.GetSlide(SlideID);
                 DataRow drSlide = dtSlide.Rows[0];
                 if ((int)drSlide["OpenDisplay"] == 0)
                 {

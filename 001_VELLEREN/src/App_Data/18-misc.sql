@@ -1,0 +1,10 @@
+-- 杂项：系统计价单位（SysUnit：UnitType 1 为课程单位，2 为收费项目单位）
+CREATE TABLE SysUnit (
+    UnitID int NOT NULL PRIMARY KEY,
+    UnitName nvarchar(20) NOT NULL,
+    UnitType int NOT NULL DEFAULT 0,
+    Orders int NOT NULL DEFAULT 0
+);
+INSERT INTO SysUnit (UnitID, UnitName, UnitType, Orders) VALUES (1, N'课时', 1, 1);
+INSERT INTO SysUnit (UnitID, UnitName, UnitType, Orders) VALUES (2, N'期', 1, 2);
+INSERT INTO SysUnit (UnitID, UnitName, UnitType, Orders) VALUES (3, N'次', 2, 3);

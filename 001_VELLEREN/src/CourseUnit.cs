@@ -1,0 +1,45 @@
+namespace VELLEREN
+{
+    /// <summary>
+    /// 课程的计价单位：主单位 1 为“期”（按期收费）、2 为“课时”（按课时收费）；副单位（Course.TermUnit）为显示用的单位名
+    /// </summary>
+    public static class CourseUnit
+    {
+        /// <summary>
+        /// 单位下拉项的值（"1"、"2"）对应的主单位编号
+        /// </summary>
+        public static int getMajorUnitID(string value)
+        {
+            return swq.Tools.GetInt(value, 0);
+        }
+
+        /// <summary>
+        /// 单位下拉项的值对应的主单位名称
+        /// </summary>
+        public static string getMajorUnitName(string value)
+        {
+            switch (getMajorUnitID(value))
+            {
+                case 1: return "期";
+                case 2: return "课时";
+                default: return "";
+            }
+        }
+
+        /// <summary>
+        /// 单位下拉项的值对应的副单位名称：下拉项只列主单位，没有副单位时为空
+        /// </summary>
+        public static string getMinorUnitName(string value)
+        {
+            return "";
+        }
+
+        /// <summary>
+        /// 显示用的单位：有副单位时用副单位，否则用主单位
+        /// </summary>
+        public static string getUnitName(string UnitName, string TermUnit)
+        {
+            return string.IsNullOrEmpty(TermUnit) ? UnitName : TermUnit;
+        }
+    }
+}

@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using VELLEREN;
+using VELLEREN.Kernel;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 开班、排课（AutoCourseClass / db.LessonDegree）与点名（AttendManager），在新建的 SQLite 库上经项目自己的类运行
+    /// </summary>
+    public class ClassTests
+    {
+        /// <summary>
+        /// 新建一个库，加一门课程、一间教室，开一个 10 课时的班（班号 20260001），
+        /// 报一名学员，返回其选班号
+        /// </summary>
+        private static int NewClassWithStudent()
+        {
+            CoreDatabase.NewDatabase();
+            pi.db.exc1("insert into Course (CourseName, UnitName, LessonMinute, Lessons, Price) values ('钢琴', '课时', 45, 10, 1000)");
+            pi.db.exc1("insert into Classroom (ClassroomName, SchoolID) values ('一号教室', 1)");
+            Assert.True(db.Class.InsertClassTran(20260001, "钢琴1班", 1, "钢琴", 1, 1, "系统管理员", DBNull.Value, DBNull.Value, "", 1, "一号教室",
+                "2026-03-02", DBNull.Value, 10, 10m, 45, 0m, 0m, 1, "", "", "", "", "", "", 0, 0, "", 1, "总校", 1, "系统管理员"));
+            pi.db.exc1("insert into Student (StudentName, SchoolID, SchoolName) values ('张三', 1, '总校')");
+            pi.db.exc1("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (1, '张三', 20260001, '钢琴1班', 1, 10, 1, '2026-03-01', 1, '总校')");
+            return db.GetMaxID("StuClass", "StuClassID");
+        }
+
+        /// <summary>
+        /// 每周一、三 08:00-09:30 各 2 课时的排课参数（Class/LessonTime 页面的 ViewState["ds"]）
+        /// </summary>
+        private static DataTable WeeklyParams()
+        {
+            DataTable dt = new DataTable();
+            dt.Columns.Add("Week", typeof(int));
+            dt.Columns.Add("PeriodTimeName", typeof(string));
+            dt.Columns.Add("Lessons", typeof(decimal));
+            dt.Columns.Add("TeacherID", typeof(int));
+            dt.Columns.Add("TeacherName", typeof(string));
+            dt.Columns.Add("AssistantID", typeof(int));
+            dt.Columns.Add("AssistantName", typeof(string));
+            dt.Columns.Add("ClassroomID", typeof(int));
+            dt.Columns.Add("Subject", typeof(string));
+            foreach (int week in new[] { 1, 3 })
+                dt.Rows.Add(week, "08:00-09:30", 2m, 1, "系统管理员", 0, "", 1, "");
+            return dt;
+        }
+
+        [Fact]
+        public void AutoCourse_arranges_the_class_lessons_on_the_weekly_periods()
+        {
+            NewClassWithStudent();
+            Assert.True(AutoCourseClass.AutoCourse(WeeklyParams(), "2026-03-01", "", 10m, 1, 20260001));
+
+            DataTable lessons = db.LessonTime.GetLessonTimes(20260001);
+            Assert.Equal(5, lessons.Rows.Count);
+            Assert.Equal(new DateTime(2026, 3, 2, 8, 0, 0), (DateTime)lessons.Rows[0]["StartDate"]);
+            Assert.Equal(new DateTime(2026, 3, 4, 9, 30, 0), (DateTime)lessons.Rows[1]["EndDate"]);
+            Assert.Equal(new DateTime(2026, 3, 16, 8, 0, 0), (DateTime)lessons.Rows[4]["StartDate"]);
+            Assert.Equal(10m, Convert.ToDecimal(db.GetValue("Class", "ArrangeLessons", "ClassID", 20260001)));
+            // 课表：校区一周的排课
+            Assert.Equal(2, db.LessonTime.GetLessonTime("2026-03-01", "2026-03-07 23:59:59", 1).Rows.Count);
+        }
+
+        [Fact]
+        public void Roll_call_charges_the_student_and_marks_the_lesson_held()
+        {
+            int stuClassID = NewClassWithStudent();
+            AutoCourseClass.AutoCourse(WeeklyParams(), "2026-03-01", "", 10m, 1, 20260001);
+            int lessonTimeID = (int)db.LessonTime.GetLessonTimes(20260001).Rows[0]["LessonTimeID"];
+
+            StringID sid = new StringID();
+            sid.Items.Add(stuClassID);
+            StringID failed = AttendManager.InsertAttendTran(lessonTimeID, sid, 1, null, "", -1, 1, "系统管理员");
+            Assert.Equal(0, failed.Items.Count);
+
+            Assert.Equal(1, Convert.ToInt32(pi.db.getValue("select count(*) from Attend where LessonTimeID = " + lessonTimeID + " and StuClassID = " + stuClassID)));
+            Assert.Equal(2m, Convert.ToDecimal(pi.db.getValue("select Lessons from Attend where StuClassID = " + stuClassID)));
+            // 默认异步计数（swq.AsynCount）：学员进度（2）与课次状态（3）排入 AsynUpdate，由后台时钟重算
+            Assert.Equal(1, Convert.ToInt32(pi.db.getValue("select count(*) from AsynUpdate where DataType = 2 and KeyID = " + stuClassID)));
+            Assert.Equal(1, Convert.ToInt32(pi.db.getValue("select count(*) from AsynUpdate where DataType = 3 and KeyID = " + lessonTimeID)));
+            // 同一学员同一课次不重复点名
+            Assert.Equal(1, AttendManager.InsertAttendTran(lessonTimeID, sid, 1, null, "", -1, 1, "系统管理员").Items.Count);
+        }
+
+        [Fact]
+        public void LessonDegree_is_the_lesson_table_under_its_old_name()
+        {
+            NewClassWithStudent();
+            Assert.True(db.LessonDegree.InsertLessonDegreeTran(20260001, "第一课", "2026-03-02 08:00", "2026-03-02 09:30", 2, 1, 1, 0, "", 1, "", DBNull.Value, DBNull.Value, 1));
+            int id = db.GetMaxID("LessonTime", "LessonTimeID");
+
+            DataRow row = db.LessonDegree.GetLessonDegree(id).Rows[0];
+            Assert.Equal(id, Convert.ToInt32(row["LessonDegreeID"]));
+            Assert.Equal("第一课", row["Subject"]);
+            Assert.Equal("系统管理员", row["TeacherName"]);
+            Assert.Equal(2m, Convert.ToDecimal(db.GetValue("Class", "ArrangeLessons", "ClassID", 20260001)));
+
+            db.LessonDegree.DeleteLessonDegreeTran(20260001, id);
+            Assert.Equal(0, db.LessonTime.GetLessonTimes(20260001).Rows.Count);
+        }
+    }
+
+    /// <summary>
+    /// 排课页面（Class/LessonTime.aspx）经 HTTP：登录、加每周参数、自动排课
+    /// </summary>
+    public class ClassPageTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public ClassPageTests(SiteFixture site)
+        {
+            this.site = site;
+            // 时间段与教室由站点缓存（swq.Cache），在第一个页面读它们之前写入
+            if (Convert.ToInt64(site.Sql("select count(*) from PeriodTime")) == 0)
+            {
+                site.Sql("insert into PeriodTime (PeriodTimeName, StartTime, EndTime, Orders) values ('08:00~09:30', '08:00', '09:30', 1)");
+                site.Sql("insert into Classroom (ClassroomName, SchoolID) values ('一号教室', 1)");
+                site.Sql("insert into Classroom (ClassroomName, SchoolID) values ('二号教室', 1)");
+            }
+        }
+
+        [Fact]
+        public void Lesson_page_arranges_the_class_from_a_weekly_period()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName, TimeRule) values (20260001, '钢琴1班', 0, '钢琴', 1, 1, '系统管理员', 1, '一号教室', '2026-03-02 00:00:00', 6, 45, 1, '总校', '每周一')");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/LessonTime.aspx?ClassID=20260001");
+            Assert.Contains("上课规律：每周一", c.Body);
+            // 客户端以事件参数 sxsd 刷新时间段
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "sxsd" }, { "ddlWeek", "1" }, { "ddlLessons", "6" }, { "tbxStartDate", "2026-03-01" } });
+            Assert.Contains("08:00~09:30", c.Body);
+            Dictionary<string, string> form = new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "ddlWeek", "1" }, { "ddlTimes", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", "1" }, { "tbxSubject", "" }, { "ddlLessons", "6" }, { "tbxStartDate", "2026-03-01" }, { "tbxEndDate", "" } };
+            form["btnAddTime"] = "添加参数";
+            c.Post(form);
+            form.Remove("btnAddTime");
+            form["btnAutoAddLessonTime"] = "自动排课";
+            c.Post(form);
+
+            // 每周一 08:00-09:30 两课时（90 分钟 / 45 分钟），6 课时排三次
+            Assert.Equal(3L, site.Sql("select count(*) from LessonTime where ClassID = 20260001"));
+            Assert.Equal("2026-03-16 08:00:00", site.Sql("select max(StartDate) from LessonTime where ClassID = 20260001").ToString());
+            Assert.Contains("2026-03-09 08:00", c.Body);
+        }
+
+        [Fact]
+        public void Attend_page_takes_the_roll_of_a_lesson()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260002, '钢琴2班', 0, '钢琴', 1, 1, '系统管理员', 0, '', '2026-03-02 00:00:00', 10, 45, 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260002, '第一课', '2026-03-02 08:00:00', '2026-03-02 09:30:00', 2, 1, 1, '系统管理员', 0)");
+            long lessonTimeID = (long)site.Sql("select max(LessonTimeID) from LessonTime");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('李四', 1, '总校')");
+            long studentID = (long)site.Sql("select max(StudentID) from Student");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (" + studentID + ", '李四', 20260002, '钢琴2班', 1, 10, 1, '2026-03-01', 1, '总校')");
+            long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=20260002&LessonTimeID=" + lessonTimeID);
+            Assert.Contains("2026-03-02 08:00-09:30", c.Body);
+            Assert.Contains("李四", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "1" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
+
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where LessonTimeID = " + lessonTimeID + " and StuClassID = " + stuClassID + " and AtStateID = 1"));
+            Assert.Equal(lessonTimeID.ToString(), Convert.ToString(site.Sql("select LessonDegreeID from Attend where StuClassID = " + stuClassID)));
+            // 已点名的学员出现在考勤表中，不再在名单簿里
+            Assert.Contains("正常", c.Body);
+            Assert.DoesNotContain("<option value=\"" + stuClassID + "\">", c.Body);
+        }
+
+        [Fact]
+        public void Week_timetable_shows_the_lessons_of_the_week()
+        {
+            long classroomID = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '二号教室'");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260003, '美术3班', 0, '美术', 1, 1, '系统管理员', " + classroomID + ", '二号教室', '2026-04-01 00:00:00', 10, 45, 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260003, '素描', '2026-04-08 14:00:00', '2026-04-08 15:30:00', 2, 1, 1, '系统管理员', " + classroomID + ")");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/LessonTable.aspx?SchoolID=1&DateAndTime=2026-04-08");
+            Assert.Contains("周三(04-08)", c.Body);
+            Assert.Contains("14:00~15:30", c.Body);
+            Assert.Contains("美术3班", c.Body);
+            Assert.Contains("二号教室", c.Body);
+            // 下一周没有这节课
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "ddlSchool", "1" }, { "tbxDateAndTime", "2026-04-08" }, { "ddlWeekStart", "2" }, { "btnDown", "下一周" } });
+            Assert.Contains("周三(04-15)", c.Body);
+            Assert.DoesNotContain("美术3班", c.Body);
+        }
+
+        [Fact]
+        public void Teacher_lesson_record_lists_and_deletes_the_class_lessons()
+        {
+            long classroomID = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '二号教室'");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, ArrangeLessons, SchoolID, SchoolName) values (20260004, '书法4班', 0, '书法', 1, 1, '系统管理员', " + classroomID + ", '二号教室', '2026-05-01 00:00:00', 10, 45, 4, 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260004, '楷书', '2026-05-04 10:00:00', '2026-05-04 11:30:00', 2, 1, 1, '系统管理员', " + classroomID + ")");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260004, '行书', '2026-05-11 10:00:00', '2026-05-11 11:30:00', 2, 1, 1, '系统管理员', " + classroomID + ")");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Teacher/LessonDegree.aspx?ClassID=20260004");
+            Assert.Contains("2026-05-04 10:00-11:30 周一", c.Body);
+            Assert.Contains("行书", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$1" } });
+
+            Assert.Equal(1L, site.Sql("select count(*) from LessonTime where ClassID = 20260004"));
+            Assert.Equal("楷书", site.Sql("select Subject from LessonTime where ClassID = 20260004"));
+            Assert.DoesNotContain("行书", c.Body);
+            // 删除后重算班级已排课时
+            Assert.Equal("2", Convert.ToString(site.Sql("select ArrangeLessons from Class where ClassID = 20260004")));
+        }
+
+        [Fact]
+        public void Post_lesson_page_adds_one_lesson_to_the_class()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260005, '舞蹈5班', 0, '舞蹈', 1, 1, '系统管理员', 0, '', '2026-06-01 00:00:00', 10, 45, 1, '总校')");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/PostLessonTime.aspx?ClassID=20260005");
+            Assert.Contains("【45分钟/课时】", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "tbxSubject", "基本功" }, { "tbxStartDate", "2026-06-03" }, { "ddlPeriodTime", "请选择" }, { "tbxStartTime", "18:00" }, { "tbxEndTime", "19:30" }, { "tbxLessons", "2" }, { "rblLessonType", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", "1" }, { "tbxRemark", "" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+
+            Assert.Equal(new DateTime(2026, 6, 3, 18, 0, 0), Convert.ToDateTime(site.Sql("select StartDate from LessonTime where ClassID = 20260005 and Subject = '基本功'")));
+            Assert.Equal("2", Convert.ToString(site.Sql("select ArrangeLessons from Class where ClassID = 20260005")));
+        }
+    }
+}

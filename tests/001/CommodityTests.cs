@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 仓库管理（Commodity/）：商品、入库、出库、领用/借用、调拨、报损，经 HTTP 在启动的站点上操作，按库存商品行（StoCommodity）核对数量。
+    /// </summary>
+    public class CommodityTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+        private readonly SiteClient c;
+        private static readonly object setupLock = new object();
+
+        public CommodityTests(SiteFixture site)
+        {
+            this.site = site;
+            lock (setupLock)
+            {
+                // 分类、供应商与两个仓库在页面第一次读缓存之前写入
+                if (Convert.ToInt32(site.Sql("select count(*) from Storeroom")) == 0)
+                {
+                    site.Sql("insert into CommodityType (CommodityTypeName, Orders, LockState) values ('文具', 1, 1)");
+                    site.Sql("insert into Provider (ProviderName, Orders, LockState) values ('供应商甲', 1, 1)");
+                    site.Sql("insert into Storeroom (StoreroomName, SchoolID, Orders, LockState) values ('甲仓', 1, 1, 1)");
+                    site.Sql("insert into Storeroom (StoreroomName, SchoolID, Orders, LockState) values ('乙仓', 1, 2, 1)");
+                }
+            }
+            c = new SiteClient(site);
+            c.Login("admin", "admin");
+        }
+
+        private int Storeroom(string name)
+        {
+            return Convert.ToInt32(site.Sql("select StoreroomID from Storeroom where StoreroomName = '" + name + "'"));
+        }
+
+        private int Stock(int commodityID, string storeroom)
+        {
+            return Convert.ToInt32(site.Sql("select Amount from StoCommodity where CommodityID = " + commodityID + " and StoreroomID = " + Storeroom(storeroom)));
+        }
+
+        private string Value(string name)
+        {
+            string input = Regex.Match(c.Body, "<input[^>]*name=\"" + name + "\"[^>]*>").Value;
+            return Regex.Match(input, "value=\"([^\"]*)\"").Groups[1].Value;
+        }
+
+        /// <summary>
+        /// 以商品页新建一个商品，返回它的编号
+        /// </summary>
+        private int NewCommodity(string name)
+        {
+            c.Get("Commodity/PostCommodity.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxCommodityName", name }, { "ddlCommodityType", "1" }, { "ddlUnit", "个" }, { "tbxPurchasePrice", "1.5" }, { "tbxUnitPrice", "2" },
+                { "tbxWarnAmount", "0" }, { "ddlAllowPoints", "0" }, { "tbxPoints", "0" }, { "ddlLockState", "1" }, { "tbxBarcode", "" }, { "btnAdd", "保 存" } });
+            return Convert.ToInt32(site.Sql("select CommodityID from Commodity where CommodityName = '" + name + "'"));
+        }
+
+        /// <summary>
+        /// 以入库（PostInBatch）或出库（StockOutput）页录一张单：选分类、商品、仓库，添加一项后保存，返回单号
+        /// </summary>
+        private string Batch(string page, int commodityID, string storeroom, int amount)
+        {
+            string id = commodityID.ToString(), room = Storeroom(storeroom).ToString();
+            c.Get("Commodity/" + page);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCommodityType" }, { "ddlCommodityType", "1" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCommodity" }, { "ddlCommodityType", "1" }, { "ddlCommodity", id } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "ddlCommodityType", "1" }, { "ddlCommodity", id }, { "ddlStoreroom", room }, { "tbxPurchasePrice", "1.5" }, { "tbxAmount", amount.ToString() }, { "btnAddItem", "添 加" } });
+            string batchID = Value("tbxBatchID");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "tbxBatchID", batchID }, { "ddlProvider", "1" }, { "ddlUser", "1" }, { "tbxRemark", "" }, { "btnPost", "保 存" } });
+            return batchID;
+        }
+
+        /// <summary>
+        /// 以领用页登记一次领用（loan 为 true 时为须归还的借用）
+        /// </summary>
+        private void Issue(int commodityID, string storeroom, int amount, bool loan)
+        {
+            string id = commodityID.ToString(), room = Storeroom(storeroom).ToString();
+            c.Get("Commodity/PostUseCommodity.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCommodityType" }, { "ddlCommodityType", "1" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCommodity" }, { "ddlCommodityType", "1" }, { "ddlCommodity", id } });
+            Dictionary<string, string> f = new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "ddlCommodityType", "1" }, { "ddlCommodity", id }, { "ddlStoreroom", room }, { "tbxAmount", amount.ToString() },
+                { "ddlToUser", "1" }, { "ddlUser", "1" }, { "tbxRemark", "" }, { "btnPost", "保 存" } };
+            if (loan)
+            {
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "cbxIsReturn" }, { "ddlCommodityType", "1" }, { "ddlCommodity", id }, { "ddlStoreroom", room }, { "cbxIsReturn", "on" } });
+                f["cbxIsReturn"] = "on";
+                f["tbxReturnDate"] = "2026-12-31";
+            }
+            c.Post(f);
+            Assert.EndsWith("/Commodity/UseCommodity.aspx", c.Url);
+        }
+
+        [Fact]
+        public void New_goods_get_a_stock_row_in_every_storeroom_and_show_in_the_stock_list()
+        {
+            int id = NewCommodity("橡皮");
+            Assert.Equal(2, Convert.ToInt32(site.Sql("select count(*) from StoCommodity where CommodityID = " + id)));
+            Assert.Equal(2, Convert.ToInt32(site.Sql("select StoreCount from Commodity where CommodityID = " + id)));
+
+            c.Get("Commodity/StoCommodity.aspx?CommodityID=" + id);
+            Assert.Contains("橡皮", c.Body);
+            Assert.Contains("乙仓", c.Body);
+        }
+
+        [Fact]
+        public void Stock_in_raises_the_storeroom_stock_and_deleting_the_batch_takes_it_back()
+        {
+            int id = NewCommodity("铅笔");
+            string batchID = Batch("PostInBatch.aspx", id, "甲仓", 10);
+            Assert.EndsWith("/Commodity/InBatch.aspx", c.Url);
+            Assert.Contains(batchID, c.Body);
+            Assert.Equal(10, Stock(id, "甲仓"));
+            Assert.Equal(0, Stock(id, "乙仓"));
+            Assert.Equal(10, Convert.ToInt32(site.Sql("select Amount from Commodity where CommodityID = " + id)));
+            Assert.Equal(1, Convert.ToInt32(site.Sql("select BatchTypeID from Batch where BatchID = " + batchID)));
+
+            // 按单号查出这一张，以列表的删除按钮（回发 Delete$行号）删除
+            c.Get("Commodity/InBatch.aspx?BatchID=" + batchID);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
+            Assert.Equal(0, Convert.ToInt32(site.Sql("select count(*) from Batch where BatchID = " + batchID)));
+            Assert.Equal(0, Stock(id, "甲仓"));
+        }
+
+        [Fact]
+        public void Stock_out_lowers_the_stock()
+        {
+            int id = NewCommodity("钢笔");
+            Batch("PostInBatch.aspx", id, "甲仓", 10);
+            string batchID = Batch("StockOutput.aspx", id, "甲仓", 3);
+            Assert.EndsWith("/Commodity/OutBatch.aspx", c.Url);
+            Assert.Equal(0, Convert.ToInt32(site.Sql("select BatchTypeID from Batch where BatchID = " + batchID)));
+            Assert.Equal(7, Stock(id, "甲仓"));
+        }
+
+        [Fact]
+        public void Issue_lowers_the_stock_and_a_returned_loan_gives_it_back()
+        {
+            int id = NewCommodity("订书机");
+            Batch("PostInBatch.aspx", id, "甲仓", 10);
+            Issue(id, "甲仓", 2, false);
+            Assert.Equal(8, Stock(id, "甲仓"));
+            Issue(id, "甲仓", 1, true);
+            Assert.Equal(7, Stock(id, "甲仓"));
+            Assert.Contains("借用(未归还)", c.Body);
+
+            // 修改借用为已归还
+            long loan = Convert.ToInt64(site.Sql("select max(UseCommodityID) from UseCommodity where CommodityID = " + id));
+            c.Get("Commodity/PostUseCommodity.aspx?UseCommodityID=" + loan);
+            Assert.Equal("1", Value("tbxAmount2"));
+            c.Post(new Dictionary<string, string> { { "tbxAmount2", "1" }, { "ddlReturnState", "1" }, { "ddlToUser", "1" }, { "ddlUser", "1" }, { "tbxRemark", "已还" }, { "btnPost", "保 存" } });
+            Assert.Equal(1, Convert.ToInt32(site.Sql("select ReturnState from UseCommodity where UseCommodityID = " + loan)));
+            Assert.Equal(8, Stock(id, "甲仓"));
+        }
+
+        [Fact]
+        public void Transfer_moves_stock_and_deleting_it_moves_it_back()
+        {
+            int id = NewCommodity("尺子");
+            Batch("PostInBatch.aspx", id, "甲仓", 10);
+            string sto = site.Sql("select StoCommodityID from StoCommodity where CommodityID = " + id + " and StoreroomID = " + Storeroom("甲仓")).ToString();
+
+            c.Get("Commodity/TuneOut.aspx?CommodityID=" + id);
+            Assert.Contains("PostTuneOut.aspx?StoCommodityID=" + sto, c.Body);
+            c.Get("Commodity/PostTuneOut.aspx?StoCommodityID=" + sto);
+            c.Post(new Dictionary<string, string> { { "ddlStoreroom", Storeroom("乙仓").ToString() }, { "tbxAmount", "4" }, { "ddlUser", "1" }, { "tbxRemark", "" }, { "btnPost", "保 存" } });
+            Assert.EndsWith("/Commodity/TuneOutList.aspx", c.Url);
+            Assert.Equal(6, Stock(id, "甲仓"));
+            Assert.Equal(4, Stock(id, "乙仓"));
+
+            c.Get("Commodity/TuneOutList.aspx?CommodityID=" + id);
+            Assert.Contains("尺子", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
+            Assert.Equal(10, Stock(id, "甲仓"));
+            Assert.Equal(0, Stock(id, "乙仓"));
+        }
+
+        [Fact]
+        public void Scrapped_goods_leave_the_stock()
+        {
+            int id = NewCommodity("胶水");
+            Batch("PostInBatch.aspx", id, "乙仓", 5);
+            c.Get("Commodity/PostScrapped.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCommodityType" }, { "ddlCommodityType", "1" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCommodity" }, { "ddlCommodityType", "1" }, { "ddlCommodity", id.ToString() } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "cblScrappedTypeID", "0" }, { "ddlCommodityType", "1" }, { "ddlCommodity", id.ToString() }, { "ddlStoreroom", Storeroom("乙仓").ToString() },
+                { "tbxAmount", "2" }, { "ddlUser", "1" }, { "tbxRemark", "坏了" }, { "tbxBarcode", "" }, { "btnPost", "保 存" } });
+            Assert.EndsWith("/Commodity/Scrapped.aspx", c.Url);
+            Assert.Contains("坏了", c.Body);
+            Assert.Equal(3, Stock(id, "乙仓"));
+        }
+    }
+}

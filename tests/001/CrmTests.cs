@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Web;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 001 的咨询与前台收费（A06/A12/A14）：潜在学员登记、查重、列表与回访，咨询设置（媒体、课程、客户状态），
+    /// 钱包充值与账单付款，学员积分，学员档案上传，经 HTTP 访问启动的站点。
+    /// </summary>
+    public class CrmTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public CrmTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        #region 辅助
+        private SiteClient Admin()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            return c;
+        }
+
+        /// <summary>
+        /// 以登记页登记一个潜在学员：先查重，再保存（与浏览器的顺序相同）
+        /// </summary>
+        private void PostPotential(SiteClient c, string name, string phone)
+        {
+            Dictionary<string, string> f = new Dictionary<string, string> { { "tbxPotentialName", name }, { "tbxPhone", phone }, { "rblSex", "1" }, { "ddlSchool", "1" }, { "ddlCourse", "1" }, { "ddlMedia", "1" }, { "ddlStatus", "1" }, { "ddlUser", "1" }, { "ddlGather", "0" }, { "ddlOldStudent", "0" } };
+            c.Get("Consultant/PostPotential.aspx");
+            c.Post(new Dictionary<string, string>(f) { { "btnDetect", "查 重" } });
+            c.Post(new Dictionary<string, string>(f) { { "btnPost", "保 存" } });
+        }
+
+        private long NewStudent(string name)
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('" + name + "', 1, '总校')");
+            return (long)site.Sql("select max(StudentID) from Student");
+        }
+        #endregion
+
+        [Fact]
+        public void Prospect_is_registered_listed_followed_up_and_a_duplicate_is_refused()
+        {
+            SiteClient c = Admin();
+            PostPotential(c, "张三", "13800000001");
+            Assert.EndsWith("/Consultant/PotentialList.aspx", c.Url);
+            Assert.Contains("张三", c.Body);
+            long id = (long)site.Sql("select PotentialID from Potential where PotentialName = '张三'");
+
+            // 回访：先选回访结果（页面自动回发，按客户状态填下次回访日期），再填内容提交
+            c.Get("Consultant/Reply.aspx?PotentialID=" + id);
+            Assert.Contains("回访-张三", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlStatus" }, { "ddlStatus", "2" }, { "ddlStatusReason", "0" } });
+            c.Post(new Dictionary<string, string> { { "ddlStatus", "2" }, { "ddlStatusReason", "0" }, { "tbxContent", "约了周六试听" }, { "tbxNextReplyDate", "2026-12-20" }, { "btnSubmit", "确 定" } });
+            Assert.Contains("约了周六试听", c.Body);
+            Assert.Equal(2L, Convert.ToInt64(site.Sql("select StatusID from Potential where PotentialID = " + id)));
+            Assert.Equal(1L, Convert.ToInt64(site.Sql("select ReCount from Potential where PotentialID = " + id)));
+            Assert.Equal("约了周六试听", site.Sql("select LastPostContent from Potential where PotentialID = " + id));
+
+            // 同一手机号再登记：查重发现，保存被拒
+            PostPotential(c, "李雷", "13800000001");
+            Assert.Contains("发现重复信息，咨询1条，正式0条。", HttpUtility.UrlDecode(c.Url));
+            Assert.Equal(0L, site.Sql("select count(*) from Potential where PotentialName = '李雷'"));
+        }
+
+        [Fact]
+        public void Consult_settings_add_media_and_course_and_a_status_sets_the_next_reply_date()
+        {
+            SiteClient c = Admin();
+            c.Get("ConsultManage/Media.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxMediaName", "电视" }, { "btnAdd", "添 加" } });
+            Assert.Contains("电视", c.Body);
+            c.Get("ConsultManage/Course.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxCourseName", "美术" }, { "btnAdd", "添 加" } });
+            Assert.Contains("美术", c.Body);
+
+            // 新的客户状态“待定”，编辑为 3 天后回访
+            c.Get("ConsultManage/Status.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxStatusName", "待定" }, { "btnAdd", "添 加" } });
+            long sid = (long)site.Sql("select StatusID from Status where StatusName = '待定'");
+            int row = (int)(long)site.Sql("select count(*) from Status where Orders < (select Orders from Status where StatusID = " + sid + ")");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$" + row } });
+            string ctl = "GridView1$ctl" + (row + 2).ToString("00") + "$";
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", ctl + "ctl00" }, { ctl + "tbxStatusName", "待定" }, { ctl + "tbxRemark", "考虑中" }, { ctl + "tbxNextReplyDays", "3" }, { ctl + "ddlLockState", "1" } });
+            Assert.Equal(3L, Convert.ToInt64(site.Sql("select NextReplyDays from Status where StatusID = " + sid)));
+
+            // 登记页列出新课程与媒体；回访时选“待定”，下次回访日期为三天后
+            c.Get("Consultant/PostPotential.aspx");
+            Assert.Contains(">美术<", c.Body);
+            Assert.Contains(">电视<", c.Body);
+            PostPotential(c, "韩梅梅", "13900000002");
+            long id = (long)site.Sql("select PotentialID from Potential where PotentialName = '韩梅梅'");
+            c.Get("Consultant/Reply.aspx?PotentialID=" + id);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlStatus" }, { "ddlStatus", sid.ToString() }, { "ddlStatusReason", "0" } });
+            Assert.Contains("value=\"" + DateTime.Now.Date.AddDays(3).ToString("yyyy-MM-dd"), c.Body);
+        }
+
+        [Fact]
+        public void Wallet_is_topped_up_at_the_desk_and_a_bill_is_paid_from_it()
+        {
+            long stu = NewStudent("王五");
+            SiteClient c = Admin();
+            c.Get("Register/StuPayment.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "1" }, { "tbxPayMoney", "500" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "tbxRemark", "首次充值" }, { "btnPost", "保 存" } });
+            Assert.Equal(500m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + stu)));
+            c.Get("Register/StuPayment.aspx?StudentID=" + stu);
+            Assert.Contains("首次充值", c.Body);
+
+            // 退费须为负数：正数被拒，钱包不变
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlPaymentType" }, { "ddlPaymentType", "2" } });
+            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "2" }, { "ddlPayMethod", "1" }, { "tbxPayMoney", "100" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            Assert.Contains("请输入负数。", HttpUtility.UrlDecode(c.Url));
+            Assert.Equal(500m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + stu)));
+
+            // 300 元的账单，从钱包付清
+            long bill = 2000000 + stu;
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (" + bill + ", " + stu + ", '王五', datetime('now'), 300, 300, 0, 1, '总校', 1, '系统管理员', datetime('now'))");
+            c.Get("Register/GoPayment.aspx?StudentID=" + stu + "&BillID=" + bill);
+            Assert.Contains("欠费：", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlPayMethod", "2" }, { "tbxPayMoney", "300" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "收 款" } });
+            Assert.Equal(300m, Convert.ToDecimal(site.Sql("select Payed from Bill where BillID = " + bill)));
+            Assert.Equal(200m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + stu)));
+            Assert.Equal(-300m, Convert.ToDecimal(site.Sql("select PayMoney from Payment where BillID = " + bill + " and PaymentTypeID = 5")));
+        }
+
+        [Fact]
+        public void Points_are_added_to_a_student()
+        {
+            long stu = NewStudent("赵六");
+            SiteClient c = Admin();
+            c.Get("Register/PointsManage.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "tbxPoints", "20" }, { "tbxRemark", "按时出勤" }, { "btnPost", "增 加" } });
+            Assert.Contains("按时出勤", c.Body);
+            Assert.Contains("labPoints\">20<", c.Body);
+            Assert.Equal(20L, Convert.ToInt64(site.Sql("select Points from Student where StudentID = " + stu)));
+        }
+
+        [Fact]
+        public void A_picture_is_uploaded_to_the_student_files()
+        {
+            long stu = NewStudent("孙七");
+            SiteClient c = Admin();
+            c.Get("Register/StuFiles.aspx?StudentID=" + stu);
+            byte[] png;
+            using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(2000, 100))
+            using (MemoryStream ms = new MemoryStream())
+            {
+                b.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                png = ms.ToArray();
+            }
+            string body = PostFile(c, new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxFileName", "入学照片" }, { "btnPost", "上 传" } }, "FileUpload1", "a.png", "image/png", png);
+            Assert.Contains("入学照片", body);
+
+            string path = (string)site.Sql("select FilePath from StuFiles where StudentID = " + stu);
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "001_VELLEREN", "src") + path;
+            try
+            {
+                // 图片按 ImageUpload 缩到 1440 宽以内再存
+                using (System.Drawing.Image saved = System.Drawing.Image.FromFile(file))
+                {
+                    Assert.Equal(1440, saved.Width);
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        /// <summary>
+        /// 以当前页面的隐藏字段加上 fields 回发，并上传一个文件（multipart/form-data）
+        /// </summary>
+        private static string PostFile(SiteClient c, Dictionary<string, string> fields, string fileField, string fileName, string contentType, byte[] content)
+        {
+            Dictionary<string, string> form = new Dictionary<string, string>();
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(c.Body, "<input type=\"hidden\"[^>]*>"))
+            {
+                System.Text.RegularExpressions.Match n = System.Text.RegularExpressions.Regex.Match(m.Value, "name=\"([^\"]+)\""), v = System.Text.RegularExpressions.Regex.Match(m.Value, "value=\"([^\"]*)\"");
+                if (n.Success) form[n.Groups[1].Value] = v.Success ? HttpUtility.HtmlDecode(v.Groups[1].Value) : "";
+            }
+            foreach (KeyValuePair<string, string> f in fields) form[f.Key] = f.Value;
+            string boundary = "----" + Guid.NewGuid().ToString("N");
+            MemoryStream body = new MemoryStream();
+            foreach (KeyValuePair<string, string> f in form)
+            {
+                byte[] b = Encoding.UTF8.GetBytes("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\n\r\n" + f.Value + "\r\n");
+                body.Write(b, 0, b.Length);
+            }
+            byte[] h = Encoding.UTF8.GetBytes("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + fileField + "\"; filename=\"" + fileName + "\"\r\nContent-Type: " + contentType + "\r\n\r\n");
+            body.Write(h, 0, h.Length);
+            body.Write(content, 0, content.Length);
+            byte[] e = Encoding.UTF8.GetBytes("\r\n--" + boundary + "--\r\n");
+            body.Write(e, 0, e.Length);
+
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(c.Url);
+            req.CookieContainer = c.Cookies;
+            req.Method = "POST";
+            req.ContentType = "multipart/form-data; boundary=" + boundary;
+            req.Timeout = 180000;
+            byte[] all = body.ToArray();
+            using (Stream s = req.GetRequestStream()) s.Write(all, 0, all.Length);
+            using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
+            using (StreamReader r = new StreamReader(res.GetResponseStream(), Encoding.UTF8))
+            {
+                return r.ReadToEnd();
+            }
+        }
+    }
+}

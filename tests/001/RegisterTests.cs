@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.Web;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 001 的前台报名（A07/A08）：学员报名（Register/PostStudent）、一对一开班并报班（Register/PostOneClass），
+    /// 以及试用版授权（无序列号）下页面自身对学员数与班级数的限制，经 HTTP 访问启动的站点。
+    /// </summary>
+    public class RegisterTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public RegisterTests(SiteFixture site)
+        {
+            this.site = site;
+            // 开班要用的课程与教室（各测试共用，只建一次）
+            if ((long)site.Sql("select count(*) from Course where CourseName = '钢琴'") == 0)
+            {
+                site.Sql("insert into Course (CourseName, CourseTypeID, UnitPrice, LessonMinute, Orders, LockState) values ('钢琴', 1, 100, 45, 1, 1)");
+                site.Sql("insert into Classroom (ClassroomName, SchoolID, Seating, Orders, LockState) values ('101', 1, 10, 1, 1)");
+            }
+        }
+
+        #region 辅助
+        /// <summary>
+        /// 学员表补到 count 个学员（多出的只删补上的）
+        /// </summary>
+        private void StudentsUpTo(int count)
+        {
+            site.Sql("delete from Student where StudentName like 'filler%'");
+            long n = (long)site.Sql("select count(*) from Student");
+            for (long i = n; i < count; i++)
+            {
+                site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (" + (209900000 + i) + ", 'filler" + i + "', 1, '总校', 1, 1, '2026-01-01')");
+            }
+        }
+
+        /// <summary>
+        /// 班级表补到 count 个班级（多出的只删补上的）
+        /// </summary>
+        private void ClassesUpTo(int count)
+        {
+            site.Sql("delete from Class where ClassName like 'filler%'");
+            long n = (long)site.Sql("select count(*) from Class");
+            for (long i = n; i < count; i++)
+            {
+                site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID) values (" + (20990000 + i) + ", 'filler" + i + "', 1, '钢琴', 1)");
+            }
+        }
+
+        /// <summary>
+        /// 以报名页登记一个学员（浏览器会带上的选择与默认值一并提交）
+        /// </summary>
+        private void PostStudent(SiteClient c, string name, string phone)
+        {
+            c.Get("Register/PostStudent.aspx");
+            c.Post(new Dictionary<string, string>
+            {
+                { "tbxStudentName", name }, { "tbxPhone", phone }, { "rblStudentType", "1" }, { "rblSex", "1" },
+                { "ddlSchool", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "ddlMedia", "1" },
+                { "ddlUser", "1" }, { "ddlConsultant", "1" }, { "ddlGrade", "一年级" }, { "ddlFingerState", "0" },
+                { "ddlLockState", "1" }, { "btnPost", "保 存" }
+            });
+        }
+
+        /// <summary>
+        /// 学员买了一个 10 课时的钢琴课时包，以一对一开班页用它开班并报班
+        /// </summary>
+        private void PostOneClass(SiteClient c, int studentID)
+        {
+            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UseScope, LockState) values (" + studentID + ", '钢琴10课时', 1, '钢琴', 1000, 10, 100, 0, 1)");
+            string stuCourseID = site.Sql("select max(StuCourseID) from StuCourse").ToString();
+            c.Get("Register/PostOneClass.aspx?StudentID=" + studentID);
+            string classID = Regex.Match(c.Body, "value=\"(\\d+)\" name=\"tbxClassID\"").Groups[1].Value;
+            Dictionary<string, string> f = new Dictionary<string, string>
+            {
+                { "ddlStuType", "0" }, { "ddlStuCourse", stuCourseID }, { "ddlCourseType", "0" }, { "tbxClassID", classID },
+                { "ddlAutoAbsent", "-1" }, { "ddlAbsentDepleteLesson", "-1" }, { "ddlLeaveDepleteLesson", "-1" },
+                { "ddlAutoAttendLD", "-1" }, { "ddlContinueReg", "0" }, { "ddlSourceClass", "0" }, { "__EVENTTARGET", "ddlStuCourse" }
+            };
+            // 选课时包：回发后课程列表只列出课时包可用的课程
+            c.Post(f);
+            Assert.Contains("<option selected=\"selected\" value=\"1\">钢琴</option>", c.Body);
+            f["__EVENTTARGET"] = "";
+            f["ddlCourseType"] = "1";
+            f["ddlCourse"] = "1";
+            f["tbxClassName"] = "钢琴一对一";
+            f["tbxLessons"] = "10";
+            f["tbxUnitPrice"] = "100";
+            f["tbxLessonMinute"] = "45";
+            f["tbxStartDate"] = DateTime.Today.ToString("yyyy-MM-dd");
+            f["ddlTeacher"] = "1";
+            f["ddlSchool"] = "1";
+            f["ddlClassroom"] = "1";
+            f["ddlPostSchool"] = "1";
+            f["ddlUser"] = "1";
+            f["tbxDateAndTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            f["btnSubmit"] = "创建班级";
+            c.Post(f);
+        }
+        #endregion
+
+        [Fact]
+        public void Front_desk_registers_a_student()
+        {
+            StudentsUpTo(0);
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            PostStudent(c, "王小明", "13800000001");
+
+            // 新学号为当年年份后接 5 位序号；报名后转到收费（AddStudent）
+            Assert.Equal(1L, site.Sql("select count(*) from Student where StudentName = '王小明' and Phone = '13800000001' and SchoolID = 1 and MediaID = 1 and UserID = 1"));
+            long id = (long)site.Sql("select StudentID from Student where StudentName = '王小明'");
+            Assert.Equal(DateTime.Now.Year, id / 100000);
+            Assert.Contains("AddStudent.aspx?StudentID=" + id, c.Url);
+
+            // 学员列表按姓名查得到，点开为学员的基本信息
+            c.Get("Register/StudentList.aspx?StudentName=" + HttpUtility.UrlEncode("王小明"));
+            Assert.Contains("StudentShow.aspx?StudentID=" + id, c.Body);
+            Assert.Contains("13800000001", c.Body);
+            c.Get("Register/StudentShow.aspx?StudentID=" + id);
+            Assert.Contains("王小明", c.Body);
+            Assert.Contains("网络", c.Body);
+        }
+
+        [Fact]
+        public void Trial_licence_refuses_the_16th_student_on_the_registration_page()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            StudentsUpTo(14);
+            PostStudent(c, "第十五个", "13800000015");
+            Assert.Equal(1L, site.Sql("select count(*) from Student where StudentName = '第十五个'"));
+
+            PostStudent(c, "第十六个", "13800000016");
+            Assert.Contains("对不起，学员人数超出试用版范围！", HttpUtility.UrlDecode(c.Url) + c.Body);
+            Assert.Equal(0L, site.Sql("select count(*) from Student where StudentName = '第十六个'"));
+            Assert.Equal(15L, site.Sql("select count(*) from Student"));
+        }
+
+        [Fact]
+        public void A_lesson_package_opens_a_one_to_one_class_and_enrols_the_student()
+        {
+            StudentsUpTo(0);
+            ClassesUpTo(0);
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone) values (209800901, '赵一', 1, '总校', '138')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            PostOneClass(c, 209800901);
+
+            // 开班后转到学员的选班列表，列出新班
+            Assert.Contains("StuClass.aspx?StudentID=209800901", c.Url);
+            Assert.Contains("钢琴一对一", c.Body);
+            Assert.Equal(1L, site.Sql("select count(*) from Class where ClassName = '钢琴一对一' and CourseID = 1 and TeacherID = 1 and ClassroomID = 1"));
+            Assert.Equal(1L, site.Sql("select count(*) from StuClass inner join Class on StuClass.ClassID = Class.ClassID where StuClass.StudentID = 209800901 and Class.ClassName = '钢琴一对一'"));
+        }
+
+        [Fact]
+        public void Front_desk_registers_a_leave_and_lists_it()
+        {
+            StudentsUpTo(0);
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone, StudentType, UserID, InsertTime) values (209800903, '孙三', 1, '总校', '137', 1, 1, '2026-01-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostLeave.aspx?StudentID=209800903");
+            Assert.Contains("value=\"孙三\"", c.Body);
+            c.Post(new Dictionary<string, string>
+            {
+                { "tbxStudentID", "209800903" }, { "tbxStudentName", "孙三" }, { "tbxStartDate", "2026-12-15" }, { "tbxEndDate", "2026-12-16" },
+                { "tbxRemark", "感冒" }, { "ddlSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+
+            // 结束日期记到当天最后一秒；保存后转到请假列表
+            Assert.Equal(1L, site.Sql("select count(*) from Leave where StudentID = 209800903 and Remark = '感冒' and PostSchoolID = 1 and UserID = 1"));
+            Assert.Equal(new DateTime(2026, 12, 16, 23, 59, 59), Convert.ToDateTime(site.Sql("select EndDate from Leave where StudentID = 209800903")));
+            Assert.Contains("Leave.aspx", c.Url);
+            Assert.Contains("孙三", c.Body);
+        }
+
+        [Fact]
+        public void Dropping_a_one_to_one_class_refunds_the_unused_lessons_at_their_purchase_price()
+        {
+            StudentsUpTo(0);
+            // 学员付现金 1000，以一笔 10 课时 ×100 的消费报了一对一班
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone, StudentType, UserID, InsertTime, ConsumedMoney) values (209800904, '李四', 1, '总校', '136', 1, 1, '2026-01-01', 1000)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons) values (20980904, '李四钢琴', 1, '钢琴', 1, 1, '系统管理员', 1, '总校', '2026-12-01', 10)");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (209800904, '李四', 20980904, '李四钢琴', '2026-12-01', 1, 10, 100, 1, 1, '总校', 1, '系统管理员')");
+            long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
+            site.Sql("update Course set UnitID = 1, UnitName = '课时' where CourseID = 1");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, UserID, TrueName, InsertTime) values (209812010001, 209800904, '李四', '2026-12-01', 1000, 1000, 1000, 1, '系统管理员', '2026-12-01')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID, ServiceState) values (209812010001, 1, '钢琴', 1, 1, 100, 10, 1, '课时', " + stuClassID + ", 1)");
+            site.Sql("update StuClass set LastBillItemID = (select max(BillItemID) from BillItem) where StuClassID = " + stuClassID);
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMoney, DateAndTime, UserID, TrueName, InsertTime) values (209800904, '李四', 1, '现金', 1, 1000, '2026-12-01', 1, '系统管理员', '2026-12-01')");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMoney, DateAndTime, BillID, UserID, TrueName, InsertTime) values (209800904, '李四', 11, '钱包消费', 0, -1000, '2026-12-01', 209812010001, 1, '系统管理员', '2026-12-01')");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx?StuClassID=" + stuClassID);
+            // 未上课的 10 课时按购买课价退：系统推荐退 1000
+            Assert.Contains("系统推荐退费：￥1,000.00", c.Body);
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlChangeType", "5" }, { "QuantifiedCol1$colLessons", "10" }, { "QuantifiedCol1$colExpiryDate", "" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "家长要求退班" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+
+            Assert.Equal(1L, site.Sql("select count(*) from Change where StuClassID = " + stuClassID + " and ChangeType = '5' and Lessons = 10 and IntoAccount = 1000"));
+            Assert.Equal(-10m, Convert.ToDecimal(site.Sql("select BackAmount from BillItem where BillID = 209812010001")));
+            Assert.Equal(0m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StuClassID = " + stuClassID)));
+            Assert.Equal(5L, Convert.ToInt64(site.Sql("select ScStateID from StuClass where StuClassID = " + stuClassID)));
+            Assert.Equal(1000m, Convert.ToDecimal(site.Sql("select PayMoney from Payment where StudentID = 209800904 and PaymentTypeID = 6")));
+        }
+
+        [Fact]
+        public void Trial_licence_refuses_the_6th_class_on_the_one_to_one_page()
+        {
+            StudentsUpTo(0);
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone) values (209800902, '钱二', 1, '总校', '139')");
+            ClassesUpTo(5);
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            PostOneClass(c, 209800902);
+
+            Assert.Contains("对不起，班级人数超出试用版范围！", HttpUtility.UrlDecode(c.Url) + c.Body);
+            Assert.Equal(5L, site.Sql("select count(*) from Class"));
+            Assert.Equal(0L, site.Sql("select count(*) from StuClass where StudentID = 209800902"));
+        }
+    }
+}

@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 001 的统计与打印（A13、A18）：统计图表、超级分析器、收支日历，报表的打印队列与预览，经 HTTP 访问启动的站点。
+    /// </summary>
+    public class ReportTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public ReportTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        /// <summary>
+        /// 去掉标签之间的空白，便于比较表格的一行
+        /// </summary>
+        private static string Flat(string html)
+        {
+            return Regex.Replace(html, @">\s+<", "><");
+        }
+
+        /// <summary>
+        /// 一位老师（工号返回）、他的一个班、两次课与三次考勤
+        /// </summary>
+        private long SeedLessons()
+        {
+            site.Sql("insert into Users (UserName, TrueName, Password, SchoolID, SchoolName, LockState, BasePay, HourFee) values ('wang', '王老师', 'x', 1, '总校', 1, 3000, 50)");
+            long tid = (long)site.Sql("select max(UserID) from Users");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, LessonFee, LessonMinute, SchoolID, SchoolName) values (1001, '钢琴一班', 1, '钢琴', 1, " + tid + ", '王老师', 40, 90, 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, FactCount) values (1001, '第一课', '2026-05-02 09:00:00', '2026-05-02 10:30:00', 2, 1, " + tid + ", '王老师', 2)");
+            long l1 = (long)site.Sql("select max(LessonTimeID) from LessonTime");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, FactCount) values (1001, '第二课', '2026-05-09 09:00:00', '2026-05-09 10:30:00', 2, 1, " + tid + ", '王老师', 1)");
+            site.Sql("insert into StuClass (StudentID, StudentName, UnitPrice, ClassID, ClassName, DateAndTime, Lessons, CourseProgress, SchoolID, SchoolName) values (1, '张三', 60, 1001, '钢琴一班', '2026-05-01 08:00:00', 20, 4, 1, '总校')");
+            long s1 = (long)site.Sql("select max(StuClassID) from StuClass");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (" + l1 + ", " + s1 + ", 1, 2, 120)");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (" + l1 + ", " + s1 + ", 1, 2, 120)");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (" + (l1 + 1) + ", " + s1 + ", 1, 2, 120)");
+            return tid;
+        }
+
+        [Fact]
+        public void Income_statistics_chart_sums_fees_and_refunds_per_campus_without_wallet_deductions()
+        {
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID) values (1, '张三', 1, 500, '2026-03-05 10:00:00', 1, '总校', 1)");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID) values (1, '张三', 2, -80, '2026-03-06 10:00:00', 1, '总校', 1)");
+            // 钱包的业务扣费不是收入；月外的交费不计
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID) values (1, '张三', 5, 200, '2026-03-05 10:00:00', 1, '总校', 1)");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID) values (1, '张三', 1, 999, '2026-04-01 10:00:00', 1, '总校', 1)");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Referer = "http://127.0.0.1:" + site.Port + "/Chart/Finance_Income.aspx";
+            string b = Flat(c.Get("Report/SilverReport.aspx?reportDb=" + Uri.EscapeDataString("今日各校区收入") + "&StartDate=2026-03-01&EndDate=2026-03-31&Type=0"));
+            Assert.Contains("3月份收入统计表", b);
+            Assert.Contains("<td>总校</td><td>420</td>", b);
+
+            // 本月收入按天排成 31 个点
+            b = Flat(c.Get("Report/SilverReport.aspx?reportDb=" + Uri.EscapeDataString("本月收入") + "&YearAndMonth=2026-3&SchoolID=1&SchoolName=x&Type=0"));
+            Assert.Contains("<td>5</td><td>500</td><td>6</td>", b.Replace("</tr><tr>", ""));
+            Assert.Contains("<td>31</td><td>0</td>", b);
+        }
+
+        [Fact]
+        public void Teacher_lesson_analysis_counts_lessons_pay_and_consumed_fees()
+        {
+            SeedLessons();
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("EasyAnalyzer/BasicLesson.aspx");
+            // 只勾选工号、老师姓名、总课次、总课时、员工总课时费、消耗学费
+            c.Post(new Dictionary<string, string> { { "tbxStartDate", "2026-05-01" }, { "tbxEndDate", "2026-05-31" },
+                { "cblColumn$0", "工号" }, { "cblColumn$1", "老师姓名" }, { "cblColumn$4", "总课次" }, { "cblColumn$5", "总课时" }, { "cblColumn$13", "员工总课时费" }, { "cblColumn$15", "消耗学费" },
+                { "btnAcc", "计 算" } });
+            string b = Flat(c.Body);
+            // 2 次课、4 课时，基本课时费 50 × 4 课时，3 次考勤各 120
+            Assert.Contains("<td>王老师</td><td>2</td><td>4.00</td><td>200.00</td><td>360.00</td>", b);
+            Assert.DoesNotContain("Sort$基本工资", b);
+        }
+
+        [Fact]
+        public void Income_calendar_shows_spending_and_income_of_each_day()
+        {
+            site.Sql("insert into Income (Income, IncomeClassID, IncomeClassName, Price, AccountDate, SchoolID, SchoolName, UserID) values (1, 1, '学费', 120.5, '2026-02-10 00:00:00', 1, '总校', 1)");
+            site.Sql("insert into Income (Income, IncomeClassID, IncomeClassName, Price, AccountDate, SchoolID, SchoolName, UserID) values (0, 2, '房租', 30, '2026-02-10 00:00:00', 1, '总校', 1)");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            string b = c.Get("Finance/IncomeTable.aspx?DateAndTime=2026-02-01");
+            Assert.Contains("2026年2月", b);
+            Assert.Contains("<div class='calendar_day_z'>支:30</div><div class='calendar_day_s'>收:120.5</div></div>10<", b);
+
+            // 下个月：二月的收支不在三月里
+            c.Post(new Dictionary<string, string> { { "tbxDateAndTime", "2026-02-01" }, { "btnDown", "下个月" } });
+            Assert.Contains("2026年3月", c.Body);
+            Assert.DoesNotContain("calendar_day_sz", c.Body);
+        }
+
+        [Fact]
+        public void Report_dataset_is_defined_on_its_page_and_listed()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Report/PostDataSet.aspx");
+            string sql = "Select * from Bill where BillID = @KeyID";
+            c.Post(new Dictionary<string, string> { { "tbxDataSetName", "消费单明细" }, { "ddlParamName", "@KeyID" }, { "ddlParamType", "1" },
+                { "tbxContent$tbxHtmlEdit", sql }, { "tbxContent$hidContent", sql }, { "tbxRemark", "按单号" }, { "btnPost", "保 存" } });
+            Assert.Equal(sql, site.Sql("select Content from DataSet where DataSetName = '消费单明细' and ParamName = '@KeyID' and ParamType = 1"));
+
+            Assert.Contains(">消费单明细</a>", c.Get("Report/DataSetList.aspx"));
+        }
+
+        /// <summary>
+        /// 充值单的报表：数据集以单据编号取充值记录
+        /// </summary>
+        private long SeedReport()
+        {
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID) values (7, '李四', 1, 300, '2026-01-05 10:00:00', 1, '总校', 1)");
+            long pid = (long)site.Sql("select max(PaymentID) from Payment");
+            site.Sql("insert into DataSet (DataSetName, ParamName, ParamType, Content, LockState) values ('充值单', '@KeyID', 1, 'Select * from Payment where PaymentID = @KeyID', 1)");
+            long ds = (long)site.Sql("select max(DataSetID) from DataSet");
+            string xsl = "<?xml version=\"1.0\" encoding=\"utf-8\"?><xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\"><xsl:param name=\"PrintTrueName\"/>"
+                + "<xsl:template match=\"/\"><html><head><pagesetting><paperkind>A4</paperkind><landscape>false</landscape><pageleft>10</pageleft><pageright>10</pageright><pagetop>10</pagetop><pagebottom>10</pagebottom><doctype>2</doctype></pagesetting></head>"
+                + "<body><text>收据 <xsl:value-of select=\"NewDataSet/Table/StudentName\"/> <xsl:value-of select=\"NewDataSet/Table/PayMoney\"/> 经办 <xsl:value-of select=\"$PrintTrueName\"/></text></body></html></xsl:template></xsl:stylesheet>";
+            site.Sql("insert into Report (ReportName, Location, IsDefault, DataSetID, Content, Allow, GroupAndUsers, LockState) values ('充值单', 5, 1, " + ds + ", '" + xsl.Replace("'", "''") + "', 0, '', 1)");
+            return pid;
+        }
+
+        [Fact]
+        public void Printed_report_waits_in_the_queue_until_the_print_client_takes_it()
+        {
+            long pid = SeedReport();
+            long rid = (long)site.Sql("select max(ReportID) from Report");
+            site.Sql("update School set HardwarePwd = 'hw123' where SchoolID = 1");
+
+            SiteClient user = new SiteClient(site);
+            user.Login("admin", "admin");
+            Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=2"));
+            Assert.Contains("成功提交打印队列", user.Get("Report/GetPreview.aspx?ReportID=" + rid + "&KeyID=" + pid + "&print=1&Title=" + Uri.EscapeDataString("充值单")));
+            Assert.Equal("1", user.Get("Report/request.ashx?schoolid=1&doctype=2"));
+            Assert.Equal("1", user.Get("Report/request.ashx?schoolid=1&doctype=0"));
+            Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=3"));
+
+            // 打印客户端：校区登录后取走队列中的文档
+            SiteClient client = new SiteClient(site);
+            client.Url = "http://127.0.0.1:" + site.Port + "/webapi/Print.asmx/GetFiles";
+            Assert.Contains("xsi:nil=\"true\"", client.Post(new Dictionary<string, string> { { "schoolid", "1" }, { "doctype", "2" } }));
+            client.Url = "http://127.0.0.1:" + site.Port + "/webapi/Print.asmx/SchoolLogin";
+            Assert.Contains(">1</int>", client.Post(new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw123") }, { "Params", "" }, { "Version", "1" } }));
+            client.Url = "http://127.0.0.1:" + site.Port + "/webapi/Print.asmx/GetFiles";
+            string files = client.Post(new Dictionary<string, string> { { "schoolid", "1" }, { "doctype", "2" } });
+            Assert.Contains("收据 李四300", files);
+            Assert.Contains("经办 系统管理员", files);
+
+            Assert.Equal(0L, site.Sql("select count(*) from Printing"));
+            Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=2"));
+        }
+
+        [Fact]
+        public void Report_page_is_transformed_for_the_print_client_and_previewed_as_an_image()
+        {
+            long pid = SeedReport();
+            long rid = (long)site.Sql("select max(ReportID) from Report");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            string xml = c.Get("Report/getxml.ashx?ReportID=" + rid + "&KeyID=" + pid);
+            Assert.StartsWith("<html><head><pagesetting>", xml);
+            Assert.Contains("<text>收据 李四300 经办 系统管理员</text>", xml);
+
+            // 预览：打印引擎画出的第一页
+            Assert.StartsWith("BM", c.Get("Report/GetPreview.aspx?ReportID=" + rid + "&KeyID=" + pid));
+
+            // 禁用的报表不出内容
+            site.Sql("update Report set LockState = 0 where ReportID = " + rid);
+            Assert.Contains("报表已禁用", c.Get("Report/getxml.ashx?ReportID=" + rid + "&KeyID=" + pid));
+        }
+    }
+
+    /// <summary>
+    /// 超级分析器的学费提成（db.EasyAnalyzer.TeacherLessons.Get03）在新建的库上：考勤按正常、本班补课、他班补课分开
+    /// </summary>
+    [Collection("001 核心库")]
+    public class EasyAnalyzerFeeTests
+    {
+        [Fact]
+        public void Consumed_fees_are_split_into_normal_own_class_and_other_class_make_ups()
+        {
+            CoreDatabase.Ensure();
+            VELLEREN.pi.db.exc1("insert into Class (ClassID, ClassName, ClassType, TeacherID, TeacherName, SchoolID) values (2001, '甲班', 1, 9, '赵老师', 1)");
+            VELLEREN.pi.db.exc1("insert into Class (ClassID, ClassName, ClassType, TeacherID, TeacherName, SchoolID) values (2002, '乙班', 1, 8, '钱老师', 1)");
+            VELLEREN.pi.db.exc1("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, TeacherID, TeacherName) values (901, 2001, '2025-06-03 09:00:00', '2025-06-03 10:00:00', 1, 9, '赵老师')");
+            VELLEREN.pi.db.exc1("insert into StuClass (StuClassID, StudentID, ClassID) values (801, 1, 2001)");
+            VELLEREN.pi.db.exc1("insert into StuClass (StuClassID, StudentID, ClassID) values (802, 2, 2002)");
+            VELLEREN.pi.db.exc1("insert into Attend (LessonTimeID, StuClassID, AtStateID, MakeUp, Price) values (901, 801, 1, 0, 100)");
+            VELLEREN.pi.db.exc1("insert into Attend (LessonTimeID, StuClassID, AtStateID, MakeUp, Price) values (901, 801, 2, 1, 30)");
+            VELLEREN.pi.db.exc1("insert into Attend (LessonTimeID, StuClassID, AtStateID, MakeUp, Price) values (901, 802, 1, 1, 50)");
+            VELLEREN.pi.db.exc1("insert into Attend (LessonTimeID, StuClassID, AtStateID, MakeUp, Price) values (901, 801, 4, 0, 7)");
+
+            System.Data.DataRow r = VELLEREN.db.EasyAnalyzer.TeacherLessons.Get03(1, -1, "2025-06-01", "2025-06-30", 0.1m, true).Select("工号 = 9")[0];
+            Assert.Equal(1, (int)r["课次"]);
+            Assert.Equal(4, (int)r["听课人次"]);
+            Assert.Equal(187m, (decimal)r["总消耗学费"]);
+            Assert.Equal(107m, (decimal)r["正常消耗"]);
+            Assert.Equal(30m, (decimal)r["本班补课"]);
+            Assert.Equal(50m, (decimal)r["他班补课"]);
+            Assert.Equal(18.7m, (decimal)r["提成金额"]);
+
+            // 只计出勤：旷课的不算
+            r = VELLEREN.db.EasyAnalyzer.TeacherLessons.Get03(1, -1, "2025-06-01", "2025-06-30", 0.1m, false).Select("工号 = 9")[0];
+            Assert.Equal(180m, (decimal)r["总消耗学费"]);
+        }
+    }
+}

@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 考勤终端的签到服务、学员手机自助、微信消息管理，经 HTTP 访问启动的站点。
+    /// </summary>
+    [Collection("swq")]
+    public class ServiceTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+        private static int classNo = 20269000;
+
+        public ServiceTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        /// <summary>
+        /// 一名学员（刷卡号 card、手机 phone、密码 pw1）报一个 10 课时的班，班上有一节 10 分钟前开始的 2 课时的课；
+        /// 返回学号、选班号、课次号
+        /// </summary>
+        private long[] Seed(string name, string card, string phone)
+        {
+            return Seed(site, name, card, phone);
+        }
+
+        internal static long[] Seed(SiteFixture site, string name, string card, string phone)
+        {
+            int classID = ++classNo;
+            string start = DateTime.Now.AddMinutes(-10).ToString("yyyy-MM-dd HH:mm:ss"), end = DateTime.Now.AddMinutes(50).ToString("yyyy-MM-dd HH:mm:ss");
+            if ((long)site.Sql("select count(*) from Classroom") == 0) site.Sql("insert into Classroom (ClassroomName, SchoolID) values ('一号教室', 1)");
+            long room = (long)site.Sql("select max(ClassroomID) from Classroom");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassroomID, ClassroomName, Lessons, SchoolID, SchoolName) values (" + classID + ", '钢琴" + classID + "班', 0, '钢琴', " + room + ", '一号教室', 10, 1, '总校')");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, SignInID, Phone, Password) values ('" + name + "', 1, '总校', '" + card + "', '" + phone + "', 'pw1')");
+            long student = (long)site.Sql("select max(StudentID) from Student");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, DateAndTime, SchoolID, SchoolName) values (" + student + ", '" + name + "', " + classID + ", '钢琴班', 1, 1, 10, '2026-01-01', 1, '总校')");
+            long stuClass = (long)site.Sql("select max(StuClassID) from StuClass");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, ClassroomID) values (" + classID + ", '" + start + "', '" + end + "', 2, " + room + ")");
+            long lesson = (long)site.Sql("select max(LessonTimeID) from LessonTime");
+            return new long[] { student, stuClass, lesson };
+        }
+
+        /// <summary>
+        /// 以 HTTP POST 调用站点的 Web 服务方法
+        /// </summary>
+        private string Call(SiteClient c, string method, Dictionary<string, string> args)
+        {
+            c.Url = "http://127.0.0.1:" + site.Port + "/webapi/" + method;
+            c.Body = "";
+            return c.Post(args);
+        }
+
+        internal static string WebConfigPath()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "001_VELLEREN", "start.sh"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            return Path.Combine(dir, "001_VELLEREN", "src", "Web.config");
+        }
+
+        [Fact]
+        public void Card_swipe_on_the_sign_in_service_writes_the_attendance_of_the_current_lesson()
+        {
+            long[] s = Seed("刷卡生", "80001234", "13800000001");
+            site.Sql("update School set HardwarePwd = 'hw123' where SchoolID = 1");
+            SiteClient c = new SiteClient(site);
+
+            string r = Call(c, "SignIn.asmx/SchoolLogin", new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("wrong") }, { "Params", "" }, { "Version", "1" } });
+            Assert.Contains("-1002</int>", c.Url + " " + r);
+            Assert.Contains(">1</int>", Call(c, "SignIn.asmx/SchoolLogin", new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw123") }, { "Params", "" }, { "Version", "1" } }));
+
+            r = Call(c, "SignIn.asmx/StartSignIn", new Dictionary<string, string> { { "id", "80001234" }, { "dateAndTime", "" }, { "sms", "false" }, { "classType", "-1" } });
+            Assert.Contains("<ReturnNum>1</ReturnNum>", r);
+            Assert.Contains("<Name>刷卡生</Name>", r);
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = " + s[1] + " and LessonTimeID = " + s[2]));
+            Assert.Equal(2m, Convert.ToDecimal(site.Sql("select CourseProgress from StuClass where StuClassID = " + s[1])));
+
+            // 同一节课再刷：已签到，不再写考勤
+            r = Call(c, "SignIn.asmx/StartSignIn", new Dictionary<string, string> { { "id", "80001234" }, { "dateAndTime", "" }, { "sms", "false" }, { "classType", "-1" } });
+            Assert.Contains("<ReturnNum>2</ReturnNum>", r);
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = " + s[1]));
+            // 不认识的卡
+            Assert.Contains("<ReturnNum>-1</ReturnNum>", Call(c, "SignIn.asmx/StartSignIn", new Dictionary<string, string> { { "id", "99999999" }, { "dateAndTime", "" }, { "sms", "false" }, { "classType", "-1" } }));
+        }
+
+        [Fact]
+        public void Student_signs_in_on_the_mobile_portal_sees_the_open_bill_and_changes_the_password()
+        {
+            long[] s = Seed("自助生", "80009012", "13800000003");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Payables, Payed) values (2026121300001, " + s[0] + ", '自助生', '2026-12-13', 900, 100)");
+            SiteClient c = new SiteClient(site);
+            // 员工登录页留下验证码的 Cookie（手机登录页用同一验证码控件）
+            c.Login("nobody", "x");
+            c.Get("Mobile/Login.aspx");
+            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            Assert.EndsWith("/Mobile/Student/index.aspx", c.Url);
+            Assert.Contains("自助生", c.Body);
+
+            c.Get("Mobile/Student/StuBill.aspx");
+            Assert.Contains("2026121300001", c.Body);
+
+            c.Get("Mobile/Student/Password.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxOldPassword", "pw1" }, { "tbxPassword", "pw2" }, { "tbxPassword2", "pw2" }, { "btnPost", "保 存" } });
+            Assert.Equal("pw2", site.Sql("select Password from Student where StudentID = " + s[0]));
+            // 新密码写入 Cookie，仍在登录中
+            c.Get("Mobile/Student/index.aspx");
+            Assert.Contains("自助生", c.Body);
+        }
+
+        [Fact]
+        public void WeChat_queue_is_listed_and_cleared_and_the_send_log_is_shown()
+        {
+            site.Sql("insert into wx_Sending (StudentID, UserID, Json, Errors, ErrMsg, DateAndTime) values (1, 1, '{\"touser\":\"o-queued\"}', 1, '超时', '2026-12-13 09:00:00')");
+            site.Sql("insert into wx_SendLog (msgID, StudentID, UserID, Json, Result, Msg, SendTime) values (7, 1, 1, '{}', 1, 'msgid-sent-7', '2026-12-13 10:00:00')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+
+            c.Get("weixin/sending.aspx");
+            Assert.Contains("o-queued", c.Body);
+            c.Post(new Dictionary<string, string> { { "btnClear", "全部删除" } });
+            Assert.Equal(0L, site.Sql("select count(*) from wx_Sending"));
+            Assert.DoesNotContain("o-queued", c.Body);
+
+            c.Get("weixin/sendlog.aspx");
+            Assert.Contains("msgid-sent-7", c.Body);
+        }
+    }
+
+    /// <summary>
+    /// 给学员发短信。短信开关在站点的 Web.config 中：Web.config 一改，Mono 的主机就重启运行中的站点，重启时站点
+    /// 可能停住，故本测试改好 Web.config 再启动自己的站点，测试后复原；与别的写 Web.config 的测试不并行。
+    /// </summary>
+    [Collection("swq")]
+    public class SmsServiceTests
+    {
+        [Fact]
+        public void Sms_to_the_students_of_a_lesson_is_queued_with_each_students_values()
+        {
+            string config = ServiceTests.WebConfigPath();
+            string old = File.ReadAllText(config);
+            // 开着短信启动站点（Web.config 的 SMSState，短信帐户页所写）
+            File.WriteAllText(config, old.Replace("<add key=\"SMSState\" value=\"false\" />", "<add key=\"SMSState\" value=\"1\" />"));
+            try
+            {
+                using (SiteFixture site = new SiteFixture())
+                {
+                    long[] s = ServiceTests.Seed(site, "短信生", "80005678", "13800000002");
+                    site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Remark) values (" + s[2] + ", " + s[1] + ", 1, 2, '认真')");
+                    site.Sql("update StuClass set CourseProgress = 2 where StuClassID = " + s[1]);
+                    SiteClient c = new SiteClient(site);
+                    c.Login("admin", "admin");
+                    Assert.Contains("停止", c.Get("SMS/sys_Account_perform.aspx"));
+
+                    string page = "SMS/SendHighToStudent.aspx?action=attend&StuClassID=" + s[1] + "&LessonTimeID=" + s[2];
+                    Assert.Contains("短信生", c.Get(page));
+                    c.Post(new Dictionary<string, string> { { "tbxContent", "{姓名}同学，剩余课时{剩余课时}，课堂表现：{课堂表现}。" }, { "ddlUserLevel", "1" }, { "ddlGangway", "2" }, { "btnPost", "发 送" } });
+                    Assert.Contains("成功提交1条短信进入待发队列。", Uri.UnescapeDataString(c.Url));
+                    Assert.Equal("短信生同学，剩余课时8，课堂表现：认真。", site.Sql("select Content from Sending where TargetNo = '13800000002'"));
+                    Assert.Equal(s[0], Convert.ToInt64(site.Sql("select ClientID from Sending where TargetNo = '13800000002'")));
+
+                    // 模板中不是数据列的变量不受理
+                    c.Get(page);
+                    c.Post(new Dictionary<string, string> { { "tbxContent", "{生日}快乐" }, { "ddlUserLevel", "1" }, { "ddlGangway", "2" }, { "btnPost", "发 送" } });
+                    Assert.Equal(1L, site.Sql("select count(*) from Sending where TargetNo = '13800000002'"));
+                }
+            }
+            finally
+            {
+                File.WriteAllText(config, old);
+            }
+        }
+    }
+}
