@@ -90,6 +90,38 @@ namespace Tests
     }
 
     [Collection("001 核心库")]
+    public class CorePagerTests
+    {
+        [Fact]
+        public void PagerCountsThePagesAndReturnsTheRequestedOne()
+        {
+            CoreDatabase.Ensure();
+            pi.db.exc1("create table PagerRows (ID int)");
+            for (int i = 1; i <= 45; i++) pi.db.exc1("insert into PagerRows (ID) values (" + i + ")");
+            // 列表页以 ?page=3 请求第三页
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/List.aspx", "page=3"), new System.Web.HttpResponse(TextWriter.Null));
+            try
+            {
+                using (OleDbConnection conn = new OleDbConnection(db.ConnectionString))
+                {
+                    conn.Open();
+                    VirtualRecord record = new VirtualRecord();
+                    DataTable dt = Pager.accRecord(new OleDbCommand("select ID from PagerRows order by ID", conn), record);
+                    Assert.Equal(45, record.RecordCount);
+                    Assert.Equal(3, record.PageCount);
+                    Assert.Equal(40, record.StartRecord);
+                    Assert.Equal(5, dt.Rows.Count);
+                    Assert.Equal(41, Convert.ToInt32(dt.Rows[0]["ID"]));
+                }
+            }
+            finally
+            {
+                System.Web.HttpContext.Current = null;
+            }
+        }
+    }
+
+    [Collection("001 核心库")]
     public class CoreConstraintTests
     {
         [Fact]

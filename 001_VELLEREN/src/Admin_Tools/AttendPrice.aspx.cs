@@ -189,8 +189,8 @@ namespace VELLEREN.Admin_Tools
             while (dr.Read())
             {
                 int AttendID = (int)dr[0];
-                int Lessons = (int)dr[1];
-                int OrigLessons = (int)dr[1];
+                int Lessons = Convert.ToInt32(dr[1]);
+                int OrigLessons = Convert.ToInt32(dr[1]);
                 decimal OldPrice = Convert.ToDecimal(dr[2]);
                 decimal NewPrice = 0;
                 while (Lessons > 0)

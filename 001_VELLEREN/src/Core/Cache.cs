@@ -65,6 +65,14 @@ namespace VELLEREN
                 PurviewData.RemoveCache(-1);
             }
 
+            /// <summary>
+            /// 缓存的键名（RemoveCache 所用）
+            /// </summary>
+            public static class KeyName
+            {
+                public const string caDictionary = "caDictionary";
+            }
+
             #endregion
 
             #region 列表数据源

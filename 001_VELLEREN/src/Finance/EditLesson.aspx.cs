@@ -115,9 +115,7 @@ namespace VELLEREN.Finance
                                 db.LessonTime.SetLessonFee(dt, int.Parse(ddlTo.SelectedValue), swq.Tools.GetInt(tbxA.Text), swq.Tools.GetInt(tbxB.Text), swq.Tools.GetDecimal(tbxC.Text));
                                 break;
                             case 4: //梯度2
-                                // tbxC feeds both tiered formulas. Case 3 reads it as a decimal;
-                                // this case reads it as an int.
-                                db.LessonTime.SetLessonFee(dt, int.Parse(ddlTo.SelectedValue), swq.Tools.GetInt(tbxC.Text), swq.Tools.GetDecimal(tbxC1.Text), swq.Tools.GetDecimal(tbxC2.Text), swq.Tools.GetDecimal(tbxC3.Text));
+                                db.LessonTime.SetLessonFee(dt, int.Parse(ddlTo.SelectedValue), swq.Tools.GetInt(tbxC0.Text), swq.Tools.GetDecimal(tbxC1.Text), swq.Tools.GetDecimal(tbxC2.Text), swq.Tools.GetDecimal(tbxC3.Text));
                                 break;
                             case 5: //按科目课酬 
                                 db.LessonTime.SetLessonFee_P(dt, int.Parse(ddlTo.SelectedValue), swq.Tools.GetDecimal(tbxP.Text));

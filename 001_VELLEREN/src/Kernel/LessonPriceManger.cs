@@ -40,6 +40,14 @@ namespace VELLEREN.Kernel
         }
 
         /// <summary>
+        /// 选班尚未退掉的课时的课价段（购买先后），每段为 {课价, 课时, 消费明细编号}
+        /// </summary>
+        public static List<decimal[]> GetLessonPrice(OleDbCommand Comm, int StuClassID)
+        {
+            return GetSegments(Comm, StuClassID, 0);
+        }
+
+        /// <summary>
         /// 从段的末尾去掉 lessons 个课时，返回去掉的部分（由后往前）
         /// </summary>
         private static List<decimal[]> TakeFromEnd(List<decimal[]> segments, decimal lessons)

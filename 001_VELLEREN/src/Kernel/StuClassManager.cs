@@ -956,6 +956,54 @@ namespace VELLEREN.Kernel
         }
 
         /// <summary>
+        /// 以已开出账单中的一条课程明细给学员选班：生成课时包与选班。Amount 为 -1 时取明细的数量，
+        /// expiryDate 为 DBNull 时取明细的服务截止日期。成功返回 "OK"，否则返回原因
+        /// </summary>
+        public static string AddNewClass(long BillID, int BillItemID, int StudentID, int ClassID, decimal Amount, object expiryDate)
+        {
+            if (db.IsExist("StuClass", "ClassID", ClassID.ToString(), "StudentID=" + StudentID))
+                return "班级已经存在。";
+            DataTable dt_class = db.Class.GetClass(ClassID);
+            if (dt_class == null || dt_class.Rows.Count == 0)
+                return "给定的班号找不到对应的班级。";
+            DataTable dt_item = db.Bill.GetBillItem(BillItemID);
+            if (dt_item == null || dt_item.Rows.Count == 0 || Convert.ToInt64(dt_item.Rows[0]["BillID"]) != BillID)
+                return "给定的消费明细不属于此账单。";
+            DataRow c = dt_class.Rows[0];
+            DataRow item = dt_item.Rows[0];
+            if ((int)c["ClassType"] == 1 && db.IsExist("StuClass", "ClassID", ClassID.ToString()))
+                return "一对一班级已绑定其他学员。";
+
+            int UnitID = (int)item["UnitID"];
+            if (Amount == -1)
+                Amount = Convert.ToDecimal(item["Amount"]);
+            object EndDate = expiryDate == null || expiryDate == DBNull.Value ? item["ServiceEnd"] : Data.GetDBDateTime(expiryDate);
+            int SchoolID = (int)c["SchoolID"];
+            string SchoolName = c["SchoolName"].ToString();
+            string ClassName = c["ClassName"].ToString();
+            int UserID = (int)item["UserID"];
+            string TrueName = item["TrueName"].ToString();
+            try
+            {
+                StuCourseManager.BillItemUnit Auto = StuCourseManager.GetBillItemUnitPrice(UnitID, Convert.ToDecimal(item["UnitPrice"]), Convert.ToDecimal(item["Amount"]),
+                    Convert.ToDecimal(item["Discount"]), (int)c["CourseID"]);
+                //生成课时包
+                int StuCourseID = StuCourseManager.InsertStuCourseTran(BillItemID, c["CourseName"] + "课包", 1, "", EndDate.ToString(),
+                    0, 1, "", 0, ClassName, SchoolID, SchoolName, UserID, TrueName);
+                //生成选班，状态 1 在班
+                InsertStuClassTran(StuCourseID, 1, StudentID, "", 1, Auto.UnitPrice, ClassID, ClassName, cDateTime.Now.ToString(), EndDate, UnitID, Amount, 1, "",
+                    SchoolID, SchoolName, UserID, TrueName);
+                StuBuyManager.ClearLockClass(ClassID, StudentID);
+            }
+            catch (Exception Ex)
+            {
+                seltevio.Web.SetLog(Ex);
+                return Ex.Message;
+            }
+            return "OK";
+        }
+
+        /// <summary>
         /// 以一笔消费明细续报已有的选班：课时加上 Lessons，有效期改为 ExpiryDate（DBNull 时不改），续报标记记为 ContinueReg，
         /// 最近消费明细记为 BillItemID 且该明细记为服务于此选班；SyncTime 为 1 时班级的结课日期同步为此有效期
         /// </summary>

@@ -30,7 +30,7 @@ namespace VELLEREN.Mobile
 			tr_3.Visible = false;//直接隐藏登录卷面号
 
 			//如果系统开启了微信小程序，且用户使用微信手机浏览器，必须验证登录，否则无法注册新生
-			if (swq.wx == (int)wxState.EnableProcedureAndStudentReg)
+			if (swq.wx == swq.WX模式.微信企业版)
 			{
 				// Only WeChat's browser, found through its user-agent marker, is forced through
 				// the WeChat login before it can register.
@@ -64,15 +64,15 @@ namespace VELLEREN.Mobile
 			swq.JScript.VerifyPlugins();
 			swq.JScript.RegisteredAvicap();
 			swq.JScript.RegisteredFinger();
-			swq.Web.setDictionary(tbxGrade, (int)DB.FindOneColorType.年级列表);
-			swq.Web.setDictionary(tbxClass, (int)DB.FindOneColorType.班级列表);
-			swq.Web.setDictionary(tbxHeadship, (int)DB.FindOneColorType.职务);
-			swq.Web.setDictionary(tbxDiploma, (int)DB.FindOneColorType.文化程度);
-			swq.Web.setDictionary(tbxFatherUnit, (int)DB.FindOneColorType.父母单位名称);
-			swq.Web.setDictionary(tbxMotherUnit, (int)DB.FindOneColorType.父母单位名称);
-			swq.Web.setDictionary(tbxFatherHeadship, (int)DB.FindOneColorType.职务);
-			swq.Web.setDictionary(tbxMotherHeadship, (int)DB.FindOneColorType.职务);
-			swq.Web.setDictionary(tbxSchool, (int)DB.FindOneColorType.学校);
+			swq.Web.setDictionary(tbxGrade, (int)DictionaryItems.年级列表);
+			swq.Web.setDictionary(tbxClass, (int)DictionaryItems.班级列表);
+			swq.Web.setDictionary(tbxHeadship, (int)DictionaryItems.职务);
+			swq.Web.setDictionary(tbxDiploma, (int)DictionaryItems.文化程度);
+			swq.Web.setDictionary(tbxFatherUnit, (int)DictionaryItems.父母单位名称);
+			swq.Web.setDictionary(tbxMotherUnit, (int)DictionaryItems.父母单位名称);
+			swq.Web.setDictionary(tbxFatherHeadship, (int)DictionaryItems.职务);
+			swq.Web.setDictionary(tbxMotherHeadship, (int)DictionaryItems.职务);
+			swq.Web.setDictionary(tbxSchool, (int)DictionaryItems.学校);
 
 			swq.JScript.wpCalendar();
 
@@ -342,7 +342,7 @@ namespace VELLEREN.Mobile
 					#endregion
 
 					/***微信自动绑定****************************/
-					if (swq.wx == (int)wxState.EnableProcedureAndStudentReg)
+					if (swq.wx == swq.WX模式.微信企业版)
 					{
 						// 判断是否在微信手机浏览器中打开，否则不绑定微信
 						if (Request.UserAgent.ToLower().Contains("micromessenger"))
@@ -352,7 +352,7 @@ namespace VELLEREN.Mobile
 							swq.wxUserInfo user = new swq.wxUserInfo();
 							if (user.Login)
 							{
-								db.wx_Binds.AddBindTran(user.Openid, user.Unionid ?? "", user.Nickname, studentID, tbxStudentName.Text.Trim(), pass, cDateTime.Now.ToString(), user.Sex, user.Headimgurl, user.Province, user.City, user.Country, (int)BindType.AutoBind);
+								db.wx_Binds.AddBindTran(user.Openid, user.Unionid ?? "", user.Nickname, studentID, tbxStudentName.Text.Trim(), pass, cDateTime.Now.ToString(), user.Sex, user.Headimgurl, user.Province, user.City, user.Country, 1 /* 同 Mobile/reg.aspx.cs 的自动绑定 */);
 
 								//学员绑定微信后，更新微信标识字段
 								db.exc(string.Format("Update Student set wxState = 1 where StudentID={0}", studentID));

@@ -461,7 +461,7 @@ namespace VELLEREN.Register
                     swq.wxUserInfo user = new swq.wxUserInfo();
                     // Each student can receive at most one coupon from a given group. An existing
                     // row leads to the "already received" message instead of a second insert.
-                    var count = this.pi.db.isExist("Select CouponID from wx_Coupon where StudentID = " + StudentId + " and CouponGroupID = " + GroupId);
+                    var count = pi.db.isExist("Select CouponID from wx_Coupon where StudentID = " + StudentId + " and CouponGroupID = " + GroupId);
                     if (!count)
                     {
                         // The coupon copies its value, its spending threshold and its validity

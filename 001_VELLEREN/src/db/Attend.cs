@@ -157,6 +157,82 @@ namespace VELLEREN
             {
                 AttendManager.DeleteAttendTran(AttendID);
             }
+
+            #region 课价模型（LessonPriceManger）
+            /// <summary>
+            /// 选班的课价段（见 LessonPriceManger.GetLessonPrice）；UnitID 为选班的计量单位，re 为是否用于重算（两者都按当前消费与退费计算）
+            /// </summary>
+            public static List<decimal[]> GetLessonPrice(OleDbCommand Comm, int StuClassID, int UnitID, bool re)
+            {
+                return LessonPriceManger.GetLessonPrice(Comm, StuClassID);
+            }
+
+            /// <summary>
+            /// 课价段的课时总数（不足一课时的零头不计）
+            /// </summary>
+            public static int GetLessons(List<decimal[]> LessonPrice)
+            {
+                decimal n = 0;
+                foreach (decimal[] s in LessonPrice) n += s[1];
+                return (int)Math.Floor(n);
+            }
+
+            /// <summary>
+            /// 第 Index 个课时（从 1 起）的课价；超出已购课时为 0
+            /// </summary>
+            public static decimal GetUnitPrice(List<decimal[]> LessonPrice, int Index)
+            {
+                decimal n = 0;
+                foreach (decimal[] s in LessonPrice)
+                {
+                    n += s[1];
+                    if (Index <= n) return s[0];
+                }
+                return 0;
+            }
+
+            /// <summary>
+            /// 选班的课价模型文字；save 为 true 时重建并记入 StuClass.LessonPriceArray
+            /// </summary>
+            public static string accLessonPriceArray(OleDbCommand Comm, int StuClassID, int UnitID, bool save)
+            {
+                if (save) return LessonPriceManger.CreateLessonPriceArray(Comm, StuClassID);
+                System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                foreach (decimal[] s in LessonPriceManger.GetLessonPrice(Comm, StuClassID))
+                {
+                    sb.AppendFormat("{0:0.####}×{1:0.##};", s[0], s[1]);
+                }
+                return sb.ToString();
+            }
+
+            /// <summary>
+            /// 为一批选班（列 StuClassID）重建课价模型并按它重算各次考勤的课时费，同一事务
+            /// </summary>
+            public static void CreateLessonPriceArray(DataTable dtStuClass)
+            {
+                using (OleDbConnection Conn = new OleDbConnection(ConnectionString))
+                {
+                    Conn.Open();
+                    OleDbCommand Comm = new OleDbCommand();
+                    Comm.Connection = Conn;
+                    Comm.Transaction = Conn.BeginTransaction();
+                    try
+                    {
+                        foreach (DataRow dr in dtStuClass.Rows)
+                        {
+                            LessonPriceManger.CreateLessonPriceArray(Comm, (int)dr["StuClassID"]);
+                            LessonPriceManger.accAttendPrice(Comm, (int)dr["StuClassID"]);
+                        }
+                        Comm.Transaction.Commit();
+                    }
+                    catch
+                    {
+                        Comm.Transaction.Rollback();
+                        throw;
+                    }
+                }
+            }
+            #endregion
         }
         #endregion
     }

@@ -262,12 +262,17 @@ namespace VELLEREN
                 /// </summary>
                 public static DataTable Get02(int SchoolID, int ClassType, string StartDate, string EndDate, int Unit, int C0, decimal C1, decimal C2, decimal C3)
                 {
-                    return TeacherFee(SchoolID, ClassType, StartDate, EndDate, Unit, (amount, persons) =>
-                    {
-                        decimal price = C1 + Math.Max(0, persons - C0) * C2;
-                        if (C3 > 0 && price > C3) price = C3;
-                        return amount * price;
-                    });
+                    return TeacherFee(SchoolID, ClassType, StartDate, EndDate, Unit, (amount, persons) => amount * TierPrice(persons, C0, C1, C2, C3));
+                }
+
+                /// <summary>
+                /// 按人数的梯度单价：不超过 C0 人为 C1，超过的每人加 C2，单价最高为 C3（C3 为 0 时不限）；课时费结算（LessonTime.SetLessonFee）也用它
+                /// </summary>
+                public static decimal TierPrice(int persons, int C0, decimal C1, decimal C2, decimal C3)
+                {
+                    decimal price = C1 + Math.Max(0, persons - C0) * C2;
+                    if (C3 > 0 && price > C3) price = C3;
+                    return price;
                 }
 
                 private static DataTable TeacherFee(int SchoolID, int ClassType, string StartDate, string EndDate, int Unit, Func<decimal, int, decimal> Fee)

@@ -358,6 +358,100 @@ namespace VELLEREN
             {
                 ProgressManager.Recount_ClassEndDate(Comm, ClassID);
             }
+
+            #region 课酬结算（Finance/EditLesson）
+            /// <summary>
+            /// 要结算课酬的排课：所选班级（ClassIDs 为逗号分隔的班号）在期间内的课，老师、助教大于 0 时只取其课，
+            /// 课时类型与上课状态为 -1 时不限；带人次 FactCount、班级的每课时提成 ClassLessonFee 与这次课的消耗学费 Fee
+            /// </summary>
+            public static DataTable CreateLessonFee(string ClassIDs, int TeacherID, int AssistantID, string StartDate, string EndDate, int LessonType, int LeStateID)
+            {
+                if (!swq.Tools.StrIntArray(ClassIDs)) return null;
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                string sql = "Select LessonTime.LessonTimeID, LessonTime.Lessons, LessonTime.FactCount, Class.LessonFee as ClassLessonFee,"
+                    + " (Select sum(Attend.Price) from Attend where Attend.LessonTimeID = LessonTime.LessonTimeID) as Fee"
+                    + " from LessonTime inner join Class on LessonTime.ClassID = Class.ClassID"
+                    + Between(StartDate, EndDate, ps) + " and LessonTime.ClassID in (" + ClassIDs + ")";
+                if (TeacherID > 0) { sql += " and LessonTime.TeacherID = @TeacherID"; ps.Add(Param("@TeacherID", OleDbType.Integer, TeacherID)); }
+                if (AssistantID > 0) { sql += " and LessonTime.AssistantID = @AssistantID"; ps.Add(Param("@AssistantID", OleDbType.Integer, AssistantID)); }
+                if (LessonType >= 0) { sql += " and LessonTime.LessonType = @LessonType"; ps.Add(Param("@LessonType", OleDbType.Integer, LessonType)); }
+                if (LeStateID >= 0) { sql += " and LessonTime.LeStateID = @LeStateID"; ps.Add(Param("@LeStateID", OleDbType.Integer, LeStateID)); }
+                return Query(sql, ps.ToArray());
+            }
+
+            /// <summary>
+            /// 把每次课算出的课酬记入排课：To 为 1 时记老师的 LessonFee，2 时记助教的 TALessonFee，其他两者都记
+            /// </summary>
+            static void SetFee(DataTable dt, int To, Func<DataRow, decimal> Fee, Func<DataRow, decimal> TAFee)
+            {
+                foreach (DataRow dr in dt.Rows)
+                {
+                    OleDbParameter id = Param("@LessonTimeID", OleDbType.Integer, Convert.ToInt32(dr["LessonTimeID"]));
+                    if (To != 2)
+                        exc("Update LessonTime set LessonFee = @LessonFee where LessonTimeID = @LessonTimeID", Param("@LessonFee", OleDbType.Currency, Math.Round(Fee(dr), 2)), id);
+                    if (To != 1)
+                        exc("Update LessonTime set TALessonFee = @TALessonFee where LessonTimeID = @LessonTimeID", Param("@TALessonFee", OleDbType.Currency, Math.Round(TAFee(dr), 2)),
+                            Param("@LessonTimeID", OleDbType.Integer, Convert.ToInt32(dr["LessonTimeID"])));
+                }
+            }
+
+            static decimal Dec(object o)
+            {
+                return o == null || o is DBNull ? 0 : Convert.ToDecimal(o);
+            }
+
+            /// <summary>
+            /// 固定课时的课酬：课时 × 老师每课时课酬 LessonFee，助教为课时 × TALessonFee
+            /// </summary>
+            public static void SetLessonFee(DataTable dt, decimal LessonFee, decimal TALessonFee, int To)
+            {
+                SetFee(dt, To, dr => Dec(dr["Lessons"]) * LessonFee, dr => Dec(dr["Lessons"]) * TALessonFee);
+            }
+
+            /// <summary>
+            /// 按班级的每课时提成：课时 × 班级的 LessonFee
+            /// </summary>
+            public static void SetLessonFee(DataTable dt, int To)
+            {
+                Func<DataRow, decimal> f = dr => Dec(dr["Lessons"]) * Dec(dr["ClassLessonFee"]);
+                SetFee(dt, To, f, f);
+            }
+
+            /// <summary>
+            /// 每次课的课酬：每次课固定 C
+            /// </summary>
+            public static void SetLessonFee(DataTable dt, int To, decimal C)
+            {
+                SetFee(dt, To, dr => C, dr => C);
+            }
+
+            /// <summary>
+            /// 梯度 1：每次课不超过 A 人为 B，超过的每人加 C（EasyAnalyzer 的梯度单价，不封顶）
+            /// </summary>
+            public static void SetLessonFee(DataTable dt, int To, int A, int B, decimal C)
+            {
+                Func<DataRow, decimal> f = dr => EasyAnalyzer.TeacherLessons.TierPrice(Convert.ToInt32(dr["FactCount"]), A, B, C, 0);
+                SetFee(dt, To, f, f);
+            }
+
+            /// <summary>
+            /// 梯度 2：每次课不超过 C0 人为 C1，超过的每人加 C2，最高 C3（C3 为 0 时不限）
+            /// </summary>
+            public static void SetLessonFee(DataTable dt, int To, int C0, decimal C1, decimal C2, decimal C3)
+            {
+                Func<DataRow, decimal> f = dr => EasyAnalyzer.TeacherLessons.TierPrice(Convert.ToInt32(dr["FactCount"]), C0, C1, C2, C3);
+                SetFee(dt, To, f, f);
+            }
+
+            /// <summary>
+            /// 按消耗学费提成：这次课学员考勤的消耗学费 × 比例 P（同 EasyAnalyzer 的提成）
+            /// </summary>
+            public static void SetLessonFee_P(DataTable dt, int To, decimal P)
+            {
+                Func<DataRow, decimal> f = dr => Dec(dr["Fee"]) * P;
+                SetFee(dt, To, f, f);
+            }
+            #endregion
         }
         #endregion
 

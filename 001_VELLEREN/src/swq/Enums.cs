@@ -408,6 +408,79 @@ namespace VELLEREN
     }
 
     /// <summary>
+    /// 选班的结课方式（设置 MaxDateMaxLesson）：按课时、按有效期、两者都用
+    /// </summary>
+    public enum MaxDateMaxLesson
+    {
+        最大课时 = 0,
+        最大日期 = 1,
+        所有 = 2
+    }
+
+    /// <summary>
+    /// 数据字典的类别（Dictionary.DictionaryType），输入框记忆的选项
+    /// </summary>
+    public enum DictionaryItems
+    {
+        班级上课规律记忆 = 1,
+        年级列表 = 3,
+        班级列表 = 4,
+        职务 = 5,
+        文化程度 = 6,
+        父母单位名称 = 7,
+        学校 = 8,
+        班级学员评分项目记忆 = 9
+    }
+
+    /// <summary>
+    /// 顾问的分配方式（设置 ConsultantGatherMode）：0 为由员工手工选择，其他为自动分配
+    /// </summary>
+    public static class ConsultantGatherMode
+    {
+        public const int Manual = 0;
+        public const int OnlyStaff = 0;
+    }
+
+    /// <summary>
+    /// 隐藏姓名、学号时保留的字数（PrivacyName 的 keep）
+    /// </summary>
+    public static class PrivacyMode
+    {
+        public const int 潜在 = 1;
+        public const int 学号 = 3;
+    }
+
+    /// <summary>
+    /// 学员资料页上按学员角色的 FieldStates 显示的栏目（自定义栏目的编号，0～57 为 tr_ 行号）
+    /// </summary>
+    public enum StudentContainer
+    {
+        自定义栏目1 = 101,
+        自定义栏目2 = 102,
+        自定义栏目3 = 103,
+        自定义栏目4 = 104,
+        自定义栏目5 = 105
+    }
+
+    /// <summary>
+    /// 优惠券的状态（wx_Coupon.State）
+    /// </summary>
+    public enum StateType
+    {
+        未使用 = 0,
+        已使用 = 1
+    }
+
+    /// <summary>
+    /// 优惠券的发放方式（wx_Coupon.AddType）
+    /// </summary>
+    public enum AddType
+    {
+        自行领取 = 1,
+        教务人员发放 = 2
+    }
+
+    /// <summary>
     /// 内置用户组编号（UserGroup 表）
     /// </summary>
     public static class GroupID

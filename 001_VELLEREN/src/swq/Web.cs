@@ -66,6 +66,14 @@ namespace VELLEREN
                 tbx.Attributes["onfocus"] = "OpenDictionarys(this," + DictionaryType + ")";
                 tbx.Attributes["onblur"] = "CloseDictionarys()";
             }
+
+            /// <summary>
+            /// 同上，以字典类别的名称给出
+            /// </summary>
+            public static void setDictionary(TextBox tbx, DictionaryItems DictionaryType)
+            {
+                setDictionary(tbx, (int)DictionaryType);
+            }
             #endregion
 
             #region 跳转

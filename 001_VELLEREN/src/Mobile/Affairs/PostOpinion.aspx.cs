@@ -41,7 +41,7 @@ namespace VELLEREN.Mobile.Affairs
                     // Scores are shown with two decimals, so 85 appears as "85.00". DBNull gives
                     // an empty box.
                     tbxScore.Text = string.Format("{0:f2}", dtStuClass.Rows[0]["Score"]);
-                    ddlGrade.Selected(dtStuClass.Rows[0]["Grade"]);
+                    swq.Web.Selected(ddlGrade, dtStuClass.Rows[0]["Grade"]);
 
                     tbxScore1.Text = string.Format("{0:f2}", dtStuClass.Rows[0]["Score1"]);
                     tbxScore2.Text = string.Format("{0:f2}", dtStuClass.Rows[0]["Score2"]);

@@ -397,7 +397,7 @@ namespace VELLEREN.Mobile.Affairs
                     if (courseProgress < classLessons)
                         lessons = classLessons - courseProgress;
                 }
-                if ((int)ViewState["UnitID"] == (int)UnitType.计课时)
+                if ((int)ViewState["UnitID"] == (int)QType.课时)
                 {
 
                     QuantifiedCol1.colLessons.Items.Clear();

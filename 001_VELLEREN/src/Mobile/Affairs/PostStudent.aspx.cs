@@ -1242,7 +1242,7 @@ namespace VELLEREN.Mobile.Affairs
 						tbxWeiXin.Text.Trim(),
 						swq.Tools.GetInt(tbxHeight.Text),
 						swq.Tools.GetInt(tbxWeight.Text),
-						int.Parse(ddlLockState.SelectedValue),
+						int.Parse(ddlLockState.SelectedValue), 0, // RegType：同桌面版，非列车学员报名
 						(string.IsNullOrEmpty(Request.QueryString["PotentialID"]) ? 0 : int.Parse(Request.QueryString["PotentialID"]))
 					);
 					//更新指纹--------
@@ -1267,7 +1267,7 @@ namespace VELLEREN.Mobile.Affairs
 							// The enrolment SMS goes out only when the event row is locked to yes.
 							// A missing event row throws into the empty catch, so saving still
 							// goes ahead.
-							DataRow dr = swq.Cache.GetSendEvent().Rows.Find((int)SendEvent.EnrollNewStudent);
+							DataRow dr = swq.Cache.GetSendEvent().Rows.Find((int)SMSEvent.录入学员信息后);
 
 							if ((int)dr["LockState"] == (int)OptionsOfEnum.是)
 							{

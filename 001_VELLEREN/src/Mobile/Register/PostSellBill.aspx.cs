@@ -881,7 +881,7 @@ namespace VELLEREN.Mobile.Register
                         tbxUnitPrice.Text = Convert.ToDecimal(dt.Rows[0]["Price"]).ToString("f2");
                         tbxAmount.Text = "1";
                         labUnitName.Text = dt.Rows[0]["UnitName"].ToString();
-                        ViewState["UnitID"] = (int)VELLEREN.UnitID.人;
+                        ViewState["UnitID"] = (int)dt.Rows[0]["QType"]; // 同桌面版：其他费用的单位取其计量方式 QType
                         break;
 
                     case (int)ProductTypes.商品:
@@ -1340,7 +1340,7 @@ namespace VELLEREN.Mobile.Register
                     int UnitID = (int)dt.Rows[e.Item.ItemIndex]["UnitID"];
                     if (!swq.SemesterMultiAmount)
                     {
-                        if (UnitID == (int)QTypes.班)
+                        if (UnitID == (int)QType.期)
                             tbxAmount.Text = "1";
                     }
                     dt.Rows[e.Item.ItemIndex]["UnitPrice"] = tbxUnitPrice.Text;

@@ -366,12 +366,12 @@ namespace VELLEREN.Mobile.Register
                 // Amount and cap progress at it.
                 if ((int)this.ViewState["UnitID"] == (int)QType.期)
                 {
-                    this.QuantifiedCol1.colLessons.Text = nSurpLessons.ToString(); // 班级课时减实际上课量 得到剩余
+                    this.QuantifiedCol1.LessonValue = nSurpLessons; // 班级课时减实际上课量 得到剩余
                     
                 }
                 else
                 {
-                    this.QuantifiedCol1.colLessons.Text = this.ViewState["Amount"].ToString();  //课时以实际购买为准
+                    this.QuantifiedCol1.LessonValue = (decimal)this.ViewState["Amount"];  //课时以实际购买为准
                     this.QuantifiedCol1.colProgress.MaxNum = (decimal)this.ViewState["Amount"];                    
                 }
             }

@@ -320,7 +320,7 @@ namespace VELLEREN.Mobile.Register
                         ddlPostSchool.SelectedItem.Text,
                         Int32.Parse(ddlUser.SelectedValue),
                         ddlUser.SelectedItem.Text,
-                        0L);
+                        0L, PaymentCreateType.默认);
 
                     if (cbxSMS.Checked == true)
                     {

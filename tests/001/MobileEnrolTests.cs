@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Web;
+using VELLEREN;
+using VELLEREN.Kernel;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 手机版开单选班（StuClassManager.AddNewClass）、考勤课价重建（Admin_Tools/AdjustAttendPrice 的 db.Attend.CreateLessonPriceArray）
+    /// 与课酬结算（Finance/EditLesson 的 db.LessonTime.CreateLessonFee/SetLessonFee），在新建的 SQLite 库上
+    /// </summary>
+    [Collection("001 核心库")]
+    public class MobileEnrolTests
+    {
+        private static void Sql(string sql)
+        {
+            pi.db.exc1(sql);
+        }
+
+        [Fact]
+        public void AddNewClassEnrolsTheStudentFromTheBillItem()
+        {
+            CoreDatabase.NewDatabase();
+            Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, ClassType, Lessons, StartDate) values (7, '钢琴一班', 1, '钢琴', 1, '总校', 0, 20, '2026-03-01')");
+            Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (20260001, '张三', 1, '总校', 1, 1, '2026-03-01')");
+            Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (20260301000001, 20260001, '张三', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, UnitID, UnitName) values (20260301000001, 1, '钢琴', 1, 100, 10, -100, 1, '课时')");
+            int billItemID = db.GetMaxID("BillItem", "BillItemID");
+
+            Assert.Equal("OK", StuClassManager.AddNewClass(20260301000001, billItemID, 20260001, 7, -1, DBNull.Value));
+            DataTable sc = pi.db.getDT("select * from StuClass where StudentID = 20260001 and ClassID = 7");
+            Assert.Equal(1, sc.Rows.Count);
+            Assert.Equal(10m, Convert.ToDecimal(sc.Rows[0]["Lessons"]));
+            Assert.True(Convert.ToInt32(sc.Rows[0]["StuCourseID"]) > 0);
+            // 同一班级不能再选一次；别的账单的明细不能用
+            Assert.Equal("班级已经存在。", StuClassManager.AddNewClass(20260301000001, billItemID, 20260001, 7, -1, DBNull.Value));
+            Assert.NotEqual("OK", StuClassManager.AddNewClass(20260301000002, billItemID, 20260001, 8, -1, DBNull.Value));
+        }
+
+        [Fact]
+        public void AttendPricesFollowTheLessonsBoughtInOrder()
+        {
+            CoreDatabase.NewDatabase();
+            Sql("insert into StuClass (StuClassID, StudentID, ClassID) values (5, 20260001, 7)");
+            Sql("insert into BillItem (BillID, ProductType, UnitPrice, Amount, Discount, ServiceID) values (1, 1, 100, 2, 0, 5)");
+            Sql("insert into BillItem (BillID, ProductType, UnitPrice, Amount, Discount, ServiceID) values (2, 1, 80, 5, -100, 5)");
+            Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate) values (1, 7, '2026-03-01 08:00', '2026-03-01 09:00')");
+            Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate) values (2, 7, '2026-03-08 08:00', '2026-03-08 09:00')");
+            Sql("insert into Attend (LessonTimeID, StuClassID, Lessons) values (2, 5, 2)");
+            Sql("insert into Attend (LessonTimeID, StuClassID, Lessons) values (1, 5, 1)");
+            DataTable batch = new DataTable();
+            batch.Columns.Add("StuClassID", typeof(int));
+            batch.Rows.Add(5);
+
+            db.Attend.CreateLessonPriceArray(batch);
+            // 第 1 次课占第 1 课时（100），第 2 次课占第 2、3 课时（100 + 60）
+            Assert.Equal(100m, Convert.ToDecimal(pi.db.getValue("select Price from Attend where LessonTimeID = 1")));
+            Assert.Equal(160m, Convert.ToDecimal(pi.db.getValue("select Price from Attend where LessonTimeID = 2")));
+            Assert.Equal("100×2;60×5;", pi.db.getValue("select LessonPriceArray from StuClass where StuClassID = 5").ToString());
+        }
+
+        [Fact]
+        public void LessonFeeFormulasWriteTheTeacherOrAssistantFee()
+        {
+            CoreDatabase.NewDatabase();
+            Sql("insert into Class (ClassID, ClassName, LessonFee) values (7, '钢琴一班', 30)");
+            Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID) values (1, 7, '2026-03-02 08:00', '2026-03-02 10:00', 2, 3, 1)");
+            Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID) values (2, 7, '2026-03-09 08:00', '2026-03-09 10:00', 2, 8, 1)");
+            Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID) values (3, 7, '2026-04-06 08:00', '2026-04-06 10:00', 2, 8, 1)");
+            DataTable dt = db.LessonTime.CreateLessonFee("7", 0, 0, "2026-03-01 00:00:00", "2026-03-31 23:59:59", -1, 1);
+            Assert.Equal(2, dt.Rows.Count);
+
+            // 梯度 2：不超过 4 人 50，超过每人加 10，最高 80；只记老师
+            db.LessonTime.SetLessonFee(dt, 1, 4, 50m, 10m, 80m);
+            Assert.Equal(50m, Convert.ToDecimal(pi.db.getValue("select LessonFee from LessonTime where LessonTimeID = 1")));
+            Assert.Equal(80m, Convert.ToDecimal(pi.db.getValue("select LessonFee from LessonTime where LessonTimeID = 2")));
+            Assert.Equal(0m, Convert.ToDecimal(pi.db.getValue("select TALessonFee from LessonTime where LessonTimeID = 2")));
+
+            // 班级的每课时提成，只记助教；月外的课不动
+            db.LessonTime.SetLessonFee(dt, 2);
+            Assert.Equal(60m, Convert.ToDecimal(pi.db.getValue("select TALessonFee from LessonTime where LessonTimeID = 1")));
+            Assert.Equal(50m, Convert.ToDecimal(pi.db.getValue("select LessonFee from LessonTime where LessonTimeID = 1")));
+            Assert.Equal(0m, Convert.ToDecimal(pi.db.getValue("select TALessonFee from LessonTime where LessonTimeID = 3")));
+        }
+    }
+    /// <summary>
+    /// 经 HTTP 访问启动的站点：课酬结算（Finance/EditLesson）、手机版学员钱包充值（Mobile/Register/StuPayment）、考勤课价重建与分析（Admin_Tools/AdjustAttendPrice、AttendPrice）
+    /// </summary>
+    public class MobileEnrolPageTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public MobileEnrolPageTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        [Fact]
+        public void Finance_settles_teacher_pay_for_the_chosen_classes()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, SchoolID, SchoolName, TeacherID) values (77, '课酬测试班', 1, '总校', 1)");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID, LessonType, TeacherID) values (77, '2026-03-02 08:00:00', '2026-03-02 10:00:00', 2, 6, 1, 1, 1)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Finance/EditLesson.aspx");
+            Dictionary<string, string> f = new Dictionary<string, string>
+            {
+                { "ddlSchool", "0" }, { "ddlYear", "2026" }, { "ddlMonth", "3" }, { "ddlLessonType", "-1" }, { "ddlTeacher", "0" },
+                { "ddlAssistant", "0" }, { "ddlTo", "1" }, { "ddlFormula", "4" }, { "btnSearch", "查 找" }
+            };
+            c.Post(f);
+            Assert.Contains("课酬测试班", c.Body);
+            f.Remove("btnSearch");
+            f["lbxAllClass"] = "77";
+            f["btnAdd"] = ">>";
+            c.Post(f);
+            f.Remove("btnAdd");
+            f.Remove("lbxAllClass");
+            f["tbxC0"] = "4";
+            f["tbxC1"] = "50";
+            f["tbxC2"] = "10";
+            f["tbxC3"] = "0";
+            f["btnSave"] = "结 算";
+            c.Post(f);
+            Assert.Contains("执行成功", c.Body);
+            // 6 人：50 + 2 × 10
+            Assert.Equal(70m, Convert.ToDecimal(site.Sql("select LessonFee from LessonTime where ClassID = 77")));
+        }
+
+        [Fact]
+        public void Mobile_desk_tops_up_a_students_wallet()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (209980001, '钱包学员', 1, '总校', 1, 1, '2026-03-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Mobile/Register/StuPayment.aspx?StudentID=209980001&module=1");
+            Assert.Contains("钱包学员", c.Body);
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlPaymentType", "1" }, { "ddlPayMethod", "1" }, { "tbxPayMoney", "300" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") },
+                { "tbxRemark", "手机充值" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" }
+            });
+            Assert.Equal(1L, site.Sql("select count(*) from Payment where StudentID = 209980001 and PaymentTypeID = 1 and PayMoney = 300 and Remark = '手机充值'"));
+            Assert.Equal(300m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = 209980001")));
+            Assert.Contains("手机充值", c.Get("Mobile/Register/StuPayment.aspx?StudentID=209980001&module=1"));
+        }
+
+        [Fact]
+        public void Mobile_desk_puts_a_student_in_a_class_from_a_bill_item()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (991, '手机选班课', 1, 100, 1, '课时', 45, 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, StartDate) values (991, '手机选班一班', 991, '手机选班课', 1, '总校', 20, 10, '2026-03-01')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (209980002, '选班学员', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (20260301000991, 209980002, '选班学员', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName) values (20260301000991, 991, '手机选班课', 1, 100, 12, 1, '课时')");
+            string billItemID = site.Sql("select max(BillItemID) from BillItem").ToString();
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Mobile/Register/PostStuClass.aspx?StudentID=209980002&ProductID=991&ClassID=991&GetUrl=" + HttpUtility.UrlEncode("StuPayment.aspx?StudentID=209980002") + "&BillItemID=" + billItemID);
+            Assert.Contains("手机选班一班", c.Body);
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlScState", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "ddlContinueReg", "0" },
+                { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" }
+            });
+            Assert.Equal(1L, site.Sql("select count(*) from StuClass where StudentID = 209980002 and ClassID = 991"));
+            Assert.Equal(12m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StudentID = 209980002 and ClassID = 991")));
+        }
+
+        [Fact]
+        public void Admin_tool_rebuilds_attend_prices_in_batches()
+        {
+            site.Sql("insert into BillItem (BillID, ProductType, UnitPrice, Amount, Discount, UnitID, ServiceID) values (88, 1, 90, 4, -40, 1, 8801)");
+            string billItemID = site.Sql("select max(BillItemID) from BillItem").ToString();
+            site.Sql("insert into StuClass (StuClassID, StudentID, ClassID, LastBillItemID) values (8801, 1, 88, " + billItemID + ")");
+            site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate) values (8801, 88, '2026-03-01 08:00:00', '2026-03-01 09:00:00')");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, Lessons, Price) values (8801, 8801, 2, 0)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Admin_Tools/AdjustAttendPrice.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlAmount", "0" }, { "btnRe", "重 建" } });
+            // (90 × 4 − 40) ÷ 4 = 80 一课时
+            Assert.Equal(160m, Convert.ToDecimal(site.Sql("select Price from Attend where StuClassID = 8801")));
+            Assert.Equal("80×4;", site.Sql("select LessonPriceArray from StuClass where StuClassID = 8801").ToString());
+            // 单个选班的分析页列出每课时的课价
+            c.Get("Admin_Tools/AttendPrice.aspx?StuClassID=8801");
+            Assert.Contains("80×4;", c.Body);
+            Assert.Contains("  4.", c.Body);
+        }
+    }
+}

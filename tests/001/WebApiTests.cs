@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using VELLEREN;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 员工经 webapi/GetLoginKey.asmx 取手机端的登录会话、学员在手机端请假、看通告，经 HTTP 访问启动的站点
+    /// </summary>
+    public class WebApiTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public WebApiTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        [Fact]
+        public void App_session_is_created_for_the_right_password_and_counted_down_for_a_wrong_one()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Url = "http://127.0.0.1:" + site.Port + "/webapi/GetLoginKey.asmx/CreateSession";
+            string ok = c.Post(new Dictionary<string, string> { { "UID", "1" }, { "UserName", "" }, { "Password", "admin" } });
+            Assert.Contains("<string>OK</string>", ok);
+            Assert.Contains("autologin.aspx?uid=1&amp;key=", ok);
+            Assert.Contains("<string>系统管理员</string>", ok);
+
+            string no = c.Post(new Dictionary<string, string> { { "UID", "1" }, { "UserName", "" }, { "Password", "wrong" } });
+            Assert.Contains("<string>NO</string>", no);
+            Assert.Contains("<string>4</string>", no);
+        }
+
+
+        [Fact]
+        public void Student_leave_page_lists_the_class_teacher_and_coming_lessons_and_keeps_the_leave_limit()
+        {
+            long[] s = ServiceTests.Seed(site, "请假生", "80009101", "13800000101");
+            long classID = Convert.ToInt64(site.Sql("select ClassID from StuClass where StuClassID = " + s[1]));
+            site.Sql("update Class set TeacherID = 1, TeacherName = '系统管理员' where ClassID = " + classID);
+            string start = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd 09:00:00");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, ClassroomID) values (" + classID + ", '" + start + "', '" + start.Replace("09:", "10:") + "', 2, 1)");
+            long lesson = (long)site.Sql("select max(LessonTimeID) from LessonTime");
+            SiteClient c = new SiteClient(site);
+            c.Login("nobody", "x");
+            c.Get("Mobile/Login.aspx");
+            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+
+            c.Get("Mobile/Student/PostLeave.aspx?StuClassID=" + s[1]);
+            Assert.Contains("selected=\"selected\" value=\"" + s[1] + "\"", c.Body);
+            Assert.Contains("value=\"" + lesson + "\"", c.Body);
+            Assert.Contains("系统管理员", c.Body);
+
+            // 未设置 LeaveMaxLessons（为 0）时不收请假
+            c.Post(new Dictionary<string, string> { { "tbxContent", "生病" }, { "ddlLessonTime", lesson.ToString() }, { "btnGoto", "提 交" } });
+            Assert.Contains("一门课程最大请假课时数为0", c.Body);
+            Assert.Equal(0L, site.Sql("select count(*) from Attend where StuClassID = " + s[1]));
+        }
+
+        [Fact]
+        public void Student_reads_an_announcement_and_each_reading_is_counted()
+        {
+            long[] s = ServiceTests.Seed(site, "读通告生", "80009102", "13800000102");
+            site.Sql("insert into Ann (Subject, Viewer, Content, DateAndTime, TrueName, UserID) values ('元旦放假', 1, '一月一日放假一天', '2026-12-13 08:00:00', '系统管理员', 1)");
+            long ann = (long)site.Sql("select max(AnnID) from Ann");
+            SiteClient c = new SiteClient(site);
+            c.Login("nobody", "x");
+            c.Get("Mobile/Login.aspx");
+            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+
+            c.Get("Mobile/Student/AnnShow.aspx?AnnID=" + ann);
+            Assert.Contains("一月一日放假一天", c.Body);
+            c.Get("Mobile/Student/AnnShow.aspx?AnnID=" + ann);
+            Assert.Contains("浏览 2", c.Body);
+            Assert.Equal(2L, Convert.ToInt64(site.Sql("select BrowseNum from Ann where AnnID = " + ann)));
+        }
+    }
+
+    /// <summary>
+    /// 学员的老师、班级与登录（db.Student，新建的库）
+    /// </summary>
+    [Collection("001 核心库")]
+    public class WebApiDbTests
+    {
+        [Fact]
+        public void Student_sees_the_teachers_and_classes_of_their_own_classes_only()
+        {
+            CoreDatabase.NewDatabase();
+            db.exc("insert into Student (StudentName, SchoolID, Password, Phone) values ('王五', 1, 'pw1', '13900000001')");
+            int sid = db.GetMaxID("Student", "StudentID");
+            db.exc("insert into Class (ClassID, ClassName, TeacherID, TeacherName, SchoolID) values (7, '钢琴一班', 1, '系统管理员', 1)");
+            db.exc("insert into StuClass (StudentID, StudentName, ClassID, ClassName, SchoolID) values (" + sid + ", '王五', 7, '钢琴一班', 1)");
+            int scid = db.GetMaxID("StuClass", "StuClassID");
+
+            DataTable t = db.Student.GetStuTeacher(sid);
+            Assert.Single(t.Rows);
+            Assert.Equal(1, (int)t.Rows[0]["UserID"]);
+            Assert.Equal("钢琴一班", t.Rows[0]["ClassName"]);
+            Assert.Empty(db.Student.GetStuTeacher(sid + 1).Rows);
+
+            Assert.True(db.Student.ExistStuClass(sid, scid));
+            Assert.False(db.Student.ExistStuClass(sid + 1, scid));
+            Assert.Equal("系统管理员", db.Student.GetUser(scid).Rows[0]["TrueName"]);
+            Assert.Single(db.Student.GetStudent(sid, "pw1").Rows);
+            Assert.Empty(db.Student.GetStudent(sid, "bad").Rows);
+        }
+    }
+}
