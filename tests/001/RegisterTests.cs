@@ -213,6 +213,9 @@ namespace Tests
             Assert.Equal(0m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StuClassID = " + stuClassID)));
             Assert.Equal(5L, Convert.ToInt64(site.Sql("select ScStateID from StuClass where StuClassID = " + stuClassID)));
             Assert.Equal(1000m, Convert.ToDecimal(site.Sql("select PayMoney from Payment where StudentID = 209800904 and PaymentTypeID = 6")));
+            // 保存后转到异动列表，列出这次退班
+            Assert.Contains("Affairs/Change.aspx", c.Url);
+            Assert.Contains("家长要求退班", c.Body);
         }
 
         [Fact]

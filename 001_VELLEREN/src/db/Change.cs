@@ -99,6 +99,14 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 异动列表（新的在前），含选班的学员与班级：异动处理保存后转到的 Affairs/Change.aspx 用
+            /// </summary>
+            public static DataTable GetChanges()
+            {
+                return getDT("select c.ChangeID, c.StuClassID, c.ChangeType, c.DateAndTime, c.Lessons, c.IntoAccount, c.TrueName, c.Remark, s.StudentName, s.ClassName from Change c left join StuClass s on s.StuClassID = c.StuClassID order by c.ChangeID desc");
+            }
+
+            /// <summary>
             /// 删除异动（ChangeManager.DeleteChangeTran）
             /// </summary>
             public static bool DeleteChangeTran(int ChangeID)

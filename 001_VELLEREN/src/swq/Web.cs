@@ -127,10 +127,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 转到地址，并带上当前页面的返回地址参数
+            /// 转到地址，并带上当前页面的返回地址参数；地址为空时重新打开当前页面
             /// </summary>
             public static void GotoUrl(string url)
             {
+                if (string.IsNullOrEmpty(url)) { HttpContext.Current.Response.Redirect(HttpContext.Current.Request.RawUrl); return; }
                 string back = HttpContext.Current.Request.QueryString["geturl"];
                 if (!string.IsNullOrEmpty(back))
                 {

@@ -45,7 +45,7 @@ namespace VELLEREN.Mobile.Admin
                     {
                         __tbxUserName.Text = dtForm.Rows[0]["UserName"].ToString();
                         tbxTrueName.Text = dtForm.Rows[0]["TrueName"].ToString();
-                        tbxMobileTel.Text = dtForm.Rows[0]["MobileTel"].ToString();
+                        tbxMobileTel.Text = dtForm.Rows[0]["Phone"].ToString();
                         swq.Web.Selected(ddlUserFace, dtForm.Rows[0]["UserFace"]);
                         swq.Web.Selected(ddlLockState, dtForm.Rows[0]["LockState"]);
                         swq.Web.Selected(ddlSchool, dtForm.Rows[0]["SchoolID"]);

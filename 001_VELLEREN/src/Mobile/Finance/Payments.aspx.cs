@@ -187,7 +187,7 @@ namespace VELLEREN.Mobile.Finance
                         DropDownList ddlPayMethod = (DropDownList)e.Item.FindControl("ddlPayMethod");
                         ddlPayMethod.DataSource = swq.Cache.Fill(swq.Cache.GetPayMethod(), "--");
                         ddlPayMethod.DataBind();
-                        string PayMethod = (string)drv["PayMethod"];
+                        string PayMethod = drv["PayMethodID"].ToString();
                         swq.Web.Selected(ddlPayMethod, PayMethod);
                     }
 

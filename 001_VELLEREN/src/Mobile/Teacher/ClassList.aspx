@@ -1,0 +1,51 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="VELLEREN.Mobile.Teacher.ClassList" %>
+<%@ Register Src="~/Mobile/User_Col/col_Header.ascx" TagPrefix="uc" TagName="col_Header" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <meta charset="utf-8" />
+    <meta name="viewport" content="width=device-width, initial-scale=1" />
+    <title>我的班级</title>
+    <link id="mobileCss" runat="server" rel="stylesheet" type="text/css" href="~/App_Themes/Default/style.css" />
+</head>
+<body>
+    <form id="Form1" runat="server">
+        <uc:col_Header ID="col_Header1" runat="server" />
+        <asp:DropDownList ID="ddlOrderMode" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlOrderMode_SelectedIndexChanged">
+            <asp:ListItem Value="0">按班号</asp:ListItem>
+            <asp:ListItem Value="1">按开课日期</asp:ListItem>
+        </asp:DropDownList>
+        <table class="form">
+            <tr><th>校区</th><td><asp:DropDownList ID="ddlSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList></td></tr>
+            <tr><th>课程类别</th><td><asp:DropDownList ID="ddlCourseType" runat="server" DataTextField="CourseTypeName" DataValueField="CourseTypeID" AutoPostBack="true" OnSelectedIndexChanged="ddlCourseType_SelectedIndexChanged"></asp:DropDownList></td></tr>
+            <tr><th>课程</th><td><asp:DropDownList ID="ddlCourse" runat="server" DataTextField="CourseName" DataValueField="CourseID"></asp:DropDownList></td></tr>
+            <tr><th>班号</th><td><asp:TextBox ID="tbxClassID" runat="server"></asp:TextBox></td></tr>
+            <tr><th>班级名称</th><td><asp:TextBox ID="tbxClassName" runat="server"></asp:TextBox></td></tr>
+            <tr><th>开课日期</th><td><asp:TextBox ID="tbxStartDate" runat="server"></asp:TextBox> 至 <asp:TextBox ID="tbxEndDate" runat="server"></asp:TextBox></td></tr>
+            <tr><th>班级类型</th><td><asp:DropDownList ID="ddlClassType" runat="server">
+                <asp:ListItem Value="-1">全部</asp:ListItem>
+                <asp:ListItem Value="0">班课</asp:ListItem>
+                <asp:ListItem Value="1">一对一</asp:ListItem>
+            </asp:DropDownList></td></tr>
+            <tr><th>状态</th><td><asp:DropDownList ID="ddlState" runat="server">
+                <asp:ListItem Value="0">全部</asp:ListItem>
+                <asp:ListItem Value="1">未开课</asp:ListItem>
+                <asp:ListItem Value="2">上课中</asp:ListItem>
+                <asp:ListItem Value="3">已结课</asp:ListItem>
+                <asp:ListItem Value="4">未结课</asp:ListItem>
+            </asp:DropDownList></td></tr>
+        </table>
+        <asp:Button ID="btnSelect" runat="server" Text="查 询" OnClick="btnSelect_Click" />
+        <asp:HiddenField ID="hfdSearchState" runat="server" />
+        <asp:Repeater ID="repBlock" runat="server">
+            <ItemTemplate>
+                <div class="block">
+                    <a href='Class.aspx?ClassID=<%# Eval("ClassID") %>'><b><%# Eval("ClassID") %> <%# Eval("ClassName") %></b></a>
+                    <%# Eval("CourseName") %> <%# Eval("SchoolName") %> <%# Eval("StartDate", "{0:yyyy-MM-dd}") %>
+                </div>
+            </ItemTemplate>
+        </asp:Repeater>
+        <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
+    </form>
+</body>
+</html>

@@ -1,0 +1,32 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="VELLEREN.Teacher.Leave" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server">
+    <meta charset="utf-8" />
+    <title>请假查询-老师</title>
+    <link id="linkStyle" runat="server" rel="stylesheet" type="text/css" href="~/App_Themes/Default/style.css" />
+</head>
+<body>
+    <form id="Form1" runat="server">
+        卡号：<asp:TextBox ID="tbxSignInID" runat="server" Width="80px"></asp:TextBox>
+        学号：<asp:TextBox ID="tbxStudentID" runat="server" Width="80px"></asp:TextBox>
+        姓名：<asp:TextBox ID="tbxStudentName" runat="server" Width="80px"></asp:TextBox>
+        <asp:Button ID="btnSelect" runat="server" Text="查 询" OnClick="btnSelect_Click" />
+        <a href="../Register/PostLeave.aspx">请假登记</a>
+        <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="LeaveID" OnRowDataBound="GridView1_RowDataBound" OnRowDeleting="GridView1_RowDeleting">
+            <Columns>
+                <asp:BoundField DataField="StudentID" HeaderText="学号" />
+                <asp:BoundField DataField="StudentName" HeaderText="姓名" />
+                <asp:TemplateField HeaderText="开始"><ItemTemplate><%# ClearZone(Eval("StartDate")) %></ItemTemplate></asp:TemplateField>
+                <asp:TemplateField HeaderText="结束"><ItemTemplate><%# ClearZone(Eval("EndDate")) %></ItemTemplate></asp:TemplateField>
+                <asp:BoundField DataField="Remark" HeaderText="原因" />
+                <asp:BoundField DataField="PostSchoolName" HeaderText="办理校区" />
+                <asp:BoundField DataField="TrueName" HeaderText="录入员" />
+                <asp:HyperLinkField Text="编辑" DataNavigateUrlFields="LeaveID" DataNavigateUrlFormatString="../Register/PostLeave.aspx?LeaveID={0}" HeaderText="编辑" />
+                <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
+            </Columns>
+        </asp:GridView>
+        <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
+    </form>
+</body>
+</html>

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 手机版（员工）页面，经 HTTP 访问启动的站点：手机登录页 → 首页（frame/index）→ 系统/用户 → 新增用户并保存；
+    /// 财务/收支 → 编辑一条充值记录并保存；教务/班级 → 班级 → 编辑班级并保存。
+    /// </summary>
+    public class MobilePagesTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public MobilePagesTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        /// <summary>
+        /// 以手机登录页登录（验证码同 SiteClient.Login）
+        /// </summary>
+        private SiteClient MobileLogin()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Get("Mobile/Login.aspx");
+            c.Cookies.Add(new Cookie("ValationNo_", SiteClient.Md5("ab12"), "/", "127.0.0.1"));
+            c.Post(new Dictionary<string, string> { { "tbxUserName", "admin" }, { "tbxPassword", "admin" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            Assert.EndsWith("/Mobile/frame/index.aspx", c.Url);
+            Assert.Contains("系统管理员", c.Body);
+            return c;
+        }
+
+        [Fact]
+        public void Administrator_adds_a_user_from_the_mobile_pages()
+        {
+            SiteClient c = MobileLogin();
+
+            c.Get("Mobile/Admin/User.aspx");
+            Assert.Contains("PostUser.aspx?UserID=1", c.Body);
+            c.Get("Mobile/Admin/PostUser.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxTrueName", "李老师" }, { "__tbxUserName", "li" }, { "__tbxPassword", "123" }, { "tbxPassword2", "123" }, { "ddlUserFace", "1.gif" }, { "tbxMobileTel", "13800000000" }, { "ddlSchool", "1" }, { "ddlLockState", "1" }, { "btnAdd", "提 交" } });
+            Assert.EndsWith("/Mobile/Admin/User.aspx", c.Url);
+            Assert.Contains("李老师", c.Body);
+            long id = (long)site.Sql("select UserID from Users where UserName = 'li'");
+            Assert.Equal("13800000000", site.Sql("select Phone from Users where UserID = " + id));
+
+            c.Get("Mobile/Admin/PostUser.aspx?UserID=" + id);
+            Assert.Contains("13800000000", c.Body);
+        }
+
+        [Fact]
+        public void Finance_edits_a_recharge_from_the_mobile_payments_list()
+        {
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, LockState) values (20260001, '张三', 1, '充值', 1, '现金', 500, '2026-12-01 00:00:00', 1, '总校', 1, '系统管理员', 1)");
+            long id = (long)site.Sql("select max(PaymentID) from Payment");
+            SiteClient c = MobileLogin();
+            c.Get("Mobile/Finance/Payments.aspx?PaymentID=" + id);
+            Assert.Contains("张三", c.Body);
+            // 打开编辑块：付款方式按记录的 PayMethodID 选中
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBlock$ctl00$lbnEdit" }, { "__EVENTARGUMENT", "" } });
+            Assert.Contains("repBlock$ctl00$tbxRemark", c.Body);
+            c.Post(new Dictionary<string, string> { { "repBlock$ctl00$tbxRemark", "改过的备注" }, { "repBlock$ctl00$tbxDateAndTime", "2026-12-02" }, { "repBlock$ctl00$ddlPayMethod", "1" }, { "repBlock$ctl00$ddlPostSchool", "1" }, { "__EVENTTARGET", "repBlock$ctl00$lbnUpdate" }, { "__EVENTARGUMENT", "" } });
+            Assert.Equal("改过的备注", site.Sql("select Remark from Payment where PaymentID = " + id));
+            Assert.DoesNotContain("repBlock$ctl00$tbxRemark", c.Body);
+        }
+
+        [Fact]
+        public void Affairs_edits_a_class_from_the_mobile_class_list()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitID, UnitName, CourseTypeName) values (31, '钢琴', 1, 1, '课时', '默认类别')");
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (31, '一号教室', 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, ClassType, Lessons, PlanCount, LessonMinute, ClassroomID, StartDate, TeacherID, TeacherName, UserID) values (31, '钢琴一班', 31, '钢琴', 1, '总校', 0, 20, 10, 45, 31, '2026-03-01 00:00:00', 1, '系统管理员', 1)");
+            SiteClient c = MobileLogin();
+            c.Get("Mobile/Class/ClassList.aspx?ClassID=31");
+            Assert.Contains("Class.aspx?ClassID=31", c.Body);
+            c.Get("Mobile/Class/Class.aspx?ClassID=31");
+            Assert.Contains("钢琴一班", c.Body);
+            c.Post(new Dictionary<string, string> { { "btnEdit", "编 辑" } });
+            Assert.Contains("/Mobile/Class/PostClass.aspx?ClassID=31", c.Url);
+            c.Post(new Dictionary<string, string> { { "tbxClassID", "31" }, { "tbxClassName", "钢琴提高班" }, { "ddlCourse", "31" }, { "ddlClassType", "0" }, { "ddlTeacher", "1" }, { "ddlHeadTeacher", "0" }, { "tbxStartDate", "2026-03-01" }, { "ddlSchool", "1" }, { "ddlClassroom", "31" }, { "tbxPlanCount", "10" }, { "tbxLessons", "24" }, { "tbxLessonMinute", "45" }, { "tbxLessonFee", "0" }, { "tbxTALessonFee", "0" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            Assert.EndsWith("/Mobile/Class/Class.aspx?ClassID=31", c.Url);
+            Assert.Contains("钢琴提高班", c.Body);
+            Assert.Equal(24.0, Convert.ToDouble(site.Sql("select Lessons from Class where ClassID = 31")));
+        }
+    }
+}

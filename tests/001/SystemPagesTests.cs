@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 人事（员工录入）、短信（失败重发、事件短信设置）与系统提醒的页面，经 HTTP 访问启动的站点。
+    /// </summary>
+    public class SystemPagesTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public SystemPagesTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        private SiteClient Admin()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            return c;
+        }
+
+        [Fact]
+        public void Employee_entered_on_the_personnel_page_is_stored_with_the_chosen_group()
+        {
+            SiteClient c = Admin();
+            c.Get("Personnel/PostUser.aspx");
+            c.Post(new Dictionary<string, string> { { "lbxUserGroups", "1" }, { "btnAddUser", "< 加入" } });
+            Assert.Contains("value=\"0$1\"", c.Body);
+            c.Post(new Dictionary<string, string> { { "tbxTrueName", "王员工" }, { "rblSex", "0" }, { "tbxBirthday", "1990-01-02" }, { "tbxComeDate", "2020-03-04" },
+                { "rblPluralist", "0" }, { "rblIsTeacher", "1" }, { "rblLockWeb", "0" }, { "ddlSchool", "1" }, { "ddlFingerState", "0" }, { "btnPost", "保 存" } });
+
+            long uid = (long)site.Sql("select UserID from Users where TrueName = '王员工'");
+            Assert.Equal(1L, Convert.ToInt64(site.Sql("select IsTeacher from Users where UserID = " + uid)));
+            Assert.Equal(1L, site.Sql("select count(*) from GroupUsers where UserGroupID = 1 and SchoolID = 0 and UserID = " + uid));
+        }
+
+        [Fact]
+        public void Failed_messages_of_the_user_go_back_to_the_sending_queue()
+        {
+            site.Sql("insert into SendLog (smsID, TargetNo, Content, Result, UserID, SchoolID, SendTime) values (7, '13900000071', '上课提醒', 0, 1, 1, '2026-12-01 10:00:00')");
+            site.Sql("insert into SendLog (smsID, TargetNo, Content, Result, UserID, SchoolID, SendTime) values (8, '13900000072', '他人的', 0, 99, 1, '2026-12-01 10:00:00')");
+            SiteClient c = Admin();
+            c.Get("SMS/Failure.aspx");
+            Assert.Contains("13900000071", c.Body);
+            Assert.DoesNotContain("13900000072", c.Body);
+            c.Post(new Dictionary<string, string> { { "btnRetry", "全部重发" } });
+
+            Assert.Equal(0L, site.Sql("select count(*) from SendLog where TargetNo = '13900000071'"));
+            Assert.Equal(1L, site.Sql("select count(*) from SendLog where TargetNo = '13900000072'"));
+            c.Get("SMS/sys_Sending_perform.aspx");
+            Assert.Contains("13900000071", c.Body);
+        }
+
+        [Fact]
+        public void Event_message_is_edited_in_the_grid()
+        {
+            SiteClient c = Admin();
+            c.Get("SMS/sys_SendEvent.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl02" }, { "__EVENTARGUMENT", "" }, { "GridView1$ctl02$ctl00", "签到" },
+                { "GridView1$ctl02$ddlLockState", "1" }, { "GridView1$ctl02$tbxContent", "{学员}已签到" }, { "GridView1$ctl02$ctl01", "0" }, { "ddlMBType", "0" } });
+
+            Assert.Equal("{学员}已签到", site.Sql("select Content from SendEvent where SendEventID = 1"));
+            Assert.Equal(1L, Convert.ToInt64(site.Sql("select LockState from SendEvent where SendEventID = 1")));
+        }
+
+        [Fact]
+        public void Reminder_defined_for_a_group_opens_with_its_query_for_a_member()
+        {
+            SiteClient c = Admin();
+            c.Get("Admin/PostReminder.aspx");
+            c.Post(new Dictionary<string, string> { { "lbxGroupAndUsers", "1" }, { "ddlGroupAndUsers", "0" }, { "ddlAllow", "1" }, { "btnAdd", "< 加入" } });
+            Assert.Contains("value=\"0$1\"", c.Body);
+            c.Post(new Dictionary<string, string> { { "tbxTitle", "用户提醒" }, { "tbxMessage", "有用户" }, { "tbxCountSql$tbxHtmlEdit", "select count(*) from Users" },
+                { "tbxContentSql$tbxHtmlEdit", "select UserName, TrueName from Users" }, { "ddlGroupAndUsers", "0" }, { "ddlAllow", "1" }, { "rblLockState", "1" }, { "btnSubmit", "提 交" } });
+
+            long rid = (long)site.Sql("select ReminderID from Reminder where Title = '用户提醒'");
+            Assert.Equal("0$1", site.Sql("select GroupAndUsers from Reminder where ReminderID = " + rid));
+            c.Get("User/Reminder.aspx?ReminderID=" + rid);
+            Assert.Contains("用户提醒", c.Body);
+            Assert.Contains("系统管理员", c.Body);
+        }
+    }
+}
