@@ -122,6 +122,23 @@ namespace Tests
     }
 
     [Collection("001 核心库")]
+    public class CoreHistoryTests
+    {
+        [Fact]
+        public void SelectedAddsALockedHistoryItemUnderItsName()
+        {
+            CoreDatabase.Ensure();
+            pi.db.exc1("insert into Course (CourseName, LockState) values ('旧课程', 0)");
+            int id = db.GetMaxID("Course", "CourseID");
+            // 列表只有未锁定的课程；修改旧记录时仍以名称显示并选中它
+            System.Web.UI.WebControls.DropDownList list = new System.Web.UI.WebControls.DropDownList();
+            swq.Web.Selected(list, id, HistoryKeys.CourseID);
+            Assert.Equal("旧课程", list.SelectedItem.Text);
+            Assert.Equal(id.ToString(), list.SelectedValue);
+        }
+    }
+
+    [Collection("001 核心库")]
     public class CoreConstraintTests
     {
         [Fact]

@@ -38,7 +38,34 @@ namespace VELLEREN
             /// </summary>
             public static void Selected(ListControl list, object value, HistoryKeys key)
             {
-                Selected(list, value, value, true);
+                Selected(list, value, HistoryName(key, value), true);
+            }
+
+            /// <summary>
+            /// 历史记录的名称：按键从其表中取名称（如 CourseID → Course.CourseName），取不到时为值本身
+            /// </summary>
+            private static object HistoryName(HistoryKeys key, object value)
+            {
+                string id = key.ToString(), table = id.Substring(0, Math.Max(0, id.Length - 2)), name = table + "Name";
+                switch (key)
+                {
+                    case HistoryKeys.UserID:
+                        table = "Users";
+                        name = "TrueName";
+                        break;
+                    case HistoryKeys.PotCourseID:
+                        id = "CourseID";
+                        name = "CourseName";
+                        break;
+                    case HistoryKeys.PayMethodName:
+                    case HistoryKeys.Add:
+                    case HistoryKeys.StuCourseID:
+                    case HistoryKeys.UseScope:
+                        return value;
+                }
+                if (ToValue(value) == "") return value;
+                string text = Convert.ToString(db.GetValue(table, name, id, value));
+                return text == "" ? value : text;
             }
 
             /// <summary>
