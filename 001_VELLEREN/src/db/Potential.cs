@@ -85,16 +85,9 @@ namespace VELLEREN
             public static DataTable GetPotentials(string PotentialIDs)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
-                List<string> marks = new List<string>();
-                foreach (string s in (PotentialIDs ?? "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
-                {
-                    int id;
-                    if (!int.TryParse(s.Trim(), out id)) continue;
-                    marks.Add("@P" + marks.Count);
-                    ps.Add(Param(marks[marks.Count - 1], OleDbType.Integer, id));
-                }
-                if (marks.Count == 0) return Query("Select * from Potential where 1 = 0");
-                return Query("Select * from Potential where PotentialID in (" + string.Join(",", marks.ToArray()) + ")", ps.ToArray());
+                string marks = IdParams(PotentialIDs, ps);
+                if (marks == "") return Query("Select * from Potential where 1 = 0");
+                return Query("Select * from Potential where PotentialID in (" + marks + ")", ps.ToArray());
             }
 
             /// <summary>

@@ -96,6 +96,22 @@ namespace VELLEREN
         }
 
         /// <summary>
+        /// 以逗号分隔的编号（不是整数的略去）化为 in (…) 中的参数名 @P0,@P1…，参数加入 ps；没有编号时为空串
+        /// </summary>
+        internal static string IdParams(string IDs, List<OleDbParameter> ps)
+        {
+            List<string> marks = new List<string>();
+            foreach (string s in (IDs ?? "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int id;
+                if (!int.TryParse(s.Trim(), out id)) continue;
+                marks.Add("@P" + marks.Count);
+                ps.Add(Param(marks[marks.Count - 1], OleDbType.Integer, id));
+            }
+            return string.Join(",", marks.ToArray());
+        }
+
+        /// <summary>
         /// 带参数的查询
         /// </summary>
         internal static DataTable Query(string sql, params OleDbParameter[] parameters)

@@ -19,16 +19,9 @@ namespace VELLEREN
             public static DataTable GetStudents(string StudentIDs)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
-                List<string> marks = new List<string>();
-                foreach (string s in (StudentIDs ?? "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
-                {
-                    int id;
-                    if (!int.TryParse(s.Trim(), out id)) continue;
-                    marks.Add("@P" + marks.Count);
-                    ps.Add(Param(marks[marks.Count - 1], OleDbType.Integer, id));
-                }
-                if (marks.Count == 0) return Query("Select * from Student where 1 = 0");
-                return Query("Select * from Student where StudentID in (" + string.Join(",", marks.ToArray()) + ") order by StudentID", ps.ToArray());
+                string marks = IdParams(StudentIDs, ps);
+                if (marks == "") return Query("Select * from Student where 1 = 0");
+                return Query("Select * from Student where StudentID in (" + marks + ") order by StudentID", ps.ToArray());
             }
         }
         #endregion

@@ -33,27 +33,20 @@ namespace VELLEREN
             public static DataTable GetClassStudents(string StuClassIDs, int LessonTimeID)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
-                List<string> marks = new List<string>();
-                foreach (string s in (StuClassIDs ?? "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
-                {
-                    int id;
-                    if (!int.TryParse(s.Trim(), out id)) continue;
-                    marks.Add("@P" + marks.Count);
-                    ps.Add(Param(marks[marks.Count - 1], OleDbType.Integer, id));
-                }
-                if (marks.Count == 0) return getDT("Select * from Student where 1 = 0", false, true);
+                string marks = IdParams(StuClassIDs, ps);
+                if (marks == "") return getDT("Select * from Student where 1 = 0", false, true);
                 string sql;
                 if (LessonTimeID > 0)
                 {
                     sql = "Select Student.*, StuClass.StuClassID, Attend.AtStateID from (Student inner join StuClass on Student.StudentID = StuClass.StudentID)"
                         + " inner join Attend on StuClass.StuClassID = Attend.StuClassID where Attend.LessonTimeID = @LessonTimeID and StuClass.StuClassID in ("
-                        + string.Join(",", marks.ToArray()) + ") order by Student.StudentID";
+                        + marks + ") order by Student.StudentID";
                     ps.Insert(0, Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
                 }
                 else
                 {
                     sql = "Select Student.*, StuClass.StuClassID from Student inner join StuClass on Student.StudentID = StuClass.StudentID where StuClass.StuClassID in ("
-                        + string.Join(",", marks.ToArray()) + ") order by Student.StudentID";
+                        + marks + ") order by Student.StudentID";
                 }
                 return getDT(sql, false, true, ps.ToArray());
             }
