@@ -14,12 +14,13 @@
                     <asp:TreeNode Text="班级" NavigateUrl="../Class/Class.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="排课" NavigateUrl="../Class/ArrangeCourse.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="课表" NavigateUrl="../Class/LessonTable.aspx" Target="__mt_iframe_right"></asp:TreeNode>
-                    <asp:TreeNode Text="考勤" NavigateUrl="../Class/Attend.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="考勤" NavigateUrl="../Class/LessonTable.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
                 <asp:TreeNode Text="学员事务" Value="xysw" SelectAction="Expand" Expanded="false">
                     <asp:TreeNode Text="请假" NavigateUrl="../Affairs/Leave.aspx" Target="__mt_iframe_right"></asp:TreeNode>
-                    <asp:TreeNode Text="一对一开班" NavigateUrl="../Affairs/POST_OneClass.aspx" Target="__mt_iframe_right"></asp:TreeNode>
-                    <asp:TreeNode Text="积分" NavigateUrl="../Affairs/PointsManage.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="异动" NavigateUrl="../Affairs/Change.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="学员列表" NavigateUrl="../Register/StudentList.aspx?module=3" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="学员考勤" NavigateUrl="../Attend/StuSignIn.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
                 <asp:TreeNode Text="查询" Value="search" SelectAction="Expand"></asp:TreeNode>
             </Nodes>

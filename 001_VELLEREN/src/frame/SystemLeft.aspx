@@ -15,6 +15,7 @@
                 </asp:TreeNode>
                 <asp:TreeNode Text="用户管理" Value="yhgl" SelectAction="Expand" Expanded="false">
                     <asp:TreeNode Text="用户" NavigateUrl="../Admin/PostUser.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="用户列表" NavigateUrl="../Admin/User.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="用户组" NavigateUrl="../Admin/PostUserGroup.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
                 <asp:TreeNode Text="字典设置" Value="zdgl" SelectAction="Expand" Expanded="false">
@@ -23,6 +24,7 @@
                 </asp:TreeNode>
                 <asp:TreeNode Text="系统提醒" Value="xttx" SelectAction="Expand" Expanded="false">
                     <asp:TreeNode Text="提醒设置" NavigateUrl="../Admin/PostReminder.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="微信模板消息" NavigateUrl="../weixin/remind_adds.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
                 <asp:TreeNode Text="自定义字段" Value="zdgl2" SelectAction="Expand" Expanded="false">
                     <asp:TreeNode Text="字段" NavigateUrl="../Admin/Fields.aspx" Target="__mt_iframe_right"></asp:TreeNode>
@@ -36,6 +38,12 @@
                     <asp:TreeNode Text="系统日志" NavigateUrl="../Admin/SysLog.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="异常日志" NavigateUrl="../Admin/ExceptionLog.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="系统缓存" NavigateUrl="../Admin/SystemCache.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                </asp:TreeNode>
+                <asp:TreeNode Text="管理员工具" Value="glgj" SelectAction="Expand" Expanded="false">
+                    <asp:TreeNode Text="重建考勤单价" NavigateUrl="../Admin_Tools/AdjustAttendPrice.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                </asp:TreeNode>
+                <asp:TreeNode Text="微信设置" Value="wxsz" SelectAction="Expand" Expanded="false">
+                    <asp:TreeNode Text="微信接口设置" NavigateUrl="../weixin/Basic.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
                 <asp:TreeNode Text="查询管理" Value="cxgl" SelectAction="Expand" Expanded="false">
                     <asp:TreeNode Text="查询与插件" NavigateUrl="../Search/SearchList.aspx" Target="__mt_iframe_right"></asp:TreeNode>

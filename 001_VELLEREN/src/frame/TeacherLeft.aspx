@@ -13,7 +13,7 @@
                 <asp:TreeNode Text="老师工作台" Value="lsgzt" SelectAction="Expand" Expanded="false">
                     <asp:TreeNode Text="我的班级" NavigateUrl="../Teacher/ClassList.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="我的课表" NavigateUrl="../Teacher/TeacherTime.aspx" Target="__mt_iframe_right"></asp:TreeNode>
-                    <asp:TreeNode Text="考勤" NavigateUrl="../Teacher/Attend.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="考勤" NavigateUrl="../Teacher/TeacherTime.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="请假" NavigateUrl="../Teacher/Leave.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
                 <asp:TreeNode Text="查询" Value="search" SelectAction="Expand"></asp:TreeNode>
