@@ -92,6 +92,12 @@ namespace VELLEREN.Admin
             {
                 if (string.IsNullOrEmpty(Request.QueryString["UserGroupID"]))
                 {
+                    db.UserGroup.InsertUserGroupTran(tbxUserGroupName.Text.Trim(), tbxRemark.Text.Trim(), (EditParams)ViewState["EditParams"]);
+
+                    swq.Cache.RemoveCache("caUserGroup");
+                    swq.Cache.RemoveUserPurviewCache();
+                    swq.Web.InsertSysLog(UserEvent.Add);
+                    swq.Web.Goto();
                 }
                 else
                 {

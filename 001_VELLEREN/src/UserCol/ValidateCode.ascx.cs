@@ -86,7 +86,7 @@ namespace VELLEREN.UserCol
                 _tbxValidateNum.ErrorMessage = ErrorMessage;
             }
 
-            imgCode.ImageUrl = "../GetCode.aspx?Partition=" + Partition;
+            imgCode.ImageUrl = "../GetCode.ashx?Partition=" + Partition;
 
 
             string js = @"

@@ -108,7 +108,9 @@ namespace VELLEREN.Web.UI
                     HtmlLink linkStyle = (HtmlLink)Header.FindControl( "linkStyle" );
                     if ( linkStyle != null )
                     {
-                        linkStyle.Href = accLayer( "Themes/" + swq.ThemeName + "/css.css" );
+                        // 服务器控件的地址按执行的页面解析，而 accLayer 按请求的目录计层：Server.Transfer 到根目录的 Error.aspx 时，
+                        // 子目录页面的“../”会超出根目录，故用站点绝对地址（accTheme）
+                        linkStyle.Href = accTheme( "css.css" );
                     }
 
                     string fontStyle = "\r\n                                    <style>\r\n                                    table, body, input, textarea, select{{ font-family:{0}; font-size:{1}px; }}\r\n                                    </style>\r\n                                    ";
