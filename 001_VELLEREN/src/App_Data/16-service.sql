@@ -26,3 +26,8 @@ CREATE TABLE SubStuAccount (
     Remark nvarchar(200) NULL,
     DateAndTime datetime NULL
 );
+-- 学员手机自助、支付宝与微信页面（Mobile/Student、Mobile/Payment、weixin、wxweb）
+-- 学员首页（Mobile/Student/Cover.aspx 取 SlideID = 1）的幻灯片
+INSERT INTO Slide (SlideID, SlideName, OpenDisplay) SELECT 1, N'学员首页', 1 WHERE NOT EXISTS (SELECT 1 FROM Slide WHERE SlideID = 1);
+-- 学员看课的直播地址（Mobile/Student/video.aspx?type=1；回放地址为 VideoUrl）
+ALTER TABLE LessonTime ADD LiveBroadcast nvarchar(500) NULL;
