@@ -91,9 +91,8 @@ namespace VELLEREN
             }
             catch
             {
-                // Any exception returns null here. A non-JSON body, including the error text
-                // GetData returns on failure, makes parsing throw. An empty body parses to null,
-                // which then throws when expires_in is set.
+                // Any exception returns null here. A non-JSON body makes parsing throw. An empty
+                // body parses to null, which then throws when expires_in is set.
                 return accessToken;
             }
         }
@@ -395,7 +394,7 @@ namespace VELLEREN
                 // response body.
                 if (!string.IsNullOrEmpty(url))
                 {
-                    HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(url);
+                    HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(ServerUrl(url));
                     httpWebRequest.Method = "POST";
                     httpWebRequest.ContentType = "application/x-www-form-urlencoded";
                     CookieContainer _cookieContainer = new CookieContainer();
@@ -430,10 +429,30 @@ namespace VELLEREN
             }
             catch(Exception ex)
             {
-                // Unlike GetData, failures propagate to the caller.
-                throw ex;
+                // 与 GetData 相同：连不上时答 errcode -1
+                return ErrorJson(ex);
             }
             return responseContent;
+        }
+
+        /// <summary>
+        /// 微信服务器的地址：设置 wx_ApiUrl 不为空时，把网址中的 https://*.weixin.qq.com 换成它
+        /// </summary>
+        public static string ServerUrl(string url)
+        {
+            if (string.IsNullOrEmpty(swq.wx_ApiUrl)) return url;
+            return System.Text.RegularExpressions.Regex.Replace(url, @"^https://[\w.]*weixin\.qq\.com", swq.wx_ApiUrl.TrimEnd('/'));
+        }
+
+        /// <summary>
+        /// 请求失败时的返回：微信的错误格式（errcode -1，errmsg 为异常信息）
+        /// </summary>
+        static string ErrorJson(Exception ex)
+        {
+            ResponseInfo ri = new ResponseInfo();
+            ri.errcode = -1;
+            ri.errmsg = ex.Message;
+            return GetJson(ri);
         }
 
         public static string GetData(string url, string agent)
@@ -442,7 +461,7 @@ namespace VELLEREN
             try
             {
                 CookieContainer _cookieContainer = new CookieContainer();
-                HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(url);
+                HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(ServerUrl(url));
                 if (!string.IsNullOrEmpty(agent)) httpWebRequest.UserAgent = agent;
                 // 60-second timeout, six times the POST timeout in PostData.
                 httpWebRequest.Timeout = 60000;
@@ -462,9 +481,8 @@ namespace VELLEREN
             }
             catch (Exception ex)
             {
-                // On any failure the exception message is returned in place of a body, so callers
-                // that parse the result as JSON receive plain text.
-                return ex.Message;
+                // 连不上微信服务器时如微信那样答错误（errcode -1），调用者按各自的错误处理
+                return ErrorJson(ex);
             }
             return responseContent;
         }
@@ -475,7 +493,7 @@ namespace VELLEREN
             System.Drawing.Image image = null;
             try
             {
-                HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
+                HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(ServerUrl(url));
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {

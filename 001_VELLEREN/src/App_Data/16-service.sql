@@ -31,3 +31,35 @@ CREATE TABLE SubStuAccount (
 INSERT INTO Slide (SlideID, SlideName, OpenDisplay) SELECT 1, N'学员首页', 1 WHERE NOT EXISTS (SELECT 1 FROM Slide WHERE SlideID = 1);
 -- 学员看课的直播地址（Mobile/Student/video.aspx?type=1；回放地址为 VideoUrl）
 ALTER TABLE LessonTime ADD LiveBroadcast nvarchar(500) NULL;
+-- 经微信网页授权绑定了学员（UserType 1）或员工（3）的微信用户（db.WeiXin，weixin/oauth_response 写入，
+-- 关注用户列表 weixin/subscribeList 与 weixinAPI 取学员、员工的 OpenID 时读）
+CREATE TABLE wx_Users (
+    WXUserID int IDENTITY(1,1) PRIMARY KEY,
+    OpenID nvarchar(50) NOT NULL,
+    UnionID nvarchar(50) NULL,
+    NickName nvarchar(100) NULL,
+    CID int NOT NULL DEFAULT 0,
+    CName nvarchar(50) NULL,
+    Password nvarchar(50) NULL,
+    DateAndTime datetime NULL,
+    Sex int NOT NULL DEFAULT 0,
+    HeadImgUrl nvarchar(500) NULL,
+    Province nvarchar(50) NULL,
+    City nvarchar(50) NULL,
+    Country nvarchar(50) NULL,
+    UserType int NOT NULL DEFAULT 1
+);
+-- 微信提醒（db.wx_Remind，weixin/remind、remindPost3、remindAdd、remindPost2）：模板消息的开头、结尾（“文字$颜色$”）、
+-- 链接与图文，发送的周期、时间（“时:分”或“时-时”）、提前天数、最多次数与是否同发短信
+ALTER TABLE wx_Remind ADD firstDATA nvarchar(200) NULL;
+ALTER TABLE wx_Remind ADD remarkDATA nvarchar(200) NULL;
+ALTER TABLE wx_Remind ADD Url nvarchar(500) NULL;
+ALTER TABLE wx_Remind ADD ArticleID int NOT NULL DEFAULT 0;
+ALTER TABLE wx_Remind ADD RemindCycle int NOT NULL DEFAULT 0;
+ALTER TABLE wx_Remind ADD RemindTime nvarchar(20) NULL;
+ALTER TABLE wx_Remind ADD RemindDays int NOT NULL DEFAULT 0;
+ALTER TABLE wx_Remind ADD StartDays int NOT NULL DEFAULT 0;
+ALTER TABLE wx_Remind ADD EndDays int NOT NULL DEFAULT 0;
+ALTER TABLE wx_Remind ADD RemindWeeks nvarchar(50) NULL;
+ALTER TABLE wx_Remind ADD MaxRemindCount int NOT NULL DEFAULT 1;
+ALTER TABLE wx_Remind ADD SMS int NOT NULL DEFAULT 0;

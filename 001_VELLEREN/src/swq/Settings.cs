@@ -595,6 +595,9 @@ namespace VELLEREN
         /// <summary>微信 JS-SDK 的 jsapi_ticket 接口地址（如 https://api.weixin.qq.com/cgi-bin/ticket/getticket）；为空时不取 ticket</summary>
         public static string wx_TicketUrl { get { return GetString("wx_TicketUrl", ""); } }
 
+        /// <summary>微信服务器的地址（如 http://127.0.0.1:9）；不为空时 weixinAPI 把 https://*.weixin.qq.com 的调用转到这里</summary>
+        public static string wx_ApiUrl { get { return GetString("wx_ApiUrl", ""); } }
+
         /// <summary>打印单据是否显示二维码</summary>
         public static bool ShowQRCode { get { return GetBool("ShowQRCode", false); } }
 

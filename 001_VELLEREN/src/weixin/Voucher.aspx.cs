@@ -327,7 +327,7 @@ namespace VELLEREN.WeiXin
                 {
                     weixinAPI.AccessToken ats = weixinAPI.GetCacheAccessToken();
                     string url = string.Format("https://api.weixin.qq.com/cgi-bin/ticket/getticket?access_token={0}&type=jsapi", ats.access_token);
-                    string content = GetData(url, "mt_weixin");
+                    string content = weixinAPI.GetData(url, "mt_weixin");
                     at = GetTicketInfo(content);
                     System.Web.HttpRuntime.Cache.Insert(ck, at, null, System.Web.Caching.Cache.NoAbsoluteExpiration, new TimeSpan(0, 0, 7200));
                     return at;

@@ -362,13 +362,13 @@ namespace VELLEREN.weixin
                                 info.teacherid = (int)dr["TeacherID"];
                                 info.teachername = (string)dr["TeacherName"];
                                 info.assistantid = (int)dr["AssistantID"];
-                                info.assistantname = (string)dr["AssistantName"];
+                                info.assistantname = dr["AssistantName"].ToString();
                                 info.startdate = dr["StartDate"].ToString();
                                 info.enddate = dr["EndDate"].ToString();
                                 info.classroomid = (int)dr["ClassroomID"];
                                 info.classroomname = (string)dr["ClassroomName"];
                                 info.videourl = dr["VideoUrl"].ToString();
-                                info.remark = (string)dr["Remark"];
+                                info.remark = dr["Remark"].ToString();
                                 info.lestateid = (int)dr["LeStateID"];
                                 lessontimelist.Add(info);
                             }
@@ -404,12 +404,12 @@ namespace VELLEREN.weixin
                                 info.teacherid = (int)dr["TeacherID"];
                                 info.teachername = (string)dr["TeacherName"];
                                 info.assistantid = (int)dr["AssistantID"];
-                                info.assistantname = (string)dr["AssistantName"];
+                                info.assistantname = dr["AssistantName"].ToString();
                                 info.startdate = dr["StartDate"].ToString();
                                 info.enddate = dr["EndDate"].ToString();
                                 info.classroomid = (int)dr["ClassroomID"];
                                 info.videourl = dr["VideoUrl"].ToString();
-                                info.remark = (string)dr["Remark"];
+                                info.remark = dr["Remark"].ToString();
                                 lessontimelist.Add(info);
                             }
 
@@ -442,7 +442,7 @@ namespace VELLEREN.weixin
                                 info.signon = dr["SignOn"].ToString();
                                 info.signout = dr["SignOut"].ToString();
                                 info.lessons = (decimal)dr["Lessons"];
-                                info.remark = (string)dr["Remark"];
+                                info.remark = dr["Remark"].ToString();
                                 info.price = swq.Tools.GetDecimal(dr["Price"]);
                                 attendlist.Add(info);
                             }
@@ -476,7 +476,7 @@ namespace VELLEREN.weixin
                                 info.signon = dr["SignOn"].ToString();
                                 info.signout = dr["SignOut"].ToString();
                                 info.lessons = (decimal)dr["Lessons"];
-                                info.remark = (string)dr["Remark"];
+                                info.remark = dr["Remark"].ToString();
                                 info.price = swq.Tools.GetDecimal(dr["Price"]);
                                 attendlist.Add(info);
                             }

@@ -33,10 +33,10 @@ namespace VELLEREN.WeiXin
                     string url;
                     string data;
                     url = string.Format("https://api.weixin.qq.com/sns/oauth2/access_token?appid={0}&secret={1}&code={2}&grant_type=authorization_code", swq.wx_appid, swq.wx_secret, Request.QueryString["Code"]);
-                    data = GetData(url, "mt_weixin");
+                    data = weixinAPI.GetData(url, "mt_weixin");
                     authorizationCode auCode = GetAuthorizationCode(data);
                     url = string.Format("https://api.weixin.qq.com/sns/userinfo?access_token={0}&openid={1}&lang=zh_CN", auCode.access_token, auCode.openid);
-                    data = GetData(url, "mt_weixin"); 
+                    data = weixinAPI.GetData(url, "mt_weixin");
                     u userInfo = GetUserInfo(data);
                     this.ViewState["UserInfo"] = userInfo;
 

@@ -108,13 +108,13 @@ namespace VELLEREN.wxweb
                                     teacherid = (int)row["TeacherID"],
                                     teachername = (string)row["TeacherName"],
                                     assistantid = (int)row["AssistantID"],
-                                    assistantname = (string)row["AssistantName"],
+                                    assistantname = row["AssistantName"].ToString(),
                                     startdate = row["StartDate"].ToString(),
                                     enddate = row["EndDate"].ToString(),
                                     classroomid = (int)row["ClassroomID"],
                                     classroomname = (string)row["ClassroomName"],
                                     videourl = row["VideoUrl"].ToString(),
-                                    remark = (string)row["Remark"],
+                                    remark = row["Remark"].ToString(),
                                     lestateid=(int)row["LeStateID"]
                                 };
                                 lessontimelist.Add(info);
@@ -148,12 +148,12 @@ namespace VELLEREN.wxweb
                                     teacherid = (int)row["TeacherID"],
                                     teachername = (string)row["TeacherName"],
                                     assistantid = (int)row["AssistantID"],
-                                    assistantname = (string)row["AssistantName"],
+                                    assistantname = row["AssistantName"].ToString(),
                                     startdate = row["StartDate"].ToString(),
                                     enddate = row["EndDate"].ToString(),
                                     classroomid = (int)row["ClassroomID"],                                    
                                     videourl = row["VideoUrl"].ToString(),
-                                    remark = (string)row["Remark"],                                    
+                                    remark = row["Remark"].ToString(),                                    
                                 };
                                 lessontimelist.Add(info);
                             }
@@ -184,7 +184,7 @@ namespace VELLEREN.wxweb
                                     signon = row["SignOn"].ToString(),                                    
                                     signout = row["SignOut"].ToString(),
                                     lessons = (decimal)row["Lessons"],
-                                    remark = (string)row["Remark"],
+                                    remark = row["Remark"].ToString(),
                                     price=swq.Tools.GetDecimal(row["Price"])
                                 };
                                 attendlist.Add(info);
@@ -216,7 +216,7 @@ namespace VELLEREN.wxweb
                                     signon = row["SignOn"].ToString(),
                                     signout = row["SignOut"].ToString(),
                                     lessons = (decimal)row["Lessons"],
-                                    remark = (string)row["Remark"],
+                                    remark = row["Remark"].ToString(),
                                     price = swq.Tools.GetDecimal(row["Price"])
                                 };
                                 attendlist.Add(info);

@@ -60,7 +60,7 @@ namespace VELLEREN.Mobile.Student
                     else
                     {
                         Response.ContentType = "image/jpeg";
-                        Response.WriteFile(Server.MapPath(seltevio.SystemVirtualPath + "mobile/student/themes/face.jpg"));
+                        Response.WriteFile(Server.MapPath(seltevio.SystemVirtualPath + "Mobile/Student/themes/face.jpg"));
                         this.ClearStuPhoto();
                     }
                 }
