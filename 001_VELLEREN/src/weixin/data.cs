@@ -368,7 +368,7 @@ namespace VELLEREN.weixin
                                 info.classroomid = (int)dr["ClassroomID"];
                                 info.classroomname = (string)dr["ClassroomName"];
                                 info.videourl = dr["VideoUrl"].ToString();
-                                info.remark = dr["Remark"].ToString();
+                                info.remark = (string)dr["Remark"];
                                 info.lestateid = (int)dr["LeStateID"];
                                 lessontimelist.Add(info);
                             }
@@ -409,7 +409,7 @@ namespace VELLEREN.weixin
                                 info.enddate = dr["EndDate"].ToString();
                                 info.classroomid = (int)dr["ClassroomID"];
                                 info.videourl = dr["VideoUrl"].ToString();
-                                info.remark = dr["Remark"].ToString();
+                                info.remark = (string)dr["Remark"];
                                 lessontimelist.Add(info);
                             }
 
@@ -442,7 +442,7 @@ namespace VELLEREN.weixin
                                 info.signon = dr["SignOn"].ToString();
                                 info.signout = dr["SignOut"].ToString();
                                 info.lessons = (decimal)dr["Lessons"];
-                                info.remark = dr["Remark"].ToString();
+                                info.remark = (string)dr["Remark"];
                                 info.price = swq.Tools.GetDecimal(dr["Price"]);
                                 attendlist.Add(info);
                             }
@@ -476,7 +476,7 @@ namespace VELLEREN.weixin
                                 info.signon = dr["SignOn"].ToString();
                                 info.signout = dr["SignOut"].ToString();
                                 info.lessons = (decimal)dr["Lessons"];
-                                info.remark = dr["Remark"].ToString();
+                                info.remark = (string)dr["Remark"];
                                 info.price = swq.Tools.GetDecimal(dr["Price"]);
                                 attendlist.Add(info);
                             }

@@ -114,7 +114,7 @@ namespace VELLEREN.wxweb
                                     classroomid = (int)row["ClassroomID"],
                                     classroomname = (string)row["ClassroomName"],
                                     videourl = row["VideoUrl"].ToString(),
-                                    remark = row["Remark"].ToString(),
+                                    remark = (string)row["Remark"],
                                     lestateid=(int)row["LeStateID"]
                                 };
                                 lessontimelist.Add(info);
@@ -153,7 +153,7 @@ namespace VELLEREN.wxweb
                                     enddate = row["EndDate"].ToString(),
                                     classroomid = (int)row["ClassroomID"],                                    
                                     videourl = row["VideoUrl"].ToString(),
-                                    remark = row["Remark"].ToString(),                                    
+                                    remark = (string)row["Remark"],                                    
                                 };
                                 lessontimelist.Add(info);
                             }
@@ -184,7 +184,7 @@ namespace VELLEREN.wxweb
                                     signon = row["SignOn"].ToString(),                                    
                                     signout = row["SignOut"].ToString(),
                                     lessons = (decimal)row["Lessons"],
-                                    remark = row["Remark"].ToString(),
+                                    remark = (string)row["Remark"],
                                     price=swq.Tools.GetDecimal(row["Price"])
                                 };
                                 attendlist.Add(info);
@@ -216,7 +216,7 @@ namespace VELLEREN.wxweb
                                     signon = row["SignOn"].ToString(),
                                     signout = row["SignOut"].ToString(),
                                     lessons = (decimal)row["Lessons"],
-                                    remark = row["Remark"].ToString(),
+                                    remark = (string)row["Remark"],
                                     price = swq.Tools.GetDecimal(row["Price"])
                                 };
                                 attendlist.Add(info);

@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 学员手机自助（约课、上课记录、子帐号、图文、优惠券）、支付宝通知、微信页面（红包、提醒、关注用户、菜单）与
+    /// wxweb 数据接口，经 HTTP 访问启动的站点。
+    /// </summary>
+    public class StudentWeixinTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public StudentWeixinTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        /// <summary>
+        /// 一名学员（密码 pw1）报一个一对一班（老师为系统管理员，每课时 45 分钟）；返回学号、选班号、班号
+        /// </summary>
+        private long[] Seed(string name, string card, string phone)
+        {
+            long[] s = ServiceTests.Seed(site, name, card, phone);
+            long classID = Convert.ToInt64(site.Sql("select ClassID from StuClass where StuClassID = " + s[1]));
+            site.Sql("update Class set ClassType = 1, TeacherID = 1, TeacherName = '系统管理员', LessonMinute = 45 where ClassID = " + classID);
+            return new long[] { s[0], s[1], classID };
+        }
+
+        private SiteClient StudentLogin(long studentID, string password)
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("nobody", "x");
+            c.Get("Mobile/Login.aspx");
+            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", studentID.ToString() }, { "tbxPassword", password }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            Assert.EndsWith("/Mobile/Student/index.aspx", c.Url);
+            return c;
+        }
+
+        [Fact]
+        public void Student_books_a_lesson_day_of_the_one_to_one_class_and_sees_it_in_the_lesson_list()
+        {
+            long[] s = Seed("约课生", "80023001", "13800023001");
+            SiteClient c = StudentLogin(s[0], "pw1");
+            string tomorrow = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+
+            c.Get("Mobile/Student/BookLessonDay.aspx?today=" + tomorrow + "&StuClassID=" + s[1]);
+            c.Post(new Dictionary<string, string> { { "ddlLessons", "2" }, { "ddlTeacher", "1" }, { "btnSave", "约 课" } });
+            Assert.Equal(1L, site.Sql("select count(*) from LessonTime where ClassID = " + s[2] + " and Lessons = 2 and Remark = '学员约课' and StartDate like '" + tomorrow + "%'"));
+            // 老师收到约课申请（微信待发队列）
+            Assert.True((long)site.Sql("select count(*) from wx_Sending") > 0);
+
+            c.Get("Mobile/Student/LessonList.aspx");
+            Assert.Contains(DateTime.Today.AddDays(1).ToString("M月d日"), c.Body);
+
+            // 今天不是可约的日子：不保存
+            c.Get("Mobile/Student/BookLessonDay.aspx?today=" + DateTime.Today.ToString("yyyy-MM-dd") + "&StuClassID=" + s[1]);
+            Assert.Contains("非法参数", c.Body);
+        }
+
+        [Fact]
+        public void Student_reads_the_article_published_in_weixin_for_the_class()
+        {
+            long[] s = Seed("读图文生", "80023002", "13800023002");
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/articlePost.aspx?classid=" + s[2]);
+            a.Post(new Dictionary<string, string> { { "tbxArticleName", "期末汇报" }, { "tbxContent", "十二月二十日下午汇报演出" }, { "ddlAction", "0" }, { "tbxOrders", "1" }, { "btnPost", "保 存" } });
+
+            SiteClient c = StudentLogin(s[0], "pw1");
+            c.Get("Mobile/Student/articleList.aspx");
+            string show = Regex.Match(c.Body, @"articleShow\.aspx\?ArticleID=\d+").Value;
+            Assert.Contains("期末汇报", c.Body);
+            c.Get("Mobile/Student/" + show);
+            Assert.Contains("十二月二十日下午汇报演出", c.Body);
+        }
+
+        [Fact]
+        public void Student_binds_a_sub_account_with_its_password_and_switches_to_it()
+        {
+            long[] s = Seed("家长甲", "80023003", "13800023003");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, Phone, Password, Sex) values ('孩子乙', 1, '总校', '13800023004', 'pw2', 0)");
+            object child = site.Sql("select max(StudentID) from Student");
+            SiteClient c = StudentLogin(s[0], "pw1");
+
+            c.Get("Mobile/Student/SubAccount.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxUserName", child.ToString() }, { "tbxPassword", "wrong" }, { "btnPost", "绑 定" } });
+            Assert.Equal(0L, site.Sql("select count(*) from SubStuAccount where StudentID = " + s[0]));
+            c.Get("Mobile/Student/SubAccount.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxUserName", child.ToString() }, { "tbxPassword", "pw2" }, { "btnPost", "绑 定" } });
+            Assert.Contains("孩子乙", c.Body);
+
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBlock$ctl00$lbnSelect" }, { "__EVENTARGUMENT", "" } });
+            c.Get("Mobile/Student/index.aspx");
+            Assert.Contains("孩子乙（" + child + "）", c.Body);
+        }
+
+        [Fact]
+        public void Coupon_group_made_in_weixin_is_taken_once_by_a_student_and_listed_as_hers()
+        {
+            long[] s = Seed("领券生", "80023005", "13800023005");
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/couponGroupPost.aspx");
+            a.Post(new Dictionary<string, string> { { "tbxCouponGroupName", "新年立减" }, { "tbxStartDate", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") }, { "tbxEndDate", DateTime.Today.AddDays(30).ToString("yyyy-MM-dd") },
+                { "tbxAmountOfMoney", "50" }, { "tbxMaxBuyMoney", "500" }, { "tbxAmount", "10" }, { "ddlTakeType", "0" }, { "tbxOrders", "1" }, { "btnPost", "保 存" } });
+            Assert.EndsWith("/weixin/couponGroupList.aspx", a.Url);
+            Assert.Contains("新年立减", a.Body);
+            long group = Convert.ToInt64(site.Sql("select CouponGroupID from wx_CouponGroup where CouponGroupName = '新年立减'"));
+
+            SiteClient c = StudentLogin(s[0], "pw1");
+            Assert.Contains("领券成功", BrowserGet(c, "Mobile/Student/CouponList.aspx?action=add&id=" + group));
+            Assert.Contains("已领", BrowserGet(c, "Mobile/Student/CouponList.aspx?action=add&id=" + group));
+            Assert.Equal(1L, site.Sql("select count(*) from wx_Coupon where StudentID = " + s[0] + " and CouponGroupID = " + group + " and AmountOfMoney = 50"));
+            Assert.Contains("50.00", BrowserGet(c, "Mobile/Student/StuCoupon.aspx"));
+        }
+
+        /// <summary>
+        /// 带浏览器的 User-Agent 取页面（优惠券页按 User-Agent 区分是否在微信中）
+        /// </summary>
+        private string BrowserGet(SiteClient c, string path)
+        {
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + site.Port + "/" + path);
+            req.CookieContainer = c.Cookies;
+            req.UserAgent = "Mozilla/5.0";
+            using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
+            using (System.IO.StreamReader r = new System.IO.StreamReader(res.GetResponseStream()))
+            {
+                return r.ReadToEnd();
+            }
+        }
+
+        [Fact]
+        public void WeChat_member_takes_one_voucher_and_sees_its_code()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            site.Sql("insert into VoucherGroup (VoucherGroupName, AdTitle, Remark, Money, Amount, StartDate, EndDate) values ('开学红包', '开学领红包', '每人一份', 20, 5, '" + today + "', '" + DateTime.Today.AddDays(10).ToString("yyyy-MM-dd") + "')");
+            long group = Convert.ToInt64(site.Sql("select max(VoucherGroupID) from VoucherGroup"));
+            // 微信网页授权后 oauth_response 写下的会员身份
+            SiteClient w = new SiteClient(site);
+            w.Cookies.Add(new Cookie("cid_", "7", "/", "127.0.0.1"));
+            w.Cookies.Add(new Cookie("usertype_", "1", "/", "127.0.0.1"));
+            w.Cookies.Add(new Cookie("openid_", "o-member-7", "/", "127.0.0.1"));
+
+            w.Get("weixin/Voucher.aspx");
+            Assert.Contains("开学红包", w.Body);
+            w.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBlock$ctl00$lbnAdd" }, { "__EVENTARGUMENT", "" } });
+            Assert.Equal(1, site.Sql("select Progress from VoucherGroup where VoucherGroupID = " + group));
+            string code = (string)site.Sql("select Code from Voucher where VoucherGroupID = " + group + " and CID = 7");
+
+            // 领过的活动不再列出，只列出自己的红包
+            string mine = Regex.Match(w.Body, @"VoucherCode\.aspx\?VoucherID=\d+").Value;
+            Assert.DoesNotContain("lbnAdd", w.Body);
+            w.Get("weixin/" + mine);
+            Assert.Contains(code, w.Body);
+        }
+
+        [Fact]
+        public void Alipay_return_and_notify_leave_the_payment_unpaid_whether_the_signature_matches_or_not()
+        {
+            long[] s = Seed("支付宝生", "80023006", "13800023006");
+            site.Sql("insert into PaymentLog (PaymentLogID, StudentID, StudentName, Money, PayType, BillID, PayState, DateAndTime) values ('2026121323000001', " + s[0] + ", '支付宝生', 300, 1, 0, 0, '2026-12-13')");
+            SortedDictionary<string, string> p = new SortedDictionary<string, string>(StringComparer.Ordinal) { { "body", "学费" }, { "buyer_email", "a@b.c" }, { "notify_id", "n1" }, { "out_trade_no", "2026121323000001" },
+                { "total_fee", "300.00" }, { "trade_no", "AL001" }, { "trade_status", "TRADE_SUCCESS" } };
+            List<string> pairs = new List<string>();
+            foreach (KeyValuePair<string, string> kv in p) pairs.Add(kv.Key + "=" + kv.Value);
+            // 本地 MD5 签名（安全校验码为空）：与 Mobile/Payment 算出的相同
+            string sign = Md5Hex(string.Join("&", pairs.ToArray()));
+            SiteClient c = new SiteClient(site);
+
+            c.Get("Mobile/Payment/return_url.aspx?" + Query(p) + "&sign=" + sign + "&sign_type=MD5");
+            Assert.Contains("验证失败", c.Body);
+            foreach (string badOrGood in new string[] { sign, "bad" })
+            {
+                c.Url = "http://127.0.0.1:" + site.Port + "/Mobile/Payment/notify_url.aspx";
+                c.Body = "";
+                Dictionary<string, string> form = new Dictionary<string, string>(p) { { "sign", badOrGood }, { "sign_type", "MD5" } };
+                Assert.StartsWith("fail", c.Post(form));
+            }
+            Assert.Equal(0, site.Sql("select PayState from PaymentLog where PaymentLogID = '2026121323000001'"));
+        }
+
+        private static string Md5Hex(string text)
+        {
+            using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLower();
+            }
+        }
+
+        private static string Query(IDictionary<string, string> p)
+        {
+            List<string> q = new List<string>();
+            foreach (KeyValuePair<string, string> kv in p) q.Add(kv.Key + "=" + Uri.EscapeDataString(kv.Value));
+            return string.Join("&", q.ToArray());
+        }
+
+        [Fact]
+        public void Reminder_is_posted_and_rescheduled_and_the_read_state_of_a_message_is_listed()
+        {
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/remindPost3.aspx");
+            // 模板列表取自（不可用的）短信网关：页面显示原因，仍可手填模板 ID
+            Assert.Contains("获取模板失败", a.Body);
+            a.Post(new Dictionary<string, string> { { "tbxRemindName", "期末考试提醒" }, { "ddlRemindType", "ann" }, { "tbxTemplateID", "TPL-1" }, { "tbxFirst", "{姓名}同学：" }, { "tbxFirstColor", "#000000" },
+                { "tbxKeyword1Name", "考试" }, { "tbxKeyword1Coder", "{姓名}" }, { "tbxKeyword1Color", "#173177" }, { "tbxRemark", "请准时参加" }, { "tbxRemarkColor", "#000000" },
+                { "ddlDetails", "1" }, { "tbxContent", "十二月二十日考试" }, { "ddlArticle", "0" }, { "ddlLockState", "1" }, { "btnPost", "保 存" } });
+            object id = site.Sql("select RemindID from wx_Remind where RemindName = '期末考试提醒'");
+            Assert.Equal("{姓名}$#173177$考试$$", site.Sql("select Keyword1 from wx_Remind where RemindID = " + id));
+
+            a.Get("weixin/remind.aspx");
+            Assert.Contains("期末考试提醒", a.Body);
+            a.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            const string row = "GridView1$ctl02$";
+            a.Post(new Dictionary<string, string> { { row + "tbxTemplate_id", "TPL-2" }, { row + "ddlStartDays", "0" }, { row + "ddlHour", "8" }, { row + "ddlMin", "30" }, { row + "ddlHS", "0" }, { row + "ddlHE", "0" },
+                { row + "ddlMaxCount", "3" }, { row + "cbxSMS", "on" }, { row + "ddlLockState", "1" }, { "__EVENTTARGET", row + "ctl01" }, { "__EVENTARGUMENT", "" } });
+            Assert.Equal("8:30", site.Sql("select RemindTime from wx_Remind where RemindID = " + id));
+            Assert.Equal("TPL-2", site.Sql("select template_id from wx_Remind where RemindID = " + id));
+
+            // 阅读记录由微信中的消息页（weixin/msg，不在构建中）写入
+            site.Sql("insert into wx_Read (msgID, CID, UserType, OpenID, DateAndTime, LastTime, Reads) values (91, 7, 1, 'o-reader-7', '2026-12-13 09:00:00', '2026-12-13 10:00:00', 2)");
+            a.Get("weixin/readstate.aspx?msgID=91");
+            Assert.Contains("o-reader-7", a.Body);
+        }
+
+        [Fact]
+        public void Subscriber_list_shows_the_bound_WeChat_users()
+        {
+            site.Sql("insert into wx_Users (OpenID, NickName, CID, CName, DateAndTime, UserType) values ('o-parent-1', '甲的家长', 1, '学生甲', '2026-12-13 10:00:00', 1)");
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/subscribeList.aspx");
+            Assert.Contains("甲的家长", a.Body);
+            Assert.Contains("o-parent-1", a.Body);
+        }
+
+        [Fact]
+        public void WeChat_menu_pages_report_the_unreachable_server_and_payment_pages_report_wechat_pay_off()
+        {
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            // wx_ApiUrl 指向本机没有服务的端口：读菜单与保存菜单都走页面自己的错误提示
+            a.Get("weixin/menu.aspx");
+            Assert.Contains("微信设置错误。错误码-1", a.Body);
+            a.Get("weixin/menucode.aspx");
+            a.Post(new Dictionary<string, string> { { "tbxCode", "{\"button\":[]}" }, { "btnPost", "保 存" } });
+            Assert.Contains("保存错误。错误码-1", a.Body);
+
+            // 账单页链接的 wxpayment.aspx 即 weixin/payment 的支付页：未开启微信支付时转到学员的提示页
+            long[] s = Seed("微信付款生", "80023007", "13800023007");
+            SiteClient c = StudentLogin(s[0], "pw1");
+            c.Get("wxpayment.aspx?studentid=" + s[0] + "&price=300&billid=1");
+            Assert.Contains("/Mobile/Student/Error.aspx", c.Url);
+            Assert.Contains("管理员未开启微信支付", c.Body);
+        }
+
+        [Fact]
+        public void Wxweb_data_handler_lists_the_class_and_its_lessons_for_a_signed_in_user_only()
+        {
+            long[] s = Seed("接口生", "80023008", "13800023008");
+            // 与学员约的课相同：没有助教（AssistantID -1，AssistantName 为空）
+            site.Sql("update LessonTime set TeacherID = 1, TeacherName = '系统管理员', AssistantID = -1, Remark = '学员约课' where ClassID = " + s[2]);
+            SiteClient n = new SiteClient(site);
+            n.Get("wxweb/data.ashx?action=getclasslist&ClassID=" + s[2]);
+            Assert.Contains("\"errcode\":-1", n.Body);
+
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("wxweb/data.ashx?action=getclasslist&ClassID=" + s[2]);
+            Assert.Contains("\"classid\":" + s[2], a.Body);
+            a.Get("wxweb/data.ashx?action=getlessontimelist&classid=" + s[2]);
+            Assert.Contains("\"assistantname\":\"\"", a.Body);
+            Assert.Contains("\"classid\":" + s[2], a.Body);
+        }
+    }
+}
