@@ -362,7 +362,7 @@ namespace VELLEREN.weixin
                                 info.teacherid = (int)dr["TeacherID"];
                                 info.teachername = (string)dr["TeacherName"];
                                 info.assistantid = (int)dr["AssistantID"];
-                                info.assistantname = (string)dr["AssistantName"];
+                                info.assistantname = dr["AssistantName"].ToString();
                                 info.startdate = dr["StartDate"].ToString();
                                 info.enddate = dr["EndDate"].ToString();
                                 info.classroomid = (int)dr["ClassroomID"];
@@ -404,7 +404,7 @@ namespace VELLEREN.weixin
                                 info.teacherid = (int)dr["TeacherID"];
                                 info.teachername = (string)dr["TeacherName"];
                                 info.assistantid = (int)dr["AssistantID"];
-                                info.assistantname = (string)dr["AssistantName"];
+                                info.assistantname = dr["AssistantName"].ToString();
                                 info.startdate = dr["StartDate"].ToString();
                                 info.enddate = dr["EndDate"].ToString();
                                 info.classroomid = (int)dr["ClassroomID"];
