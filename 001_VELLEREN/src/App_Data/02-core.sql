@@ -579,7 +579,7 @@ CREATE TABLE wx_SendLog (
 CREATE TABLE wx_Remind (
     RemindID int NOT NULL PRIMARY KEY,
     RemindName nvarchar(50) NOT NULL,
-    RemindType int NOT NULL DEFAULT 0,
+    RemindType nvarchar(20) NULL,
     template_id nvarchar(100) NULL,
     First nvarchar(200) NULL,
     Keyword1 nvarchar(200) NULL,
