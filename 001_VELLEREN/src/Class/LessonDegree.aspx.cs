@@ -187,8 +187,8 @@ namespace VELLEREN.Class
             Progress1.MinNum = Convert.ToInt32(dt.Rows[0]["ArrangeLessons"]);
             Progress1.DataBind();
             ViewState["ClassInfo"] = dt;
-            int alredy = (int)dt.Rows[0]["Lessons"];
-            int lastArr = (int)dt.Rows[0]["ArrangeLessons"];
+            int alredy = Convert.ToInt32(dt.Rows[0]["Lessons"]);
+            int lastArr = Convert.ToInt32(dt.Rows[0]["ArrangeLessons"]);
             ddlLessons.Items.Clear();
             for (int i = alredy - lastArr; i >= 1; i--)
                 ddlLessons.Items.Add(i.ToString());

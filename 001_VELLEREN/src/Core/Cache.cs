@@ -432,14 +432,16 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 假日
+            /// 假日：每个假日从开始日到结束日（无结束日时只是开始日）的每一天
             /// </summary>
             public static List<DateTime> GetHoliday()
             {
                 List<DateTime> r = new List<DateTime>();
-                foreach (DataRow dr in Get("caHoliday", "select * from Holiday order by HolidayDate", "HolidayID").Rows)
+                foreach (DataRow dr in Get("caHoliday", "select * from Holiday order by StartDate", "HolidayID").Rows)
                 {
-                    r.Add(Convert.ToDateTime(dr["HolidayDate"]).Date);
+                    DateTime d = Convert.ToDateTime(dr["StartDate"]).Date;
+                    DateTime end = dr["EndDate"] is DateTime ? ((DateTime)dr["EndDate"]).Date : d;
+                    for (; d <= end; d = d.AddDays(1)) r.Add(d);
                 }
                 return r;
             }

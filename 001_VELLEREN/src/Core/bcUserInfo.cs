@@ -240,10 +240,15 @@ namespace VELLEREN
         }
 
         /// <summary>
-        /// 检查数据所在校区是否为当前用户可操作的校区
+        /// 检查数据所在校区是否为当前用户可操作的校区（KeyName.SchoolID 时编号就是校区）
         /// </summary>
         public void VSchool(KeyName kn, long KeyID)
         {
+            if (kn == KeyName.SchoolID)
+            {
+                CallPurview(0, (int)KeyID, null);
+                return;
+            }
             db.PurviewKeyClass pkc = db.PurviewKey.GetPurviewKeyData(KeyID, kn);
             CallPurview(0, pkc.SchoolID, null);
         }

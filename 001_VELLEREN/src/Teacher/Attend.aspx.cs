@@ -315,8 +315,8 @@ namespace VELLEREN.Teacher
             {
                 string Name = dr["StudentName"].ToString();
                 int StuClassID = (int)dr["StuClassID"];
-                int Lessons = (int)dr["Lessons"];
-                int CourseProgress = (int)dr["CourseProgress"];
+                int Lessons = Convert.ToInt32(dr["Lessons"]);
+                int CourseProgress = Convert.ToInt32(dr["CourseProgress"]);
                 int QuantifiedType = (int)dr["QuantifiedType"];
 
                 if (cbxAll.Checked)

@@ -104,7 +104,7 @@ namespace VELLEREN.Teacher
                     int UserID = (int)dt.Rows[0]["UserID"];
                     int LeStateID = (int)dt.Rows[0]["LeStateID"];
 
-                    ViewState["oldLessons"] = (int)dt.Rows[0]["Lessons"];
+                    ViewState["oldLessons"] = Convert.ToInt32(dt.Rows[0]["Lessons"]);
 
                     if (IsHeadTeacher())
                     {
@@ -204,8 +204,8 @@ namespace VELLEREN.Teacher
                     //检查是否符合超课时
                     dr = dt.Rows[0];
 
-                    int ArrangeLessons = (int)dr["ArrangeLessons"];
-                    int Lessons = (int)dr["Lessons"];
+                    int ArrangeLessons = Convert.ToInt32(dr["ArrangeLessons"]);
+                    int Lessons = Convert.ToInt32(dr["Lessons"]);
                     int willLessons = Convert.ToInt32(this.ddlLessons.SelectedValue);
 
                     if ((Lessons - (ArrangeLessons + willLessons)) < 0)
@@ -244,8 +244,8 @@ namespace VELLEREN.Teacher
                     dr = dt.Rows[0];
 
 
-                    int ArrangeLessons = (int)dr["ArrangeLessons"];
-                    int Lessons = (int)dr["Lessons"];
+                    int ArrangeLessons = Convert.ToInt32(dr["ArrangeLessons"]);
+                    int Lessons = Convert.ToInt32(dr["Lessons"]);
                     int oldLessons = (int)ViewState["oldLessons"];
                     int willLessons = Convert.ToInt32(this.ddlLessons.SelectedValue);
 

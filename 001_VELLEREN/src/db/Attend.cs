@@ -104,7 +104,7 @@ namespace VELLEREN
             /// </summary>
             public static DataTable GetStudent(int LessonTimeID, bool NormalState, bool IsFinish, bool IsDouble)
             {
-                string sql = "Select StuClass.StuClassID, StuClass.StudentID, StuClass.StudentName, StuClass.Lessons, StuClass.CourseProgress, StuClass.ScStateID from StuClass, LessonTime where StuClass.ClassID = LessonTime.ClassID and LessonTime.LessonTimeID = @LessonTimeID";
+                string sql = "Select StuClass.StuClassID, StuClass.StudentID, StuClass.StudentName, StuClass.Lessons, StuClass.CourseProgress, StuClass.QuantifiedType, StuClass.ScStateID from StuClass, LessonTime where StuClass.ClassID = LessonTime.ClassID and LessonTime.LessonTimeID = @LessonTimeID";
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 ps.Add(Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
                 if (NormalState) sql += " and StuClass.ScStateID = 1";

@@ -1,0 +1,21 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="VELLEREN.Class.TeacherTimeMonth" %>
+<%@ Register Src="~/UserCol/SimpleCode.ascx" TagPrefix="uc" TagName="SimpleCode" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <meta charset="utf-8" />
+    <title>老师月课表</title>
+    <link id="linkStyle" runat="server" rel="stylesheet" type="text/css" href="~/App_Themes/Default/style.css" />
+</head>
+<body>
+    <form id="form1" runat="server">
+        校区：<asp:DropDownList ID="ddlSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList>
+        老师：<asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode1" runat="server" />
+        日期：<asp:TextBox ID="tbxDateAndTime" runat="server" Width="90px"></asp:TextBox>
+        <asp:Button ID="btnShow" runat="server" Text="显 示" OnClick="btnShow_Click" />
+        <asp:Button ID="btnUp" runat="server" Text="上一月" OnClick="btnUp_Click" />
+        <asp:Button ID="btnDown" runat="server" Text="下一月" OnClick="btnDown_Click" />
+        <table id="tab" runat="server" class="list"></table>
+    </form>
+</body>
+</html>

@@ -1,0 +1,20 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="VELLEREN.Teacher.ClassControlPanel" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <meta charset="utf-8" />
+    <title>班级控制面板</title>
+    <link id="linkStyle" runat="server" rel="stylesheet" type="text/css" href="~/App_Themes/Default/style.css" />
+</head>
+<body>
+    <form id="form1" runat="server">
+        <% string q = "ClassID=" + int.Parse(Request.QueryString["ClassID"]); %>
+        <div class="controlpanel">
+            <a href="Class.aspx?<%= q %>" target="__mt_panel">基本信息</a>
+            <a href="ClassStudents.aspx?<%= q %>" target="__mt_panel">学员</a>
+            <a href="LessonDegree.aspx?<%= q %>" target="__mt_panel">课次</a>
+        </div>
+        <iframe name="__mt_panel" width="100%" height="600" frameborder="0" src="Class.aspx?<%= q %>"></iframe>
+    </form>
+</body>
+</html>

@@ -1,0 +1,26 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="VELLEREN.Teacher.PostLeave" %>
+<%@ Register Src="~/UserCol/Remark.ascx" TagPrefix="uc" TagName="Remark" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server">
+    <meta charset="utf-8" />
+    <title>请假办理</title>
+    <link id="linkStyle" runat="server" rel="stylesheet" type="text/css" href="~/App_Themes/Default/style.css" />
+</head>
+<body>
+    <form id="Form1" runat="server">
+        <table class="form">
+            <tr><th>学号</th><td><asp:TextBox ID="tbxStudentID" runat="server" AutoPostBack="true" OnTextChanged="tbxStudentID_TextChanged"></asp:TextBox>
+                <asp:Image ID="imgPhoto" runat="server" Visible="false" /><uc:Remark ID="imgBig" runat="server" /></td></tr>
+            <tr><th>姓名</th><td><asp:TextBox ID="tbxStudentName" runat="server"></asp:TextBox></td></tr>
+            <tr><th>录入日期</th><td><asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox></td></tr>
+            <tr><th>开始日期</th><td><asp:TextBox ID="tbxStartDate" runat="server"></asp:TextBox></td></tr>
+            <tr><th>结束日期</th><td><asp:TextBox ID="tbxEndDate" runat="server"></asp:TextBox></td></tr>
+            <tr><th>请假原因</th><td><asp:TextBox ID="tbxRemark" runat="server" TextMode="MultiLine" Rows="3" Columns="40"></asp:TextBox></td></tr>
+            <tr><th>录入员</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
+        </table>
+        <asp:Button ID="btnSubmit" runat="server" Text="保 存" OnClick="btnSubmit_Click" />
+        <span id="__mt_labBack" runat="server" class="btn btn-default">返回</span>
+    </form>
+</body>
+</html>
