@@ -43,7 +43,7 @@ namespace VELLEREN.Finance
                         labUnitPrice.Text = ((decimal)dt.Rows[0]["UnitPrice"]).ToString("c2") ;
                         labAmount.Text = dt.Rows[0]["Amount"].ToString() + dt.Rows[0]["UnitName"].ToString();
                         ViewState["FeeItemID"] = (int)dt.Rows[0]["ProductID"];
-                        ViewState["Amount"] = (int)dt.Rows[0]["Amount"];
+                        ViewState["Amount"] = Convert.ToInt32(dt.Rows[0]["Amount"]);
                         ViewState["UnitPrice"] = (decimal)dt.Rows[0]["UnitPrice"];
                         ViewState["UnitName"] = dt.Rows[0]["UnitName"].ToString();
                         ViewState["NextPrice"] = swq.Tools.GetDecimal(dt.Rows[0]["UnitPrice"]).ToString("f2");

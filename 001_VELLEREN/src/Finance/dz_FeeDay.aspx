@@ -17,7 +17,7 @@
             <tr><th>工号</th><th>收款人</th><th>收款金额</th></tr>
             <asp:Repeater ID="repBlock" runat="server">
                 <ItemTemplate>
-                    <tr><td><%# Eval("UserID") %></td><td><%# Eval("TrueName") %></td><td><%# Eval("PayMoney", "{0:0.00}") %></td></tr>
+                    <tr><td><%# Eval("UserID") %></td><td><a href='dz_BillDetails.aspx?UserID=<%# Eval("UserID") %>&amp;today=<%# Server.UrlEncode(Request.QueryString["today"]) %>'><%# Eval("TrueName") %></a></td><td><%# Eval("PayMoney", "{0:0.00}") %></td></tr>
                 </ItemTemplate>
             </asp:Repeater>
         </table>

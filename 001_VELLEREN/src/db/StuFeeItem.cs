@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Data.OleDb;
 
@@ -48,12 +49,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 添加；成功时为 true
+            /// 添加（记下录入时间）；成功时为 true
             /// </summary>
             public static bool InsertStuFeeItemTran(int FeeItemID, int BillItemID, int StudentID, string StudentName, string StartDate, string EndDate, int Amount, string DateAndTime, decimal NextPrice, string Remark, int PostSchoolID, string PostSchoolName, string TrueName, int UserID)
             {
-                return RunTran(Comm => InsertRow(Comm, "StuFeeItem", "FeeItemID,BillItemID,StudentID,StudentName,StartDate,EndDate,Amount,DateAndTime,NextPrice,Remark,PostSchoolID,PostSchoolName,TrueName,UserID",
-                    FeeItemID, BillItemID, StudentID, StudentName, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, TrueName, UserID) > 0);
+                return RunTran(Comm => InsertRow(Comm, "StuFeeItem", "FeeItemID,BillItemID,StudentID,StudentName,StartDate,EndDate,Amount,DateAndTime,NextPrice,Remark,PostSchoolID,PostSchoolName,TrueName,UserID,InsertTime",
+                    FeeItemID, BillItemID, StudentID, StudentName, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, TrueName, UserID, DateTime.Now) > 0);
             }
 
             /// <summary>

@@ -1,0 +1,31 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="VELLEREN.Finance.PostStuFeeItem" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <meta charset="utf-8" />
+    <title>收费项目</title>
+    <link id="linkStyle" runat="server" rel="stylesheet" type="text/css" href="~/App_Themes/Default/style.css" />
+</head>
+<body>
+    <form id="Form1" runat="server">
+        <table class="form">
+            <tr><th>收费项目</th><td><asp:Label ID="labFeeItemName" runat="server"></asp:Label></td></tr>
+            <tr><th>单价</th><td><asp:Label ID="labUnitPrice" runat="server"></asp:Label></td></tr>
+            <tr><th>购买数量</th><td><asp:Label ID="labAmount" runat="server"></asp:Label></td></tr>
+            <tr id="trType" runat="server" visible="false"><th>办理</th><td><asp:RadioButtonList ID="rblType" runat="server" RepeatDirection="Horizontal" RepeatLayout="Flow">
+                <asp:ListItem Value="0">新办</asp:ListItem><asp:ListItem Value="1">续费</asp:ListItem>
+            </asp:RadioButtonList></td></tr>
+            <tr><th>开始日期</th><td><asp:TextBox ID="tbxStartDate" runat="server"></asp:TextBox></td></tr>
+            <tr><th>截止日期</th><td><asp:TextBox ID="tbxEndDate" runat="server"></asp:TextBox></td></tr>
+            <tr><th>数量</th><td><asp:TextBox ID="tbxAmount" runat="server" Width="60px"></asp:TextBox></td></tr>
+            <tr><th>续费金额</th><td><asp:TextBox ID="tbxNextPrice" runat="server" Width="80px"></asp:TextBox></td></tr>
+            <tr><th>录入日期</th><td><asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox></td></tr>
+            <tr><th>备注</th><td><asp:TextBox ID="tbxRemark" runat="server"></asp:TextBox></td></tr>
+            <tr><th>报名点</th><td><asp:DropDownList ID="ddlPostSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList></td></tr>
+            <tr><th>录入员</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
+        </table>
+        <asp:Button ID="btnSave" runat="server" Text="保 存" OnClick="btnSave_Click" />
+        <span id="__mt_labBack" runat="server" class="btn btn-default">返回</span>
+    </form>
+</body>
+</html>
