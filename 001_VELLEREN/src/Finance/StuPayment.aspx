@@ -27,7 +27,7 @@
                 <asp:ListItem Value="8">扣除赠送</asp:ListItem>
                 <asp:ListItem Value="12">忽略金额</asp:ListItem>
             </asp:DropDownList></td></tr>
-            <tr><th>收款方式</th><td><asp:DropDownList ID="ddlPayMethod" runat="server" DataTextField="PayMethodName" DataValueField="PayMethodID"></asp:DropDownList></td></tr>
+            <tr><th>收款方式</th><td><asp:DropDownList ID="ddlPayMethod" runat="server" DataTextField="PayMethodName" DataValueField="PayMethodName"></asp:DropDownList></td></tr>
             <tr><th>金额</th><td><asp:TextBox ID="tbxPayMoney" runat="server"></asp:TextBox></td></tr>
             <tr><th>日期</th><td><asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox></td></tr>
             <tr id="trCredit" runat="server" visible="false"><th>还款日期</th><td><asp:TextBox ID="tbxCreditExpiration" runat="server"></asp:TextBox></td></tr>
@@ -47,7 +47,7 @@
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="收款方式">
                     <ItemTemplate><%# Eval("PayMethodName") %></ItemTemplate>
-                    <EditItemTemplate> <asp:DropDownList ID="ddlPayMethod" runat="server" DataTextField="PayMethodName" DataValueField="PayMethodID"></asp:DropDownList></EditItemTemplate>
+                    <EditItemTemplate> <asp:DropDownList ID="ddlPayMethod" runat="server" DataTextField="PayMethodName" DataValueField="PayMethodName"></asp:DropDownList></EditItemTemplate>
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="日期">
                     <ItemTemplate><%# Eval("DateAndTime") %></ItemTemplate>

@@ -1175,6 +1175,9 @@ namespace VELLEREN.Kernel
             // Builds a one-row item table. ProductType 1 matches the filter the refund calculation
             // sums over.
             DataTable dt = DataFrameworks.BillSellFramework();
+            // 转班单还记下课程的价格套餐（BillManager.GetPackage，0 为标准单价）；销售框架没有这两列，比较时不看它们
+            dt.Columns.Add("PackageID", typeof(int));
+            dt.Columns.Add("PackageName", typeof(string));
             DataRow dr = dt.NewRow();
             dr["BillItemID"] = 0;
             dr["ProductID"] = CourseID;
@@ -1188,6 +1191,7 @@ namespace VELLEREN.Kernel
             dr["Amount"] = Amount;
             dr["Discount"] = Discount;
             dr["ServiceID"] = 0;
+            dr["KeyID"] = 0;//转入班级的选班由 FastChangeClass 建立，单据不指向班级
             dr["ProductType"] = 1;
             dt.Rows.Add(dr);
             // The new ID starts with the current yyyyMMdd and is one above the largest ID
