@@ -28,3 +28,19 @@ ALTER TABLE StuClass ADD AdvanceCount int NOT NULL DEFAULT 0;
 ALTER TABLE StuClass ADD FillCount int NOT NULL DEFAULT 0;
 -- the teacher's class student list (Teacher/ClassStudents) reads the student's mobile number
 ALTER TABLE Student ADD MobileTel nvarchar(50) NULL;
+-- side menu: the academic department's and the teacher workbench's entry pages (PurviewID as each page checks it in Page_Load)
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2000, 3, N'教室', 'Class/Classroom.aspx', '', 0, 3, 76, 20);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2001, 3, N'上课时间段', 'Class/PeriodTime.aspx', '', 0, 3, 77, 21);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2002, 3, N'假日', 'Class/Holiday.aspx', '', 0, 3, 60, 22);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2003, 3, N'今日上课', 'Class/ChangeLessons.aspx', '', 0, 3, 59, 23);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2004, 3, N'教室课表', 'Class/LessonRoomTable.aspx', '', 0, 3, 83, 24);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2005, 3, N'老师课表', 'Class/LessonTeacherTable.aspx', '', 0, 3, 83, 25);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2006, 3, N'月课表', 'Class/LessonTable_Month.aspx', '', 0, 3, 83, 26);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2007, 3, N'老师月课表', 'Class/TeacherTimeMonth.aspx', '', 0, 3, 83, 27);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2008, 3, N'教室月课表', 'Class/ClassroomTimeMonth.aspx', '', 0, 3, 83, 28);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2009, 3, N'一对一约课', 'Class/StuTime.aspx', '', 0, 3, 0, 29);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2010, 3, N'待分班学员', 'Class/SelectClass.aspx', '', 0, 3, 0, 30);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2011, 3, N'待建课时包', 'Class/SelectCourse.aspx', '', 0, 3, 0, 31);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2020, 2, N'周课程表', 'Teacher/GradeTable.aspx', '', 0, 2, 46, 20);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2021, 2, N'我的月课表', 'Teacher/TeacherTimeMonth.aspx', '', 0, 2, 46, 21);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2022, 2, N'一对一约课', 'Teacher/StuTime.aspx', '', 0, 2, 46, 22);

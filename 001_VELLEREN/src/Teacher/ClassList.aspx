@@ -34,7 +34,7 @@
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="ClassID" OnRowDataBound="GridView1_RowDataBound">
             <Columns>
                 <asp:BoundField DataField="ClassID" HeaderText="班号" />
-                <asp:BoundField DataField="ClassName" HeaderText="班名" />
+                <asp:HyperLinkField DataTextField="ClassName" DataNavigateUrlFields="ClassID" DataNavigateUrlFormatString="ClassControlPanel.aspx?ClassID={0}" HeaderText="班名" />
                 <asp:BoundField DataField="CourseName" HeaderText="课程" />
                 <asp:BoundField DataField="SchoolName" HeaderText="校区" />
                 <asp:BoundField DataField="StartDate" HeaderText="开课日期" DataFormatString="{0:yyyy-MM-dd}" />
