@@ -1,0 +1,338 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.Web;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 教务、老师工作台与财务的页面（Class/、Teacher/、Finance/，以及插班上课 Attend/AddSuppleLesson）经 HTTP 访问启动的站点：
+    /// 班级控制面板、从其它班添加学员、集体转班、一对一约课与排课冲突、教室/老师/月课表、老师录课次与请假、
+    /// 财务的学员账单与钱包、收费项目、钱包欠费与余额、从钱包扣款的插班上课、假日不排课。
+    /// </summary>
+    public class TeachingFinanceTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public TeachingFinanceTests(SiteFixture site)
+        {
+            this.site = site;
+            // 班级要用的课程、教室与时间段（各测试共用，只建一次；开班的页面不在本区）
+            if ((long)site.Sql("select count(*) from Course where CourseName = '钢琴'") == 0)
+            {
+                site.Sql("insert into Course (CourseName, UnitName, UnitID, LessonMinute, Lessons, Price) values ('钢琴', '课时', 1, 45, 10, 1000)");
+                site.Sql("insert into Classroom (ClassroomName, SchoolID) values ('琴房', 1)");
+                site.Sql("insert into PeriodTime (PeriodTimeName, StartTime, EndTime, Orders) values ('08:00~09:30', '08:00', '09:30', 1)");
+            }
+        }
+
+        #region 辅助
+        private SiteClient Admin()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            return c;
+        }
+
+        private long ClassroomID()
+        {
+            return (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '琴房'");
+        }
+
+        /// <summary>
+        /// 开一个钢琴班（班级类型 ClassType：0 班级，1 一对一）
+        /// </summary>
+        private void NewClass(int classID, string name, int classType)
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName, PlanCount) values ("
+                + classID + ", '" + name + "', 1, '钢琴', " + classType + ", 1, '系统管理员', " + ClassroomID() + ", '琴房', '2026-03-02 00:00:00', 10, 45, 1, '总校', 10)");
+        }
+
+        /// <summary>
+        /// 新学员报入班级（10 课时），返回选班号
+        /// </summary>
+        private long Enrol(string name, int classID)
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('" + name + "', 1, '总校', '2026-03-01')");
+            long stu = (long)site.Sql("select max(StudentID) from Student");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, QType, UnitPrice, DateAndTime, SchoolID, SchoolName) values ("
+                + stu + ", '" + name + "', " + classID + ", '', 1, 10, 1, 100, '2026-03-01', 1, '总校')");
+            return (long)site.Sql("select max(StuClassID) from StuClass");
+        }
+
+        private long Lesson(int classID, string subject, string start, string end)
+        {
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values ("
+                + classID + ", '" + subject + "', '" + start + "', '" + end + "', 2, 1, 1, '系统管理员', " + ClassroomID() + ")");
+            return (long)site.Sql("select max(LessonTimeID) from LessonTime");
+        }
+
+        private static string Href(string body, string text)
+        {
+            return HttpUtility.HtmlDecode(Regex.Match(body, "href=\"([^\"]+)\"[^>]*>" + Regex.Escape(text) + "<").Groups[1].Value);
+        }
+        #endregion
+
+        [Fact]
+        public void Class_list_opens_the_control_panel_with_its_students_and_lessons()
+        {
+            NewClass(20261001, "控制面板班", 0);
+            Enrol("面板学员", 20261001);
+            Lesson(20261001, "指法", "2026-03-02 08:00:00", "2026-03-02 09:30:00");
+            SiteClient c = Admin();
+            c.Get("Teacher/ClassList.aspx");
+            c.Get("Teacher/" + Href(c.Body, "控制面板班"));
+            Assert.Contains("控制面板班-控制面板(老师)", c.Body);
+            c.Get("Teacher/" + Href(c.Body, "学员"));
+            Assert.Contains("面板学员", c.Body);
+            c.Get("Teacher/ClassControlPanel.aspx?ClassID=20261001");
+            c.Get("Teacher/" + Href(c.Body, "课次"));
+            Assert.Contains("指法", c.Body);
+        }
+
+        [Fact]
+        public void Students_are_added_from_another_class()
+        {
+            NewClass(20261002, "来源班", 0);
+            NewClass(20261003, "目标班", 0);
+            long sc = Enrol("调入学员", 20261002);
+            long stu = Convert.ToInt64(site.Sql("select StudentID from StuClass where StuClassID = " + sc));
+            SiteClient c = Admin();
+            c.Get("Class/AddStuFromClass.aspx?ClassID=20261003");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlClass" }, { "ddlCourseType", "0" }, { "ddlState", "0" }, { "ddlClass", "20261002" } });
+            Assert.Contains("调入学员", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlCourseType", "0" }, { "ddlState", "0" }, { "ddlClass", "20261002" }, { "lbxFromStudents", stu.ToString() }, { "btnAddStudent", "添加 >>" } });
+            Assert.Equal(1L, site.Sql("select count(*) from StuClass where ClassID = 20261003 and StudentID = " + stu));
+        }
+
+        [Fact]
+        public void Collective_change_moves_a_student_with_the_lessons_left()
+        {
+            NewClass(20261004, "转出班", 0);
+            NewClass(20261005, "转入班", 0);
+            long sc = Enrol("转班学员", 20261004);
+            long stu = Convert.ToInt64(site.Sql("select StudentID from StuClass where StuClassID = " + sc));
+            // 报班的单据与钱包付款（收费登记不在本区）：10 课时 1000 元，从钱包付清
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (3000000 + stu) + ", " + stu + ", '转班学员', '2026-03-01', 1000, 1000, 1000, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName, ServiceID, ServiceState) values (" + (3000000 + stu) + ", 1, '钢琴', 1, 100, 10, 1, '课时', " + sc + ", 1)");
+            site.Sql("update StuClass set LastBillItemID = (select max(BillItemID) from BillItem) where StuClassID = " + sc);
+            site.Sql("insert into Payment (StudentID, PaymentTypeID, PayMethodID, PayMoney, DateAndTime, PostSchoolID, UserID) values (" + stu + ", 1, 1, 1000, '2026-03-01', 1, 1)");
+            site.Sql("insert into Payment (StudentID, PaymentTypeID, PayMethodID, PayMoney, DateAndTime, BillID, PostSchoolID, UserID) values (" + stu + ", 5, 2, -1000, '2026-03-01', " + (3000000 + stu) + ", 1, 1)");
+            site.Sql("update Student set ConsumedMoney = 1000 where StudentID = " + stu);
+
+            SiteClient c = Admin();
+            c.Get("Class/CollChangeClass.aspx?ClassID=20261004");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlClass" }, { "ddlCourseType", "0" }, { "ddlState", "0" }, { "ddlClass", "20261005" } });
+            c.Post(new Dictionary<string, string> { { "ddlCourseType", "0" }, { "ddlState", "0" }, { "ddlClass", "20261005" }, { "lbxSelected", sc.ToString() }, { "btnAddStudent", "转班 >>" } });
+
+            Assert.Contains("转班学员转班结果：成功。", c.Body);
+            Assert.Equal("10", Convert.ToString(site.Sql("select Lessons from StuClass where ClassID = 20261005 and StudentID = " + stu)));
+            Assert.Equal("0", Convert.ToString(site.Sql("select Lessons from StuClass where StuClassID = " + sc)));
+            Assert.Equal(1L, site.Sql("select count(*) from Change where StuClassID = " + sc));
+        }
+
+        [Fact]
+        public void One_to_one_lesson_time_is_set_from_the_weekly_appointments()
+        {
+            NewClass(20261006, "一对一班", 1);
+            long sc = Enrol("约课学员", 20261006);
+            long stu = Convert.ToInt64(site.Sql("select StudentID from StuClass where StuClassID = " + sc));
+            long lt = Lesson(20261006, "约课", "2026-03-10 10:00:00", "2026-03-10 11:30:00");
+            SiteClient c = Admin();
+            c.Get("Class/StuTime.aspx?DateAndTime=2026-03-10");
+            string url = Regex.Match(c.Body, "SetStuTime\\.aspx\\?ClassID=20261006[^'\"]*").Value;
+            Assert.NotEqual("", url);
+            c.Get("Class/" + HttpUtility.HtmlDecode(url));
+            Assert.Contains("约课学员(" + stu + ")", c.Body);
+            c.Post(new Dictionary<string, string> { { "tbxSubject", "改约" }, { "tbxStartTime", "14:00" }, { "tbxEndTime", "15:30" }, { "tbxLessons", "2" }, { "rblLessonType", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", ClassroomID().ToString() }, { "tbxRemark", "" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            Assert.Equal("2026-03-10 14:00:00|改约", site.Sql("select StartDate || '|' || Subject from LessonTime where LessonTimeID = " + lt));
+        }
+
+        [Fact]
+        public void Lesson_parameters_show_the_room_conflicts()
+        {
+            NewClass(20261007, "占用班", 0);
+            NewClass(20261008, "新排班", 0);
+            Lesson(20261007, "已排", "2026-04-06 08:00:00", "2026-04-06 09:30:00");
+            SiteClient c = Admin();
+            c.Get("Class/LessonTime.aspx?ClassID=20261008");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "sxsd" }, { "ddlWeek", "1" }, { "ddlLessons", "4" }, { "tbxStartDate", "2026-04-05" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "ddlWeek", "1" }, { "ddlTimes", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", ClassroomID().ToString() }, { "tbxSubject", "" }, { "ddlLessons", "4" }, { "tbxStartDate", "2026-04-05" }, { "tbxEndDate", "" }, { "btnAddTime", "添加参数" } });
+            // 排课页的冲突检查链接（data-url）写作小写的 ../class/timeconflict.aspx；站点按文件名的大小写找页面
+            string url = HttpUtility.HtmlDecode(Regex.Match(c.Body, "data-url=\"\\.\\./class/timeconflict\\.aspx(\\?[^\"]+)\"").Groups[1].Value);
+            c.Get("Class/TimeConflict.aspx" + url);
+            Assert.Matches("color:red[^>]*>2026-04-06 08:00-09:30</span>", c.Body);
+            Assert.Contains("占用班", c.Body);
+            Assert.Contains("（本次排课）", c.Body);
+        }
+
+        [Fact]
+        public void Room_teacher_and_month_timetables_show_an_arranged_lesson()
+        {
+            NewClass(20261009, "课表班", 0);
+            SiteClient c = Admin();
+            c.Get("Class/PostLessonTime.aspx?ClassID=20261009");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "tbxSubject", "乐理" }, { "tbxStartDate", "2026-05-13" }, { "ddlPeriodTime", "请选择" }, { "tbxStartTime", "16:00" }, { "tbxEndTime", "17:30" }, { "tbxLessons", "2" }, { "rblLessonType", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", ClassroomID().ToString() }, { "tbxRemark", "" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            Assert.Equal(1L, site.Sql("select count(*) from LessonTime where ClassID = 20261009"));
+
+            c.Get("Class/LessonRoomTable.aspx?SchoolID=1&DateAndTime=2026-05-13");
+            Assert.Contains("课表班", c.Body);
+            c.Get("Class/LessonTeacherTable.aspx?SchoolID=1&DateAndTime=2026-05-13");
+            Assert.Contains("课表班", c.Body);
+            c.Get("Class/LessonTable_Month.aspx?SchoolID=1&DateAndTime=2026-05-13&SortType=2");
+            Assert.Contains("课表班", c.Body);
+            c.Get("Class/TeacherTimeMonth.aspx?SchoolID=1&TeacherID=1&DateAndTime=2026-05-13");
+            Assert.Contains("班名:课表班", c.Body);
+        }
+
+        [Fact]
+        public void Teacher_records_a_lesson_of_the_class()
+        {
+            NewClass(20261010, "老师班", 0);
+            SiteClient c = Admin();
+            c.Get("Teacher/LessonDegree.aspx?ClassID=20261010");
+            c.Post(new Dictionary<string, string> { { "btnAddOneLessonDegree", "补充排课" } });
+            c.Post(new Dictionary<string, string> { { "tbxSubject", "音阶" }, { "tbxStartDate", "2026-06-08" }, { "ddlPeriodTime", "请选择" }, { "tbxStartTime", "08:00" }, { "tbxEndTime", "09:30" }, { "ddlLessons", "2" }, { "rblLessonType", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", ClassroomID().ToString() }, { "tbxRemark", "" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+
+            Assert.Equal("2026-06-08 08:00:00|2", site.Sql("select StartDate || '|' || Lessons from LessonTime where ClassID = 20261010 and Subject = '音阶'"));
+            Assert.Equal("2", Convert.ToString(site.Sql("select ArrangeLessons from Class where ClassID = 20261010")));
+            Assert.Contains("2026-06-08 08:00-09:30", c.Body);
+        }
+
+        [Fact]
+        public void Teacher_takes_a_students_leave()
+        {
+            NewClass(20261011, "请假班", 0);
+            long sc = Enrol("请假学员", 20261011);
+            long stu = Convert.ToInt64(site.Sql("select StudentID from StuClass where StuClassID = " + sc));
+            SiteClient c = Admin();
+            c.Get("Teacher/Leave.aspx");
+            c.Get("Teacher/" + Href(c.Body, "请假登记") + "?StudentID=" + stu);
+            Assert.Contains("value=\"请假学员\"", c.Body);
+            Dictionary<string, string> form = new Dictionary<string, string> { { "tbxStudentID", stu.ToString() }, { "tbxStudentName", "请假学员" }, { "tbxDateAndTime", "2026-03-06 09:00:00" }, { "tbxStartDate", "2026-03-09" }, { "tbxEndDate", "2026-03-10" }, { "tbxRemark", "发烧" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } };
+            c.Post(form);
+
+            Assert.Equal(new DateTime(2026, 3, 10, 23, 59, 59), Convert.ToDateTime(site.Sql("select EndDate from Leave where StudentID = " + stu + " and Remark = '发烧'")));
+            Assert.Contains("发烧", c.Body);
+            // 空原因不保存
+            c.Get("Teacher/PostLeave.aspx?StudentID=" + stu);
+            form["tbxRemark"] = "";
+            c.Post(form);
+            Assert.Equal(1L, site.Sql("select count(*) from Leave where StudentID = " + stu));
+        }
+
+        [Fact]
+        public void Finance_student_panel_lists_the_bills_and_wallet_payments()
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('账单学员', 1, '总校', '2026-03-01')");
+            long stu = (long)site.Sql("select max(StudentID) from Student");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (4000000 + stu) + ", " + stu + ", '账单学员', '2026-03-01', 120, 120, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName) values (" + (4000000 + stu) + ", 1, '乐谱夹', 8, 60, 2, '个')");
+            SiteClient c = Admin();
+            c.Get("Finance/StudentList.aspx?StudentName=" + HttpUtility.UrlEncode("账单学员"));
+            c.Get("Finance/" + Href(c.Body, "账单学员"));
+            c.Get("Finance/" + Href(c.Body, "账单"));
+            Assert.Contains((4000000 + stu).ToString(), c.Body);
+            // 展开账单明细
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "GridView1$ctl02$ibnSelect.x", "1" }, { "GridView1$ctl02$ibnSelect.y", "1" } });
+            Assert.Contains("乐谱夹", c.Body);
+
+            c.Get("Finance/StuControlPanel.aspx?StudentID=" + stu);
+            c.Get("Finance/" + Href(c.Body, "钱包"));
+            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "现金" }, { "tbxPayMoney", "300" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "tbxRemark", "学费预存" }, { "btnPost", "保 存" } });
+            c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
+            Assert.Contains("学费预存", c.Body);
+            Assert.Equal(300m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + stu)));
+        }
+
+        [Fact]
+        public void Fee_item_of_a_bill_is_kept_with_its_period()
+        {
+            if ((long)site.Sql("select count(*) from FeeItem where FeeItemName = '教材费'") == 0) site.Sql("insert into FeeItem (FeeItemName, Price, Orders) values ('教材费', 100, 1)");
+            long feeItem = (long)site.Sql("select FeeItemID from FeeItem where FeeItemName = '教材费'");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('收费项学员', 1, '总校', '2026-03-01')");
+            long stu = (long)site.Sql("select max(StudentID) from Student");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (5000000 + stu) + ", " + stu + ", '收费项学员', '2026-03-01', 100, 100, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName) values (" + (5000000 + stu) + ", " + feeItem + ", '教材费', 2, 100, 1, '月')");
+            SiteClient c = Admin();
+            c.Get("Finance/StuProduct.aspx?StudentID=" + stu);
+            c.Get("Finance/" + Href(c.Body, "未处理"));
+            Assert.Contains("教材费", c.Body);
+            c.Post(new Dictionary<string, string> { { "rblType", "0" }, { "tbxStartDate", "2026-03-01" }, { "tbxEndDate", "2026-04-01" }, { "tbxAmount", "1" }, { "tbxNextPrice", "100" }, { "tbxDateAndTime", "2026-03-01 10:00:00" }, { "tbxRemark", "三月" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+
+            Assert.Equal(new DateTime(2026, 4, 1), Convert.ToDateTime(site.Sql("select EndDate from StuFeeItem where StudentID = " + stu + " and FeeItemID = " + feeItem)));
+            c.Get("Finance/StuFeeItem.aspx?StudentID=" + stu);
+            Assert.Contains("三月", c.Body);
+        }
+
+        [Fact]
+        public void Wallet_lists_show_surplus_and_arrears()
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('余额学员', 1, '总校', '2026-03-01')");
+            long rich = (long)site.Sql("select max(StudentID) from Student");
+            // 站点默认不许钱包为负（设置 AllowNegative）：欠费的钱包取自开启该设置时的数据
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime, AvailableMoney) values ('欠费学员', 1, '总校', '2026-03-01', -80)");
+            SiteClient c = Admin();
+            c.Get("Finance/StuPayment.aspx?StudentID=" + rich);
+            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "现金" }, { "tbxPayMoney", "250" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+
+            c.Get("Finance/WalletSurplus.aspx");
+            Assert.Matches("余额学员</a></td><td>[^<]*</td><td>[^<]*</td><td>总校</td><td>250.00<", c.Body);
+            Assert.DoesNotContain("欠费学员", c.Body);
+            c.Get("Finance/WalletArrearage.aspx");
+            Assert.Matches("欠费学员</a></td><td>[^<]*</td><td>[^<]*</td><td>总校</td><td>80.00<", c.Body);
+            Assert.DoesNotContain("余额学员", c.Body);
+        }
+
+        [Fact]
+        public void Supplementary_lesson_paid_from_the_wallet_takes_the_roll()
+        {
+            NewClass(20261012, "插班班", 0);
+            // 只有当天的课次能同时考勤
+            string today = DateTime.Now.ToString("yyyy-MM-dd");
+            long lt = Lesson(20261012, "插班课", today + " 23:00:00", today + " 23:50:00");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('插班学员', 1, '总校', '2026-03-01')");
+            long stu = (long)site.Sql("select max(StudentID) from Student");
+            SiteClient c = Admin();
+            c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "现金" }, { "tbxPayMoney", "300" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+
+            c.Get("Attend/AddSuppleLesson.aspx?LessonTimeID=" + lt + "&StudentID=" + stu);
+            Assert.Contains("无-(从钱包扣款)", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "rblStuType" }, { "rblStuType", "1" }, { "ddlStuCourse", "0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "tbxLessons" }, { "rblStuType", "1" }, { "ddlStuCourse", "0" }, { "tbxLessons", "2" } });
+            c.Post(new Dictionary<string, string> { { "rblStuType", "1" }, { "ddlStuCourse", "0" }, { "tbxLessons", "2" }, { "tbxUnitPrice", "50" }, { "tbxExpiryDate", "" }, { "cbxAttend", "on" }, { "btnPost", "保 存" } });
+
+            Assert.Equal("2|100", site.Sql("select Attend.Lessons || '|' || Attend.Price from Attend, StuClass where Attend.StuClassID = StuClass.StuClassID and StuClass.StudentID = " + stu + " and Attend.LessonTimeID = " + lt));
+            Assert.Equal(200m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + stu)));
+        }
+
+        [Fact]
+        public void Lessons_are_not_arranged_on_holidays_set_up_on_the_pages()
+        {
+            SiteClient c = Admin();
+            c.Get("Class/Classroom.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxClassroomName", "舞蹈室" }, { "tbxSeating", "12" }, { "btnAdd", "添 加" } });
+            c.Get("Class/PeriodTime.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxPeriodTimeName", "18:00~19:30" }, { "btnAdd", "添 加" } });
+            c.Get("Class/Holiday.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxHolidayName", "劳动节" }, { "tbxStartDate", "2026-05-01" }, { "tbxEndDate", "2026-05-05" }, { "btnAdd", "添 加" } });
+            Assert.Contains("劳动节", c.Body);
+            long room = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '舞蹈室'");
+            long period = (long)site.Sql("select PeriodTimeID from PeriodTime where PeriodTimeName = '18:00~19:30'");
+
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20261013, '假日班', 1, '钢琴', 0, 1, '系统管理员', " + room + ", '舞蹈室', '2026-04-27 00:00:00', 4, 45, 1, '总校')");
+            c.Get("Class/LessonTime.aspx?ClassID=20261013");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "sxsd" }, { "ddlWeek", "1" }, { "ddlLessons", "4" }, { "tbxStartDate", "2026-04-26" } });
+            Dictionary<string, string> form = new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "ddlWeek", "1" }, { "ddlTimes", period.ToString() }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", room.ToString() }, { "tbxSubject", "" }, { "ddlLessons", "4" }, { "tbxStartDate", "2026-04-26" }, { "tbxEndDate", "" }, { "btnAddTime", "添加参数" } };
+            c.Post(form);
+            form.Remove("btnAddTime");
+            form["btnAutoAddLessonTime"] = "自动排课";
+            c.Post(form);
+
+            // 每周一两课时：4 月 27 日、（5 月 4 日是假日）5 月 11 日
+            Assert.Equal("2026-04-27 18:00:00,2026-05-11 18:00:00", site.Sql("select group_concat(StartDate) from (select StartDate from LessonTime where ClassID = 20261013 order by StartDate)"));
+        }
+    }
+}
