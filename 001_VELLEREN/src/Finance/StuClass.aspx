@@ -8,6 +8,7 @@
 </head>
 <body>
     <form id="Form1" runat="server">
+        <asp:Button ID="btnAddClass" runat="server" Text="选 班" OnClick="btnAddClass_Click" />
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="StuClassID" OnRowDataBound="GridView1_RowDataBound">
             <Columns>
                 <asp:BoundField DataField="StuClassID" HeaderText="选班号" />
