@@ -222,8 +222,10 @@ CREATE TABLE Dictionary (
 );
 CREATE TABLE Holiday (
     HolidayID int IDENTITY(1,1) PRIMARY KEY,
-    HolidayDate datetime NOT NULL,
-    Remark nvarchar(50) NULL
+    HolidayName nvarchar(50) NOT NULL,
+    StartDate datetime NOT NULL,
+    EndDate datetime NULL,
+    Orders int NOT NULL DEFAULT 0
 );
 
 -- 权限组、角色、权限

@@ -8,16 +8,6 @@ ALTER TABLE StuClass ADD SyncClassTime int NOT NULL DEFAULT 0;
 ALTER TABLE AsynUpdate ADD UpdateCount int NOT NULL DEFAULT 0;
 -- the period pages (Class/PeriodTime, Class/LessonTime) filter periods by their group as GroupType
 ALTER TABLE PeriodTime ADD GroupType int NOT NULL DEFAULT 0;
--- area A10 pages (issue 20): Class/Holiday keeps a named holiday from StartDate to EndDate in Orders order
--- (db.Holiday); swq.Cache.GetHoliday counts each day of that span.
-DROP TABLE Holiday;
-CREATE TABLE Holiday (
-    HolidayID int IDENTITY(1,1) PRIMARY KEY,
-    HolidayName nvarchar(50) NOT NULL,
-    StartDate datetime NOT NULL,
-    EndDate datetime NULL,
-    Orders int NOT NULL DEFAULT 0
-);
 -- StuClass.QuantifiedType is the older name of StuClass.QType (Teacher/Attend, Admin_Tools/AutoAbsentClear read it); it follows QType.
 ALTER TABLE StuClass ADD QuantifiedType int NOT NULL DEFAULT 0;
 CREATE TRIGGER StuClassQuantifiedType AFTER INSERT ON StuClass BEGIN UPDATE StuClass SET QuantifiedType = NEW.QType WHERE StuClassID = NEW.StuClassID; END;
