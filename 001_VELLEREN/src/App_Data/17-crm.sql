@@ -13,3 +13,6 @@ INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, Custo
 INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, CustomState) VALUES (N'Potential', 3, N'自定义3', 120, 0);
 INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, CustomState) VALUES (N'Potential', 4, N'自定义4', 120, 0);
 INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, CustomState) VALUES (N'Potential', 5, N'自定义5', 120, 0);
+-- 前台的学员页（Register、Consultant、ConsultManage、Affairs 中的学员、选班、课时包页）
+-- 课时包的录入时间（编辑、删除按它判断权限）：插入时未给出则取当时
+CREATE TRIGGER StuCourseInsertTime AFTER INSERT ON StuCourse WHEN NEW.InsertTime IS NULL BEGIN UPDATE StuCourse SET InsertTime = datetime('now', 'localtime') WHERE StuCourseID = NEW.StuCourseID; END;

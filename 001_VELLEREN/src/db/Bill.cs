@@ -57,13 +57,21 @@ namespace VELLEREN
             }
 
             /// <summary>
+            /// 学员的全部消费明细（学员已购项目）
+            /// </summary>
+            public static DataTable GetBillItems(int StudentID)
+            {
+                return GetBillItems(StudentID, "");
+            }
+
+            /// <summary>
             /// 学员的消费明细；BillItemIDs 为以逗号分隔的明细编号，空时为全部
             /// </summary>
             public static DataTable GetBillItems(int StudentID, string BillItemIDs)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 ps.Add(Param("@StudentID", OleDbType.Integer, StudentID));
-                string sql = "Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.StudentName from BillItem, Bill where BillItem.BillID = Bill.BillID and Bill.StudentID = @StudentID";
+                string sql = "Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.StudentID, Bill.StudentName from BillItem, Bill where BillItem.BillID = Bill.BillID and Bill.StudentID = @StudentID";
                 if (!string.IsNullOrEmpty(BillItemIDs))
                 {
                     List<string> marks = new List<string>();
