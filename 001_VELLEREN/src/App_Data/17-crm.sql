@@ -16,3 +16,7 @@ INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, Custo
 -- 前台的学员页（Register、Consultant、ConsultManage、Affairs 中的学员、选班、课时包页）
 -- 课时包的录入时间（编辑、删除按它判断权限）：插入时未给出则取当时
 CREATE TRIGGER StuCourseInsertTime AFTER INSERT ON StuCourse WHEN NEW.InsertTime IS NULL BEGIN UPDATE StuCourse SET InsertTime = datetime('now', 'localtime') WHERE StuCourseID = NEW.StuCourseID; END;
+-- 学员收费项服务的录入时间（Register/StuFeeItem 按它判断能否编辑、删除）
+ALTER TABLE StuFeeItem ADD InsertTime datetime NULL;
+-- 学员服务开通时的消费明细（Register/StuServiceSub、PostStuService 显示其项目名）
+ALTER TABLE StuService ADD BillItemID int NOT NULL DEFAULT 0;

@@ -86,6 +86,7 @@ namespace VELLEREN.Register
             if (! IsPostBack)
             {
                 ddlPostSchool.DataSource =  swq.Cache.Fill(swq.Cache.GetSchool(), Rs.Strings.请选择);   //绑定报名点
+                ddlPostSchool.DataBind();
 
                 ddlUser.DataSource = swq.Cache.Fill(swq.Cache.GetUsers(), Rs.Strings.请选择);
                 ddlUser.DataBind();

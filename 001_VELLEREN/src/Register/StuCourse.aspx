@@ -42,8 +42,8 @@
                     <EditItemTemplate><asp:TextBox ID="tbxPrice" runat="server" Width="60px" Text='<%# Eval("Price", "{0:0.##}") %>'></asp:TextBox></EditItemTemplate>
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="考勤">
-                    <ItemTemplate><%# Eval("AtStateID") %></ItemTemplate>
-                    <EditItemTemplate><asp:DropDownList ID="ddlAtStateID" runat="server"><asp:ListItem Value="1">出勤</asp:ListItem><asp:ListItem Value="2">缺勤</asp:ListItem><asp:ListItem Value="3">请假</asp:ListItem></asp:DropDownList> <asp:CheckBox ID="cbxMakeUp" runat="server" Text="补课" /></EditItemTemplate>
+                    <ItemTemplate><%# VELLEREN.SafeConverter.Items.GetAtState(Eval("AtStateID")) %></ItemTemplate>
+                    <EditItemTemplate><asp:DropDownList ID="ddlAtStateID" runat="server"><asp:ListItem Value="1">正常</asp:ListItem><asp:ListItem Value="2">迟到</asp:ListItem><asp:ListItem Value="3">早退</asp:ListItem><asp:ListItem Value="4">旷课</asp:ListItem><asp:ListItem Value="5">请假</asp:ListItem></asp:DropDownList> <asp:CheckBox ID="cbxMakeUp" runat="server" Text="补课" /></EditItemTemplate>
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="备注">
                     <ItemTemplate><%# Eval("Remark") %></ItemTemplate>

@@ -52,7 +52,7 @@ namespace VELLEREN.Register
                         labUnitPrice.Text = ((decimal)dtBillItem.Rows[0]["UnitPrice"]).ToString("c2");
                         labAmount.Text = dtBillItem.Rows[0]["Amount"].ToString() + dtBillItem.Rows[0]["UnitName"].ToString();
                         ViewState["FeeItemID"] = (int)dtBillItem.Rows[0]["ProductID"];
-                        ViewState["Amount"] = (int)dtBillItem.Rows[0]["Amount"];
+                        ViewState["Amount"] = Convert.ToInt32(dtBillItem.Rows[0]["Amount"]);
                         ViewState["UnitPrice"] = (decimal)dtBillItem.Rows[0]["UnitPrice"];
                         ViewState["UnitName"] = dtBillItem.Rows[0]["UnitName"].ToString();
                         ViewState["NextPrice"] = swq.Tools.GetDecimal(dtBillItem.Rows[0]["UnitPrice"]).ToString("f2");

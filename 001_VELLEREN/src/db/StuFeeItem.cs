@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Data.OleDb;
 
@@ -52,8 +53,8 @@ namespace VELLEREN
             /// </summary>
             public static bool InsertStuFeeItemTran(int FeeItemID, int BillItemID, int StudentID, string StudentName, string StartDate, string EndDate, int Amount, string DateAndTime, decimal NextPrice, string Remark, int PostSchoolID, string PostSchoolName, string TrueName, int UserID)
             {
-                return RunTran(Comm => InsertRow(Comm, "StuFeeItem", "FeeItemID,BillItemID,StudentID,StudentName,StartDate,EndDate,Amount,DateAndTime,NextPrice,Remark,PostSchoolID,PostSchoolName,TrueName,UserID",
-                    FeeItemID, BillItemID, StudentID, StudentName, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, TrueName, UserID) > 0);
+                return RunTran(Comm => InsertRow(Comm, "StuFeeItem", "FeeItemID,BillItemID,StudentID,StudentName,StartDate,EndDate,Amount,DateAndTime,NextPrice,Remark,PostSchoolID,PostSchoolName,TrueName,UserID,InsertTime",
+                    FeeItemID, BillItemID, StudentID, StudentName, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, TrueName, UserID, DateTime.Now) > 0);
             }
 
             /// <summary>

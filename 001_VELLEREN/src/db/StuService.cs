@@ -108,8 +108,8 @@ namespace VELLEREN
             {
                 RunTran(Comm =>
                 {
-                    InsertRow(Comm, "StuService", "OtherFeeID,StudentID,StudentName," + Columns + ",InsertTime",
-                        ProductID, StudentID, StudentName, QType, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, TrueName, UserID, DateTime.Now);
+                    InsertRow(Comm, "StuService", "OtherFeeID,BillItemID,StudentID,StudentName," + Columns + ",InsertTime",
+                        ProductID, BillItemID, StudentID, StudentName, QType, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, TrueName, UserID, DateTime.Now);
                     ServeBillItem(Comm, BillItemID, GetMaxID(Comm, "StuService", "StuServiceID"));
                     return true;
                 });
