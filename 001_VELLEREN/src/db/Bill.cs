@@ -65,7 +65,8 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 学员的消费明细；BillItemIDs 为以逗号分隔的明细编号，空时为全部
+            /// 学员的消费明细；BillItemIDs 为以逗号分隔的明细编号，空时为全部。
+            /// 退货单以这些行为退货行，其 SellID 为所退的消费明细编号
             /// </summary>
             public static DataTable GetBillItems(int StudentID, string BillItemIDs)
             {
@@ -82,7 +83,12 @@ namespace VELLEREN
                     }
                     if (marks.Count > 0) sql += " and BillItem.BillItemID in (" + string.Join(",", marks.ToArray()) + ")";
                 }
-                return Query(sql + " order by BillItem.BillItemID", ps.ToArray());
+                DataTable dt = Query(sql + " order by BillItem.BillItemID", ps.ToArray());
+                foreach (DataRow dr in dt.Rows)
+                {
+                    dr["SellID"] = dr["BillItemID"];
+                }
+                return dt;
             }
 
             /// <summary>
