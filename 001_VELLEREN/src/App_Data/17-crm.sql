@@ -20,3 +20,5 @@ CREATE TRIGGER StuCourseInsertTime AFTER INSERT ON StuCourse WHEN NEW.InsertTime
 ALTER TABLE StuFeeItem ADD InsertTime datetime NULL;
 -- 学员服务开通时的消费明细（Register/StuServiceSub、PostStuService 显示其项目名）
 ALTER TABLE StuService ADD BillItemID int NOT NULL DEFAULT 0;
+-- 旧积分兑换表的录入时间（Register/PointsExchange 按它判断能否编辑、删除）
+ALTER TABLE PointsExchange ADD InsertTime datetime NULL;

@@ -113,8 +113,8 @@ namespace VELLEREN
                     InsertRow(Comm, Table, "StudentID,StudentName,Points,Amount,StoCommodityID,PostSchoolID,PostSchoolName,UserID,TrueName,DateAndTime,InsertTime",
                         StudentID, StudentName, Points, Amount, StoCommodityID, PostSchoolID, PostSchoolName, UserID, TrueName, DateTime.Now, DateTime.Now);
                 else
-                    InsertRow(Comm, Table, "StudentID,StudentName,Points,Amount,StoCommodityID,UserID,TrueName,DateAndTime",
-                        StudentID, StudentName, Points, Amount, StoCommodityID, UserID, TrueName, DateTime.Now);
+                    InsertRow(Comm, Table, "StudentID,StudentName,Points,Amount,StoCommodityID,UserID,TrueName,DateAndTime,InsertTime",
+                        StudentID, StudentName, Points, Amount, StoCommodityID, UserID, TrueName, DateTime.Now, DateTime.Now);
                 UpdateStuPoint(Comm, -Points * Amount, StudentID, true);
                 Commodity.accStoAmount(Comm, -Amount, StoCommodityID);
             }
