@@ -32,11 +32,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 学员的全部请假，新的在前
+            /// 学员的全部请假（含学员所在校区），新的在前
             /// </summary>
             public static DataTable GetLeaves(int StudentID)
             {
-                return Query("Select * from Leave where StudentID = @StudentID order by StartDate desc", Param("@StudentID", OleDbType.Integer, StudentID));
+                return Query("Select Leave.*, Student.SchoolID from Leave, Student where Leave.StudentID = Student.StudentID and Leave.StudentID = @StudentID order by Leave.StartDate desc", Param("@StudentID", OleDbType.Integer, StudentID));
             }
 
             /// <summary>

@@ -28,7 +28,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 按主键名取选班：选班编号、学号、班级编号或消费明细编号；含科目的计量单位 UnitID
+            /// 按主键名取选班：选班编号、学号、班级编号或消费明细编号；含科目的计量单位 UnitID 与学员的别名 Byname
             /// </summary>
             public static DataTable GetStuClass(int KeyID, KeyName Key)
             {
@@ -41,7 +41,7 @@ namespace VELLEREN
                     case KeyName.StuCourseID: where = "StuClass.StuCourseID = @KeyID"; break;
                     default: where = "StuClass.StuClassID = @KeyID"; break;
                 }
-                return Query("Select StuClass.*, Class.CourseID, Class.CourseName, Class.ClassType, Class.TeacherID, Class.TeacherName, Class.TimeRule, Class.StartDate, Class.EndDate, Course.UnitID, Course.UnitName from (StuClass left join Class on StuClass.ClassID = Class.ClassID) left join Course on Class.CourseID = Course.CourseID where " + where + " order by StuClass.DateAndTime desc",
+                return Query("Select StuClass.*, Class.CourseID, Class.CourseName, Class.ClassType, Class.TeacherID, Class.TeacherName, Class.TimeRule, Class.StartDate, Class.EndDate, Course.UnitID, Course.UnitName, Student.Byname from ((StuClass left join Class on StuClass.ClassID = Class.ClassID) left join Course on Class.CourseID = Course.CourseID) left join Student on StuClass.StudentID = Student.StudentID where " + where + " order by StuClass.DateAndTime desc",
                     Param("@KeyID", OleDbType.Integer, KeyID));
             }
 
