@@ -98,7 +98,7 @@ namespace VELLEREN.Affairs
                 // one row.
                 int BillItemID = int.Parse(Request.QueryString["BillItemID"]);
                 DataTable dtBillItem = db.Bill.GetBillItem(BillItemID);
-                int Amount = (int)dtBillItem.Rows[0]["Amount"];
+                int Amount = Convert.ToInt32(dtBillItem.Rows[0]["Amount"]);
                 tbxLessons.Text = Amount.ToString();
                 tbxDateAndTime.Text = cDateTime.Now.ToString();
                 SetNowDateTime(tbxDateAndTime.Text);

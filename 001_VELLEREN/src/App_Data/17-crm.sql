@@ -22,3 +22,5 @@ ALTER TABLE StuFeeItem ADD InsertTime datetime NULL;
 ALTER TABLE StuService ADD BillItemID int NOT NULL DEFAULT 0;
 -- 旧积分兑换表的录入时间（Register/PointsExchange 按它判断能否编辑、删除）
 ALTER TABLE PointsExchange ADD InsertTime datetime NULL;
+-- 请假的录入时间（PurviewKey 按它判断请假能否查看、删除）
+ALTER TABLE Leave ADD InsertTime datetime NULL;

@@ -44,8 +44,8 @@ namespace VELLEREN
             /// </summary>
             public static bool InsertLeave(int StudentID, string StudentName, string DateAndTime, string StartDate, string EndDate, int PostSchoolID, string PostSchoolName, int UserID, string TrueName, string Remark)
             {
-                return RunTran(Comm => InsertRow(Comm, "Leave", "StudentID,StudentName,DateAndTime,StartDate,EndDate,PostSchoolID,PostSchoolName,UserID,TrueName,Remark",
-                    StudentID, StudentName, DateAndTime, StartDate, EndDate, PostSchoolID, PostSchoolName, UserID, TrueName, Remark) > 0);
+                return RunTran(Comm => InsertRow(Comm, "Leave", "StudentID,StudentName,DateAndTime,StartDate,EndDate,PostSchoolID,PostSchoolName,UserID,TrueName,Remark,InsertTime",
+                    StudentID, StudentName, DateAndTime, StartDate, EndDate, PostSchoolID, PostSchoolName, UserID, TrueName, Remark, DateTime.Now) > 0);
             }
 
             /// <summary>
