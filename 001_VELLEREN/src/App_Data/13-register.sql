@@ -65,3 +65,12 @@ CREATE TABLE BackLessons (
     InsertTime datetime NULL
 );
 CREATE TRIGGER BackLessonsInsertTime AFTER INSERT ON BackLessons WHEN NEW.InsertTime IS NULL BEGIN UPDATE BackLessons SET InsertTime = datetime('now', 'localtime') WHERE BackLessonID = NEW.BackLessonID; END;
+-- 侧栏菜单中咨询报名下的前台入口页（不需编号即可打开的列表与表单）；PurviewID 为页面 Page_Load 所查的权限
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (1901, 1, N'学员选班登记', 'Register/AddStudent.aspx', '', 0, 1, 25, 1901);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (1902, 1, N'开班信息查询', 'Register/FoundClass.aspx', '', 0, 1, 26, 1902);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (1903, 1, N'报名班级', 'Register/ClassList.aspx', '', 0, 1, 26, 1903);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (1904, 1, N'上课登记', 'Register/AddConsume.aspx', '', 0, 1, 25, 1904);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (1905, 1, N'我的正式学员', 'Consultant/StudentList.aspx', '', 0, 1, 1, 1905);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (1906, 1, N'公共资源', 'Consultant/PublicPotentials.aspx', '', 0, 1, 0, 1906);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (1907, 1, N'咨询信息查询', 'ConsultManage/PotentialList.aspx', '', 0, 1, 29, 1907);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (1908, 1, N'结果原因', 'ConsultManage/StatusReason.aspx', '', 0, 1, 36, 1908);
