@@ -1,0 +1,348 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Web;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 001 的前台学员页（Register、Consultant、ConsultManage、Affairs）：报班收费、买课时包与退课时、退货、服务与收费项、
+    /// 积分兑换、评分与优惠券、控制面板的页签、顾问的学员、结果原因与回访，经 HTTP 访问启动的站点。
+    /// </summary>
+    public class FrontDeskTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public FrontDeskTests(SiteFixture site)
+        {
+            this.site = site;
+            // 课程、教室、班级、收费项目与积分商品由站点缓存，故在打开任何页面前一次建好
+            if ((long)site.Sql("select count(*) from Course where CourseName = '钢琴'") > 0) return;
+            site.Sql("insert into Course (CourseName, CourseTypeID, UnitPrice, LessonMinute, Orders, LockState, UnitID, UnitName) values ('钢琴', 1, 100, 45, 1, 1, 1, '课时')");
+            site.Sql("insert into Classroom (ClassroomName, SchoolID, Seating, Orders, LockState) values ('101', 1, 10, 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, ClassType, TeacherID, TeacherName, StartDate, Lessons, PlanCount) values (20260001, '钢琴一班', 1, '钢琴', 1, '总校', 0, 1, '系统管理员', '2026-06-01', 10, 10)");
+            site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders, LockState) values ('校车', 1, '次', 10, 1, 1)");
+            site.Sql("insert into Storeroom (StoreroomName, SchoolID, Sell, Orders, LockState) values ('总仓', 1, 1, 1, 1)");
+            site.Sql("insert into Commodity (CommodityName, CommodityTypeID, UnitName, UnitPrice, AllowPoints, Points, Amount, Orders, LockState) values ('笔记本', 0, '本', 5, 1, 10, 20, 1, 1)");
+            site.Sql("insert into StoCommodity (CommodityID, CommodityName, StoreroomID, StoreroomName, Amount) values (1, '笔记本', 1, '总仓', 20)");
+        }
+
+        #region 辅助
+        private SiteClient Admin()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            return c;
+        }
+
+        private long NewStudent(string name)
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, Phone, StudentType, UserID, InsertTime, ConsultantID, ConsultantName) values ('" + name + "', 1, '总校', '13700000000', 1, 1, '2026-01-01', 1, '系统管理员')");
+            return (long)site.Sql("select max(StudentID) from Student");
+        }
+
+        /// <summary>
+        /// 收费页（已打开）的表单：校区、录入员、现金收款与页面给出的单号
+        /// </summary>
+        private static Dictionary<string, string> BillForm(SiteClient c)
+        {
+            return new Dictionary<string, string>
+            {
+                { "ddlPostSchool", "1" }, { "ddlProductType", "0$0" }, { "tbxAmount", "1" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" },
+                { "ddlPayMethod", "1" }, { "ddlUser", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") },
+                { "tbxBillID", Regex.Match(c.Body, "value=\"(\\d+)\" name=\"tbxBillID\"").Groups[1].Value }
+            };
+        }
+
+        /// <summary>
+        /// 以收费页卖给学员一项产品（type 为产品类别的值），现金付清
+        /// </summary>
+        private void Sell(SiteClient c, long studentID, string type, string productID, string amount, string price)
+        {
+            c.Get("Register/PostSellBill.aspx?StudentID=" + studentID);
+            Dictionary<string, string> f = BillForm(c);
+            f["ddlProductType"] = type;
+            f["__EVENTTARGET"] = "ddlProductType";
+            c.Post(f);
+            f["ddlProduct"] = productID;
+            f["__EVENTTARGET"] = "ddlProduct";
+            c.Post(f);
+            f["__EVENTTARGET"] = "";
+            f["tbxAmount"] = amount;
+            f["tbxUnitPrice"] = price;
+            c.Post(new Dictionary<string, string>(f) { { "btnAddItem", "增 加" } });
+            f["tbxThenPaid"] = Regex.Match(c.Body, "value=\"([^\"]*)\"[^>]*name=\"tbxThenPaid\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string>(f) { { "btnPost", "确定支付" } });
+        }
+        #endregion
+
+        [Fact]
+        public void Registered_student_picks_a_class_and_pays_the_bill_from_the_control_panel()
+        {
+            long sid = NewStudent("报班生");
+            SiteClient c = Admin();
+            c.Get("Register/AddStudent.aspx?StudentID=" + sid + "&ClassID=20260001");
+            Assert.Contains("钢琴一班", c.Body);
+            // 缴费报班转到学员的控制面板，打开的页签为以所选班级开单的收费页
+            c.Post(new Dictionary<string, string> { { "btnPay", "缴费报班" } });
+            Assert.Contains("StuControlPanel.aspx", c.Url);
+            string src = HttpUtility.HtmlDecode(Regex.Match(c.Body, "iframe[^>]*src='([^']*)'").Groups[1].Value);
+            Assert.StartsWith("PostSellBill.aspx?StudentID=" + sid, src);
+            c.Get("Register/" + src);
+            Dictionary<string, string> f = BillForm(c);
+            f["tbxThenPaid"] = "1000.00";
+            c.Post(new Dictionary<string, string>(f) { { "btnPost", "确定支付" } });
+
+            // 一张付清的账单，学员进了班级，课时为班级余下的 10 课时
+            Assert.Equal("1000|1000", site.Sql("select Payables || '|' || Payed from Bill where StudentID = " + sid));
+            Assert.Equal(10m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where ClassID = 20260001 and StudentID = " + sid)));
+            string billID = site.Sql("select BillID from Bill where StudentID = " + sid).ToString();
+            Assert.Contains(billID, c.Get("Register/StuBill.aspx?StudentID=" + sid));
+            long stuClassID = (long)site.Sql("select StuClassID from StuClass where StudentID = " + sid);
+            Assert.Contains(billID, c.Get("Register/BuyLessonsLog.aspx?StuClassID=" + stuClassID));
+        }
+
+        [Fact]
+        public void Bought_lessons_become_a_package_that_is_renamed_and_returns_two_lessons_to_the_wallet()
+        {
+            long sid = NewStudent("课时包生");
+            SiteClient c = Admin();
+            Sell(c, sid, "1$0", "1", "10", "100.00");
+            long pkg = (long)site.Sql("select StuCourseID from StuCourse where StudentID = " + sid);
+            Assert.Equal("10|100", site.Sql("select Lessons || '|' || UnitPrice from StuCourse where StuCourseID = " + pkg));
+            Assert.Contains("已创建课时包", c.Get("Register/StuProduct.aspx?StudentID=" + sid));
+
+            c.Get("Register/PostStuCourse.aspx?StudentID=" + sid + "&StuCourseID=" + pkg);
+            c.Post(new Dictionary<string, string> { { "tbxTitle", "钢琴十课时" }, { "ddlUseScope", "0" }, { "ddlStuClass", "0" }, { "ddlLockState", "1" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+            Assert.Contains("钢琴十课时", c.Body);
+
+            // 退 2 课时：按课价退回钱包，课时包余 8 课时；退的多于所余的不受理
+            c.Get("Register/BackLessons.aspx?StuCourseID=" + pkg);
+            c.Post(new Dictionary<string, string> { { "tbxLessons", "2" }, { "tbxRemark", "退两节" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "退课时" } });
+            Assert.Equal(200m, Convert.ToDecimal(site.Sql("select TotalPrice from BackLessons where StuCourseID = " + pkg)));
+            Assert.Equal(200m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + sid)));
+            Assert.Contains("余：8", c.Get("Register/StuCourse.aspx?StudentID=" + sid));
+            c.Get("Register/BackLessons.aspx?StuCourseID=" + pkg);
+            Exception ex = Assert.ThrowsAny<Exception>(() => c.Post(new Dictionary<string, string> { { "tbxLessons", "9" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "退课时" } }));
+            Assert.Contains("课时超出总量", ex.Message);
+        }
+
+        [Fact]
+        public void Sold_item_is_returned_to_the_wallet_by_an_out_bill()
+        {
+            long sid = NewStudent("退货生");
+            SiteClient c = Admin();
+            Sell(c, sid, "2$0", "1", "5", "10.00");
+            c.Get("Register/StuProduct.aspx?StudentID=" + sid);
+            Match box = Regex.Match(c.Body, "name=\"([^\"]*cbxProductID)\" [^>]*value=\"(\\d+)\"");
+            c.Post(new Dictionary<string, string> { { box.Groups[1].Value, box.Groups[2].Value }, { "btnBack", "退 费" } });
+            Assert.Contains("PostOutBill.aspx", c.Url);
+            c.Post(new Dictionary<string, string> { { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxPayed", "50.00" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "退 货" } });
+
+            // 退货单（BillTypeID 0）的行指向所退的消费明细，其状态为已退；50 元回到钱包
+            Assert.Equal(1L, site.Sql("select count(*) from Bill where BillTypeID = 0 and StudentID = " + sid));
+            Assert.Equal(-1L, Convert.ToInt64(site.Sql("select ServiceState from BillItem where BillItemID = " + box.Groups[2].Value)));
+            Assert.Equal(1L, site.Sql("select count(*) from BillItem where SellID = " + box.Groups[2].Value));
+            Assert.Equal(50m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + sid)));
+        }
+
+        [Fact]
+        public void Service_bought_on_a_bill_is_opened_and_used_once()
+        {
+            long sid = NewStudent("服务生");
+            SiteClient c = Admin();
+            Sell(c, sid, "2$0", "1", "5", "10.00");
+            c.Get("Register/StuProduct.aspx?StudentID=" + sid);
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(PostStuService\\.aspx[^\"]*)\"").Groups[1].Value));
+            c.Post(new Dictionary<string, string> { { "rblType", "0" }, { "tbxAmount", "5" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxNextPrice", "50.00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+            long service = (long)site.Sql("select StuServiceID from StuService where StudentID = " + sid);
+            Assert.Equal(5m, Convert.ToDecimal(site.Sql("select Amount from StuService where StuServiceID = " + service)));
+
+            // 在服务列表点“使用”，用掉一次
+            c.Get("Register/StuService.aspx?StudentID=" + sid);
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(StuServiceSub\\.aspx[^\"]*)\"").Groups[1].Value));
+            Assert.Contains("校车", c.Body);
+            c.Post(new Dictionary<string, string> { { "rblType", "1" }, { "tbxAmount", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "接送" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+            Assert.Equal(4m, Convert.ToDecimal(site.Sql("select Amount from StuService where StuServiceID = " + service)));
+            Assert.Equal(1L, site.Sql("select count(*) from StuServiceSub where SubType = 1 and StuServiceID = " + service));
+        }
+
+        [Fact]
+        public void Fee_item_of_a_student_is_saved_from_its_bill_item_and_listed()
+        {
+            long sid = NewStudent("收费项生");
+            SiteClient c = Admin();
+            Sell(c, sid, "2$0", "1", "3", "10.00");
+            string item = site.Sql("select max(BillItemID) from BillItem").ToString();
+            c.Get("Register/PostStuFeeItem.aspx?StudentID=" + sid + "&ProductID=1&BillItemID=" + item);
+            c.Post(new Dictionary<string, string> { { "rblType", "0" }, { "tbxStartDate", "2026-12-01" }, { "tbxEndDate", "2027-03-01" }, { "tbxAmount", "3" }, { "tbxNextPrice", "30" }, { "tbxRemark", "寒假校车" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+            Assert.Equal(1L, site.Sql("select count(*) from StuFeeItem where StudentID = " + sid + " and BillItemID = " + item + " and NextPrice = 30"));
+            Assert.Contains("寒假校车", c.Get("Register/StuFeeItem.aspx?StudentID=" + sid));
+        }
+
+        [Fact]
+        public void Points_are_added_then_exchanged_for_a_commodity_from_the_store()
+        {
+            long sid = NewStudent("积分生");
+            SiteClient c = Admin();
+            c.Get("Register/PointManage.aspx?StudentID=" + sid);
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxPoints", "50" }, { "tbxRemark", "全勤奖励" }, { "btnPost", "增 加" } });
+            Assert.Equal(50L, Convert.ToInt64(site.Sql("select Points from Student where StudentID = " + sid)));
+
+            // 兑换 2 本笔记本（每本 10 积分）：选商品后页面列出有货的仓库
+            c.Get("Register/PointExchange.aspx?StudentID=" + sid);
+            Dictionary<string, string> f = new Dictionary<string, string> { { "ddlSchool", "1" }, { "ddlCommodity", "1" }, { "tbxAmount", "" }, { "ddlStoreroom", "0" }, { "__EVENTTARGET", "ddlCommodity" } };
+            c.Post(f);
+            Assert.Contains("总仓(20)", c.Body);
+            f["__EVENTTARGET"] = "";
+            f["tbxAmount"] = "2";
+            f["ddlStoreroom"] = "1";
+            c.Post(new Dictionary<string, string>(f) { { "btnPost", "兑 换" } });
+            Assert.Equal(30L, Convert.ToInt64(site.Sql("select Points from Student where StudentID = " + sid)));
+            Assert.Equal(18m, Convert.ToDecimal(site.Sql("select Amount from StoCommodity where StoCommodityID = 1")));
+            Assert.Contains("笔记本", c.Body);
+        }
+
+        [Fact]
+        public void Opinion_of_an_enrolment_and_a_coupon_are_given_to_the_student()
+        {
+            long sid = NewStudent("评价生");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (" + sid + ", '评价生', 20260001, '钢琴一班', '2026-12-01', 1, 10, 100, 1, 1, '总校', 1, '系统管理员')");
+            long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
+            SiteClient c = Admin();
+            c.Get("Register/PostOpinion.aspx?StuClassID=" + stuClassID);
+            Assert.Contains("评价生", c.Body);
+            c.Post(new Dictionary<string, string> { { "tbxOpinionDate", "2026-12-13" }, { "tbxScore", "95" }, { "ddlGrade", "优" }, { "tbxOpinion", "进步很大" }, { "btnSubmit", "保 存" } });
+            Assert.Equal("95|优|进步很大", site.Sql("select Score || '|' || Grade || '|' || Opinion from StuClass where StuClassID = " + stuClassID));
+
+            // 发一张券组里的券；同一券组的券不再发第二张
+            site.Sql("insert into wx_CouponGroup (CouponGroupName, StartDate, EndDate, Amount, Progress, AmountOfMoney, MaxBuyMoney, Cover, Succeed, Fail, TakeType, DateAndTime, UserID, Orders) values ('新生券', '2026-01-01', '2099-12-31', 10, 0, 50, 100, '', '', '', 0, '2026-01-01', 1, 1)");
+            c.Get("Register/StuCoupon.aspx?StudentID=" + sid);
+            c.Post(new Dictionary<string, string> { { "ddlCoupon", "1" }, { "btnAdd", "发 放" } });
+            Assert.Contains("领券成功", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlCoupon", "1" }, { "btnAdd", "发 放" } });
+            Assert.Contains("已领", c.Body);
+            Assert.Equal(1L, site.Sql("select count(*) from wx_Coupon where State = 0 and AmountOfMoney = 50 and StudentID = " + sid));
+        }
+
+        [Fact]
+        public void Control_panel_tabs_show_the_students_classes_lessons_leave_files_and_follow_ups()
+        {
+            long sid = NewStudent("面板生");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (" + sid + ", '面板生', 20260001, '钢琴一班', '2026-12-01', 1, 10, 100, 1, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, ClassroomID, TeacherID, TeacherName, Subject) values (20260001, '2026-12-05 09:00', '2026-12-05 10:00', 1, 1, 1, '系统管理员', '音阶练习')");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons) values ((select max(LessonTimeID) from LessonTime), (select max(StuClassID) from StuClass), 1, 1)");
+            site.Sql("insert into Leave (StudentID, StudentName, DateAndTime, StartDate, EndDate, PostSchoolID, PostSchoolName, UserID, TrueName, Remark, InsertTime) values (" + sid + ", '面板生', '2026-12-01', '2026-12-02', '2026-12-02 23:59:59', 1, '总校', 1, '系统管理员', '发烧', '2026-12-01')");
+            SiteClient c = Admin();
+            c.Get("Register/StuControlPanel.aspx?StudentID=" + sid + "&PageIndex=4");
+            Assert.Contains("面板生-控制面板(客服)", c.Body);
+            Assert.Contains("src='StuClass.aspx?StudentID=" + sid, c.Body);
+
+            Assert.Contains("钢琴一班", c.Get("Register/StuClass.aspx?StudentID=" + sid));
+            Assert.Contains("音阶练习", c.Get("Register/StuLessons.aspx?StudentID=" + sid));
+            Assert.Contains("发烧", c.Get("Register/StuLeave.aspx?StudentID=" + sid));
+            c.Get("Register/StuFiles.aspx?StudentID=" + sid);
+            c.Get("Register/StuReply.aspx?StudentID=" + sid);
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxContent", "家长来电问进度" }, { "tbxNextReplyDate", "" }, { "btnSubmit", "保 存" } });
+            Assert.Contains("家长来电问进度", c.Body);
+            Assert.Equal(1L, site.Sql("select count(*) from StuReply where StudentID = " + sid));
+        }
+
+        [Fact]
+        public void Consultant_lists_own_students_and_opens_one_with_its_classes()
+        {
+            long sid = NewStudent("顾问生");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (" + sid + ", '顾问生', 20260001, '钢琴一班', '2026-12-01', 1, 10, 100, 1, 1, '总校', 1, '系统管理员')");
+            SiteClient c = Admin();
+            c.Get("Consultant/StudentList.aspx?StudentName=" + HttpUtility.UrlEncode("顾问生"));
+            Assert.Contains("StudentShow.aspx?StudentID=" + sid, c.Body);
+            // 学员详情只从学员列表进入
+            c.Referer = "http://127.0.0.1:" + site.Port + "/Consultant/StudentList.aspx";
+            Assert.Contains("13700000000", c.Get("Consultant/StudentShow.aspx?StudentID=" + sid));
+            c.Referer = null;
+            Assert.Contains("钢琴一班", c.Get("Consultant/StuClass.aspx?StudentID=" + sid));
+        }
+
+        [Fact]
+        public void Manager_adds_a_status_reason_and_follows_up_a_prospect_with_it()
+        {
+            SiteClient c = Admin();
+            c.Get("ConsultManage/StatusReason.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxStatusReasonName", "价格原因" }, { "ddlStatus", "3" }, { "btnAdd", "添 加" } });
+            Assert.Contains("价格原因", c.Body);
+            string reason = site.Sql("select StatusReasonID from StatusReason where StatusReasonName = '价格原因'").ToString();
+
+            site.Sql("insert into Potential (PotentialName, CourseID, CourseName, DateAndTime, Phone, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, LastPostTime, InsertTime) values ('周五', 1, '英语', '2026-12-01', '13911112222', 1, '一般', 1, '系统管理员', 1, '总校', '2026-12-01', '2026-12-01')");
+            long pid = (long)site.Sql("select max(PotentialID) from Potential");
+            Assert.Contains("Reply.aspx?PotentialID=" + pid, c.Get("ConsultManage/PotentialList.aspx"));
+            // 选回访结果后页面只列出该状态（及共享）的原因
+            c.Get("ConsultManage/Reply.aspx?PotentialID=" + pid);
+            Dictionary<string, string> f = new Dictionary<string, string> { { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "ddlStatus", "3" }, { "tbxContent", "" }, { "tbxNextReplyDate", "" }, { "__EVENTTARGET", "ddlStatus" } };
+            c.Post(f);
+            Assert.Contains("value=\"" + reason + "\">价格原因", c.Body);
+            f["__EVENTTARGET"] = "";
+            f["ddlStatusReason"] = reason;
+            c.Post(new Dictionary<string, string>(f) { { "btnSubmit", "确 定" } });
+            Assert.Equal("价格原因|3", site.Sql("select Content || '|' || StatusID from Reply where PotentialID = " + pid));
+            Assert.Equal("价格原因", site.Sql("select StatusReasonName from Potential where PotentialID = " + pid));
+        }
+
+        [Fact]
+        public void Academic_affairs_opens_a_one_to_one_class_for_a_bought_lesson_item()
+        {
+            long sid = NewStudent("一对一生");
+            SiteClient c = Admin();
+            Sell(c, sid, "1$0", "1", "10", "100.00");
+            string item = site.Sql("select max(BillItemID) from BillItem").ToString();
+            c.Get("Affairs/POST_OneClass.aspx?StudentID=" + sid + "&ProductID=1&BillItemID=" + item);
+            Assert.Contains("value=\"10\" name=\"tbxLessons\"", c.Body);
+            string classID = Regex.Match(c.Body, "value=\"(\\d+)\" name=\"tbxClassID\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string>
+            {
+                { "tbxClassID", classID }, { "tbxClassName", "一对一钢琴" }, { "ddlCourse", "1" }, { "tbxStartDate", "2026-12-20" }, { "ddlTeacher", "1" },
+                { "ddlSchool", "1" }, { "ddlClassroom", "1" }, { "tbxLessonMinute", "45" }, { "ddlAutoAbsent", "-1" }, { "ddlAbsentDepleteLesson", "-1" },
+                { "ddlLeaveDepleteLesson", "-1" }, { "ddlAutoAttendLD", "-1" }, { "tbxLessons", "10" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") },
+                { "ddlContinueReg", "0" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "创建班级" }
+            });
+            Assert.Equal(1L, site.Sql("select count(*) from Class where ClassType = 1 and ClassName = '一对一钢琴'"));
+            Assert.Equal(10m, Convert.ToDecimal(site.Sql("select StuClass.Lessons from StuClass, Class where StuClass.ClassID = Class.ClassID and Class.ClassName = '一对一钢琴' and StuClass.StudentID = " + sid)));
+        }
+    }
+
+    /// <summary>
+    /// 顾问占有公共资源中的潜在学员。公共资源模式（PotentialMode 3）在站点的 Web.config 中，故本测试改好 Web.config
+    /// 再启动自己的站点，测试后复原；与别的写 Web.config 的测试不并行。
+    /// </summary>
+    [Collection("swq")]
+    public class PublicPotentialsTests
+    {
+        [Fact]
+        public void Consultant_takes_a_public_prospect_into_own_list()
+        {
+            string config = ServiceTests.WebConfigPath();
+            string old = File.ReadAllText(config);
+            File.WriteAllText(config, old.Replace("</appSettings>", "<add key=\"PotentialMode\" value=\"3\" /></appSettings>"));
+            try
+            {
+                using (SiteFixture site = new SiteFixture())
+                {
+                    site.Sql("insert into Potential (PotentialName, CourseID, CourseName, DateAndTime, Phone, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, IsPublic, LastPostTime, InsertTime) values ('公共甲', 1, '英语', '2026-12-01', '13911113333', 1, '一般', 0, '', 1, '总校', 1, '2026-12-01', '2026-12-01')");
+                    SiteClient c = new SiteClient(site);
+                    c.Login("admin", "admin");
+                    c.Get("Consultant/PublicPotentials.aspx");
+                    Assert.Contains("公共甲", c.Body);
+                    Match take = Regex.Match(c.Body, "__doPostBack\\(&#39;([^&]*btnPrivate)&#39;");
+                    c.Post(new Dictionary<string, string> { { "__EVENTTARGET", take.Groups[1].Value }, { "__EVENTARGUMENT", "" } });
+                    Assert.Equal("0|1", site.Sql("select IsPublic || '|' || UserID from Potential where PotentialName = '公共甲'"));
+                    Assert.DoesNotContain("公共甲", c.Body);
+                }
+            }
+            finally
+            {
+                File.WriteAllText(config, old);
+            }
+        }
+    }
+}
