@@ -33,7 +33,6 @@
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="BillItemID" OnRowDataBound="GridView1_RowDataBound" OnRowCreated="GridView1_RowCreated" OnRowEditing="GridView1_RowEditing" OnRowUpdating="GridView1_RowUpdating" OnRowCancelingEdit="GridView1_RowCancelingEdit" OnRowDeleting="GridView1_RowDeleting">
             <Columns>
                 <asp:BoundField DataField="ProductName" HeaderText="产品" ReadOnly="True" />
-                <asp:BoundField DataField="ServiceName" HeaderText="班级/仓库" ReadOnly="True" />
                 <asp:TemplateField HeaderText="单价">
                     <ItemTemplate><%# Eval("UnitPrice", "{0:0.##}") %></ItemTemplate>
                     <EditItemTemplate><asp:TextBox ID="tbxUnitPrice" runat="server" Width="60px" Text='<%# Eval("UnitPrice", "{0:0.##}") %>'></asp:TextBox></EditItemTemplate>
