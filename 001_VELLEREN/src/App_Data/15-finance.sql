@@ -6,7 +6,7 @@ CREATE TRIGGER BillItemDealWithState AFTER INSERT ON BillItem BEGIN UPDATE BillI
 CREATE TRIGGER BillItemDealWithState2 AFTER UPDATE OF ServiceState ON BillItem BEGIN UPDATE BillItem SET DealWithState = NEW.ServiceState WHERE BillItemID = NEW.BillItemID; END;
 -- a fee item whose QuantifiedType is -1 has no service period to keep (Finance/StuProduct links the others to Finance/PostStuFeeItem)
 ALTER TABLE FeeItem ADD QuantifiedType int NOT NULL DEFAULT 0;
--- Finance/StuFeeItem checks who may edit a student's fee item by its entry time
+-- Finance/StuFeeItem and Register/StuFeeItem check who may edit a student's fee item by its entry time
 ALTER TABLE StuFeeItem ADD InsertTime datetime NULL;
 -- side menu: the finance department's entry pages (PurviewID as each page checks it in Page_Load)
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2040, 4, N'学员', 'Finance/StudentList.aspx', '', 0, 4, 0, 20);

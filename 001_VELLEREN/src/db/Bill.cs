@@ -57,41 +57,40 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 学员的全部消费明细（含账单日期）
+            /// 学员的全部消费明细（学员已购项目）
             /// </summary>
             public static DataTable GetBillItems(int StudentID)
             {
-                return GetBillItems(StudentID, null);
+                return GetBillItems(StudentID, "");
             }
 
             /// <summary>
-            /// 学员的消费明细（含账单日期与学员）；BillItemIDs 为以逗号分隔的明细编号，空时为全部
+            /// 学员的消费明细（含账单日期与学员）；BillItemIDs 为以逗号分隔的明细编号，空时为全部。
+            /// 退货单以这些行为退货行，其 SellID 为所退的消费明细编号
             /// </summary>
             public static DataTable GetBillItems(int StudentID, string BillItemIDs)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 ps.Add(Param("@StudentID", OleDbType.Integer, StudentID));
                 string sql = "Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.StudentID, Bill.StudentName from BillItem, Bill where BillItem.BillID = Bill.BillID and Bill.StudentID = @StudentID";
-                if (!string.IsNullOrEmpty(BillItemIDs))
+                string marks = IdParams(BillItemIDs, ps);
+                if (marks != "") sql += " and BillItem.BillItemID in (" + marks + ")";
+                DataTable dt = Query(sql + " order by BillItem.BillItemID", ps.ToArray());
+                foreach (DataRow dr in dt.Rows)
                 {
-                    List<string> marks = new List<string>();
-                    foreach (string s in BillItemIDs.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
-                    {
-                        marks.Add("@ID" + marks.Count);
-                        ps.Add(Param("@ID" + (marks.Count - 1), OleDbType.Integer, int.Parse(s.Trim())));
-                    }
-                    if (marks.Count > 0) sql += " and BillItem.BillItemID in (" + string.Join(",", marks.ToArray()) + ")";
+                    dr["SellID"] = dr["BillItemID"];
                 }
-                return Query(sql + " order by BillItem.BillItemID", ps.ToArray());
+                return dt;
             }
 
             /// <summary>
-            /// 为选班购买课时的消费明细
+            /// 为选班购买课时的消费明细：课时包属于该选班的，及选班最近一次续费的
             /// </summary>
             public static DataTable GetBuyLessons(int StuClassID)
             {
-                return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.TrueName from BillItem, Bill where BillItem.BillID = Bill.BillID and BillItem.ProductType = 1 and BillItem.ServiceID = @StuClassID order by Bill.DateAndTime",
-                    Param("@StuClassID", OleDbType.Integer, StuClassID));
+                return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.TrueName from BillItem, Bill where BillItem.BillID = Bill.BillID and BillItem.ProductType = 1"
+                    + " and (BillItem.BillItemID in (Select BillItemID from StuCourse where StuClassID = @StuClassID) or BillItem.BillItemID = (Select LastBillItemID from StuClass where StuClassID = @StuClassID2)) order by Bill.DateAndTime",
+                    Param("@StuClassID", OleDbType.Integer, StuClassID), Param("@StuClassID2", OleDbType.Integer, StuClassID));
             }
 
             /// <summary>
