@@ -36,6 +36,9 @@ start() {
     fi
     user=""
     [ "$(id -u)" = 0 ] && user="user root;"
+    # 站点中每个页面、处理程序、服务文件的地址，不分大小写（nginx.conf 的 map 用）
+    (cd "$SITE" && find . \( -name '*.aspx' -o -name '*.ashx' -o -name '*.asmx' \) -not -path './bin/*' -not -path './obj/*') \
+        | awk '{ p = substr($0, 2); k = p; gsub(/\./, "\\.", k); print "~*^" k "$ " p ";" }' > "$RUN/site-files.conf"
     cat > "$RUN/nginx.conf" <<EOF
 $user
 daemon on;
@@ -51,13 +54,18 @@ http {
     proxy_temp_path $RUN/tmp/proxy;
     uwsgi_temp_path $RUN/tmp/uwsgi;
     scgi_temp_path $RUN/tmp/scgi;
+    map \$uri \$site_file {
+        default "";
+        include $RUN/site-files.conf;
+    }
     client_max_body_size 40m;
     server {
         listen 127.0.0.1:$PORT;
         root $SITE;
         index Default.aspx default.aspx;
-        # 页面转向 Error.aspx（MTUN.cs），文件名为 error.aspx；IIS 不分大小写，这里同样对上
-        rewrite ^/Error\.aspx\$ /error.aspx last;
+        # IIS 不分文件名的大小写，程序的链接也不分（Error.aspx 与 error.aspx、teacherleft.aspx 等）；Mono 只在
+        # 页面编译过后才不分，故按站点中的页面文件改写请求的地址
+        if (\$site_file) { rewrite ^ \$site_file last; }
         location ~ /(bin|obj|App_Data)/ { deny all; }
         location ~* \.config$ { deny all; }
         location / {
