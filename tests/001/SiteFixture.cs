@@ -109,6 +109,10 @@ namespace Tests
         /// 不为空时作为请求的 Referer（如 Report/SilverReport 只回应从统计页打开的请求）
         /// </summary>
         public string Referer;
+        /// <summary>
+        /// 不为空时作为请求的 User-Agent（如学员购课页按浏览器是否为微信决定支付方式）
+        /// </summary>
+        public string UserAgent;
 
         public SiteClient(SiteFixture site)
         {
@@ -170,6 +174,7 @@ namespace Tests
                 req.CookieContainer = cookies;
                 req.AllowAutoRedirect = false;
                 if (Referer != null) req.Referer = Referer;
+                if (UserAgent != null) req.UserAgent = UserAgent;
                 req.Timeout = 180000;
                 if (post != null)
                 {

@@ -146,8 +146,9 @@ namespace VELLEREN.Kernel
             values = pi.db.getValues(Comm, "Select UnitID,UnitName from BillItem where BillItemID = @BillItemID"
                 , true
                 , pi.db.Param("@BillItemID", OleDbType.Integer, LastBillItemID));
-            int LastUnitID = (int)values[0];//学员购买此班级课程的最后一个单据的单位类型1 或 2
-            string LastUnitName = values[1].ToString();
+            // 没有消费明细的选班（LastBillItemID 为 0：从钱包扣款、以课时包选班）没有购买单位，不按单据退费
+            int LastUnitID = values.Count > 0 ? (int)values[0] : 0;//学员购买此班级课程的最后一个单据的单位类型1 或 2
+            string LastUnitName = values.Count > 0 ? values[1].ToString() : "";
 
             info.QType = QType;
 

@@ -1122,13 +1122,20 @@ namespace VELLEREN.Kernel
                         StudentID));
                     string StudentName = objs[0].ToString();
 
-                    DataTable dt = StuCourseManager.GetStuCourse(StuCourseID);
-                    if (dt.Rows.Count == 0)
-                        ErrorManger.Throw(string.Format("编号为{0}的课时包不存在。", StuCourseID));
-
-                    // The enrolment's unit price is taken from the lesson package, not from the
-                    // course.
-                    decimal UnitPrice = (decimal)dt.Rows[0]["UnitPrice"];
+                    // The enrolment's unit price is taken from the lesson package; with no package
+                    // (0, 从钱包扣款) it is the course's price per lesson.
+                    decimal UnitPrice;
+                    if (StuCourseID == 0)
+                    {
+                        UnitPrice = StuCourseManager.GetCourseUnitPrice1(Comm, CourseID);
+                    }
+                    else
+                    {
+                        DataTable dt = StuCourseManager.GetStuCourse(StuCourseID);
+                        if (dt.Rows.Count == 0)
+                            ErrorManger.Throw(string.Format("编号为{0}的课时包不存在。", StuCourseID));
+                        UnitPrice = (decimal)dt.Rows[0]["UnitPrice"];
+                    }
                     //创建班级
                     db.Class.InsertClass(Comm, ClassID,
                         ClassName, CourseID, CourseName, ClassType,

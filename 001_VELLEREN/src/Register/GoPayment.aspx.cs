@@ -244,6 +244,19 @@ namespace VELLEREN.Register
                         int.Parse(ddlUser.SelectedValue), ddlUser.SelectedItem.Text, 
                         long.Parse(Request.QueryString["BillID"]), PaymentCreateType.消费单);
 
+                    // 学员自助购班的账单（课程明细的 KeyID 为班号）付清（PaymentState 1 相符、3 多付）后给学员选班，与微信支付回调（weixin/notify）相同
+                    long billID = long.Parse(Request.QueryString["BillID"]);
+                    int paymentState = (int)db.GetValue("Bill", "PaymentState", "BillID", billID);
+                    if (paymentState == 1 || paymentState == 3)
+                    {
+                        foreach (DataRow row in pi.db.getDT("select BillItemID, KeyID from BillItem where ProductType = 1 and ServiceState = 0 and KeyID > 0 and BillID = @BillID", false, false,
+                            pi.db.Param("@BillID", OleDbType.BigInt, billID)).Rows)
+                        {
+                            StuBuyManager.AddClass((int)row["BillItemID"], (int)row["KeyID"], int.Parse(ddlPostSchool.SelectedValue), int.Parse(ddlUser.SelectedValue));
+                            StuBuyManager.ClearLockClass((int)row["KeyID"], int.Parse(labStudentID.Text));
+                        }
+                    }
+
                     if (cbxSMS.Checked)
                     {
                         swq.SystemMsg.Event_Payment(paymentid, "交费", ddlPayMethod.SelectedValue,

@@ -36,7 +36,7 @@
                     <asp:Panel ID="plEdit" runat="server">
                         <asp:DropDownList ID="ddlCourseType" runat="server" DataTextField="CourseTypeName" DataValueField="CourseTypeID" DataSource='<%# VELLEREN.swq.Cache.GetCourseType() %>'></asp:DropDownList>
                         <asp:TextBox ID="tbxCourseName" runat="server" Text='<%# Eval("CourseName") %>'></asp:TextBox>
-                        <asp:DropDownList ID="ddlUnit" runat="server" OnSelectedIndexChanged="gvddlUnit_SelectedIndexChanged">
+                        <asp:DropDownList ID="ddlUnit" runat="server" OnSelectedIndexChanged="gvddlUnit_SelectedIndexChanged" SelectedValue='<%# Eval("UnitID").ToString() == "1" ? "2" : "1" %>'>
                             <asp:ListItem Value="1">期</asp:ListItem>
                             <asp:ListItem Value="2">课时</asp:ListItem>
                         </asp:DropDownList>

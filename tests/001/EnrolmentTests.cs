@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 001 的报班、点名与异动（issue 18 之 5–8）：课时包学员的点名、学员自助购课（课时与期两种单位）、
+    /// 从钱包扣款的一对一开班、学员自助下单后前台收款入班、这种选班的退班，经 HTTP 访问启动的站点。
+    /// </summary>
+    public class EnrolmentTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public EnrolmentTests(SiteFixture site)
+        {
+            this.site = site;
+            // 课程由系统的课程页新增：钢琴按课时（100/课时）、美术按期（1200/期）；各测试共用，只建一次
+            if ((long)site.Sql("select count(*) from Course") == 0)
+            {
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                foreach (string[] course in new[] { new[] { "钢琴", "2", "100" }, new[] { "美术", "1", "1200" } })
+                {
+                    c.Get("Mobile/Admin/Course.aspx");
+                    c.Post(new Dictionary<string, string> { { "ddlCourseType", "1" }, { "tbxCourseName", course[0] }, { "ddlUnit", course[1] }, { "tbxUnitPrice", course[2] }, { "tbxLessonMinute", "45" }, { "btnAdd", "新 增" } });
+                }
+                site.Sql("insert into Classroom (ClassroomName, SchoolID, Seating, Orders, LockState) values ('101', 1, 10, 1, 1)");
+                // 钢琴班、美术班各 12 课时、10 个座位（试用版最多 5 个班，各测试共用）
+                site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, PlanCount, Lessons, StartDate, SchoolID, SchoolName) values (20260201, '钢琴班', 1, '钢琴', 10, 12, '2026-03-01', 1, '总校')");
+                site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, PlanCount, Lessons, StartDate, SchoolID, SchoolName) values (20260202, '美术班', 2, '美术', 10, 12, '2026-03-01', 1, '总校')");
+            }
+        }
+
+        #region 辅助
+        /// <summary>
+        /// 一个学员，钱包里先充了 money；返回学号
+        /// </summary>
+        private long NewStudent(string name, decimal money)
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, Password, AvailableMoney) values ('" + name + "', 1, '总校', 'pw1', " + money + ")");
+            long id = (long)site.Sql("select max(StudentID) from Student");
+            if (money > 0) site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMoney, DateAndTime, UserID, TrueName, InsertTime) values (" + id + ", '" + name + "', 1, '交费', 1, " + money + ", '2026-03-01', 1, '系统管理员', '2026-03-01')");
+            return id;
+        }
+
+        /// <summary>
+        /// 学员在手机学员端登录
+        /// </summary>
+        private SiteClient StudentLogin(long studentID)
+        {
+            SiteClient c = new SiteClient(site);
+            c.UserAgent = "Mozilla/5.0";
+            // 员工登录页留下验证码的 Cookie（手机登录页用同一验证码控件）
+            c.Login("nobody", "x");
+            c.Get("Mobile/Login.aspx");
+            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", studentID.ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            return c;
+        }
+
+        private decimal Money(string sql)
+        {
+            return Convert.ToDecimal(site.Sql(sql));
+        }
+        #endregion
+
+        [Fact]
+        public void Course_page_stores_lessons_as_unit_1_and_terms_as_unit_2()
+        {
+            Assert.Equal("1课时", site.Sql("select UnitID || UnitName from Course where CourseName = '钢琴'"));
+            Assert.Equal("2期", site.Sql("select UnitID || UnitName from Course where CourseName = '美术'"));
+        }
+
+        [Fact]
+        public void Student_buys_a_lesson_course_and_a_term_course_from_the_wallet()
+        {
+            long sid = NewStudent("自助生", 3000);
+            SiteClient c = StudentLogin(sid);
+
+            // 按课时：列出可买的课时数与价格，买 10 课时
+            c.Get("Mobile/Student/BuyClass.aspx?ClassID=20260201");
+            Assert.Contains("<option value=\"10\">10&#215;￥100.00</option>", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlAmount", "10" }, { "btnBuy", "购 买" } });
+            // 按期：数量为 1，价格为一期
+            c.Get("Mobile/Student/BuyClass.aspx?ClassID=20260202");
+            Assert.Contains("￥1,200.00", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlAmount", "1" }, { "btnBuy", "购 买" } });
+
+            Assert.Equal("10|100|1", site.Sql("select Lessons || '|' || UnitPrice || '|' || QType from StuClass where StudentID = " + sid + " and ClassID = 20260201"));
+            Assert.Equal("1|1200|2", site.Sql("select Lessons || '|' || UnitPrice || '|' || QType from StuClass where StudentID = " + sid + " and ClassID = 20260202"));
+            // 每门课一张已付清的账单，课程明细记下生成的课时包（ServiceID 在开单时为空）
+            Assert.Equal(2L, site.Sql("select count(*) from Bill where StudentID = " + sid + " and PaymentState = 1"));
+            Assert.Equal(2L, site.Sql("select count(*) from BillItem join StuCourse on StuCourse.StuCourseID = BillItem.ServiceID where BillItem.ServiceState = 1 and StuCourse.StudentID = " + sid));
+            Assert.Equal(800m, Money("select AvailableMoney from Student where StudentID = " + sid));
+        }
+
+        [Fact]
+        public void Roll_call_on_a_bought_package_writes_the_attendance_and_uses_up_its_lessons()
+        {
+            long sid = NewStudent("点名生", 0);
+            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UnitID, UseScope, LockState) values (" + sid + ", '钢琴10课时', 1, '钢琴', 1000, 10, 100, 1, 0, 1)");
+            long stuCourseID = (long)site.Sql("select max(StuCourseID) from StuCourse");
+            site.Sql("insert into StuClass (StuCourseID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (" + stuCourseID + ", " + sid + ", '点名生', 20260201, '钢琴班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
+            long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
+            site.Sql("update StuCourse set StuClassID = " + stuClassID + " where StuCourseID = " + stuCourseID);
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260201, '第一课', '2026-03-02 08:00:00', '2026-03-02 09:30:00', 2, 1, 1, '系统管理员', 0)");
+            long lessonTimeID = (long)site.Sql("select max(LessonTimeID) from LessonTime");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=20260201&LessonTimeID=" + lessonTimeID);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "1" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
+
+            // 考勤从课时包扣：2 课时按包的单价 100
+            Assert.Equal("2|200", site.Sql("select Lessons || '|' || Price from Attend where StuClassID = " + stuClassID + " and StuCourseID = " + stuCourseID + " and LessonTimeID = " + lessonTimeID));
+            // 课时包剩 8 课时，消耗 200
+            Assert.Equal("8|200", site.Sql("select (Lessons - ConsumeLessons + BackLessons) || '|' || ConsumeFee from StuCourse where StuCourseID = " + stuCourseID));
+        }
+
+        [Fact]
+        public void One_to_one_class_paid_from_the_wallet_charges_the_course_price_per_lesson()
+        {
+            long sid = NewStudent("钱包生", 0);
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostOneClass.aspx?StudentID=" + sid);
+            string classID = Regex.Match(c.Body, "value=\"(\\d+)\" name=\"tbxClassID\"").Groups[1].Value;
+            Dictionary<string, string> f = new Dictionary<string, string>
+            {
+                { "ddlStuType", "0" }, { "ddlStuCourse", "0" }, { "ddlCourseType", "1" }, { "tbxClassID", classID },
+                { "ddlAutoAbsent", "-1" }, { "ddlAbsentDepleteLesson", "-1" }, { "ddlLeaveDepleteLesson", "-1" },
+                { "ddlAutoAttendLD", "-1" }, { "ddlContinueReg", "0" }, { "ddlSourceClass", "0" }, { "__EVENTTARGET", "ddlCourseType" }
+            };
+            c.Post(f);
+            f["__EVENTTARGET"] = "";
+            f["ddlCourse"] = "1";
+            f["tbxClassName"] = "钢琴一对一";
+            f["tbxLessons"] = "10";
+            f["tbxLessonMinute"] = "45";
+            f["tbxStartDate"] = DateTime.Today.ToString("yyyy-MM-dd");
+            f["ddlTeacher"] = "1";
+            f["ddlSchool"] = "1";
+            f["ddlClassroom"] = "1";
+            f["ddlPostSchool"] = "1";
+            f["ddlUser"] = "1";
+            f["tbxDateAndTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            f["btnSubmit"] = "创建班级";
+            c.Post(f);
+
+            // 不用课时包：选班的单价为课程的课时单价，考勤时从钱包扣
+            Assert.Equal("0|100|10", site.Sql("select StuCourseID || '|' || UnitPrice || '|' || Lessons from StuClass where StudentID = " + sid + " and ClassID = " + classID));
+            Assert.Equal(0L, site.Sql("select count(*) from Bill where StudentID = " + sid));
+        }
+
+        [Fact]
+        public void Bill_the_student_ordered_and_paid_at_the_desk_puts_the_student_in_the_class()
+        {
+            long sid = NewStudent("欠费生", 0);
+            SiteClient s = StudentLogin(sid);
+            s.Get("Mobile/Student/BuyClass.aspx?ClassID=20260201");
+            // 钱包不够：开出待付的账单，转去在线支付
+            s.Post(new Dictionary<string, string> { { "ddlAmount", "10" }, { "btnBuy", "购 买" } });
+            Assert.Contains("wxpayment.aspx?studentid=" + sid + "&price=1000", s.Body);
+            long billID = (long)site.Sql("select BillID from Bill where StudentID = " + sid);
+            Assert.Equal(0L, site.Sql("select count(*) from StuClass where StudentID = " + sid));
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/GoPayment.aspx?StudentID=" + sid + "&BillID=" + billID);
+            c.Post(new Dictionary<string, string> { { "ddlPayMethod", "1" }, { "tbxPayMoney", "1000" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "确 定" } });
+
+            Assert.Equal("1|1000", site.Sql("select PaymentState || '|' || Payed from Bill where BillID = " + billID));
+            Assert.Equal("10|100", site.Sql("select Lessons || '|' || UnitPrice from StuClass where StudentID = " + sid + " and ClassID = 20260201"));
+            Assert.Equal(1L, site.Sql("select count(*) from BillItem where ServiceState = 1 and BillID = " + billID));
+            // 现金即充即扣，钱包不变；座位的锁定已放开
+            Assert.Equal(0m, Money("select AvailableMoney from Student where StudentID = " + sid));
+            Assert.Equal(0L, site.Sql("select count(*) from GrabClass where StudentID = " + sid));
+        }
+
+        [Fact]
+        public void Leaving_a_class_entered_with_a_lesson_package_keeps_the_money_in_the_package()
+        {
+            long sid = NewStudent("退班生", 0);
+            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UnitID, UseScope, LockState) values (" + sid + ", '钢琴10课时', 1, '钢琴', 1000, 10, 100, 1, 0, 1)");
+            long stuCourseID = (long)site.Sql("select max(StuCourseID) from StuCourse");
+            site.Sql("insert into StuClass (StuCourseID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (" + stuCourseID + ", " + sid + ", '退班生', 20260201, '钢琴班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
+            long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 选班没有消费明细（LastBillItemID 为 0）：不按单据退费
+            c.Get("Affairs/PostChange.aspx?StuClassID=" + stuClassID);
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlChangeType", "5" }, { "QuantifiedCol1$colLessons", "10" }, { "QuantifiedCol1$colExpiryDate", "" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "退班" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+
+            Assert.Equal("5|10|0", site.Sql("select ChangeType || '|' || Lessons || '|' || IntoAccount from Change where StuClassID = " + stuClassID));
+            Assert.Equal("0|5", site.Sql("select Lessons || '|' || ScStateID from StuClass where StuClassID = " + stuClassID));
+            // 课时包的 10 课时仍可用（另报班或退课时包）
+            Assert.Equal(10m, Money("select Lessons - ConsumeLessons + BackLessons from StuCourse where StuCourseID = " + stuCourseID));
+            Assert.Equal(0m, Money("select AvailableMoney from Student where StudentID = " + sid));
+        }
+    }
+}
