@@ -370,7 +370,7 @@ CREATE TABLE Commodity (
     UnitPrice money NOT NULL DEFAULT 0,
     Specification nvarchar(100) NULL,
     WarnAmount int NOT NULL DEFAULT 0,
-    Amount money NOT NULL DEFAULT 0,
+    Amount int NOT NULL DEFAULT 0,
     StoreCount int NOT NULL DEFAULT 0,
     AllowPoints int NOT NULL DEFAULT 0,
     Points int NOT NULL DEFAULT 0,
