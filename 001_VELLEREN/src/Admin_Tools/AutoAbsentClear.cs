@@ -109,7 +109,7 @@ namespace VELLEREN.Admin_Tools {
                 StuClass.Lessons,
                 StuClass.DateAndTime,
                 StuClass.ExpiryDate,
-                StuClass.QuantifiedType,
+                StuClass.QType as QuantifiedType,
                 StuClass.ClassID,
                 StuClass.ClassName,
                 StuClass.StudentID,

@@ -48,3 +48,20 @@ CREATE TABLE BackLesson (
     Amount money NOT NULL DEFAULT 0,
     UnitPrice money NOT NULL DEFAULT 0
 );
+-- 退课时（Kernel/StuCourseManager.BackLessons、Register/BackLessons、Admin_Tools/AnalyzerStudent）：课时包退回的课时与退费
+CREATE TABLE BackLessons (
+    BackLessonID int IDENTITY(1,1) PRIMARY KEY,
+    BillItemID int NOT NULL DEFAULT 0,
+    StuCourseID int NOT NULL,
+    Lessons money NOT NULL DEFAULT 0,
+    UnitPrice money NOT NULL DEFAULT 0,
+    TotalPrice money NOT NULL DEFAULT 0,
+    Remark nvarchar(255) NULL,
+    PostSchoolID int NOT NULL DEFAULT 0,
+    PostSchoolName nvarchar(50) NULL,
+    UserID int NOT NULL DEFAULT 0,
+    TrueName nvarchar(50) NULL,
+    PaymentID int NOT NULL DEFAULT 0,
+    InsertTime datetime NULL
+);
+CREATE TRIGGER BackLessonsInsertTime AFTER INSERT ON BackLessons WHEN NEW.InsertTime IS NULL BEGIN UPDATE BackLessons SET InsertTime = datetime('now', 'localtime') WHERE BackLessonID = NEW.BackLessonID; END;

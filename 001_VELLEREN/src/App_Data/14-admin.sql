@@ -33,3 +33,14 @@ ALTER TABLE Search ADD Version money NOT NULL DEFAULT 0;
 ALTER TABLE Search ADD AppID int NOT NULL DEFAULT 0;
 ALTER TABLE Search ADD Source int NOT NULL DEFAULT 0;
 ALTER TABLE Search ADD Author nvarchar(50) NULL;
+
+-- 系统工具（Admin/SystemClear、ExcelImportToClass、Admin_Tools、webapi、WebService）
+-- 发送历史的渠道（系统清理按此分开清除）：1 短信，0 邮件；短信发送引擎写入的都是短信
+ALTER TABLE SendLog ADD SendTo int NOT NULL DEFAULT 1;
+-- 侧边菜单中这些页面的入口（PurviewID 为页面 Page_Load 检查的权限）
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2100, 9, N'学员导入到班', 'Admin/ExcelImportToClass.aspx', '', 0, 9, 158, 2100);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2101, 9, N'系统清理', 'Admin/SystemClear.aspx', '', 0, 9, 164, 2101);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2102, 9, N'学员数据分析', 'Admin_Tools/AnalyzerStudent.aspx', '', 0, 9, 161, 2102);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2103, 9, N'清除自动缺勤', 'Admin_Tools/AutoAbsentClear.aspx', '', 0, 9, 161, 2103);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2104, 9, N'合并校区', 'Admin_Tools/MergeClass.aspx', '', 0, 9, 156, 2104);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2105, 8, N'系统公告', 'Admin/AnnList.aspx', '', 0, 8, 140, 2105);
