@@ -399,7 +399,7 @@ namespace VELLEREN . Class
                         // new entry.
                         swq.Cache.RemoveCache("caDictionary");
                  
-                    swq.Web.Goto("ClassList.aspx");
+                    swq.Web.Goto("../Register/ClassList.aspx");
                 }
                 else
                 {

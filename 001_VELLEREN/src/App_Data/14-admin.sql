@@ -44,3 +44,23 @@ INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID,
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2103, 9, N'清除自动缺勤', 'Admin_Tools/AutoAbsentClear.aspx', '', 0, 9, 161, 2103);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2104, 9, N'合并校区', 'Admin_Tools/MergeClass.aspx', '', 0, 9, 156, 2104);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2105, 8, N'系统公告', 'Admin/AnnList.aspx', '', 0, 8, 140, 2105);
+-- 数据导入的批次（Kernel/ImportManager.Log）：DataType 见 ImportType，State 为 0 时该批已撤销
+CREATE TABLE ImportLog (
+    ImportBatchID int IDENTITY(1,1) PRIMARY KEY,
+    FileName nvarchar(100) NULL,
+    FileSize int NOT NULL DEFAULT 0,
+    [Rows] int NOT NULL DEFAULT 0,
+    [DataType] int NOT NULL DEFAULT 0,
+    DateAndTime datetime NULL,
+    UserID int NOT NULL DEFAULT 0,
+    TrueName nvarchar(50) NULL,
+    State int NOT NULL DEFAULT 1
+);
+-- 学员对老师的评价（删除学员时一并删除，改名时随之更名：Student.2.cs、Constraint.cs）
+CREATE TABLE EvalTeacher (
+    EvalTeacherID int IDENTITY(1,1) PRIMARY KEY,
+    TeacherID int NOT NULL DEFAULT 0,
+    TeacherName nvarchar(50) NULL,
+    StudentID int NOT NULL DEFAULT 0,
+    StudentName nvarchar(50) NULL
+);

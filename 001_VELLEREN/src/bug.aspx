@@ -1,0 +1,12 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="VELLEREN.SendBug" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <meta charset="utf-8" />
+    <title>发送错误报告</title>
+</head>
+<body>
+    <form id="Form1" runat="server">
+    </form>
+</body>
+</html>
