@@ -44,6 +44,7 @@ INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID,
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2103, 9, N'清除自动缺勤', 'Admin_Tools/AutoAbsentClear.aspx', '', 0, 9, 161, 2103);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2104, 9, N'合并校区', 'Admin_Tools/MergeClass.aspx', '', 0, 9, 156, 2104);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2105, 8, N'系统公告', 'Admin/AnnList.aspx', '', 0, 8, 140, 2105);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2106, 8, N'失败短信', 'SMS/sys_Failure_perform.aspx', '', 0, 8, 136, 2106);
 -- 数据导入的批次（Kernel/ImportManager.Log）：DataType 见 ImportType，State 为 0 时该批已撤销
 CREATE TABLE ImportLog (
     ImportBatchID int IDENTITY(1,1) PRIMARY KEY,
