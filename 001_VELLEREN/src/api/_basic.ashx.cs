@@ -40,7 +40,7 @@ namespace VELLEREN.api
                                 uinfo.face = swq.URLAuthority + swq.SystemVirtualPath + "GetUserPhoto.aspx?userid=" + uinfo.userid + "&sin=" + swq.Tools.Md5(swq.myappid);
                             uinfo.sex = (int)dr["Sex"];
                             uinfo.course = dr["Course"].ToString();
-                            uinfo.phone = dr["MobileTel"].ToString();
+                            uinfo.phone = dr["Phone"].ToString();
                             uinfo.resume = dr["Resume"].ToString();                            
                             uinfo.birthday = dr["Birthday"].ToString();
                             uinfo.diploma = dr["Diploma"].ToString();

@@ -35,14 +35,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 带参数的查询
+            /// 带参数的查询（结果表名为 tb，Web 服务才能把它序列化返回）
             /// </summary>
             public static DataTable GetDataTable(string sql, List<IDbDataParameter> parms)
             {
                 using (OleDbConnection Conn = new OleDbConnection(connectionString))
                 {
                     Conn.Open();
-                    DataTable dt = new DataTable();
+                    DataTable dt = new DataTable("tb");
                     new OleDbDataAdapter(Command(Conn, sql, parms)).Fill(dt);
                     return dt;
                 }
