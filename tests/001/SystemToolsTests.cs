@@ -1,0 +1,466 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 系统工具与服务的页面（公告、学员字段、校区课程、系统清理、学员数据分析、合并校区、班级统计、错误报告、
+    /// 班级与咨询的 Web 服务），经 HTTP 访问启动的站点。
+    /// </summary>
+    public class SystemToolsTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public SystemToolsTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        private SiteClient Admin()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            return c;
+        }
+
+        /// <summary>
+        /// 新建一个班（经 Class/PostClass：先选课程分类与课程，再保存），返回班号
+        /// </summary>
+        internal static long NewClass(SiteFixture site, SiteClient c, string course)
+        {
+            if ((long)site.Sql("select count(*) from Classroom") == 0) site.Sql("insert into Classroom (ClassroomName, SchoolID, Seating) values ('一号教室', 1, 30)");
+            site.Sql("insert into Course (CourseName, CourseTypeID, CourseTypeName, UnitID, UnitName, LessonMinute, Lessons, Price, UnitPrice) values ('" + course + "', 1, '默认类别', 1, '课时', 45, 20, 1000, 50)");
+            long courseID = (long)site.Sql("select max(CourseID) from Course");
+            long room = (long)site.Sql("select max(ClassroomID) from Classroom");
+            // 课程与教室由站点缓存
+            c.Get("Admin/SystemCache.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "lbnCear" } });
+            c.Get("Class/PostClass.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCourseType" }, { "ddlCourseType", "1" }, { "ddlClassType", "0" }, { "ddlSchool", "0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCourse" }, { "ddlCourseType", "1" }, { "ddlCourse", courseID.ToString() }, { "ddlClassType", "0" }, { "ddlSchool", "0" } });
+            string classID = Regex.Match(Regex.Match(c.Body, "<input[^>]*name=\"tbxClassID\"[^>]*>").Value, "value=\"(\\d+)\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "tbxClassID", classID }, { "tbxClassName", course + "班" }, { "ddlCourseType", "1" }, { "ddlCourse", courseID.ToString() }, { "ddlClassType", "0" },
+                { "ddlTeacher", "1" }, { "tbxStartDate", "2026-03-01" }, { "tbxTimeRule", "周六上午" }, { "ddlSchool", "1" }, { "tbxPlanCount", "10" }, { "ddlClassroom", room.ToString() },
+                { "tbxLessons", "20" }, { "tbxLessonMinute", "45" }, { "cbxOpenDisplay", "on" }, { "ddlAutoAbsent", "-1" }, { "ddlAbsentDepleteLesson", "-1" }, { "ddlLeaveDepleteLesson", "-1" }, { "ddlAutoAttendLD", "-1" },
+                { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            Assert.Equal(courseID, Convert.ToInt64(site.Sql("select CourseID from Class where ClassID = " + classID)));
+            return long.Parse(classID);
+        }
+
+        [Fact]
+        public void Announcement_is_posted_listed_changed_and_deleted()
+        {
+            SiteClient c = Admin();
+            c.Get("Admin/AnnPost.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxSubject", "放假通知" }, { "ddlViewer", "2" }, { "tbxContent$hidContent", "<p>元旦放假</p>" }, { "tbxDateAndTime", "2026-12-20 08:00" }, { "ddlUser", "1" }, { "btnPost", "提 交" } });
+            Assert.EndsWith("/Admin/AnnList.aspx", c.Url);
+            Assert.Contains("放假通知", c.Body);
+            long ann = (long)site.Sql("select AnnID from Ann where Subject = '放假通知'");
+            Assert.Equal("<p>元旦放假</p>", site.Sql("select Content from Ann where AnnID = " + ann));
+
+            c.Get("Admin/AnnPost.aspx?AnnID=" + ann);
+            Assert.Contains("value=\"&lt;p>元旦放假&lt;/p>\"", c.Body.Replace("&gt;", ">"));
+            c.Post(new Dictionary<string, string> { { "tbxSubject", "放假通知（改）" }, { "ddlViewer", "3" }, { "tbxContent$hidContent", "<p>元旦放假三天</p>" }, { "tbxDateAndTime", "2026-12-20 08:00" }, { "ddlUser", "1" }, { "btnPost", "提 交" } });
+            Assert.Equal(3L, Convert.ToInt64(site.Sql("select Viewer from Ann where AnnID = " + ann)));
+
+            // 主题为空时不保存
+            c.Get("Admin/AnnPost.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxSubject", "" }, { "ddlViewer", "1" }, { "tbxContent$hidContent", "无主题" }, { "tbxDateAndTime", "2026-12-20 08:00" }, { "ddlUser", "1" }, { "btnPost", "提 交" } });
+            Assert.Equal(0L, site.Sql("select count(*) from Ann where Content = '无主题'"));
+
+            c.Get("Admin/AnnList.aspx");
+            int row = Regex.Matches(c.Body.Substring(0, c.Body.IndexOf("放假通知（改）")), "<tr").Count - 1;
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl" + (row + 1).ToString("00") + "$lbnDelete" } });
+            Assert.Equal(0L, site.Sql("select count(*) from Ann where AnnID = " + ann));
+        }
+
+        [Fact]
+        public void Fields_left_out_for_a_student_role_are_hidden_on_the_registration_form()
+        {
+            SiteClient c = Admin();
+            c.Get("Admin/SetStuField.aspx?StuRoleID=1");
+            Dictionary<string, string> fields = new Dictionary<string, string> { { "btnSave", "保 存" } };
+            foreach (Match m in Regex.Matches(c.Body, "name=\"(cblField\\$\\d+)\"[^>]*value=\"(\\d+)\""))
+            {
+                // 不选 QQ（第 18 行）
+                if (m.Groups[2].Value != "18") fields[m.Groups[1].Value] = m.Groups[2].Value;
+            }
+            c.Post(fields);
+            string states = (string)site.Sql("select FieldStates from StuRole where StuRoleID = 1");
+            Assert.DoesNotContain(",18,", "," + states + ",");
+            Assert.Contains(",19,", "," + states + ",");
+
+            c.Get("Register/PostStudent.aspx");
+            Assert.Contains("id=\"tr_19\"", c.Body);
+            Assert.DoesNotContain("id=\"tr_18\"", c.Body);
+        }
+
+        [Fact]
+        public void Course_list_of_a_campus_shows_the_courses_chosen_for_it()
+        {
+            site.Sql("insert into Course (CourseName, CourseTypeID, CourseTypeName, UnitID, UnitName, LessonMinute, Lessons, Price) values ('校区书法', 1, '默认类别', 1, '课时', 45, 20, 900)");
+            site.Sql("insert into Course (CourseName, CourseTypeID, CourseTypeName, UnitID, UnitName, LessonMinute, Lessons, Price) values ('校区围棋', 1, '默认类别', 1, '课时', 45, 20, 700)");
+            long course = (long)site.Sql("select CourseID from Course where CourseName = '校区围棋'");
+            SiteClient c = Admin();
+            c.Get("Admin/SystemCache.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "lbnCear" } });
+            c.Get("Admin/SchoolAddCourses.aspx?SchoolID=1");
+            c.Post(new Dictionary<string, string> { { "ddlCourseType", "0" }, { "lbxCourses", course.ToString() }, { "btnAdd", "< 加入" } });
+            c.Post(new Dictionary<string, string> { { "ddlCourseType", "0" }, { "btnSubmit", "保 存" } });
+            Assert.Equal(course.ToString(), site.Sql("select Courses from School where SchoolID = 1"));
+
+            c.Get("Admin/SchoolCourses.aspx?SchoolID=1");
+            Assert.Contains("校区围棋", c.Body);
+            Assert.DoesNotContain("校区书法", c.Body);
+            site.Sql("update School set Courses = '' where SchoolID = 1");
+        }
+
+        [Fact]
+        public void System_clear_deletes_the_chosen_history_older_than_the_given_days_only()
+        {
+            string old = DateTime.Now.AddDays(-40).ToString("yyyy-MM-dd HH:mm:ss"), recent = DateTime.Now.AddDays(-2).ToString("yyyy-MM-dd HH:mm:ss");
+            foreach (string t in new[] { old, recent })
+            {
+                site.Sql("insert into SendLog (smsID, TargetNo, Content, Result, SendTo, SendTime) values (1, '13911110001', '短信历史', 1, 1, '" + t + "')");
+                site.Sql("insert into SendLog (smsID, TargetNo, Content, Result, SendTo, SendTime) values (1, 'a@example.com', '邮件历史', 1, 0, '" + t + "')");
+                site.Sql("insert into AppSending (ToID, ToName, Title, Content, SendTime) values (1, '系统管理员', '队列', '队列消息', '" + t + "')");
+            }
+            SiteClient c = Admin();
+            c.Get("Admin/SystemClear.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxDay4", "30" }, { "btnSubmit4", "清 除" } });
+            c.Post(new Dictionary<string, string> { { "tbxDay1", "30" }, { "btnSubmit1", "清 除" } });
+
+            Assert.Equal(1L, site.Sql("select count(*) from SendLog where Content = '短信历史'"));
+            Assert.Equal(1L, site.Sql("select count(*) from SendLog where Content = '短信历史' and SendTime = '" + recent + "'"));
+            Assert.Equal(2L, site.Sql("select count(*) from SendLog where Content = '邮件历史'"));
+            Assert.Equal(1L, site.Sql("select count(*) from AppSending where Content = '队列消息'"));
+        }
+
+        [Fact]
+        public void Student_analyzer_shows_the_students_classes_attendance_and_back_lessons()
+        {
+            long[] s = ServiceTests.Seed(site, "分析生", "80021001", "13800021001");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Remark) values (" + s[2] + ", " + s[1] + ", 1, 2, '专心听讲')");
+            site.Sql("insert into StuCourse (StudentID, CourseName, Lessons, UnitPrice) values (" + s[0] + ", '钢琴', 10, 50)");
+            long stuCourse = (long)site.Sql("select max(StuCourseID) from StuCourse");
+            site.Sql("insert into BackLessons (StuCourseID, Lessons, UnitPrice, TotalPrice, Remark, TrueName) values (" + stuCourse + ", 1, 50, 50, '退一节课', '系统管理员')");
+            SiteClient c = Admin();
+            c.Get("Admin_Tools/AnalyzerStudent.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxStudentID", s[0].ToString() }, { "btnShow", "查 看" } });
+            Assert.Contains("分析生", c.Body);
+            Assert.Contains("钢琴班", c.Body);
+            Assert.Contains("专心听讲", c.Body);
+            Assert.Contains("退一节课", c.Body);
+
+            // 从分析页删除这条考勤
+            c.Get("Admin_Tools/AnalyzerStudent.aspx?StudentID=" + s[0]);
+            string grid = c.Body.Substring(c.Body.IndexOf("id=\"gdvAttend\""));
+            Assert.Contains("gdvAttend$ctl02$lbnDelete", grid);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "gdvAttend$ctl02$lbnDelete" } });
+            Assert.Equal(0L, site.Sql("select count(*) from Attend where StuClassID = " + s[1]));
+            Assert.DoesNotContain("专心听讲", c.Body);
+        }
+
+        [Fact]
+        public void Merging_a_campus_backs_up_the_database_and_moves_its_classes_and_students()
+        {
+            site.Sql("insert into School (SchoolName, Orders, LockState) values ('合并分校', 9, 1)");
+            long school = (long)site.Sql("select max(SchoolID) from School");
+            site.Sql("insert into Class (ClassID, ClassName, SchoolID, SchoolName) values (20265001, '分校美术班', " + school + ", '合并分校')");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('分校学员', " + school + ", '合并分校')");
+            string backup = Path.Combine(SiteRoot(), "App_Data", "Backup");
+            bool made = !Directory.Exists(backup);
+            Directory.CreateDirectory(backup);
+            try
+            {
+                SiteClient c = Admin();
+                c.Get("Admin/SystemCache.aspx");
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "lbnCear" } });
+                c.Get("Admin_Tools/MergeClass.aspx");
+                // 同一校区不合并
+                c.Post(new Dictionary<string, string> { { "ddlSourceSchool", school.ToString() }, { "ddlTargetSchool", school.ToString() }, { "btnPost", "合 并" } });
+                Assert.Equal(school, Convert.ToInt64(site.Sql("select SchoolID from Class where ClassID = 20265001")));
+
+                c.Post(new Dictionary<string, string> { { "ddlSourceSchool", school.ToString() }, { "ddlTargetSchool", "1" }, { "btnPost", "合 并" } });
+                Assert.Contains("成功转移2条数据", c.Body);
+                Assert.Equal("1|总校", site.Sql("select SchoolID || '|' || SchoolName from Class where ClassID = 20265001"));
+                Assert.Equal(1L, Convert.ToInt64(site.Sql("select SchoolID from Student where StudentName = '分校学员'")));
+                Assert.Single(Directory.GetFiles(backup, "*合并校区前备份.bak"));
+            }
+            finally
+            {
+                foreach (string f in Directory.GetFiles(backup, "*合并校区前备份.bak")) File.Delete(f);
+                if (made) Directory.Delete(backup);
+            }
+        }
+
+        /// <summary>
+        /// 站点根目录（001_VELLEREN/src）
+        /// </summary>
+        internal static string SiteRoot()
+        {
+            return Path.GetDirectoryName(ServiceTests.WebConfigPath());
+        }
+
+        [Fact]
+        public void Class_statistics_page_opens_its_charts_in_the_report_page()
+        {
+            SiteClient c = Admin();
+            long classID = NewClass(site, c, "统计钢琴");
+            for (int i = 0; i < 3; i++)
+            {
+                site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, ContinueReg, SchoolID) values (" + (900 + i) + ", '统计生', " + classID + ", '统计钢琴班', 1, 1, 10, " + (i == 0 ? 1 : 0) + ", 1)");
+            }
+            c.Get("Chart/Affairs_Class.aspx?ClassID=" + classID);
+            Assert.Contains("统计钢琴班", c.Body);
+            string chart = WebUtility.HtmlDecode(Regex.Match(c.Body, "id=\"ifReport\"[^>]*src=\"([^\"]+)\"").Groups[1].Value);
+            Assert.Contains("ClassID=" + classID, chart);
+
+            // 统计图只回应从统计页打开的请求；按选班统计续报
+            SiteClient r = Admin();
+            r.Referer = c.Url;
+            r.Get("Chart/" + chart.Replace("&Type=0", "&Type=1"));
+            // 未续报 2 人、续报 1 人
+            Assert.Contains("<td>2</td>", r.Body);
+            Assert.Contains("<td>1</td>", r.Body);
+            r.Referer = null;
+            Assert.DoesNotContain("<td>2</td>", r.Get("Chart/" + chart.Replace("&Type=0", "&Type=1")));
+        }
+
+        [Fact]
+        public void Error_report_page_sends_the_report_to_the_vendor_service()
+        {
+            string log = Path.Combine(site.DataDir, "bug.log");
+            BugServer.Server server = new BugServer.Server(3368, log);
+            server.Start();
+            try
+            {
+                SiteClient c = Admin();
+                c.Get("bug.aspx");
+                Assert.Contains("发送成功", WebUtility.UrlDecode(c.Url) + c.Body);
+                string sent = File.ReadAllText(log);
+                Assert.Contains("InsertMessage", sent);
+                Assert.Contains("trueName: 系统管理员", sent);
+                Assert.Contains("stu:15", sent);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        /// <summary>
+        /// 以 HTTP POST 调用 Web 服务的方法（cookie 随客户端保存）
+        /// </summary>
+        private string Call(SiteClient c, string method, Dictionary<string, string> args)
+        {
+            c.Url = "http://127.0.0.1:" + site.Port + "/" + method;
+            c.Body = "";
+            return c.Post(args);
+        }
+
+        [Fact]
+        public void Class_service_returns_classes_to_a_user_signed_in_with_api_rights()
+        {
+            SiteClient a = Admin();
+            long classID = NewClass(site, a, "接口舞蹈");
+            SiteClient c = new SiteClient(site);
+            Assert.Contains("xsi:nil=\"true\"", Call(c, "WebService/Class.asmx/GetClass1", new Dictionary<string, string> { { "ClassID", classID.ToString() } }));
+            Assert.Contains(">-1</int>", Call(c, "WebService/Class.asmx/Login", new Dictionary<string, string> { { "UserName", "admin" }, { "Password", SiteClient.Md5("wrong") }, { "SchoolID", "1" }, { "Version", "0" } }));
+            Assert.Contains(">1</int>", Call(c, "WebService/Class.asmx/Login", new Dictionary<string, string> { { "UserName", "admin" }, { "Password", SiteClient.Md5("admin") }, { "SchoolID", "1" }, { "Version", "0" } }));
+            Assert.Contains("<ClassName>接口舞蹈班</ClassName>", Call(c, "WebService/Class.asmx/GetClass1", new Dictionary<string, string> { { "ClassID", classID.ToString() } }));
+
+            // 分页的一种以引用传入分页设置，只能以 SOAP 调用
+            string soap = "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>"
+                + "<GetClass2 xmlns=\"http://tempuri.org/\"><record><PageSize>10</PageSize><CurrentPageIndex>0</CurrentPageIndex></record><SchoolID>1</SchoolID><TeacherID>0</TeacherID>"
+                + "<ClassID>0</ClassID><ClassName>接口</ClassName><CourseTypeID>0</CourseTypeID><CourseID>0</CourseID><ClassType>-1</ClassType><StartDate></StartDate><EndDate></EndDate><StateID>0</StateID></GetClass2>"
+                + "</soap:Body></soap:Envelope>";
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + site.Port + "/WebService/Class.asmx");
+            req.Method = "POST";
+            req.ContentType = "text/xml; charset=utf-8";
+            req.Headers["SOAPAction"] = "\"http://tempuri.org/GetClass2\"";
+            req.CookieContainer = c.Cookies;
+            byte[] b = Encoding.UTF8.GetBytes(soap);
+            using (Stream s = req.GetRequestStream()) s.Write(b, 0, b.Length);
+            using (WebResponse res = req.GetResponse())
+            using (StreamReader r = new StreamReader(res.GetResponseStream(), Encoding.UTF8))
+            {
+                string body = r.ReadToEnd();
+                Assert.Contains("<ClassID>" + classID + "</ClassID>", body);
+                Assert.Contains("<RecordCount>1</RecordCount>", body);
+            }
+        }
+
+        [Fact]
+        public void Consult_service_stores_a_prospect_sent_by_a_signed_in_caller()
+        {
+            SiteClient c = new SiteClient(site);
+            Dictionary<string, string> prospect = new Dictionary<string, string> { { "PotentialName", "官网客户" }, { "CourseID", "1" }, { "CourseName", "钢琴" }, { "Sex", "1" }, { "Appellation", "" },
+                { "Tel", "" }, { "MobileTel", "13600021001" }, { "QQ", "" }, { "Email", "" }, { "TimeRule", "周末" }, { "MediaID", "1" }, { "MediaName", "网络" }, { "Remark", "官网登记" }, { "SchoolID", "1" }, { "SchoolName", "总校" } };
+            Assert.Contains(">false</boolean>", Call(c, "WebService/Consult.asmx/InsertPotentialTran", prospect));
+            Assert.Contains(">1</int>", Call(c, "WebService/Consult.asmx/Login", new Dictionary<string, string> { { "UserName", "admin" }, { "Password", SiteClient.Md5("admin") }, { "SchoolID", "1" }, { "Version", "0" } }));
+            Assert.Contains(">true</boolean>", Call(c, "WebService/Consult.asmx/InsertPotentialTran", prospect));
+
+            Assert.Equal(1L, site.Sql("select count(*) from Potential where PotentialName = '官网客户'"));
+            Assert.Equal("13600021001|周末|官网登记|系统管理员", site.Sql("select Phone || '|' || TimeRule || '|' || Remark || '|' || TrueName from Potential where PotentialName = '官网客户'"));
+        }
+    }
+
+    /// <summary>
+    /// 改过 Web.config 后启动的站点：短信开启（经 stubs/SmsService 发送，发不出）、短信帐号（也是数据接口与云存储的帐号）、
+    /// 微信开启（数据接口）、接口密钥 AccessTokenKey、每 3 秒一次的自动备份。Web.config 一改，Mono 的主机就重启运行中的站点，
+    /// 故先改好再启动，测试后停下站点、复原 Web.config、删去自动备份的文件。
+    /// </summary>
+    public sealed class ConfiguredSiteFixture : IDisposable
+    {
+        public readonly SiteFixture Site;
+        private readonly string config = ServiceTests.WebConfigPath();
+        private readonly string old;
+
+        public ConfiguredSiteFixture()
+        {
+            old = File.ReadAllText(config);
+            string s = old.Replace("<add key=\"SMSState\" value=\"false\" />", "<add key=\"SMSState\" value=\"1\" />")
+                .Replace("<add key=\"smsAccount\" value=\"\" />", "<add key=\"smsAccount\" value=\"school21\" />")
+                .Replace("<add key=\"smsPassword\" value=\"\" />", "<add key=\"smsPassword\" value=\"secret21\" />")
+                .Replace("<add key=\"wx\" value=\"0\" />", "<add key=\"wx\" value=\"1\" />")
+                .Replace("</appSettings>", "<add key=\"smsSendMode\" value=\"1\" /><add key=\"AccessTokenKey\" value=\"token21\" />"
+                    + "<add key=\"autoBackup\" value=\"true\" /><add key=\"autoBackupInterval\" value=\"0.05\" /></appSettings>");
+            File.WriteAllText(config, s);
+            try
+            {
+                Site = new SiteFixture();
+            }
+            catch
+            {
+                File.WriteAllText(config, old);
+                throw;
+            }
+        }
+
+        public void Dispose()
+        {
+            Site.Dispose();
+            File.WriteAllText(config, old);
+            foreach (string f in new[] { "autoBackup.bak", "~autoBackup.bak" }) File.Delete(Path.Combine(SystemToolsTests.SiteRoot(), "App_Data", f));
+        }
+    }
+
+    /// <summary>
+    /// 依设置工作的服务与时钟：数据接口 webapi/DATA.asmx、api 的 JSON 处理程序、短信发送失败后的失败列表、自动备份。
+    /// </summary>
+    [Collection("swq")]
+    public class SystemToolsConfigTests : IClassFixture<ConfiguredSiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public SystemToolsConfigTests(ConfiguredSiteFixture fixture)
+        {
+            site = fixture.Site;
+        }
+
+        private string Call(SiteClient c, string method, Dictionary<string, string> args)
+        {
+            c.Url = "http://127.0.0.1:" + site.Port + "/" + method;
+            c.Body = "";
+            return c.Post(args);
+        }
+
+        /// <summary>
+        /// 32 位 MD5（数据接口的 APIID、Secret 是短信帐号、密码的 32 位 MD5）
+        /// </summary>
+        private static string Md5_32(string text)
+        {
+            using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLower();
+            }
+        }
+
+        [Fact]
+        public void Data_service_runs_queries_only_after_login_with_the_api_id_and_secret()
+        {
+            SiteClient c = new SiteClient(site);
+            Dictionary<string, string> count = new Dictionary<string, string> { { "sql", "select count(*) from Users where UserName = 'admin'" } };
+            Assert.Contains(">-1</anyType>", Call(c, "webapi/DATA.asmx/SimpleExecuteScalar", count));
+            Assert.Contains(">-1</int>", Call(c, "webapi/DATA.asmx/Login", new Dictionary<string, string> { { "APIID", Md5_32("school21") }, { "Secret", Md5_32("wrong") } }));
+            Assert.Contains(">1</int>", Call(c, "webapi/DATA.asmx/Login", new Dictionary<string, string> { { "APIID", Md5_32("school21") }, { "Secret", Md5_32("secret21") } }));
+
+            Assert.Contains(">1</anyType>", Call(c, "webapi/DATA.asmx/SimpleExecuteScalar", count));
+            Assert.Contains("<TrueName>系统管理员</TrueName>", Call(c, "webapi/DATA.asmx/GetSimpleDataTable", new Dictionary<string, string> { { "sql", "select UserName, TrueName from Users" } }));
+        }
+
+        [Fact]
+        public void Api_handlers_list_campuses_users_and_open_classes_for_the_access_token()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            long classID = SystemToolsTests.NewClass(site, c, "接口钢琴");
+            Assert.Contains("\"errcode\":40001", c.Get("api/_basic.ashx?access_token=wrong&action=getschoollist"));
+            Assert.Contains("\"schoolname\":\"总校\"", c.Get("api/_basic.ashx?access_token=token21&action=getschoollist"));
+            Assert.Contains("\"truename\":\"系统管理员\"", c.Get("api/_basic.ashx?access_token=token21&action=getuser&id=1"));
+            Assert.Contains("\"classid\":" + classID + ",\"classname\":\"接口钢琴班\"", c.Get("api/_class.ashx?access_token=token21&action=getclasslist"));
+            Assert.Contains("\"classname\":\"接口钢琴班\"", c.Get("api/_basic.ashx?access_token=token21&action=getclasslist&schoolid=1"));
+        }
+
+        [Fact]
+        public void Message_the_sms_service_fails_to_send_is_listed_with_the_failures_and_sent_again()
+        {
+            long[] s = ServiceTests.Seed(site, "失败短信生", "80021101", "13800021101");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons) values (" + s[2] + ", " + s[1] + ", 1, 2)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("SMS/SendHighToStudent.aspx?action=attend&StuClassID=" + s[1] + "&LessonTimeID=" + s[2]);
+            c.Post(new Dictionary<string, string> { { "tbxContent", "{姓名}同学，今天有课。" }, { "ddlUserLevel", "1" }, { "ddlGangway", "2" }, { "btnPost", "发 送" } });
+            Assert.Equal(1L, site.Sql("select count(*) from Sending where TargetNo = '13800021101'"));
+
+            // 发送时钟每 5 秒发一次，短信网关的替身不收；错三次后记入失败的发送记录
+            DateTime end = DateTime.Now.AddSeconds(90);
+            while ((long)site.Sql("select count(*) from SendLog where TargetNo = '13800021101'") == 0 && DateTime.Now < end) System.Threading.Thread.Sleep(1000);
+            Assert.Equal(0L, Convert.ToInt64(site.Sql("select Result from SendLog where TargetNo = '13800021101'")));
+            Assert.Equal(0L, site.Sql("select count(*) from Sending where TargetNo = '13800021101'"));
+
+            c.Get("SMS/sys_Failure_perform.aspx");
+            Assert.Contains("失败短信生同学，今天有课。", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$lbtRe" } });
+            Assert.Equal(0L, site.Sql("select count(*) from SendLog where TargetNo = '13800021101'"));
+            Assert.Equal(1L, site.Sql("select count(*) from Sending where TargetNo = '13800021101'"));
+        }
+
+        [Fact]
+        public void Automatic_backup_page_writes_a_copy_of_the_database()
+        {
+            site.Sql("insert into Ann (Subject, Viewer, Content, DateAndTime, TrueName, UserID) values ('备份前的公告', 1, '', '2026-12-13 08:00:00', '系统管理员', 1)");
+            string file = Path.Combine(SystemToolsTests.SiteRoot(), "App_Data", "autoBackup.bak");
+            File.Delete(file);
+            new SiteClient(site).Get("autoBackup.aspx");
+
+            // 每 autoBackupInterval 分钟（这里 3 秒）备份一次到 App_Data/autoBackup.bak
+            string copy = Path.Combine(site.DataDir, "copy.bak");
+            DateTime end = DateTime.Now.AddSeconds(60);
+            object found = null;
+            while (found == null && DateTime.Now < end)
+            {
+                System.Threading.Thread.Sleep(1000);
+                try
+                {
+                    File.Copy(file, copy, true);
+                    using (Mono.Data.Sqlite.SqliteConnection cn = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + copy))
+                    {
+                        cn.Open();
+                        found = new Mono.Data.Sqlite.SqliteCommand("select count(*) from Ann where Subject = '备份前的公告'", cn).ExecuteScalar();
+                    }
+                }
+                catch (IOException)
+                {
+                }
+            }
+            Assert.Equal(1L, found);
+        }
+    }
+}
