@@ -48,7 +48,7 @@ CREATE TABLE BackLesson (
     Amount money NOT NULL DEFAULT 0,
     UnitPrice money NOT NULL DEFAULT 0
 );
--- 课时包退课时（Register/BackLessons、Kernel/StuCourseManager.BackLessons）：每次退掉的课时、课价与退回钱包的金额及其付款单
+-- 课时包退课时（Register/BackLessons、Kernel/StuCourseManager.BackLessons、Admin_Tools/AnalyzerStudent）：每次退掉的课时、课价与退回钱包的金额及其付款单
 CREATE TABLE BackLessons (
     BackLessonID int IDENTITY(1,1) PRIMARY KEY,
     BillItemID int NOT NULL DEFAULT 0,

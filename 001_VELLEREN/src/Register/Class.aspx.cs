@@ -129,7 +129,7 @@ namespace VELLEREN.Register
 		{
 			// A non-numeric or missing ClassID makes int.Parse throw, so only a parsed integer
 			// ever reaches the redirect URL.
-			Response.Redirect("PostClass.aspx?ClassID=" + int.Parse(Request.QueryString["ClassID"]));
+			Response.Redirect("../Class/PostClass.aspx?ClassID=" + int.Parse(Request.QueryString["ClassID"]));
 		}
 
 	}
