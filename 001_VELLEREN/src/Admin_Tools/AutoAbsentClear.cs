@@ -109,7 +109,7 @@ namespace VELLEREN.Admin_Tools {
                 StuClass.Lessons,
                 StuClass.DateAndTime,
                 StuClass.ExpiryDate,
-                StuClass.QType as QuantifiedType,
+                StuClass.QuantifiedType,
                 StuClass.ClassID,
                 StuClass.ClassName,
                 StuClass.StudentID,
