@@ -74,7 +74,10 @@ namespace VELLEREN
                     }
                     if (marks.Count > 0) sql += " and BillItem.BillItemID in (" + string.Join(",", marks.ToArray()) + ")";
                 }
-                return Query(sql + " order by BillItem.BillItemID", ps.ToArray());
+                DataTable dt = Query(sql + " order by BillItem.BillItemID", ps.ToArray());
+                // 退货单以这些明细开单：每行的 SellID 指向所退的销售明细（BillManager 退货时必需）
+                foreach (DataRow dr in dt.Rows) dr["SellID"] = dr["BillItemID"];
+                return dt;
             }
 
             /// <summary>

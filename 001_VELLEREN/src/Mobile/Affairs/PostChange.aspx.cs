@@ -264,8 +264,8 @@ namespace VELLEREN.Mobile.Affairs
         QuantifiedCol1.colProgress.MinNum = Convert.ToInt16(dt.Rows[0]["CourseProgress"]);
         QuantifiedCol1.colProgress.MaxNum = Convert.ToInt16(dt.Rows[0]["Lessons"]);
         
-        QuantifiedCol1.UIQuantifiedType = (QuantifiedType)((int)dt.Rows[0]["QuantifiedType"]);
-        int Lessons = (int)dt.Rows[0]["Lessons"]-(int)dt.Rows[0]["CourseProgress"];
+        QuantifiedCol1.UIQuantifiedType = (QuantifiedType)((int)dt.Rows[0]["QType"]);
+        int Lessons = Convert.ToInt32(dt.Rows[0]["Lessons"])-Convert.ToInt32(dt.Rows[0]["CourseProgress"]);
         QuantifiedCol1.colLessons.Items.Clear();
         for (int i = 0; i <= Lessons; i++)
         {
@@ -314,9 +314,9 @@ namespace VELLEREN.Mobile.Affairs
 
     private void accIntoAccountAndLessons(int backLessons)
     {
-      ChangeFeeAndLessons feeAndLessons = ChangeAPI.accIntoAccountAndLessons(backLessons,Int32.Parse(Request.QueryString["StuClassID"]));
+      Kernel.ChangeFeeAndLessons feeAndLessons = Kernel.ChangeManager.accIntoAccountAndLessons(backLessons,Int32.Parse(Request.QueryString["StuClassID"]));
       tbxIntoAccount.Text = feeAndLessons.Account.ToString("f2");
-      ViewState["QuantifiedType"] = feeAndLessons.QuantifiedType;
+      ViewState["QuantifiedType"] = feeAndLessons.QType;
       ViewState["backinfo"] = feeAndLessons.backInfo;
       labMsg.Text = feeAndLessons.Msg;
     }

@@ -19,7 +19,7 @@
         <asp:Button ID="btnShow" runat="server" Text="今天" OnClick="btnShow_Click" />
         <asp:Repeater ID="repBlock" runat="server">
             <ItemTemplate>
-                <div class="block"><b><%# Eval("TrueName") %></b> 收款 <%# Eval("PayMoney", "{0:0.00}") %></div>
+                <div class="block"><a href='<%# "BillDetails.aspx?UserID=" + Eval("UserID") + "&today=" + Server.UrlEncode(Request.QueryString["today"]) %>'><b><%# Eval("TrueName") %></b></a> 收款 <%# Eval("PayMoney", "{0:0.00}") %></div>
             </ItemTemplate>
         </asp:Repeater>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>

@@ -96,7 +96,7 @@ namespace VELLEREN.Mobile.Finance
                     tbxBillID.Text = dt.Rows[0]["BillID"].ToString();
                     // A bill with no stored date is shown with the current time.
                     tbxDateAndTime.Text = dt.Rows[0]["DateAndTime"] == DBNull.Value ? cDateTime.Now.ToString() : dt.Rows[0]["DateAndTime"].ToString();
-                    tbxFavourable.Text = string.Format("{0:f2}", dt.Rows[0]["Favourable"]);
+                    tbxFavourable.Text = string.Format("{0:f2}", dt.Rows[0]["Discount"]);
                     tbxPayed.Text = string.Format("{0:f2}", dt.Rows[0]["Payed"]);
                     tbxRemark.Text = dt.Rows[0]["Remark"].ToString();
 
@@ -128,12 +128,12 @@ namespace VELLEREN.Mobile.Finance
                 DataTable tb = (DataTable)this.ViewState["data"];
                 tb.Rows[e.RowIndex]["UnitPrice"] = tbxUnitPrice.Text;
                 tb.Rows[e.RowIndex]["Amount"] = tbxAmount.Text;
-                tb.Rows[e.RowIndex]["Favorable"] = swq.Tools.GetDecimal(tbxFavorable.Text);
+                tb.Rows[e.RowIndex]["Discount"] = swq.Tools.GetDecimal(tbxFavorable.Text);
                 // This is the same row total rule as the repeater update: price times amount plus
                 // the negative Favorable.
                 tb.Rows[e.RowIndex]["TotalPrice"] = (
                     (Convert.ToDecimal(tbxUnitPrice.Text) *
-                        int.Parse(tbxAmount.Text)) +
+                        decimal.Parse(tbxAmount.Text)) +
                             swq.Tools.GetDecimal(tbxFavorable.Text)).ToString("f2");
             }
 
@@ -179,8 +179,8 @@ namespace VELLEREN.Mobile.Finance
                     // The total is always recomputed from the row prices and amounts, not taken
                     // from TotalPrice. It excludes the row discounts, which are summed separately
                     // below.
-                    totalPayValue += (decimal)dr["UnitPrice"] * (int)dr["Amount"];
-                    initFavourableValue += (decimal)dr["Favorable"];
+                    totalPayValue += (decimal)dr["UnitPrice"] * (decimal)dr["Amount"];
+                    initFavourableValue += (decimal)dr["Discount"];
                 }
                 // This is kept so that the discount handlers and the save can read the
                 // undiscounted total across postbacks.
@@ -329,9 +329,9 @@ namespace VELLEREN.Mobile.Finance
             dt.Columns.Add("UnitID", Type.GetType("System.Int32"));
             dt.Columns.Add("UnitName", Type.GetType("System.String"));
             dt.Columns.Add("UnitPrice", Type.GetType("System.Decimal"));
-            dt.Columns.Add("Favorable", Type.GetType("System.Decimal"));
+            dt.Columns.Add("Discount", Type.GetType("System.Decimal"));
             dt.Columns.Add("TotalPrice", Type.GetType("System.Decimal"));
-            dt.Columns.Add("Amount", Type.GetType("System.Int32"));
+            dt.Columns.Add("Amount", Type.GetType("System.Decimal"));
             dt.Columns.Add("StoCommodityID", Type.GetType("System.Int32"));
             dt.Columns.Add("StoreroomName", Type.GetType("System.String"));
 
@@ -373,18 +373,18 @@ namespace VELLEREN.Mobile.Finance
                 {
                     if (i < dt.Rows.Count - 1)
                     {
-                        decimal tp = (decimal)dt.Rows[i]["UnitPrice"] * (int)dt.Rows[i]["Amount"];
+                        decimal tp = (decimal)dt.Rows[i]["UnitPrice"] * (decimal)dt.Rows[i]["Amount"];
                         decimal fav = tp * -benifit;
                         int favInt = (int)(Math.Round(fav, 0));
                         dt.Rows[i]["TotalPrice"] = tp + favInt;
-                        dt.Rows[i]["Favorable"] = favInt;
+                        dt.Rows[i]["Discount"] = favInt;
                         leftFav -= favInt;
                     }
                     else
                     {
-                        decimal tp = (decimal)dt.Rows[i]["UnitPrice"] * (int)dt.Rows[i]["Amount"];
+                        decimal tp = (decimal)dt.Rows[i]["UnitPrice"] * (decimal)dt.Rows[i]["Amount"];
                         dt.Rows[i]["TotalPrice"] = tp + leftFav;
-                        dt.Rows[i]["Favorable"] = leftFav;
+                        dt.Rows[i]["Discount"] = leftFav;
                     }
                 }
                 // This binds GridView1, not repBlock, and Bind() is not called here, so the totals
@@ -432,12 +432,12 @@ namespace VELLEREN.Mobile.Finance
                     // converts it and rejects text that cannot be converted.
                     tb.Rows[e.Item.ItemIndex]["UnitPrice"] = tbxUnitPrice.Text;
                     tb.Rows[e.Item.ItemIndex]["Amount"] = tbxAmount.Text;
-                    tb.Rows[e.Item.ItemIndex]["Favorable"] = swq.Tools.GetDecimal(tbxFavorable.Text);
+                    tb.Rows[e.Item.ItemIndex]["Discount"] = swq.Tools.GetDecimal(tbxFavorable.Text);
                     // The row total is price times amount plus the row's Favorable, which is
                     // negative for a discount. For example, 50 * 3 + (-10) = 140.
                     tb.Rows[e.Item.ItemIndex]["TotalPrice"] = (
                         Convert.ToDecimal(tbxUnitPrice.Text) *
-                        int.Parse(tbxAmount.Text) +
+                        decimal.Parse(tbxAmount.Text) +
                         swq.Tools.GetDecimal(tbxFavorable.Text)).ToString("f2");
                 }
                 id = -1;

@@ -161,7 +161,7 @@ namespace VELLEREN.Mobile.Finance
 					this.tbxDateAndTime.Text = t.Rows[0]["DateAndTime"] == System.DBNull.Value ? cDateTime.Now.ToString() : t.Rows[0]["DateAndTime"].ToString();
 					
 					
-					this.tbxFavourable.Text = string.Format("{0:f2}", t.Rows[0]["Favourable"]);
+					this.tbxFavourable.Text = string.Format("{0:f2}", t.Rows[0]["Discount"]);
 					this.tbxPayed.Text = string.Format("{0:f2}", t.Rows[0]["Payed"]);
 
 					this.tbxRemark.Text = t.Rows[0]["Remark"].ToString();
@@ -242,8 +242,8 @@ namespace VELLEREN.Mobile.Finance
 				decimal favourable = 0M;
 				foreach(DataRow dr in dt.Rows)
 				{
-					total += (decimal)dr["UnitPrice"] * (int)dr["Amount"];
-					favourable += (decimal)dr["Favorable"];
+					total += (decimal)dr["UnitPrice"] * (decimal)dr["Amount"];
+					favourable += (decimal)dr["Discount"];
 				}
 				this.ViewState["total"] = total;
 				this.tbxTotalPay.Text = total.ToString("f2");
@@ -480,9 +480,9 @@ namespace VELLEREN.Mobile.Finance
 			dt.Columns.Add("UnitName", Type.GetType("System.String"));
 			
 			dt.Columns.Add("UnitPrice", Type.GetType("System.Decimal"));
-			dt.Columns.Add("Favorable", Type.GetType("System.Decimal"));
+			dt.Columns.Add("Discount", Type.GetType("System.Decimal"));
 			dt.Columns.Add("TotalPrice", Type.GetType("System.Decimal"));
-			dt.Columns.Add("Amount", Type.GetType("System.Int32"));
+			dt.Columns.Add("Amount", Type.GetType("System.Decimal"));
 			
 			dt.Columns.Add("StoCommodityID", Type.GetType("System.Int32"));
 			dt.Columns.Add("StoreroomName", Type.GetType("System.String"));
@@ -567,9 +567,9 @@ namespace VELLEREN.Mobile.Finance
 							dr["UnitID"] = 0;
 							dr["UnitName"] = labUnitName.Text;
 							dr["UnitPrice"] = Convert.ToDecimal(tbxUnitPrice.Text).ToString("f2");
-							dr["Favorable"] = 0;
-							dr["TotalPrice"] = (Convert.ToDecimal(tbxUnitPrice.Text)*int.Parse(tbxAmount.Text)).ToString("f2");
-							dr["Amount"] = int.Parse(tbxAmount.Text);
+							dr["Discount"] = 0;
+							dr["TotalPrice"] = (Convert.ToDecimal(tbxUnitPrice.Text)*decimal.Parse(tbxAmount.Text)).ToString("f2");
+							dr["Amount"] = decimal.Parse(tbxAmount.Text);
 							
 							//商品独有========================
 							dr["StoCommodityID"] = StoCommodityID;
@@ -615,9 +615,9 @@ namespace VELLEREN.Mobile.Finance
 							dr["UnitID"] = (type <= 3 ? (int)ViewState["UnitID"] : 0);
 							dr["UnitName"] = labUnitName.Text;
 							dr["UnitPrice"] = Convert.ToDecimal(tbxUnitPrice.Text).ToString("f2");
-							dr["Favorable"] = 0;
-							dr["TotalPrice"] = (Convert.ToDecimal(tbxUnitPrice.Text)*int.Parse(tbxAmount.Text)).ToString("f2");
-							dr["Amount"] = int.Parse(tbxAmount.Text);
+							dr["Discount"] = 0;
+							dr["TotalPrice"] = (Convert.ToDecimal(tbxUnitPrice.Text)*decimal.Parse(tbxAmount.Text)).ToString("f2");
+							dr["Amount"] = decimal.Parse(tbxAmount.Text);
 							dr["ProductType"] = type;
 							ds.Rows.Add(dr);
 							Bind();
@@ -736,21 +736,21 @@ namespace VELLEREN.Mobile.Finance
 				{
 					if(i < t.Rows.Count-1)
 					{
-						decimal price = (decimal)t.Rows[i]["UnitPrice"] * (int)t.Rows[i]["Amount"];
+						decimal price = (decimal)t.Rows[i]["UnitPrice"] * (decimal)t.Rows[i]["Amount"];
 						// The scale is positive while favourable values are negative, so the sign
 						// is flipped here.
 						decimal subFav = price * -scale; //针对每一行的优惠金额
 						int autoFav = (int)Math.Round(subFav, 0);
 						t.Rows[i]["TotalPrice"] = price + autoFav;
-						t.Rows[i]["Favorable"] = autoFav;
+						t.Rows[i]["Discount"] = autoFav;
 						
 						leftFav -= autoFav; //优惠金额减去
 					}
 					else
 					{
-						decimal price = (decimal)t.Rows[i]["UnitPrice"] * (int)t.Rows[i]["Amount"];
+						decimal price = (decimal)t.Rows[i]["UnitPrice"] * (decimal)t.Rows[i]["Amount"];
 						t.Rows[i]["TotalPrice"] = price + leftFav;
-						t.Rows[i]["Favorable"] = leftFav;
+						t.Rows[i]["Discount"] = leftFav;
 					}
 				}
 				
@@ -885,7 +885,7 @@ namespace VELLEREN.Mobile.Finance
 
 					m.Rows[e.Item.ItemIndex]["UnitPrice"] = t3.Text;
 					m.Rows[e.Item.ItemIndex]["Amount"] = t1.Text;
-					m.Rows[e.Item.ItemIndex]["Favorable"] = swq.Tools.GetDecimal(t2.Text);
+					m.Rows[e.Item.ItemIndex]["Discount"] = swq.Tools.GetDecimal(t2.Text);
 					// The row total is price × amount + favourable, where favourable is negative.
 					// For example, 50 × 3 + (-10) gives 140.
 					m.Rows[e.Item.ItemIndex]["TotalPrice"] = (Convert.ToDecimal(t3.Text)*int.Parse(t1.Text) + swq.Tools.GetDecimal(t2.Text)).ToString("f2");

@@ -73,7 +73,7 @@ namespace VELLEREN.Mobile.Register
                     tbxBillID.Text = data.Rows[0]["BillID"].ToString();
                     // A bill with no stored date shows the current time instead.
                     tbxDateAndTime.Text = (DBNull.Value == data.Rows[0]["DateAndTime"]) ? cDateTime.Now.ToString() : data.Rows[0]["DateAndTime"].ToString();
-                    tbxFavourable.Text = string.Format("{0:f2}", data.Rows[0]["Favourable"]);
+                    tbxFavourable.Text = string.Format("{0:f2}", data.Rows[0]["Discount"]);
                     tbxPayed.Text = string.Format("{0:f2}", data.Rows[0]["Payed"]);
                     tbxRemark.Text = data.Rows[0]["Remark"].ToString();
 
@@ -103,10 +103,10 @@ namespace VELLEREN.Mobile.Register
 
                 data.Rows[e.RowIndex]["UnitPrice"] = unitprice.Text;
                 data.Rows[e.RowIndex]["Amount"] = amount.Text;
-                data.Rows[e.RowIndex]["Favorable"] = swq.Tools.GetDecimal(fav.Text);
+                data.Rows[e.RowIndex]["Discount"] = swq.Tools.GetDecimal(fav.Text);
                 // Row total is unit price times quantity plus the favourable, which is negative
                 // for a reduction; invalid numbers in the text boxes throw here.
-                data.Rows[e.RowIndex]["TotalPrice"] = (Convert.ToDecimal(unitprice.Text) * int.Parse(amount.Text) + swq.Tools.GetDecimal(fav.Text)).ToString("f2");
+                data.Rows[e.RowIndex]["TotalPrice"] = (Convert.ToDecimal(unitprice.Text) * decimal.Parse(amount.Text) + swq.Tools.GetDecimal(fav.Text)).ToString("f2");
             }
             GridView1.EditIndex = -1;
             Bind();
@@ -148,8 +148,8 @@ namespace VELLEREN.Mobile.Register
                     // These casts require UnitPrice to be decimal and Amount to be int in every
                     // row, as in the ItemData schema; a row with a null or a differently typed
                     // value throws here.
-                    decTotal += (decimal)dr["UnitPrice"] * (int)dr["Amount"];
-                    decFav += (decimal)dr["Favorable"];
+                    decTotal += (decimal)dr["UnitPrice"] * (decimal)dr["Amount"];
+                    decFav += (decimal)dr["Discount"];
                 }
                 // The undiscounted total is kept in ViewState for the discount and favourable
                 // handlers, which only run when it is a decimal.
@@ -310,9 +310,9 @@ namespace VELLEREN.Mobile.Register
             data.Columns.Add("UnitID", System.Type.GetType("System.Int32"));
             data.Columns.Add("UnitName", System.Type.GetType("System.String"));
             data.Columns.Add("UnitPrice", System.Type.GetType("System.Decimal"));
-            data.Columns.Add("Favorable", System.Type.GetType("System.Decimal"));
+            data.Columns.Add("Discount", System.Type.GetType("System.Decimal"));
             data.Columns.Add("TotalPrice", System.Type.GetType("System.Decimal"));
-            data.Columns.Add("Amount", System.Type.GetType("System.Int32"));
+            data.Columns.Add("Amount", System.Type.GetType("System.Decimal"));
             data.Columns.Add("StoCommodityID", System.Type.GetType("System.Int32"));
             data.Columns.Add("StoreroomName", System.Type.GetType("System.String"));
             return data;
@@ -348,18 +348,18 @@ namespace VELLEREN.Mobile.Register
                     // 30 and 40 gives -3, -3, then -4.
                     if (i < data.Rows.Count - 1)
                     {
-                        decimal rowTotal = (decimal)data.Rows[i]["UnitPrice"] * (int)data.Rows[i]["Amount"];
+                        decimal rowTotal = (decimal)data.Rows[i]["UnitPrice"] * (decimal)data.Rows[i]["Amount"];
                         decimal rowfav = rowTotal * -v_scale;
                         int intfav = (int)Math.Round(rowfav, 0);
                         data.Rows[i]["TotalPrice"] = (rowTotal + intfav);
-                        data.Rows[i]["Favorable"] = intfav;
+                        data.Rows[i]["Discount"] = intfav;
                         faved -= intfav;
                     }
                     else
                     {
-                        decimal rowTotal = (decimal)data.Rows[i]["UnitPrice"] * (int)data.Rows[i]["Amount"];
+                        decimal rowTotal = (decimal)data.Rows[i]["UnitPrice"] * (decimal)data.Rows[i]["Amount"];
                         data.Rows[i]["TotalPrice"] = (rowTotal + faved);
-                        data.Rows[i]["Favorable"] = faved;
+                        data.Rows[i]["Discount"] = faved;
                     }
                 }
                 GridView1.DataSource = data;
@@ -408,8 +408,8 @@ namespace VELLEREN.Mobile.Register
 
                     data.Rows[((RepeaterItem)e.Item).ItemIndex]["UnitPrice"] = unitprice.Text;
                     data.Rows[((RepeaterItem)e.Item).ItemIndex]["Amount"] = amount.Text;
-                    data.Rows[((RepeaterItem)e.Item).ItemIndex]["Favorable"] = swq.Tools.GetDecimal(fav.Text);
-                    data.Rows[((RepeaterItem)e.Item).ItemIndex]["TotalPrice"] = (Convert.ToDecimal(unitprice.Text) * int.Parse(amount.Text) + swq.Tools.GetDecimal(fav.Text)).ToString("f2");
+                    data.Rows[((RepeaterItem)e.Item).ItemIndex]["Discount"] = swq.Tools.GetDecimal(fav.Text);
+                    data.Rows[((RepeaterItem)e.Item).ItemIndex]["TotalPrice"] = (Convert.ToDecimal(unitprice.Text) * decimal.Parse(amount.Text) + swq.Tools.GetDecimal(fav.Text)).ToString("f2");
                 }
                 id = -1;
             }

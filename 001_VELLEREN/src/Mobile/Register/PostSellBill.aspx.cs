@@ -676,6 +676,9 @@ namespace VELLEREN.Mobile.Register
 
             dtItem.Columns.Add("ServiceID", Type.GetType("System.Int32"));
             dtItem.Columns.Add("ClassID", Type.GetType("System.Int32"));
+            // BillManager 的明细框架（DataFrameworks.BillSellFramework）另要 KeyID 与 ContinueReg：班级编号同时作 KeyID（同桌面版的选班明细）
+            dtItem.Columns.Add("KeyID", Type.GetType("System.Int32"), "IsNull(ClassID, 0)");
+            dtItem.Columns.Add("ContinueReg", Type.GetType("System.Int32"));
 			dtItem.Columns.Add("ServiceName", Type.GetType("System.String"));
 
 			dtItem.Columns.Add("ServiceStart", Type.GetType("System.DateTime"));
