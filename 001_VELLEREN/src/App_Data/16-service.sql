@@ -5,6 +5,9 @@ ALTER TABLE StuCourse ADD InsertTime datetime NULL;
 ALTER TABLE StuClass ADD BLessons money NOT NULL DEFAULT 0;
 ALTER TABLE StuClass ADD KLessons money NOT NULL DEFAULT 0;
 ALTER TABLE StuClass ADD QLessons money NOT NULL DEFAULT 0;
+ALTER TABLE StuCourse ADD BLessons money NOT NULL DEFAULT 0;
+ALTER TABLE StuCourse ADD KLessons money NOT NULL DEFAULT 0;
+ALTER TABLE StuCourse ADD QLessons money NOT NULL DEFAULT 0;
 -- 微信发送日志页（weixin/sendlog）按 LogID、消息类型与日期查询；微信时钟写入的发送时间即 DateAndTime
 ALTER TABLE wx_SendLog RENAME COLUMN SendLogID TO LogID;
 ALTER TABLE wx_SendLog ADD MsgType int NOT NULL DEFAULT 0;

@@ -310,7 +310,7 @@ namespace VELLEREN.Mobile.Search
                     }
                     Session["Search" + swq.Partition] = text_temp_filename;
                     Data2File.WriteFile(sid.Ids, text_temp_filename);
-                    Response.Redirect("../media/sms/SendToStudent.aspx?geturl=" + swq.Web.PathAndQuery());
+                    Response.Redirect("../SMS/SendToStudent.aspx?geturl=" + swq.Web.PathAndQuery());
                 }
                 else
                 {
@@ -322,7 +322,7 @@ namespace VELLEREN.Mobile.Search
         protected void ibnHighSMS_Click(object sender, ImageClickEventArgs e)
         {
             Session["Search"+swq.Partition] = data_temp_filename;
-            Response.Redirect("../media/sms/SendHighToStudent.aspx?geturl=" + swq.Web.PathAndQuery());
+            Response.Redirect("../SMS/SendHighToStudent.aspx?geturl=" + swq.Web.PathAndQuery());
         }
 
         protected void btnWX_Click(object sender, EventArgs e)

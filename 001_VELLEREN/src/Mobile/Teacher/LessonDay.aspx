@@ -15,7 +15,7 @@
             <ItemTemplate>
                 <div class="block">
                     <%# Eval("StartDate", "{0:HH:mm}") %>-<%# EndDate(Eval("EndDate")) %>
-                    <b><%# Eval("ClassName") %></b> <%# Eval("TeacherName") %> <%# Eval("ClassroomName") %>
+                    <a href='Attend.aspx?ClassID=<%# Eval("ClassID") %>&LessonTimeID=<%# Eval("LessonTimeID") %>'><b><%# Eval("ClassName") %></b></a> <%# Eval("TeacherName") %> <%# Eval("ClassroomName") %>
                 </div>
             </ItemTemplate>
         </asp:Repeater>

@@ -663,7 +663,7 @@ namespace VELLEREN.Mobile.Tools
                     item.ClassName = (string)dr["ClassName"];
                     item.StartDate = (DateTime)dr["StartDate"];
                     item.EndDate = (DateTime)dr["EndDate"];
-                    item.LessonDegreeID = (int)dr["LessonDegreeID"];
+                    item.LessonDegreeID = (int)dr["LessonTimeID"];
                     item.LeStateID = (int)dr["LeStateID"] == 0 ? false : true;
                     item.ClassroomName = (string)dr["ClassroomName"];
                     item.TeacherName = (string)dr["TeacherName"];
@@ -681,7 +681,7 @@ namespace VELLEREN.Mobile.Tools
                         item.ClassName = (string)dr["ClassName"];
                         item.StartDate = (DateTime)dr["StartDate"];
                         item.EndDate = (DateTime)dr["EndDate"];
-                        item.LessonDegreeID = (int)dr["LessonDegreeID"];
+                        item.LessonDegreeID = (int)dr["LessonTimeID"];
                         item.LeStateID = (int)dr["LeStateID"] == 0 ? false : true;
                         item.ClassroomName = (string)dr["ClassroomName"];
                         item.TeacherName = (string)dr["TeacherName"];
@@ -700,7 +700,7 @@ namespace VELLEREN.Mobile.Tools
                         item.ClassName = (string)dr["ClassName"];
                         item.StartDate = (DateTime)dr["StartDate"];
                         item.EndDate = (DateTime)dr["EndDate"];
-                        item.LessonDegreeID = (int)dr["LessonDegreeID"];
+                        item.LessonDegreeID = (int)dr["LessonTimeID"];
                         item.LeStateID = (int)dr["LeStateID"] == 0 ? false : true;
                         item.ClassroomName = (string)dr["ClassroomName"];
                         item.TeacherName = (string)dr["TeacherName"];

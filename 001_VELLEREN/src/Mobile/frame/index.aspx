@@ -22,7 +22,7 @@
         <div id="pg4" runat="server" class="block" style="display: none">
             <a href="../Consultant/PublicPotentials.aspx">公共资源</a>
             <a href="../Register/AddStudent.aspx">新生报名</a>
-            <a href="../Search/Search.aspx">学员查询</a>
+            <a href="../Search/searchList.aspx">学员查询</a>
         </div>
         <div id="pg2" runat="server" class="block" style="display: none">
             <a href="../Teacher/Index.aspx">我的课表</a>
@@ -33,7 +33,7 @@
             <a href="../Class/ClassList.aspx">班级</a>
             <a href="../Class/TodayLessons.aspx">今日课程</a>
             <a href="../Register/AddStudent.aspx">报名</a>
-            <a href="../Search/Search.aspx">学员查询</a>
+            <a href="../Search/searchList.aspx">学员查询</a>
         </div>
         <div id="pg3" runat="server" class="block" style="display: none">
             <a href="../Finance/Bills.aspx">账单</a>
@@ -49,7 +49,7 @@
         </div>
         <div id="divRemind" runat="server" class="block"><a href='Remind.aspx?remindtype=<%= ddlPurviewGroup.SelectedValue %>'>提醒</a></div>
         <div id="divMsg" runat="server" class="block"><a href="../Msg/index.aspx">消息</a></div>
-        <div id="divSearch" runat="server" class="block"><a href="../Search/Search.aspx">查询</a></div>
+        <div id="divSearch" runat="server" class="block"><a href="../Search/searchList.aspx">查询</a></div>
         <asp:Repeater ID="repAnns" runat="server">
             <ItemTemplate>
                 <div class="block"><a href='../AnnShow.aspx?AnnID=<%# Eval("AnnID") %>'><%# Eval("Subject") %></a> <%# Eval("DateAndTime", "{0:yyyy-MM-dd}") %></div>

@@ -1,0 +1,37 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="VELLEREN.Mobile.Class.PostLessonDegree" %>
+<%@ Register Src="~/Mobile/User_Col/col_Header.ascx" TagPrefix="uc" TagName="col_Header" %>
+<%@ Register Src="~/Mobile/User_Col/col_ClassControlPanel.ascx" TagPrefix="uc" TagName="col_ClassControlPanel" %>
+<%@ Register Src="~/UserCol/ExtraLessons.ascx" TagPrefix="uc" TagName="ExtraLessons" %>
+<%@ Register Src="~/UserCol/SimpleCode.ascx" TagPrefix="uc" TagName="SimpleCode" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <meta charset="utf-8" />
+    <meta name="viewport" content="width=device-width, initial-scale=1" />
+    <title>排课</title>
+    <link id="mobileCss" runat="server" rel="stylesheet" type="text/css" href="~/App_Themes/Default/style.css" />
+</head>
+<body>
+    <form id="Form1" runat="server">
+        <uc:col_Header ID="col_Header1" runat="server" />
+        <uc:col_ClassControlPanel ID="col_ClassControlPanel1" runat="server" />
+        <table class="form">
+            <tr><th>主题</th><td><asp:TextBox ID="tbxSubject" runat="server"></asp:TextBox></td></tr>
+            <tr><th>上课日期</th><td><asp:TextBox ID="tbxStartDate" runat="server"></asp:TextBox></td></tr>
+            <tr><th>时间段</th><td><asp:DropDownList ID="ddlPeriodTime" runat="server" DataTextField="PeriodTimeName" DataValueField="PeriodTimeName" AutoPostBack="true" OnSelectedIndexChanged="ddlPeriodTime_SelectedIndexChanged"></asp:DropDownList>
+                <asp:TextBox ID="tbxStartTime" runat="server" Width="50px"></asp:TextBox>-<asp:TextBox ID="tbxEndTime" runat="server" Width="50px"></asp:TextBox></td></tr>
+            <tr><th>课时</th><td><asp:DropDownList ID="ddlLessons" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlLessons_SelectedIndexChanged"><asp:ListItem Value="0">请选择</asp:ListItem><asp:ListItem Value="1">1</asp:ListItem><asp:ListItem Value="2">2</asp:ListItem><asp:ListItem Value="3">3</asp:ListItem><asp:ListItem Value="4">4</asp:ListItem><asp:ListItem Value="5">5</asp:ListItem><asp:ListItem Value="6">6</asp:ListItem><asp:ListItem Value="7">7</asp:ListItem><asp:ListItem Value="8">8</asp:ListItem><asp:ListItem Value="9">9</asp:ListItem></asp:DropDownList></td></tr>
+            <tr><th>类型</th><td><asp:RadioButtonList ID="rblLessonType" runat="server" RepeatDirection="Horizontal" RepeatLayout="Flow" AutoPostBack="true" OnSelectedIndexChanged="rblLessonType_SelectedIndexChanged">
+                <asp:ListItem Value="1">正常</asp:ListItem><asp:ListItem Value="0">补课</asp:ListItem>
+            </asp:RadioButtonList><uc:ExtraLessons ID="ExtraLessons1" runat="server" /></td></tr>
+            <tr><th>主讲老师</th><td><asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode1" runat="server" /></td></tr>
+            <tr><th>助教</th><td><asp:DropDownList ID="ddlAssistant" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode2" runat="server" /></td></tr>
+            <tr><th>教室</th><td><asp:DropDownList ID="ddlClassroom" runat="server" DataTextField="ClassroomName" DataValueField="ClassroomID"></asp:DropDownList></td></tr>
+            <tr><th>备注</th><td><asp:TextBox ID="tbxRemark" runat="server"></asp:TextBox></td></tr>
+            <tr><th>录入员</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
+        </table>
+        <asp:Button ID="btnPost" runat="server" Text="保 存" OnClick="btnPost_Click" />
+        <span id="__mt_labBack" runat="server" class="back"></span>
+    </form>
+</body>
+</html>

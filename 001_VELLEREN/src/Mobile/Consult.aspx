@@ -1,0 +1,39 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="VELLEREN.Mobile.Consult" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <meta charset="utf-8" />
+    <meta name="viewport" content="width=device-width, initial-scale=1" />
+    <title>在线咨询</title>
+    <link id="mobileCss" runat="server" rel="stylesheet" type="text/css" href="~/App_Themes/Default/style.css" />
+</head>
+<body>
+    <form id="Form1" runat="server">
+        <table class="form">
+            <tr><th>姓名</th><td><asp:TextBox ID="tbxPotentialName" runat="server" MaxLength="50"></asp:TextBox></td></tr>
+            <tr><th>性别</th><td><asp:RadioButtonList ID="rblSex" runat="server" RepeatDirection="Horizontal" RepeatLayout="Flow"><asp:ListItem Value="1">男</asp:ListItem><asp:ListItem Value="0">女</asp:ListItem></asp:RadioButtonList></td></tr>
+            <tr><th>称呼</th><td><asp:TextBox ID="tbxAppellation" runat="server"></asp:TextBox></td></tr>
+            <tr><th>老学员</th><td><asp:DropDownList ID="ddlOldStudent" runat="server"><asp:ListItem Value="0">否</asp:ListItem><asp:ListItem Value="1">是</asp:ListItem></asp:DropDownList> 学号：<asp:TextBox ID="tbxStudentID" runat="server"></asp:TextBox></td></tr>
+            <tr><th>校区</th><td><asp:DropDownList ID="ddlSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList></td></tr>
+            <tr><th>咨询课程</th><td><asp:DropDownList ID="ddlCourse" runat="server" DataTextField="CourseName" DataValueField="CourseID"></asp:DropDownList></td></tr>
+            <tr><th>获知方式</th><td><asp:DropDownList ID="ddlMedia" runat="server" DataTextField="MediaName" DataValueField="MediaID"></asp:DropDownList></td></tr>
+            <tr><th>客户状态</th><td><asp:DropDownList ID="ddlStatus" runat="server" DataTextField="StatusName" DataValueField="StatusID"></asp:DropDownList></td></tr>
+            <tr><th>上课时间</th><td><asp:TextBox ID="tbxTimeRule" runat="server"></asp:TextBox></td></tr>
+            <tr><th>电话</th><td><asp:TextBox ID="tbxTel" runat="server"></asp:TextBox></td></tr>
+            <tr><th>手机</th><td><asp:TextBox ID="tbxPhone" runat="server"></asp:TextBox></td></tr>
+            <tr><th>QQ</th><td><asp:TextBox ID="tbxQQ" runat="server"></asp:TextBox></td></tr>
+            <tr><th>Email</th><td><asp:TextBox ID="tbxEmail" runat="server"></asp:TextBox></td></tr>
+            <tr><th>学校</th><td><asp:TextBox ID="tbxSchool" runat="server"></asp:TextBox></td></tr>
+            <tr><th>年级</th><td><asp:DropDownList ID="ddlGrade" runat="server"><asp:ListItem Value=""></asp:ListItem><asp:ListItem>幼儿园</asp:ListItem><asp:ListItem>一年级</asp:ListItem><asp:ListItem>二年级</asp:ListItem><asp:ListItem>三年级</asp:ListItem><asp:ListItem>四年级</asp:ListItem><asp:ListItem>五年级</asp:ListItem><asp:ListItem>六年级</asp:ListItem><asp:ListItem>初一</asp:ListItem><asp:ListItem>初二</asp:ListItem><asp:ListItem>初三</asp:ListItem><asp:ListItem>高一</asp:ListItem><asp:ListItem>高二</asp:ListItem><asp:ListItem>高三</asp:ListItem><asp:ListItem>大学</asp:ListItem><asp:ListItem>成人</asp:ListItem></asp:DropDownList></td></tr>
+            <tr><th>班级</th><td><asp:TextBox ID="tbxClass" runat="server"></asp:TextBox></td></tr>
+            <tr id="c1" runat="server"><th><asp:Label ID="labCustom1" runat="server"></asp:Label></th><td><asp:TextBox ID="tbxCustom1" runat="server"></asp:TextBox></td></tr>
+            <tr id="c2" runat="server"><th><asp:Label ID="labCustom2" runat="server"></asp:Label></th><td><asp:TextBox ID="tbxCustom2" runat="server"></asp:TextBox></td></tr>
+            <tr id="c3" runat="server"><th><asp:Label ID="labCustom3" runat="server"></asp:Label></th><td><asp:TextBox ID="tbxCustom3" runat="server"></asp:TextBox></td></tr>
+            <tr id="c4" runat="server"><th><asp:Label ID="labCustom4" runat="server"></asp:Label></th><td><asp:TextBox ID="tbxCustom4" runat="server"></asp:TextBox></td></tr>
+            <tr id="c5" runat="server"><th><asp:Label ID="labCustom5" runat="server"></asp:Label></th><td><asp:TextBox ID="tbxCustom5" runat="server"></asp:TextBox></td></tr>
+            <tr><th>备注</th><td><asp:TextBox ID="tbxRemark" runat="server" TextMode="MultiLine"></asp:TextBox></td></tr>
+        </table>
+        <asp:Button ID="btnPost" runat="server" Text="提 交" OnClick="btnPost_Click" />
+    </form>
+</body>
+</html>
