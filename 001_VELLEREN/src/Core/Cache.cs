@@ -459,7 +459,7 @@ namespace VELLEREN
                     object o = HttpRuntime.Cache[k];
                     if (o == null)
                     {
-                        o = pi.db.getInt("select count(*) from Sending where SendTime <= @Now", true,
+                        o = pi.db.getInt("select count(*) from Sending where DateAndTime <= @Now", true,
                             pi.db.Param("@Now", System.Data.OleDb.OleDbType.DBTimeStamp, cDateTime.Now)) > 0;
                         HttpRuntime.Cache.Insert(k, o, null, DateTime.Now.AddMinutes(Minutes), System.Web.Caching.Cache.NoSlidingExpiration);
                     }
