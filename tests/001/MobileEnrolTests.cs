@@ -87,7 +87,7 @@ namespace Tests
         }
     }
     /// <summary>
-    /// 经 HTTP 访问启动的站点：课酬结算（Finance/EditLesson）、手机版学员钱包充值（Mobile/Register/StuPayment）、考勤课价重建与分析（Admin_Tools/AdjustAttendPrice、AttendPrice）
+    /// 经 HTTP 访问启动的站点：课酬结算（Finance/EditLesson）、手机版学员钱包充值（Mobile/Register/StuPayment）、手机版为已购课程选班（SelectClassMode → SelectClass → PostStuClass）、考勤课价重建与分析（Admin_Tools/AdjustAttendPrice、AttendPrice）
     /// </summary>
     public class MobileEnrolPageTests : IClassFixture<SiteFixture>
     {
@@ -159,7 +159,11 @@ namespace Tests
             string billItemID = site.Sql("select max(BillItemID) from BillItem").ToString();
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
-            c.Get("Mobile/Register/PostStuClass.aspx?StudentID=209980002&ProductID=991&ClassID=991&GetUrl=" + HttpUtility.UrlEncode("StuPayment.aspx?StudentID=209980002") + "&BillItemID=" + billItemID);
+            // 选班方式 → 选择新班级 → 班级列表中的“选择” → 选班登记
+            c.Get("Mobile/Register/SelectClassMode.aspx?StudentID=209980002&ProductID=991&BillItemID=" + billItemID);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "lbn01" }, { "__EVENTARGUMENT", "" } });
+            Assert.Contains("/Mobile/Register/SelectClass.aspx", c.Url);
+            c.Get("Mobile/Register/" + HttpUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(c.Body, "href=\"(PostStuClass.aspx[^\"]*)\"").Groups[1].Value));
             Assert.Contains("手机选班一班", c.Body);
             c.Post(new Dictionary<string, string>
             {

@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Web;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 手机版员工页（issue 22），经 HTTP 访问启动的站点：报名开单、退班退费、点名、排课、登记潜在学员、查询、收款明细、退货单、二维码
+    /// </summary>
+    public class MobileStaffTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture site;
+
+        public MobileStaffTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        private SiteClient Admin()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            return c;
+        }
+
+        /// <summary>
+        /// 页面中第一个匹配的链接地址（已解码）
+        /// </summary>
+        private static string Link(string body, string pattern)
+        {
+            Match m = Regex.Match(body, "href=[\"'](" + pattern + "[^\"']*)[\"']");
+            Assert.True(m.Success, "没有链接 " + pattern);
+            return HttpUtility.HtmlDecode(m.Groups[1].Value);
+        }
+
+        [Fact]
+        public void Desk_enrols_a_student_from_the_phone_with_a_sell_bill()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (2201, '手机报名课', 1, 100, 1, '课时', 45, 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, StartDate) values (2201, '手机报名一班', 2201, '手机报名课', 1, '总校', 20, 10, '2026-03-01')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (220100001, '手机报名生', 1, '总校', 1, 1, '2026-03-01')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Register/AddStudent.aspx?StudentID=220100001&ClassID=2201");
+            c.Post(new Dictionary<string, string> { { "btnPost", "下一步" } });
+            Assert.Contains("/Mobile/Register/PostSellBill.aspx", c.Url);
+            Assert.Contains("手机报名一班", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlPayMethod", "1" }, { "tbxThenPaid", "2000" }, { "tbxGiveChange", "0" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            Assert.Equal(2000m, Convert.ToDecimal(site.Sql("select Payables from Bill where StudentID = 220100001")));
+            Assert.Equal(20m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StudentID = 220100001 and ClassID = 2201")));
+            Assert.Equal(2201L, Convert.ToInt64(site.Sql("select KeyID from BillItem where BillID = (select BillID from Bill where StudentID = 220100001)")));
+            Assert.True(Convert.ToInt64(site.Sql("select StuCourseID from StuClass where StudentID = 220100001")) > 0);
+        }
+
+        [Fact]
+        public void Affairs_refunds_a_dropped_class_from_the_phone()
+        {
+            // 学员付现金 1000，以一笔 10 课时 ×100 的消费报了一对一班
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (2202, '手机退费课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, ConsumedMoney) values (220200001, '手机退费生', 1, '总校', 1, 1, '2026-01-01', 1000)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons) values (2202, '手机退费班', 2202, '手机退费课', 1, 1, '系统管理员', 1, '总校', '2026-12-01', 10)");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (220200001, '手机退费生', 2202, '手机退费班', '2026-12-01', 1, 10, 100, 1, 1, '总校', 1, '系统管理员')");
+            long stuClassID = (long)site.Sql("select StuClassID from StuClass where StudentID = 220200001");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, UserID, TrueName, InsertTime) values (220212010001, 220200001, '手机退费生', '2026-12-01', 1000, 1000, 1000, 1, '系统管理员', '2026-12-01')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID, ServiceState) values (220212010001, 2202, '手机退费课', 1, 1, 100, 10, 1, '课时', " + stuClassID + ", 1)");
+            site.Sql("update StuClass set LastBillItemID = (select BillItemID from BillItem where BillID = 220212010001) where StuClassID = " + stuClassID);
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMoney, DateAndTime, UserID, TrueName, InsertTime) values (220200001, '手机退费生', 1, '现金', 1, 1000, '2026-12-01', 1, '系统管理员', '2026-12-01')");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMoney, DateAndTime, BillID, UserID, TrueName, InsertTime) values (220200001, '手机退费生', 11, '钱包消费', 0, -1000, '2026-12-01', 220212010001, 1, '系统管理员', '2026-12-01')");
+
+            SiteClient c = Admin();
+            // 退费额由 Kernel 的 ChangeManager 算出：未上的 10 课时按购买课价退
+            c.Get("Mobile/Affairs/PostChange.aspx?StuClassID=" + stuClassID);
+            Assert.Contains("系统推荐退费：￥1,000.00", c.Body);
+            c.Post(new Dictionary<string, string> { { "QuantifiedCol1$colLessons", "10" }, { "tbxRemark", "手机办理退班" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            Assert.Equal(1L, site.Sql("select count(*) from Change where StuClassID = " + stuClassID + " and ChangeType = '5' and Lessons = 10 and IntoAccount = 1000 and Remark = '手机办理退班'"));
+            Assert.Equal(0m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StuClassID = " + stuClassID)));
+            Assert.Equal(1000m, Convert.ToDecimal(site.Sql("select PayMoney from Payment where StudentID = 220200001 and PaymentTypeID = 6")));
+        }
+
+        [Fact]
+        public void Teacher_takes_the_roll_of_a_lesson_from_the_class_lessons()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate) values (2203, '手机点名班', 2203, '手机点名课', 1, '总校', 20, 10, 45, '2026-03-01')");
+            site.Sql("insert into StuCourse (StudentID, Title, CourseType, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UnitID, UnitName, UseState, LockState, ClassName, PostSchoolID, UserID) values (220300001, '手机点名课课包', 1, 2203, '手机点名课', 1000, 10, 100, 1, '课时', 1, 1, '手机点名班', 1, 1)");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName, StuCourseID) values (220300001, '点名生', 2203, '手机点名班', '2026-03-01', 1, 10, 100, 1, 1, '总校', 1, '系统管理员', (select max(StuCourseID) from StuCourse))");
+            site.Sql("update StuCourse set StuClassID = (select StuClassID from StuClass where StudentID = 220300001) where StudentID = 220300001");
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (2203, '点名教室', 1)");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, TeacherID, TeacherName, ClassroomID, LessonType, LeStateID) values (2203, '第一课', '" + today + " 08:00:00', '" + today + " 09:30:00', 2, 1, '系统管理员', 2203, 1, 0)");
+            string stuClassID = site.Sql("select StuClassID from StuClass where StudentID = 220300001").ToString();
+            SiteClient c = Admin();
+            // 班级控制面板的“考勤”列出排课，每节课有“点名”
+            c.Get("Mobile/Class/LessonTime.aspx?ClassID=2203");
+            c.Get("Mobile/Class/" + Link(c.Body, "Attend.aspx"));
+            Assert.Contains("点名生", c.Body);
+            c.Post(new Dictionary<string, string> { { "cblStudents$0", stuClassID }, { "rblAtStateID", "1" }, { "tbxLessons", "2" }, { "tbxRemark", "认真" }, { "btnExe", "点 名" } });
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = " + stuClassID + " and AtStateID = 1 and Lessons = 2 and Remark = '认真'"));
+            Assert.Equal(2m, Convert.ToDecimal(site.Sql("select ConsumeLessons from StuCourse where StudentID = 220300001")));
+            Assert.Contains("认真", c.Body);
+        }
+
+        [Fact]
+        public void Affairs_adds_a_classroom_and_a_lesson_time_to_a_class()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2204, '手机排课班', 2204, '手机排课课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Class/Classroom.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxClassroomName", "手机教室" }, { "tbxSeating", "12" }, { "btnAdd", "添 加" } });
+            string classroomID = site.Sql("select ClassroomID from Classroom where ClassroomName = '手机教室'").ToString();
+            Assert.Contains("手机教室", c.Body);
+
+            c.Get("Mobile/Class/LessonTime.aspx?ClassID=2204");
+            c.Get("Mobile/Class/" + Link(c.Body, "PostLessonTime.aspx"));
+            // 2 课时 × 45 分钟：下课时间由课时数算出
+            c.Post(new Dictionary<string, string> { { "tbxSubject", "手机加课" }, { "tbxStartDate", "2026-12-20" }, { "tbxStartTime", "10:00" }, { "tbxEndTime", "" }, { "tbxLessons", "2" }, { "rblLessonType", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", classroomID }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            Assert.Equal(new DateTime(2026, 12, 20, 11, 30, 0), Convert.ToDateTime(site.Sql("select EndDate from LessonTime where ClassID = 2204 and Subject = '手机加课'")));
+            Assert.Equal(classroomID, site.Sql("select ClassroomID from LessonTime where ClassID = 2204").ToString());
+        }
+
+        [Fact]
+        public void Consultant_registers_a_potential_student_with_a_new_course_and_media()
+        {
+            SiteClient c = Admin();
+            c.Get("Mobile/Consultant/Course.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxCourseName", "手机咨询课" }, { "btnAdd", "添 加" } });
+            c.Get("Mobile/Consultant/Media.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxMediaName", "手机广告" }, { "btnAdd", "添 加" } });
+            Assert.Contains("手机广告", c.Body);
+            string course = site.Sql("select CourseID from PotCourse where CourseName = '手机咨询课'").ToString();
+            string media = site.Sql("select MediaID from Media where MediaName = '手机广告'").ToString();
+
+            c.Get("Mobile/Consultant/PostPotential.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxPotentialName", "手机咨询生" }, { "rblSex", "1" }, { "tbxPhone", "13700002205" }, { "ddlSchool", "1" }, { "ddlCourse", course }, { "ddlMedia", media }, { "ddlStatus", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            Assert.Equal("手机咨询课", site.Sql("select CourseName from Potential where PotentialName = '手机咨询生'"));
+            Assert.Equal("手机广告", site.Sql("select MediaName from Potential where PotentialName = '手机咨询生'"));
+        }
+
+        [Fact]
+        public void Search_from_the_mobile_search_list_lists_the_class_students()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, Phone) values (220600001, '查询生', 1, '总校', 1, 1, '2026-03-01', '13600002206')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (220600001, '查询生', 2206, '手机查询班', '2026-03-01', 1, 10, 1, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState) values ('手机班级学员', 0, 'select Student.StudentID as 学号, Student.StudentName as 姓名, Student.Phone as 手机 from Student, StuClass where Student.StudentID = StuClass.StudentID and StuClass.ClassID = 2206', '1,2,3,4,5,6,7', 1)");
+            SiteClient c = Admin();
+            c.Get("Mobile/frame/index.aspx");
+            c.Get("Mobile/" + Link(c.Body, "../Search/searchList.aspx").Substring(3));
+            c.Get("Mobile/Search/" + Link(c.Body, "Search.aspx"));
+            Assert.Contains("手机班级学员", c.Body);
+            c.Post(new Dictionary<string, string> { { "cblColumn$0", "学号" }, { "cblColumn$1", "姓名" }, { "cblColumn$2", "手机" }, { "btnPost", "查 询" } });
+            Assert.Contains("13600002206", c.Body);
+            Assert.Contains("查询生", c.Body);
+        }
+
+        [Fact]
+        public void Finance_opens_a_cashiers_payments_by_method_from_the_day()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, LockState) values (220700001, '明细生', 1, '充值', 1, '现金', 321, '" + today + " 09:00:00', 1, '总校', 1, '系统管理员', 1)");
+            SiteClient c = Admin();
+            c.Get("Mobile/Finance/FeeDay.aspx?today=" + today);
+            c.Get("Mobile/Finance/" + Link(c.Body, "BillDetails.aspx"));
+            Assert.Contains("系统管理员", c.Body);
+            Assert.Contains("321.00", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repAll$ctl00$lbnSelect" }, { "__EVENTARGUMENT", "" } });
+            Assert.Contains("明细生", c.Body);
+        }
+
+        [Fact]
+        public void Finance_returns_a_bought_item_with_an_out_bill()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (2208, '手机退货课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (220800001, '退货生', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, BillTypeID) values (220803010001, 220800001, '退货生', '2026-03-01', 300, 300, 1, '总校', 1, '系统管理员', 1)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName) values (220803010001, 2208, '手机退货课', 1, 100, 3, 1, '课时')");
+            string billItemID = site.Sql("select BillItemID from BillItem where BillID = 220803010001").ToString();
+            SiteClient c = Admin();
+            c.Get("Mobile/Finance/PostOutBill.aspx?StudentID=220800001&BillItemID=" + billItemID);
+            Assert.Contains("手机退货课", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            // 退货单（BillTypeID 0）的明细以 SellID 指向所退的销售明细
+            Assert.Equal(300m, Convert.ToDecimal(site.Sql("select Pay from Bill where StudentID = 220800001 and BillTypeID = 0")));
+            Assert.Equal(billItemID, site.Sql("select SellID from BillItem where BillID = (select BillID from Bill where StudentID = 220800001 and BillTypeID = 0)").ToString());
+        }
+
+        [Fact]
+        public void Qr_code_handler_draws_the_given_text()
+        {
+            byte[] png;
+            using (WebClient w = new WebClient())
+            {
+                png = w.DownloadData("http://127.0.0.1:" + site.Port + "/Mobile/qrcode.ashx?width=200&height=200&content=" + HttpUtility.UrlEncode("手机二维码-2209"));
+            }
+            using (Bitmap b = new Bitmap(new MemoryStream(png)))
+            {
+                Assert.Equal("手机二维码-2209", new ZXing.BarcodeReader().Decode(b).Text);
+            }
+        }
+    }
+
+    /// <summary>
+    /// 手机版发短信给查询出的班级学员：短信开关与网关帐号在站点的 Web.config 中，故同 SmsServiceTests 改好 Web.config 再启动自己的站点，
+    /// 测试后复原。短信时钟经 stubs/SmsService 发不出，三次失败后记入发送失败的列表。
+    /// </summary>
+    [Collection("swq")]
+    public class MobileSmsTests
+    {
+        [Fact]
+        public void Sms_to_searched_class_students_fails_into_the_failed_list()
+        {
+            string config = ServiceTests.WebConfigPath();
+            string old = File.ReadAllText(config);
+            File.WriteAllText(config, old.Replace("<add key=\"SMSState\" value=\"false\" />", "<add key=\"SMSState\" value=\"1\" /><add key=\"smsSendMode\" value=\"1\" />")
+                .Replace("<add key=\"smsAccount\" value=\"\" />", "<add key=\"smsAccount\" value=\"a\" />").Replace("<add key=\"smsPassword\" value=\"\" />", "<add key=\"smsPassword\" value=\"p\" />"));
+            try
+            {
+                using (SiteFixture site = new SiteFixture())
+                {
+                    site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, Phone) values (221000001, '短信查询生', 1, '总校', 1, 1, '2026-03-01', '13600002210')");
+                    site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (221000001, '短信查询生', 2210, '短信班', '2026-03-01', 1, 10, 1, 1, '总校', 1, '系统管理员')");
+                    site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState) values ('短信班学员', 0, 'select Student.StudentID as 学号, Student.StudentName as 姓名, Student.Phone as 手机 from Student, StuClass where Student.StudentID = StuClass.StudentID and StuClass.ClassID = 2210', '1,2,3,4,5,6,7', 1)");
+                    SiteClient c = new SiteClient(site);
+                    c.Login("admin", "admin");
+                    c.Get("Mobile/frame/index.aspx");
+                    c.Get("Mobile/Search/searchList.aspx");
+                    c.Get("Mobile/Search/" + Regex.Match(c.Body, "href='(Search.aspx\\?SearchID=\\d+)'").Groups[1].Value);
+                    c.Post(new Dictionary<string, string> { { "cblColumn$0", "学号" }, { "cblColumn$1", "姓名" }, { "cblColumn$2", "手机" }, { "btnPost", "查 询" } });
+                    c.Post(new Dictionary<string, string> { { "ibnHighSMS.x", "1" }, { "ibnHighSMS.y", "1" } });
+                    Assert.Contains("/Mobile/SMS/SendHighToStudent.aspx", c.Url);
+                    Assert.Contains("短信查询生", c.Body);
+                    c.Post(new Dictionary<string, string> { { "tbxContent", "{姓名}同学，明天上课。" }, { "ddlUserLevel", "1" }, { "btnPost", "发 送" } });
+                    Assert.Equal("短信查询生同学，明天上课。", site.Sql("select Content from Sending where TargetNo = '13600002210'"));
+
+                    // 短信时钟每 5 秒发一批：替身网关不收，失败三次后转入失败列表
+                    DateTime end = DateTime.Now.AddSeconds(120);
+                    while ((long)site.Sql("select count(*) from SendLog where TargetNo = '13600002210' and Result = 0") == 0 && DateTime.Now < end)
+                    {
+                        System.Threading.Thread.Sleep(2000);
+                    }
+                    Assert.Contains("短信查询生同学，明天上课。", c.Get("Mobile/SMS/sys_Failure.aspx"));
+                    Assert.Equal(0L, site.Sql("select count(*) from Sending where TargetNo = '13600002210'"));
+                }
+            }
+            finally
+            {
+                File.WriteAllText(config, old);
+            }
+        }
+    }
+}
