@@ -12,7 +12,7 @@ ALTER TABLE PeriodTime ADD GroupType int NOT NULL DEFAULT 0;
 ALTER TABLE StuClass ADD QuantifiedType int NOT NULL DEFAULT 0;
 CREATE TRIGGER StuClassQuantifiedType AFTER INSERT ON StuClass BEGIN UPDATE StuClass SET QuantifiedType = NEW.QType WHERE StuClassID = NEW.StuClassID; END;
 CREATE TRIGGER StuClassQuantifiedType2 AFTER UPDATE OF QType ON StuClass BEGIN UPDATE StuClass SET QuantifiedType = NEW.QType WHERE StuClassID = NEW.StuClassID; END;
--- the teacher's comment page (Teacher/PostOpinion) shows late, early-leave and make-up counts of the enrolment
+-- the comment pages (Teacher/PostOpinion, Mobile/Affairs/PostOpinion, Mobile/Teacher/PostOpinion) show late, early-leave and make-up counts of the enrolment
 ALTER TABLE StuClass ADD LateCount int NOT NULL DEFAULT 0;
 ALTER TABLE StuClass ADD AdvanceCount int NOT NULL DEFAULT 0;
 ALTER TABLE StuClass ADD FillCount int NOT NULL DEFAULT 0;
