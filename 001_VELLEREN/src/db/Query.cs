@@ -112,6 +112,20 @@ namespace VELLEREN
         }
 
         /// <summary>
+        /// 库存单据（报损、领用等以 StoCommodityID 指向库存的表）是否属于该校区的仓库；SchoolID 为 0 时只看单据是否存在
+        /// </summary>
+        internal static bool StoreroomPurview(OleDbCommand Comm, string Table, string KeyName, int KeyID, int SchoolID)
+        {
+            string sql = "Select count(*) from " + Table + ", StoCommodity, Storeroom where " + Table + ".StoCommodityID = StoCommodity.StoCommodityID " +
+                         "and StoCommodity.StoreroomID = Storeroom.StoreroomID and " + Table + "." + KeyName + " = @KeyID";
+            if (SchoolID > 0)
+            {
+                return getInt(Comm, sql + " and Storeroom.SchoolID = @SchoolID", true, Param("@KeyID", OleDbType.Integer, KeyID), Param("@SchoolID", OleDbType.Integer, SchoolID)) > 0;
+            }
+            return getInt(Comm, sql, true, Param("@KeyID", OleDbType.Integer, KeyID)) > 0;
+        }
+
+        /// <summary>
         /// 带参数的查询
         /// </summary>
         internal static DataTable Query(string sql, params OleDbParameter[] parameters)

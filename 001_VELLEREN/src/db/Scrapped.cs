@@ -62,13 +62,7 @@ namespace VELLEREN
 
             private static bool EditScrappedPurview(OleDbCommand Comm, int SchoolID, int ScrappedID)
             {
-                string sql = "Select count(*) from Scrapped, StoCommodity, Storeroom where Scrapped.StoCommodityID = StoCommodity.StoCommodityID " +
-                             "and StoCommodity.StoreroomID = Storeroom.StoreroomID and Scrapped.ScrappedID = @ScrappedID";
-                if (SchoolID > 0)
-                {
-                    return getInt(Comm, sql + " and Storeroom.SchoolID = @SchoolID", true, Param("@ScrappedID", OleDbType.Integer, ScrappedID), Param("@SchoolID", OleDbType.Integer, SchoolID)) > 0;
-                }
-                return getInt(Comm, sql, true, Param("@ScrappedID", OleDbType.Integer, ScrappedID)) > 0;
+                return StoreroomPurview(Comm, "Scrapped", "ScrappedID", ScrappedID, SchoolID);
             }
 
             /// <summary>

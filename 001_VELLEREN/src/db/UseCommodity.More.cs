@@ -81,13 +81,7 @@ namespace VELLEREN
 
             private static bool EditUseCommodityPurview(OleDbCommand Comm, int SchoolID, int UseCommodityID)
             {
-                string sql = "Select count(*) from UseCommodity, StoCommodity, Storeroom where UseCommodity.StoCommodityID = StoCommodity.StoCommodityID " +
-                             "and StoCommodity.StoreroomID = Storeroom.StoreroomID and UseCommodity.UseCommodityID = @UseCommodityID";
-                if (SchoolID > 0)
-                {
-                    return getInt(Comm, sql + " and Storeroom.SchoolID = @SchoolID", true, Param("@UseCommodityID", OleDbType.Integer, UseCommodityID), Param("@SchoolID", OleDbType.Integer, SchoolID)) > 0;
-                }
-                return getInt(Comm, sql, true, Param("@UseCommodityID", OleDbType.Integer, UseCommodityID)) > 0;
+                return StoreroomPurview(Comm, "UseCommodity", "UseCommodityID", UseCommodityID, SchoolID);
             }
 
             /// <summary>
