@@ -129,13 +129,13 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 为这次课中选中的学员（学号）记考勤（AttendManager.InsertAttendTran）
+            /// 为这次课中选中的学员（选班号，老师点名页的学员名单）记考勤（AttendManager.InsertAttendTran）
             /// </summary>
             public static void InsertAttendTran(int LessonTimeID, StringID StudentIDs, int AtStateID, string Remark)
             {
                 StringID sid = new StringID();
                 foreach (DataRow dr in GetStudent(LessonTimeID, false, false, false).Rows)
-                    if (StudentIDs.Items.Contains((int)dr["StudentID"])) sid.Items.Add((int)dr["StuClassID"]);
+                    if (StudentIDs.Items.Contains((int)dr["StuClassID"])) sid.Items.Add((int)dr["StuClassID"]);
                 if (sid.Items.Count > 0)
                     AttendManager.InsertAttendTran(LessonTimeID, sid, AtStateID, DateTime.Now.ToString(), Remark);
             }
