@@ -54,7 +54,7 @@
             </ItemTemplate>
         </asp:Repeater>
         <table class="form">
-            <tr><th>等级</th><td><asp:DropDownList ID="ddlGrade" runat="server"><asp:ListItem Value=""></asp:ListItem><asp:ListItem>优秀</asp:ListItem><asp:ListItem>良好</asp:ListItem><asp:ListItem>合格</asp:ListItem><asp:ListItem>不合格</asp:ListItem></asp:DropDownList></td></tr>
+            <tr><th>等级</th><td><asp:DropDownList ID="ddlGrade" runat="server"><asp:ListItem Value=""></asp:ListItem><asp:ListItem>优</asp:ListItem><asp:ListItem>良</asp:ListItem><asp:ListItem>中</asp:ListItem><asp:ListItem>差</asp:ListItem></asp:DropDownList></td></tr>
             <tr><th>证书名称</th><td><asp:TextBox ID="tbxCertName" runat="server"></asp:TextBox></td></tr>
             <tr><th>证书编号</th><td><asp:TextBox ID="tbxCertNumber" runat="server"></asp:TextBox></td></tr>
             <tr><th>评语</th><td><asp:TextBox ID="tbxOpinion" runat="server" TextMode="MultiLine"></asp:TextBox></td></tr>
