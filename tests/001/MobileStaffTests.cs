@@ -104,6 +104,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_grades_a_student_on_the_desk_and_the_phone_page_keeps_the_grade()
+        {
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName) values (220700001, '评语生', 2207, '评语班', '2026-03-01', 1, 10, 1, 1, '总校')");
+            string stuClassID = site.Sql("select StuClassID from StuClass where StudentID = 220700001").ToString();
+            SiteClient c = Admin();
+            c.Get("Teacher/PostOpinion.aspx?StuClassID=" + stuClassID);
+            c.Post(new Dictionary<string, string> { { "ddlGrade", "良" }, { "tbxOpinion", "节奏稳" }, { "btnSubmit", "保 存" } });
+            c.Get("Mobile/Teacher/PostOpinion.aspx?StuClassID=" + stuClassID);
+            Assert.Contains("<option selected=\"selected\" value=\"良\">良</option>", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlGrade", "优" }, { "tbxOpinion", "节奏稳" }, { "btnSubmit", "保 存" } });
+            Assert.Equal("优", site.Sql("select Grade from StuClass where StuClassID = " + stuClassID));
+        }
+
+        [Fact]
         public void Affairs_adds_a_classroom_and_a_lesson_time_to_a_class()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2204, '手机排课班', 2204, '手机排课课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");
