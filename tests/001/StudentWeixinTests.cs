@@ -118,6 +118,20 @@ namespace Tests
             Assert.Contains("50.00", BrowserGet(c, "Mobile/Student/StuCoupon.aspx"));
         }
 
+        [Fact]
+        public void Student_runs_a_saved_query_with_its_search_button()
+        {
+            long[] s = Seed("查询学员", "80023006", "13800023006");
+            site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState) values ('我的报班', 0, 'select StuClass.ClassID as 班号, StuClass.StudentName as 姓名 from StuClass where StuClass.StudentID = {@StudentID} and StuClass.StudentName like ''%''+{@key1:姓名}+''%''', '20', 1)");
+            SiteClient c = StudentLogin(s[0], "pw1");
+            c.Get("Mobile/Student/searchList.aspx");
+            c.Get("Mobile/Student/" + Regex.Match(c.Body, @"Search\.aspx\?SearchID=\d+").Value);
+            Assert.DoesNotContain("查询学员", c.Body);
+            // 浏览器一并送回勾选的列（第一项为“全选”）
+            c.Post(new Dictionary<string, string> { { "tbxKey1", "查询" }, { "cblColumn$0", "全选" }, { "cblColumn$1", "班号" }, { "cblColumn$2", "姓名" }, { "btnPost", "查 询" } });
+            Assert.Contains("<td>" + s[2] + "</td><td>查询学员</td>", c.Body);
+        }
+
         /// <summary>
         /// 带浏览器的 User-Agent 取页面（优惠券页按 User-Agent 区分是否在微信中）
         /// </summary>
