@@ -203,18 +203,18 @@ namespace Tests
         [Fact]
         public void Teacher_calls_the_roll_of_the_chosen_student_on_the_workbench()
         {
-            NewClass(20261012, "老师点名班", 0);
+            NewClass(20261014, "老师点名班", 0);
             // 名单的值是选班号：先多建一名学员，让学号与选班号错开
             site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('未报班学员', 1, '总校')");
-            long sc = Enrol("老师点名生", 20261012);
+            long sc = Enrol("老师点名生", 20261014);
             long stu = Convert.ToInt64(site.Sql("select StudentID from StuClass where StuClassID = " + sc));
             // 钱包有钱，考勤时扣得到课时费
             site.Sql("update Student set AvailableMoney = 1000 where StudentID = " + stu);
             site.Sql("insert into Payment (StudentID, PaymentTypeID, PayMethodID, PayMoney, DateAndTime, PostSchoolID, UserID) values (" + stu + ", 1, 1, 1000, '2026-03-01', 1, 1)");
             string today = DateTime.Today.ToString("yyyy-MM-dd");
-            long lesson = Lesson(20261012, "识谱", today + " 08:00:00", today + " 09:30:00");
+            long lesson = Lesson(20261014, "识谱", today + " 08:00:00", today + " 09:30:00");
             SiteClient c = Admin();
-            c.Get("Teacher/Attend.aspx?ClassID=20261012&LessonDegreeID=" + lesson);
+            c.Get("Teacher/Attend.aspx?ClassID=20261014&LessonDegreeID=" + lesson);
             Assert.Contains("老师点名生", c.Body);
             c.Post(new Dictionary<string, string> { { "lbxStudents", sc.ToString() }, { "rblAtStateID", "1" }, { "tbxRemark", "" }, { "btnExe", "点 名" } });
 
