@@ -505,7 +505,7 @@ namespace System.Data.OleDb
                 try
                 {
                     return new OleDbDataReader(c, hints, (behavior & CommandBehavior.CloseConnection) != 0 ? connection : null,
-                        (behavior & CommandBehavior.SingleRow) != 0);
+                        (behavior & CommandBehavior.SingleRow) != 0, (behavior & CommandBehavior.KeyInfo) != 0);
                 }
                 catch (SqliteException ex)
                 {
@@ -996,6 +996,9 @@ namespace System.Data.OleDb
             public string[] Names;
             public string[] DeclTypes;
             public Type[] Types;
+            /// <summary>KeyInfo 时各列是否为所在表的主键列、所在表名（DataAdapter 以 AddWithKey 填充时据此设主键）</summary>
+            public bool[] Keys;
+            public string[] BaseTables;
             public List<object[]> Rows = new List<object[]>();
         }
 
@@ -1006,7 +1009,7 @@ namespace System.Data.OleDb
         private readonly int recordsAffected;
         private readonly OleDbConnection closeConnection;
 
-        internal OleDbDataReader(SqliteCommand command, Dictionary<string, Type> hints, OleDbConnection closeConnection, bool singleRow)
+        internal OleDbDataReader(SqliteCommand command, Dictionary<string, Type> hints, OleDbConnection closeConnection, bool singleRow, bool keyInfo = false)
         {
             this.closeConnection = closeConnection;
             using (SqliteDataReader r = command.ExecuteReader())
@@ -1027,6 +1030,21 @@ namespace System.Data.OleDb
                         decl[i] = TSql.ClrType(res.DeclTypes[i]);
                         hints.TryGetValue((res.Names[i] ?? "").ToLowerInvariant(), out hint[i]);
                     }
+                    res.Keys = new bool[n];
+                    res.BaseTables = new string[n];
+                    if (keyInfo)
+                    {
+                        // 只给单表查询报主键；联接查询（外联接的键可为空）照旧不报
+                        DataTable schema = r.GetSchemaTable();
+                        HashSet<string> tables = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                        for (int i = 0; i < n && i < schema.Rows.Count; i++)
+                        {
+                            res.Keys[i] = schema.Rows[i]["IsKey"] is bool && (bool)schema.Rows[i]["IsKey"];
+                            res.BaseTables[i] = schema.Rows[i]["BaseTableName"] as string;
+                            if (!string.IsNullOrEmpty(res.BaseTables[i])) tables.Add(res.BaseTables[i]);
+                        }
+                        if (tables.Count != 1) res.Keys = new bool[n];
+                    }
                     while (r.Read())
                     {
                         object[] values = new object[n];
@@ -1041,7 +1059,7 @@ namespace System.Data.OleDb
                 while (r.NextResult());
                 recordsAffected = r.RecordsAffected;
             }
-            if (results.Count == 0) results.Add(new Result { Names = new string[0], DeclTypes = new string[0], Types = new Type[0] });
+            if (results.Count == 0) results.Add(new Result { Names = new string[0], DeclTypes = new string[0], Types = new Type[0], Keys = new bool[0], BaseTables = new string[0] });
         }
 
         /// <summary>表达式列的类型：各行的值同类型即取之，数值混杂取 Decimal</summary>
@@ -1224,7 +1242,8 @@ namespace System.Data.OleDb
             dt.Columns.Add("AllowDBNull", typeof(bool));
             dt.Columns.Add("IsKey", typeof(bool));
             dt.Columns.Add("BaseColumnName", typeof(string));
-            for (int i = 0; i < FieldCount; i++) dt.Rows.Add(GetName(i), i, -1, GetFieldType(i), true, false, GetName(i));
+            dt.Columns.Add("BaseTableName", typeof(string));
+            for (int i = 0; i < FieldCount; i++) dt.Rows.Add(GetName(i), i, -1, GetFieldType(i), !Current.Keys[i], Current.Keys[i], GetName(i), Current.BaseTables[i]);
             return dt;
         }
     }

@@ -73,6 +73,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Prospect_is_edited_without_counting_itself_as_a_duplicate()
+        {
+            SiteClient c = Admin();
+            PostPotential(c, "韩梅", "13800000005");
+            long id = (long)site.Sql("select PotentialID from Potential where PotentialName = '韩梅'");
+            c.Get("Consultant/PostPotential.aspx?PotentialID=" + id);
+            c.Post(new Dictionary<string, string> { { "tbxPotentialName", "韩梅梅" }, { "tbxPhone", "13800000005" }, { "rblSex", "0" }, { "ddlSchool", "1" }, { "ddlCourse", "2" }, { "ddlMedia", "1" }, { "ddlStatus", "1" }, { "ddlUser", "1" }, { "ddlGather", "0" }, { "ddlOldStudent", "0" }, { "btnPost", "保 存" } });
+            Assert.EndsWith("/Consultant/PotentialList.aspx", c.Url);
+            Assert.Equal("韩梅梅|2", site.Sql("select PotentialName || '|' || CourseID from Potential where PotentialID = " + id));
+        }
+
+        [Fact]
         public void Consult_settings_add_media_and_course_and_a_status_sets_the_next_reply_date()
         {
             SiteClient c = Admin();
