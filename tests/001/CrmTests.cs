@@ -181,6 +181,9 @@ namespace Tests
                 {
                     Assert.Equal(1440, saved.Width);
                 }
+                // 档案列表的“查看”下载所存的图片（ImageUpload 存为 JPEG）
+                c.Get("Register/StuFileShow.aspx?id=" + site.Sql("select StuFileID from StuFiles where StudentID = " + stu));
+                Assert.Contains("JFIF", c.Body);
             }
             finally
             {

@@ -20,7 +20,8 @@ namespace VELLEREN.Register
             db.PurviewKeyClass pc = db.PurviewKey.GetPurviewKeyData(int.Parse(Request.QueryString["id"]), KeyName.StuFileID);
             CallPurview(pc.UserID, pc.SchoolID, null);
             DataTable dt = db.StuFile.GetStuFile(int.Parse(Request.QueryString["id"]));
-            string fileName = dt.Rows[0]["FilePath"].ToString();
+            // FilePath 为站点内的虚拟路径（/UploadFiles/App_Data/…），写出前映射为物理路径
+            string fileName = Server.MapPath(dt.Rows[0]["FilePath"].ToString());
             string fileTitle = dt.Rows[0]["FileName"].ToString();
             string ext = dt.Rows[0]["Extension"].ToString();
 
