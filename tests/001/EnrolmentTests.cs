@@ -203,5 +203,30 @@ namespace Tests
             Assert.Equal(10m, Money("select Lessons - ConsumeLessons + BackLessons from StuCourse where StuCourseID = " + stuCourseID));
             Assert.Equal(0m, Money("select AvailableMoney from Student where StudentID = " + sid));
         }
+
+        [Fact]
+        public void Leaving_a_term_class_the_student_bought_and_paid_at_the_desk_takes_the_expiry_entered()
+        {
+            long sid = NewStudent("期退生", 0);
+            SiteClient s = StudentLogin(sid);
+            s.Get("Mobile/Student/BuyClass.aspx?ClassID=20260202");
+            s.Post(new Dictionary<string, string> { { "ddlAmount", "1" }, { "btnBuy", "购 买" } });
+            long billID = (long)site.Sql("select BillID from Bill where StudentID = " + sid);
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/GoPayment.aspx?StudentID=" + sid + "&BillID=" + billID);
+            c.Post(new Dictionary<string, string> { { "ddlPayMethod", "1" }, { "tbxPayMoney", "1200" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "确 定" } });
+            long stuClassID = (long)site.Sql("select StuClassID from StuClass where StudentID = " + sid);
+
+            // 按期的选班没有到期日：异动页照样打开，到期日由操作员填写
+            c.Get("Affairs/PostChange.aspx?StuClassID=" + stuClassID);
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlChangeType", "5" }, { "QuantifiedCol1$colExpiryDate", "2026-06-30" }, { "tbxIntoAccount", "0" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "退班" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+            Assert.Equal("5|0", site.Sql("select ChangeType || '|' || IntoAccount from Change where StuClassID = " + stuClassID));
+            Assert.Equal("2026-06-30|5", site.Sql("select substr(ExpiryDate, 1, 10) || '|' || ScStateID from StuClass where StuClassID = " + stuClassID));
+        }
     }
 }

@@ -416,7 +416,7 @@ namespace VELLEREN.Affairs
                 }
                 else
                 {
-                    QuantifiedCol1.DateValue = ((DateTime)cz.Rows[0]["ExpiryDate"]).ToString("d");
+                    if (cz.Rows[0]["ExpiryDate"] is DateTime) QuantifiedCol1.DateValue = ((DateTime)cz.Rows[0]["ExpiryDate"]).ToString("d");
                     QuantifiedCol1.LessonValue = (decimal)cz.Rows[0]["Lessons"];
                 }
                 QuantifiedCol1.DataBind();
