@@ -98,7 +98,8 @@ namespace VELLEREN
                                     // 20240000000123; a row processed in a later year builds a
                                     // different ID.
                                     long tBillID = long.Parse(System.DateTime.Now.Year.ToString() + iKeyID.ToString().PadLeft(10, '0'));
-                                    BillManager.DeleteBillTran(tBillID);
+                                    // 只删仍未付款的账单（与 StuBuyManager.ClearNotPayment 同一条件）：其间已在前台付清的保留
+                                    if (db.IsExist("Bill", "BillID", tBillID.ToString(), "Payed = 0")) BillManager.DeleteBillTran(tBillID);
                                 }
                                 catch (Exception ex)
                                 {

@@ -179,6 +179,28 @@ namespace Tests
         }
 
         [Fact]
+        public void Queued_removal_of_an_unpaid_bill_keeps_it_once_paid_at_the_desk()
+        {
+            long sid = NewStudent("待删生", 0);
+            SiteClient s = StudentLogin(sid);
+            s.Get("Mobile/Student/BuyClass.aspx?ClassID=20260201");
+            s.Post(new Dictionary<string, string> { { "ddlAmount", "10" }, { "btnBuy", "购 买" } });
+            long billID = (long)site.Sql("select BillID from Bill where StudentID = " + sid);
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/GoPayment.aspx?StudentID=" + sid + "&BillID=" + billID);
+            c.Post(new Dictionary<string, string> { { "ddlPayMethod", "1" }, { "tbxPayMoney", "1000" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "确 定" } });
+
+            // 半小时后的删除提前到期；学员再下一单（又入队）让异步时钟（5 秒一次）去处理队列
+            site.Sql("update AsynUpdate set DateAndTime = '2020-01-01 00:00:00' where DataType = 5");
+            s.Get("Mobile/Student/BuyClass.aspx?ClassID=20260202");
+            s.Post(new Dictionary<string, string> { { "ddlAmount", "1" }, { "btnBuy", "购 买" } });
+            for (int i = 0; i < 30 && (long)site.Sql("select count(*) from AsynUpdate where KeyID = " + billID % 10000000000) > 0; i++) System.Threading.Thread.Sleep(1000);
+            Assert.Equal(0L, site.Sql("select count(*) from AsynUpdate where KeyID = " + billID % 10000000000));
+            Assert.Equal("1|1000", site.Sql("select PaymentState || '|' || Payed from Bill where BillID = " + billID));
+        }
+
+        [Fact]
         public void Leaving_a_class_entered_with_a_lesson_package_keeps_the_money_in_the_package()
         {
             long sid = NewStudent("退班生", 0);
