@@ -201,6 +201,34 @@ namespace Tests
         }
 
         [Fact]
+        public void Suspension_is_recorded_then_edited_from_the_change_list()
+        {
+            long sid = NewStudent("休学生", 0);
+            site.Sql("insert into StuClass (StuCourseID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (0, " + sid + ", '休学生', 20260201, '钢琴班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
+            long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx?StuClassID=" + stuClassID);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlChangeType" }, { "ddlChangeType", "4" } });
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlChangeType", "4" }, { "QuantifiedCol1$colLessons", "10" }, { "tbxGetDateTime", "2026-12-31" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "休学" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+            long changeID = (long)site.Sql("select ChangeID from Change where StuClassID = " + stuClassID);
+
+            // 列表的“修改”打开时选中记下的类型，改复课日期后保存
+            c.Get("Affairs/PostChange.aspx?ChangeID=" + changeID + "&StuClassID=" + stuClassID);
+            Assert.Contains("type=\"radio\" name=\"ddlChangeType\" value=\"4\" checked=\"checked\"", c.Body);
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlChangeType", "4" }, { "QuantifiedCol1$colLessons", "10" }, { "tbxGetDateTime", "2027-01-15" }, { "ddlNewStuClass", "0" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "休学改" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+            Assert.Equal("4|2027-01-15|休学改", site.Sql("select ChangeType || '|' || substr(GetDateTime, 1, 10) || '|' || Remark from Change where ChangeID = " + changeID));
+        }
+
+        [Fact]
         public void Leaving_a_class_entered_with_a_lesson_package_keeps_the_money_in_the_package()
         {
             long sid = NewStudent("退班生", 0);

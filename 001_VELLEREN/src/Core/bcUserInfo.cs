@@ -249,6 +249,12 @@ namespace VELLEREN
                 CallPurview(0, (int)KeyID, null);
                 return;
             }
+            // 异动记录不在 GetPurviewKeyData 之列：按它所在选班的校区（db.SchoolSource）
+            if (kn == KeyName.ChangeID)
+            {
+                CallPurview(0, db.SchoolSource.ChangeSchoolID((int)KeyID), null);
+                return;
+            }
             db.PurviewKeyClass pkc = db.PurviewKey.GetPurviewKeyData(KeyID, kn);
             CallPurview(0, pkc.SchoolID, null);
         }
