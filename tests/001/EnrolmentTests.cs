@@ -179,6 +179,56 @@ namespace Tests
         }
 
         [Fact]
+        public void Queued_removal_of_an_unpaid_bill_keeps_it_once_paid_at_the_desk()
+        {
+            long sid = NewStudent("待删生", 0);
+            SiteClient s = StudentLogin(sid);
+            s.Get("Mobile/Student/BuyClass.aspx?ClassID=20260201");
+            s.Post(new Dictionary<string, string> { { "ddlAmount", "10" }, { "btnBuy", "购 买" } });
+            long billID = (long)site.Sql("select BillID from Bill where StudentID = " + sid);
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/GoPayment.aspx?StudentID=" + sid + "&BillID=" + billID);
+            c.Post(new Dictionary<string, string> { { "ddlPayMethod", "1" }, { "tbxPayMoney", "1000" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "确 定" } });
+
+            // 半小时后的删除提前到期；学员再下一单（又入队）让异步时钟（5 秒一次）去处理队列
+            site.Sql("update AsynUpdate set DateAndTime = '2020-01-01 00:00:00' where DataType = 5");
+            s.Get("Mobile/Student/BuyClass.aspx?ClassID=20260202");
+            s.Post(new Dictionary<string, string> { { "ddlAmount", "1" }, { "btnBuy", "购 买" } });
+            for (int i = 0; i < 30 && (long)site.Sql("select count(*) from AsynUpdate where KeyID = " + billID % 10000000000) > 0; i++) System.Threading.Thread.Sleep(1000);
+            Assert.Equal(0L, site.Sql("select count(*) from AsynUpdate where KeyID = " + billID % 10000000000));
+            Assert.Equal("1|1000", site.Sql("select PaymentState || '|' || Payed from Bill where BillID = " + billID));
+        }
+
+        [Fact]
+        public void Suspension_is_recorded_then_edited_from_the_change_list()
+        {
+            long sid = NewStudent("休学生", 0);
+            site.Sql("insert into StuClass (StuCourseID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (0, " + sid + ", '休学生', 20260201, '钢琴班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
+            long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx?StuClassID=" + stuClassID);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlChangeType" }, { "ddlChangeType", "4" } });
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlChangeType", "4" }, { "QuantifiedCol1$colLessons", "10" }, { "tbxGetDateTime", "2026-12-31" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "休学" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+            long changeID = (long)site.Sql("select ChangeID from Change where StuClassID = " + stuClassID);
+
+            // 列表的“修改”打开时选中记下的类型，改复课日期后保存
+            c.Get("Affairs/PostChange.aspx?ChangeID=" + changeID + "&StuClassID=" + stuClassID);
+            Assert.Contains("type=\"radio\" name=\"ddlChangeType\" value=\"4\" checked=\"checked\"", c.Body);
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlChangeType", "4" }, { "QuantifiedCol1$colLessons", "10" }, { "tbxGetDateTime", "2027-01-15" }, { "ddlNewStuClass", "0" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "休学改" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+            Assert.Equal("4|2027-01-15|休学改", site.Sql("select ChangeType || '|' || substr(GetDateTime, 1, 10) || '|' || Remark from Change where ChangeID = " + changeID));
+        }
+
+        [Fact]
         public void Leaving_a_class_entered_with_a_lesson_package_keeps_the_money_in_the_package()
         {
             long sid = NewStudent("退班生", 0);
@@ -202,6 +252,31 @@ namespace Tests
             // 课时包的 10 课时仍可用（另报班或退课时包）
             Assert.Equal(10m, Money("select Lessons - ConsumeLessons + BackLessons from StuCourse where StuCourseID = " + stuCourseID));
             Assert.Equal(0m, Money("select AvailableMoney from Student where StudentID = " + sid));
+        }
+
+        [Fact]
+        public void Leaving_a_term_class_the_student_bought_and_paid_at_the_desk_takes_the_expiry_entered()
+        {
+            long sid = NewStudent("期退生", 0);
+            SiteClient s = StudentLogin(sid);
+            s.Get("Mobile/Student/BuyClass.aspx?ClassID=20260202");
+            s.Post(new Dictionary<string, string> { { "ddlAmount", "1" }, { "btnBuy", "购 买" } });
+            long billID = (long)site.Sql("select BillID from Bill where StudentID = " + sid);
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/GoPayment.aspx?StudentID=" + sid + "&BillID=" + billID);
+            c.Post(new Dictionary<string, string> { { "ddlPayMethod", "1" }, { "tbxPayMoney", "1200" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "确 定" } });
+            long stuClassID = (long)site.Sql("select StuClassID from StuClass where StudentID = " + sid);
+
+            // 按期的选班没有到期日：异动页照样打开，到期日由操作员填写
+            c.Get("Affairs/PostChange.aspx?StuClassID=" + stuClassID);
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlChangeType", "5" }, { "QuantifiedCol1$colExpiryDate", "2026-06-30" }, { "tbxIntoAccount", "0" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "退班" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+            Assert.Equal("5|0", site.Sql("select ChangeType || '|' || IntoAccount from Change where StuClassID = " + stuClassID));
+            Assert.Equal("2026-06-30|5", site.Sql("select substr(ExpiryDate, 1, 10) || '|' || ScStateID from StuClass where StuClassID = " + stuClassID));
         }
     }
 }
