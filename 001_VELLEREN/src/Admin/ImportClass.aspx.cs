@@ -248,7 +248,7 @@ namespace VELLEREN.Admin
                 if (excelTable.Columns["学员自助购买"].DataType.Name == "String")
                     sqlVColumn = sqlVColumn + swq.Data.Or(sqlVColumn) + "(学员自助购买 not in('0','1'))";
                 else
-                    sqlVColumn = sqlVColumn + swq.Data.Or(sqlVColumn) + "(学员自助购买 not in(0,1)";
+                    sqlVColumn = sqlVColumn + swq.Data.Or(sqlVColumn) + "(学员自助购买 not in(0,1))";
             }
 
             // Every check above is joined with OR, so this query returns only rows that fail at
