@@ -101,6 +101,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Class_custom_field_named_on_the_fields_page_shows_on_the_class_page()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, Lessons, SchoolID, SchoolName, Custom1) values (20269901, '字段班', 0, '钢琴', 10, 1, '总校', '八级证书')");
+            SiteClient c = Admin();
+            c.Get("Admin/Fields.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlFieldType", "Class" }, { "btnGoto", "查 看" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" }, { "ddlFieldType", "Class" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl00" }, { "ddlFieldType", "Class" },
+                { "GridView1$ctl02$ctl03", "乐器等级" }, { "GridView1$ctl02$tbxCustomWidth", "120" }, { "GridView1$ctl02$ddlCustomState", "1" } });
+            c.Get("Register/Class.aspx?ClassID=20269901");
+            Assert.Contains("乐器等级", c.Body);
+            Assert.Contains("八级证书", c.Body);
+        }
+
+        [Fact]
         public void Course_list_of_a_campus_shows_the_courses_chosen_for_it()
         {
             site.Sql("insert into Course (CourseName, CourseTypeID, CourseTypeName, UnitID, UnitName, LessonMinute, Lessons, Price) values ('校区书法', 1, '默认类别', 1, '课时', 45, 20, 900)");

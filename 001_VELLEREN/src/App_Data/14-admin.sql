@@ -65,3 +65,9 @@ CREATE TABLE EvalTeacher (
     StudentID int NOT NULL DEFAULT 0,
     StudentName nvarchar(50) NULL
 );
+-- 班级的自定义字段（Class.Custom1–Custom5；自定义字段页按类型“班级”设置，班级页按它显示），默认不显示
+INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, CustomState) VALUES (N'Class', 1, N'自定义1', 120, 0);
+INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, CustomState) VALUES (N'Class', 2, N'自定义2', 120, 0);
+INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, CustomState) VALUES (N'Class', 3, N'自定义3', 120, 0);
+INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, CustomState) VALUES (N'Class', 4, N'自定义4', 120, 0);
+INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, CustomState) VALUES (N'Class', 5, N'自定义5', 120, 0);
