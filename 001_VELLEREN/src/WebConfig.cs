@@ -24,6 +24,16 @@ namespace VELLEREN
         {
             _path = path;
             System.IO.FileInfo oFileInfo = new System.IO.FileInfo(path);
+            // 调用处写作 "web.config"：取目录中大小写不同的同名文件，保存时写回站点的 Web.config 而不是另建一个文件
+            foreach (System.IO.FileInfo f in oFileInfo.Directory.GetFiles())
+            {
+                if (string.Equals(f.Name, oFileInfo.Name, StringComparison.OrdinalIgnoreCase))
+                {
+                    _path = f.FullName;
+                    oFileInfo = f;
+                    break;
+                }
+            }
             _XmlDocument = new XmlDocument();
             _XmlDocument.XmlResolver = null;
             _XmlDocument.Load(oFileInfo.FullName);

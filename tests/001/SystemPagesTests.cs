@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Xunit;
 
 namespace Tests
@@ -66,6 +67,20 @@ namespace Tests
 
             Assert.Equal("{学员}已签到", site.Sql("select Content from SendEvent where SendEventID = 1"));
             Assert.Equal(1L, Convert.ToInt64(site.Sql("select LockState from SendEvent where SendEventID = 1")));
+        }
+
+        [Fact]
+        public void Setting_saved_under_the_lower_case_config_name_goes_into_the_sites_Web_config()
+        {
+            // 事件短信、微信设置等页写 "web.config"：应写回站点的 Web.config，不另建文件
+            string dir = Path.Combine(Path.GetTempPath(), "cfg-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "Web.config"), "<configuration><appSettings></appSettings></configuration>");
+            VELLEREN.WebConfig w = new VELLEREN.WebConfig(Path.Combine(dir, "web.config"));
+            w.SetAppSettingsNode("smsEventMB", "1", "0");
+            w.Save();
+            Assert.Equal(new[] { Path.Combine(dir, "Web.config") }, Directory.GetFiles(dir));
+            Assert.Contains("smsEventMB", File.ReadAllText(Path.Combine(dir, "Web.config")));
         }
 
         [Fact]
