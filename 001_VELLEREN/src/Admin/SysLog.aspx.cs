@@ -118,7 +118,7 @@ namespace VELLEREN.Admin
 
         protected void Button3_Click(object sender, System.EventArgs e)
         {
-            Response.Redirect("Admin_ExcLog.aspx");
+            Response.Redirect("ExceptionLog.aspx");
         }
 
         /// <summary>
