@@ -291,8 +291,8 @@ namespace VELLEREN
         /// <summary>页面字体</summary>
         public static string FontName { get { return GetString("FontName", "宋体"); } }
 
-        /// <summary>页面字号</summary>
-        public static string FontSize { get { return GetString("FontSize", "12px"); } }
+        /// <summary>页面字号（像素数，页面样式中加 px）</summary>
+        public static string FontSize { get { return GetString("FontSize", "12"); } }
 
         /// <summary>短日期格式</summary>
         public static string ShortDatePattern { get { return GetString("ShortDatePattern", "yyyy-MM-dd"); } }
