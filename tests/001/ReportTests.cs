@@ -115,6 +115,17 @@ namespace Tests
             Assert.Contains(">消费单明细</a>", c.Get("Report/DataSetList.aspx"));
         }
 
+        [Fact]
+        public void Query_list_of_a_menu_group_opens_from_the_menu_link_and_lists_its_queries()
+        {
+            site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState, Allow) values ('教务名单', 0, 'select TrueName from Users', '3', 1, 0)");
+            long id = (long)site.Sql("select max(SearchID) from Search");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 设置 SearchShowType 为 1 时左侧菜单“查询”节点的链接（baseLeft）
+            Assert.Contains("search.aspx?SearchID=" + id, c.Get("Search/SearchItems.aspx?title=x&groupid=3&tick=1"));
+        }
+
         /// <summary>
         /// 充值单的报表：数据集以单据编号取充值记录
         /// </summary>

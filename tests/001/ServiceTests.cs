@@ -172,5 +172,28 @@ namespace Tests
                 File.WriteAllText(config, old);
             }
         }
+
+        [Fact]
+        public void Event_sms_template_mode_is_kept_in_the_site_settings()
+        {
+            string config = ServiceTests.WebConfigPath();
+            string old = File.ReadAllText(config);
+            try
+            {
+                // 模板方式写入站点的 Web.config，站点随之重启，故用自己的站点，停下后再复原
+                using (SiteFixture site = new SiteFixture())
+                {
+                    SiteClient c = new SiteClient(site);
+                    c.Login("admin", "admin");
+                    c.Get("SMS/sys_SendEvent.aspx");
+                    c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlMBType" }, { "ddlMBType", "1" } });
+                    Assert.Contains("<add key=\"smsEventMB\" value=\"1\" />", File.ReadAllText(config));
+                }
+            }
+            finally
+            {
+                File.WriteAllText(config, old);
+            }
+        }
     }
 }

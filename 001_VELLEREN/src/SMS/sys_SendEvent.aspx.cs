@@ -125,7 +125,7 @@ namespace VELLEREN.SMS
 
         private void Save()
         {
-            WebConfig w = new WebConfig(Server.MapPath(accLayer("web.config")));
+            WebConfig w = new WebConfig(swq.GetRootConfigPath());
             w.SetAppSettingsNode("smsEventMB", ddlMBType.SelectedValue, "0");
             w.Save();
         }
