@@ -116,6 +116,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Renamed_report_dataset_renames_it_in_its_reports()
+        {
+            site.Sql("insert into DataSet (DataSetName, ParamName, ParamType, Content, LockState) values ('退费单', '@KeyID', 1, 'Select * from Payment where PaymentID = @KeyID', 1)");
+            long ds = (long)site.Sql("select max(DataSetID) from DataSet");
+            site.Sql("insert into Report (ReportName, Location, DataSetID, DataSetName, Content, LockState) values ('退费收据', 5, " + ds + ", '退费单', '', 1)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Report/PostDataSet.aspx?DataSetID=" + ds);
+            string sql = "Select * from Payment where PaymentID = @KeyID";
+            c.Post(new Dictionary<string, string> { { "tbxDataSetName", "退款单" }, { "ddlParamName", "@KeyID" }, { "ddlParamType", "1" },
+                { "tbxContent$tbxHtmlEdit", sql }, { "tbxContent$hidContent", sql }, { "tbxRemark", "" }, { "btnPost", "保 存" } });
+            Assert.Equal("退款单", site.Sql("select DataSetName from Report where DataSetID = " + ds));
+            Assert.Equal("退款单", site.Sql("select DataSetName from DataSet where DataSetID = " + ds));
+        }
+
+        [Fact]
         public void Query_list_of_a_menu_group_opens_from_the_menu_link_and_lists_its_queries()
         {
             site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState, Allow) values ('教务名单', 0, 'select TrueName from Users', '3', 1, 0)");
