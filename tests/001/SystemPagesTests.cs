@@ -39,6 +39,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Renamed_employee_is_renamed_in_the_classes_they_teach()
+        {
+            site.Sql("insert into Users (UserName, TrueName, Password, Sex, SchoolID, SchoolName, LockState) values ('', '李老师', 'x', 1, 1, '总校', 1)");
+            long uid = (long)site.Sql("select max(UserID) from Users");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, TeacherID, TeacherName, SchoolID, SchoolName) values (2001, '书法班', 1, '书法', " + uid + ", '李老师', 1, '总校')");
+            SiteClient c = Admin();
+            c.Get("Personnel/PostUser.aspx?UserID=" + uid);
+            c.Post(new Dictionary<string, string> { { "tbxTrueName", "李明" }, { "rblSex", "1" }, { "tbxBirthday", "1980-01-02" }, { "tbxComeDate", "2020-03-04" },
+                { "rblPluralist", "0" }, { "rblIsTeacher", "1" }, { "rblLockWeb", "0" }, { "ddlSchool", "1" }, { "ddlFingerState", "0" }, { "btnPost", "保 存" } });
+            Assert.Equal("李明", site.Sql("select TrueName from Users where UserID = " + uid));
+            Assert.Equal("李明", site.Sql("select TeacherName from Class where ClassID = 2001"));
+        }
+
+        [Fact]
         public void Failed_messages_of_the_user_go_back_to_the_sending_queue()
         {
             site.Sql("insert into SendLog (smsID, TargetNo, Content, Result, UserID, SchoolID, SendTime) values (7, '13900000071', '上课提醒', 0, 1, 1, '2026-12-01 10:00:00')");

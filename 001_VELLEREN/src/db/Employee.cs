@@ -45,7 +45,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 修改员工档案及其所属用户组；Photo 不是图片字节时保留原照片
+            /// 修改员工档案及其所属用户组；Photo 不是图片字节时保留原照片；姓名改了时一并改各处的员工姓名（Constraint.UpdateUser）
             /// </summary>
             public static bool UpdateUserTran(string TrueName, int Sex, string Birthday, byte[] Photo, int Pluralist, int IsTeacher, string ComeDate, object ContractDate, object OutDate,
                 string Course, string FinishSchool, string Diploma, string Resume, string Tel, string Phone, string UserEmail, string HomeAddress, string PostCode, string Headship,
@@ -54,6 +54,7 @@ namespace VELLEREN
             {
                 return RunTran(Comm =>
                 {
+                    Constraint.UpdateUser(Comm, UserID, TrueName);
                     UpdateRow(Comm, "Users", EmployeeColumns, "UserID",
                         TrueName, Sex, Birthday, Pluralist, IsTeacher, ComeDate, ContractDate, OutDate, Course, FinishSchool, Diploma, Resume, Tel, Phone, UserEmail, HomeAddress, PostCode, Headship,
                         IDcard, SignInID, BasePay, HourFee, LiveBroadcast, Custom1, Custom2, Custom3, Custom4, Custom5, SchoolID, SchoolName, LockWeb, FingerState, FingerCode, UserID);
