@@ -202,6 +202,10 @@ namespace Tests
             // 预览：打印引擎画出的第一页
             Assert.StartsWith("BM", c.Get("Report/GetPreview.aspx?ReportID=" + rid + "&KeyID=" + pid));
 
+            // 签到页询问打印时，单号以预览读取的 KeyID 交给它
+            site.Sql("update Report set Location = 6, IsDefault = 1 where ReportID = " + rid);
+            Assert.Contains("GetPreview.aspx?ReportID=" + rid + "&KeyID='+id", c.Get("Register/AddConsume.aspx"));
+
             // 禁用的报表不出内容
             site.Sql("update Report set LockState = 0 where ReportID = " + rid);
             Assert.Contains("报表已禁用", c.Get("Report/getxml.ashx?ReportID=" + rid + "&KeyID=" + pid));

@@ -238,7 +238,7 @@ namespace VELLEREN
             /// </summary>
             public static void Print_Confirm(int reportID)
             {
-                AddJs("__mt_printConfirm", string.Format("function __mt_printConfirm(id){{ if(confirm('是否打印？')) window.open('{0}Report/GetPreview.aspx?ReportID={1}&id='+id); }}", Quote(SystemVirtualPath), reportID));
+                AddJs("__mt_printConfirm", string.Format("function __mt_printConfirm(id){{ if(confirm('是否打印？')) window.open('{0}Report/GetPreview.aspx?ReportID={1}&KeyID='+id); }}", Quote(SystemVirtualPath), reportID));
             }
 
             /// <summary>
@@ -246,7 +246,7 @@ namespace VELLEREN
             /// </summary>
             public static void Print_Auto(int reportID)
             {
-                AddJs("__mt_printAuto", string.Format("function __mt_printAuto(id){{ window.open('{0}Report/GetPreview.aspx?ReportID={1}&id='+id); }}", Quote(SystemVirtualPath), reportID));
+                AddJs("__mt_printAuto", string.Format("function __mt_printAuto(id){{ window.open('{0}Report/GetPreview.aspx?ReportID={1}&KeyID='+id); }}", Quote(SystemVirtualPath), reportID));
             }
 
             /// <summary>
@@ -254,7 +254,7 @@ namespace VELLEREN
             /// </summary>
             public static void InputBillAfterAskPrint(int reportID, long billID)
             {
-                AddStartupJs("__mt_billprint", string.Format("if(confirm('是否打印单据？')) window.open('{0}Report/GetPreview.aspx?ReportID={1}&id={2}');", Quote(SystemVirtualPath), reportID, billID));
+                AddStartupJs("__mt_billprint", string.Format("if(confirm('是否打印单据？')) window.open('{0}Report/GetPreview.aspx?ReportID={1}&KeyID={2}');", Quote(SystemVirtualPath), reportID, billID));
             }
             #endregion
         }
