@@ -81,10 +81,13 @@ namespace VELLEREN.Mobile.Admin
 
             if (msg.CallValidate())
             {
-                // The insert branch is empty: with no UserGroupID, a valid save does nothing and
-                // stays on the page.
                 if (string.IsNullOrEmpty(Request.QueryString["UserGroupID"]))
                 {
+                    db.UserGroup.InsertUserGroupTran(tbxUserGroupName.Text.Trim(), tbxRemark.Text.Trim(), (EditParams)ViewState["EditParams"]);
+                    swq.Cache.RemoveCache("caUserGroup");
+                    swq.Cache.RemoveUserPurviewCache();
+                    swq.Web.InsertSysLog(UserEvent.Add);
+                    swq.Web.Goto();
                 }
                 else
                 {
