@@ -15,22 +15,23 @@ namespace VELLEREN
         public class Payment
         {
             /// <summary>
-            /// 付款方式名称对应的编号，没有时为 0
+            /// 付款方式名称对应的编号；不经收款方式的类型（借款、赠送等，名称为空）记为钱包 2
             /// </summary>
             static int PayMethodID(string PayMethodName)
             {
+                if (string.IsNullOrEmpty(PayMethodName)) return (int)PaymentMethods.钱包支付;
                 return getInt("Select PayMethodID from PayMethod where PayMethodName = @PayMethodName", true, Param("@PayMethodName", OleDbType.VarWChar, 50, PayMethodName ?? ""));
             }
 
             /// <summary>
-            /// 校区期间内的收支（校区为 0 时不限）
+            /// 校区期间内的收款（交费与退费，与当日收款 dz_FeeDay 相同；校区为 0 时不限）
             /// </summary>
             public static DataTable GetPayment(string StartDate, string EndDate, int SchoolID)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 ps.Add(Param("@StartDate", OleDbType.DBTimeStamp, DateTime.Parse(StartDate)));
                 ps.Add(Param("@EndDate", OleDbType.DBTimeStamp, DateTime.Parse(EndDate)));
-                string sql = "Select * from Payment where DateAndTime >= @StartDate and DateAndTime <= @EndDate";
+                string sql = "Select * from Payment where PaymentTypeID in (1,2) and DateAndTime >= @StartDate and DateAndTime <= @EndDate";
                 if (SchoolID > 0) { sql += " and PostSchoolID = @SchoolID"; ps.Add(Param("@SchoolID", OleDbType.Integer, SchoolID)); }
                 return Query(sql + " order by DateAndTime", ps.ToArray());
             }
