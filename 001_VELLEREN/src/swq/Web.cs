@@ -23,14 +23,15 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 选中值等于 value 的项，没有此项时不选中任何项
+            /// 选中值等于 value 的项，没有此项（如地址中没有此参数）时保留原来的选择
             /// </summary>
             public static void Selected(ListControl list, object value)
             {
                 string v = ToValue(value);
-                list.ClearSelection();
                 ListItem item = list.Items.FindByValue(v);
-                if (item != null) item.Selected = true;
+                if (item == null) return;
+                list.ClearSelection();
+                item.Selected = true;
             }
 
             /// <summary>
@@ -79,6 +80,7 @@ namespace VELLEREN
                 {
                     ListItem item = new ListItem(ToValue(text), v);
                     list.Items.Add(item);
+                    list.ClearSelection();
                     item.Selected = true;
                 }
             }
