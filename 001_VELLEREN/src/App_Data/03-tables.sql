@@ -284,7 +284,7 @@ CREATE TABLE Payment (
     CreateType int NOT NULL DEFAULT 0,
     SchoolSerialID int NOT NULL DEFAULT 0,
     PrintCount int NOT NULL DEFAULT 0,
-    LockState int NOT NULL DEFAULT 0,
+    LockState int NOT NULL DEFAULT 1,
     InsertTime datetime NULL
 );
 CREATE TABLE Change (
