@@ -22,7 +22,7 @@
                     <EditItemTemplate><asp:DropDownList ID="ddlUnitName" runat="server" DataTextField="OtherFeeUnitName" DataValueField="OtherFeeUnitName" DataSource='<%# VELLEREN.swq.Cache.GetOtherFeeUnit() %>'></asp:DropDownList></EditItemTemplate>
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="计量">
-                    <ItemTemplate><%# Eval("QType").ToString() == "2" ? "时段" : Eval("QType").ToString() == "3" ? "期" : "课时" %></ItemTemplate>
+                    <ItemTemplate><%# Eval("QType").ToString() == "2" ? "时段" : Eval("QType").ToString() == "3" ? "期" : Eval("QType").ToString() == "1" ? "课时" : "无" %></ItemTemplate>
                     <EditItemTemplate><asp:DropDownList ID="ddlQuantifiedType" runat="server" SelectedValue='<%# Bind("QType") %>'>
                         <asp:ListItem Value="0">无</asp:ListItem>
                         <asp:ListItem Value="1">课时</asp:ListItem>
