@@ -39,7 +39,16 @@
             </Columns>
         </asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
-        <div id="divItems" style="display:none"><asp:GridView ID="gvItems" runat="server"></asp:GridView></div>
+        <div id="divItems" style="display:none"><asp:GridView ID="gvItems" runat="server" AutoGenerateColumns="False" DataKeyNames="BillItemID">
+            <Columns>
+                <asp:BoundField DataField="ProductName" HeaderText="项目" />
+                <asp:BoundField DataField="UnitPrice" HeaderText="单价" DataFormatString="{0:0.00}" />
+                <asp:BoundField DataField="Amount" HeaderText="数量" DataFormatString="{0:0.##}" />
+                <asp:BoundField DataField="UnitName" HeaderText="单位" />
+                <asp:BoundField DataField="Discount" HeaderText="优惠" DataFormatString="{0:0.00}" />
+                <asp:BoundField DataField="TotalPrice" HeaderText="金额" DataFormatString="{0:0.00}" />
+            </Columns>
+        </asp:GridView></div>
     </form>
 </body>
 </html>
