@@ -9,7 +9,7 @@ namespace Tests
     /// <summary>
     /// 教务、老师工作台与财务的页面（Class/、Teacher/、Finance/，以及插班上课 Attend/AddSuppleLesson）经 HTTP 访问启动的站点：
     /// 班级控制面板、从其它班添加学员、集体转班、一对一约课与排课冲突、教室/老师/月课表、老师录课次与请假、
-    /// 财务的学员账单与钱包、收费项目、钱包欠费与余额、从钱包扣款的插班上课、假日不排课。
+    /// 财务的学员账单与钱包（借款、删除最近的收支）、收费项目、钱包欠费与余额、收费月报、业绩分配与月度收入、其它收费、从钱包扣款的插班上课、假日不排课。
     /// </summary>
     public class TeachingFinanceTests : IClassFixture<SiteFixture>
     {
@@ -306,6 +306,78 @@ namespace Tests
 
             Assert.Equal("2|100", site.Sql("select Attend.Lessons || '|' || Attend.Price from Attend, StuClass where Attend.StuClassID = StuClass.StuClassID and StuClass.StudentID = " + stu + " and Attend.LessonTimeID = " + lt));
             Assert.Equal(200m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + stu)));
+        }
+
+        [Fact]
+        public void Wallet_loan_is_saved_and_the_student_listed_as_owing()
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('借款学员', 1, '总校', '2026-03-01')");
+            long stu = (long)site.Sql("select max(StudentID) from Student");
+            SiteClient c = Admin();
+            c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlPaymentType" }, { "ddlPaymentType", "3" } });
+            // 借款不经收款方式（列表为“--”）
+            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "3" }, { "tbxPayMoney", "500" }, { "tbxCreditExpiration", "2027-01-31" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+
+            Assert.Equal(500m, Convert.ToDecimal(site.Sql("select CreditMoney from Student where StudentID = " + stu)));
+            c.Get("Finance/loan.aspx");
+            Assert.Contains("<td>借款学员</td><td>500.00</td><td>2027-01-31</td>", c.Body);
+        }
+
+        [Fact]
+        public void Latest_wallet_record_can_be_deleted()
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('删收支学员', 1, '总校', '2026-03-01')");
+            long stu = (long)site.Sql("select max(StudentID) from Student");
+            SiteClient c = Admin();
+            c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "现金" }, { "tbxPayMoney", "80" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
+
+            Assert.Equal(0L, site.Sql("select count(*) from Payment where StudentID = " + stu));
+            Assert.Equal(0m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + stu)));
+        }
+
+        [Fact]
+        public void Takings_calendar_sums_the_days_takings()
+        {
+            // 现金付账单：即充即扣的交费 300 与扣费 -300；当天收款为 300
+            site.Sql("insert into Payment (StudentID, PaymentTypeID, PayMethodID, PayMoney, DateAndTime, PostSchoolID) values (1, 1, 1, 300, '2025-07-10 10:00:00', 1)");
+            site.Sql("insert into Payment (StudentID, PaymentTypeID, PayMethodID, PayMoney, DateAndTime, PostSchoolID) values (1, 5, 2, -300, '2025-07-10 10:00:00', 1)");
+            SiteClient c = Admin();
+            c.Get("Finance/FeeTable.aspx?DateAndTime=2025-07-01");
+            Assert.Matches(">10<div class='calendar_day_striking'>[^<]*300.00</div>", c.Body);
+        }
+
+        [Fact]
+        public void Profit_of_this_months_bill_item_is_split_and_counted_in_the_monthly_income()
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('业绩学员', 1, '总校', '2026-03-01')");
+            long stu = (long)site.Sql("select max(StudentID) from Student");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (6000000 + stu) + ", " + stu + ", '业绩学员', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', 500, 500, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName, Profit) values (" + (6000000 + stu) + ", 1, '钢琴', 1, 500, 1, '课时', 500)");
+            SiteClient c = Admin();
+            // 不带年月打开时为本月
+            c.Get("Finance/BillDetails.aspx");
+            string cake = HttpUtility.HtmlDecode(Regex.Match(c.Body, "href='(Cake\\.aspx\\?BillItemID=\\d+&amp;profit=500\\.00)'").Groups[1].Value);
+            Assert.NotEqual("", cake);
+            c.Get("Finance/" + cake);
+            c.Post(new Dictionary<string, string> { { "ddlUser", "1" }, { "tbxRatio", "20" }, { "tbxCakeMoney", "100" }, { "ddlSchool", "1" }, { "btnAdd", "添 加" } });
+
+            c.Get("Finance/CakeFee.aspx");
+            Assert.Matches("系统管理员</td><td>[^<]*100.00<", c.Body);
+        }
+
+        [Fact]
+        public void Other_fee_is_set_up_without_a_measure()
+        {
+            SiteClient c = Admin();
+            c.Get("Admin/OtherFee.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxOtherFeeName", "报名费" }, { "ddlUnit", "1" }, { "tbxPrice", "15" }, { "btnAdd", "新 增" } });
+            // 新增的收费计量为 0（无）
+            Assert.Equal(0L, Convert.ToInt64(site.Sql("select QType from OtherFee where OtherFeeName = '报名费'")));
+            Assert.Contains("<td>报名费</td><td>个</td><td>无</td><td>15.00</td>", c.Body);
         }
 
         [Fact]
