@@ -249,8 +249,9 @@ namespace Tests
         [Fact]
         public void Fee_item_of_a_bill_is_kept_with_its_period()
         {
-            if ((long)site.Sql("select count(*) from FeeItem where FeeItemName = '教材费'") == 0) site.Sql("insert into FeeItem (FeeItemName, Price, Orders) values ('教材费', 100, 1)");
-            long feeItem = (long)site.Sql("select FeeItemID from FeeItem where FeeItemName = '教材费'");
+            // 前台收费卖出的杂费为其它收费（OtherFee）
+            if ((long)site.Sql("select count(*) from OtherFee where OtherFeeName = '教材费'") == 0) site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('教材费', 2, '月', 100, 1)");
+            long feeItem = (long)site.Sql("select OtherFeeID from OtherFee where OtherFeeName = '教材费'");
             site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('收费项学员', 1, '总校', '2026-03-01')");
             long stu = (long)site.Sql("select max(StudentID) from Student");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (5000000 + stu) + ", " + stu + ", '收费项学员', '2026-03-01', 100, 100, 1, '总校', 1, '系统管理员')");
@@ -264,6 +265,7 @@ namespace Tests
             Assert.Equal(new DateTime(2026, 4, 1), Convert.ToDateTime(site.Sql("select EndDate from StuFeeItem where StudentID = " + stu + " and FeeItemID = " + feeItem)));
             c.Get("Finance/StuFeeItem.aspx?StudentID=" + stu);
             Assert.Contains("三月", c.Body);
+            Assert.Contains("<td>教材费</td>", c.Body);
         }
 
         [Fact]

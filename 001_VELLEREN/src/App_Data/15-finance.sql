@@ -4,8 +4,6 @@
 ALTER TABLE BillItem ADD DealWithState int NOT NULL DEFAULT 0;
 CREATE TRIGGER BillItemDealWithState AFTER INSERT ON BillItem BEGIN UPDATE BillItem SET DealWithState = NEW.ServiceState WHERE BillItemID = NEW.BillItemID; END;
 CREATE TRIGGER BillItemDealWithState2 AFTER UPDATE OF ServiceState ON BillItem BEGIN UPDATE BillItem SET DealWithState = NEW.ServiceState WHERE BillItemID = NEW.BillItemID; END;
--- a fee item whose QuantifiedType is -1 has no service period to keep (Finance/StuProduct links the others to Finance/PostStuFeeItem)
-ALTER TABLE FeeItem ADD QuantifiedType int NOT NULL DEFAULT 0;
 -- Finance/StuFeeItem and Register/StuFeeItem check who may edit a student's fee item by its entry time
 ALTER TABLE StuFeeItem ADD InsertTime datetime NULL;
 -- side menu: the finance department's entry pages (PurviewID as each page checks it in Page_Load)

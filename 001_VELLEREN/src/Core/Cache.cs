@@ -376,11 +376,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 收费项目
+            /// 收费项目：其它收费（OtherFee，旧名 FeeItem；消费明细中杂费的 ProductID 为 OtherFeeID），列名按旧名
             /// </summary>
             public static DataTable GetFeeItem()
             {
-                return Get("caFeeItem", "select * from FeeItem order by Orders", "FeeItemID");
+                return Get("caOtherFee", "select OtherFeeID as FeeItemID, OtherFeeName as FeeItemName, Price, Orders, LockState, QType as QuantifiedType from OtherFee order by Orders", "FeeItemID");
             }
 
             /// <summary>

@@ -40,11 +40,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 学员的全部收费项目（含项目名）
+            /// 学员的全部收费项目（含项目名；FeeItemID 为其它收费 OtherFeeID）
             /// </summary>
             public static DataTable GetStuFeeItem_Student(int StudentID)
             {
-                return Query("Select StuFeeItem.*, FeeItem.FeeItemName from StuFeeItem left join FeeItem on StuFeeItem.FeeItemID = FeeItem.FeeItemID " +
+                return Query("Select StuFeeItem.*, OtherFee.OtherFeeName as FeeItemName from StuFeeItem left join OtherFee on StuFeeItem.FeeItemID = OtherFee.OtherFeeID " +
                              "where StuFeeItem.StudentID = @StudentID order by StuFeeItem.EndDate desc", Param("@StudentID", OleDbType.Integer, StudentID));
             }
 
