@@ -9,7 +9,7 @@ namespace Tests
     /// <summary>
     /// 教务、老师工作台与财务的页面（Class/、Teacher/、Finance/，以及插班上课 Attend/AddSuppleLesson）经 HTTP 访问启动的站点：
     /// 班级控制面板、从其它班添加学员、集体转班、一对一约课与排课冲突、教室/老师/月课表、老师录课次与请假、
-    /// 财务的学员账单与钱包（借款、删除最近的收支）、收费项目、钱包欠费与余额、收费月报、业绩分配与月度收入、其它收费、从钱包扣款的插班上课、假日不排课。
+    /// 财务的学员账单与钱包（借款、删除最近的收支）、收费项目、钱包欠费与余额、收费月报、业绩分配与月度收入、其它收费（含手机版开单）、从钱包扣款的插班上课、假日不排课。
     /// </summary>
     public class TeachingFinanceTests : IClassFixture<SiteFixture>
     {
@@ -380,6 +380,20 @@ namespace Tests
             // 新增的收费计量为 0（无）
             Assert.Equal(0L, Convert.ToInt64(site.Sql("select QType from OtherFee where OtherFeeName = '报名费'")));
             Assert.Contains("<td>报名费</td><td>个</td><td>无</td><td>15.00</td>", c.Body);
+        }
+
+        [Fact]
+        public void Mobile_finance_bill_prices_an_other_fee_from_its_list()
+        {
+            site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('考级费', 0, '次', 260, 9)");
+            long fee = (long)site.Sql("select OtherFeeID from OtherFee where OtherFeeName = '考级费'");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('手机收费学员', 1, '总校', '2026-03-01')");
+            long stu = (long)site.Sql("select max(StudentID) from Student");
+            SiteClient c = Admin();
+            c.Get("Mobile/Finance/PostSellBill.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "2$0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProduct" }, { "ddlProductType", "2$0" }, { "ddlProduct", fee.ToString() } });
+            Assert.Matches("value=\"260.00\"[^>]*name=\"tbxUnitPrice\"|name=\"tbxUnitPrice\"[^>]*value=\"260.00\"", c.Body);
         }
 
         [Fact]

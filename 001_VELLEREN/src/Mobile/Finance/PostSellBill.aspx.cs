@@ -658,7 +658,7 @@ namespace VELLEREN.Mobile.Finance
                         
                         break;
                     case 2:
-                        t = db.FeeItem.GetFeeItem(typeID);
+                        t = db.OtherFee.GetOtherFee(typeID);
                         tbxUnitPrice.Text = Convert.ToDecimal(t.Rows[0]["Price"]).ToString("f2");
                         tbxAmount.Text = "1";
                         labUnitName.Text = (string)swq.Cache.Fill(swq.Cache.GetSysUnit(), "UnitType=2", (string)null).Rows[0]["UnitName"];
