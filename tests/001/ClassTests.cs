@@ -174,6 +174,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Attend_page_marks_a_student_whose_lessons_are_used_up()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260006, '钢琴6班', 0, '钢琴', 1, 1, '系统管理员', 0, '', '2026-03-02 00:00:00', 10, 45, 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260006, '第一课', '2026-03-09 08:00:00', '2026-03-09 09:30:00', 2, 1, 1, '系统管理员', 0)");
+            long lessonTimeID = (long)site.Sql("select max(LessonTimeID) from LessonTime");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('周七', 1, '总校')");
+            // 按课时计（QType 1）的选班，10 课时已上完
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, CourseProgress, QType, DateAndTime, SchoolID, SchoolName) values ((select max(StudentID) from Student), '周七', 20260006, '钢琴6班', 1, 10, 10, 1, '2026-03-01', 1, '总校')");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=20260006&LessonTimeID=" + lessonTimeID);
+            Assert.DoesNotContain("周七", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "cbxShowAll" }, { "__EVENTARGUMENT", "" }, { "cbxShowAll", "on" }, { "ddlAtStateID", "1" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" } });
+            // “显示全部”的名单簿（列表框）中姓名后以纯文本标出课时不足
+            Assert.Contains("周七(课时不足)</option>", c.Body);
+        }
+
+        [Fact]
         public void Week_timetable_shows_the_lessons_of_the_week()
         {
             long classroomID = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '二号教室'");

@@ -287,14 +287,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 学员姓名后的状态标记：新学员、课时不足、已过期
+            /// 学员姓名后的状态标记：新学员、课时不足（按课时计的选班 QType 1）、已过期；纯文本，桌面页的列表框也照样显示
             /// </summary>
             public static string StuNameState(bool isNew, int qType, decimal lessons, decimal progress, object expiryDate)
             {
                 StringBuilder sb = new StringBuilder();
-                if (isNew) sb.Append("<span class=\"label label-success\">新</span>");
-                if (qType == 0 && lessons - progress <= 0) sb.Append("<span class=\"label label-danger\">课时不足</span>");
-                if (expiryDate is DateTime && (DateTime)expiryDate < cDateTime.Now) sb.Append("<span class=\"label label-warning\">已过期</span>");
+                if (isNew) sb.Append("(新)");
+                if (qType == 1 && lessons - progress <= 0) sb.Append("(课时不足)");
+                if (expiryDate is DateTime && (DateTime)expiryDate < cDateTime.Now) sb.Append("(已过期)");
                 return sb.ToString();
             }
 
