@@ -164,6 +164,8 @@ namespace Tests
             c.Get("Class/Attend.aspx?ClassID=20260002&LessonTimeID=" + lessonTimeID);
             Assert.Contains("2026-03-02 08:00-09:30", c.Body);
             Assert.Contains("李四", c.Body);
+            // 点名只收 1～5 的考勤状态（ConstraintManager），“免课”不在点名的选项中
+            Assert.DoesNotContain("value=\"6\">免课", c.Body);
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "1" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
 
             Assert.Equal(1L, site.Sql("select count(*) from Attend where LessonTimeID = " + lessonTimeID + " and StuClassID = " + stuClassID + " and AtStateID = 1"));

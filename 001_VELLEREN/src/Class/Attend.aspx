@@ -26,7 +26,7 @@
             </td></tr>
             <tr><th>考勤</th><td><asp:DropDownList ID="ddlAtStateID" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlAtStateID_SelectedIndexChanged">
                 <asp:ListItem Value="1">正常</asp:ListItem><asp:ListItem Value="2">迟到</asp:ListItem><asp:ListItem Value="3">早退</asp:ListItem><asp:ListItem Value="4">旷课</asp:ListItem>
-                <asp:ListItem Value="5">请假</asp:ListItem><asp:ListItem Value="6">免课</asp:ListItem>
+                <asp:ListItem Value="5">请假</asp:ListItem>
             </asp:DropDownList></td></tr>
             <tr><th>课时</th><td><asp:TextBox ID="tbxLessons" runat="server" Width="60px"></asp:TextBox></td></tr>
             <tr><th>备注</th><td><asp:TextBox ID="tbxRemark" runat="server"></asp:TextBox></td></tr>

@@ -24,7 +24,7 @@
             </td></tr>
             <tr><th>考勤</th><td><asp:RadioButtonList ID="rblAtStateID" runat="server" RepeatDirection="Horizontal" RepeatLayout="Flow">
                 <asp:ListItem Value="1" Selected="True">正常</asp:ListItem><asp:ListItem Value="2">迟到</asp:ListItem><asp:ListItem Value="3">早退</asp:ListItem><asp:ListItem Value="4">旷课</asp:ListItem>
-                <asp:ListItem Value="5">请假</asp:ListItem><asp:ListItem Value="6">免课</asp:ListItem>
+                <asp:ListItem Value="5">请假</asp:ListItem>
             </asp:RadioButtonList></td></tr>
             <tr><th>备注</th><td><asp:TextBox ID="tbxRemark" runat="server"></asp:TextBox></td></tr>
             <tr><td><asp:HyperLink ID="hlkSMS" runat="server" Text="短信通知"></asp:HyperLink></td>

@@ -27,7 +27,7 @@
         <table class="form">
             <tr><th>考勤</th><td><asp:RadioButtonList ID="rblAtStateID" runat="server" RepeatDirection="Horizontal" RepeatLayout="Flow" AutoPostBack="true" OnSelectedIndexChanged="rblAtStateID_SelectedIndexChanged">
                 <asp:ListItem Value="1" Selected="True">正常</asp:ListItem><asp:ListItem Value="2">迟到</asp:ListItem><asp:ListItem Value="3">早退</asp:ListItem><asp:ListItem Value="4">旷课</asp:ListItem>
-                <asp:ListItem Value="5">请假</asp:ListItem><asp:ListItem Value="6">免课</asp:ListItem>
+                <asp:ListItem Value="5">请假</asp:ListItem>
             </asp:RadioButtonList></td></tr>
             <tr><th>课时</th><td><asp:TextBox ID="tbxLessons" runat="server"></asp:TextBox></td></tr>
             <tr><th>备注</th><td><asp:TextBox ID="tbxRemark" runat="server"></asp:TextBox></td></tr>
