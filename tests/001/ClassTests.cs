@@ -164,7 +164,7 @@ namespace Tests
             c.Get("Class/Attend.aspx?ClassID=20260002&LessonTimeID=" + lessonTimeID);
             Assert.Contains("2026-03-02 08:00-09:30", c.Body);
             Assert.Contains("李四", c.Body);
-            // 点名只收 1～5 的考勤状态（ConstraintManager），“免课”不在点名的选项中
+            // 点名只收 1～5 的考勤状态（ConstraintManager、考勤表的 GetAtState），“免课”不在选项中
             Assert.DoesNotContain("value=\"6\">免课", c.Body);
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "1" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
 
@@ -173,6 +173,10 @@ namespace Tests
             // 已点名的学员出现在考勤表中，不再在名单簿里
             Assert.Contains("正常", c.Body);
             Assert.DoesNotContain("<option value=\"" + stuClassID + "\">", c.Body);
+            // 编辑考勤时也只有考勤表能显示的 1～5
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            Assert.Contains("GridView1$ctl02$ddlAtStateID", c.Body);
+            Assert.DoesNotContain("value=\"6\">免课", c.Body);
         }
 
         [Fact]

@@ -37,7 +37,7 @@
                     <ItemTemplate><%# VELLEREN.SafeConverter.Items.GetAtState(Eval("AtStateID")) %></ItemTemplate>
                     <EditItemTemplate><asp:DropDownList ID="ddlAtStateID" runat="server">
                         <asp:ListItem Value="1">正常</asp:ListItem><asp:ListItem Value="2">迟到</asp:ListItem><asp:ListItem Value="3">早退</asp:ListItem><asp:ListItem Value="4">旷课</asp:ListItem>
-                        <asp:ListItem Value="5">请假</asp:ListItem><asp:ListItem Value="6">免课</asp:ListItem>
+                        <asp:ListItem Value="5">请假</asp:ListItem>
                     </asp:DropDownList></EditItemTemplate>
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="课时">

@@ -47,7 +47,7 @@
                         <table class="form">
                             <tr><th>考勤</th><td><asp:DropDownList ID="ddlAtStateID" runat="server">
                                 <asp:ListItem Value="1">正常</asp:ListItem><asp:ListItem Value="2">迟到</asp:ListItem><asp:ListItem Value="3">早退</asp:ListItem><asp:ListItem Value="4">旷课</asp:ListItem>
-                                <asp:ListItem Value="5">请假</asp:ListItem><asp:ListItem Value="6">免课</asp:ListItem>
+                                <asp:ListItem Value="5">请假</asp:ListItem>
                             </asp:DropDownList></td></tr>
                             <tr><th>课时</th><td><asp:TextBox ID="tbxLessons" runat="server"></asp:TextBox></td></tr>
                             <tr id="trPrice" runat="server"><th>消耗金额</th><td><asp:TextBox ID="tbxPrice" runat="server"></asp:TextBox> <asp:TextBox ID="tbxStuCourseID" runat="server" Text='<%# Eval("StuCourseID") %>'></asp:TextBox></td></tr>
