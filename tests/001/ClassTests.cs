@@ -199,6 +199,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Attendance_list_shows_by_default_the_students_with_lessons_left()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260007, '钢琴7班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-07-01 00:00:00', 10, 45, 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260007, '第一课', '2026-07-06 08:00:00', '2026-07-06 09:30:00', 2, 1, 1, '系统管理员', 1)");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('吴八', 1, '总校')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, CourseProgress, QType, DateAndTime, SchoolID, SchoolName) values ((select max(StudentID) from Student), '吴八', 20260007, '钢琴7班', 1, 10, 2, 1, '2026-07-01', 1, '总校')");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons) values ((select max(LessonTimeID) from LessonTime), (select max(StuClassID) from StuClass), 1, 2)");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 学员考勤默认只列课程“未上完”（已上 2 / 共 10 课时）的学员
+            c.Get("Attend/StuSignIn.aspx?DateAndTime=2026-07-06");
+            Assert.Contains("<option selected=\"selected\" value=\"1\">未上完</option>", c.Body);
+            Assert.Contains("吴八", c.Body);
+            c.Get("Attend/StuSignIn.aspx?DateAndTime=2026-07-06&LessonState=3");
+            Assert.DoesNotContain("吴八", c.Body);
+        }
+
+        [Fact]
         public void Week_timetable_shows_the_lessons_of_the_week()
         {
             long classroomID = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '二号教室'");

@@ -13,7 +13,7 @@
         <uc:ReportServer ID="ReportServer1" runat="server" />
         显示：<asp:DropDownList ID="ddlOrderMode" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlOrderMode_SelectedIndexChanged">
             <asp:ListItem Value="0">在读学员</asp:ListItem><asp:ListItem Value="1">全部学员</asp:ListItem><asp:ListItem Value="2">在读（含停课）</asp:ListItem>
-            <asp:ListItem Value="3">已结课、退班</asp:ListItem><asp:ListItem Value="4">已到期</asp:ListItem><asp:ListItem Value="5">未到期</asp:ListItem>
+            <asp:ListItem Value="3">已结课、退班</asp:ListItem><asp:ListItem Value="4">未到期</asp:ListItem><asp:ListItem Value="5">已到期</asp:ListItem>
         </asp:DropDownList>
         <asp:HyperLink ID="hlkSMS" runat="server" Text="短信通知"></asp:HyperLink>
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="StuClassID" OnRowDataBound="GridView1_RowDataBound">

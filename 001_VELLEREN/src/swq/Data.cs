@@ -30,8 +30,9 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 选班课时状态的条件：剩余课时（Lessons - CourseProgress）与 0 按 op 比较（"&lt;" 超出、"=" 上完、"&gt;" 未上完）。
-            /// 给了日期参数时同时看到期日 ExpiryDate（为空不过期）：op 为 "&gt;"、"&gt;=" 时须未过期，其余时已过期也算
+            /// 选班课时状态的条件：已上课时 CourseProgress 与总课时 Lessons 按 op 比较（"&lt;" 未上完、"=" 上完、"&gt;" 超出；
+            /// 学员考勤页的课程状态 1～3 依次传入这三个）。给了日期参数时同时看到期日 ExpiryDate（为空不过期）：
+            /// op 为 "&lt;"、"&lt;=" 时须未过期，其余时已过期也算
             /// </summary>
             /// <param name="Table">选班表名或别名，空时为 StuClass</param>
             /// <param name="DateParam">日期参数名（如 "@Now"），空时不看到期日</param>
@@ -39,11 +40,11 @@ namespace VELLEREN
             public static string GetValidStuClass(string Table, string DateParam, string op)
             {
                 string t = string.IsNullOrEmpty(Table) ? "StuClass" : Table;
-                if (op != "<" && op != "<=" && op != "=" && op != ">=" && op != ">") op = ">";
-                string lessons = "(" + t + ".Lessons - " + t + ".CourseProgress) " + op + " 0";
+                if (op != "<" && op != "<=" && op != "=" && op != ">=" && op != ">") op = "<";
+                string lessons = "(" + t + ".CourseProgress " + op + " " + t + ".Lessons)";
                 if (string.IsNullOrEmpty(DateParam)) return lessons;
                 string valid = "(" + t + ".ExpiryDate is null or " + t + ".ExpiryDate >= " + DateParam + ")";
-                if (op == ">" || op == ">=") return "(" + lessons + " and " + valid + ")";
+                if (op == "<" || op == "<=") return "(" + lessons + " and " + valid + ")";
                 return "(" + lessons + " or not " + valid + ")";
             }
 
@@ -52,7 +53,7 @@ namespace VELLEREN
             /// </summary>
             public static string GetValidStuClass(string DateParam)
             {
-                return GetValidStuClass(null, DateParam, ">");
+                return GetValidStuClass(null, DateParam, "<");
             }
 
             /// <summary>
@@ -76,7 +77,7 @@ namespace VELLEREN
             /// </summary>
             public static string GetValidStuClass(string Table, string DateParam, StudentClassState State)
             {
-                return GetValidStuClass(Table, DateParam, ">");
+                return GetValidStuClass(Table, DateParam, "<");
             }
 
             /// <summary>
