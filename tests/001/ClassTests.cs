@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
 using VELLEREN;
 using VELLEREN.Kernel;
 using Xunit;
@@ -215,6 +217,22 @@ namespace Tests
             Assert.Contains("吴八", c.Body);
             c.Get("Attend/StuSignIn.aspx?DateAndTime=2026-07-06&LessonState=3");
             Assert.DoesNotContain("吴八", c.Body);
+        }
+
+        [Fact]
+        public void Teacher_timetable_opens_the_roll_call_as_the_teacher()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260008, '钢琴8班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-08-01 00:00:00', 10, 45, 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260008, '第一课', '2026-08-05 08:00:00', '2026-08-05 09:30:00', 2, 1, 1, '系统管理员', 1)");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Teacher/TeacherTime.aspx?DateAndTime=2026-08-05");
+            // 老师课表的课链到班级控制面板（module=3 为老师），面板先开点名
+            c.Get("Teacher/" + WebUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(\\.\\./class/ClassControlPanel\\.aspx[^\"]+)\"").Groups[1].Value));
+            Assert.Contains("钢琴8班-控制面板(老师)", c.Body);
+            c.Get("Class/" + WebUtility.HtmlDecode(Regex.Match(c.Body, "src=\"(Attend\\.aspx[^\"]+)\"").Groups[1].Value));
+            Assert.Contains("上课点名-教师", c.Body);
         }
 
         [Fact]

@@ -26,7 +26,7 @@
                 <asp:TemplateField HeaderText="状态"><ItemTemplate><%# VELLEREN.SafeConverter.Items.GetScState(Eval("ScStateID")) %></ItemTemplate></asp:TemplateField>
                 <asp:TemplateField HeaderText="异动"><ItemTemplate><a href="#" onclick='<%# "return __mt_Menu_Menu1(this, " + Eval("StuClassID") + ", " + Eval("StudentID") + ");" %>'>异动</a></ItemTemplate></asp:TemplateField>
                 <asp:TemplateField HeaderText="编辑">
-                    <ItemTemplate><div id="divEdit" runat="server" class="lab_button_sub"><asp:HyperLink ID="hlkEdit" runat="server" Text="编辑" NavigateUrl='<%# "../Register/PostStuClass.aspx?module=3&StudentID=" + Eval("StudentID") + "&StuClassID=" + Eval("StuClassID") + "&ClassID=" + Eval("ClassID") %>'></asp:HyperLink></div></ItemTemplate>
+                    <ItemTemplate><div id="divEdit" runat="server" class="lab_button_sub"><asp:HyperLink ID="hlkEdit" runat="server" Text="编辑" NavigateUrl='<%# "../Register/PostStuClass.aspx?module=1&StudentID=" + Eval("StudentID") + "&StuClassID=" + Eval("StuClassID") + "&ClassID=" + Eval("ClassID") %>'></asp:HyperLink></div></ItemTemplate>
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="删除">
                     <ItemTemplate><div id="divDelete" runat="server" class="lab_button_sub"><asp:LinkButton ID="lbnDelete" runat="server" CommandName="Delete" Text="删除" OnClientClick="return confirm('确定删除吗？');"></asp:LinkButton></div></ItemTemplate>

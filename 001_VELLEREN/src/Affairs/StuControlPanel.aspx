@@ -9,9 +9,9 @@
 <body>
     <form id="form1" runat="server">
         <%
-            // 教务的页签：选班、消费、收费项、积分在本目录，其余为前台的学员页（module=3 即教务）
+            // 教务的页签：选班、消费、收费项、积分在本目录，其余为前台的学员页（module=1 即教务）
             string id = Server.UrlEncode(Request.QueryString["StudentID"] ?? "");
-            string[] pages = { "StuClass.aspx?StudentID=", "StuBill.aspx?StudentID=", "StuFeeItem.aspx?StudentID=", "PointsManage.aspx?StudentID=", "../Register/StuCourse.aspx?module=3&StudentID=", "../Register/StuLessons.aspx?module=3&StudentID=", "../Register/StuLeave.aspx?module=3&StudentID=", "../Register/StuProduct.aspx?module=3&StudentID=" };
+            string[] pages = { "StuClass.aspx?StudentID=", "StuBill.aspx?StudentID=", "StuFeeItem.aspx?StudentID=", "PointsManage.aspx?StudentID=", "../Register/StuCourse.aspx?module=1&StudentID=", "../Register/StuLessons.aspx?module=1&StudentID=", "../Register/StuLeave.aspx?module=1&StudentID=", "../Register/StuProduct.aspx?module=1&StudentID=" };
             string[] names = { "选班", "消费", "收费项", "积分", "课时包", "上课记录", "请假", "已购项目" };
         %>
         <span class="back"><a href='<%= Server.HtmlEncode(Request.QueryString["GetUrl"] ?? "") %>'>返回上级</a></span>

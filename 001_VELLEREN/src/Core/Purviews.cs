@@ -708,26 +708,26 @@ namespace VELLEREN
     }
 
     /// <summary>
-    /// 页面所属模块（地址参数 module 的值）
+    /// 页面所属模块（地址参数 module 的值：教务页转去的页面带 1、财务页带 2、老师页带 3，学员控制面板缺省 0 为客服，班级控制面板缺省 1 为教务）
     /// </summary>
     public enum ModuleType
     {
         /// <summary>
         /// 前台（咨询报名）
         /// </summary>
-        Register = 1,
+        Register = 0,
         /// <summary>
         /// 老师
         /// </summary>
-        Teacher = 2,
+        Teacher = 3,
         /// <summary>
         /// 教务
         /// </summary>
-        Affairs = 3,
+        Affairs = 1,
         /// <summary>
         /// 财务
         /// </summary>
-        Finance = 4,
+        Finance = 2,
         /// <summary>
         /// 学员
         /// </summary>

@@ -19,7 +19,7 @@
                 <asp:TreeNode Text="学员事务" Value="xysw" SelectAction="Expand" Expanded="false">
                     <asp:TreeNode Text="请假" NavigateUrl="../Affairs/Leave.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="异动" NavigateUrl="../Affairs/Change.aspx" Target="__mt_iframe_right"></asp:TreeNode>
-                    <asp:TreeNode Text="学员列表" NavigateUrl="../Register/StudentList.aspx?module=3" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="学员列表" NavigateUrl="../Register/StudentList.aspx?module=1" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="学员考勤" NavigateUrl="../Attend/StuSignIn.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
                 <asp:TreeNode Text="查询" Value="search" SelectAction="Expand"></asp:TreeNode>

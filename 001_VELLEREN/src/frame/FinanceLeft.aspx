@@ -15,7 +15,7 @@
                     <asp:TreeNode Text="欠费" NavigateUrl="../Finance/Unpaid.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="赊欠学员" NavigateUrl="../Finance/loan.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="账单明细" NavigateUrl="../Finance/BillDetails.aspx" Target="__mt_iframe_right"></asp:TreeNode>
-                    <asp:TreeNode Text="学员列表" NavigateUrl="../Register/StudentList.aspx?module=4" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="学员列表" NavigateUrl="../Register/StudentList.aspx?module=2" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
                 <asp:TreeNode Text="账目" Value="zm" SelectAction="Expand" Expanded="false">
                     <asp:TreeNode Text="帐户" NavigateUrl="../Finance/Account.aspx" Target="__mt_iframe_right"></asp:TreeNode>

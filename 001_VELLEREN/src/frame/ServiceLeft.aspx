@@ -28,7 +28,7 @@
                     <asp:TreeNode Text="请假" NavigateUrl="../Register/Leave.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="学员列表" NavigateUrl="../Register/StudentList.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="钱包管理" NavigateUrl="../Register/StuPayment.aspx" Target="__mt_iframe_right"></asp:TreeNode>
-                    <asp:TreeNode Text="招生二维码" NavigateUrl="../weixin/awm.aspx?module=1" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="招生二维码" NavigateUrl="../weixin/awm.aspx?module=0" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
                 <asp:TreeNode Text="查询" Value="search" SelectAction="Expand"></asp:TreeNode>
             </Nodes>
