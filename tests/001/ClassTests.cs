@@ -236,6 +236,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_class_list_opens_the_lessons_to_take_the_roll()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260009, '钢琴9班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-09-01 00:00:00', 10, 45, 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260009, '九班第一课', '2026-09-02 08:00:00', '2026-09-02 09:30:00', 2, 1, 1, '系统管理员', 1)");
+            long lessonTimeID = (long)site.Sql("select max(LessonTimeID) from LessonTime");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Teacher/ClassList.aspx");
+            // “我的班级”的“点名”到老师自己的排课（Teacher/LessonTime.aspx），每节课链到老师的点名
+            c.Get("Teacher/" + WebUtility.HtmlDecode(Regex.Match(c.Body, "href=\"([^\"]+ClassID=20260009)\">点名<").Groups[1].Value));
+            Assert.Contains("九班第一课", c.Body);
+            Assert.Contains("../Class/Attend.aspx?module=3&amp;ClassID=20260009&amp;LessonTimeID=" + lessonTimeID, c.Body);
+        }
+
+        [Fact]
         public void Week_timetable_shows_the_lessons_of_the_week()
         {
             long classroomID = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '二号教室'");

@@ -38,7 +38,7 @@
                 <asp:BoundField DataField="CourseName" HeaderText="课程" />
                 <asp:BoundField DataField="SchoolName" HeaderText="校区" />
                 <asp:BoundField DataField="StartDate" HeaderText="开课日期" DataFormatString="{0:yyyy-MM-dd}" />
-                <asp:HyperLinkField Text="点名" DataNavigateUrlFields="ClassID" DataNavigateUrlFormatString="../Class/LessonTime.aspx?ClassID={0}" HeaderText="课次" />
+                <asp:HyperLinkField Text="点名" DataNavigateUrlFields="ClassID" DataNavigateUrlFormatString="LessonTime.aspx?ClassID={0}" HeaderText="课次" />
             </Columns>
         </asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
