@@ -236,6 +236,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Class_control_panel_without_module_opens_its_pages_for_affairs()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260010, '钢琴10班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-10-01 00:00:00', 10, 45, 1, '总校')");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 课表等教务页打开面板时不带 module（面板的脚本按 1 即教务），页签与首页同样按教务打开
+            c.Get("Class/ClassControlPanel.aspx?ClassID=20260010");
+            c.Get("Class/" + WebUtility.HtmlDecode(Regex.Match(c.Body, "src=\"(Class\\.aspx[^\"]+)\"").Groups[1].Value));
+            Assert.Contains("班级信息-教务", c.Body);
+        }
+
+        [Fact]
         public void Teacher_class_list_opens_the_lessons_to_take_the_roll()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260009, '钢琴9班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-09-01 00:00:00', 10, 45, 1, '总校')");

@@ -8,7 +8,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
-        <% string q = "ClassID=" + int.Parse(Request.QueryString["ClassID"]) + "&module=" + (int)ModuleType; %>
+        <% string q = "ClassID=" + int.Parse(Request.QueryString["ClassID"]) + "&module=" + int.Parse(Request.QueryString["module"] ?? "1"); %>
         <div class="controlpanel">
             <a href="Class.aspx?<%= q %>" target="__mt_panel">基本信息</a>
             <a href="AddStuFromClass.aspx?<%= q %>" target="__mt_panel">学员</a>
