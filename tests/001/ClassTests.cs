@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
 using VELLEREN;
 using VELLEREN.Kernel;
 using Xunit;
@@ -164,6 +166,8 @@ namespace Tests
             c.Get("Class/Attend.aspx?ClassID=20260002&LessonTimeID=" + lessonTimeID);
             Assert.Contains("2026-03-02 08:00-09:30", c.Body);
             Assert.Contains("李四", c.Body);
+            // 点名只收 1～5 的考勤状态（ConstraintManager、考勤表的 GetAtState），“免课”不在选项中
+            Assert.DoesNotContain("value=\"6\">免课", c.Body);
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "1" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
 
             Assert.Equal(1L, site.Sql("select count(*) from Attend where LessonTimeID = " + lessonTimeID + " and StuClassID = " + stuClassID + " and AtStateID = 1"));
@@ -171,6 +175,93 @@ namespace Tests
             // 已点名的学员出现在考勤表中，不再在名单簿里
             Assert.Contains("正常", c.Body);
             Assert.DoesNotContain("<option value=\"" + stuClassID + "\">", c.Body);
+            // 编辑考勤时也只有考勤表能显示的 1～5
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            Assert.Contains("GridView1$ctl02$ddlAtStateID", c.Body);
+            Assert.DoesNotContain("value=\"6\">免课", c.Body);
+        }
+
+        [Fact]
+        public void Attend_page_marks_a_student_whose_lessons_are_used_up()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260006, '钢琴6班', 0, '钢琴', 1, 1, '系统管理员', 0, '', '2026-03-02 00:00:00', 10, 45, 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260006, '第一课', '2026-03-09 08:00:00', '2026-03-09 09:30:00', 2, 1, 1, '系统管理员', 0)");
+            long lessonTimeID = (long)site.Sql("select max(LessonTimeID) from LessonTime");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('周七', 1, '总校')");
+            // 按课时计（QType 1）的选班，10 课时已上完
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, CourseProgress, QType, DateAndTime, SchoolID, SchoolName) values ((select max(StudentID) from Student), '周七', 20260006, '钢琴6班', 1, 10, 10, 1, '2026-03-01', 1, '总校')");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=20260006&LessonTimeID=" + lessonTimeID);
+            Assert.DoesNotContain("周七", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "cbxShowAll" }, { "__EVENTARGUMENT", "" }, { "cbxShowAll", "on" }, { "ddlAtStateID", "1" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" } });
+            // “显示全部”的名单簿（列表框）中姓名后以纯文本标出课时不足
+            Assert.Contains("周七(课时不足)</option>", c.Body);
+        }
+
+        [Fact]
+        public void Attendance_list_shows_by_default_the_students_with_lessons_left()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260007, '钢琴7班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-07-01 00:00:00', 10, 45, 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260007, '第一课', '2026-07-06 08:00:00', '2026-07-06 09:30:00', 2, 1, 1, '系统管理员', 1)");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('吴八', 1, '总校')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, CourseProgress, QType, DateAndTime, SchoolID, SchoolName) values ((select max(StudentID) from Student), '吴八', 20260007, '钢琴7班', 1, 10, 2, 1, '2026-07-01', 1, '总校')");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons) values ((select max(LessonTimeID) from LessonTime), (select max(StuClassID) from StuClass), 1, 2)");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 学员考勤默认只列课程“未上完”（已上 2 / 共 10 课时）的学员
+            c.Get("Attend/StuSignIn.aspx?DateAndTime=2026-07-06");
+            Assert.Contains("<option selected=\"selected\" value=\"1\">未上完</option>", c.Body);
+            Assert.Contains("吴八", c.Body);
+            c.Get("Attend/StuSignIn.aspx?DateAndTime=2026-07-06&LessonState=3");
+            Assert.DoesNotContain("吴八", c.Body);
+        }
+
+        [Fact]
+        public void Teacher_timetable_opens_the_roll_call_as_the_teacher()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260008, '钢琴8班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-08-01 00:00:00', 10, 45, 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260008, '第一课', '2026-08-05 08:00:00', '2026-08-05 09:30:00', 2, 1, 1, '系统管理员', 1)");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Teacher/TeacherTime.aspx?DateAndTime=2026-08-05");
+            // 老师课表的课链到班级控制面板（module=3 为老师），面板先开点名
+            c.Get("Teacher/" + WebUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(\\.\\./class/ClassControlPanel\\.aspx[^\"]+)\"").Groups[1].Value));
+            Assert.Contains("钢琴8班-控制面板(老师)", c.Body);
+            c.Get("Class/" + WebUtility.HtmlDecode(Regex.Match(c.Body, "src=\"(Attend\\.aspx[^\"]+)\"").Groups[1].Value));
+            Assert.Contains("上课点名-教师", c.Body);
+        }
+
+        [Fact]
+        public void Class_control_panel_without_module_opens_its_pages_for_affairs()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260010, '钢琴10班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-10-01 00:00:00', 10, 45, 1, '总校')");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 课表等教务页打开面板时不带 module（面板的脚本按 1 即教务），页签与首页同样按教务打开
+            c.Get("Class/ClassControlPanel.aspx?ClassID=20260010");
+            c.Get("Class/" + WebUtility.HtmlDecode(Regex.Match(c.Body, "src=\"(Class\\.aspx[^\"]+)\"").Groups[1].Value));
+            Assert.Contains("班级信息-教务", c.Body);
+        }
+
+        [Fact]
+        public void Teacher_class_list_opens_the_lessons_to_take_the_roll()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260009, '钢琴9班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-09-01 00:00:00', 10, 45, 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260009, '九班第一课', '2026-09-02 08:00:00', '2026-09-02 09:30:00', 2, 1, 1, '系统管理员', 1)");
+            long lessonTimeID = (long)site.Sql("select max(LessonTimeID) from LessonTime");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Teacher/ClassList.aspx");
+            // “我的班级”的“点名”到老师自己的排课（Teacher/LessonTime.aspx），每节课链到老师的点名
+            c.Get("Teacher/" + WebUtility.HtmlDecode(Regex.Match(c.Body, "href=\"([^\"]+ClassID=20260009)\">点名<").Groups[1].Value));
+            Assert.Contains("九班第一课", c.Body);
+            Assert.Contains("../Class/Attend.aspx?module=3&amp;ClassID=20260009&amp;LessonTimeID=" + lessonTimeID, c.Body);
         }
 
         [Fact]
