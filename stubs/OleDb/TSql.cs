@@ -1,6 +1,6 @@
 // 替身（stubs/OleDb）：把代码中的 T-SQL 改写成 SQLite 能执行的 SQL，并按 SQL Server 的类型还原结果值。
 // 改写：TOP n → LIMIT n（TOP n PERCENT 去掉）、ISNULL → ifnull、DATEPART/DATEADD/DATEDIFF 的日期部分加引号、
-// 字符串间的 + → ||、N'..' → '..'、建表时的 IDENTITY(1,1) 与 (max)、BACKUP DATABASE → VACUUM INTO；@名称 与 ? 参数换成按位置编号的 SQLite 参数。
+// 字符串间的 + → ||、N'..' → '..'、建表时的 IDENTITY(起始,1)（起始大于 1 时记入 sqlite_sequence） 与 (max)、BACKUP DATABASE → VACUUM INTO；@名称 与 ? 参数换成按位置编号的 SQLite 参数。
 // 另在 SQLite 中注册 LEN、STR、GETDATE、DATEADD、DATEDIFF、DATEPART。
 using System;
 using System.Collections.Generic;
@@ -303,10 +303,16 @@ namespace Stubs
             t.Insert(end, new Tok(K.Space, " LIMIT " + n + " "));
         }
 
-        /// <summary>int IDENTITY(1,1) [PRIMARY KEY] → integer primary key autoincrement</summary>
+        /// <summary>int IDENTITY(1,1) [PRIMARY KEY] → integer primary key autoincrement；起始值大于 1 时建表后记入 sqlite_sequence</summary>
         private static void Identity(List<Tok> t, int i, int open)
         {
             int close = Close(t, open);
+            int seed = Next(t, open), table = t.FindIndex(x => x.Is("table"));
+            if (seed > 0 && t[seed].Kind == K.Num && long.Parse(t[seed].Text) > 1 && table >= 0)
+            {
+                int last = t.FindLastIndex(x => x.Kind != K.Space);
+                t.Add(new Tok(K.Space, (t[last].IsPunct(";") ? " " : "; ") + "insert into sqlite_sequence (name, seq) values ('" + t[Next(t, table)].Text + "', " + (long.Parse(t[seed].Text) - 1) + ");"));
+            }
             int type = Prev(t, i);
             if (type >= 0 && t[type].Kind == K.Ident) t[type].Text = "integer";
             for (int k = i; k <= close && k < t.Count; k++)

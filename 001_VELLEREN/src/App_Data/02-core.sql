@@ -597,7 +597,7 @@ CREATE TABLE wx_Remind (
 
 -- 自定义查询（swq.Cache.GetSearch）：SetGroup 为以逗号分隔的部门编号（bcUserInfo.DataGroupType）
 CREATE TABLE Search (
-    SearchID int IDENTITY(1,1) PRIMARY KEY,
+    SearchID int IDENTITY(101,1) PRIMARY KEY,
     SearchName nvarchar(100) NOT NULL,
     SearchType int NOT NULL DEFAULT 0,
     Params nvarchar(200) NULL,

@@ -113,7 +113,7 @@ CREATE TABLE Printing (
     DateAndTime datetime NULL
 );
 CREATE TABLE DataSet (
-    DataSetID int IDENTITY(1,1) PRIMARY KEY,
+    DataSetID int IDENTITY(101,1) PRIMARY KEY,
     DataSetName nvarchar(100) NOT NULL,
     ParamName nvarchar(50) NULL,
     ParamType int NOT NULL DEFAULT 0,
