@@ -130,7 +130,7 @@ namespace Tests
             {
                 { "ddlStuType", "0" }, { "ddlStuCourse", "0" }, { "ddlCourseType", "1" }, { "tbxClassID", classID },
                 { "ddlAutoAbsent", "-1" }, { "ddlAbsentDepleteLesson", "-1" }, { "ddlLeaveDepleteLesson", "-1" },
-                { "ddlAutoAttendLD", "-1" }, { "ddlContinueReg", "0" }, { "ddlSourceClass", "0" }, { "__EVENTTARGET", "ddlCourseType" }
+                { "ddlAutoAttendLD", "-1" }, { "ddlContinueReg", "1" }, { "ddlSourceClass", "0" }, { "__EVENTTARGET", "ddlCourseType" }
             };
             c.Post(f);
             f["__EVENTTARGET"] = "";

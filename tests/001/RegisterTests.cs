@@ -80,7 +80,7 @@ namespace Tests
             {
                 { "ddlStuType", "0" }, { "ddlStuCourse", stuCourseID }, { "ddlCourseType", "0" }, { "tbxClassID", classID },
                 { "ddlAutoAbsent", "-1" }, { "ddlAbsentDepleteLesson", "-1" }, { "ddlLeaveDepleteLesson", "-1" },
-                { "ddlAutoAttendLD", "-1" }, { "ddlContinueReg", "0" }, { "ddlSourceClass", "0" }, { "__EVENTTARGET", "ddlStuCourse" }
+                { "ddlAutoAttendLD", "-1" }, { "ddlContinueReg", "1" }, { "ddlSourceClass", "0" }, { "__EVENTTARGET", "ddlStuCourse" }
             };
             // 选课时包：回发后课程列表只列出课时包可用的课程
             c.Post(f);

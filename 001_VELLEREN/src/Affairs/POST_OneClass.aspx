@@ -48,7 +48,7 @@
                     <tr><th>课时</th><td><asp:TextBox ID="tbxLessons" runat="server"></asp:TextBox></td></tr>
                     <tr><th>到期日期</th><td><asp:TextBox ID="tbxExpiryDate" runat="server"></asp:TextBox></td></tr>
                     <tr><th>日期</th><td><asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox></td></tr>
-                    <tr><th>续报</th><td><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="0">否</asp:ListItem><asp:ListItem Value="1">是</asp:ListItem></asp:DropDownList></td></tr>
+                    <tr><th>续报</th><td><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="1">否</asp:ListItem><asp:ListItem Value="2">是</asp:ListItem></asp:DropDownList></td></tr>
                     <tr><th>报名点</th><td><asp:DropDownList ID="ddlPostSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList></td></tr>
                     <tr><th>录入员</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <asp:CheckBox ID="cbxSMS" runat="server" Text="发送短信" /></td></tr>
                 </table>

@@ -14,7 +14,7 @@
                 <asp:DropDownList ID="ddlClass" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlClass_SelectedIndexChanged"></asp:DropDownList></td></tr>
             <tr><th>班级</th><td><asp:FormView ID="fvClass" runat="server"><ItemTemplate><%# Eval("ClassName") %> <%# Eval("TeacherName") %> <%# Eval("StartDate", "{0:yyyy-MM-dd}") %> <%# Eval("StuCount") %>/<%# Eval("PlanCount") %></ItemTemplate></asp:FormView></td></tr>
             <tr><th>课时</th><td><uc:EditQuantifiedCol ID="EditQuantifiedCol1" runat="server" Visible="false" /></td></tr>
-            <tr><th>类型</th><td><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="0">新增</asp:ListItem><asp:ListItem Value="1">续报</asp:ListItem><asp:ListItem Value="2">续费</asp:ListItem></asp:DropDownList></td></tr>
+            <tr><th>类型</th><td><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="1">新增</asp:ListItem><asp:ListItem Value="2">续报</asp:ListItem></asp:DropDownList></td></tr>
             <tr><th>录入员</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
         </table>
         <asp:Button ID="btnSubmit" runat="server" Text="保 存" OnClick="btnSubmit_Click" />

@@ -56,7 +56,7 @@
         </table>
         <table class="form">
             <tr><th>转自班级</th><td><asp:DropDownList ID="ddlSourceClass" runat="server" DataTextField="ClassName" DataValueField="ClassID"></asp:DropDownList></td></tr>
-            <tr><th>续报</th><td><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="0">否</asp:ListItem><asp:ListItem Value="1">是</asp:ListItem></asp:DropDownList></td></tr>
+            <tr><th>续报</th><td><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="1">否</asp:ListItem><asp:ListItem Value="2">是</asp:ListItem></asp:DropDownList></td></tr>
             <tr><th>报名点</th><td><asp:DropDownList ID="ddlPostSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList></td></tr>
             <tr><th>录入员</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
             <tr><th></th><td><asp:CheckBox ID="cbxSMS" runat="server" Text="发送短信" /></td></tr>
