@@ -59,7 +59,7 @@ namespace Tests
         /// <summary>
         /// 以收费页卖给学员一项产品（type 为产品类别的值），现金付清
         /// </summary>
-        private void Sell(SiteClient c, long studentID, string type, string productID, string amount, string price)
+        private void Sell(SiteClient c, long studentID, string type, string productID, string amount, string price, string discount = null)
         {
             c.Get("Register/PostSellBill.aspx?StudentID=" + studentID);
             Dictionary<string, string> f = BillForm(c);
@@ -74,6 +74,7 @@ namespace Tests
             f["tbxUnitPrice"] = price;
             c.Post(new Dictionary<string, string>(f) { { "btnAddItem", "增 加" } });
             f["tbxThenPaid"] = Regex.Match(c.Body, "value=\"([^\"]*)\"[^>]*name=\"tbxThenPaid\"").Groups[1].Value;
+            if (discount != null) f["tbxDiscount"] = discount;
             c.Post(new Dictionary<string, string>(f) { { "btnPost", "确定支付" } });
         }
         #endregion
@@ -167,6 +168,61 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "rblType", "1" }, { "tbxAmount", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "接送" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
             Assert.Equal(4m, Convert.ToDecimal(site.Sql("select Amount from StuService where StuServiceID = " + service)));
             Assert.Equal(1L, site.Sql("select count(*) from StuServiceSub where SubType = 1 and StuServiceID = " + service));
+        }
+
+        [Fact]
+        public void Discounted_bill_item_is_listed_with_its_amount_after_the_discount()
+        {
+            long sid = NewStudent("优惠生");
+            SiteClient c = Admin();
+            // 4 次校车共 40，整单优惠 -4（优惠以负数记）
+            Sell(c, sid, "2$0", "1", "4", "10.00", "-4");
+            Assert.Equal("36|-4", site.Sql("select Payables || '|' || Discount from Bill where StudentID = " + sid));
+            Assert.Contains("<td>36</td>", c.Get("Register/StuProduct.aspx?StudentID=" + sid));
+        }
+
+        [Fact]
+        public void Students_class_list_marks_an_enrolment_as_a_renewal()
+        {
+            long sid = NewStudent("续报生");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, ContinueReg, SchoolID, SchoolName, UserID, TrueName) values (" + sid + ", '续报生', 20260001, '钢琴一班', '2026-12-01', 1, 10, 100, 1, 1, 1, '总校', 1, '系统管理员')");
+            SiteClient c = Admin();
+            c.Get("Register/StuClass.aspx?StudentID=" + sid);
+            Assert.Contains("新增", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            // 新增为 1、续报为 2（与列表显示的代码相同）
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl00" }, { "__EVENTARGUMENT", "" }, { "GridView1$ctl02$ddlContinueReg", "2" } });
+            Assert.Equal(2L, Convert.ToInt64(site.Sql("select ContinueReg from StuClass where StudentID = " + sid)));
+            Assert.Contains("续报", c.Body);
+        }
+
+        [Fact]
+        public void Consumption_sign_in_records_the_students_lessons_and_not_on_a_classmates_page()
+        {
+            long a = NewStudent("签到甲"), b = NewStudent("签到乙");
+            foreach (long sid in new[] { a, b })
+            {
+                site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (" + sid + ", '签到生', 20260001, '钢琴一班', '2026-12-01', 1, 10, 100, 1, 1, '总校', 1, '系统管理员')");
+            }
+            // 甲不用课时包：考勤从钱包扣
+            site.Sql("update Student set AvailableMoney = 1000 where StudentID = " + a);
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMoney, DateAndTime, UserID, TrueName, InsertTime) values (" + a + ", '签到甲', 1, '交费', 1, 1000, '2026-12-01', 1, '系统管理员', '2026-12-01')");
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, LessonType, ClassroomID, TeacherID, TeacherName, Subject) values (20260001, '" + today + " 09:00', '" + today + " 10:30', 2, 1, 1, 1, '系统管理员', '今日课')");
+            SiteClient c = Admin();
+            c.Get("Register/AddConsume.aspx?StudentID=" + a);
+            Dictionary<string, string> f = new Dictionary<string, string> { { "ddlSchool", "0" }, { "tbxStudentID", "" }, { "__EVENTTARGET", "gdvLessons" }, { "__EVENTARGUMENT", "Edit$0" } };
+            c.Post(f);
+            Assert.Contains("value=\"2\" name=\"gdvLessons$ctl02$tbxCurrentLessons\"", c.Body);
+            f["__EVENTTARGET"] = "gdvLessons$ctl02$ctl00";
+            f["__EVENTARGUMENT"] = "";
+            c.Post(new Dictionary<string, string>(f) { { "gdvLessons$ctl02$ddlAtStateID", "1" }, { "gdvLessons$ctl02$tbxCurrentLessons", "2" }, { "gdvLessons$ctl02$tbxPrice", "" }, { "gdvLessons$ctl02$tbxRemark", "甲已签到" } });
+
+            // 按选班的课价扣 2 课时，钱包扣 200；同班同学的签到页不显示甲的考勤
+            Assert.Equal("2|200|2", site.Sql("select Attend.Lessons || '|' || Attend.Price || '|' || StuClass.CourseProgress from Attend, StuClass where Attend.StuClassID = StuClass.StuClassID and StuClass.StudentID = " + a));
+            Assert.Equal(800m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + a)));
+            Assert.Contains("甲已签到", c.Body);
+            Assert.DoesNotContain("甲已签到", c.Get("Register/AddConsume.aspx?StudentID=" + b));
         }
 
         [Fact]
@@ -304,7 +360,7 @@ namespace Tests
                 { "tbxClassID", classID }, { "tbxClassName", "一对一钢琴" }, { "ddlCourse", "1" }, { "tbxStartDate", "2026-12-20" }, { "ddlTeacher", "1" },
                 { "ddlSchool", "1" }, { "ddlClassroom", "1" }, { "tbxLessonMinute", "45" }, { "ddlAutoAbsent", "-1" }, { "ddlAbsentDepleteLesson", "-1" },
                 { "ddlLeaveDepleteLesson", "-1" }, { "ddlAutoAttendLD", "-1" }, { "tbxLessons", "10" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") },
-                { "ddlContinueReg", "0" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "创建班级" }
+                { "ddlContinueReg", "1" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "创建班级" }
             });
             Assert.Equal(1L, site.Sql("select count(*) from Class where ClassType = 1 and ClassName = '一对一钢琴'"));
             Assert.Equal(10m, Convert.ToDecimal(site.Sql("select StuClass.Lessons from StuClass, Class where StuClass.ClassID = Class.ClassID and Class.ClassName = '一对一钢琴' and StuClass.StudentID = " + sid)));

@@ -404,13 +404,16 @@ namespace VELLEREN.Register
                     Attend.Price,
                     Attend.Remark,
                     Attend.MakeUp,
-                    Attend.LessonTimeID
+                    Attend.LessonTimeID,
+                    Attend.StuClassID
                     from Attend where LessonTimeID in(" + sIDs.Ids + ")");
 
                     foreach (DataRow drIn in dt3.Rows)
                     {
                         int LessonTimeID = (int)drIn["LessonTimeID"];
                         DataRow dr2 = dt2.Rows.Find(LessonTimeID);
+                        // 同一节课别的学员的考勤不填到本学员的行上
+                        if ((int)drIn["StuClassID"] != (int)dr2["StuClassID"]) continue;
                         dr2["CurrentLessons"] = drIn[0];
                         dr2["AttendID"] = drIn[1];
                         dr2["AtStateID"] = drIn[2];

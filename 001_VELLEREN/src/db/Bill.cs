@@ -39,11 +39,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 获取一条消费明细及其账单的学员、日期、校区、录入员；TotalPrice 为单价×数量－优惠
+            /// 获取一条消费明细及其账单的学员、日期、校区、录入员；TotalPrice 为单价×数量＋优惠（优惠为负数）
             /// </summary>
             public static DataTable GetBillItem(int BillItemID)
             {
-                return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice, Bill.StudentID, Bill.StudentName, Bill.DateAndTime, Bill.PostSchoolID, Bill.PostSchoolName, Bill.UserID, Bill.TrueName, Bill.BillTypeID from BillItem, Bill where BillItem.BillID = Bill.BillID and BillItem.BillItemID = @BillItemID",
+                return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount + BillItem.Discount as TotalPrice, Bill.StudentID, Bill.StudentName, Bill.DateAndTime, Bill.PostSchoolID, Bill.PostSchoolName, Bill.UserID, Bill.TrueName, Bill.BillTypeID from BillItem, Bill where BillItem.BillID = Bill.BillID and BillItem.BillItemID = @BillItemID",
                     Param("@BillItemID", OleDbType.Integer, BillItemID));
             }
 
@@ -52,7 +52,7 @@ namespace VELLEREN
             /// </summary>
             public static DataTable GetBillItems(long BillID)
             {
-                return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice from BillItem where BillID = @BillID order by BillItemID",
+                return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount + BillItem.Discount as TotalPrice from BillItem where BillID = @BillID order by BillItemID",
                     Param("@BillID", OleDbType.BigInt, BillID));
             }
 
@@ -72,7 +72,7 @@ namespace VELLEREN
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 ps.Add(Param("@StudentID", OleDbType.Integer, StudentID));
-                string sql = "Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.StudentID, Bill.StudentName from BillItem, Bill where BillItem.BillID = Bill.BillID and Bill.StudentID = @StudentID";
+                string sql = "Select BillItem.*, BillItem.UnitPrice * BillItem.Amount + BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.StudentID, Bill.StudentName from BillItem, Bill where BillItem.BillID = Bill.BillID and Bill.StudentID = @StudentID";
                 string marks = IdParams(BillItemIDs, ps);
                 if (marks != "") sql += " and BillItem.BillItemID in (" + marks + ")";
                 DataTable dt = Query(sql + " order by BillItem.BillItemID", ps.ToArray());
@@ -88,17 +88,17 @@ namespace VELLEREN
             /// </summary>
             public static DataTable GetBuyLessons(int StuClassID)
             {
-                return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount - BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.TrueName from BillItem, Bill where BillItem.BillID = Bill.BillID and BillItem.ProductType = 1"
+                return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount + BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.TrueName from BillItem, Bill where BillItem.BillID = Bill.BillID and BillItem.ProductType = 1"
                     + " and (BillItem.BillItemID in (Select BillItemID from StuCourse where StuClassID = @StuClassID) or BillItem.BillItemID = (Select LastBillItemID from StuClass where StuClassID = @StuClassID2)) order by Bill.DateAndTime",
                     Param("@StuClassID", OleDbType.Integer, StuClassID), Param("@StuClassID2", OleDbType.Integer, StuClassID));
             }
 
             /// <summary>
-            /// 选班所购课时的平均单价（(单价×数量－优惠)÷数量），没有消费时取选班的单价
+            /// 选班所购课时的平均单价（(单价×数量＋优惠)÷数量，优惠为负数），没有消费时取选班的单价
             /// </summary>
             public static decimal GetAverageUnitPrice(int StuClassID)
             {
-                List<object> v = getValues("Select sum(UnitPrice * Amount - Discount), sum(Amount) from BillItem where ProductType = 1 and ServiceID = @StuClassID", true, Param("@StuClassID", OleDbType.Integer, StuClassID));
+                List<object> v = getValues("Select sum(UnitPrice * Amount + Discount), sum(Amount) from BillItem where ProductType = 1 and ServiceID = @StuClassID", true, Param("@StuClassID", OleDbType.Integer, StuClassID));
                 if (v != null && v.Count == 2 && v[1] != DBNull.Value && Convert.ToDecimal(v[1]) != 0)
                     return Math.Round(Convert.ToDecimal(v[0]) / Convert.ToDecimal(v[1]), 2);
                 object p = GetValue("StuClass", "UnitPrice", "StuClassID", StuClassID);

@@ -54,11 +54,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 为服务付费的平均单价（(单价×数量－优惠)÷数量），没有付费时为 0
+            /// 为服务付费的平均单价（(单价×数量＋优惠)÷数量，优惠为负数），没有付费时为 0
             /// </summary>
             public static decimal GetAveragePrice(int StuServiceID)
             {
-                System.Collections.Generic.List<object> v = getValues("Select sum(UnitPrice * Amount - Discount), sum(Amount) from BillItem where ProductType = 2 and ServiceID = @StuServiceID", true, Param("@StuServiceID", OleDbType.Integer, StuServiceID));
+                System.Collections.Generic.List<object> v = getValues("Select sum(UnitPrice * Amount + Discount), sum(Amount) from BillItem where ProductType = 2 and ServiceID = @StuServiceID", true, Param("@StuServiceID", OleDbType.Integer, StuServiceID));
                 if (v.Count == 2 && v[1] != DBNull.Value && Convert.ToDecimal(v[1]) != 0)
                     return Math.Round(Convert.ToDecimal(v[0]) / Convert.ToDecimal(v[1]), 2);
                 return 0;
