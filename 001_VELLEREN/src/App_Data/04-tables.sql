@@ -74,7 +74,7 @@ CREATE TABLE StuFiles (
     DateAndTime datetime NULL
 );
 CREATE TABLE wx_Keyword (
-    KeywordID int IDENTITY(1,1) PRIMARY KEY,
+    KeywordID int IDENTITY(101,1) PRIMARY KEY,
     KeywordName nvarchar(100) NOT NULL,
     Action int NOT NULL DEFAULT 0,
     ArticleID int NOT NULL DEFAULT 0,

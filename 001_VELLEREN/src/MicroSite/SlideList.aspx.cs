@@ -42,7 +42,7 @@ namespace VELLEREN.MicroSite
                 cn.Open();
                 OleDbCommand cm = new OleDbCommand();
                 cm.Connection = cn;
-                cm.CommandText = "SELECT * FROM Slide";
+                cm.CommandText = "SELECT * FROM Slide order by Orders";
                 DataTable dataTable = Pager.accRecord(cm, record);
                 return dataTable;
             }

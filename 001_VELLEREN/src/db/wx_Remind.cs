@@ -39,7 +39,7 @@ namespace VELLEREN
                 {
                     int RemindID = System.Math.Max(GetMaxID(Comm, "wx_Remind", "RemindID") + 1, 101);
                     return InsertRow(Comm, "wx_Remind", "RemindID,RemindName,RemindType,template_id," + Fields + ",Details,Content,ArticleID,LockState",
-                        RemindID, RemindName, swq.Tools.GetInt(RemindType), template_id, firstDATA, remarkDATA, Keyword1, Keyword2, Keyword3, Keyword4, Keyword5, Url, Details, Content, ArticleID, LockState);
+                        RemindID, RemindName, RemindType, template_id, firstDATA, remarkDATA, Keyword1, Keyword2, Keyword3, Keyword4, Keyword5, Url, Details, Content, ArticleID, LockState);
                 });
             }
 
@@ -49,7 +49,7 @@ namespace VELLEREN
             public static void UpdateRemindTran(string RemindName, string RemindType, string template_id, string firstDATA, string remarkDATA, string Keyword1, string Keyword2, string Keyword3, string Keyword4, string Keyword5, string Url, int Details, string Content, int ArticleID, int RemindID)
             {
                 RunTran(Comm => UpdateRow(Comm, "wx_Remind", "RemindName,RemindType,template_id," + Fields + ",Details,Content,ArticleID", "RemindID",
-                    RemindName, swq.Tools.GetInt(RemindType), template_id, firstDATA, remarkDATA, Keyword1, Keyword2, Keyword3, Keyword4, Keyword5, Url, Details, Content, ArticleID, RemindID));
+                    RemindName, RemindType, template_id, firstDATA, remarkDATA, Keyword1, Keyword2, Keyword3, Keyword4, Keyword5, Url, Details, Content, ArticleID, RemindID));
             }
 
             /// <summary>
