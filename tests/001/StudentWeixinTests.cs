@@ -225,6 +225,8 @@ namespace Tests
                 { "ddlDetails", "1" }, { "tbxContent", "十二月二十日考试" }, { "ddlArticle", "0" }, { "ddlLockState", "1" }, { "btnPost", "保 存" } });
             object id = site.Sql("select RemindID from wx_Remind where RemindName = '期末考试提醒'");
             Assert.Equal("{姓名}$#173177$考试$$", site.Sql("select Keyword1 from wx_Remind where RemindID = " + id));
+            // 提醒对象按名存（手机端 Mobile/sendmsg 以 RemindType in ('ann', …) 筛选）
+            Assert.Equal("ann", site.Sql("select RemindType from wx_Remind where RemindID = " + id));
 
             a.Get("weixin/remind.aspx");
             Assert.Contains("期末考试提醒", a.Body);
@@ -239,6 +241,38 @@ namespace Tests
             site.Sql("insert into wx_Read (msgID, CID, UserType, OpenID, DateAndTime, LastTime, Reads) values (91, 7, 1, 'o-reader-7', '2026-12-13 09:00:00', '2026-12-13 10:00:00', 2)");
             a.Get("weixin/readstate.aspx?msgID=91");
             Assert.Contains("o-reader-7", a.Body);
+        }
+
+        [Fact]
+        public void Keyword_reply_added_on_the_site_can_be_renamed()
+        {
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/replyPost.aspx");
+            a.Post(new Dictionary<string, string> { { "tbxKeywordName", "课表" }, { "ddlAction", "0" }, { "ddlArticle", "0" }, { "tbxContent", "回复课表" }, { "btnPost", "保 存" } });
+            object id = site.Sql("select KeywordID from wx_Keyword where KeywordName = '课表'");
+            // 编号 1–100 为内置关键字，名称不可改；站点上新增的编号在其后
+            a.Get("weixin/replyPost.aspx?KeywordID=" + id);
+            Assert.DoesNotContain("disabled", Regex.Match(a.Body, "<input[^>]*tbxKeywordName[^>]*>").Value);
+            a.Post(new Dictionary<string, string> { { "tbxKeywordName", "本周课表" }, { "tbxContent", "回复本周课表" }, { "btnPost", "保 存" } });
+            Assert.Equal("本周课表", site.Sql("select KeywordName from wx_Keyword where KeywordID = " + id));
+        }
+
+        [Fact]
+        public void Slide_moved_up_in_the_ad_board_list_is_listed_before_the_one_above()
+        {
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            foreach (string name in new[] { "幻灯甲", "幻灯乙" })
+            {
+                a.Get("MicroSite/SlidePost.aspx");
+                a.Post(new Dictionary<string, string> { { "tbxSlideName", name }, { "rblSlideMode", "0" }, { "ddlLockSite", "1" }, { "btnPost", "保 存" } });
+            }
+            object first = site.Sql("select SlideID from Slide where SlideName = '幻灯甲'"), second = site.Sql("select SlideID from Slide where SlideName = '幻灯乙'");
+            a.Get("MicroSite/SlideList.aspx");
+            string up = Regex.Match(a.Body, "SlideID=" + second + "\"[\\s\\S]*?__doPostBack\\(&#39;(GridView1\\$ctl\\d+\\$btnUp)").Groups[1].Value;
+            a.Post(new Dictionary<string, string> { { "__EVENTTARGET", up }, { "__EVENTARGUMENT", "" } });
+            Assert.True(a.Body.IndexOf("SlideID=" + second + "\"") < a.Body.IndexOf("SlideID=" + first + "\""));
         }
 
         [Fact]
