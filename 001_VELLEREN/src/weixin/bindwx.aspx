@@ -11,9 +11,9 @@
     <form id="form1" runat="server">
         <h3><asp:Label ID="labTitleName" runat="server"></asp:Label></h3>
         <asp:Panel ID="Panel2" runat="server">
-            <p>一、关注公众号</p><div id="divGZ" runat="server" style="width:350px;height:350px;background-repeat:no-repeat"></div>
-            <p>二、扫码绑定</p><div id="divSBind" runat="server" style="width:350px;height:350px;background-repeat:no-repeat"></div>
-            <p>三、绑定方法</p><div id="divBind" runat="server" style="width:350px;height:350px;background-repeat:no-repeat"></div>
+            <p>一、关注公众号</p><div id="divGZ" runat="server" style="width:350px;height:350px;background-repeat:no-repeat;"></div>
+            <p>二、扫码绑定</p><div id="divSBind" runat="server" style="width:350px;height:350px;background-repeat:no-repeat;"></div>
+            <p>三、绑定方法</p><div id="divBind" runat="server" style="width:350px;height:350px;background-repeat:no-repeat;"></div>
         </asp:Panel>
     </form>
 </body>
