@@ -76,6 +76,18 @@ namespace Tests
             Assert.Contains("浏览 2", c.Body);
             Assert.Equal(2L, Convert.ToInt64(site.Sql("select BrowseNum from Ann where AnnID = " + ann)));
         }
+
+        [Fact]
+        public void Pushed_lesson_reminder_is_queued_for_the_student_who_has_a_lesson_today()
+        {
+            long[] s = ServiceTests.Seed(site, "上课提醒生", "80009103", "13800000103");
+            SiteClient c = new SiteClient(site);
+            c.Url = "http://127.0.0.1:" + site.Port + "/webapi/Push.asmx/PostPush";
+            // 短信帐号未设置时，推送的帐号与密码为空
+            Assert.Contains(">1</int>", c.Post(new Dictionary<string, string> { { "UserName", "" }, { "Password", "" }, { "PushType", "4" }, { "action", "s_lesson" },
+                { "DateAndTime", "" }, { "Content", "" }, { "Mobile", "" }, { "parm", "0" }, { "toUserID", "" }, { "fromUserID", "" } }));
+            Assert.Equal(1L, site.Sql("select count(*) from AppSending where ToType = 1 and ToID = " + s[0] + " and Content like '上课提醒：上课提醒生同学%'"));
+        }
     }
 
     /// <summary>

@@ -117,17 +117,19 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 学员的上课记录（起止日期为空时不限）；Attended 为 true 时只取学员已有考勤的课
+            /// 学员的上课记录（起止日期为空时不限）；Attended 为 true 时只取学员已有考勤的课，带上考勤（a_ 开头的列）
             /// </summary>
             public static DataTable GetLessonTime_All(int StudentID, string StartDate, string EndDate, bool Attended)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
-                string sql = "Select LessonTime.*, Class.ClassName, StuClass.StuClassID from (LessonTime inner join StuClass on LessonTime.ClassID = StuClass.ClassID) left join Class on LessonTime.ClassID = Class.ClassID where StuClass.StudentID = @StudentID";
+                string sql = "Select LessonTime.LessonTimeID, LessonTime.Subject, LessonTime.ClassID, LessonTime.StartDate, LessonTime.EndDate, LessonTime.Lessons, LessonTime.LessonType, LessonTime.FactCount, LessonTime.TeacherID, ISNULL(LessonTime.TeacherName, '') as TeacherName, ISNULL(LessonTime.AssistantID, 0) as AssistantID, ISNULL(LessonTime.AssistantName, '') as AssistantName, LessonTime.ClassroomID, LessonTime.VideoUrl, ISNULL(LessonTime.Remark, '') as Remark, Class.ClassName, StuClass.StuClassID"
+                    + (Attended ? ", Attend.AtStateID as a_AtStateID, Attend.Lessons as a_Lessons, Attend.SignOn as a_SignOn, Attend.SignOut as a_SignOut, Attend.Price as a_Price, Attend.Remark as a_Remark" : "")
+                    + " from ((LessonTime inner join StuClass on LessonTime.ClassID = StuClass.ClassID) left join Class on LessonTime.ClassID = Class.ClassID)"
+                    + (Attended ? " inner join Attend on Attend.LessonTimeID = LessonTime.LessonTimeID and Attend.StuClassID = StuClass.StuClassID" : "") + " where StuClass.StudentID = @StudentID";
                 ps.Add(Param("@StudentID", OleDbType.Integer, StudentID));
                 DateTime d;
                 if (DateTime.TryParse(StartDate, out d)) { sql += " and LessonTime.StartDate >= @Start"; ps.Add(Param("@Start", OleDbType.DBTimeStamp, d)); }
                 if (DateTime.TryParse(EndDate, out d)) { sql += " and LessonTime.StartDate < @End"; ps.Add(Param("@End", OleDbType.DBTimeStamp, d.Date.AddDays(1))); }
-                if (Attended) sql += " and exists (Select AttendID from Attend where Attend.LessonTimeID = LessonTime.LessonTimeID and Attend.StuClassID = StuClass.StuClassID)";
                 return Query(sql + " order by LessonTime.StartDate desc", ps.ToArray());
             }
 
@@ -168,7 +170,7 @@ namespace VELLEREN
             /// </summary>
             public static DataTable GetLessonTime_Today(DateTime Day, int ScStateID)
             {
-                return Query("Select LessonTime.*, Class.ClassName, Class.SchoolID, Class.SchoolName, Classroom.ClassroomName, StuClass.StuClassID, StuClass.StudentID, StuClass.StudentName, Student.Phone, Student.SignInSMS from (((LessonTime inner join StuClass on LessonTime.ClassID = StuClass.ClassID) inner join Student on StuClass.StudentID = Student.StudentID) left join Class on LessonTime.ClassID = Class.ClassID) left join Classroom on LessonTime.ClassroomID = Classroom.ClassroomID where LessonTime.StartDate >= @Start and LessonTime.StartDate < @End and StuClass.ScStateID = @ScStateID order by LessonTime.StartDate",
+                return Query("Select LessonTime.LessonTimeID, LessonTime.ClassID, LessonTime.StartDate, LessonTime.EndDate, LessonTime.Lessons, LessonTime.TeacherID, LessonTime.TeacherName, Class.ClassName, Class.SchoolID, Class.SchoolName, Classroom.ClassroomName, StuClass.StuClassID, StuClass.StudentID, StuClass.StudentName, Student.Phone, Student.SignInSMS from (((LessonTime inner join StuClass on LessonTime.ClassID = StuClass.ClassID) inner join Student on StuClass.StudentID = Student.StudentID) left join Class on LessonTime.ClassID = Class.ClassID) left join Classroom on LessonTime.ClassroomID = Classroom.ClassroomID where LessonTime.StartDate >= @Start and LessonTime.StartDate < @End and StuClass.ScStateID = @ScStateID order by LessonTime.StartDate",
                     Param("@Start", OleDbType.DBTimeStamp, Day.Date),
                     Param("@End", OleDbType.DBTimeStamp, Day.Date.AddDays(1)),
                     Param("@ScStateID", OleDbType.Integer, ScStateID));
