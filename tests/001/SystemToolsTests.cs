@@ -448,6 +448,34 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_api_lists_the_attended_lessons_and_the_classes_of_a_student()
+        {
+            long[] s = ServiceTests.Seed(site, "接口学员", "80021201", "13800021201");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons) values (" + s[2] + ", " + s[1] + ", 2, 2)");
+            SiteClient c = new SiteClient(site);
+            Assert.Contains("\"a_atstateid\":2", c.Get("api/student.ashx?access_token=token21&action=getlessontimelist&type=attend&id=" + s[0]));
+            Assert.Contains("\"c_classroomname\":\"一号教室\"", c.Get("api/student.ashx?access_token=token21&action=getstuclasslist&id=" + s[0]));
+        }
+
+        [Fact]
+        public void Payment_api_charges_the_wallet_and_bills_a_class_the_student_then_joins()
+        {
+            long[] s = ServiceTests.Seed(site, "接口缴费生", "80021202", "13800021202");
+            long cls = Convert.ToInt64(site.Sql("select ClassID from StuClass where StuClassID = " + s[1]));
+            site.Sql("delete from StuClass where StuClassID = " + s[1]);
+            site.Sql("insert into Course (CourseName, UnitID, UnitName, UnitPrice) values ('接口缴费课', 1, '课时', 100)");
+            long course = (long)site.Sql("select max(CourseID) from Course");
+            site.Sql("update Class set CourseID = " + course + " where ClassID = " + cls);
+            string url = "http://127.0.0.1:" + site.Port + "/api/payment.ashx?access_token=token21&action=";
+            using (WebClient w = new WebClient { Encoding = Encoding.UTF8 })
+            {
+                Assert.Contains("\"errcode\":0", w.UploadString(url + "payment", "{\"paytype\":1,\"paymoney\":500,\"paymethodid\":1,\"studentid\":" + s[0] + ",\"schoolid\":1,\"userid\":1}"));
+                Assert.Contains("\"errcode\":0", w.UploadString(url + "bill", "{\"studentid\":" + s[0] + ",\"schoolid\":1,\"userid\":1,\"remark\":\"\",\"billitemlist\":[{\"producttype\":1,\"productid\":" + course + ",\"unitprice\":100,\"amount\":2,\"classid\":" + cls + ",\"schoolid\":1}]}"));
+            }
+            Assert.Equal(1L, site.Sql("select count(*) from StuClass where StudentID = " + s[0] + " and ClassID = " + cls));
+        }
+
+        [Fact]
         public void Automatic_backup_page_writes_a_copy_of_the_database()
         {
             site.Sql("insert into Ann (Subject, Viewer, Content, DateAndTime, TrueName, UserID) values ('备份前的公告', 1, '', '2026-12-13 08:00:00', '系统管理员', 1)");

@@ -68,11 +68,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 学员所在的班级
+            /// 学员所在的班级：选班的各列，班级的列以 c_ 开头
             /// </summary>
             public static DataTable GetClasses(int StudentID)
             {
-                return Query("Select Class.*, StuClass.StuClassID, StuClass.ScStateID from StuClass, Class where StuClass.ClassID = Class.ClassID and StuClass.StudentID = @StudentID order by StuClass.DateAndTime desc",
+                return Query("Select StuClass.*, Class.TeacherID as c_TeacherID, Class.TeacherName as c_TeacherName, Class.HeadTeacherID as c_HeadTeacherID, Class.HeadTeacherName as c_HeadTeacherName, Class.ClassType as c_ClassType, Class.Lessons as c_Lessons, Class.CourseProgress as c_Progress, Class.ArrangeLessons as c_Arrange, Class.TimeRule as c_TimeRule, Class.StartDate as c_StartDate, Class.EndDate as c_EndDate, Class.CourseID as c_CourseID, Class.CourseName as c_CourseName, Class.ClassroomID as c_ClassroomID, Class.ClassroomName as c_ClassroomName, Class.SchoolID as c_SchoolID, Class.SchoolName as c_SchoolName from StuClass, Class where StuClass.ClassID = Class.ClassID and StuClass.StudentID = @StudentID order by StuClass.DateAndTime desc",
                     Param("@StudentID", OleDbType.Integer, StudentID));
             }
 
