@@ -559,7 +559,8 @@ namespace VELLEREN.api
                 unitname = (string)list[4];
             }
             DataRow dr = dt.NewRow();
-            dr["BillItemID"] = dt.Rows.Count + 1;
+            // 新明细的编号为 0、-1、-2…（同手机版收费页），BillManager 把大于 0 的当作已有的明细
+            dr["BillItemID"] = -dt.Rows.Count;
             dr["ProductID"] = bi.productid;
             dr["ProductName"] = servicename;
             dr["PackageID"] = bi.packageid;
@@ -607,7 +608,7 @@ namespace VELLEREN.api
             unitid = 3;
 
             DataRow dr = dt.NewRow();
-            dr["BillItemID"] = dt.Rows.Count + 1;
+            dr["BillItemID"] = -dt.Rows.Count;
             dr["ProductID"] = bi.productid;
             dr["ProductName"] = servicename;
             dr["PackageID"] = 0;
@@ -662,7 +663,7 @@ namespace VELLEREN.api
             servicename = pi.db.getItems("select storeroomname from storeroom where storeroomid=" + bi.storeroomid)[0].ToString();
             
             DataRow dr = dt.NewRow();
-            dr["BillItemID"] = dt.Rows.Count + 1;
+            dr["BillItemID"] = -dt.Rows.Count;
             dr["ProductID"] = bi.productid;
             dr["ProductName"] = name;
             dr["PackageID"] = 0;
@@ -708,6 +709,9 @@ namespace VELLEREN.api
             dt.Columns.Add("Amount", Type.GetType("System.Decimal"));
             dt.Columns.Add("ServiceID", Type.GetType("System.Int32"));
             dt.Columns.Add("ClassID", Type.GetType("System.Int32"));
+            // BillManager 的明细框架另要 KeyID 与 ContinueReg：班级编号同时作 KeyID（同手机版收费页的明细）
+            dt.Columns.Add("KeyID", Type.GetType("System.Int32"), "IsNull(ClassID, 0)");
+            dt.Columns.Add("ContinueReg", Type.GetType("System.Int32"));
             dt.Columns.Add("ServiceName", Type.GetType("System.String"));
             dt.Columns.Add("ServiceStart", Type.GetType("System.DateTime"));
             dt.Columns.Add("ServiceEnd", Type.GetType("System.DateTime"));
