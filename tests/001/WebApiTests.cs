@@ -88,6 +88,18 @@ namespace Tests
                 { "DateAndTime", "" }, { "Content", "" }, { "Mobile", "" }, { "parm", "0" }, { "toUserID", "" }, { "fromUserID", "" } }));
             Assert.Equal(1L, site.Sql("select count(*) from AppSending where ToType = 1 and ToID = " + s[0] + " and Content like '上课提醒：上课提醒生同学%'"));
         }
+
+        [Fact]
+        public void Staff_member_signs_in_with_the_key_the_wechat_service_pushed()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Url = "http://127.0.0.1:" + site.Port + "/webapi/Push.asmx/PostPush";
+            // 微信扫码登录：推送内容为“类型|编号|”，类型 3 为员工（同 wx_Users.UserType）
+            c.Post(new Dictionary<string, string> { { "UserName", "" }, { "Password", "" }, { "PushType", "3" }, { "action", "loginv" },
+                { "DateAndTime", "" }, { "Content", "3|1|" }, { "Mobile", "" }, { "parm", "wxkey1" }, { "toUserID", "" }, { "fromUserID", "" } });
+            Assert.Equal("1", c.Get("weixin/loginListening.ashx?key=wxkey1"));
+            Assert.Contains("ddlSchool", c.Get("frame/UserLoginInfo.aspx"));
+        }
     }
 
     /// <summary>

@@ -115,8 +115,8 @@ namespace VELLEREN
         /// </summary>
         public enum UserType
         {
-            员工 = 1,
-            学员 = 2
+            员工 = 3,
+            学员 = 1
         }
 
         /// <summary>
@@ -535,15 +535,15 @@ namespace VELLEREN
     }
 
     /// <summary>
-    /// 微信用户的类型（Cookie usertype_ 与 wx_Binds.UserType 的值，同 swq.UserType；未绑定的关注者为 0）
+    /// 微信用户的类型（Cookie usertype_ 与 wx_Binds.UserType 的值，同 swq.UserType 与 OfUserType：学生 1、教工 3；未绑定的关注者为 0）
     /// </summary>
     public static class MTenum
     {
         public enum MT用户类型
         {
             关注用户 = 0,
-            教工 = 1,
-            学生 = 2
+            教工 = 3,
+            学生 = 1
         }
     }
 }
