@@ -201,6 +201,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Affairs_opens_a_students_record_on_the_phone_with_the_saved_phones()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, Phone, FatherPhone) values (221100001, '档案生', 1, '总校', 1, 1, '2026-03-01', '13600002211', '13600002212')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Affairs/PostStudent.aspx?StudentID=221100001");
+            // 保存时手机、父亲手机写入 Phone、FatherPhone，打开时须从同名列读回
+            Assert.Contains("value=\"13600002211\" name=\"tbxMobileTel\"", c.Body);
+            Assert.Contains("value=\"13600002212\" name=\"tbxFatherMobileTel\"", c.Body);
+        }
+
+        [Fact]
         public void Qr_code_handler_draws_the_given_text()
         {
             byte[] png;

@@ -943,7 +943,7 @@ namespace VELLEREN.Mobile.Affairs
 						tbxAppellation.Text = dtPotential.Rows[0]["Appellation"].ToString();
 						tbxBirthday.Text = swq.Tools.DateFormat(dtPotential.Rows[0]["Birthday"], "d");
 						tbxTel.Text = dtPotential.Rows[0]["Tel"].ToString();
-						tbxMobileTel.Text = dtPotential.Rows[0]["MobileTel"].ToString();
+						tbxMobileTel.Text = dtPotential.Rows[0]["Phone"].ToString();
 						tbxQQ.Text = dtPotential.Rows[0]["QQ"].ToString();
 						tbxEmail.Text = dtPotential.Rows[0]["Email"].ToString();
 						tbxHomeAddress.Text = dtPotential.Rows[0]["HomeAddress"].ToString();
@@ -981,7 +981,7 @@ namespace VELLEREN.Mobile.Affairs
 						tbxDateAndTime.Text = DateTime.Parse(dt.Rows[0]["DateAndTime"].ToString()).ToString();
 						tbxAppellation.Text = dt.Rows[0]["Appellation"].ToString();
 						tbxTel.Text = dt.Rows[0]["Tel"].ToString();
-						tbxMobileTel.Text = dt.Rows[0]["MobileTel"].ToString();
+						tbxMobileTel.Text = dt.Rows[0]["Phone"].ToString();
 						tbxTel1.Text = dt.Rows[0]["Tel1"].ToString();
 						tbxTel2.Text = dt.Rows[0]["Tel2"].ToString();
 						tbxTel3.Text = dt.Rows[0]["Tel3"].ToString();
@@ -1008,11 +1008,11 @@ namespace VELLEREN.Mobile.Affairs
 						tbxVIPLastDate.Text = swq.Tools.DateFormat(dt.Rows[0]["VIPLastDate"],"d");
 						cbxSignInSMS.Checked = ((int)dt.Rows[0]["SignInSMS"] != (int)OptionsOfEnum.否);
 						tbxFatherName.Text = dt.Rows[0]["FatherName"].ToString();
-						tbxFatherMobileTel.Text = dt.Rows[0]["FatherMobileTel"].ToString();
+						tbxFatherMobileTel.Text = dt.Rows[0]["FatherPhone"].ToString();
 						tbxFatherUnit.Text = dt.Rows[0]["FatherUnit"].ToString();
 						tbxFatherHeadship.Text = dt.Rows[0]["FatherHeadship"].ToString();
 						tbxMotherName.Text = dt.Rows[0]["MotherName"].ToString();
-						tbxMotherMobileTel.Text = dt.Rows[0]["MotherMobileTel"].ToString();
+						tbxMotherMobileTel.Text = dt.Rows[0]["MotherPhone"].ToString();
 						tbxMotherUnit.Text = dt.Rows[0]["MotherUnit"].ToString();
 						tbxMotherHeadship.Text = dt.Rows[0]["MotherHeadship"].ToString();
 						tbxCustom1.Text = dt.Rows[0]["Custom1"].ToString();
