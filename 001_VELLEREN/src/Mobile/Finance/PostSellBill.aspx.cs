@@ -77,6 +77,12 @@ namespace VELLEREN.Mobile.Finance
 						Server.HtmlDecode("&nbsp;&nbsp;") + "∟" + (string)dr["CourseTypeName"],
 						"1$" + dr["CourseTypeID"].ToString()));
 				}
+				// Mono 的列表在 Insert 之后不在视图状态中保存插入点之前未改动的项：重设这两项，回发后其文字与值仍在
+				for (int i = 0; i < 2; i++)
+				{
+					ddlProductType.Items[i].Text = ddlProductType.Items[i].Text;
+					ddlProductType.Items[i].Value = ddlProductType.Items[i].Value;
+				}
 				
 				System.Data.DataTable dtPTypeCom = swq.Cache.GetCommodityType();
 				foreach(DataRow dr in dtPTypeCom.Rows)
