@@ -166,6 +166,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Consultant_changes_the_order_of_the_public_resources_outside_their_mode()
+        {
+            SiteClient c = Admin();
+            c.Get("Mobile/Consultant/PublicPotentials.aspx");
+            // 站点默认不是公共资源模式（PotentialMode 3）：查询条件的列表为空，改排序只记下排序，不再以空的顾问列表查询
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlOrderMode" }, { "ddlOrderMode", "1" } });
+            Assert.Contains("我的资源", c.Body);
+        }
+
+        [Fact]
         public void Search_from_the_mobile_search_list_lists_the_class_students()
         {
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, Phone) values (220600001, '查询生', 1, '总校', 1, 1, '2026-03-01', '13600002206')");
@@ -215,7 +225,7 @@ namespace Tests
         [Fact]
         public void Affairs_opens_a_students_record_on_the_phone_with_the_saved_phones()
         {
-            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, Phone, FatherPhone) values (221100001, '档案生', 1, '总校', 1, 1, '2026-03-01', '13600002211', '13600002212')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, DateAndTime, Phone, FatherPhone) values (221100001, '档案生', 1, '总校', 1, 1, '2026-03-01', '2026-03-01', '13600002211', '13600002212')");
             SiteClient c = Admin();
             c.Get("Mobile/Affairs/PostStudent.aspx?StudentID=221100001");
             // 保存时手机、父亲手机写入 Phone、FatherPhone，打开时须从同名列读回

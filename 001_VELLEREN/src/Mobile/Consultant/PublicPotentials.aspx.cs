@@ -121,7 +121,8 @@ namespace VELLEREN.Mobile.Consultant {
         protected void ddlOrderMode_SelectedIndexChanged(object sender, EventArgs e) {
             Response.Cookies["PotentialList_Order"].Value = ddlOrderMode.SelectedValue;
             Response.Cookies["PotentialList_Order"].Expires = DateTime.MaxValue;
-            Bind();
+            // 非公共资源模式时 Page_Load 不填查询条件的列表，也不列出，这里同样不列
+            if (swq.PotentialMode == 3) Bind();
         }
         #endregion
 
