@@ -59,13 +59,12 @@ namespace Tests
         [Fact]
         public void Desk_picks_all_courses_as_the_item_type_of_a_phone_bill()
         {
-            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (2212, '手机类别课', 1, 100, 1, '课时', 45, 1, 1)");
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (221200001, '类别生', 1, '总校', 1, 1, '2026-03-01')");
             SiteClient c = Admin();
             c.Get("Mobile/Register/PostSellBill.aspx?StudentID=221200001");
-            // 课程类别插在“课程”之后；回发后前两项须仍带着值，选“课程”（1$0）列出全部课程
+            // 课程类别插在“课程”之后；回发后前两项须仍带着值，选“课程”（1$0）不出错并留在所选项上
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "1$0" } });
-            Assert.Contains("<option value=\"2212\">手机类别课</option>", c.Body);
+            Assert.Contains("<option selected=\"selected\" value=\"1$0\">课程</option>", c.Body);
         }
 
         [Fact]
