@@ -57,6 +57,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Desk_picks_all_courses_as_the_item_type_of_a_phone_bill()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (221200001, '类别生', 1, '总校', 1, 1, '2026-03-01')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Register/PostSellBill.aspx?StudentID=221200001");
+            // 课程类别插在“课程”之后；回发后前两项须仍带着值，选“课程”（1$0）不出错并留在所选项上
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "1$0" } });
+            Assert.Contains("<option selected=\"selected\" value=\"1$0\">课程</option>", c.Body);
+        }
+
+        [Fact]
         public void Affairs_refunds_a_dropped_class_from_the_phone()
         {
             // 学员付现金 1000，以一笔 10 课时 ×100 的消费报了一对一班
@@ -154,6 +165,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Consultant_changes_the_order_of_the_public_resources_outside_their_mode()
+        {
+            SiteClient c = Admin();
+            c.Get("Mobile/Consultant/PublicPotentials.aspx");
+            // 站点默认不是公共资源模式（PotentialMode 3）：查询条件的列表为空，改排序只记下排序，不再以空的顾问列表查询
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlOrderMode" }, { "ddlOrderMode", "1" } });
+            Assert.Contains("我的资源", c.Body);
+        }
+
+        [Fact]
         public void Search_from_the_mobile_search_list_lists_the_class_students()
         {
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, Phone) values (220600001, '查询生', 1, '总校', 1, 1, '2026-03-01', '13600002206')");
@@ -198,6 +219,17 @@ namespace Tests
             // 退货单（BillTypeID 0）的明细以 SellID 指向所退的销售明细
             Assert.Equal(300m, Convert.ToDecimal(site.Sql("select Pay from Bill where StudentID = 220800001 and BillTypeID = 0")));
             Assert.Equal(billItemID, site.Sql("select SellID from BillItem where BillID = (select BillID from Bill where StudentID = 220800001 and BillTypeID = 0)").ToString());
+        }
+
+        [Fact]
+        public void Affairs_opens_a_students_record_on_the_phone_with_the_saved_phones()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, DateAndTime, Phone, FatherPhone) values (221100001, '档案生', 1, '总校', 1, 1, '2026-03-01', '2026-03-01', '13600002211', '13600002212')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Affairs/PostStudent.aspx?StudentID=221100001");
+            // 保存时手机、父亲手机写入 Phone、FatherPhone，打开时须从同名列读回
+            Assert.Contains("value=\"13600002211\" name=\"tbxMobileTel\"", c.Body);
+            Assert.Contains("value=\"13600002212\" name=\"tbxFatherMobileTel\"", c.Body);
         }
 
         [Fact]
