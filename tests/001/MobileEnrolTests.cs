@@ -167,7 +167,7 @@ namespace Tests
             Assert.Contains("手机选班一班", c.Body);
             c.Post(new Dictionary<string, string>
             {
-                { "ddlScState", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "ddlContinueReg", "0" },
+                { "ddlScState", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "ddlContinueReg", "1" },
                 { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" }
             });
             Assert.Equal(1L, site.Sql("select count(*) from StuClass where StudentID = 209980002 and ClassID = 991"));

@@ -25,7 +25,7 @@
             <tr><th>课时</th><td><uc:QuantifiedCol ID="QuantifiedCol1" runat="server" /></td></tr>
             <tr><th>状态</th><td><asp:DropDownList ID="ddlScState" runat="server"><asp:ListItem Value="1">在班</asp:ListItem><asp:ListItem Value="2">停课</asp:ListItem><asp:ListItem Value="3">结课</asp:ListItem></asp:DropDownList></td></tr>
             <tr><th>日期</th><td><asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox></td></tr>
-            <tr><th>续报</th><td><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="0">新增</asp:ListItem><asp:ListItem Value="1">续报</asp:ListItem></asp:DropDownList></td></tr>
+            <tr><th>续报</th><td><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="1">新增</asp:ListItem><asp:ListItem Value="2">续报</asp:ListItem></asp:DropDownList></td></tr>
             <tr><th>备注</th><td><asp:TextBox ID="tbxRemark" runat="server"></asp:TextBox></td></tr>
             <tr><th>报名点</th><td><asp:DropDownList ID="ddlPostSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList></td></tr>
             <tr><th>录入员</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
