@@ -548,7 +548,7 @@ INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (4,
 INSERT INTO CourseType (CourseTypeName, Orders, LockState) VALUES (N'默认类别', 1, 1);
 INSERT INTO StuRole (StuRoleName, DefaultRole, Orders, LockState) VALUES (N'普通学员', 1, 1, 1);
 INSERT INTO Status (StatusName, Orders, LockState) VALUES (N'一般', 1, 1);
-INSERT INTO Status (StatusName, Orders, LockState) VALUES (N'有意向', 2, 1);
+INSERT INTO Status (StatusName, Orders, LockState) VALUES (N'无效', 2, 1);
 INSERT INTO Status (StatusName, Orders, LockState) VALUES (N'已报名', 3, 1);
 INSERT INTO Media (MediaName, Orders, LockState) VALUES (N'网络', 1, 1);
 INSERT INTO Media (MediaName, Orders, LockState) VALUES (N'传单', 2, 1);
