@@ -85,6 +85,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Desk_changes_the_order_of_the_public_resources_outside_their_mode()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Consultant/PublicPotentials.aspx");
+            // 站点默认不是公共资源模式（PotentialMode 3）：改排序只记下排序，不以空的查询条件查询
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlOrderMode" }, { "ddlOrderMode", "1" } });
+            Assert.Contains("ddlOrderMode", c.Body);
+        }
+
+        [Fact]
         public void Consult_settings_add_media_and_course_and_a_status_sets_the_next_reply_date()
         {
             SiteClient c = Admin();

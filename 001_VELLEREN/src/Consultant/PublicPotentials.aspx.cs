@@ -228,7 +228,8 @@ namespace VELLEREN.Consultant
         {
             Response.Cookies["PotentialList_Order"].Value = ddlOrderMode.SelectedValue;
             Response.Cookies["PotentialList_Order"].Expires = DateTime.MaxValue;
-            Bind();
+            // 非公共资源模式时 Page_Load 不填查询条件的列表，也不列出，这里同样不列
+            if (swq.PotentialMode == 3) Bind();
         }
 
         protected void btnPrivate_Click(object sender, EventArgs e)
