@@ -210,6 +210,21 @@ namespace Tests
             site.Sql("update Report set LockState = 0 where ReportID = " + rid);
             Assert.Contains("报表已禁用", c.Get("Report/getxml.ashx?ReportID=" + rid + "&KeyID=" + pid));
         }
+
+        [Fact]
+        public void List_print_hands_the_report_url_to_the_print_client_through_its_protocol_link()
+        {
+            SeedReport();
+            long rid = (long)site.Sql("select max(ReportID) from Report");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // ReportControl 的链接经 __mt_ListPrint 打开 Photograph：载入后以 VerifyPlugins、__mt_Link 转到 cytania:// 地址
+            string b = c.Get("Report/Photograph.aspx?ReportID=" + rid + "&KeyID=7&DocType=2");
+            Assert.Contains("function VerifyPlugins()", b);
+            Assert.Contains("function __mt_Link(url)", b);
+            Assert.Contains("__mt_Link(\"cytania://type=2&", b);
+            Assert.Contains("xmlurl=report%2fgetxml.ashx%3fReportID%3d" + rid + "%26KeyID%3d7", b);
+        }
     }
 
     /// <summary>

@@ -225,10 +225,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 检查浏览器插件（设备插件不随站点提供）
+            /// 注册打开本地打印客户端的脚本：VerifyPlugins()（客户端经 cytania:// 或 velleren:// 协议打开，网页中无从检查，总为真）
+            /// 与 __mt_Link(地址)（转到该协议地址）；Report/Photograph 以它们把报表交给打印客户端
             /// </summary>
             public static void VerifyPlugins()
             {
+                AddJs("__mt_VerifyPlugins", "function VerifyPlugins(){ return true; } function __mt_Link(url){ window.location.href = url; }");
             }
             #endregion
 
