@@ -225,6 +225,20 @@ namespace Tests
             Assert.Contains("__mt_Link(\"cytania://type=2&", b);
             Assert.Contains("xmlurl=report%2fgetxml.ashx%3fReportID%3d" + rid + "%26KeyID%3d7", b);
         }
+
+        [Fact]
+        public void Receipt_list_prints_a_receipt_through_the_default_receipt_report()
+        {
+            long pid = SeedReport();
+            long rid = (long)site.Sql("select min(ReportID) from Report where Location = 5 and IsDefault = 1 and LockState = 1");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (7, '李四', 1, '总校', 1, 1, '2026-01-01')");
+            site.Sql("update Payment set InsertTime = '2026-01-05 10:00:00', LockState = 1 where StudentID = 7");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            string b = c.Get("Register/StuPayment.aspx?StudentID=7");
+            Assert.Contains("GetPreview.aspx?ReportID=" + rid + "&KeyID='+encodeURIComponent(id)", b);
+            Assert.Contains("__mt_PrintConfirm(" + pid + ");", b);
+        }
     }
 
     /// <summary>
