@@ -238,6 +238,8 @@ namespace Tests
             string b = c.Get("Register/StuPayment.aspx?StudentID=7");
             Assert.Contains("GetPreview.aspx?ReportID=" + rid + "&KeyID='+encodeURIComponent(id)", b);
             Assert.Contains("__mt_PrintConfirm(" + pid + ");", b);
+            // 手机版的充值单列表同样
+            Assert.Contains("__mt_PrintConfirm(" + pid + ");", c.Get("Mobile/Register/StuPayment.aspx?StudentID=7"));
         }
     }
 

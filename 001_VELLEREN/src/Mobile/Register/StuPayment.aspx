@@ -50,6 +50,7 @@
                         <b><%# Eval("PaymentTypeName") %></b> <%# Eval("PayMoney", "{0:0.00}") %> <%# Eval("PayMethodName") %> <%# Eval("DateAndTime") %> <%# Eval("Remark") %>
                         <asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" CommandArgument='<%# Eval("PaymentID") %>' Text="编辑"></asp:LinkButton>
                         <asp:LinkButton ID="lbnDelete" runat="server" CommandName="Delete" CommandArgument='<%# Eval("PaymentID") %>' Text="删除" OnClientClick="return confirm('确定删除吗？');"></asp:LinkButton>
+                        <a href="#" onclick='return __mt_PrintConfirm(<%# Eval("PaymentID") %>);'>打印</a>
                     </asp:Panel>
                     <asp:Panel ID="plEdit" runat="server">
                         <asp:TextBox ID="tbxPayMoney" runat="server" Text='<%# Eval("PayMoney", "{0:0.##}") %>'></asp:TextBox>
