@@ -31,7 +31,9 @@ namespace Tests
         internal static long[] Seed(SiteFixture site, string name, string card, string phone)
         {
             int classID = ++classNo;
-            string start = DateTime.Now.AddMinutes(-10).ToString("yyyy-MM-dd HH:mm:ss"), end = DateTime.Now.AddMinutes(50).ToString("yyyy-MM-dd HH:mm:ss");
+            // 课在今天开始（刚过零点时从零点起）
+            DateTime from = DateTime.Now.AddMinutes(-10) < DateTime.Today ? DateTime.Today : DateTime.Now.AddMinutes(-10);
+            string start = from.ToString("yyyy-MM-dd HH:mm:ss"), end = DateTime.Now.AddMinutes(50).ToString("yyyy-MM-dd HH:mm:ss");
             if ((long)site.Sql("select count(*) from Classroom") == 0) site.Sql("insert into Classroom (ClassroomName, SchoolID) values ('一号教室', 1)");
             long room = (long)site.Sql("select max(ClassroomID) from Classroom");
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassroomID, ClassroomName, Lessons, SchoolID, SchoolName) values (" + classID + ", '钢琴" + classID + "班', 0, '钢琴', " + room + ", '一号教室', 10, 1, '总校')");
