@@ -125,6 +125,22 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// 开一个 10 课时、每课时 45 分钟的班（ClassType：0 班级，1 一对一；教室按名称找，空为无教室）；
+        /// 给出课题时在班级的教室排一节 2 课时的课，给出学员时再报入 10 课时、已上 progress 课时。返回课次号与选班号
+        /// </summary>
+        private (long LessonTimeID, long StuClassID) SeedEnrolment(int classID, string name, string course, int classType, string classroom, string startDate, string subject = null, string lessonStart = null, string lessonEnd = null, string student = null, int progress = 0, string enrolDate = "2026-03-01")
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (" + classID + ", '" + name + "', 0, '" + course + "', " + classType + ", 1, '系统管理员', ifnull((select ClassroomID from Classroom where ClassroomName = '" + classroom + "'), 0), '" + classroom + "', '" + startDate + " 00:00:00', 10, 45, 1, '总校')");
+            if (subject != null) site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) select " + classID + ", '" + subject + "', '" + lessonStart + "', '" + lessonEnd + "', 2, 1, 1, '系统管理员', ClassroomID from Class where ClassID = " + classID);
+            if (student != null)
+            {
+                site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('" + student + "', 1, '总校')");
+                site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, CourseProgress, QType, DateAndTime, SchoolID, SchoolName) values ((select max(StudentID) from Student), '" + student + "', " + classID + ", '" + name + "', 1, 10, " + progress + ", 1, '" + enrolDate + "', 1, '总校')");
+            }
+            return ((long)site.Sql("select ifnull(max(LessonTimeID), 0) from LessonTime"), (long)site.Sql("select ifnull(max(StuClassID), 0) from StuClass"));
+        }
+
         [Fact]
         public void Lesson_page_arranges_the_class_from_a_weekly_period()
         {
@@ -153,13 +169,7 @@ namespace Tests
         [Fact]
         public void Attend_page_takes_the_roll_of_a_lesson()
         {
-            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260002, '钢琴2班', 0, '钢琴', 1, 1, '系统管理员', 0, '', '2026-03-02 00:00:00', 10, 45, 1, '总校')");
-            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260002, '第一课', '2026-03-02 08:00:00', '2026-03-02 09:30:00', 2, 1, 1, '系统管理员', 0)");
-            long lessonTimeID = (long)site.Sql("select max(LessonTimeID) from LessonTime");
-            site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('李四', 1, '总校')");
-            long studentID = (long)site.Sql("select max(StudentID) from Student");
-            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (" + studentID + ", '李四', 20260002, '钢琴2班', 1, 10, 1, '2026-03-01', 1, '总校')");
-            long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(20260002, "钢琴2班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "李四");
 
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
@@ -184,12 +194,8 @@ namespace Tests
         [Fact]
         public void Attend_page_marks_a_student_whose_lessons_are_used_up()
         {
-            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260006, '钢琴6班', 0, '钢琴', 1, 1, '系统管理员', 0, '', '2026-03-02 00:00:00', 10, 45, 1, '总校')");
-            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260006, '第一课', '2026-03-09 08:00:00', '2026-03-09 09:30:00', 2, 1, 1, '系统管理员', 0)");
-            long lessonTimeID = (long)site.Sql("select max(LessonTimeID) from LessonTime");
-            site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('周七', 1, '总校')");
             // 按课时计（QType 1）的选班，10 课时已上完
-            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, CourseProgress, QType, DateAndTime, SchoolID, SchoolName) values ((select max(StudentID) from Student), '周七', 20260006, '钢琴6班', 1, 10, 10, 1, '2026-03-01', 1, '总校')");
+            long lessonTimeID = SeedEnrolment(20260006, "钢琴6班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-09 08:00:00", "2026-03-09 09:30:00", "周七", 10).LessonTimeID;
 
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
@@ -203,10 +209,7 @@ namespace Tests
         [Fact]
         public void Attendance_list_shows_by_default_the_students_with_lessons_left()
         {
-            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260007, '钢琴7班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-07-01 00:00:00', 10, 45, 1, '总校')");
-            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260007, '第一课', '2026-07-06 08:00:00', '2026-07-06 09:30:00', 2, 1, 1, '系统管理员', 1)");
-            site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('吴八', 1, '总校')");
-            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, CourseProgress, QType, DateAndTime, SchoolID, SchoolName) values ((select max(StudentID) from Student), '吴八', 20260007, '钢琴7班', 1, 10, 2, 1, '2026-07-01', 1, '总校')");
+            SeedEnrolment(20260007, "钢琴7班", "钢琴", 0, "一号教室", "2026-07-01", "第一课", "2026-07-06 08:00:00", "2026-07-06 09:30:00", "吴八", 2, "2026-07-01");
             site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons) values ((select max(LessonTimeID) from LessonTime), (select max(StuClassID) from StuClass), 1, 2)");
 
             SiteClient c = new SiteClient(site);
@@ -222,8 +225,7 @@ namespace Tests
         [Fact]
         public void Teacher_timetable_opens_the_roll_call_as_the_teacher()
         {
-            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260008, '钢琴8班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-08-01 00:00:00', 10, 45, 1, '总校')");
-            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260008, '第一课', '2026-08-05 08:00:00', '2026-08-05 09:30:00', 2, 1, 1, '系统管理员', 1)");
+            SeedEnrolment(20260008, "钢琴8班", "钢琴", 0, "一号教室", "2026-08-01", "第一课", "2026-08-05 08:00:00", "2026-08-05 09:30:00");
 
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
@@ -238,7 +240,7 @@ namespace Tests
         [Fact]
         public void Class_control_panel_without_module_opens_its_pages_for_affairs()
         {
-            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260010, '钢琴10班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-10-01 00:00:00', 10, 45, 1, '总校')");
+            SeedEnrolment(20260010, "钢琴10班", "钢琴", 0, "一号教室", "2026-10-01");
 
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
@@ -251,9 +253,7 @@ namespace Tests
         [Fact]
         public void Teacher_class_list_opens_the_lessons_to_take_the_roll()
         {
-            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260009, '钢琴9班', 0, '钢琴', 0, 1, '系统管理员', 1, '一号教室', '2026-09-01 00:00:00', 10, 45, 1, '总校')");
-            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260009, '九班第一课', '2026-09-02 08:00:00', '2026-09-02 09:30:00', 2, 1, 1, '系统管理员', 1)");
-            long lessonTimeID = (long)site.Sql("select max(LessonTimeID) from LessonTime");
+            long lessonTimeID = SeedEnrolment(20260009, "钢琴9班", "钢琴", 0, "一号教室", "2026-09-01", "九班第一课", "2026-09-02 08:00:00", "2026-09-02 09:30:00").LessonTimeID;
 
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
@@ -267,9 +267,7 @@ namespace Tests
         [Fact]
         public void Week_timetable_shows_the_lessons_of_the_week()
         {
-            long classroomID = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '二号教室'");
-            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260003, '美术3班', 0, '美术', 1, 1, '系统管理员', " + classroomID + ", '二号教室', '2026-04-01 00:00:00', 10, 45, 1, '总校')");
-            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260003, '素描', '2026-04-08 14:00:00', '2026-04-08 15:30:00', 2, 1, 1, '系统管理员', " + classroomID + ")");
+            SeedEnrolment(20260003, "美术3班", "美术", 1, "二号教室", "2026-04-01", "素描", "2026-04-08 14:00:00", "2026-04-08 15:30:00");
 
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
@@ -309,7 +307,7 @@ namespace Tests
         [Fact]
         public void Post_lesson_page_adds_one_lesson_to_the_class()
         {
-            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName) values (20260005, '舞蹈5班', 0, '舞蹈', 1, 1, '系统管理员', 0, '', '2026-06-01 00:00:00', 10, 45, 1, '总校')");
+            SeedEnrolment(20260005, "舞蹈5班", "舞蹈", 1, "", "2026-06-01");
 
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");

@@ -50,12 +50,20 @@ namespace Tests
         }
 
         /// <summary>
-        /// 新学员报入班级（10 课时），返回选班号
+        /// 新学员（总校，2026-03-01 登记），返回学号
         /// </summary>
-        private long Enrol(string name, int classID)
+        private long NewStudent(string name)
         {
             site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('" + name + "', 1, '总校', '2026-03-01')");
-            long stu = (long)site.Sql("select max(StudentID) from Student");
+            return (long)site.Sql("select max(StudentID) from Student");
+        }
+
+        /// <summary>
+        /// 新学员报入班级（10 课时），返回选班号，stu 为其学号
+        /// </summary>
+        private long Enrol(string name, int classID, out long stu)
+        {
+            stu = NewStudent(name);
             site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, QType, UnitPrice, DateAndTime, SchoolID, SchoolName) values ("
                 + stu + ", '" + name + "', " + classID + ", '', 1, 10, 1, 100, '2026-03-01', 1, '总校')");
             return (long)site.Sql("select max(StuClassID) from StuClass");
@@ -78,7 +86,7 @@ namespace Tests
         public void Class_list_opens_the_control_panel_with_its_students_and_lessons()
         {
             NewClass(20261001, "控制面板班", 0);
-            Enrol("面板学员", 20261001);
+            Enrol("面板学员", 20261001, out _);
             Lesson(20261001, "指法", "2026-03-02 08:00:00", "2026-03-02 09:30:00");
             SiteClient c = Admin();
             c.Get("Teacher/ClassList.aspx");
@@ -96,8 +104,7 @@ namespace Tests
         {
             NewClass(20261002, "来源班", 0);
             NewClass(20261003, "目标班", 0);
-            long sc = Enrol("调入学员", 20261002);
-            long stu = Convert.ToInt64(site.Sql("select StudentID from StuClass where StuClassID = " + sc));
+            long sc = Enrol("调入学员", 20261002, out long stu);
             SiteClient c = Admin();
             c.Get("Class/AddStuFromClass.aspx?ClassID=20261003");
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlClass" }, { "ddlCourseType", "0" }, { "ddlState", "0" }, { "ddlClass", "20261002" } });
@@ -111,8 +118,7 @@ namespace Tests
         {
             NewClass(20261004, "转出班", 0);
             NewClass(20261005, "转入班", 0);
-            long sc = Enrol("转班学员", 20261004);
-            long stu = Convert.ToInt64(site.Sql("select StudentID from StuClass where StuClassID = " + sc));
+            long sc = Enrol("转班学员", 20261004, out long stu);
             // 报班的单据与钱包付款（收费登记不在本区）：10 课时 1000 元，从钱包付清
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (3000000 + stu) + ", " + stu + ", '转班学员', '2026-03-01', 1000, 1000, 1000, 1, '总校', 1, '系统管理员')");
             site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName, ServiceID, ServiceState) values (" + (3000000 + stu) + ", 1, '钢琴', 1, 100, 10, 1, '课时', " + sc + ", 1)");
@@ -136,8 +142,7 @@ namespace Tests
         public void One_to_one_lesson_time_is_set_from_the_weekly_appointments()
         {
             NewClass(20261006, "一对一班", 1);
-            long sc = Enrol("约课学员", 20261006);
-            long stu = Convert.ToInt64(site.Sql("select StudentID from StuClass where StuClassID = " + sc));
+            long sc = Enrol("约课学员", 20261006, out long stu);
             long lt = Lesson(20261006, "约课", "2026-03-10 10:00:00", "2026-03-10 11:30:00");
             SiteClient c = Admin();
             c.Get("Class/StuTime.aspx?DateAndTime=2026-03-10");
@@ -206,8 +211,7 @@ namespace Tests
             NewClass(20261014, "老师点名班", 0);
             // 名单的值是选班号：先多建一名学员，让学号与选班号错开
             site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('未报班学员', 1, '总校')");
-            long sc = Enrol("老师点名生", 20261014);
-            long stu = Convert.ToInt64(site.Sql("select StudentID from StuClass where StuClassID = " + sc));
+            long sc = Enrol("老师点名生", 20261014, out long stu);
             // 钱包有钱，考勤时扣得到课时费
             site.Sql("update Student set AvailableMoney = 1000 where StudentID = " + stu);
             site.Sql("insert into Payment (StudentID, PaymentTypeID, PayMethodID, PayMoney, DateAndTime, PostSchoolID, UserID) values (" + stu + ", 1, 1, 1000, '2026-03-01', 1, 1)");
@@ -225,8 +229,7 @@ namespace Tests
         public void Teacher_takes_a_students_leave()
         {
             NewClass(20261011, "请假班", 0);
-            long sc = Enrol("请假学员", 20261011);
-            long stu = Convert.ToInt64(site.Sql("select StudentID from StuClass where StuClassID = " + sc));
+            long sc = Enrol("请假学员", 20261011, out long stu);
             SiteClient c = Admin();
             c.Get("Teacher/Leave.aspx");
             c.Get("Teacher/" + Href(c.Body, "请假登记") + "?StudentID=" + stu);
@@ -246,8 +249,7 @@ namespace Tests
         [Fact]
         public void Finance_student_panel_lists_the_bills_and_wallet_payments()
         {
-            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('账单学员', 1, '总校', '2026-03-01')");
-            long stu = (long)site.Sql("select max(StudentID) from Student");
+            long stu = NewStudent("账单学员");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (4000000 + stu) + ", " + stu + ", '账单学员', '2026-03-01', 120, 120, 1, '总校', 1, '系统管理员')");
             site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName) values (" + (4000000 + stu) + ", 1, '乐谱夹', 8, 60, 2, '个')");
             SiteClient c = Admin();
@@ -273,8 +275,7 @@ namespace Tests
             // 前台收费卖出的杂费为其它收费（OtherFee）
             if ((long)site.Sql("select count(*) from OtherFee where OtherFeeName = '教材费'") == 0) site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('教材费', 2, '月', 100, 1)");
             long feeItem = (long)site.Sql("select OtherFeeID from OtherFee where OtherFeeName = '教材费'");
-            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('收费项学员', 1, '总校', '2026-03-01')");
-            long stu = (long)site.Sql("select max(StudentID) from Student");
+            long stu = NewStudent("收费项学员");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (5000000 + stu) + ", " + stu + ", '收费项学员', '2026-03-01', 100, 100, 1, '总校', 1, '系统管理员')");
             site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName) values (" + (5000000 + stu) + ", " + feeItem + ", '教材费', 2, 100, 1, '月')");
             SiteClient c = Admin();
@@ -292,8 +293,7 @@ namespace Tests
         [Fact]
         public void Wallet_lists_show_surplus_and_arrears()
         {
-            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('余额学员', 1, '总校', '2026-03-01')");
-            long rich = (long)site.Sql("select max(StudentID) from Student");
+            long rich = NewStudent("余额学员");
             // 站点默认不许钱包为负（设置 AllowNegative）：欠费的钱包取自开启该设置时的数据
             site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime, AvailableMoney) values ('欠费学员', 1, '总校', '2026-03-01', -80)");
             SiteClient c = Admin();
@@ -315,8 +315,7 @@ namespace Tests
             // 只有当天的课次能同时考勤
             string today = DateTime.Now.ToString("yyyy-MM-dd");
             long lt = Lesson(20261012, "插班课", today + " 23:00:00", today + " 23:50:00");
-            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('插班学员', 1, '总校', '2026-03-01')");
-            long stu = (long)site.Sql("select max(StudentID) from Student");
+            long stu = NewStudent("插班学员");
             SiteClient c = Admin();
             c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
             c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "现金" }, { "tbxPayMoney", "300" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
@@ -334,8 +333,7 @@ namespace Tests
         [Fact]
         public void Wallet_loan_is_saved_and_the_student_listed_as_owing()
         {
-            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('借款学员', 1, '总校', '2026-03-01')");
-            long stu = (long)site.Sql("select max(StudentID) from Student");
+            long stu = NewStudent("借款学员");
             SiteClient c = Admin();
             c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlPaymentType" }, { "ddlPaymentType", "3" } });
@@ -350,8 +348,7 @@ namespace Tests
         [Fact]
         public void Latest_wallet_record_can_be_deleted()
         {
-            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('删收支学员', 1, '总校', '2026-03-01')");
-            long stu = (long)site.Sql("select max(StudentID) from Student");
+            long stu = NewStudent("删收支学员");
             SiteClient c = Admin();
             c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
             c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "现金" }, { "tbxPayMoney", "80" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
@@ -376,8 +373,7 @@ namespace Tests
         [Fact]
         public void Profit_of_this_months_bill_item_is_split_and_counted_in_the_monthly_income()
         {
-            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('业绩学员', 1, '总校', '2026-03-01')");
-            long stu = (long)site.Sql("select max(StudentID) from Student");
+            long stu = NewStudent("业绩学员");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (6000000 + stu) + ", " + stu + ", '业绩学员', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', 500, 500, 1, '总校', 1, '系统管理员')");
             site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName, Profit) values (" + (6000000 + stu) + ", 1, '钢琴', 1, 500, 1, '课时', 500)");
             SiteClient c = Admin();
@@ -408,8 +404,7 @@ namespace Tests
         {
             site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('考级费', 0, '次', 260, 9)");
             long fee = (long)site.Sql("select OtherFeeID from OtherFee where OtherFeeName = '考级费'");
-            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('手机收费学员', 1, '总校', '2026-03-01')");
-            long stu = (long)site.Sql("select max(StudentID) from Student");
+            long stu = NewStudent("手机收费学员");
             SiteClient c = Admin();
             c.Get("Mobile/Finance/PostSellBill.aspx?StudentID=" + stu);
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "2$0" } });
