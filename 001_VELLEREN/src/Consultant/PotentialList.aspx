@@ -33,7 +33,7 @@
         </div>
         <div class="tools">
             <asp:HyperLink ID="hlkSMS" runat="server" NavigateUrl="~/SMS/SendHighToStudent.aspx">发短信</asp:HyperLink>
-            <asp:HyperLink ID="hlkMove" runat="server" NavigateUrl="Move.aspx">转移</asp:HyperLink>
+            <asp:HyperLink ID="hlkMove" runat="server" NavigateUrl='<%# ClientScript.GetPostBackEventReference(new PostBackOptions(hlkMove, "", "Move.aspx", false, true, false, true, false, null), false) %>'>转移</asp:HyperLink>
             排序：<asp:DropDownList ID="ddlOrderMode" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlOrderMode_SelectedIndexChanged"><asp:ListItem Value="0">登记日期</asp:ListItem><asp:ListItem Value="1">最后回访</asp:ListItem><asp:ListItem Value="2">下次回访</asp:ListItem><asp:ListItem Value="3">编号</asp:ListItem></asp:DropDownList>
             <asp:Button ID="btnPublic" runat="server" Text="公共资源" OnClick="btnPublic_Click" />
             <uc:Progress ID="Progress1" runat="server" />
@@ -41,6 +41,7 @@
         <asp:UpdatePanel ID="up" runat="server"><ContentTemplate>
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="PotentialID" OnRowDeleting="GridView1_RowDeleting" OnRowDataBound="GridView1_RowDataBound" OnRowCommand="GridView1_RowCommand">
             <Columns>
+                <asp:TemplateField HeaderText="选择"><ItemTemplate><input type="checkbox" name="PotentialID" value='<%# Eval("PotentialID") %>' /></ItemTemplate></asp:TemplateField>
                 <asp:BoundField DataField="PotentialID" HeaderText="编号" />
                 <asp:BoundField DataField="PotentialName" HeaderText="姓名" />
                 <asp:BoundField DataField="Phone" HeaderText="手机" />

@@ -43,6 +43,8 @@ namespace VELLEREN.Consultant
 
             swq.Web.setDictionary(tbxSchool, 8);
             swq.Web.setDictionary(tbxClass, 4);
+            //“转移”以跨页回发把勾选的 PotentialID 交给 Move.aspx，每次请求都要登记
+            hlkMove.DataBind();
 
             if (!IsPostBack)
             {
@@ -61,7 +63,6 @@ namespace VELLEREN.Consultant
                 ddlGather.DataBind();
 
                 hlkSMS.DataBind();
-                hlkMove.DataBind();
 
 
                 if (string.IsNullOrEmpty(Request.QueryString["UserID"]))
