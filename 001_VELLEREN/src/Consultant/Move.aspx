@@ -10,7 +10,7 @@
 <body>
     <form id="Form1" runat="server">
         <table class="form">
-            <tr><th>转移给</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode1" runat="server" /></td></tr>
+            <tr><th>转移给</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlUser" /></td></tr>
             <tr><th>校区</th><td><asp:DropDownList ID="ddlSchoolChange" runat="server"><asp:ListItem Value="0">不变</asp:ListItem><asp:ListItem Value="1">转到该员工的校区</asp:ListItem></asp:DropDownList></td></tr>
         </table>
         <asp:Button ID="btnPost" runat="server" Text="转 移" OnClick="btnPost_Click" />
