@@ -85,6 +85,29 @@ namespace Tests
         }
 
         [Fact]
+        public void Ticked_prospects_are_handed_from_the_list_to_another_consultant()
+        {
+            SiteClient c = Admin();
+            c.Get("Admin/PostUser.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxTrueName", "周顾问" }, { "tbxUserName", "zhougw" }, { "tbxPassword", "pw1" }, { "tbxPassword2", "pw1" }, { "ddlUserFace", "1.gif" }, { "tbxPhone", "13900000061" }, { "ddlSchool", "1" }, { "ddlLockState", "1" }, { "btnAdd", "提 交" } });
+            long uid = (long)site.Sql("select UserID from Users where UserName = 'zhougw'");
+            PostPotential(c, "赵一", "13800000061");
+            PostPotential(c, "赵二", "13800000062");
+            long a = (long)site.Sql("select PotentialID from Potential where PotentialName = '赵一'");
+            long b = (long)site.Sql("select PotentialID from Potential where PotentialName = '赵二'");
+
+            // 列表勾选两行，“转移”以跨页回发（连同 __PREVIOUSPAGE）把勾选的 PotentialID 交给 Move.aspx
+            c.Get("Consultant/PotentialList.aspx");
+            Assert.Contains("name=\"PotentialID\" value='" + a + "'", c.Body);
+            Assert.Contains("&quot;Move.aspx&quot;", c.Body);
+            c.Url = c.Url.Replace("PotentialList.aspx", "Move.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "hlkMove" }, { "PotentialID", a + "," + b } });
+            c.Post(new Dictionary<string, string> { { "ddlUser", uid.ToString() }, { "btnPost", "转 移" } });
+            Assert.Contains("成功转移2条数据", c.Body);
+            Assert.Equal(2L, site.Sql("select count(*) from Potential where TrueName = '周顾问' and UserID = " + uid));
+        }
+
+        [Fact]
         public void Desk_changes_the_order_of_the_public_resources_outside_their_mode()
         {
             SiteClient c = new SiteClient(site);
