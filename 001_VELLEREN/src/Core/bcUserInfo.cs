@@ -123,7 +123,7 @@ namespace VELLEREN
             if (!UserInfo.Login) return false;
             StringID p = UserInfo.PurviewInfo.Purview;
             int i = (int)purview;
-            return i <= p.Items.Count && p.Items[i - 1] == 1;
+            return i >= 1 && i <= p.Items.Count && p.Items[i - 1] == 1;
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace VELLEREN
             if (!UserInfo.Login) return false;
             StringID p = UserInfo.PurviewInfo.PurviewGroup;
             int i = (int)group;
-            return i <= p.Items.Count && p.Items[i - 1] == 1;
+            return i >= 1 && i <= p.Items.Count && p.Items[i - 1] == 1;
         }
 
         /// <summary>
