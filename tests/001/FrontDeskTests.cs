@@ -284,6 +284,43 @@ namespace Tests
         }
 
         [Fact]
+        public void A_coupon_chosen_on_a_desk_bill_lowers_the_amount_and_is_marked_used_deleting_the_bill_frees_it()
+        {
+            long sid = NewStudent("用券生");
+            foreach (int money in new[] { 30, 20 })
+                site.Sql("insert into wx_Coupon (CouponGroupID, StudentID, DateAndTime, AmountOfMoney, MaxBuyMoney, StartDate, EndDate, AddType, State, BillID) values (1, " + sid + ", '2026-01-01', " + money + ", 100, '2026-01-01', '2099-12-31', 2, 0, 0)");
+            long coupon = (long)site.Sql("select max(CouponID) from wx_Coupon");
+            SiteClient c = Admin();
+            c.Get("Register/PostSellBill.aspx?StudentID=" + sid);
+            Dictionary<string, string> f = BillForm(c);
+            foreach (string[] step in new[] { new[] { "ddlProductType", "1$0" }, new[] { "ddlProduct", "1" } })
+            {
+                f[step[0]] = step[1];
+                f["__EVENTTARGET"] = step[0];
+                c.Post(f);
+            }
+            f["__EVENTTARGET"] = "";
+            f["tbxUnitPrice"] = "100.00";
+            c.Post(new Dictionary<string, string>(f) { { "btnAddItem", "增 加" } });
+            // 满 100 可用的两张券中选面额 20 的那张：应付 80，优惠分到明细
+            f["ddlCoupon"] = coupon.ToString();
+            f["__EVENTTARGET"] = "ddlCoupon";
+            c.Post(f);
+            f["__EVENTTARGET"] = "";
+            f["tbxThenPaid"] = "80.00";
+            c.Post(new Dictionary<string, string>(f) { { "btnPost", "确定支付" } });
+            long bill = (long)site.Sql("select BillID from Bill where StudentID = " + sid);
+            Assert.Equal("80|-20", site.Sql("select Payables || '|' || (select sum(Discount) from BillItem where BillID = Bill.BillID) from Bill where BillID = " + bill));
+            Assert.Equal("1|" + bill, site.Sql("select State || '|' || BillID from wx_Coupon where CouponID = " + coupon));
+            Assert.Equal(1L, site.Sql("select count(*) from wx_Coupon where State = 0 and StudentID = " + sid));
+
+            // 删除账单，券退回未用
+            c.Get("Register/StuBill.aspx?StudentID=" + sid);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
+            Assert.Equal("0|0", site.Sql("select State || '|' || BillID from wx_Coupon where CouponID = " + coupon));
+        }
+
+        [Fact]
         public void Control_panel_tabs_show_the_students_classes_lessons_leave_files_and_follow_ups()
         {
             long sid = NewStudent("面板生");
