@@ -33,7 +33,7 @@ start)
     echo $! > "$RUN/xvfb.pid"
     sleep 2
     (cd "$SITE" && DISPLAY=":$DISPLAY_NO" mono CyvaTor.exe > "$RUN/app.log" 2>&1 & echo $! > "$RUN/app.pid")
-    echo "更新程序在 DISPLAY=:$DISPLAY_NO 上；截图：DISPLAY=:$DISPLAY_NO import -window root shot.png"
+    echo "更新程序在 DISPLAY=:$DISPLAY_NO 上；截图：DISPLAY=:$DISPLAY_NO import -window root /tmp/shot.png"
     ;;
 stop)
     for p in app server xvfb; do
