@@ -30,7 +30,7 @@ namespace VELLEREN.Register
                     CallPurviewGroup(PurviewGroup.老师工作台权限);
                     break;
                 default:
-                    CallPurviewGroup(PurviewGroup.教务管理权限);
+                    CallPurviewGroup(PurviewGroup.咨询报名权限);
                     break;
             }
             // Checks that the student belongs to a school this user may see. It runs after the
