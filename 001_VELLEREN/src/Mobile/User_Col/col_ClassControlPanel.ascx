@@ -4,7 +4,7 @@
 </div>
 <script type="text/javascript">
     function __mt_ClassPanel(i) {
-        var pages = ['../Class/Class.aspx', '../Class/ClassStudents.aspx', '../Class/LessonTime.aspx'];
+        var pages = ['Class.aspx', 'ClassStudents.aspx', 'LessonTime.aspx'];
         window.location.href = pages[i] + '?ClassID=' + __ControlPanel_ClassID;
         return false;
     }
