@@ -522,7 +522,7 @@ INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID,
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (811, 8, N'微信发送日志', 'weixin/sendlog.aspx', '', 0, 8, 0, 11);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (812, 8, N'正在发送微信', 'weixin/sending.aspx?type=1', '', 0, 8, 126, 12);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (813, 8, N'广告板', 'MicroSite/SlideList.aspx', '', 0, 8, 133, 13);
-INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (814, 8, N'扫生二维码', 'weixin/awm.aspx', '', 0, 8, 130, 14);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (814, 8, N'扫生二维码', 'weixin/awm.aspx?module=1', '', 0, 8, 130, 14);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (901, 9, N'校区', 'Admin/School.aspx', '', 0, 9, 157, 1);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (902, 9, N'用户', 'Admin/User.aspx', '', 0, 9, 160, 2);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (903, 9, N'用户组', 'Admin/PostUserGroup.aspx', '', 0, 9, 160, 3);

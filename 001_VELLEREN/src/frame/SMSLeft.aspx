@@ -26,7 +26,7 @@
                     <asp:TreeNode Text="图文素材" NavigateUrl="../weixin/articleList.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="自动回复" NavigateUrl="../weixin/replyList.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="广告板" NavigateUrl="../MicroSite/SlideList.aspx" Target="__mt_iframe_right"></asp:TreeNode>
-                    <asp:TreeNode Text="扫生二维码" NavigateUrl="../weixin/awm.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="扫生二维码" NavigateUrl="../weixin/awm.aspx?module=1" Target="__mt_iframe_right"></asp:TreeNode>
                 </asp:TreeNode>
             </Nodes>
         </asp:TreeView>
