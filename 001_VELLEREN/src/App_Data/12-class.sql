@@ -5,6 +5,8 @@ CREATE VIEW LessonDegree AS SELECT LessonTime.*, LessonTime.LessonTimeID AS Less
 CREATE TRIGGER AttendLessonDegreeID AFTER INSERT ON Attend BEGIN UPDATE Attend SET LessonDegreeID = NEW.LessonTimeID WHERE AttendID = NEW.AttendID; END;
 CREATE TRIGGER AttendLessonDegreeID2 AFTER UPDATE OF LessonTimeID ON Attend BEGIN UPDATE Attend SET LessonDegreeID = NEW.LessonTimeID WHERE AttendID = NEW.AttendID; END;
 ALTER TABLE StuClass ADD SyncClassTime int NOT NULL DEFAULT 0;
+-- the renewal pages (Register/EditStuClass, Mobile/Register/EditStuClass) show StuClass.SyncClassLessons beside SyncClassTime
+ALTER TABLE StuClass ADD SyncClassLessons int NOT NULL DEFAULT 0;
 ALTER TABLE AsynUpdate ADD UpdateCount int NOT NULL DEFAULT 0;
 -- the period pages (Class/PeriodTime, Class/LessonTime) filter periods by their group as GroupType
 ALTER TABLE PeriodTime ADD GroupType int NOT NULL DEFAULT 0;
