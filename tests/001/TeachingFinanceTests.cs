@@ -360,6 +360,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Wallet_record_is_edited_from_the_list()
+        {
+            long stu = NewStudent("改收支学员");
+            SiteClient c = Admin();
+            c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "现金" }, { "tbxPayMoney", "80" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
+            // 编辑行的收款方式列表选中记录的收款方式（PayMethodName）
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            Assert.Contains("<option selected=\"selected\" value=\"现金\">", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl00" }, { "GridView1$ctl02$tbxPayMoney", "80" }, { "GridView1$ctl02$ddlPayMethod", "微信" }, { "GridView1$ctl02$tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "GridView1$ctl02$tbxRemark", "改为微信" }, { "GridView1$ctl02$ddlPostSchool", "1" } });
+
+            Assert.Equal("微信|改为微信", site.Sql("select PayMethodName || '|' || Remark from Payment where StudentID = " + stu));
+        }
+
+        [Fact]
         public void Takings_calendar_sums_the_days_takings()
         {
             // 现金付账单：即充即扣的交费 300 与扣费 -300；当天收款为 300

@@ -420,7 +420,7 @@ namespace VELLEREN.Finance
                         DropDownList ddlPayMethod = (DropDownList)e.Row.FindControl("ddlPayMethod");
                         ddlPayMethod.DataSource = swq.Cache.Fill(swq.Cache.GetPayMethod(), "--");
                         ddlPayMethod.DataBind();
-                        string strPayMethod = (string)dr["PayMethod"];
+                        string strPayMethod = (string)dr["PayMethodName"];
                         swq.Web.Selected(ddlPayMethod, strPayMethod);
                     }
                     // This runs after the pay-method setup but before the recharge check below,
