@@ -188,8 +188,9 @@ namespace VELLEREN
             /// </summary>
             public static DataTable GetStuClass(int SchoolID, int StudentID)
             {
-                return getDT("Select StuClassID, ClassName from StuClass where StudentID = @StudentID" + (SchoolID > 0 ? " and SchoolID = " + SchoolID : "") + " order by StuClassID desc", false, true,
-                    Param("@StudentID", OleDbType.Integer, StudentID));
+                return getDT("Select StuClassID, ClassName from StuClass where StudentID = @StudentID" + (SchoolID > 0 ? " and SchoolID = @SchoolID" : "") + " order by StuClassID desc", false, true, SchoolID > 0
+                    ? new OleDbParameter[] { Param("@StudentID", OleDbType.Integer, StudentID), Param("@SchoolID", OleDbType.Integer, SchoolID) }
+                    : new OleDbParameter[] { Param("@StudentID", OleDbType.Integer, StudentID) });
             }
 
             /// <summary>

@@ -25,7 +25,8 @@ namespace VELLEREN
             {
                 StringID sid = new StringID(UserIDs);
                 if (sid.Items.Count == 0) return getDT("Select UserID, TrueName, Phone as MobileTel, SchoolName from Users where 1 = 0", false, true);
-                return getDT("Select UserID, TrueName, Phone as MobileTel, SchoolName from Users where UserID in (" + sid.Ids + ") order by UserID", false, true);
+                System.Collections.Generic.List<OleDbParameter> ps = new System.Collections.Generic.List<OleDbParameter>();
+                return getDT("Select UserID, TrueName, Phone as MobileTel, SchoolName from Users where UserID in (" + IdParams(sid.Ids, ps) + ") order by UserID", false, true, ps.ToArray());
             }
 
             /// <summary>
