@@ -73,6 +73,15 @@ namespace Tests
         }
 
         [Fact]
+        public void Prospect_registered_on_the_search_end_date_is_listed()
+        {
+            SiteClient c = Admin();
+            PostPotential(c, "孙七", "13800000071");
+            string day = (string)site.Sql("select substr(DateAndTime, 1, 10) from Potential where PotentialName = '孙七'");
+            Assert.Contains("孙七", c.Get("Consultant/PotentialList.aspx?StartDate=" + day + "&EndDate=" + day));
+        }
+
+        [Fact]
         public void Prospect_is_edited_without_counting_itself_as_a_duplicate()
         {
             SiteClient c = Admin();

@@ -48,7 +48,7 @@ namespace VELLEREN
                 if (!string.IsNullOrEmpty(QQ)) { sql += " and Potential.QQ = @QQ"; ps.Add(Param("@QQ", OleDbType.VarWChar, 50, QQ)); }
                 DateTime d;
                 if (DateTime.TryParse(StartDate, out d)) { sql += " and Potential.DateAndTime >= @StartDate"; ps.Add(Param("@StartDate", OleDbType.DBTimeStamp, d)); }
-                if (DateTime.TryParse(EndDate, out d)) { sql += " and Potential.DateAndTime <= @EndDate"; ps.Add(Param("@EndDate", OleDbType.DBTimeStamp, d)); }
+                if (DateTime.TryParse(EndDate, out d)) { sql += " and Potential.DateAndTime < @EndDate"; ps.Add(Param("@EndDate", OleDbType.DBTimeStamp, d.Date.AddDays(1))); }
                 if (AgeStart >= 0) { sql += " and Potential.Birthday <= @BirthdayMax"; ps.Add(Param("@BirthdayMax", OleDbType.DBTimeStamp, DateTime.Today.AddYears(-AgeStart))); }
                 if (AgeEnd >= 0) { sql += " and Potential.Birthday > @BirthdayMin"; ps.Add(Param("@BirthdayMin", OleDbType.DBTimeStamp, DateTime.Today.AddYears(-AgeEnd - 1))); }
                 if (!string.IsNullOrEmpty(School)) { sql += " and Potential.School like @School"; ps.Add(Param("@School", OleDbType.VarWChar, 100, "%" + School + "%")); }
