@@ -102,7 +102,7 @@ namespace Tests
         public void Finance_settles_teacher_pay_for_the_chosen_classes()
         {
             site.Sql("insert into Class (ClassID, ClassName, SchoolID, SchoolName, TeacherID) values (77, '课酬测试班', 1, '总校', 1)");
-            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID, LessonType, TeacherID) values (77, '2026-03-02 08:00:00', '2026-03-02 10:00:00', 2, 6, 1, 1, 1)");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID, LessonType, TeacherID) values (77, '2026-03-31 08:00:00', '2026-03-31 10:00:00', 2, 6, 1, 1, 1)");
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             c.Get("Finance/EditLesson.aspx");
@@ -112,6 +112,7 @@ namespace Tests
                 { "ddlAssistant", "0" }, { "ddlTo", "1" }, { "ddlFormula", "4" }, { "btnSearch", "查 找" }
             };
             c.Post(f);
+            // 只在月末最后一天有课的班级也列出、也结算
             Assert.Contains("课酬测试班", c.Body);
             f.Remove("btnSearch");
             f["lbxAllClass"] = "77";

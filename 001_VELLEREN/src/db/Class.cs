@@ -125,14 +125,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 有课时的班级：校区、老师、助教、科目、班级类型，期间内有课的（课时类型 -1 为不限），ClassType 为 -1 时不限
+            /// 有课时的班级：校区、老师、助教、科目、班级类型，期间内（含结束日当天）有课的（课时类型 -1 为不限），ClassType 为 -1 时不限
             /// </summary>
             public static DataTable GetClass(int SchoolID, int TeacherID, int AssistantID, int CourseID, int ClassType, string StartDate, string EndDate, int LessonType, int LeStateID)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
-                string lt = "LessonTime.ClassID = Class.ClassID and LessonTime.StartDate >= @StartDate and LessonTime.StartDate <= @EndDate";
+                string lt = "LessonTime.ClassID = Class.ClassID and LessonTime.StartDate >= @StartDate and LessonTime.StartDate < @EndDate";
                 ps.Add(Param("@StartDate", OleDbType.DBTimeStamp, DateTime.Parse(StartDate)));
-                ps.Add(Param("@EndDate", OleDbType.DBTimeStamp, DateTime.Parse(EndDate)));
+                ps.Add(Param("@EndDate", OleDbType.DBTimeStamp, DateTime.Parse(EndDate).Date.AddDays(1)));
                 if (TeacherID > 0) { lt += " and LessonTime.TeacherID = @TeacherID"; ps.Add(Param("@TeacherID", OleDbType.Integer, TeacherID)); }
                 if (AssistantID > 0) { lt += " and LessonTime.AssistantID = @AssistantID"; ps.Add(Param("@AssistantID", OleDbType.Integer, AssistantID)); }
                 if (LessonType >= 0) { lt += " and LessonTime.LessonType = @LessonType"; ps.Add(Param("@LessonType", OleDbType.Integer, LessonType)); }

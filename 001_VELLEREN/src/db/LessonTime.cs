@@ -363,7 +363,7 @@ namespace VELLEREN
 
             #region 课酬结算（Finance/EditLesson）
             /// <summary>
-            /// 要结算课酬的排课：所选班级（ClassIDs 为逗号分隔的班号）在期间内的课，老师、助教大于 0 时只取其课，
+            /// 要结算课酬的排课：所选班级（ClassIDs 为逗号分隔的班号）在期间内（含结束日当天）的课，老师、助教大于 0 时只取其课，
             /// 课时类型与上课状态为 -1 时不限；带人次 FactCount、班级的每课时提成 ClassLessonFee 与这次课的消耗学费 Fee
             /// </summary>
             public static DataTable CreateLessonFee(string ClassIDs, int TeacherID, int AssistantID, string StartDate, string EndDate, int LessonType, int LeStateID)
@@ -373,7 +373,7 @@ namespace VELLEREN
                 string sql = "Select LessonTime.LessonTimeID, LessonTime.Lessons, LessonTime.FactCount, Class.LessonFee as ClassLessonFee,"
                     + " (Select sum(Attend.Price) from Attend where Attend.LessonTimeID = LessonTime.LessonTimeID) as Fee"
                     + " from LessonTime inner join Class on LessonTime.ClassID = Class.ClassID"
-                    + Between(StartDate, EndDate, ps) + " and LessonTime.ClassID in (" + IdParams(ClassIDs, ps) + ")";
+                    + Between(StartDate, DateTime.Parse(EndDate).ToString("d") + " 23:59:59", ps) + " and LessonTime.ClassID in (" + IdParams(ClassIDs, ps) + ")";
                 if (TeacherID > 0) { sql += " and LessonTime.TeacherID = @TeacherID"; ps.Add(Param("@TeacherID", OleDbType.Integer, TeacherID)); }
                 if (AssistantID > 0) { sql += " and LessonTime.AssistantID = @AssistantID"; ps.Add(Param("@AssistantID", OleDbType.Integer, AssistantID)); }
                 if (LessonType >= 0) { sql += " and LessonTime.LessonType = @LessonType"; ps.Add(Param("@LessonType", OleDbType.Integer, LessonType)); }
