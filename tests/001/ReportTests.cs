@@ -67,6 +67,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Course_income_chart_sums_the_class_items_after_discount()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName) values (1090, '收入班', 1, '英语', 1, '总校')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (20260705000001, 1, '张三', '2026-07-05 10:00:00', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount) values (20260705000001, 1090, '收入班', 1, 100, 10, -100)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Referer = "http://127.0.0.1:" + site.Port + "/Chart/Finance_Course.aspx";
+            string b = Flat(c.Get("Report/SilverReport.aspx?reportDb=" + Uri.EscapeDataString("课程收入分布") + "&StartDate=2026-07-01&EndDate=2026-07-31&SchoolID=0&SchoolName=x&items=10&Chart=0"));
+            // 10 课时 × 100 − 优惠 100
+            Assert.Contains("<td>英语</td><td>900</td>", b);
+        }
+
+        [Fact]
         public void Teacher_lesson_analysis_counts_lessons_pay_and_consumed_fees()
         {
             SeedLessons();

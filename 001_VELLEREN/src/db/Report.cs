@@ -191,7 +191,7 @@ namespace VELLEREN
             /// </summary>
             public static DataTable Finance_Course(int SchoolID, string StartDate, string EndDate, int Items)
             {
-                return DateQuery("Select max(Class.CourseName) as Name, sum(BillItem.Amount - BillItem.Discount) as Value, Class.CourseID from (BillItem inner join Bill on BillItem.BillID = Bill.BillID) inner join Class on BillItem.ProductID = Class.ClassID",
+                return DateQuery("Select max(Class.CourseName) as Name, sum(BillItem.UnitPrice * BillItem.Amount + BillItem.Discount) as Value, Class.CourseID from (BillItem inner join Bill on BillItem.BillID = Bill.BillID) inner join Class on BillItem.ProductID = Class.ClassID",
                     "Bill.DateAndTime", "Bill.PostSchoolID", SchoolID, StartDate, EndDate, "and BillItem.ProductType = 1 group by Class.CourseID");
             }
 
