@@ -222,6 +222,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_edits_an_out_bill_keeping_its_discount_off_what_is_owed()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (2209, '折扣退货课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (220900001, '改退货生', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Discount, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, BillTypeID) values (220903010001, 220900001, '改退货生', '2026-03-01', 1000, -100, 900, 1, '总校', 1, '系统管理员', 1)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, UnitID, UnitName) values (220903010001, 2209, '折扣退货课', 1, 100, 10, -100, 1, '课时')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Finance/PostOutBill.aspx?StudentID=220900001&BillItemID=" + site.Sql("select BillItemID from BillItem where BillID = 220903010001"));
+            c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            string bill = site.Sql("select BillID from Bill where StudentID = 220900001 and BillTypeID = 0").ToString();
+            c.Get("Mobile/Finance/PostOutBill.aspx?StudentID=220900001&BillID=" + bill);
+            c.Post(new Dictionary<string, string> { { "tbxBillID", bill }, { "tbxDateAndTime", "2026-03-02 10:00:00" }, { "tbxFavourable", "-100.00" }, { "tbxPayed", "0.00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "更新" } });
+            // 应付 = 1000 + 优惠（-100）
+            Assert.Equal(900m, Convert.ToDecimal(site.Sql("select Payables from Bill where BillID = " + bill)));
+        }
+
+        [Fact]
         public void Affairs_opens_a_students_record_on_the_phone_with_the_saved_phones()
         {
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, DateAndTime, Phone, FatherPhone) values (221100001, '档案生', 1, '总校', 1, 1, '2026-03-01', '2026-03-01', '13600002211', '13600002212')");

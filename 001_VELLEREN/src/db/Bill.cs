@@ -126,14 +126,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 修改账单（BillManager.UpdateBillTran）：总额、优惠、实付；应付为总额－优惠，付款方式不变
+            /// 修改账单（BillManager.UpdateBillTran）：总额、优惠、实付；应付为总额＋优惠（优惠为负数），付款方式不变
             /// </summary>
             public static bool UpdateBillTran(bool IsSell, string DateAndTime, decimal Pay, decimal Discount, decimal ThenPaid, string Remark, int PostSchoolID, string PostSchoolName, int UserID, string TrueName, long BillID, DataTable dataCurrent)
             {
                 List<object> pm = getValues("Select PayMethodID, PayMethodName from Bill where BillID = @BillID", true, Param("@BillID", OleDbType.BigInt, BillID));
                 int PayMethodID = pm != null && pm.Count > 0 ? Convert.ToInt32(pm[0]) : 0;
                 string PayMethodName = pm != null && pm.Count > 1 ? pm[1].ToString() : "";
-                return BillManager.UpdateBillTran(IsSell, DateAndTime, Pay, Discount, Pay - Discount, ThenPaid, 0, PayMethodID, PayMethodName, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, BillID, dataCurrent);
+                return BillManager.UpdateBillTran(IsSell, DateAndTime, Pay, Discount, Pay + Discount, ThenPaid, 0, PayMethodID, PayMethodName, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, BillID, dataCurrent);
             }
 
             /// <summary>
