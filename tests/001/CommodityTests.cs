@@ -167,10 +167,15 @@ namespace Tests
             c.Get("Commodity/TuneOut.aspx?CommodityID=" + id);
             Assert.Contains("PostTuneOut.aspx?StoCommodityID=" + sto, c.Body);
             c.Get("Commodity/PostTuneOut.aspx?StoCommodityID=" + sto);
-            c.Post(new Dictionary<string, string> { { "ddlStoreroom", Storeroom("乙仓").ToString() }, { "tbxAmount", "4" }, { "ddlUser", "1" }, { "tbxRemark", "" }, { "btnPost", "保 存" } });
+            c.Post(new Dictionary<string, string> { { "ddlStoreroom", Storeroom("乙仓").ToString() }, { "tbxAmount", "4" }, { "ddlUser", "1" }, { "tbxRemark", "搬走" }, { "btnPost", "保 存" } });
             Assert.EndsWith("/Commodity/TuneOutList.aspx", c.Url);
             Assert.Equal(6, Stock(id, "甲仓"));
             Assert.Equal(4, Stock(id, "乙仓"));
+
+            // 修改页带出原来的经手人与备注
+            c.Get("Commodity/PostTuneOut.aspx?TuneOutID=" + site.Sql("select max(TuneOutID) from TuneOut"));
+            Assert.Contains("搬走</textarea>", c.Body);
+            Assert.Matches("name=\"ddlUser\"[^>]*>\\s*(<option[^>]*>[^<]*</option>\\s*)*<option selected=\"selected\" value=\"1\">", c.Body);
 
             c.Get("Commodity/TuneOutList.aspx?CommodityID=" + id);
             Assert.Contains("尺子", c.Body);

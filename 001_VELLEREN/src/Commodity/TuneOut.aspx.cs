@@ -34,6 +34,10 @@ namespace VELLEREN.Commodity
 
             if (!IsPostBack)
             {
+                ddlUser.DataSource
+                    = swq.Cache.Fill(swq.Cache.GetUsers(), Rs.Strings.请选择);
+                ddlUser.DataBind();
+
                 if (string.IsNullOrEmpty(Request.QueryString["TuneOutID"]))//添加模式
                 {
 
@@ -72,13 +76,10 @@ namespace VELLEREN.Commodity
                         ddlStoreroom.Enabled = false;
                         tbxDateAndTime.Text = dt2.Rows[0]["DateAndTime"].ToString();
                         tbxAmount.Text = dt2.Rows[0]["Amount"].ToString();
+                        tbxRemark.Text = dt2.Rows[0]["Remark"].ToString();
                         swq.Web.Selected(ddlUser, dt2.Rows[0]["UserID"], HistoryKeys.UserID);
                     }
                 }
-
-                ddlUser.DataSource
-                    = swq.Cache.Fill(swq.Cache.GetUsers(), Rs.Strings.请选择);
-                ddlUser.DataBind();
             }
         }
 
