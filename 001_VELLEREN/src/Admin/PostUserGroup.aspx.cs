@@ -43,6 +43,7 @@ namespace VELLEREN.Admin
                     if (dt.Rows.Count > 0)
                     {
                         this.tbxUserGroupName.Text = dt.Rows[0]["UserGroupName"].ToString();
+                        this.tbxRemark.Text = dt.Rows[0]["Remark"].ToString();
                     }
                     this.lbxSelected.Items.Clear();
                     DataTable t = db.GroupUsers.GetUsers(Int32.Parse(Request.QueryString["UserGroupID"]));
