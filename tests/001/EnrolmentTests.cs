@@ -229,6 +229,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Change_page_offers_only_the_change_types_the_change_record_takes()
+        {
+            // 异动记录只收 3 转班、4 休学、5 退班、6 弃学；页面不能给出别的选项
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx");
+            MatchCollection types = Regex.Matches(c.Body, "name=\"ddlChangeType\" value=\"(\\d+)\"");
+            Assert.NotEmpty(types);
+            foreach (Match m in types)
+            {
+                Assert.Contains(m.Groups[1].Value, new[] { "3", "4", "5", "6" });
+            }
+        }
+
+        [Fact]
         public void Leaving_a_class_entered_with_a_lesson_package_keeps_the_money_in_the_package()
         {
             long sid = NewStudent("退班生", 0);

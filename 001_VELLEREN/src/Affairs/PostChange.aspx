@@ -25,7 +25,6 @@
                 </asp:FormView>
             </td></tr>
             <tr><th>异动类型</th><td><asp:RadioButtonList ID="ddlChangeType" runat="server" RepeatDirection="Horizontal" RepeatLayout="Flow" AutoPostBack="true" OnSelectedIndexChanged="ChangeType_SelectedIndexChanged">
-                <asp:ListItem Value="2">插班</asp:ListItem>
                 <asp:ListItem Value="3">转班</asp:ListItem>
                 <asp:ListItem Value="4">休学</asp:ListItem>
                 <asp:ListItem Value="5" Selected="True">退班</asp:ListItem>
