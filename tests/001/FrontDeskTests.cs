@@ -115,7 +115,8 @@ namespace Tests
             Assert.Equal("10|100", site.Sql("select Lessons || '|' || UnitPrice from StuCourse where StuCourseID = " + pkg));
             Assert.Contains("已创建课时包", c.Get("Register/StuProduct.aspx?StudentID=" + sid));
 
-            c.Get("Register/PostStuCourse.aspx?StudentID=" + sid + "&StuCourseID=" + pkg);
+            site.Sql("update StuCourse set Remark = '周末用' where StuCourseID = " + pkg);
+            Assert.Contains("周末用", c.Get("Register/PostStuCourse.aspx?StudentID=" + sid + "&StuCourseID=" + pkg));
             c.Post(new Dictionary<string, string> { { "tbxTitle", "钢琴十课时" }, { "ddlUseScope", "0" }, { "ddlStuClass", "0" }, { "ddlLockState", "1" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
             Assert.Contains("钢琴十课时", c.Body);
 

@@ -121,6 +121,7 @@ namespace VELLEREN.Register
 						labUnitPrice.Text = ((decimal)dt.Rows[0]["UnitPrice"]).ToString("c2");
 						tbxStartDate.Text = dt.Rows[0]["StartDate"].ToString();
 						tbxEndDate.Text = dt.Rows[0]["EndDate"].ToString();
+						tbxRemark.Text = dt.Rows[0]["Remark"].ToString();
                         swq.Web.Selected(ddlUseScope, dt.Rows[0]["UseScope"], HistoryKeys.UseScope);
 
 						// Bound after the scope is selected, because the class list is filtered by

@@ -39,6 +39,7 @@ namespace VELLEREN.Mobile.Admin
                     if (dtForm.Rows.Count > 0)
                     {
                         tbxUserGroupName.Text = dtForm.Rows[0]["UserGroupName"].ToString();
+                        tbxRemark.Text = dtForm.Rows[0]["Remark"].ToString();
                     }
                     lbxSelected.Items.Clear();
                     // Loads current members; each item value is "campusID$userID", e.g. "0$7" for
