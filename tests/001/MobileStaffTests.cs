@@ -191,6 +191,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Search_show_without_a_result_leaves_the_wechat_button_without_a_source()
+        {
+            // 没有展示内容的查询：结果文件未写出，按钮读不到数据源（Data2File.Read 为 null）即不做事
+            File.Delete(Path.Combine(Path.GetDirectoryName(ServiceTests.WebConfigPath()), "Temp", "ds_show_1.tmp"));
+            site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState) values ('无展示查询', 0, 'select 1', '1,2,3,4,5,6,7', 1)");
+            SiteClient c = Admin();
+            c.Get("Mobile/Search/SearchShow.aspx?SearchID=" + site.Sql("select max(SearchID) from Search"));
+            c.Post(new Dictionary<string, string> { { "btnWX", "发微信" } });
+            Assert.EndsWith("/Mobile/Search/SearchShow.aspx?SearchID=" + site.Sql("select max(SearchID) from Search"), c.Url);
+        }
+
+        [Fact]
         public void Finance_opens_a_cashiers_payments_by_method_from_the_day()
         {
             string today = DateTime.Today.ToString("yyyy-MM-dd");

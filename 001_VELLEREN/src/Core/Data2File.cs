@@ -29,13 +29,14 @@ namespace VELLEREN
         }
 
         /// <summary>
-        /// 读回 Write 写的数据集；文件不存在时返回空数据集
+        /// 读回 Write 写的数据集；文件不存在时返回 null（调用处以 ds == null 判断数据源无效）
         /// </summary>
         public static DataSet Read(string FileName)
         {
             FileName = TempFile(FileName);
+            if (!File.Exists(FileName)) return null;
             DataSet ds = new DataSet();
-            if (File.Exists(FileName)) ds.ReadXml(FileName, XmlReadMode.ReadSchema);
+            ds.ReadXml(FileName, XmlReadMode.ReadSchema);
             return ds;
         }
 
