@@ -429,6 +429,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Mobile_finance_bill_saves_its_other_fee_line()
+        {
+            // 手机财务开单的明细表没有 ServiceID、KeyID 等列，保存时按账单框架补上
+            site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('资料费', 0, '份', 120, 9)");
+            long fee = (long)site.Sql("select OtherFeeID from OtherFee where OtherFeeName = '资料费'");
+            long stu = NewStudent("手机开单学员");
+            SiteClient c = Admin();
+            c.Get("Mobile/Finance/PostSellBill.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "2$0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProduct" }, { "ddlProductType", "2$0" }, { "ddlProduct", fee.ToString() } });
+            c.Post(new Dictionary<string, string> { { "ddlProductType", "2$0" }, { "ddlProduct", fee.ToString() }, { "tbxAmount", "2" }, { "tbxUnitPrice", "120.00" }, { "btnAddItem", "增 加" } });
+            c.Post(new Dictionary<string, string> { { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxFavourable", "0" }, { "tbxPayed", "0" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            Assert.Equal(2m, Convert.ToDecimal(site.Sql("select Amount from BillItem where ProductID = " + fee + " and BillID = (select BillID from Bill where StudentID = " + stu + ")")));
+        }
+
+        [Fact]
         public void Lessons_are_not_arranged_on_holidays_set_up_on_the_pages()
         {
             SiteClient c = Admin();

@@ -121,6 +121,7 @@ namespace VELLEREN
             /// </summary>
             public static long InsertBillTran(bool IsSell, long BillID, int StudentID, string DateAndTime, decimal Pay, decimal Discount, decimal Payables, string Remark, int PostSchoolID, string PostSchoolName, int UserID, string TrueName, bool Paid, string PayMethodName, DataTable dataCurrent)
             {
+                ItemColumns(IsSell, dataCurrent);
                 BillManager.InsertBillTran(IsSell, BillID, StudentID, DateAndTime, Pay, Discount, Payables, Paid ? Payables : 0, 0, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, 0, PayMethodName, dataCurrent);
                 return BillID;
             }
@@ -133,7 +134,24 @@ namespace VELLEREN
                 List<object> pm = getValues("Select PayMethodID, PayMethodName from Bill where BillID = @BillID", true, Param("@BillID", OleDbType.BigInt, BillID));
                 int PayMethodID = pm != null && pm.Count > 0 ? Convert.ToInt32(pm[0]) : 0;
                 string PayMethodName = pm != null && pm.Count > 1 ? pm[1].ToString() : "";
+                ItemColumns(IsSell, dataCurrent);
                 return BillManager.UpdateBillTran(IsSell, DateAndTime, Pay, Discount, Pay - Discount, ThenPaid, 0, PayMethodID, PayMethodName, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, BillID, dataCurrent);
+            }
+
+            /// <summary>
+            /// 开单页自建的明细表（商品库存记在 StoCommodityID）补上账单框架（DataFrameworks）中它没有的列：
+            /// ServiceID 即 StoCommodityID，KeyID 为 0，其余为空
+            /// </summary>
+            private static void ItemColumns(bool IsSell, DataTable dataCurrent)
+            {
+                if (dataCurrent.Columns.Contains("ServiceID")) return;
+                foreach (DataColumn col in (IsSell ? DataFrameworks.BillSellFramework() : DataFrameworks.BillOutFramework()).Columns)
+                {
+                    if (!dataCurrent.Columns.Contains(col.ColumnName))
+                    {
+                        dataCurrent.Columns.Add(col.ColumnName, col.DataType, col.ColumnName == "ServiceID" && dataCurrent.Columns.Contains("StoCommodityID") ? "StoCommodityID" : col.ColumnName == "KeyID" ? "0" : "");
+                    }
+                }
             }
 
             /// <summary>
