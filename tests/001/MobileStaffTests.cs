@@ -200,6 +200,7 @@ namespace Tests
             c.Get("Mobile/Search/SearchShow.aspx?SearchID=" + site.Sql("select max(SearchID) from Search"));
             c.Post(new Dictionary<string, string> { { "btnWX", "发微信" } });
             Assert.EndsWith("/Mobile/Search/SearchShow.aspx?SearchID=" + site.Sql("select max(SearchID) from Search"), c.Url);
+            site.Sql("delete from Search where SearchName = '无展示查询'");
         }
 
         [Fact]
