@@ -243,7 +243,7 @@ namespace VELLEREN.Mobile.Register
                 int classID = db.Class.GetMaxClassID(cDateTime.Now.Year);
                 // End and expiry dates go through GetDayMaxTime, and AllowDBNull wraps the result.
                 int newClassID = StuClassManager.InsertOneClassTran(//添加一门事务性的操作，包括班级信息类操作、子班类操作
-                    int.Parse(Request.QueryString["BillItemID"]), int.Parse(Request.QueryString["StudentID"]),
+                    swq.Data.GetInt32(db.GetValue("BillItem", "ServiceID", "BillItemID", int.Parse(Request.QueryString["BillItemID"]))), int.Parse(Request.QueryString["StudentID"]), //课时包：消费明细的 ServiceID
                     classID, tbxClassName.Text.Trim(),
                     int.Parse(ddlCourse.SelectedValue), ddlCourse.SelectedItem.Text, 1, //班级信息表 课程名称、班数（此处强制为1）
                     int.Parse(ddlTeacher.SelectedValue), ddlTeacher.SelectedItem.Text, //班级信息表 主讲老师名称、ID
