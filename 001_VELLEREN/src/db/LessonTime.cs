@@ -373,7 +373,7 @@ namespace VELLEREN
                 string sql = "Select LessonTime.LessonTimeID, LessonTime.Lessons, LessonTime.FactCount, Class.LessonFee as ClassLessonFee,"
                     + " (Select sum(Attend.Price) from Attend where Attend.LessonTimeID = LessonTime.LessonTimeID) as Fee"
                     + " from LessonTime inner join Class on LessonTime.ClassID = Class.ClassID"
-                    + Between(StartDate, DateTime.Parse(EndDate).ToString("d") + " 23:59:59", ps) + " and LessonTime.ClassID in (" + IdParams(ClassIDs, ps) + ")";
+                    + Between(StartDate, swq.Tools.GetDayMaxTime(EndDate), ps) + " and LessonTime.ClassID in (" + IdParams(ClassIDs, ps) + ")";
                 if (TeacherID > 0) { sql += " and LessonTime.TeacherID = @TeacherID"; ps.Add(Param("@TeacherID", OleDbType.Integer, TeacherID)); }
                 if (AssistantID > 0) { sql += " and LessonTime.AssistantID = @AssistantID"; ps.Add(Param("@AssistantID", OleDbType.Integer, AssistantID)); }
                 if (LessonType >= 0) { sql += " and LessonTime.LessonType = @LessonType"; ps.Add(Param("@LessonType", OleDbType.Integer, LessonType)); }

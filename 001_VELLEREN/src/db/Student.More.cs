@@ -188,9 +188,10 @@ namespace VELLEREN
             /// </summary>
             public static DataTable GetStuClass(int SchoolID, int StudentID)
             {
-                return getDT("Select StuClassID, ClassName from StuClass where StudentID = @StudentID" + (SchoolID > 0 ? " and SchoolID = @SchoolID" : "") + " order by StuClassID desc", false, true, SchoolID > 0
-                    ? new OleDbParameter[] { Param("@StudentID", OleDbType.Integer, StudentID), Param("@SchoolID", OleDbType.Integer, SchoolID) }
-                    : new OleDbParameter[] { Param("@StudentID", OleDbType.Integer, StudentID) });
+                List<OleDbParameter> ps = new List<OleDbParameter>();
+                ps.Add(Param("@StudentID", OleDbType.Integer, StudentID));
+                if (SchoolID > 0) ps.Add(Param("@SchoolID", OleDbType.Integer, SchoolID));
+                return getDT("Select StuClassID, ClassName from StuClass where StudentID = @StudentID" + (SchoolID > 0 ? " and SchoolID = @SchoolID" : "") + " order by StuClassID desc", false, true, ps.ToArray());
             }
 
             /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 
@@ -25,7 +26,7 @@ namespace VELLEREN
             {
                 StringID sid = new StringID(UserIDs);
                 if (sid.Items.Count == 0) return getDT("Select UserID, TrueName, Phone as MobileTel, SchoolName from Users where 1 = 0", false, true);
-                System.Collections.Generic.List<OleDbParameter> ps = new System.Collections.Generic.List<OleDbParameter>();
+                List<OleDbParameter> ps = new List<OleDbParameter>();
                 return getDT("Select UserID, TrueName, Phone as MobileTel, SchoolName from Users where UserID in (" + IdParams(sid.Ids, ps) + ") order by UserID", false, true, ps.ToArray());
             }
 
