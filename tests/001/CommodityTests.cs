@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 仓库管理（Commodity/）：商品、入库、出库、领用/借用、调拨、报损，经 HTTP 在启动的站点上操作，按库存商品行（StoCommodity）核对数量。
+    /// 仓库管理（Commodity/）：商品、入库、出库、领用/借用、调拨、报损、学员积分兑换商品，经 HTTP 在启动的站点上操作，按库存商品行（StoCommodity）核对数量。
     /// </summary>
     public class CommodityTests : IClassFixture<SiteFixture>
     {
@@ -197,6 +197,27 @@ namespace Tests
             Assert.EndsWith("/Commodity/Scrapped.aspx", c.Url);
             Assert.Contains("坏了", c.Body);
             Assert.Equal(3, Stock(id, "乙仓"));
+        }
+
+        [Fact]
+        public void Points_exchanged_at_the_finance_desk_take_points_and_stock_and_deleting_gives_them_back()
+        {
+            int id = NewCommodity("书签");
+            site.Sql("update Commodity set AllowPoints = 1, Points = 10 where CommodityID = " + id);
+            Batch("PostInBatch.aspx", id, "甲仓", 5);
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime, Points) values ('换书签', 1, '总校', '2026-12-01', 50)");
+            string sid = site.Sql("select max(StudentID) from Student").ToString();
+
+            c.Get("Finance/PointsExchange.aspx?StudentID=" + sid);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCommodity" }, { "ddlCommodity", id.ToString() }, { "ddlStoreroom", "0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "ddlCommodity", id.ToString() }, { "ddlStoreroom", Storeroom("甲仓").ToString() }, { "tbxAmount", "2" }, { "btnPost", "兑 换" } });
+            Assert.Equal(30, Convert.ToInt32(site.Sql("select Points from Student where StudentID = " + sid)));
+            Assert.Equal(3, Stock(id, "甲仓"));
+            Assert.Contains("书签", c.Body);
+
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
+            Assert.Equal(50, Convert.ToInt32(site.Sql("select Points from Student where StudentID = " + sid)));
+            Assert.Equal(5, Stock(id, "甲仓"));
         }
     }
 }
