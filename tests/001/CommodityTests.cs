@@ -219,5 +219,26 @@ namespace Tests
             Assert.Equal(50, Convert.ToInt32(site.Sql("select Points from Student where StudentID = " + sid)));
             Assert.Equal(5, Stock(id, "甲仓"));
         }
+
+        [Fact]
+        public void Goods_of_a_locked_category_show_it_as_disabled_and_it_is_offered_no_more()
+        {
+            c.Get("Commodity/CommodityType.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxCommodityTypeName", "停用类" }, { "btnAdd", "新 增" } });
+            string type = site.Sql("select CommodityTypeID from CommodityType where CommodityTypeName = '停用类'").ToString();
+            site.Sql("insert into Commodity (CommodityName, CommodityTypeID, CommodityTypeName, UnitName, Orders, LockState) values ('旧教材', " + type + ", '停用类', '本', 99, 1)");
+
+            // 在分类页把它（排在最后的一行）改为锁定
+            string row = (Convert.ToInt32(site.Sql("select count(*) from CommodityType where LockState = 1")) - 1).ToString();
+            string ctl = "GridView1$ctl" + (int.Parse(row) + 2).ToString("00") + "$";
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$" + row } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", ctl + "ctl00" }, { ctl + "ctl03", "停用类" }, { ctl + "ddlLockState", "0" } });
+            Assert.Equal(0, Convert.ToInt32(site.Sql("select LockState from CommodityType where CommodityTypeID = " + type)));
+
+            c.Get("Commodity/Commodity.aspx?CommodityTypeID=" + type);
+            Assert.Matches("title=\"已禁用的商品分类\"[^>]*>停用类<", c.Body);
+            c.Get("Commodity/PostCommodity.aspx");
+            Assert.DoesNotContain("停用类", c.Body);
+        }
     }
 }

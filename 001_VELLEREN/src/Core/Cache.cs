@@ -312,11 +312,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 产品分类
+            /// 产品分类（只含启用的；商品列表把不在其中的分类显示为已禁用）
             /// </summary>
             public static DataTable GetCommodityType()
             {
-                return Get("caCommodityType", "select * from CommodityType order by Orders", "CommodityTypeID");
+                return Get("caCommodityType", "select * from CommodityType where LockState = 1 order by Orders", "CommodityTypeID");
             }
 
             /// <summary>
