@@ -136,6 +136,28 @@ namespace Tests
         }
 
         [Fact]
+        public void Courses_of_a_course_type_locked_on_the_phone_show_it_as_disabled_on_the_campus_list()
+        {
+            SiteClient c = Admin();
+            c.Get("Mobile/Admin/CourseType.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxCourseTypeName", "停开类" }, { "btnAdd", "新 增" } });
+            string type = site.Sql("select CourseTypeID from CourseType where CourseTypeName = '停开类'").ToString();
+            site.Sql("insert into Course (CourseName, CourseTypeID, CourseTypeName, UnitID, UnitName, LessonMinute, Lessons, Price) values ('停开课程', " + type + ", '停开类', 1, '课时', 45, 20, 800)");
+            site.Sql("update School set Courses = (select CourseID from Course where CourseName = '停开课程') where SchoolID = 1");
+            c.Get("Admin/SchoolCourses.aspx?SchoolID=1");
+            Assert.DoesNotContain("已禁用的课程分类", c.Body);
+
+            c.Get("Mobile/Admin/CourseType.aspx");
+            string row = "repBlock$ctl" + (Convert.ToInt32(site.Sql("select count(*) from CourseType where LockState = 1")) - 1).ToString("00") + "$";
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", row + "lbnEdit" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", row + "lbnUpdate" }, { row + "tbxCourseTypeName", "停开类" }, { row + "ddlLockState", "0" } });
+            Assert.Equal(0, Convert.ToInt32(site.Sql("select LockState from CourseType where CourseTypeID = " + type)));
+            c.Get("Admin/SchoolCourses.aspx?SchoolID=1");
+            Assert.Matches("title=\"已禁用的课程分类\"[^>]*>停开类<", c.Body);
+            site.Sql("update School set Courses = '' where SchoolID = 1");
+        }
+
+        [Fact]
         public void System_clear_deletes_the_chosen_history_older_than_the_given_days_only()
         {
             string old = DateTime.Now.AddDays(-40).ToString("yyyy-MM-dd HH:mm:ss"), recent = DateTime.Now.AddDays(-2).ToString("yyyy-MM-dd HH:mm:ss");

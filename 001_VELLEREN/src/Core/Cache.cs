@@ -280,11 +280,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 课程类别
+            /// 课程类别（只含启用的；校区课程列表把不在其中的类别显示为已禁用）
             /// </summary>
             public static DataTable GetCourseType()
             {
-                return Get("caCourseType", "select * from CourseType order by Orders", "CourseTypeID");
+                return Get("caCourseType", "select * from CourseType where LockState = 1 order by Orders", "CourseTypeID");
             }
 
             /// <summary>
