@@ -403,6 +403,16 @@ namespace Tests
             Assert.Equal(1L, site.Sql("select count(*) from Class where ClassType = 1 and ClassName = '一对一钢琴'"));
             Assert.Equal(10m, Convert.ToDecimal(site.Sql("select StuClass.Lessons from StuClass, Class where StuClass.ClassID = Class.ClassID and Class.ClassName = '一对一钢琴' and StuClass.StudentID = " + sid)));
         }
+
+        [Fact]
+        public void Weixin_binding_page_shows_the_students_qr_code()
+        {
+            long sid = NewStudent("绑定生");
+            SiteClient c = Admin();
+            c.Get("Register/stu2code.aspx?studentid=" + sid);
+            // 二维码是块的背景图：接在页面自带的样式之后，须以分号隔开才生效
+            Assert.Contains("background-repeat:no-repeat;background-image:url(../mobile/qrcode.ashx?width=350&amp;height=350&amp;studentid=" + sid, c.Body);
+        }
     }
 
     /// <summary>

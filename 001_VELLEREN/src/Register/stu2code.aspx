@@ -7,7 +7,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
-        <div id="twoCode" runat="server" style="width:350px;height:350px;background-repeat:no-repeat"></div>
+        <div id="twoCode" runat="server" style="width:350px;height:350px;background-repeat:no-repeat;"></div>
         <p><asp:Literal ID="litRemark" runat="server"></asp:Literal></p>
     </form>
 </body>
