@@ -405,6 +405,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_commission_entered_on_the_lesson_details_is_summed_in_the_months_lesson_fees()
+        {
+            NewClass(20261020, "课酬班", 0);
+            Lesson(20261020, "课酬一", "2027-02-01 08:00:00", "2027-02-01 09:30:00");
+            SiteClient c = Admin();
+            c.Get("Finance/LessonTimeDetails.aspx?Year=2027&Month=2");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            MatchCollection boxes = Regex.Matches(c.Body, "name=\"(GridView1\\$ctl02\\$ctl0[56])\"");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl00" }, { "__EVENTARGUMENT", "" }, { boxes[0].Groups[1].Value, "120" }, { boxes[1].Groups[1].Value, "30" } });
+            Assert.Equal(120m, Convert.ToDecimal(site.Sql("select LessonFee from LessonTime where ClassID = 20261020")));
+
+            // 月度课消：主讲 120；没有助教的课次，助教提成不计入
+            c.Get("Finance/LessonFee.aspx?DateAndTime=2027-02-01");
+            Assert.Matches("本月合计：</td><td>[^<]*120.00<", c.Body);
+        }
+
+        [Fact]
         public void Other_fee_is_set_up_without_a_measure()
         {
             SiteClient c = Admin();
