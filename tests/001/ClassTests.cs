@@ -318,5 +318,22 @@ namespace Tests
             Assert.Equal(new DateTime(2026, 6, 3, 18, 0, 0), Convert.ToDateTime(site.Sql("select StartDate from LessonTime where ClassID = 20260005 and Subject = '基本功'")));
             Assert.Equal("2", Convert.ToString(site.Sql("select ArrangeLessons from Class where ClassID = 20260005")));
         }
+
+        [Fact]
+        public void Make_up_lesson_in_another_class_lists_the_other_classes()
+        {
+            SeedEnrolment(20260011, "补课本班", "钢琴", 0, "", "2025-09-01");
+            SeedEnrolment(20260012, "补课他班", "钢琴", 0, "", "2025-09-01");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/PostLessonDegree.aspx?ClassID=20260011");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "rblLessonType$1" }, { "rblLessonType", "0" }, { "ddlLessons", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", "0" }, { "ddlUser", "1" } });
+            // 补课地点选“他班”：列出进行中的班级，本班按班号从表中去掉
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ExtraLessons1$rblPlace$1" }, { "rblLessonType", "0" }, { "ExtraLessons1$rblPlace", "1" }, { "ddlLessons", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", "0" }, { "ddlUser", "1" } });
+
+            Assert.Contains("value=\"20260012\">补课他班</option>", c.Body);
+            Assert.DoesNotContain("value=\"20260011\"", c.Body);
+        }
     }
 }

@@ -98,7 +98,10 @@ namespace VELLEREN
             {
                 DateTime now;
                 if (!DateTime.TryParse(NowDate, out now)) now = DateTime.Now;
-                return Find(0, StateID, SchoolID, TeacherID, CourseID, ClassType, 0, -1, now);
+                // 补课选班（ExtraLessons）按班号 Rows.Find 去掉本班，表以 ClassID 为主键
+                DataTable dt = Find(0, StateID, SchoolID, TeacherID, CourseID, ClassType, 0, -1, now);
+                dt.PrimaryKey = new DataColumn[] { dt.Columns["ClassID"] };
+                return dt;
             }
 
             /// <summary>
