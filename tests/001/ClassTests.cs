@@ -320,6 +320,41 @@ namespace Tests
         }
 
         [Fact]
+        public void Change_lessons_page_moves_the_ticked_lessons_of_the_day_and_deletes_empty_ones()
+        {
+            long moved = SeedEnrolment(20260013, "调课1班", "钢琴", 0, "一号教室", "2026-07-01", "调走", "2026-07-06 14:00:00", "2026-07-06 15:30:00").LessonTimeID;
+            long dropped = SeedEnrolment(20260014, "调课2班", "钢琴", 0, "一号教室", "2026-07-01", "停课", "2026-07-06 16:00:00", "2026-07-06 17:30:00").LessonTimeID;
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/ChangeLessons.aspx?StartDate=2026-07-06");
+            Assert.Contains("调课2班", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "tbxStartDate", "2026-07-06" }, { "id", moved.ToString() }, { "rblMode", "1" }, { "tbxToDate", "2026-07-08" }, { "btnTo", "执 行" } });
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "tbxStartDate", "2026-07-06" }, { "id", dropped.ToString() }, { "rblMode", "0" }, { "tbxToDate", "" }, { "btnTo", "执 行" } });
+
+            Assert.Equal("2026-07-08 14:00:00|2026-07-08 15:30:00", site.Sql("select StartDate || '|' || EndDate from LessonTime where LessonTimeID = " + moved));
+            Assert.Equal(0L, site.Sql("select count(*) from LessonTime where LessonTimeID = " + dropped));
+        }
+
+        [Fact]
+        public void Roll_call_that_records_nobody_does_not_count_the_lesson_for_the_class()
+        {
+            (long lt, long sc) = SeedEnrolment(20260015, "欠费班", "钢琴", 0, "一号教室", "2026-08-03", "第一课", "2026-08-03 08:00:00", "2026-08-03 09:30:00", "欠费生");
+            // 按课时计价而钱包无钱：点名时跳过该生
+            site.Sql("update StuClass set UnitPrice = 100 where StuClassID = " + sc);
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=20260015&LessonTimeID=" + lt);
+            Dictionary<string, string> form = new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", sc.ToString() }, { "ddlAtStateID", "1" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } };
+            c.Post(form);
+            c.Post(form);
+
+            Assert.Equal(0L, site.Sql("select count(*) from Attend where LessonTimeID = " + lt));
+            Assert.Equal(0m, Convert.ToDecimal(site.Sql("select CourseProgress from Class where ClassID = 20260015")));
+        }
+
+        [Fact]
         public void Make_up_lesson_in_another_class_lists_the_other_classes()
         {
             SeedEnrolment(20260011, "补课本班", "钢琴", 0, "", "2025-09-01");

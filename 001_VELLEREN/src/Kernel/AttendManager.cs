@@ -361,8 +361,8 @@ namespace VELLEREN.Kernel
                         AsyncUpdate.InsertAsynUpdate(cmd, 3, LessonTimeID);
                     }
 
-                    //复核才累计
-                    if (LessonTimeLeStateID == 0)
+                    //复核才累计：课次本次由未上课转为已上课（有人到课耗课时）才累计，异步计数时也当即记下课次状态
+                    if (LessonTimeLeStateID == 0 && ProgressManager.Recount_LessonTimeLeStateID(cmd, LessonTimeID) == 1)
                     {
                         if (LessonType == 1)
                         {
