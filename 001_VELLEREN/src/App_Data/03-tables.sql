@@ -340,7 +340,6 @@ CREATE TABLE LessonTime (
     TALessonFee money NOT NULL DEFAULT 0,
     VideoUrl nvarchar(500) NULL,
     CreateType int NOT NULL DEFAULT 0,
-    CreateTypeState int NOT NULL DEFAULT 0,
     StudentID int NOT NULL DEFAULT 0,
     UserID int NOT NULL DEFAULT 0,
     DateAndTime datetime NULL

@@ -337,12 +337,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 设置排课的创建方式状态
+            /// 设置排课的创建方式（同意学员约课时由 2 改为 0，约课页不再显示为待审）
             /// </summary>
             public static void SetCreateTypeState(int LessonTimeID, int CreateTypeState)
             {
-                exc("Update LessonTime set CreateTypeState = @CreateTypeState where LessonTimeID = @LessonTimeID",
-                    Param("@CreateTypeState", OleDbType.Integer, CreateTypeState), Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
+                exc("Update LessonTime set CreateType = @CreateType where LessonTimeID = @LessonTimeID",
+                    Param("@CreateType", OleDbType.Integer, CreateTypeState), Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
             }
 
             /// <summary>
