@@ -89,6 +89,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Staff_card_swipe_shows_on_the_staff_sign_in_sheet_of_the_month()
+        {
+            site.Sql("insert into Users (UserName, TrueName, Password, SignInID, SchoolID, SchoolName, LockState) values ('kq1', '考勤员', 'x', '90001111', 1, '总校', 1)");
+            site.Sql("update School set HardwarePwd = 'hw123' where SchoolID = 1");
+            SiteClient c = new SiteClient(site);
+            Call(c, "SignIn.asmx/SchoolLogin", new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw123") }, { "Params", "" }, { "Version", "1" } });
+            Assert.Contains("<IsEmp>true</IsEmp>", Call(c, "SignIn.asmx/StartSignIn", new Dictionary<string, string> { { "id", "90001111" }, { "dateAndTime", DateTime.Today.AddHours(8).AddMinutes(5).ToString("yyyy-MM-dd HH:mm:ss") }, { "sms", "false" }, { "classType", "-1" } }));
+
+            // 员工签到表按月列出员工与刷卡时间（考勤行自带的姓名列为空）
+            c.Login("admin", "admin");
+            c.Get("Personnel/UserSignIn.aspx");
+            Assert.Contains("考勤员(", c.Body);
+            Assert.Contains("<div class='am'>08:05<br />", c.Body);
+        }
+
+        [Fact]
         public void Student_signs_in_on_the_mobile_portal_sees_the_open_bill_and_changes_the_password()
         {
             long[] s = Seed("自助生", "80009012", "13800000003");
