@@ -83,10 +83,10 @@ namespace VELLEREN.Admin_Tools
             {
                 tr = new TableRow();
                 tc = new TableCell();
-                tc.Text = Item.LessonDegreeID.ToString();
+                tc.Text = Item.ClassID.ToString();
                 tr.Cells.Add(tc);
                 tc = new TableCell();
-                tc.Text = Item.ClassID.ToString();
+                tc.Text = Item.LessonDegreeID.ToString();
                 tr.Cells.Add(tc);
                 tc = new TableCell();
                 tc.Text = Item.StartDate.ToString("HH:mm") + "-" + Item.EndDate.ToString("HH:mm");
