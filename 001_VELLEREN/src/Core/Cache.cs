@@ -610,11 +610,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 全部自定义查询
+            /// 启用的自定义查询（锁定的不上菜单）
             /// </summary>
             public static DataTable GetSearch()
             {
-                return Get("caSearch", "select * from Search order by SearchID", "SearchID");
+                return Get("caSearch", "select * from Search where LockState = 1 order by SearchID", "SearchID");
             }
 
             /// <summary>
