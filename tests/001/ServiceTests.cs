@@ -105,6 +105,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_attendance_analysis_lists_todays_lesson_under_its_class_and_lesson_numbers()
+        {
+            long[] s = Seed("考勤分析生", "80001235", "13800000004");
+            long classID = Convert.ToInt64(site.Sql("select ClassID from StuClass where StuClassID = " + s[1]));
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Admin_Tools/ShowStudentAttend.aspx?StudentID=" + s[0]);
+            // 表头依次为“班号”“排课号”
+            Assert.Matches("<td>班号</td><td>排课号</td>.*<td>" + classID + "</td><td>" + s[2] + "</td>", System.Text.RegularExpressions.Regex.Replace(c.Body, "\\s+", ""));
+        }
+
+        [Fact]
         public void Student_signs_in_on_the_mobile_portal_sees_the_open_bill_and_changes_the_password()
         {
             long[] s = Seed("自助生", "80009012", "13800000003");

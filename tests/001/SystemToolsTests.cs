@@ -182,17 +182,6 @@ namespace Tests
         }
 
         [Fact]
-        public void Student_attendance_analysis_lists_todays_lesson_under_its_class_and_lesson_numbers()
-        {
-            long[] s = ServiceTests.Seed(site, "考勤分析生", "80021002", "13800021002");
-            long classID = Convert.ToInt64(site.Sql("select ClassID from StuClass where StuClassID = " + s[1]));
-            SiteClient c = Admin();
-            c.Get("Admin_Tools/ShowStudentAttend.aspx?StudentID=" + s[0]);
-            // 表头依次为“班号”“排课号”
-            Assert.Matches("<td>班号</td><td>排课号</td>.*<td>" + classID + "</td><td>" + s[2] + "</td>", Regex.Replace(c.Body, "\\s+", ""));
-        }
-
-        [Fact]
         public void Merging_a_campus_backs_up_the_database_and_moves_its_classes_and_students()
         {
             site.Sql("insert into School (SchoolName, Orders, LockState) values ('合并分校', 9, 1)");
