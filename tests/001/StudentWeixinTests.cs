@@ -244,6 +244,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Reminder_opened_for_editing_shows_its_saved_opening_and_closing_text()
+        {
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/remindPost3.aspx");
+            a.Post(new Dictionary<string, string> { { "tbxRemindName", "寒假提醒" }, { "ddlRemindType", "ann" }, { "tbxTemplateID", "TPL-9" }, { "tbxFirst", "寒假通知：" }, { "tbxFirstColor", "#000000" },
+                { "tbxRemark", "祝寒假愉快" }, { "tbxRemarkColor", "#000000" }, { "ddlDetails", "1" }, { "ddlArticle", "0" }, { "ddlLockState", "1" }, { "btnPost", "保 存" } });
+            object id = site.Sql("select RemindID from wx_Remind where RemindName = '寒假提醒'");
+            // 开头、结尾存为“文字$颜色$…”，两个编辑页都显示其中的文字（再保存时不致清掉）
+            foreach (string page in new[] { "weixin/remindPost3.aspx", "weixin/remindAdd.aspx" })
+            {
+                a.Get(page + "?remindID=" + id);
+                Assert.Contains("value=\"寒假通知：\"", a.Body);
+                Assert.Contains("value=\"祝寒假愉快\"", a.Body);
+            }
+        }
+
+        [Fact]
         public void Keyword_reply_added_on_the_site_can_be_renamed()
         {
             SiteClient a = new SiteClient(site);

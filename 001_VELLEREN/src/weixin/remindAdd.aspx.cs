@@ -65,13 +65,13 @@ namespace VELLEREN.weixin
                         wxTools.Keyword fd = wxTools.GetKeyword(dt.Rows[0]["firstDATA"]);
                         wxTools.Keyword remarkData = wxTools.GetKeyword(dt.Rows[0]["remarkDATA"]);
 
-                        tbxFirst.Text = fd.Word;
+                        tbxFirst.Text = fd.Coder;
                         tbxFirstColor.Text = fd.Color;
                         // FromHtml throws on a stored colour it cannot parse, which stops the page
                         // from loading. An empty colour gives Color.Empty.
                         tbxFirstColor.BackColor = System.Drawing.ColorTranslator.FromHtml(fd.Color);
 
-                        tbxRemark.Text = remarkData.Word;
+                        tbxRemark.Text = remarkData.Coder;
                         tbxRemarkColor.Text = remarkData.Color;
                         tbxRemarkColor.BackColor = System.Drawing.ColorTranslator.FromHtml(remarkData.Color);
 

@@ -151,12 +151,12 @@ namespace VELLEREN.weixin
                     
                     tbxTemplateID.Text = template_id;
 
-                    tbxFirst.Text = keyFirst.Word;
+                    tbxFirst.Text = keyFirst.Coder;
                     tbxFirstColor.Text = keyFirst.Color;
                     // ColorTranslator.FromHtml throws on text it cannot parse as a colour. An
                     // empty colour gives Color.Empty, so the box keeps its default background.
                     tbxFirstColor.BackColor = ColorTranslator.FromHtml(keyFirst.Color);
-                    tbxRemark.Text = keyRemark.Word;
+                    tbxRemark.Text = keyRemark.Coder;
                     tbxRemarkColor.Text = keyRemark.Color;
                     tbxRemarkColor.BackColor = ColorTranslator.FromHtml(keyRemark.Color);
 
