@@ -90,6 +90,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Sms_client_takes_a_queued_message_and_its_sent_result_lists_it_as_sent()
+        {
+            site.Sql("insert into Sending (ClientID, ClientName, TargetNo, Content, DateAndTime, UserID, TrueName, SchoolID) values (0, '家长', '13800000201', '明天上午九点上课', '2026-12-13 08:00:00', 1, '系统管理员', 1)");
+            long id = Convert.ToInt64(site.Sql("select max(smsID) from Sending"));
+            SiteClient c = new SiteClient(site);
+            string api = "http://127.0.0.1:" + site.Port + "/webapi/SMS.asmx/";
+            c.Url = api + "Login";
+            Assert.Contains(">1</int>", c.Post(new Dictionary<string, string> { { "UserName", "admin" }, { "Password", SiteClient.Md5("admin") }, { "SchoolID", "1" }, { "Version", "1" } }));
+            c.Url = api + "GetSendings";
+            Assert.Contains("<TargetNo>13800000201</TargetNo>", c.Post(new Dictionary<string, string> { { "Amount", "10" }, { "macID", "m1" } }));
+            c.Url = api + "SendResult";
+            c.Post(new Dictionary<string, string> { { "smsID", id.ToString() }, { "Success", "true" }, { "errorNum", "0" } });
+
+            Assert.Equal(0L, site.Sql("select count(*) from Sending"));
+            c.Login("admin", "admin");
+            Assert.Contains("明天上午九点上课", c.Get("SMS/sys_Success_perform.aspx"));
+        }
+
+        [Fact]
         public void Staff_member_signs_in_with_the_key_the_wechat_service_pushed()
         {
             SiteClient c = new SiteClient(site);
