@@ -241,7 +241,7 @@ namespace VELLEREN
                 LastLoginIP,
                 LastLoginTime,
                 Logins,
-                0
+                PotentialID
                     );
             }
 

@@ -55,9 +55,9 @@ namespace Tests
         /// <summary>
         /// 以报名页登记一个学员（浏览器会带上的选择与默认值一并提交）
         /// </summary>
-        private void PostStudent(SiteClient c, string name, string phone)
+        private void PostStudent(SiteClient c, string name, string phone, string query = "")
         {
-            c.Get("Register/PostStudent.aspx");
+            c.Get("Register/PostStudent.aspx" + query);
             c.Post(new Dictionary<string, string>
             {
                 { "tbxStudentName", name }, { "tbxPhone", phone }, { "rblStudentType", "1" }, { "rblSex", "1" },
@@ -125,6 +125,21 @@ namespace Tests
             c.Get("Register/StudentShow.aspx?StudentID=" + id);
             Assert.Contains("王小明", c.Body);
             Assert.Contains("网络", c.Body);
+        }
+
+        [Fact]
+        public void Registering_a_prospect_marks_that_prospect_enrolled_though_the_phone_differs()
+        {
+            StudentsUpTo(0);
+            // 咨询时留的是家长电话，报名时填学员本人的：按所带的咨询编号认领，不靠电话
+            site.Sql("insert into Potential (PotentialName, Phone, StatusID, StatusName, SchoolID, UserID, TrueName, DateAndTime) values ('转正生', '13800000061', 1, '一般', 1, 1, '系统管理员', '2026-12-01')");
+            long pid = Convert.ToInt64(site.Sql("select max(PotentialID) from Potential"));
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            PostStudent(c, "转正生", "13800000062", "?PotentialID=" + pid);
+
+            Assert.Equal(3, Convert.ToInt32(site.Sql("select StatusID from Potential where PotentialID = " + pid)));
+            Assert.Equal(Convert.ToInt64(site.Sql("select StudentID from Student where StudentName = '转正生'")), Convert.ToInt64(site.Sql("select StudentID from Potential where PotentialID = " + pid)));
         }
 
         [Fact]
