@@ -109,6 +109,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Staff_card_swiped_on_the_sign_in_terminal_shows_on_the_staff_attendance_page()
+        {
+            site.Sql("update School set HardwarePwd = 'hw85' where SchoolID = 1");
+            site.Sql("update Users set SignInID = '90085' where UserID = 1");
+            SiteClient c = new SiteClient(site);
+            string api = "http://127.0.0.1:" + site.Port + "/webapi/SignIn.asmx/";
+            c.Url = api + "SchoolLogin";
+            Assert.Contains(">1</int>", c.Post(new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw85") }, { "Params", "" }, { "Version", "1" } }));
+            c.Url = api + "StartSignIn";
+            string r = c.Post(new Dictionary<string, string> { { "id", "90085" }, { "dateAndTime", DateTime.Today.ToString("yyyy-MM-dd 08:30:00") }, { "sms", "false" }, { "classType", "-1" } });
+            Assert.Contains("<IsEmp>true</IsEmp>", r);
+
+            c.Login("admin", "admin");
+            c.Get("Personnel/UserSignIn.aspx");
+            Assert.Contains("系统管理员(1)", c.Body);
+            Assert.Contains("08:30", c.Body);
+        }
+
+        [Fact]
         public void Staff_member_signs_in_with_the_key_the_wechat_service_pushed()
         {
             SiteClient c = new SiteClient(site);

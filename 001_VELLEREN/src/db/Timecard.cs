@@ -46,7 +46,7 @@ namespace VELLEREN
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 ps.Add(Param("@StartDate", OleDbType.DBTimeStamp, Convert.ToDateTime(StartDate).Date));
                 ps.Add(Param("@EndDate", OleDbType.DBTimeStamp, Convert.ToDateTime(EndDate).Date.AddDays(1)));
-                string sql = "Select Timecard.*, Users.TrueName from Timecard inner join Users on Timecard.UserID = Users.UserID " +
+                string sql = "Select Timecard.TimecardID, Timecard.UserID, Timecard.SchoolID, Timecard.DateAndTime, Timecard.AMStart, Timecard.AMEnd, Timecard.PMStart, Timecard.PMEnd, Timecard.NightStart, Timecard.NightEnd, Users.TrueName from Timecard inner join Users on Timecard.UserID = Users.UserID " +
                              "where Timecard.DateAndTime >= @StartDate and Timecard.DateAndTime < @EndDate";
                 if (SchoolID > 0)
                 {
