@@ -157,19 +157,19 @@ namespace Tests
         [Fact]
         public void A_students_lesson_booking_agreed_on_the_appointments_page_is_pending_no_more()
         {
-            NewClass(20261009, "约课审批班", 1);
-            Enrol("预约学员", 20261009, out long stu);
-            long lt = Lesson(20261009, "学员约课", DateTime.Today.AddDays(3).ToString("yyyy-MM-dd") + " 10:00:00", DateTime.Today.AddDays(3).ToString("yyyy-MM-dd") + " 11:30:00");
+            NewClass(20261015, "约课审批班", 1);
+            Enrol("预约学员", 20261015, out long stu);
+            long lt = Lesson(20261015, "学员约课", DateTime.Today.AddDays(3).ToString("yyyy-MM-dd") + " 10:00:00", DateTime.Today.AddDays(3).ToString("yyyy-MM-dd") + " 11:30:00");
             site.Sql("update LessonTime set CreateType = 2, StudentID = " + stu + " where LessonTimeID = " + lt);
             SiteClient c = Admin();
             c.Get("Class/StuTime.aspx?DateAndTime=" + DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"));
-            string url = Regex.Match(c.Body, "SetStuTime\\.aspx\\?ClassID=20261009[^'\"]*").Value;
+            string url = Regex.Match(c.Body, "SetStuTime\\.aspx\\?ClassID=20261015[^'\"]*").Value;
             Assert.Contains("CreateType=2", url);
             c.Get("Class/" + HttpUtility.HtmlDecode(url));
             c.Post(new Dictionary<string, string> { { "tbxSubject", "学员约课" }, { "tbxStartTime", "10:00" }, { "tbxEndTime", "11:30" }, { "tbxLessons", "2" }, { "rblLessonType", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", ClassroomID().ToString() }, { "tbxRemark", "" }, { "ddlUser", "1" }, { "tbxContent", "" }, { "btnYes", "同 意" } });
             Assert.Equal(0, Convert.ToInt32(site.Sql("select CreateType from LessonTime where LessonTimeID = " + lt)));
             c.Get("Class/StuTime.aspx?DateAndTime=" + DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"));
-            Assert.Contains("CreateType=0", Regex.Match(c.Body, "SetStuTime\\.aspx\\?ClassID=20261009[^'\"]*").Value);
+            Assert.Contains("CreateType=0", Regex.Match(c.Body, "SetStuTime\\.aspx\\?ClassID=20261015[^'\"]*").Value);
         }
 
         [Fact]
