@@ -251,12 +251,15 @@ namespace VELLEREN.UserCol
                 decimal value;
                 decimal.TryParse(pendingLessonValue, out value);
                 decimal max = Math.Max(Amount, Math.Max(value, Convert.ToDecimal(colProgress.MaxNum)));
-                colLessons.Items.Clear();
+                System.Collections.Generic.List<string> items = new System.Collections.Generic.List<string>();
                 for (int i = 0; i <= (int)Math.Ceiling(max); i++)
                 {
-                    colLessons.Items.Add(i.ToString());
+                    items.Add(i.ToString());
                 }
-                if (value != decimal.Truncate(value)) colLessons.Items.Add(value.ToString("0.##"));
+                if (value != decimal.Truncate(value)) items.Add(value.ToString("0.##"));
+                // 经数据绑定列出，页面在 DataBind 前所设的 colLessons.Text 随之选中
+                colLessons.DataSource = items;
+                colLessons.DataBind();
                 ViewState["AutoItems"] = ItemsKey();
             }
             if (pendingLessonValue != null) SelectLessons(pendingLessonValue);
