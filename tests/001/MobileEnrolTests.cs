@@ -176,6 +176,28 @@ namespace Tests
         }
 
         [Fact]
+        public void Mobile_desk_renews_a_students_class_with_the_lessons_of_a_new_bill_item()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (993, '手机续费课', 1, 100, 1, '课时', 45, 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, StartDate) values (993, '手机续费一班', 993, '手机续费课', 1, '总校', 20, 10, '2026-03-01')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (209980004, '续费学员', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, QType, Lessons, UnitPrice, DateAndTime, SchoolID, PostSchoolID, UserID, InsertTime) values (209980004, '续费学员', 993, '手机续费一班', 1, 10, 100, '2026-03-01', 1, 1, 1, '2026-03-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (20260301000993, 209980004, '续费学员', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName) values (20260301000993, 993, '手机续费课', 1, 100, 6, 1, '课时')");
+            string billItemID = site.Sql("select max(BillItemID) from BillItem").ToString();
+            string stuClass = "993$" + site.Sql("select StuClassID from StuClass where StudentID = 209980004") + "$0";
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 选班方式 → 选择已选班级（老学员续费）→ 选班，课时取所购数量
+            c.Get("Mobile/Register/SelectClassMode.aspx?StudentID=209980004&ProductID=993&BillItemID=" + billItemID);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "lbn00" }, { "__EVENTARGUMENT", "" } });
+            Assert.Contains("/Mobile/Register/EditStuClass.aspx", c.Url);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlClass" }, { "ddlClass", stuClass }, { "ddlScState", "True" }, { "ddlContinueReg", "2" }, { "ddlUser", "1" } });
+            c.Post(new Dictionary<string, string> { { "ddlClass", stuClass }, { "ddlScState", "True" }, { "ddlContinueReg", "2" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            Assert.Equal(16m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StudentID = 209980004")));
+        }
+
+        [Fact]
         public void Mobile_desk_opens_a_one_to_one_class_on_the_lesson_package_of_a_bill_item()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (992, '手机一对一课', 1, 100, 1, '课时', 45, 1, 1)");
