@@ -79,6 +79,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Photo_of_the_student_and_of_the_staff_is_sent_to_the_desk_as_the_image_alone()
+        {
+            long[] s = Seed("照片生", "80023010", "13800023010");
+            // 学员在 Basic.aspx 上传的照片（JPEG 文件头）
+            site.Sql("update Student set Photo = X'FFD8FFE0000A4A464946' where StudentID = " + s[0]);
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("GetStudentPhoto.aspx?StudentID=" + s[0]);
+            Assert.EndsWith("JFIF", a.Body);
+            // 没有照片的员工为 pic.gif（以 ';' 结束）
+            a.Get("GetUserPhoto.aspx?UserID=1");
+            Assert.EndsWith(";", a.Body);
+        }
+
+        [Fact]
         public void Student_binds_a_sub_account_with_its_password_and_switches_to_it()
         {
             long[] s = Seed("家长甲", "80023003", "13800023003");
