@@ -724,7 +724,7 @@ namespace VELLEREN
         /// <summary>签到后自动打印</summary>
         public static bool AutoPrintAttend { get { return GetBool("AutoPrintAttend", false); } }
 
-        /// <summary>学员可请假最大课时，0 为不限</summary>
+        /// <summary>学员一门课程可自己请假的最大课时（未设置为 0，学员不能自己请假）</summary>
         public static decimal LeaveMaxLessons { get { return GetDecimal("LeaveMaxLessons", 0m); } }
 
         /// <summary>是否按时间计量</summary>
