@@ -272,6 +272,35 @@ namespace Tests
     public class MobileSmsTests
     {
         [Fact]
+        public void Reply_to_a_received_message_is_queued_to_the_full_number_not_the_masked_one()
+        {
+            string config = ServiceTests.WebConfigPath();
+            string old = File.ReadAllText(config);
+            File.WriteAllText(config, old.Replace("<add key=\"SMSState\" value=\"false\" />", "<add key=\"SMSState\" value=\"1\" /><add key=\"smsSendMode\" value=\"1\" />")
+                .Replace("<add key=\"smsAccount\" value=\"\" />", "<add key=\"smsAccount\" value=\"a\" />").Replace("<add key=\"smsPassword\" value=\"\" />", "<add key=\"smsPassword\" value=\"p\" />"));
+            try
+            {
+                using (SiteFixture site = new SiteFixture())
+                {
+                    site.Sql("insert into SmsReceive (Mobile, Msg, RepTime, ClientID, ClientName, UserID, App, DateAndTime) values ('13600002211', '明天请假', '2026-12-14 09:00:00', 1, '回复生', 1, 0, '2026-12-14 09:00:00')");
+                    SiteClient c = new SiteClient(site);
+                    c.Login("admin", "admin");
+                    c.Get("Mobile/SMS/sys_SmsReceive.aspx");
+                    c.Get("Mobile/SMS/" + Regex.Match(c.Body, "href='(SendToReply.aspx\\?SMSID=\\d+)'").Groups[1].Value);
+                    Assert.Contains("13*****2211", c.Body);
+                    c.Post(new Dictionary<string, string> { { "tbxContent", "收到，已登记。" }, { "ddlUserLevel", "1" }, { "btnGoto", "发 送" } });
+
+                    // 短信时钟可能已把它从待发移到发送记录
+                    Assert.Equal(1L, site.Sql("select (select count(*) from Sending where TargetNo = '13600002211') + (select count(*) from SendLog where TargetNo = '13600002211')"));
+                }
+            }
+            finally
+            {
+                File.WriteAllText(config, old);
+            }
+        }
+
+        [Fact]
         public void Sms_to_searched_class_students_fails_into_the_failed_list()
         {
             string config = ServiceTests.WebConfigPath();

@@ -55,6 +55,8 @@ namespace VELLEREN.Mobile.SMS
                     this.labClientName.Text = dtfinder.Rows[0]["ClientName"].ToString();
                     this.labMobile.Text = this.PrivacyTelNumber(dtfinder.Rows[0]["Mobile"].ToString(), 2);
                     this.ViewState["ClientID"] = dtfinder.Rows[0]["ClientID"].ToString();
+                    // 页面只显示隐藏中间几位的号码，发送用原号码
+                    this.ViewState["Mobile"] = dtfinder.Rows[0]["Mobile"].ToString();
                     this.ViewState["App"] = swq.Data.GetInt32(dtfinder.Rows[0]["App"], 0);
                 }
 
@@ -103,7 +105,7 @@ namespace VELLEREN.Mobile.SMS
                 if ((app == 0 && this.labMobile.Text.Trim() != "") || app == 1)
                 {
                     int schoolid = (UserInfo.SchoolID > 0) ? UserInfo.SchoolID : (int)db.GetValue("Users", "SchoolID", "UserID", UserInfo.UserID);
-                    db.Sending.InsertSendingTran(int.Parse(this.ViewState["ClientID"].ToString()), this.labClientName.Text, this.labMobile.Text, this.tbxContent.Text, this.GetNowDateTime(tbxDateAndTime.Text)
+                    db.Sending.InsertSendingTran(int.Parse(this.ViewState["ClientID"].ToString()), this.labClientName.Text, (string)this.ViewState["Mobile"], this.tbxContent.Text, this.GetNowDateTime(tbxDateAndTime.Text)
                         , 7, int.Parse(this.ddlUserLevel.SelectedValue), 1, UserInfo.UserID, UserInfo.TrueName, schoolid, app, 0);
                 }
 
