@@ -1,11 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// 财务菜单的页面经 HTTP 访问启动的站点：收款账户的添加与修改（Finance/Account）。
+    /// 财务与教务菜单的页面经 HTTP 访问启动的站点：收款账户的添加与修改（Finance/Account）、教务员从请假列表登记请假（Affairs/Leave）。
     /// </summary>
     public class AffairsPagesTests : IClassFixture<SiteFixture>
     {
@@ -14,6 +15,26 @@ namespace Tests
         public AffairsPagesTests(SiteFixture site)
         {
             this.site = site;
+        }
+
+        [Fact]
+        public void Academic_staff_registers_a_leave_from_the_affairs_leave_list()
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values ('教务请假生', 1, '总校', 1, 1, '2026-12-01')");
+            long sid = (long)site.Sql("select max(StudentID) from Student");
+            // 教务员：权限组只有教务（3），权限只有学员请假管理（69）与请假处理（82）
+            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('jw1', '教务甲', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
+            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('教务', '"
+                + string.Join("|", Enumerable.Range(1, 173).Select(i => i == 69 || i == 82 ? "1" : "0")) + "', '0|0|1|0|0|0|0|0|0|0', '', 1, '', 9)");
+            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+            SiteClient c = new SiteClient(site);
+            c.Login("jw1", "pw1");
+            c.Get("Affairs/Leave.aspx");
+            c.Get("Affairs/" + Regex.Match(c.Body, "href=\"([^\"]+)\">请假登记").Groups[1].Value);
+            c.Post(new Dictionary<string, string> { { "tbxStudentID", sid.ToString() }, { "tbxStudentName", "教务请假生" }, { "tbxStartDate", "2026-12-21" }, { "tbxEndDate", "2026-12-21" },
+                { "tbxRemark", "看病" }, { "ddlSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            Assert.Equal(1L, site.Sql("select count(*) from Leave where Remark = '看病' and StudentID = " + sid));
+            Assert.Contains("看病", c.Get("Affairs/Leave.aspx"));
         }
 
         [Fact]

@@ -26,7 +26,7 @@ namespace VELLEREN.Affairs
                 // {1} and {0} are filled per row by the menu, so the leave entry gets the student
                 // id and the change entries get the enrolment id. ChangeType picks the kind of
                 // change on the shared PostChange page.
-                this.Menu1.Items.Add("../Register/PostLeave.aspx?StudentID={1}&GetURL=" + swq.Web.PathAndQuery(), Rs.Items.请假);
+                this.Menu1.Items.Add("../Register/PostLeave.aspx?module=1&StudentID={1}&GetURL=" + swq.Web.PathAndQuery(), Rs.Items.请假);
                 this.Menu1.Items.Add("PostChange.aspx?ChangeType=3&StuClassID={0}&GetURL=" + swq.Web.PathAndQuery(), Rs.Items.转班);
                 this.Menu1.Items.Add("PostChange.aspx?ChangeType=4&StuClassID={0}&GetURL=" + swq.Web.PathAndQuery(), Rs.Items.休学);
                 this.Menu1.Items.Add("PostChange.aspx?ChangeType=5&StuClassID={0}&GetURL=" + swq.Web.PathAndQuery(), Rs.Items.退班);
