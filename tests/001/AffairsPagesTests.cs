@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 财务与教务菜单的页面经 HTTP 访问启动的站点：收款账户的添加与修改（Finance/Account）、教务员从请假列表登记请假（Affairs/Leave）。
+    /// 财务与教务菜单的页面经 HTTP 访问启动的站点：收款账户的添加与修改（Finance/Account）、教务员从请假列表登记、在学员的请假页签修改请假（Affairs/Leave、Register/StuLeave）。
     /// </summary>
     public class AffairsPagesTests : IClassFixture<SiteFixture>
     {
@@ -34,7 +34,11 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "tbxStudentID", sid.ToString() }, { "tbxStudentName", "教务请假生" }, { "tbxStartDate", "2026-12-21" }, { "tbxEndDate", "2026-12-21" },
                 { "tbxRemark", "看病" }, { "ddlSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
             Assert.Equal(1L, site.Sql("select count(*) from Leave where Remark = '看病' and StudentID = " + sid));
-            Assert.Contains("看病", c.Get("Affairs/Leave.aspx"));
+            // 保存后到的请假列表（Register/Leave.aspx?module=1）与学员控制面板的请假页签，编辑同样在教务的权限下打开
+            c.Get("Register/StuLeave.aspx?module=1&StudentID=" + sid);
+            c.Get("Register/" + System.Net.WebUtility.HtmlDecode(Regex.Match(c.Body, "href='(PostLeave[^']+)'>编辑").Groups[1].Value));
+            c.Post(new Dictionary<string, string> { { "tbxRemark", "看牙" }, { "btnSubmit", "保 存" } });
+            Assert.Contains("看牙", c.Get("Affairs/Leave.aspx"));
         }
 
         [Fact]

@@ -13,7 +13,7 @@
         学号：<asp:TextBox ID="tbxStudentID" runat="server" Width="80px"></asp:TextBox>
         姓名：<asp:TextBox ID="tbxStudentName" runat="server" Width="80px"></asp:TextBox>
         <asp:Button ID="btnSelect" runat="server" Text="查 询" OnClick="btnSelect_Click" />
-        <a href="PostLeave.aspx">请假登记</a>
+        <a href="PostLeave.aspx?module=<%= (int)ModuleType %>">请假登记</a>
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="LeaveID" OnRowDataBound="GridView1_RowDataBound" OnRowDeleting="GridView1_RowDeleting">
             <Columns>
                 <asp:BoundField DataField="StudentID" HeaderText="学号" />
@@ -23,7 +23,7 @@
                 <asp:BoundField DataField="Remark" HeaderText="原因" />
                 <asp:BoundField DataField="PostSchoolName" HeaderText="办理校区" />
                 <asp:BoundField DataField="TrueName" HeaderText="录入员" />
-                <asp:HyperLinkField Text="编辑" DataNavigateUrlFields="LeaveID" DataNavigateUrlFormatString="PostLeave.aspx?LeaveID={0}" HeaderText="编辑" />
+                <asp:TemplateField HeaderText="编辑"><ItemTemplate><a href='PostLeave.aspx?module=<%# (int)ModuleType %>&amp;LeaveID=<%# Eval("LeaveID") %>'>编辑</a></ItemTemplate></asp:TemplateField>
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
             </Columns>
         </asp:GridView>

@@ -8,7 +8,7 @@
 </head>
 <body>
     <form id="Form1" runat="server">
-        <a href='<%= "PostLeave.aspx?StudentID=" + Server.UrlEncode(Request.QueryString["StudentID"] ?? "") %>'>请假登记</a>
+        <a href='<%= "PostLeave.aspx?module=" + (int)ModuleType + "&StudentID=" + Server.UrlEncode(Request.QueryString["StudentID"] ?? "") %>'>请假登记</a>
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="LeaveID" OnRowDataBound="GridView1_RowDataBound" OnRowDeleting="GridView1_RowDeleting">
             <Columns>
                 <asp:HyperLinkField DataTextField="LeaveID" DataNavigateUrlFields="LeaveID" DataNavigateUrlFormatString="LeaveShow.aspx?LeaveID={0}" HeaderText="编号" />
@@ -18,7 +18,7 @@
                 <asp:BoundField DataField="PostSchoolName" HeaderText="办理校区" />
                 <asp:BoundField DataField="TrueName" HeaderText="录入员" />
                 <asp:BoundField DataField="DateAndTime" HeaderText="登记日期" DataFormatString="{0:yyyy-MM-dd}" />
-                <asp:HyperLinkField Text="编辑" DataNavigateUrlFields="LeaveID" DataNavigateUrlFormatString="PostLeave.aspx?LeaveID={0}" HeaderText="编辑" />
+                <asp:TemplateField HeaderText="编辑"><ItemTemplate><a href='PostLeave.aspx?module=<%# (int)ModuleType %>&amp;LeaveID=<%# Eval("LeaveID") %>'>编辑</a></ItemTemplate></asp:TemplateField>
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
             </Columns>
         </asp:GridView>
