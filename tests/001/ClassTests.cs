@@ -355,6 +355,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Teachers_class_student_list_shows_the_students_mobile_number()
+        {
+            SeedEnrolment(20260016, "手机班", "钢琴", 0, "一号教室", "2026-08-03", student: "有手机生");
+            site.Sql("update Student set Phone = '13800001616' where StudentName = '有手机生'");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Teacher/ClassStudents.aspx?ClassID=20260016");
+            Assert.Contains("<td>13800001616</td>", c.Body);
+        }
+
+        [Fact]
         public void Make_up_lesson_in_another_class_lists_the_other_classes()
         {
             SeedEnrolment(20260011, "补课本班", "钢琴", 0, "", "2025-09-01");

@@ -18,8 +18,10 @@ CREATE TRIGGER StuClassQuantifiedType2 AFTER UPDATE OF QType ON StuClass BEGIN U
 ALTER TABLE StuClass ADD LateCount int NOT NULL DEFAULT 0;
 ALTER TABLE StuClass ADD AdvanceCount int NOT NULL DEFAULT 0;
 ALTER TABLE StuClass ADD FillCount int NOT NULL DEFAULT 0;
--- the teacher's class student list (Teacher/ClassStudents) reads the student's mobile number
+-- the teacher's class student list (Teacher/ClassStudents) reads the student's mobile number as MobileTel; the student pages keep it as Phone (手机)
 ALTER TABLE Student ADD MobileTel nvarchar(50) NULL;
+CREATE TRIGGER StudentMobileTel AFTER INSERT ON Student BEGIN UPDATE Student SET MobileTel = NEW.Phone WHERE StudentID = NEW.StudentID; END;
+CREATE TRIGGER StudentMobileTel2 AFTER UPDATE OF Phone ON Student BEGIN UPDATE Student SET MobileTel = NEW.Phone WHERE StudentID = NEW.StudentID; END;
 -- side menu: the academic department's and the teacher workbench's entry pages (PurviewID as each page checks it in Page_Load)
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2000, 3, N'教室', 'Class/Classroom.aspx', '', 0, 3, 76, 20);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2001, 3, N'上课时间段', 'Class/PeriodTime.aspx', '', 0, 3, 77, 21);
