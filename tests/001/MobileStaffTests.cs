@@ -19,6 +19,11 @@ namespace Tests
         public MobileStaffTests(SiteFixture site)
         {
             this.site = site;
+            // 时间段由站点缓存（swq.Cache），在第一个页面读它之前写入
+            if (Convert.ToInt64(site.Sql("select count(*) from PeriodTime")) == 0)
+            {
+                site.Sql("insert into PeriodTime (PeriodTimeName, StartTime, EndTime, Orders) values ('10:00~11:30', '10:00', '11:30', 1)");
+            }
         }
 
         private SiteClient Admin()
@@ -144,6 +149,31 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "tbxSubject", "手机加课" }, { "tbxStartDate", "2026-12-20" }, { "tbxStartTime", "10:00" }, { "tbxEndTime", "" }, { "tbxLessons", "2" }, { "rblLessonType", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", classroomID }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
             Assert.Equal(new DateTime(2026, 12, 20, 11, 30, 0), Convert.ToDateTime(site.Sql("select EndDate from LessonTime where ClassID = 2204 and Subject = '手机加课'")));
             Assert.Equal(classroomID, site.Sql("select ClassroomID from LessonTime where ClassID = 2204").ToString());
+        }
+
+        [Fact]
+        public void Teacher_edits_a_lesson_on_the_phone_with_its_period_chosen()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2208, '手机改课班', 2208, '手机改课课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (2208, '改课教室', 1)");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, TeacherID, TeacherName, ClassroomID, LessonType, LeStateID) values (2208, '改课', '2026-12-22 10:00:00', '2026-12-22 11:30:00', 2, 1, '系统管理员', 2208, 1, 0)");
+            SiteClient c = Admin();
+            c.Get("Mobile/Teacher/PostLessonTime.aspx?ClassID=2208&LessonTimeID=" + site.Sql("select LessonTimeID from LessonTime where ClassID = 2208"));
+            // 课次的时间即设置的时间段“10:00~11:30”：选中它，不另加一项
+            Assert.Contains("<option selected=\"selected\" value=\"10:00~11:30\">", c.Body);
+        }
+
+        [Fact]
+        public void Lesson_table_of_the_teachers_on_the_phone_starts_the_week_on_the_day_chosen()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2209, '手机课表班', 2209, '手机课表课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (2209, '课表教室', 1)");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, TeacherID, TeacherName, ClassroomID, LessonType, LeStateID) values (2209, '周一课', '2026-12-21 10:00:00', '2026-12-21 11:30:00', 2, 1, '系统管理员', 2209, 1, 0)");
+            SiteClient c = Admin();
+            c.Get("Mobile/Tools/LessonTeacherTable.aspx?DateAndTime=2026-12-23&TeacherID=1");
+            Assert.Matches("老师</th><th[^>]*>周一\\(12-21\\)", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "tbxDateAndTime", "2026-12-23" }, { "ddlTeacher", "1" }, { "ddlWeekStart", Regex.Match(c.Body, "value=\"(\\d)\">周日</option>").Groups[1].Value }, { "__EVENTTARGET", "ddlWeekStart" } });
+            Assert.Matches("老师</th><th[^>]*>周日\\(12-20\\)", c.Body);
         }
 
         [Fact]

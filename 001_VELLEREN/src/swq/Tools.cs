@@ -618,11 +618,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 开始与结束时间组成时间段 "HH:mm-HH:mm"
+            /// 开始与结束时间组成时间段 "HH:mm~HH:mm"（同时间段设置的名称）
             /// </summary>
             public static string GetPeriodTime(DateTime start, DateTime end)
             {
-                return start.ToString("HH:mm") + "-" + EndDate(end);
+                return start.ToString("HH:mm") + "~" + EndDate(end);
             }
 
             /// <summary>
