@@ -19,10 +19,11 @@ namespace Tests
         public MobileStaffTests(SiteFixture site)
         {
             this.site = site;
-            // 时间段由站点缓存（swq.Cache），在第一个页面读它之前写入
+            // 时间段与员工由站点缓存（swq.Cache），在第一个页面读它们之前写入
             if (Convert.ToInt64(site.Sql("select count(*) from PeriodTime")) == 0)
             {
                 site.Sql("insert into PeriodTime (PeriodTimeName, StartTime, EndTime, Orders) values ('10:00~11:30', '10:00', '11:30', 1)");
+                site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('cx1', '查询员', 'x', '1.gif', 1, '总校', 1)");
             }
         }
 
@@ -218,6 +219,17 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "cblColumn$0", "学号" }, { "cblColumn$1", "姓名" }, { "cblColumn$2", "手机" }, { "btnPost", "查 询" } });
             Assert.Contains("13600002206", c.Body);
             Assert.Contains("查询生", c.Body);
+        }
+
+        [Fact]
+        public void Saved_query_on_the_phone_runs_for_the_staff_member_chosen()
+        {
+            // 不设给部门：不列进查询列表（另一测试取列表里的第一个查询）
+            site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState) values ('手机按员工', 0, 'select UserName as 登录名 from Users where UserID = {@UserID:员工}', '', 1)");
+            SiteClient c = Admin();
+            c.Get("Mobile/Search/Search.aspx?SearchID=" + site.Sql("select SearchID from Search where SearchName = '手机按员工'"));
+            c.Post(new Dictionary<string, string> { { "ddlUser", site.Sql("select UserID from Users where UserName = 'cx1'").ToString() }, { "SimpleCode1$tbxCode", "" }, { "cblColumn$0", "登录名" }, { "btnPost", "查 询" } });
+            Assert.Contains("<td>cx1</td>", c.Body);
         }
 
         [Fact]

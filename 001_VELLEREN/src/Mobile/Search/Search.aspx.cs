@@ -609,6 +609,7 @@ namespace VELLEREN.Mobile.Search
         {
             SWQSqlParam p = (SWQSqlParam)ViewState["SWQSqlParam"];
             int SchoolID = 0;
+            int UserID = 0;
             OleDbCommand cmd = new OleDbCommand();
             foreach (string key in p.Params.Keys)
             {
@@ -630,6 +631,9 @@ namespace VELLEREN.Mobile.Search
                             DropDownList ddlSchool = (DropDownList)panelParams.FindControl("ddlSchool");
                             SchoolID = int.Parse(ddlSchool.SelectedValue);
                             break;
+                        case "userid":
+                            UserID = int.Parse(((DropDownList)panelParams.FindControl("ddlUser")).SelectedValue);
+                            break;
                         case "studentid":
                             continue;
                         default:      //自定义参数
@@ -649,7 +653,7 @@ namespace VELLEREN.Mobile.Search
                 }
             }
 
-            SqlFunction SqlFun = new SqlFunction(p.Sql, SchoolID, UserInfo.UserID, 0);
+            SqlFunction SqlFun = new SqlFunction(p.Sql, SchoolID, UserID > 0 ? UserID : UserInfo.UserID, 0);
             if (SqlFun.GetRecordCount(cmd) > swq.SearchMaxCount)
             {
                 ErrorManger.Throw("查询数据量过大。", false);
