@@ -178,6 +178,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Teachers_month_on_the_phone_shows_a_first_that_falls_on_a_sunday()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2210, '手机月历班', 2210, '手机月历课', 1, '总校', 20, 10, 45, '2026-10-01', 1, '系统管理员')");
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (2210, '月历教室', 1)");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, TeacherID, TeacherName, ClassroomID, LessonType, LeStateID) values (2210, '周日课', '2026-11-01 10:00:00', '2026-11-01 11:30:00', 2, 1, '系统管理员', 2210, 1, 0)");
+            SiteClient c = Admin();
+            // 2026 年 11 月 1 日是周日：月历从 10 月 26 日（周一）排起，1 日那格可点开当天的课
+            c.Get("Mobile/Teacher/LessonTable.aspx?DateAndTime=2026-11-15");
+            Assert.Contains("LessonDay.aspx?today=2026-11-01", c.Body);
+            c.Get("Mobile/Class/LessonTable.aspx?DateAndTime=2026-11-15");
+            Assert.Contains("LessonDay.aspx?today=2026-11-01", c.Body);
+        }
+
+        [Fact]
         public void Consultant_registers_a_potential_student_with_a_new_course_and_media()
         {
             SiteClient c = Admin();

@@ -63,10 +63,10 @@ namespace VELLEREN.Mobile.Class
 
                 DateTime t;
 
-                t = swq.Tools.GetSunday(d1);
+                t = swq.Tools.GetSunday(d1.AddDays(-1));
 
-                // The grid opens on the day after GetSunday(d1), which sits under the 周一 column of
-                // the header.
+                // The grid opens on the day after the Sunday before d1, which sits under the 周一
+                // column of the header.
                 DateTime dtBegin = t.AddDays(1);
                 DateTime dtEnd = swq.Tools.GetSunday(d2);
                 // Without this, a month ending mid-week would lose its last days, so the last row

@@ -42,7 +42,7 @@ namespace VELLEREN.Mobile.Teacher
                 DateTime current = DateTime.Parse(tbxDateAndTime.Text);
                 DateTime firstDay = new DateTime(current.Year, current.Month, 1);
                 DateTime lastDay = new DateTime(current.Year, current.Month, DateTime.DaysInMonth(current.Year, current.Month));
-                DateTime beginDay = swq.Tools.GetSunday(firstDay);
+                DateTime beginDay = swq.Tools.GetSunday(firstDay.AddDays(-1));
                 DateTime startDay = beginDay.AddDays(1);
                 DateTime endDay = swq.Tools.GetSunday(lastDay);
                 if (endDay != lastDay)
