@@ -192,6 +192,15 @@ namespace Tests
         }
 
         [Fact]
+        public void Staff_short_code_on_a_phone_page_chooses_the_staff_member()
+        {
+            SiteClient c = Admin();
+            c.Get("Mobile/Tools/LessonTeacherTable.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "tbxDateAndTime", "2026-12-23" }, { "ddlTeacher", "0" }, { "SimpleCode1$tbxCode", "查询" }, { "ddlWeekStart", "2" }, { "__EVENTTARGET", "SimpleCode1$tbxCode" } });
+            Assert.Matches("<option selected=\"selected\" value=\"\\d+\">查询员</option>", c.Body);
+        }
+
+        [Fact]
         public void Consultant_registers_a_potential_student_with_a_new_course_and_media()
         {
             SiteClient c = Admin();
