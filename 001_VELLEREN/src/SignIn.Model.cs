@@ -270,32 +270,32 @@ namespace VELLEREN.Kernel
         /// <summary>
         /// 课次交叉，须选课
         /// </summary>
-        Conflict = 6,
+        Conflict = 7,
 
         /// <summary>
         /// 一对一未排课，须选课
         /// </summary>
-        NoArrange1V1 = 7,
+        NoArrange1V1 = 6,
 
         /// <summary>
         /// 一对一自动排课并签到成功
         /// </summary>
-        SuccessOne = 8,
+        SuccessOne = 11,
 
         /// <summary>
         /// 已经签退
         /// </summary>
-        Repeat = 9,
+        Repeat = 8,
 
         /// <summary>
         /// 签退时段内没有签到记录
         /// </summary>
-        NoOut = 10,
+        NoOut = 9,
 
         /// <summary>
         /// 欠费未签
         /// </summary>
-        NoPay = 11,
+        NoPay = 10,
 
         /// <summary>
         /// 服务出错

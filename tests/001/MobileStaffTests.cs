@@ -121,6 +121,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Card_swiped_on_the_phone_for_two_crossing_lessons_asks_to_choose_one()
+        {
+            long[] a = ServiceTests.Seed(site, "交叉生", "80022101", "13800022101");
+            long[] b = ServiceTests.Seed(site, "交叉生乙", "80022102", "13800022102");
+            // 同一学员也在第二个班：两班此刻的课时间交叉；手机刷卡只找登录老师的课
+            site.Sql("update StuClass set StudentID = " + a[0] + " where StuClassID = " + b[1]);
+            site.Sql("update LessonTime set TeacherID = 1 where LessonTimeID in (" + a[2] + ", " + b[2] + ")");
+            SiteClient c = Admin();
+            c.Get("Mobile/Teacher/IDSignIn.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxSignInID", "80022101" }, { "__EVENTTARGET", "btnPost" } });
+            Assert.Contains("发现交叉课程，请选择！", c.Body);
+        }
+
+        [Fact]
         public void Teacher_grades_a_student_on_the_desk_and_the_phone_page_keeps_the_grade()
         {
             site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName) values (220700001, '评语生', 2207, '评语班', '2026-03-01', 1, 10, 1, 1, '总校')");
