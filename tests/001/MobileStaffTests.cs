@@ -19,6 +19,12 @@ namespace Tests
         public MobileStaffTests(SiteFixture site)
         {
             this.site = site;
+            // 时间段与员工由站点缓存（swq.Cache），在第一个页面读它们之前写入
+            if (Convert.ToInt64(site.Sql("select count(*) from PeriodTime")) == 0)
+            {
+                site.Sql("insert into PeriodTime (PeriodTimeName, StartTime, EndTime, Orders) values ('10:00~11:30', '10:00', '11:30', 1)");
+                site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('cx1', '查询员', 'x', '1.gif', 1, '总校', 1)");
+            }
         }
 
         private SiteClient Admin()
@@ -115,6 +121,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Card_swiped_on_the_phone_for_two_crossing_lessons_asks_to_choose_one()
+        {
+            long[] a = ServiceTests.Seed(site, "交叉生", "80022101", "13800022101");
+            long[] b = ServiceTests.Seed(site, "交叉生乙", "80022102", "13800022102");
+            // 同一学员也在第二个班：两班此刻的课时间交叉；手机刷卡只找登录老师的课
+            site.Sql("update StuClass set StudentID = " + a[0] + " where StuClassID = " + b[1]);
+            site.Sql("update LessonTime set TeacherID = 1 where LessonTimeID in (" + a[2] + ", " + b[2] + ")");
+            SiteClient c = Admin();
+            c.Get("Mobile/Teacher/IDSignIn.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxSignInID", "80022101" }, { "__EVENTTARGET", "btnPost" } });
+            Assert.Contains("发现交叉课程，请选择！", c.Body);
+        }
+
+        [Fact]
         public void Teacher_grades_a_student_on_the_desk_and_the_phone_page_keeps_the_grade()
         {
             site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName) values (220700001, '评语生', 2207, '评语班', '2026-03-01', 1, 10, 1, 1, '总校')");
@@ -144,6 +164,54 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "tbxSubject", "手机加课" }, { "tbxStartDate", "2026-12-20" }, { "tbxStartTime", "10:00" }, { "tbxEndTime", "" }, { "tbxLessons", "2" }, { "rblLessonType", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", classroomID }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
             Assert.Equal(new DateTime(2026, 12, 20, 11, 30, 0), Convert.ToDateTime(site.Sql("select EndDate from LessonTime where ClassID = 2204 and Subject = '手机加课'")));
             Assert.Equal(classroomID, site.Sql("select ClassroomID from LessonTime where ClassID = 2204").ToString());
+        }
+
+        [Fact]
+        public void Teacher_edits_a_lesson_on_the_phone_with_its_period_chosen()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2208, '手机改课班', 2208, '手机改课课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (2208, '改课教室', 1)");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, TeacherID, TeacherName, ClassroomID, LessonType, LeStateID) values (2208, '改课', '2026-12-22 10:00:00', '2026-12-22 11:30:00', 2, 1, '系统管理员', 2208, 1, 0)");
+            SiteClient c = Admin();
+            c.Get("Mobile/Teacher/PostLessonTime.aspx?ClassID=2208&LessonTimeID=" + site.Sql("select LessonTimeID from LessonTime where ClassID = 2208"));
+            // 课次的时间即设置的时间段“10:00~11:30”：选中它，不另加一项
+            Assert.Contains("<option selected=\"selected\" value=\"10:00~11:30\">", c.Body);
+        }
+
+        [Fact]
+        public void Lesson_table_of_the_teachers_on_the_phone_starts_the_week_on_the_day_chosen()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2209, '手机课表班', 2209, '手机课表课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (2209, '课表教室', 1)");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, TeacherID, TeacherName, ClassroomID, LessonType, LeStateID) values (2209, '周一课', '2026-12-21 10:00:00', '2026-12-21 11:30:00', 2, 1, '系统管理员', 2209, 1, 0)");
+            SiteClient c = Admin();
+            c.Get("Mobile/Tools/LessonTeacherTable.aspx?DateAndTime=2026-12-23&TeacherID=1");
+            Assert.Matches("老师</th><th[^>]*>周一\\(12-21\\)", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "tbxDateAndTime", "2026-12-23" }, { "ddlTeacher", "1" }, { "ddlWeekStart", Regex.Match(c.Body, "value=\"(\\d)\">周日</option>").Groups[1].Value }, { "__EVENTTARGET", "ddlWeekStart" } });
+            Assert.Matches("老师</th><th[^>]*>周日\\(12-20\\)", c.Body);
+        }
+
+        [Fact]
+        public void Teachers_month_on_the_phone_shows_a_first_that_falls_on_a_sunday()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2210, '手机月历班', 2210, '手机月历课', 1, '总校', 20, 10, 45, '2026-10-01', 1, '系统管理员')");
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (2210, '月历教室', 1)");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, TeacherID, TeacherName, ClassroomID, LessonType, LeStateID) values (2210, '周日课', '2026-11-01 10:00:00', '2026-11-01 11:30:00', 2, 1, '系统管理员', 2210, 1, 0)");
+            SiteClient c = Admin();
+            // 2026 年 11 月 1 日是周日：月历从 10 月 26 日（周一）排起，1 日那格可点开当天的课
+            c.Get("Mobile/Teacher/LessonTable.aspx?DateAndTime=2026-11-15");
+            Assert.Contains("LessonDay.aspx?today=2026-11-01", c.Body);
+            c.Get("Mobile/Class/LessonTable.aspx?DateAndTime=2026-11-15");
+            Assert.Contains("LessonDay.aspx?today=2026-11-01", c.Body);
+        }
+
+        [Fact]
+        public void Staff_short_code_on_a_phone_page_chooses_the_staff_member()
+        {
+            SiteClient c = Admin();
+            c.Get("Mobile/Tools/LessonTeacherTable.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "tbxDateAndTime", "2026-12-23" }, { "ddlTeacher", "0" }, { "SimpleCode1$tbxCode", "查询" }, { "ddlWeekStart", "2" }, { "__EVENTTARGET", "SimpleCode1$tbxCode" } });
+            Assert.Matches("<option selected=\"selected\" value=\"\\d+\">查询员</option>", c.Body);
         }
 
         [Fact]
@@ -188,6 +256,17 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "cblColumn$0", "学号" }, { "cblColumn$1", "姓名" }, { "cblColumn$2", "手机" }, { "btnPost", "查 询" } });
             Assert.Contains("13600002206", c.Body);
             Assert.Contains("查询生", c.Body);
+        }
+
+        [Fact]
+        public void Saved_query_on_the_phone_runs_for_the_staff_member_chosen()
+        {
+            // 不设给部门：不列进查询列表（另一测试取列表里的第一个查询）
+            site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState) values ('手机按员工', 0, 'select UserName as 登录名 from Users where UserID = {@UserID:员工}', '', 1)");
+            SiteClient c = Admin();
+            c.Get("Mobile/Search/Search.aspx?SearchID=" + site.Sql("select SearchID from Search where SearchName = '手机按员工'"));
+            c.Post(new Dictionary<string, string> { { "ddlUser", site.Sql("select UserID from Users where UserName = 'cx1'").ToString() }, { "SimpleCode1$tbxCode", "" }, { "cblColumn$0", "登录名" }, { "btnPost", "查 询" } });
+            Assert.Contains("<td>cx1</td>", c.Body);
         }
 
         [Fact]
