@@ -22,6 +22,8 @@ namespace Tests
             {
                 site.Sql("insert into Course (CourseName, CourseTypeID, UnitPrice, LessonMinute, Orders, LockState) values ('钢琴', 1, 100, 45, 1, 1)");
                 site.Sql("insert into Classroom (ClassroomName, SchoolID, Seating, Orders, LockState) values ('101', 1, 10, 1, 1)");
+                // 课程顾问（员工由站点缓存，在第一个页面读它之前写入）
+                site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('ligw', '李顾问', 'x', '1.gif', 1, '总校', 1)");
             }
         }
 
@@ -125,6 +127,17 @@ namespace Tests
             c.Get("Register/StudentShow.aspx?StudentID=" + id);
             Assert.Contains("王小明", c.Body);
             Assert.Contains("网络", c.Body);
+        }
+
+        [Fact]
+        public void Typing_the_consultant_name_in_the_short_code_box_chooses_the_consultant()
+        {
+            StudentsUpTo(0);
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostStudent.aspx");
+            c.Post(new Dictionary<string, string> { { "SimpleCode1$tbxCode", "李顾问" }, { "__EVENTTARGET", "SimpleCode1$tbxCode" } });
+            Assert.Matches("<option selected=\"selected\" value=\"\\d+\">李顾问</option>", c.Body);
         }
 
         [Fact]

@@ -22,8 +22,8 @@
             </asp:DropDownList></td></tr>
             <tr><th>时间段</th><td><asp:DropDownList ID="ddlTimes" runat="server" DataTextField="PeriodTimeName" DataValueField="PeriodTimeID"></asp:DropDownList>
                 <asp:DropDownList ID="ddlGroupType" runat="server" DataTextField="PeriodTimeGroupName" DataValueField="PeriodTimeGroupID" AutoPostBack="true" OnSelectedIndexChanged="ddlGroupType_SelectedIndexChanged"></asp:DropDownList></td></tr>
-            <tr><th>主讲老师</th><td><asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode1" runat="server" /></td></tr>
-            <tr><th>助教</th><td><asp:DropDownList ID="ddlAssistant" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode2" runat="server" /></td></tr>
+            <tr><th>主讲老师</th><td><asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlTeacher" /></td></tr>
+            <tr><th>助教</th><td><asp:DropDownList ID="ddlAssistant" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode2" runat="server" UsersControlID="ddlAssistant" /></td></tr>
             <tr><th>教室</th><td><asp:DropDownList ID="ddlClassroom" runat="server" DataTextField="ClassroomName" DataValueField="ClassroomID"></asp:DropDownList></td></tr>
             <tr><th>主题</th><td><asp:TextBox ID="tbxSubject" runat="server"></asp:TextBox> <asp:Button ID="btnAddTime" runat="server" Text="添加参数" OnClick="btnAddTime_Click" /></td></tr>
         </table>

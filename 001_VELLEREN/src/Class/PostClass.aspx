@@ -17,11 +17,11 @@
             <tr><th>班号</th><td><asp:TextBox ID="tbxClassID" runat="server"></asp:TextBox> <asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" AutoPostBack="true" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
             <tr><th>班名</th><td><asp:TextBox ID="tbxClassName" runat="server"></asp:TextBox></td></tr>
             <tr><th>课程分类</th><td><asp:DropDownList ID="ddlCourseType" runat="server" DataTextField="CourseTypeName" DataValueField="CourseTypeID" AutoPostBack="true" OnSelectedIndexChanged="ddlCourseType_SelectedIndexChanged"></asp:DropDownList></td></tr>
-            <tr><th>课程</th><td><asp:DropDownList ID="ddlCourse" runat="server" DataTextField="CourseName" DataValueField="CourseID" AutoPostBack="true" OnSelectedIndexChanged="ddlCourse_SelectedIndexChanged"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode2" runat="server" />
+            <tr><th>课程</th><td><asp:DropDownList ID="ddlCourse" runat="server" DataTextField="CourseName" DataValueField="CourseID" AutoPostBack="true" OnSelectedIndexChanged="ddlCourse_SelectedIndexChanged"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode2" runat="server" UsersControlID="ddlCourse" />
                 计费单位：<asp:Label ID="labPayment" runat="server"></asp:Label></td></tr>
             <tr><th>班级类型</th><td><asp:DropDownList ID="ddlClassType" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlClassType_SelectedIndexChanged"><asp:ListItem Value="0">班课</asp:ListItem><asp:ListItem Value="1">一对一</asp:ListItem></asp:DropDownList></td></tr>
-            <tr><th>主讲老师</th><td><asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode1" runat="server" /></td></tr>
-            <tr id="trHeadTeacher" runat="server"><th>班主任</th><td><asp:DropDownList ID="ddlHeadTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode3" runat="server" /></td></tr>
+            <tr><th>主讲老师</th><td><asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlTeacher" /></td></tr>
+            <tr id="trHeadTeacher" runat="server"><th>班主任</th><td><asp:DropDownList ID="ddlHeadTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode3" runat="server" UsersControlID="ddlHeadTeacher" /></td></tr>
             <tr><th>开课日期</th><td><asp:TextBox ID="tbxStartDate" runat="server"></asp:TextBox></td></tr>
             <tr><th>结班日期</th><td><asp:TextBox ID="tbxEndDate" runat="server"></asp:TextBox></td></tr>
             <tr><th>上课时间</th><td><asp:TextBox ID="tbxTimeRule" runat="server"></asp:TextBox></td></tr>

@@ -12,7 +12,7 @@
         <table class="form">
             <tr><th>校区</th><td><asp:DropDownList ID="ddlSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList></td>
                 <th>科目</th><td><asp:DropDownList ID="ddlCourseType" runat="server" DataTextField="CourseTypeName" DataValueField="CourseTypeID" AutoPostBack="true" OnSelectedIndexChanged="ddlCourseType_SelectedIndexChanged"></asp:DropDownList>
-                <asp:DropDownList ID="ddlCourse" runat="server" DataTextField="CourseName" DataValueField="CourseID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode1" runat="server" /></td></tr>
+                <asp:DropDownList ID="ddlCourse" runat="server" DataTextField="CourseName" DataValueField="CourseID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlCourse" /></td></tr>
             <tr><th>卡号</th><td><asp:TextBox ID="tbxSignInID" runat="server"></asp:TextBox></td>
                 <th>学号</th><td><asp:TextBox ID="tbxStudentID" runat="server"></asp:TextBox></td></tr>
             <tr><th>姓名</th><td><asp:TextBox ID="tbxStudentName" runat="server"></asp:TextBox></td>

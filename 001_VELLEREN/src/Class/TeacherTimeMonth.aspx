@@ -10,7 +10,7 @@
 <body>
     <form id="form1" runat="server">
         校区：<asp:DropDownList ID="ddlSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList>
-        老师：<asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode1" runat="server" />
+        老师：<asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlTeacher" />
         日期：<asp:TextBox ID="tbxDateAndTime" runat="server" Width="90px"></asp:TextBox>
         <asp:Button ID="btnShow" runat="server" Text="显 示" OnClick="btnShow_Click" />
         <asp:Button ID="btnUp" runat="server" Text="上一月" OnClick="btnUp_Click" />

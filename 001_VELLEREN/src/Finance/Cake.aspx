@@ -15,7 +15,7 @@
             <tr><th>回访</th><td><asp:DropDownList ID="ddlReply" runat="server"></asp:DropDownList></td></tr>
             <tr><th>咨询师</th><td><asp:Label ID="labConsult" runat="server"></asp:Label></td></tr>
             <tr><th>上课老师</th><td><asp:DropDownList ID="ddlTeacher" runat="server"></asp:DropDownList></td></tr>
-            <tr><th>分配给</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode1" runat="server" /></td></tr>
+            <tr><th>分配给</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlUser" /></td></tr>
             <tr><th>比例</th><td><asp:TextBox ID="tbxRatio" runat="server" Width="50px" AutoPostBack="true" OnTextChanged="tbxRatio_TextChanged"></asp:TextBox>%</td></tr>
             <tr><th>金额</th><td><asp:TextBox ID="tbxCakeMoney" runat="server" Width="80px"></asp:TextBox></td></tr>
             <tr><th>校区</th><td><asp:DropDownList ID="ddlSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList></td></tr>

@@ -12,7 +12,7 @@
         校区：<asp:DropDownList ID="ddlSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList>
         日期：<asp:TextBox ID="tbxDateAndTime" runat="server" Width="90px"></asp:TextBox>
         老师：<asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList>
-        <uc:SimpleCode ID="SimpleCode1" runat="server" />
+        <uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlTeacher" />
         <asp:Button ID="btnShow" runat="server" Text="查 看" OnClick="btnShow_Click" />
         <asp:Button ID="btnUp" runat="server" Text="上一周" OnClick="btnUp_Click" />
         <asp:Button ID="btnDown" runat="server" Text="下一周" OnClick="btnDown_Click" />

@@ -12,7 +12,7 @@
         <span id="__mt_labBack" runat="server" class="back"><a href="javascript:history.back();">返回</a></span>
         <asp:DropDownList ID="ddlSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList>
         <asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList>
-        <uc:SimpleCode ID="SimpleCode1" runat="server" />
+        <uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlUser" />
         <asp:Button ID="btnSelect" runat="server" Text="查 询" OnClick="btnSelect_Click" />
         <asp:GridView ID="GridView1" runat="server" OnRowDeleting="GridView1_RowDeleting"></asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>

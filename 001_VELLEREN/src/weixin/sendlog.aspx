@@ -17,7 +17,7 @@
             <asp:ListItem Value="0">失败</asp:ListItem>
         </asp:DropDownList>
         <asp:TextBox ID="tbxStartDate" runat="server"></asp:TextBox> - <asp:TextBox ID="tbxEndDate" runat="server"></asp:TextBox>
-        <uc:SimpleCode ID="SimpleCode1" runat="server" />
+        <uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlUser" />
         <asp:Button ID="btnSelect" runat="server" Text="查 询" OnClick="btnSelect_Click" />
         <asp:GridView ID="GridView1" runat="server"></asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>

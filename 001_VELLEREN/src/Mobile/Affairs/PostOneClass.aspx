@@ -25,12 +25,12 @@
             <tr><th>班号</th><td><asp:TextBox ID="tbxClassID" runat="server"></asp:TextBox> <asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" AutoPostBack="true" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
             <tr><th>班名</th><td><asp:TextBox ID="tbxClassName" runat="server"></asp:TextBox></td></tr>
             <tr><th>课程</th><td><asp:DropDownList ID="ddlCourse" runat="server" DataTextField="CourseName" DataValueField="CourseID" ></asp:DropDownList></td></tr>
-            <tr><th></th><td><uc:SimpleCode ID="SimpleCode2" runat="server" /></td></tr>
+            <tr><th></th><td><uc:SimpleCode ID="SimpleCode2" runat="server" UsersControlID="ddlCourse" /></td></tr>
             <tr><th>开课日期</th><td><asp:TextBox ID="tbxStartDate" runat="server"></asp:TextBox></td></tr>
             <tr><th>结束日期</th><td><asp:TextBox ID="tbxEndDate" runat="server"></asp:TextBox></td></tr>
             <tr><th>主讲老师</th><td><asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
-            <tr><th></th><td><uc:SimpleCode ID="SimpleCode1" runat="server" /></td></tr>
-            <tr id="trHeadTeacher" runat="server"><th>班主任</th><td><asp:DropDownList ID="ddlHeadTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode3" runat="server" /></td></tr>
+            <tr><th></th><td><uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlTeacher" /></td></tr>
+            <tr id="trHeadTeacher" runat="server"><th>班主任</th><td><asp:DropDownList ID="ddlHeadTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode3" runat="server" UsersControlID="ddlHeadTeacher" /></td></tr>
             <tr><th>上课时间</th><td><asp:TextBox ID="tbxTimeRule" runat="server"></asp:TextBox></td></tr>
             <tr><th>校区</th><td><asp:DropDownList ID="ddlSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID" AutoPostBack="true" OnSelectedIndexChanged="ddlSchool_SelectedIndexChanged"></asp:DropDownList></td></tr>
             <tr><th>教室</th><td><asp:DropDownList ID="ddlClassroom" runat="server" DataTextField="ClassroomName" DataValueField="ClassroomID"></asp:DropDownList></td></tr>

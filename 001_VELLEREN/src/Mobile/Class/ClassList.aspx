@@ -36,7 +36,7 @@
                 <asp:ListItem Value="3">已结课</asp:ListItem>
                 <asp:ListItem Value="4">未结课</asp:ListItem>
             </asp:DropDownList></td></tr>
-            <tr><th>老师</th><td><asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode1" runat="server" /></td></tr>
+            <tr><th>老师</th><td><asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlTeacher" /></td></tr>
         </table>
         <asp:Button ID="btnSelect" runat="server" Text="查 询" OnClick="btnSelect_Click" />
         <asp:HiddenField ID="hfdSearchState" runat="server" />

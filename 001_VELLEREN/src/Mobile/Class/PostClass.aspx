@@ -24,12 +24,12 @@
             <tr><th>课程分类</th><td><asp:DropDownList ID="ddlCourseType" runat="server" DataTextField="CourseTypeName" DataValueField="CourseTypeID" AutoPostBack="true" OnSelectedIndexChanged="ddlCourseType_SelectedIndexChanged"></asp:DropDownList><asp:Label ID="labCourseTypeName" runat="server"></asp:Label></td></tr>
             <tr><th>课程</th><td><asp:DropDownList ID="ddlCourse" runat="server" DataTextField="CourseName" DataValueField="CourseID" AutoPostBack="true" OnSelectedIndexChanged="ddlCourse_SelectedIndexChanged"></asp:DropDownList><asp:Label ID="labCourseName" runat="server"></asp:Label> <asp:Label ID="labPayment" runat="server"></asp:Label></td></tr>
             <tr><th>班级类型</th><td><asp:DropDownList ID="ddlClassType" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlClassType_SelectedIndexChanged"><asp:ListItem Value="0">班课</asp:ListItem><asp:ListItem Value="1">一对一</asp:ListItem></asp:DropDownList></td></tr>
-            <tr><th></th><td><uc:SimpleCode ID="SimpleCode2" runat="server" /></td></tr>
+            <tr><th></th><td><uc:SimpleCode ID="SimpleCode2" runat="server" UsersControlID="ddlCourse" /></td></tr>
             <tr><th>开课日期</th><td><asp:TextBox ID="tbxStartDate" runat="server"></asp:TextBox></td></tr>
             <tr><th>结束日期</th><td><asp:TextBox ID="tbxEndDate" runat="server"></asp:TextBox></td></tr>
             <tr><th>主讲老师</th><td><asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
-            <tr><th></th><td><uc:SimpleCode ID="SimpleCode1" runat="server" /></td></tr>
-            <tr id="trHeadTeacher" runat="server"><th>班主任</th><td><asp:DropDownList ID="ddlHeadTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode3" runat="server" /></td></tr>
+            <tr><th></th><td><uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlTeacher" /></td></tr>
+            <tr id="trHeadTeacher" runat="server"><th>班主任</th><td><asp:DropDownList ID="ddlHeadTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode3" runat="server" UsersControlID="ddlHeadTeacher" /></td></tr>
             <tr><th>上课时间</th><td><asp:TextBox ID="tbxTimeRule" runat="server"></asp:TextBox></td></tr>
             <tr><th>校区</th><td><asp:DropDownList ID="ddlSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID" AutoPostBack="true" OnSelectedIndexChanged="ddlSchool_SelectedIndexChanged"></asp:DropDownList></td></tr>
             <tr><th>教室</th><td><asp:DropDownList ID="ddlClassroom" runat="server" DataTextField="ClassroomName" DataValueField="ClassroomID" AutoPostBack="true" OnSelectedIndexChanged="ddlClassroom_SelectedIndexChanged"></asp:DropDownList></td></tr>

@@ -32,7 +32,7 @@
             <tr><th>班级</th><td><asp:TextBox ID="tbxClass" runat="server"></asp:TextBox></td></tr>
             <tr><th>回访</th><td><asp:DropDownList ID="ddlNextReplyDate" runat="server"><asp:ListItem Value="0">全部</asp:ListItem><asp:ListItem Value="1">今天应回访</asp:ListItem><asp:ListItem Value="3">三天内应回访</asp:ListItem><asp:ListItem Value="7">七天内应回访</asp:ListItem></asp:DropDownList></td></tr>
             <tr><th>状态</th><td><asp:CheckBoxList ID="ddlStatus" runat="server" RepeatLayout="Flow" RepeatDirection="Horizontal" DataTextField="StatusName" DataValueField="StatusID"></asp:CheckBoxList></td></tr>
-            <tr><th>顾问</th><td><asp:DropDownList ID="ddlConsult" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode1" runat="server" /></td></tr>
+            <tr><th>顾问</th><td><asp:DropDownList ID="ddlConsult" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlConsult" /></td></tr>
         </table>
         <asp:Button ID="btnSelect" runat="server" Text="查 询" OnClick="btnSelect_Click" />
         <asp:UpdatePanel ID="up" runat="server"><ContentTemplate>

@@ -29,7 +29,7 @@
                 <asp:ListItem Value="2$0">其他费用</asp:ListItem>
                 <asp:ListItem Value="8$0">商品</asp:ListItem>
             </asp:DropDownList></td></tr>
-            <tr><th>产品</th><td><asp:DropDownList ID="ddlProduct" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlProduct_SelectedIndexChanged"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode1" runat="server" /></td></tr>
+            <tr><th>产品</th><td><asp:DropDownList ID="ddlProduct" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlProduct_SelectedIndexChanged"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlProduct" /></td></tr>
             <tr><th>数量</th><td><asp:TextBox ID="tbxAmount" runat="server" AutoPostBack="true" OnTextChanged="tbxAmount_TextChanged"></asp:TextBox> <asp:Label ID="labUnitName" runat="server"></asp:Label></td></tr>
             <tr><th>单价</th><td><asp:TextBox ID="tbxUnitPrice" runat="server"></asp:TextBox></td></tr>
             <tr id="trSto" runat="server" visible="false"><th>仓库</th><td><asp:DropDownList ID="ddlStoreroom" runat="server" DataTextField="StoreroomName" DataValueField="StoreroomID"></asp:DropDownList></td></tr>

@@ -25,7 +25,7 @@
             </asp:DropDownList></td></tr>
             <tr><th>产品</th><td><asp:DropDownList ID="ddlProduct" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlProduct_SelectedIndexChanged"></asp:DropDownList>
                 <asp:DropDownList ID="ddlPackage" runat="server" DataTextField="PackageName" DataValueField="PackageID" Visible="false" AutoPostBack="true" OnSelectedIndexChanged="ddlPackage_SelectedIndexChanged"></asp:DropDownList>
-                <uc:SimpleCode ID="SimpleCode1" runat="server" Visible="false" /></td></tr>
+                <uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlProduct" Visible="false" /></td></tr>
             <tr><th>数量</th><td><asp:TextBox ID="tbxAmount" runat="server" AutoPostBack="true" OnTextChanged="tbxAmount_TextChanged"></asp:TextBox> <asp:Label ID="labUnitName" runat="server"></asp:Label></td></tr>
             <tr><th>单价</th><td><asp:TextBox ID="tbxUnitPrice" runat="server"></asp:TextBox></td></tr>
         </table>
