@@ -78,24 +78,33 @@ namespace VELLEREN.UserCol
         }
 
         /// <summary>
-        /// 依次找：名称相同、名称以之开头、名称含有之，返回值；找不到为 null
+        /// 先在候选数据中找，找不到再在关联列表自身的项中找（候选数据的名称列可能不是列表所显示的，如员工的登录名与姓名）
         /// </summary>
         private string Find(string code)
         {
             Pair[] items = ViewState["DataSource"] as Pair[];
             ListControl list = NamingContainer.FindControl(UsersControlID) as ListControl;
-            if (items == null)
+            string value = items == null ? null : Find(items, code);
+            if (value == null && list != null)
             {
-                if (list == null) return null;
                 items = new Pair[list.Items.Count];
                 for (int i = 0; i < list.Items.Count; i++) items[i] = new Pair(list.Items[i].Value, list.Items[i].Text);
+                value = Find(items, code);
             }
+            return value;
+        }
+
+        /// <summary>
+        /// 依次找：值（编号）或名称相同、名称以之开头、名称含有之，返回值；找不到为 null
+        /// </summary>
+        private static string Find(Pair[] items, string code)
+        {
             for (int pass = 0; pass < 3; pass++)
             {
                 foreach (Pair p in items)
                 {
                     string text = (string)p.Second;
-                    if (pass == 0 && text.Equals(code, StringComparison.OrdinalIgnoreCase)
+                    if (pass == 0 && (text.Equals(code, StringComparison.OrdinalIgnoreCase) || code.Equals(p.First))
                         || pass == 1 && text.StartsWith(code, StringComparison.OrdinalIgnoreCase)
                         || pass == 2 && text.IndexOf(code, StringComparison.OrdinalIgnoreCase) >= 0)
                     {
