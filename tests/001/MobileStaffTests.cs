@@ -350,8 +350,10 @@ namespace Tests
     [Collection("swq")]
     public class MobileSmsTests
     {
-        [Fact]
-        public void Reply_to_a_received_message_is_queued_to_the_full_number_not_the_masked_one()
+        /// <summary>
+        /// 打开短信（网关帐号 a/p）后启动自己的站点，测试后复原 Web.config
+        /// </summary>
+        private static void WithSms(Action<SiteFixture> run)
         {
             string config = ServiceTests.WebConfigPath();
             string old = File.ReadAllText(config);
@@ -359,19 +361,7 @@ namespace Tests
                 .Replace("<add key=\"smsAccount\" value=\"\" />", "<add key=\"smsAccount\" value=\"a\" />").Replace("<add key=\"smsPassword\" value=\"\" />", "<add key=\"smsPassword\" value=\"p\" />"));
             try
             {
-                using (SiteFixture site = new SiteFixture())
-                {
-                    site.Sql("insert into SmsReceive (Mobile, Msg, RepTime, ClientID, ClientName, UserID, App, DateAndTime) values ('13600002211', '明天请假', '2026-12-14 09:00:00', 1, '回复生', 1, 0, '2026-12-14 09:00:00')");
-                    SiteClient c = new SiteClient(site);
-                    c.Login("admin", "admin");
-                    c.Get("Mobile/SMS/sys_SmsReceive.aspx");
-                    c.Get("Mobile/SMS/" + Regex.Match(c.Body, "href='(SendToReply.aspx\\?SMSID=\\d+)'").Groups[1].Value);
-                    Assert.Contains("13*****2211", c.Body);
-                    c.Post(new Dictionary<string, string> { { "tbxContent", "收到，已登记。" }, { "ddlUserLevel", "1" }, { "btnGoto", "发 送" } });
-
-                    // 短信时钟可能已把它从待发移到发送记录
-                    Assert.Equal(1L, site.Sql("select (select count(*) from Sending where TargetNo = '13600002211') + (select count(*) from SendLog where TargetNo = '13600002211')"));
-                }
+                using (SiteFixture site = new SiteFixture()) run(site);
             }
             finally
             {
@@ -380,45 +370,52 @@ namespace Tests
         }
 
         [Fact]
+        public void Reply_to_a_received_message_is_queued_to_the_full_number_not_the_masked_one()
+        {
+            WithSms(site =>
+            {
+                site.Sql("insert into SmsReceive (Mobile, Msg, RepTime, ClientID, ClientName, UserID, App, DateAndTime) values ('13600002211', '明天请假', '2026-12-14 09:00:00', 1, '回复生', 1, 0, '2026-12-14 09:00:00')");
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                c.Get("Mobile/SMS/sys_SmsReceive.aspx");
+                c.Get("Mobile/SMS/" + Regex.Match(c.Body, "href='(SendToReply.aspx\\?SMSID=\\d+)'").Groups[1].Value);
+                Assert.Contains("13*****2211", c.Body);
+                c.Post(new Dictionary<string, string> { { "tbxContent", "收到，已登记。" }, { "ddlUserLevel", "1" }, { "btnGoto", "发 送" } });
+
+                // 短信时钟可能已把它从待发移到发送记录
+                Assert.Equal(1L, site.Sql("select (select count(*) from Sending where TargetNo = '13600002211') + (select count(*) from SendLog where TargetNo = '13600002211')"));
+            });
+        }
+
+        [Fact]
         public void Sms_to_searched_class_students_fails_into_the_failed_list()
         {
-            string config = ServiceTests.WebConfigPath();
-            string old = File.ReadAllText(config);
-            File.WriteAllText(config, old.Replace("<add key=\"SMSState\" value=\"false\" />", "<add key=\"SMSState\" value=\"1\" /><add key=\"smsSendMode\" value=\"1\" />")
-                .Replace("<add key=\"smsAccount\" value=\"\" />", "<add key=\"smsAccount\" value=\"a\" />").Replace("<add key=\"smsPassword\" value=\"\" />", "<add key=\"smsPassword\" value=\"p\" />"));
-            try
+            WithSms(site =>
             {
-                using (SiteFixture site = new SiteFixture())
-                {
-                    site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, Phone) values (221000001, '短信查询生', 1, '总校', 1, 1, '2026-03-01', '13600002210')");
-                    site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (221000001, '短信查询生', 2210, '短信班', '2026-03-01', 1, 10, 1, 1, '总校', 1, '系统管理员')");
-                    site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState) values ('短信班学员', 0, 'select Student.StudentID as 学号, Student.StudentName as 姓名, Student.Phone as 手机 from Student, StuClass where Student.StudentID = StuClass.StudentID and StuClass.ClassID = 2210', '1,2,3,4,5,6,7', 1)");
-                    SiteClient c = new SiteClient(site);
-                    c.Login("admin", "admin");
-                    c.Get("Mobile/frame/index.aspx");
-                    c.Get("Mobile/Search/searchList.aspx");
-                    c.Get("Mobile/Search/" + Regex.Match(c.Body, "href='(Search.aspx\\?SearchID=\\d+)'").Groups[1].Value);
-                    c.Post(new Dictionary<string, string> { { "cblColumn$0", "学号" }, { "cblColumn$1", "姓名" }, { "cblColumn$2", "手机" }, { "btnPost", "查 询" } });
-                    c.Post(new Dictionary<string, string> { { "ibnHighSMS.x", "1" }, { "ibnHighSMS.y", "1" } });
-                    Assert.Contains("/Mobile/SMS/SendHighToStudent.aspx", c.Url);
-                    Assert.Contains("短信查询生", c.Body);
-                    c.Post(new Dictionary<string, string> { { "tbxContent", "{姓名}同学，明天上课。" }, { "ddlUserLevel", "1" }, { "btnPost", "发 送" } });
-                    Assert.Equal("短信查询生同学，明天上课。", site.Sql("select Content from Sending where TargetNo = '13600002210'"));
+                site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, Phone) values (221000001, '短信查询生', 1, '总校', 1, 1, '2026-03-01', '13600002210')");
+                site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (221000001, '短信查询生', 2210, '短信班', '2026-03-01', 1, 10, 1, 1, '总校', 1, '系统管理员')");
+                site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState) values ('短信班学员', 0, 'select Student.StudentID as 学号, Student.StudentName as 姓名, Student.Phone as 手机 from Student, StuClass where Student.StudentID = StuClass.StudentID and StuClass.ClassID = 2210', '1,2,3,4,5,6,7', 1)");
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                c.Get("Mobile/frame/index.aspx");
+                c.Get("Mobile/Search/searchList.aspx");
+                c.Get("Mobile/Search/" + Regex.Match(c.Body, "href='(Search.aspx\\?SearchID=\\d+)'").Groups[1].Value);
+                c.Post(new Dictionary<string, string> { { "cblColumn$0", "学号" }, { "cblColumn$1", "姓名" }, { "cblColumn$2", "手机" }, { "btnPost", "查 询" } });
+                c.Post(new Dictionary<string, string> { { "ibnHighSMS.x", "1" }, { "ibnHighSMS.y", "1" } });
+                Assert.Contains("/Mobile/SMS/SendHighToStudent.aspx", c.Url);
+                Assert.Contains("短信查询生", c.Body);
+                c.Post(new Dictionary<string, string> { { "tbxContent", "{姓名}同学，明天上课。" }, { "ddlUserLevel", "1" }, { "btnPost", "发 送" } });
+                Assert.Equal("短信查询生同学，明天上课。", site.Sql("select Content from Sending where TargetNo = '13600002210'"));
 
-                    // 短信时钟每 5 秒发一批：替身网关不收，失败三次后转入失败列表
-                    DateTime end = DateTime.Now.AddSeconds(120);
-                    while ((long)site.Sql("select count(*) from SendLog where TargetNo = '13600002210' and Result = 0") == 0 && DateTime.Now < end)
-                    {
-                        System.Threading.Thread.Sleep(2000);
-                    }
-                    Assert.Contains("短信查询生同学，明天上课。", c.Get("Mobile/SMS/sys_Failure.aspx"));
-                    Assert.Equal(0L, site.Sql("select count(*) from Sending where TargetNo = '13600002210'"));
+                // 短信时钟每 5 秒发一批：替身网关不收，失败三次后转入失败列表
+                DateTime end = DateTime.Now.AddSeconds(120);
+                while ((long)site.Sql("select count(*) from SendLog where TargetNo = '13600002210' and Result = 0") == 0 && DateTime.Now < end)
+                {
+                    System.Threading.Thread.Sleep(2000);
                 }
-            }
-            finally
-            {
-                File.WriteAllText(config, old);
-            }
+                Assert.Contains("短信查询生同学，明天上课。", c.Get("Mobile/SMS/sys_Failure.aspx"));
+                Assert.Equal(0L, site.Sql("select count(*) from Sending where TargetNo = '13600002210'"));
+            });
         }
     }
 }
