@@ -14,10 +14,14 @@ ALTER TABLE PeriodTime ADD GroupType int NOT NULL DEFAULT 0;
 ALTER TABLE StuClass ADD QuantifiedType int NOT NULL DEFAULT 0;
 CREATE TRIGGER StuClassQuantifiedType AFTER INSERT ON StuClass BEGIN UPDATE StuClass SET QuantifiedType = NEW.QType WHERE StuClassID = NEW.StuClassID; END;
 CREATE TRIGGER StuClassQuantifiedType2 AFTER UPDATE OF QType ON StuClass BEGIN UPDATE StuClass SET QuantifiedType = NEW.QType WHERE StuClassID = NEW.StuClassID; END;
--- the comment pages (Teacher/PostOpinion, Mobile/Affairs/PostOpinion, Mobile/Teacher/PostOpinion) show late, early-leave and make-up counts of the enrolment
+-- the comment pages (Teacher/PostOpinion, Mobile/Affairs/PostOpinion, Mobile/Teacher/PostOpinion) show late, early-leave and make-up counts of the enrolment;
+-- the roll call keeps them as the enrolment's Attend rows (AtStateID 2 迟到, 3 早退; MakeUp = 1 among the attended 1～3, as Kernel/AsyncClass counts make-ups), and the counts follow them
 ALTER TABLE StuClass ADD LateCount int NOT NULL DEFAULT 0;
 ALTER TABLE StuClass ADD AdvanceCount int NOT NULL DEFAULT 0;
 ALTER TABLE StuClass ADD FillCount int NOT NULL DEFAULT 0;
+CREATE TRIGGER AttendStuClassCounts AFTER INSERT ON Attend BEGIN UPDATE StuClass SET LateCount = (SELECT COUNT(*) FROM Attend WHERE StuClassID = NEW.StuClassID AND AtStateID = 2), AdvanceCount = (SELECT COUNT(*) FROM Attend WHERE StuClassID = NEW.StuClassID AND AtStateID = 3), FillCount = (SELECT COUNT(*) FROM Attend WHERE StuClassID = NEW.StuClassID AND AtStateID IN (1, 2, 3) AND MakeUp = 1) WHERE StuClassID = NEW.StuClassID; END;
+CREATE TRIGGER AttendStuClassCounts2 AFTER UPDATE OF AtStateID, MakeUp ON Attend BEGIN UPDATE StuClass SET LateCount = (SELECT COUNT(*) FROM Attend WHERE StuClassID = NEW.StuClassID AND AtStateID = 2), AdvanceCount = (SELECT COUNT(*) FROM Attend WHERE StuClassID = NEW.StuClassID AND AtStateID = 3), FillCount = (SELECT COUNT(*) FROM Attend WHERE StuClassID = NEW.StuClassID AND AtStateID IN (1, 2, 3) AND MakeUp = 1) WHERE StuClassID = NEW.StuClassID; END;
+CREATE TRIGGER AttendStuClassCounts3 AFTER DELETE ON Attend BEGIN UPDATE StuClass SET LateCount = (SELECT COUNT(*) FROM Attend WHERE StuClassID = OLD.StuClassID AND AtStateID = 2), AdvanceCount = (SELECT COUNT(*) FROM Attend WHERE StuClassID = OLD.StuClassID AND AtStateID = 3), FillCount = (SELECT COUNT(*) FROM Attend WHERE StuClassID = OLD.StuClassID AND AtStateID IN (1, 2, 3) AND MakeUp = 1) WHERE StuClassID = OLD.StuClassID; END;
 -- the teacher's class student list (Teacher/ClassStudents) reads the student's mobile number as MobileTel; the student pages keep it as Phone (手机)
 ALTER TABLE Student ADD MobileTel nvarchar(50) NULL;
 CREATE TRIGGER StudentMobileTel AFTER INSERT ON Student BEGIN UPDATE Student SET MobileTel = NEW.Phone WHERE StudentID = NEW.StudentID; END;
