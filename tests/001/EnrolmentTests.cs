@@ -295,6 +295,26 @@ namespace Tests
         }
 
         [Fact]
+        public void Renewal_ticked_to_follow_the_class_time_shows_ticked_when_opened_again()
+        {
+            long sid = NewStudent("同步生", 0);
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (" + sid + ", '同步生', 20260201, '钢琴班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (7000000 + sid) + ", " + sid + ", '同步生', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (" + (7000000 + sid) + ", 1, '钢琴', 1, 1, 100, 5, 1, '课时')");
+            string url = "Register/EditStuClass.aspx?module=1&StudentID=" + sid + "&ProductID=1&BillItemID=" + site.Sql("select max(BillItemID) from BillItem") + "&GetUrl=%2fRegister%2fStuProduct.aspx";
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get(url);
+            string option = Regex.Match(c.Body, "value=\"(20260201\\$\\d+\\$\\d+)\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "ddlClass", option }, { "__EVENTTARGET", "ddlClass" } });
+            c.Post(new Dictionary<string, string> { { "ddlClass", option }, { "EditQuantifiedCol1$colLessons", "5" }, { "ddlContinueReg", "2" }, { "EditQuantifiedCol1$colSyncClassTime", "on" }, { "btnSubmit", "保 存" } });
+            c.Get(url);
+            c.Post(new Dictionary<string, string> { { "ddlClass", option }, { "__EVENTTARGET", "ddlClass" } });
+            // 续报时勾选的“同步班级时间”记在选班上（SyncClassTime），再打开续报页时仍勾选
+            Assert.Contains("name=\"EditQuantifiedCol1$colSyncClassTime\" checked=\"checked\"", c.Body);
+        }
+
+        [Fact]
         public void Renewal_into_a_class_the_student_is_in_adds_the_bought_lessons()
         {
             long sid = NewStudent("续费生", 0);

@@ -1005,7 +1005,7 @@ namespace VELLEREN.Kernel
 
         /// <summary>
         /// 以一笔消费明细续报已有的选班：课时加上 Lessons，有效期改为 ExpiryDate（DBNull 时不改），续报标记记为 ContinueReg，
-        /// 最近消费明细记为 BillItemID 且该明细记为服务于此选班；SyncTime 为 1 时班级的结课日期同步为此有效期
+        /// 最近消费明细记为 BillItemID 且该明细记为服务于此选班；SyncTime 记为选班的 SyncClassTime，为 1 时班级的结课日期同步为此有效期
         /// </summary>
         public static bool ReStuClassTran(int ContinueReg, decimal Lessons, object ExpiryDate, int SyncTime, int StuClassID, int BillItemID)
         {
@@ -1020,9 +1020,10 @@ namespace VELLEREN.Kernel
                 ps.Add(pi.db.Param("@Lessons", OleDbType.Currency, Lessons));
                 ps.Add(pi.db.Param("@ContinueReg", OleDbType.Integer, ContinueReg));
                 ps.Add(pi.db.Param("@LastBillItemID", OleDbType.Integer, BillItemID));
+                ps.Add(pi.db.Param("@SyncClassTime", OleDbType.Integer, SyncTime));
                 if (expiry) ps.Add(pi.db.Param("@ExpiryDate", OleDbType.DBTimeStamp, ExpiryDate));
                 ps.Add(pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
-                pi.db.exc(Comm, "Update StuClass set Lessons = Lessons + @Lessons, ContinueReg = @ContinueReg, LastBillItemID = @LastBillItemID"
+                pi.db.exc(Comm, "Update StuClass set Lessons = Lessons + @Lessons, ContinueReg = @ContinueReg, LastBillItemID = @LastBillItemID, SyncClassTime = @SyncClassTime"
                     + (expiry ? ", ExpiryDate = @ExpiryDate" : "") + " where StuClassID = @StuClassID", true, ps.ToArray());
                 if (BillItemID > 0)
                     pi.db.exc(Comm, "Update BillItem set ServiceID = @ServiceID, ServiceState = 1 where BillItemID = @BillItemID", true,

@@ -155,7 +155,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 按消费明细为学员选班；SyncLessons、SyncTime 为 1 时把班级的课时、结课日期同步为本选班的，返回选班编号
+            /// 按消费明细为学员选班，SyncLessons、SyncTime 记为选班的 SyncClassLessons、SyncClassTime；为 1 时把班级的课时、结课日期同步为本选班的，返回选班编号
             /// </summary>
             public static int InsertStuClassTran(int BillItemID, int StudentID, int ClassID, string ClassName, string DateAndTime, int QType, int Lessons, object ExpiryDate, int SyncLessons, int SyncTime, int ScStateID, int ContinueReg, string Remark, int SchoolID, string SchoolName, int PostSchoolID, string PostSchoolName, int UserID, string TrueName)
             {
@@ -173,8 +173,8 @@ namespace VELLEREN
                         throw new Exception(string.Format("学员已在班号为{0}的班级中。", ClassID));
                     string StudentName = GetValue(Comm, "Student", "StudentName", "StudentID", StudentID).ToString();
                     decimal UnitPrice = BillItemID > 0 ? Convert.ToDecimal(getValue(Comm, "Select UnitPrice from BillItem where BillItemID = @BillItemID", true, Param("@BillItemID", OleDbType.Integer, BillItemID)) ?? 0m) : 0m;
-                    exc(Comm, "Insert into StuClass(StudentID, StudentName, UnitPrice, ClassID, ClassName, DateAndTime, ExpiryDate, QType, Lessons, CourseProgress, ScStateID, ContinueReg, LastBillItemID, Remark, SchoolID, SchoolName, PostSchoolID, PostSchoolName, UserID, TrueName)" +
-                        "values(@StudentID, @StudentName, @UnitPrice, @ClassID, @ClassName, @DateAndTime, @ExpiryDate, @QType, @Lessons, @CourseProgress, @ScStateID, @ContinueReg, @LastBillItemID, @Remark, @SchoolID, @SchoolName, @PostSchoolID, @PostSchoolName, @UserID, @TrueName)", true,
+                    exc(Comm, "Insert into StuClass(StudentID, StudentName, UnitPrice, ClassID, ClassName, DateAndTime, ExpiryDate, QType, Lessons, CourseProgress, ScStateID, ContinueReg, LastBillItemID, Remark, SchoolID, SchoolName, PostSchoolID, PostSchoolName, UserID, TrueName, SyncClassLessons, SyncClassTime)" +
+                        "values(@StudentID, @StudentName, @UnitPrice, @ClassID, @ClassName, @DateAndTime, @ExpiryDate, @QType, @Lessons, @CourseProgress, @ScStateID, @ContinueReg, @LastBillItemID, @Remark, @SchoolID, @SchoolName, @PostSchoolID, @PostSchoolName, @UserID, @TrueName, @SyncClassLessons, @SyncClassTime)", true,
                         Param("@StudentID", OleDbType.Integer, StudentID),
                         Param("@StudentName", OleDbType.VarWChar, 50, StudentName),
                         Param("@UnitPrice", OleDbType.Currency, UnitPrice),
@@ -194,7 +194,9 @@ namespace VELLEREN
                         Param("@PostSchoolID", OleDbType.Integer, PostSchoolID),
                         Param("@PostSchoolName", OleDbType.VarWChar, 50, PostSchoolName),
                         Param("@UserID", OleDbType.Integer, UserID),
-                        Param("@TrueName", OleDbType.VarWChar, 50, TrueName));
+                        Param("@TrueName", OleDbType.VarWChar, 50, TrueName),
+                        Param("@SyncClassLessons", OleDbType.Integer, SyncLessons),
+                        Param("@SyncClassTime", OleDbType.Integer, SyncTime));
                     int StuClassID = GetMaxID(Comm, "StuClass", "StuClassID");
                     if (BillItemID > 0)
                         exc(Comm, "Update BillItem set ServiceID = @ServiceID, ServiceState = 1 where BillItemID = @BillItemID", true,
@@ -228,7 +230,7 @@ namespace VELLEREN
                 return RunTran(Comm =>
                 {
                     int OldClassID = Convert.ToInt32(GetValue(Comm, "StuClass", "ClassID", "StuClassID", StuClassID));
-                    exc(Comm, "Update StuClass set ClassID = @ClassID, ClassName = @ClassName, DateAndTime = @DateAndTime, QType = @QType, Lessons = @Lessons, ExpiryDate = @ExpiryDate, ScStateID = @ScStateID, ContinueReg = @ContinueReg, Remark = @Remark, SchoolID = @SchoolID, SchoolName = @SchoolName, PostSchoolID = @PostSchoolID, PostSchoolName = @PostSchoolName, UserID = @UserID, TrueName = @TrueName where StuClassID = @StuClassID and StudentID = @StudentID", true,
+                    exc(Comm, "Update StuClass set ClassID = @ClassID, ClassName = @ClassName, DateAndTime = @DateAndTime, QType = @QType, Lessons = @Lessons, ExpiryDate = @ExpiryDate, ScStateID = @ScStateID, ContinueReg = @ContinueReg, Remark = @Remark, SchoolID = @SchoolID, SchoolName = @SchoolName, PostSchoolID = @PostSchoolID, PostSchoolName = @PostSchoolName, UserID = @UserID, TrueName = @TrueName, SyncClassLessons = @SyncClassLessons, SyncClassTime = @SyncClassTime where StuClassID = @StuClassID and StudentID = @StudentID", true,
                         Param("@ClassID", OleDbType.Integer, ClassID),
                         Param("@ClassName", OleDbType.VarWChar, 100, ClassName),
                         Param("@DateAndTime", OleDbType.DBTimeStamp, DateAndTime),
@@ -244,6 +246,8 @@ namespace VELLEREN
                         Param("@PostSchoolName", OleDbType.VarWChar, 50, PostSchoolName),
                         Param("@UserID", OleDbType.Integer, UserID),
                         Param("@TrueName", OleDbType.VarWChar, 50, TrueName),
+                        Param("@SyncClassLessons", OleDbType.Integer, SyncLessons),
+                        Param("@SyncClassTime", OleDbType.Integer, SyncTime),
                         Param("@StuClassID", OleDbType.Integer, StuClassID),
                         Param("@StudentID", OleDbType.Integer, StudentID));
                     SyncClass(Comm, ClassID, Lessons, ExpiryDate, SyncLessons, SyncTime);

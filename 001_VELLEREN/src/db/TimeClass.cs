@@ -48,7 +48,7 @@ namespace VELLEREN
             {
                 RunTran(Comm =>
                 {
-                    UpdateRow(Comm, "StuClass", "ContinueReg,QType,Lessons,ExpiryDate,LastBillItemID", "StuClassID", ContinueReg, QType, (decimal)Lessons, ExpiryDate ?? DBNull.Value, BillItemID, StuClassID);
+                    UpdateRow(Comm, "StuClass", "ContinueReg,QType,Lessons,ExpiryDate,LastBillItemID,SyncClassLessons,SyncClassTime", "StuClassID", ContinueReg, QType, (decimal)Lessons, ExpiryDate ?? DBNull.Value, BillItemID, SyncLessons, SyncTime, StuClassID);
                     if (ClassType == 1 && SyncLessons == 1)
                         exc(Comm, "Update Class set Lessons = @Lessons where ClassID = @ClassID", true, Param("@Lessons", OleDbType.Currency, (decimal)Lessons), Param("@ClassID", OleDbType.Integer, ClassID));
                     if (ClassType == 1 && SyncTime == 1)
