@@ -141,6 +141,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_live_lesson_page_takes_the_live_address_of_the_lessons_teacher()
+        {
+            long[] s = Seed("直播生", "80009013", "13800000013");
+            // 已结束的课，老师（员工 1）在员工档案中填了直播地址
+            site.Sql("update LessonTime set TeacherID = 1, StartDate = '2026-03-02 08:00:00', EndDate = '2026-03-02 09:30:00' where LessonTimeID = " + s[2]);
+            site.Sql("update Users set LiveBroadcast = 'http://127.0.0.1/live/1' where UserID = 1");
+            SiteClient c = new SiteClient(site);
+            c.Login("nobody", "x");
+            c.Get("Mobile/Login.aspx");
+            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            c.Get("Mobile/Student/video.aspx?type=1&id=" + s[2] + "&stuclassid=" + s[1]);
+            Assert.Contains("直播已结束。", c.Body);
+        }
+
+        [Fact]
         public void WeChat_queue_is_listed_and_cleared_and_the_send_log_is_shown()
         {
             site.Sql("insert into wx_Sending (StudentID, UserID, Json, Errors, ErrMsg, DateAndTime) values (1, 1, '{\"touser\":\"o-queued\"}', 1, '超时', '2026-12-13 09:00:00')");

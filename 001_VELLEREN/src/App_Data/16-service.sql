@@ -29,8 +29,6 @@ CREATE TABLE SubStuAccount (
 -- 学员手机自助、支付宝与微信页面（Mobile/Student、Mobile/Payment、weixin、wxweb）
 -- 学员首页（Mobile/Student/Cover.aspx 取 SlideID = 1）的幻灯片
 INSERT INTO Slide (SlideID, SlideName, OpenDisplay) SELECT 1, N'学员首页', 1 WHERE NOT EXISTS (SELECT 1 FROM Slide WHERE SlideID = 1);
--- 学员看课的直播地址（Mobile/Student/video.aspx?type=1；回放地址为 VideoUrl）
-ALTER TABLE LessonTime ADD LiveBroadcast nvarchar(500) NULL;
 -- 经微信网页授权绑定了学员（UserType 1）或员工（3）的微信用户（db.WeiXin，weixin/oauth_response 写入，
 -- 关注用户列表 weixin/subscribeList 与 weixinAPI 取学员、员工的 OpenID 时读）
 CREATE TABLE wx_Users (

@@ -15,9 +15,9 @@ namespace VELLEREN
         public class LessonTime
         {
             /// <summary>
-            /// 排课及其班级、教室的字段
+            /// 排课及其班级、教室的字段；直播地址 LiveBroadcast 为上课老师的（员工档案的直播地址，Users.LiveBroadcast）
             /// </summary>
-            const string Fields = "Select LessonTime.*, Class.ClassName, Class.SchoolID, Class.SchoolName, Class.CourseID, Class.CourseName, Class.ClassType, Class.HeadTeacherID, Class.HeadTeacherName, Class.LessonMinute, Class.SetParameters, Class.TimeRule, Class.CourseProgress, Class.ArrangeLessons, Classroom.ClassroomName from (LessonTime left join Class on LessonTime.ClassID = Class.ClassID) left join Classroom on LessonTime.ClassroomID = Classroom.ClassroomID";
+            const string Fields = "Select LessonTime.*, (Select Users.LiveBroadcast from Users where Users.UserID = LessonTime.TeacherID) as LiveBroadcast, Class.ClassName, Class.SchoolID, Class.SchoolName, Class.CourseID, Class.CourseName, Class.ClassType, Class.HeadTeacherID, Class.HeadTeacherName, Class.LessonMinute, Class.SetParameters, Class.TimeRule, Class.CourseProgress, Class.ArrangeLessons, Classroom.ClassroomName from (LessonTime left join Class on LessonTime.ClassID = Class.ClassID) left join Classroom on LessonTime.ClassroomID = Classroom.ClassroomID";
 
             /// <summary>
             /// 期间条件：StartDate 在 [Start, End] 内
