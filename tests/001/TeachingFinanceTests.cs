@@ -420,6 +420,9 @@ namespace Tests
 
             c.Get("Finance/CakeFee.aspx");
             Assert.Matches("系统管理员</td><td>[^<]*100.00<", c.Body);
+            // 消费明细列表的业绩列显示已分配的金额与业绩
+            c.Get("Finance/BillDetails.aspx");
+            Assert.Contains("<span style='color:red'>100</span>/500)", c.Body);
         }
 
         [Fact]

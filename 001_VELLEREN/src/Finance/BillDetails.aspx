@@ -48,7 +48,7 @@
                 <asp:BoundField DataField="Payables" HeaderText="应收" DataFormatString="{0:0.00}" ReadOnly="true" />
                 <asp:BoundField DataField="Arrearage" HeaderText="欠费" DataFormatString="{0:0.00}" ReadOnly="true" />
                 <asp:TemplateField HeaderText="业绩">
-                    <ItemTemplate><a href='Cake.aspx?BillItemID=<%# Eval("BillItemID") %>&amp;profit=<%# Eval("Profit", "{0:0.00}") %>' title="业绩分配"><%# Eval("Profit", "{0:0.00}") %></a></ItemTemplate>
+                    <ItemTemplate><a href='Cake.aspx?BillItemID=<%# Eval("BillItemID") %>&amp;profit=<%# Eval("Profit", "{0:0.00}") %>' title="业绩分配"><%# GetCakePer(Eval("CakeMoney"), Eval("Profit")) %></a></ItemTemplate>
                     <EditItemTemplate><asp:TextBox ID="tbxProfit" runat="server" Width="60px" Text='<%# Eval("Profit", "{0:0.00}") %>'></asp:TextBox></EditItemTemplate>
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="备注">
