@@ -283,6 +283,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Lesson_calendar_shows_a_first_of_the_month_that_falls_on_a_sunday()
+        {
+            SeedEnrolment(20260017, "钢琴17班", "钢琴", 0, "一号教室", "2026-10-01", "周日课", "2026-11-01 10:00:00", "2026-11-01 11:30:00");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 2026 年 11 月 1 日是周日：课表日历首行的周日格有当天的课
+            Assert.Matches("calendar_day_lesson'[^>]*>1<", c.Get("Tools/LessonTable.aspx?DateAndTime=2026-11-15"));
+        }
+
+        [Fact]
         public void Teacher_lesson_record_lists_and_deletes_the_class_lessons()
         {
             long classroomID = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '二号教室'");

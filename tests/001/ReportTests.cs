@@ -116,6 +116,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Income_calendar_shows_a_first_of_the_month_that_falls_on_a_sunday()
+        {
+            site.Sql("insert into Income (Income, IncomeClassID, IncomeClassName, Price, AccountDate, SchoolID, SchoolName, UserID) values (1, 1, '学费', 80, '2026-11-01 00:00:00', 1, '总校', 1)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 2026 年 11 月 1 日是周日：收支日历首行的周日格有当天的收入
+            Assert.Contains("<div class='calendar_day_s'>收:80</div></div>1<", c.Get("Finance/IncomeTable.aspx?DateAndTime=2026-11-15"));
+        }
+
+        [Fact]
         public void Report_dataset_is_defined_on_its_page_and_listed()
         {
             SiteClient c = new SiteClient(site);

@@ -62,6 +62,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Students_month_lesson_table_shows_a_first_that_falls_on_a_sunday()
+        {
+            long[] s = Seed("周日生", "80023011", "13800023011");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons) values (" + s[2] + ", '2026-11-01 10:00:00', '2026-11-01 11:30:00', 2)");
+            SiteClient c = StudentLogin(s[0], "pw1");
+            // 2026 年 11 月 1 日是周日：月课表首行的周日格有当天的课
+            Assert.Matches("calendar_day_lesson'[^>]*>1<", c.Get("Mobile/Student/LessonTable.aspx?DateAndTime=2026-11-15"));
+        }
+
+        [Fact]
         public void Student_reads_the_article_published_in_weixin_for_the_class()
         {
             long[] s = Seed("读图文生", "80023002", "13800023002");

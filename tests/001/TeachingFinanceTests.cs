@@ -405,6 +405,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Takings_calendars_show_a_first_of_the_month_that_falls_on_a_sunday()
+        {
+            site.Sql("insert into Payment (StudentID, PaymentTypeID, PayMethodID, PayMoney, DateAndTime, PostSchoolID) values (1, 1, 1, 300, '2026-11-01 10:00:00', 1)");
+            SiteClient c = Admin();
+            // 2026 年 11 月 1 日是周日：电脑与手机的收款日历首行的周日格有当天的收款
+            Assert.Matches("calendar_day_fee'[^>]*>1<div class='calendar_day_striking'>[^<]*300.00", c.Get("Finance/FeeTable.aspx?DateAndTime=2026-11-15"));
+            Assert.Matches("calendar_day_fee'[^>]*>1<div class='calendar_day_striking'>[^<]*300.00", c.Get("Mobile/Finance/FeeTable.aspx?DateAndTime=2026-11-15"));
+        }
+
+        [Fact]
         public void Profit_of_this_months_bill_item_is_split_and_counted_in_the_monthly_income()
         {
             long stu = NewStudent("业绩学员");

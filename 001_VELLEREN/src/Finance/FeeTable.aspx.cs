@@ -39,8 +39,9 @@ namespace VELLEREN.Finance
                 DateTime maxDay = new DateTime(dateTime.Year, dateTime.Month, DateTime.DaysInMonth(dateTime.Year, dateTime.Month));
 
                 // Cells go out seven per row under Monday-first headings, so firstDay must fall on
-                // a Monday. That holds when GetSunday returns the Sunday on or before minDay.
-                DateTime dateBeginCal = swq.Tools.GetSunday(minDay);
+                // a Monday. That holds when GetSunday returns the Sunday on or before the day before
+                // minDay.
+                DateTime dateBeginCal = swq.Tools.GetSunday(minDay.AddDays(-1));
                 DateTime firstDay = dateBeginCal.AddDays(1);
                 DateTime lastDay = swq.Tools.GetSunday(maxDay);
                 // Ending the grid on a Sunday fills the last row to seven cells.

@@ -56,7 +56,7 @@ namespace VELLEREN.Finance
                     DateTime.DaysInMonth(today1.Year, today1.Month));
                 // The header starts with Monday and rows break every seven cells. FirstTime must
                 // fall on a Monday for each day to sit under its weekday.
-                DateTime FirstTime = swq.Tools.GetSunday(MonthFistDate).AddDays(1);
+                DateTime FirstTime = swq.Tools.GetSunday(MonthFistDate.AddDays(-1)).AddDays(1);
                 DateTime LastTime = swq.Tools.GetSunday(MonthLastDate);
 
                 if (LastTime != MonthLastDate)

@@ -35,8 +35,8 @@ namespace VELLEREN.Tools
                 DateTime beginOfMonth = new DateTime(dt.Year, dt.Month, 1);//该月的第一天
                 DateTime endOfMonth = new DateTime(dt.Year, dt.Month, System.DateTime.DaysInMonth(dt.Year, dt.Month));
                 // The grid starts on a Monday: the day after the Sunday GetSunday returns for the
-                // first of the month, so a header of Monday to Sunday lines up.
-                DateTime beginOfWeek = swq.Tools.GetSunday(beginOfMonth).AddDays(1);//该月的第一天开始周
+                // day before the first of the month, so a header of Monday to Sunday lines up.
+                DateTime beginOfWeek = swq.Tools.GetSunday(beginOfMonth.AddDays(-1)).AddDays(1);//该月的第一天开始周
                 DateTime endOfWeek = swq.Tools.GetSunday(endOfMonth);//该月的最后一天结束周
                 // The grid must end on a Sunday; if the month's last day is not the Sunday
                 // returned, the week is extended by seven days so the month's final days are

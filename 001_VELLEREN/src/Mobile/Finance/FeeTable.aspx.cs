@@ -71,8 +71,8 @@ namespace VELLEREN.Mobile.Finance
                 //当月最后一天
                 DateTime end = new DateTime(SelectDateTime.Year, SelectDateTime.Month, DateTime.DaysInMonth(SelectDateTime.Year, SelectDateTime.Month));
 
-                //获取第一天的周日，不存在周日获取上一个周日
-                DateTime first = swq.Tools.GetSunday(start);
+                //获取第一天之前的周日
+                DateTime first = swq.Tools.GetSunday(start.AddDays(-1));
 
 
                 //从第一天之后开始查询

@@ -62,7 +62,7 @@ namespace VELLEREN.Mobile.Student
                 DateTime lastday = new DateTime(t.Year, t.Month, DateTime.DaysInMonth(t.Year, t.Month));
 
                 //这月的周一
-                DateTime firstweek = swq.Tools.GetSunday(firstday).AddDays(1);
+                DateTime firstweek = swq.Tools.GetSunday(firstday.AddDays(-1)).AddDays(1);
                 DateTime lastweek = swq.Tools.GetSunday(lastday);
                 if (lastweek != lastday)
                 {
