@@ -283,6 +283,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Week_timetable_of_a_Sunday_is_the_week_that_Sunday_ends()
+        {
+            // 周一开始的课表：选周日（2026-07-12）看的是 07-06 起的那一周，周一的课在内
+            SeedEnrolment(20260017, "围棋17班", "围棋", 1, "二号教室", "2026-07-01", "布局", "2026-07-06 10:00:00", "2026-07-06 11:30:00");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/LessonTable.aspx?SchoolID=1&DateAndTime=2026-07-12");
+            Assert.Contains("周日(07-12)", c.Body);
+            Assert.Contains("围棋17班", c.Body);
+        }
+
+        [Fact]
         public void Teacher_lesson_record_lists_and_deletes_the_class_lessons()
         {
             long classroomID = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '二号教室'");

@@ -93,7 +93,8 @@ namespace VELLEREN.Class
             }
             int weekMode = int.Parse(ddlWeekStart.SelectedValue);
             // Mode 2 moves the start from Sunday to the following Monday, so that week runs Monday
-            // to Sunday.
+            // to Sunday; a Sunday date ends the week, which starts the Monday before it.
+            if (weekMode == 2 && d.DayOfWeek == DayOfWeek.Sunday) dFirst = dFirst.AddDays(-7);
             if (weekMode == 2)dFirst = dFirst.AddDays(1);
             for (int i = 0; i < 7; i++)
             {

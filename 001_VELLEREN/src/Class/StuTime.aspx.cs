@@ -138,6 +138,7 @@ namespace VELLEREN.Class
                         dateTimeNew = dateTime;
                         break;
                 }
+                if (dateTime.DayOfWeek == DayOfWeek.Sunday) dateTimeNew = dateTimeNew.AddDays(-7);
                 dateTimeNew = dateTimeNew.AddDays(1);
                 
                 for (int i = 0; i < 7; i++)

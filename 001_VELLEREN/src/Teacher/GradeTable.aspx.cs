@@ -104,9 +104,10 @@ namespace VELLEREN.Teacher
             }
             int weekMode = int.Parse(ddlWeekStart.SelectedValue);
             // ddlWeekStart value 2 means Monday first, so the Sunday found above is moved forward
-            // one day.
+            // one day; a Sunday date ends the week, which starts the Monday before it.
             if (weekMode == 2)
             {
+                if (d.DayOfWeek == DayOfWeek.Sunday) dd = dd.AddDays(-7);
                 dd = dd.AddDays(1);//周一开始
             }
 

@@ -108,7 +108,8 @@ namespace VELLEREN.Teacher
                         break;
                 }
                 // Moves from that Sunday to Monday. Example: Wednesday 2 → back 3 to Sunday → +1
-                // gives Monday. A Sunday date becomes the following Monday.
+                // gives Monday. A Sunday date ends the week, so it goes back to the Monday before it.
+                if (dt_DateandTime.DayOfWeek == DayOfWeek.Sunday) dtStartDate = dtStartDate.AddDays(-7);
                 dtStartDate = dtStartDate.AddDays(1);
                 for (int x = 0; x < 7; x++)
                 {

@@ -91,6 +91,7 @@ namespace VELLEREN.Teacher
                     case "6": firstDay = dt.AddDays(-6); break;
                     default: firstDay = dt; break;
                 }
+                if (dt.DayOfWeek == DayOfWeek.Sunday) firstDay = firstDay.AddDays(-7);
                 firstDay = firstDay.AddDays(1);
 
                 for (int i = 0; i < 7; i++)
