@@ -187,6 +187,10 @@ namespace Tests
             SiteClient c = Admin();
             c.Get("Mobile/Tools/LessonTeacherTable.aspx?DateAndTime=2026-12-23&TeacherID=1");
             Assert.Matches("老师</th><th[^>]*>周一\\(12-21\\)", c.Body);
+            // 周一开始的一周里，周日是最后一天：选 12-27 看的是 12-21 起的那一周（约课表同）
+            Assert.Matches("老师</th><th[^>]*>周一\\(12-21\\)", c.Get("Mobile/Tools/LessonTeacherTable.aspx?DateAndTime=2026-12-27&TeacherID=1"));
+            Assert.Matches("周一<span[^>]*>12-21</span>", c.Get("Mobile/Teacher/StuTime.aspx?DateAndTime=2026-12-27"));
+            c.Get("Mobile/Tools/LessonTeacherTable.aspx?DateAndTime=2026-12-23&TeacherID=1");
             c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "tbxDateAndTime", "2026-12-23" }, { "ddlTeacher", "1" }, { "ddlWeekStart", Regex.Match(c.Body, "value=\"(\\d)\">周日</option>").Groups[1].Value }, { "__EVENTTARGET", "ddlWeekStart" } });
             Assert.Matches("老师</th><th[^>]*>周日\\(12-20\\)", c.Body);
         }

@@ -65,8 +65,7 @@ namespace VELLEREN.Mobile.Teacher
                 DateTime dtBegin;
                 // This steps back to the preceding Sunday, and the +1 below moves to Monday. For
                 // Wednesday 2024-05-15 that gives -3 = Sunday 05-12, then Monday 05-13. A selected
-                // Sunday is not moved back, so it yields the following Monday and shows the next
-                // week.
+                // Sunday ends its week, so it steps back a whole week to the Sunday before.
                 switch (((int)dtSelect.DayOfWeek).ToString("d"))
                 {
                     case "1":
@@ -88,7 +87,7 @@ namespace VELLEREN.Mobile.Teacher
                         dtBegin = dtSelect.AddDays(-6);
                         break;
                     default:
-                        dtBegin = dtSelect;
+                        dtBegin = dtSelect.AddDays(-7);
                         break;
                 }
                 dtBegin = dtBegin.AddDays(1);

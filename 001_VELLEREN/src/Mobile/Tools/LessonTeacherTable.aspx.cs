@@ -322,10 +322,11 @@ namespace VELLEREN.Mobile.Tools
                 default: monday = d; break;
             }
 
-            //从星期一开始
+            //从星期一开始（周日是它所结束的那一周的最后一天）
             int WeekStart = int.Parse(ddlWeekStart.SelectedValue);
             if (WeekStart == 2)
             {
+                if (d.DayOfWeek == DayOfWeek.Sunday) monday = monday.AddDays(-7);
                 monday = monday.AddDays(1);
             }
 
