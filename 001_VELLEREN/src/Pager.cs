@@ -278,7 +278,8 @@ namespace VELLEREN
 
                     if (distinctindex >= 0)
                     {
-                        selectSql = selectSql.Insert(distinctindex + 8, toppoint);
+                        //ROW_NUMBER 在 distinct 之前逐行编号，重复行因编号不同去不掉：先去重，再在外层编号
+                        selectSql = "select ROW_NUMBER() over(order by " + Regex.Replace(orderbySql, @"\b\w+\.", "") + ") AS ROWNUM, dq.* from (" + selectSql + ") as dq";
                     }
                     else
                     {

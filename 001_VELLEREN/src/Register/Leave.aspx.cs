@@ -107,7 +107,7 @@ namespace VELLEREN.Register
                 if (!string.IsNullOrEmpty(SignInID))
                 {
                     str += swq.Data.And(str) + "Student.SignInID = @SignInID";
-                    cmd.Parameters.Add("@SignInID", OleDbType.Integer).Value = SignInID;
+                    cmd.Parameters.Add("@SignInID", OleDbType.VarChar, 50).Value = SignInID;
                 }
                 if (SchoolID > 0)
                 {
