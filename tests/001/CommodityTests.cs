@@ -127,6 +127,20 @@ namespace Tests
         }
 
         [Fact]
+        public void A_stock_in_batch_of_two_items_shows_once_in_the_batch_list()
+        {
+            int id = NewCommodity("尺子");
+            Batch("PostInBatch.aspx", id, "甲仓", 2);
+            string batchID = Batch("PostInBatch.aspx", id, "甲仓", 4);
+            // 这张单排在最前，再添一项（乙仓）：列表按单去重（select distinct），分页编号须在去重之后，否则它占两行、挤掉末行
+            site.Sql("update Batch set DateAndTime = '" + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") + " 00:00:00' where BatchID = " + batchID);
+            site.Sql("insert into BatchItem (BatchID, CommodityID, CommodityName, StoCommodityID, UnitName, PurchasePrice, Amount) select BatchID, CommodityID, CommodityName, " +
+                "(select StoCommodityID from StoCommodity where CommodityID = " + id + " and StoreroomID = " + Storeroom("乙仓") + "), UnitName, PurchasePrice, 1 from BatchItem where BatchID = " + batchID);
+            c.Get("Commodity/InBatch.aspx");
+            Assert.Single(Regex.Matches(c.Body, "PostInBatch.aspx\\?BatchID=" + batchID + "\""));
+        }
+
+        [Fact]
         public void Stock_out_lowers_the_stock()
         {
             int id = NewCommodity("钢笔");

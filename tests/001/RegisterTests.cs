@@ -210,6 +210,19 @@ namespace Tests
         }
 
         [Fact]
+        public void The_leave_list_finds_a_leave_by_a_card_number_with_leading_zeros()
+        {
+            StudentsUpTo(0);
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, SignInID, InsertTime) values (209800905, '钱四', 1, '总校', 1, 1, '0012345', '2026-01-01')");
+            site.Sql("insert into Leave (StudentID, StudentName, DateAndTime, StartDate, EndDate, PostSchoolID, PostSchoolName, UserID, TrueName, Remark, InsertTime) " +
+                "values (209800905, '钱四', '2026-12-14 00:00:00', '2026-12-21 00:00:00', '2026-12-21 23:59:59', 1, '总校', 1, '系统管理员', '牙疼', '2026-12-14 00:00:00')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 签到卡号是文字：按原样比较，前导零不丢
+            Assert.Contains("牙疼", c.Get("Register/Leave.aspx?SignInID=0012345"));
+        }
+
+        [Fact]
         public void Dropping_a_one_to_one_class_refunds_the_unused_lessons_at_their_purchase_price()
         {
             StudentsUpTo(0);
