@@ -300,7 +300,7 @@ where StuClass.ClassID = Class.ClassID
                 resp.End();
 
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
             {
                 string s = ex.ToString();
                 HttpContext.Current.Response.Write(s);

@@ -258,7 +258,7 @@ from Class
                 resp.End();
 
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
             {
                 string s = ex.ToString();
                 HttpContext.Current.Response.Write(s);

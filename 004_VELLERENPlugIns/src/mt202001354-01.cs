@@ -362,7 +362,7 @@ namespace VELLEREN.PlugIns
 
 
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
             {
                 string error = ex.ToString();
                 HttpContext.Current.Response.Write(error);
@@ -692,7 +692,7 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
 
 
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
             {
                 string error = ex.ToString();
                 HttpContext.Current.Response.Write(error);

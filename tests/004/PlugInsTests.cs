@@ -129,6 +129,15 @@ namespace Tests
         }
 
         [Fact]
+        public void Exported_workbook_is_not_followed_by_the_text_of_the_aborted_thread()
+        {
+            SiteClient c = Open("CourseSchedulePage.aspx");
+            Export(c, "btnExport1", "kcb1.xls");
+            // Response.End 中止线程；导出方法的 catch 不得把这个异常写到工作簿后面
+            Assert.DoesNotContain("ThreadAbortException", c.Body);
+        }
+
+        [Fact]
         public void Attendance_fees_fall_in_the_grade_row_and_subject_column_and_export()
         {
             SiteClient c = Open("mt202001354-01.aspx");
