@@ -220,6 +220,7 @@ namespace Tests
             c.Login("admin", "admin");
             // 签到卡号是文字：按原样比较，前导零不丢
             Assert.Contains("牙疼", c.Get("Register/Leave.aspx?SignInID=0012345"));
+            Assert.Contains("牙疼", c.Get("Affairs/Leave.aspx?SignInID=0012345"));
         }
 
         [Fact]

@@ -94,7 +94,7 @@ namespace VELLEREN.Affairs
                 if (!string.IsNullOrEmpty(SignInID))
                 {
                     commandText += Data.And(commandText) + "Student.SignInID = @SignInID";
-                    cmd.Parameters.Add("@SignInID", OleDbType.Integer).Value = SignInID;
+                    cmd.Parameters.Add("@SignInID", OleDbType.VarChar, 50).Value = SignInID;
                 }
                 if (SchoolID > 0)
                 {

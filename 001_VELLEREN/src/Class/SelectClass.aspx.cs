@@ -85,7 +85,7 @@ public class SelectClass : autoUserInfo
                 {
                     selWhere += swq.Data.And(selWhere) + "Student.SignInID = @SignInID";
                     // The sign-in ID text is bound as an integer parameter.
-                    cmd.Parameters.Add("@SignInID", OleDbType.Integer).Value = SignInID;
+                    cmd.Parameters.Add("@SignInID", OleDbType.VarChar, 50).Value = SignInID;
                 }
                 if (SchoolID > 0)
 				{

@@ -95,7 +95,7 @@ public class SelectCourse : autoUserInfo
                     // by whether earlier filters exist.
                     selWhere += swq.Data.And(selWhere) + "Student.SignInID = @SignInID";
                     // The sign-in ID is kept as text but bound as an integer parameter.
-                    cmd.Parameters.Add("@SignInID", OleDbType.Integer).Value = SignInID;
+                    cmd.Parameters.Add("@SignInID", OleDbType.VarChar, 50).Value = SignInID;
                 }
                 if (SchoolID > 0)
 				{

@@ -54,7 +54,7 @@ namespace VELLEREN.Teacher
                 if (!string.IsNullOrEmpty(SignInID))
                 {
                     Where += swq.Data.And(Where) + "Student.SignInID = @SignInID";
-                    Cmd.Parameters.Add("@SignInID", OleDbType.Integer).Value = SignInID;
+                    Cmd.Parameters.Add("@SignInID", OleDbType.VarChar, 50).Value = SignInID;
                 }
                 if (UserID > 0)
                 {
