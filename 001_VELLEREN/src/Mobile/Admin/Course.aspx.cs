@@ -265,6 +265,7 @@ namespace VELLEREN.Mobile.Admin
                 {
                     ((Panel)e.Item.FindControl("plItem")).Visible = false;
                     ((Panel)e.Item.FindControl("plEdit")).Visible = true;
+                    swq.Web.Selected((DropDownList)e.Item.FindControl("ddlCourseType"), drvSingle["CourseTypeID"]);
                 }
             }
             // This runs for every item type, header and footer included. Those have no DataItem,

@@ -13,7 +13,7 @@
         <uc:col_Header ID="col_Header1" runat="server" />
         <asp:Repeater ID="repBlock" runat="server">
             <ItemTemplate>
-                <div class="block"><b><%# Eval("UserGroupName") %></b></div>
+                <div class="block"><a href='PostUserGroup.aspx?UserGroupID=<%# Eval("UserGroupID") %>'><b><%# Eval("UserGroupName") %></b></a></div>
             </ItemTemplate>
         </asp:Repeater>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
