@@ -51,6 +51,29 @@ namespace Tests
         }
 
         [Fact]
+        public void Administrator_edits_a_course_on_the_phone_with_its_own_course_type_chosen()
+        {
+            SiteClient c = MobileLogin();
+            c.Get("Mobile/Admin/CourseType.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxCourseTypeName", "乙类" }, { "btnAdd", "添加" } });
+            string type = site.Sql("select CourseTypeID from CourseType where CourseTypeName = '乙类'").ToString();
+            site.Sql("insert into Course (CourseName, CourseTypeID, CourseTypeName, UnitID, UnitName, UnitPrice, LessonMinute, Orders, LockState) values ('乙类课程', " + type + ", '乙类', 1, '课时', 100, 45, -1, 1)");
+            c.Get("Mobile/Admin/Course.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBlock$ctl00$lbnEdit" } });
+            Assert.Matches("id=\"repBlock_ctl00_ddlCourseType\">\\s*(<option value=\"\\d+\">[^<]*</option>\\s*)*<option selected=\"selected\" value=\"" + type + "\">", c.Body);
+        }
+
+        [Fact]
+        public void Administrator_opens_a_group_from_the_phone_group_list_to_edit_it()
+        {
+            SiteClient c = MobileLogin();
+            c.Get("Mobile/Admin/UserGroup.aspx");
+            Assert.Contains("PostUserGroup.aspx?UserGroupID=1", c.Body);
+            c.Get("Mobile/Admin/PostUserGroup.aspx?UserGroupID=1");
+            Assert.Contains("value=\"管理员\"", c.Body);
+        }
+
+        [Fact]
         public void Finance_edits_a_recharge_from_the_mobile_payments_list()
         {
             site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, LockState) values (20260001, '张三', 1, '充值', 1, '现金', 500, '2026-12-01 00:00:00', 1, '总校', 1, '系统管理员', 1)");
