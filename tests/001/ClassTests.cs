@@ -194,10 +194,10 @@ namespace Tests
         [Fact]
         public void Comment_page_shows_the_late_count_taken_at_the_roll_call()
         {
-            (long lessonTimeID, long stuClassID) = SeedEnrolment(20260017, "迟到班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "迟到生");
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(20260019, "迟到班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "迟到生");
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
-            c.Get("Class/Attend.aspx?ClassID=20260017&LessonTimeID=" + lessonTimeID);
+            c.Get("Class/Attend.aspx?ClassID=20260019&LessonTimeID=" + lessonTimeID);
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "2" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
             c.Get("Teacher/PostOpinion.aspx?StuClassID=" + stuClassID);
             Assert.Matches("id=\"tbxLateCount\"[^>]*value=\"1\"|value=\"1\"[^>]*id=\"tbxLateCount\"", c.Body);
