@@ -74,8 +74,9 @@ namespace VELLEREN.Class
             }
             int num = int.Parse(this.ddlWeekStart.SelectedValue);
             // Week start value 2 moves the first day to the Monday after that Sunday (a Sunday
-            // date closes the week from the Monday before it); any other value keeps Sunday first. GetWeekName and GetWeekEName treat every value except 1 as
-            // Monday-first, so headers and data columns line up only for values 1 and 2.
+            // date closes the week from the Monday before it); any other value keeps Sunday
+            // first. GetWeekName and GetWeekEName treat every value except 1 as Monday-first, so
+            // headers and data columns line up only for values 1 and 2.
             if (num == 2)
             {
                 if (d.DayOfWeek == DayOfWeek.Sunday) now = now.AddDays(-7.0);
