@@ -309,6 +309,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_class_choice_of_a_bill_item_opens_the_choice_with_the_items_course()
+        {
+            // 已选班的课单行“已选班”→ Finance/StuClass 的“选 班”带上该行的课程与明细到 Register/PostStuClass
+            long stu = NewStudent("财务选班学员");
+            long course = (long)site.Sql("select CourseID from Course where CourseName = '钢琴'");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (5100000 + stu) + ", " + stu + ", '财务选班学员', '2026-03-01', 1000, 1000, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceState) values (" + (5100000 + stu) + ", " + course + ", '钢琴', 1, 1, 100, 10, 1, '课时', 1)");
+            site.Sql("insert into StuCourse (StudentID, Title, CourseType, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UnitID, UnitName, UseState, LockState, PostSchoolID, UserID) values (" + stu + ", '财务钢琴课时包', 1, " + course + ", '钢琴', 1000, 10, 100, 1, '课时', 1, 1, 1, 1)");
+            SiteClient c = Admin();
+            c.Get("Finance/StuProduct.aspx?StudentID=" + stu);
+            c.Get("Finance/" + Href(c.Body, "已选班"));
+            c.Post(new Dictionary<string, string> { { "btnAddClass", "选 班" } });
+            Assert.Contains("/Register/PostStuClass.aspx", c.Url);
+            Assert.Contains("财务钢琴课时包", c.Body);
+        }
+
+        [Fact]
         public void Wallet_lists_show_surplus_and_arrears()
         {
             long rich = NewStudent("余额学员");

@@ -45,7 +45,7 @@ namespace VELLEREN.Finance
 
         protected void btnAddClass_Click(object sender, System.EventArgs e)
         {
-            Response.Redirect("../Register/PostStuClass.aspx?StudentID=" + Request.QueryString["StudentID"] + "&GetURL=" + Server.UrlEncode(Request.Url.PathAndQuery));
+            Response.Redirect("../Register/PostStuClass.aspx?StudentID=" + Request.QueryString["StudentID"] + "&ProductID=" + Request.QueryString["ProductID"] + "&BillItemID=" + Request.QueryString["BillItemID"] + "&GetURL=" + Server.UrlEncode(Request.Url.PathAndQuery));
         }
 
         private void Bind()
