@@ -314,8 +314,8 @@ namespace Tests
             // 已选班的课单行“已选班”→ Finance/StuClass 的“选 班”带上该行的课程与明细到 Register/PostStuClass
             long stu = NewStudent("财务选班学员");
             long course = (long)site.Sql("select CourseID from Course where CourseName = '钢琴'");
-            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (5100000 + stu) + ", " + stu + ", '财务选班学员', '2026-03-01', 1000, 1000, 1, '总校', 1, '系统管理员')");
-            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceState) values (" + (5100000 + stu) + ", " + course + ", '钢琴', 1, 1, 100, 10, 1, '课时', 1)");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (21030001, " + stu + ", '财务选班学员', '2026-03-01', 1000, 1000, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceState) values (21030001, " + course + ", '钢琴', 1, 1, 100, 10, 1, '课时', 1)");
             site.Sql("insert into StuCourse (StudentID, Title, CourseType, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UnitID, UnitName, UseState, LockState, PostSchoolID, UserID) values (" + stu + ", '财务钢琴课时包', 1, " + course + ", '钢琴', 1000, 10, 100, 1, '课时', 1, 1, 1, 1)");
             SiteClient c = Admin();
             c.Get("Finance/StuProduct.aspx?StudentID=" + stu);
