@@ -47,5 +47,22 @@ namespace Tests
                 Assert.False(c.Get(url).Contains("id=\"labMessage\""), url + "：" + c.Body);
             }
         }
+
+        [Fact]
+        public void Consultants_tree_keeps_the_desk_node_and_drops_the_managers_node()
+        {
+            // 顾问组：权限组只有咨询报名（1），角色为顾问（1）与前台文员（2），没有顾问管理者（3）
+            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('gwtree', '顾问树', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
+            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('顾问树组', '"
+                + new System.Text.StringBuilder().Insert(0, "1|", 26) + "1', '1|0|0|0|0|0|0|0|0|0', '1|1|0|0|0|0|0|0|0|0|0|0|0|0|0|0', 1, '', 9)");
+            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select UserID from Users where UserName = 'gwtree'), 0)");
+            SiteClient c = new SiteClient(site);
+            // 树按角色删节点只在浏览器支持脚本时（Mono 的浏览器定义认 IE）
+            c.UserAgent = "Mozilla/4.0 (compatible; MSIE 8.0; Windows NT 6.1)";
+            c.Login("gwtree", "pw1");
+            c.Get("frame/ServiceLeft.aspx");
+            Assert.Contains("Register/PostStudent.aspx", c.Body);
+            Assert.DoesNotContain("ConsultManage/StuAllot.aspx", c.Body);
+        }
     }
 }

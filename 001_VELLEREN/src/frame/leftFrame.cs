@@ -163,7 +163,8 @@ namespace VELLEREN.Frame {
                                 }
                                 break;
                             // The "bmkf" node is expanded only if an earlier node in the loop was
-                            // marked for removal, so it must follow those nodes in the tree.
+                            // marked for removal: it follows "gwgzt" (role 1) and comes before
+                            // "gwgly" (role 3), as the role checks above index the nodes.
                             case "bmkf":
                                 if (EdgMngRemove) t.Expanded = true;
                                 break;
