@@ -19,7 +19,7 @@
             身份：<asp:DropDownList ID="ddlPurviewGroup" runat="server" DataTextField="PurviewGroupName" DataValueField="PurviewGroupID" AutoPostBack="true" OnSelectedIndexChanged="ddlPurviewGroup_SelectedIndexChanged"></asp:DropDownList>
             <a href="Exit.aspx">退出</a>
         </div>
-        <div id="pg4" runat="server" class="block" style="display: none">
+        <div id="pg1" runat="server" class="block" style="display: none">
             <a href="../Consultant/PublicPotentials.aspx">公共资源</a>
             <a href="../Register/AddStudent.aspx">新生报名</a>
             <a href="../Search/searchList.aspx">学员查询</a>
@@ -29,13 +29,13 @@
             <a href="../Teacher/ClassList.aspx">我的班级</a>
             <a href="../Teacher/LessonDay.aspx?today=<%= DateTime.Today.ToString("yyyy-MM-dd") %>">今日课程</a>
         </div>
-        <div id="pg1" runat="server" class="block" style="display: none">
+        <div id="pg3" runat="server" class="block" style="display: none">
             <a href="../Class/ClassList.aspx">班级</a>
             <a href="../Class/TodayLessons.aspx">今日课程</a>
             <a href="../Register/AddStudent.aspx">报名</a>
             <a href="../Search/searchList.aspx">学员查询</a>
         </div>
-        <div id="pg3" runat="server" class="block" style="display: none">
+        <div id="pg4" runat="server" class="block" style="display: none">
             <a href="../Finance/Bills.aspx">账单</a>
             <a href="../Finance/Payments.aspx">收支</a>
             <a href="../Finance/Arrearage.aspx">欠费</a>
