@@ -160,6 +160,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Built_in_customer_statuses_can_be_edited_but_not_deleted()
+        {
+            SiteClient c = Admin();
+            c.Get("ConsultManage/Status.aspx");
+            // 一般、无效、已报名（前三行）为程序所用：可编辑（回访天数、备注），不给删除
+            Assert.Contains("Edit$2", c.Body);
+            Assert.DoesNotContain("Delete$2", c.Body);
+        }
+
+        [Fact]
         public void Wallet_is_topped_up_at_the_desk_and_a_bill_is_paid_from_it()
         {
             long stu = NewStudent("王五");
