@@ -149,6 +149,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_class_student_list_shows_the_sex_as_a_word()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (20990001, '手机学员班', 0, '钢琴', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");
+            site.Sql("insert into Student (StudentID, StudentName, Sex, Phone, SchoolID, SchoolName) values (20990001, '性别生', 0, '13800990001', 1, '总校')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName) values (20990001, '性别生', 20990001, '手机学员班', '2026-03-01', 1, 10, 1, 1, '总校')");
+            // 性别存为 0：老师的手机学员列表写“女”，不写数字
+            Assert.Contains("女 13800990001", Admin().Get("Mobile/Teacher/ClassStudents.aspx?ClassID=20990001"));
+        }
+
+        [Fact]
         public void Affairs_adds_a_classroom_and_a_lesson_time_to_a_class()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2204, '手机排课班', 2204, '手机排课课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");

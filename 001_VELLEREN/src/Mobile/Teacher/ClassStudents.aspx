@@ -27,7 +27,7 @@
             <ItemTemplate>
                 <div class="block">
                     <b><%# Eval("StudentID") %> <%# Eval("StudentName") %></b>
-                    <%# Eval("Sex") %> <%# Eval("Phone") %> <%# Eval("DateAndTime", "{0:yyyy-MM-dd}") %>
+                    <%# VELLEREN.SafeConverter.Items.GetSex(Eval("Sex")) %> <%# Eval("Phone") %> <%# Eval("DateAndTime", "{0:yyyy-MM-dd}") %>
                 </div>
             </ItemTemplate>
         </asp:Repeater>
