@@ -220,6 +220,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Teachers_month_on_the_phone_goes_back_to_this_month_with_the_button_so_named()
+        {
+            SiteClient c = Admin();
+            c.Get("Mobile/Teacher/LessonTable.aspx?DateAndTime=2026-11-15");
+            // 日期框旁的按钮回到本月（不读日期框），按钮上写的就是“本月”
+            Assert.Contains("value=\"本月\" id=\"btnShow\"", c.Body);
+            c.Post(new Dictionary<string, string> { { "tbxDateAndTime", "2026-11-15" }, { "btnShow", "本月" } });
+            Assert.Contains(DateTime.Now.ToString("yyyy年M月"), c.Body);
+        }
+
+        [Fact]
         public void Staff_short_code_on_a_phone_page_chooses_the_staff_member()
         {
             SiteClient c = Admin();

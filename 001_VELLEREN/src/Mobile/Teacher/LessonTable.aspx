@@ -15,7 +15,7 @@
         <b><asp:Label ID="labMonth" runat="server"></asp:Label></b>
         <asp:Button ID="btnDown" runat="server" Text="下月" OnClick="btnDown_Click" />
         <asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox>
-        <asp:Button ID="btnShow" runat="server" Text="查 看" OnClick="btnShow_Click" />
+        <asp:Button ID="btnShow" runat="server" Text="本月" OnClick="btnShow_Click" />
         <asp:Literal ID="litContent" runat="server"></asp:Literal>
     </form>
 </body>
