@@ -350,7 +350,7 @@ namespace Tests
 
     /// <summary>
     /// 改过 Web.config 后启动的站点：短信开启（经 stubs/SmsService 发送，发不出）、短信帐号（也是数据接口与云存储的帐号）、
-    /// 微信开启（数据接口）、接口密钥 AccessTokenKey、每 3 秒一次的自动备份。Web.config 一改，Mono 的主机就重启运行中的站点，
+    /// 微信开启（数据接口）、接口密钥 AccessTokenKey、每 3 秒一次的自动备份、可暂不支付（NoPay）。Web.config 一改，Mono 的主机就重启运行中的站点，
     /// 故先改好再启动，测试后停下站点、复原 Web.config、删去自动备份的文件。
     /// </summary>
     public sealed class ConfiguredSiteFixture : IDisposable
@@ -367,7 +367,7 @@ namespace Tests
                 .Replace("<add key=\"smsPassword\" value=\"\" />", "<add key=\"smsPassword\" value=\"secret21\" />")
                 .Replace("<add key=\"wx\" value=\"0\" />", "<add key=\"wx\" value=\"1\" />")
                 .Replace("</appSettings>", "<add key=\"smsSendMode\" value=\"1\" /><add key=\"AccessTokenKey\" value=\"token21\" />"
-                    + "<add key=\"autoBackup\" value=\"true\" /><add key=\"autoBackupInterval\" value=\"0.05\" /></appSettings>");
+                    + "<add key=\"autoBackup\" value=\"true\" /><add key=\"autoBackupInterval\" value=\"0.05\" /><add key=\"NoPay\" value=\"1\" /></appSettings>");
             File.WriteAllText(config, s);
             try
             {
@@ -443,6 +443,17 @@ namespace Tests
             Assert.Contains("\"truename\":\"系统管理员\"", c.Get("api/_basic.ashx?access_token=token21&action=getuser&id=1"));
             Assert.Contains("\"classid\":" + classID + ",\"classname\":\"接口钢琴班\"", c.Get("api/_class.ashx?access_token=token21&action=getclasslist"));
             Assert.Contains("\"classname\":\"接口钢琴班\"", c.Get("api/_basic.ashx?access_token=token21&action=getclasslist&schoolid=1"));
+        }
+
+        [Fact]
+        public void Bill_page_offers_paying_later_when_the_setting_allows_it()
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('暂不支付生', 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // NoPay 开启时收费页的收款方式中有 5“暂不支付”
+            c.Get("Register/PostSellBill.aspx?StudentID=" + site.Sql("select max(StudentID) from Student"));
+            Assert.Contains("<option value=\"5\">暂不支付</option>", c.Body);
         }
 
         [Fact]

@@ -545,6 +545,7 @@ INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (1,
 INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (2, N'钱包', 2, 1);
 INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (3, N'微信', 3, 1);
 INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (4, N'支付宝', 4, 1);
+INSERT INTO PayMethod (PayMethodID, PayMethodName, Orders, LockState) VALUES (5, N'暂不支付', 5, 1);
 INSERT INTO CourseType (CourseTypeName, Orders, LockState) VALUES (N'默认类别', 1, 1);
 INSERT INTO StuRole (StuRoleName, DefaultRole, Orders, LockState) VALUES (N'普通学员', 1, 1, 1);
 INSERT INTO Status (StatusName, Orders, LockState) VALUES (N'一般', 1, 1);
