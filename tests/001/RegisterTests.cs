@@ -130,6 +130,29 @@ namespace Tests
         }
 
         [Fact]
+        public void The_student_list_deletes_a_student_in_no_class_and_refuses_one_in_a_class()
+        {
+            // 录入不久的学员，列表才给出删除按钮
+            string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21010001, '待删学员', 1, '总校', 1, 1, '" + now + "')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21010002, '在班学员', 1, '总校', 1, 1, '" + now + "')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, SchoolID) values (21010002, '在班学员', 21010001, '删学员班', 1)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            var delete = new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } };
+
+            c.Get("Register/StudentList.aspx?StudentName=" + HttpUtility.UrlEncode("待删学员"));
+            c.Post(delete);
+            Assert.Equal(0L, site.Sql("select count(*) from Student where StudentID = 21010001"));
+
+            // 仍有选班的学员不删，页面报出依赖它的表（Constraint.DelStudent）
+            c.Get("Register/StudentList.aspx?StudentName=" + HttpUtility.UrlEncode("在班学员"));
+            Exception ex = Assert.ThrowsAny<Exception>(() => c.Post(delete));
+            Assert.Contains("选班表(StuClass)", ex.Message);
+            Assert.Equal(1L, site.Sql("select count(*) from Student where StudentID = 21010002"));
+        }
+
+        [Fact]
         public void Typing_the_consultant_name_in_the_short_code_box_chooses_the_consultant()
         {
             StudentsUpTo(0);
