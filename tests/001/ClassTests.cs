@@ -340,6 +340,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Arrange_list_deletes_a_class_with_no_students_and_refuses_one_with_a_student()
+        {
+            SeedEnrolment(21010001, "删班甲", "书法", 0, "一号教室", "2026-06-01", "一课", "2026-06-01 08:00:00", "2026-06-01 09:30:00");
+            SeedEnrolment(21010002, "删班乙", "书法", 0, "一号教室", "2026-06-01", student: "删班生");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            var delete = new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$lbnDelete" } };
+
+            // 没有学员的班连同排课一起删掉
+            c.Get("Class/ArrangeCourse.aspx?ClassName=" + Uri.EscapeDataString("删班甲"));
+            c.Post(delete);
+            Assert.Equal(0L, site.Sql("select count(*) from Class where ClassID = 21010001"));
+            Assert.Equal(0L, site.Sql("select count(*) from LessonTime where ClassID = 21010001"));
+
+            c.Get("Class/ArrangeCourse.aspx?ClassName=" + Uri.EscapeDataString("删班乙"));
+            Exception ex = Assert.ThrowsAny<Exception>(() => c.Post(delete));
+            Assert.Contains("该班级已有学员选班，不能删除。", ex.Message);
+            Assert.Equal(1L, site.Sql("select count(*) from Class where ClassID = 21010002"));
+        }
+
+        [Fact]
         public void Post_lesson_page_adds_one_lesson_to_the_class()
         {
             SeedEnrolment(20260005, "舞蹈5班", "舞蹈", 1, "", "2026-06-01");
