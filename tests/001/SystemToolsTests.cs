@@ -367,7 +367,8 @@ namespace Tests
                 .Replace("<add key=\"smsPassword\" value=\"\" />", "<add key=\"smsPassword\" value=\"secret21\" />")
                 .Replace("<add key=\"wx\" value=\"0\" />", "<add key=\"wx\" value=\"1\" />")
                 .Replace("</appSettings>", "<add key=\"smsSendMode\" value=\"1\" /><add key=\"AccessTokenKey\" value=\"token21\" />"
-                    + "<add key=\"autoBackup\" value=\"true\" /><add key=\"autoBackupInterval\" value=\"0.05\" /><add key=\"NoPay\" value=\"1\" /></appSettings>");
+                    + "<add key=\"autoBackup\" value=\"true\" /><add key=\"autoBackupInterval\" value=\"0.05\" /><add key=\"NoPay\" value=\"1\" />"
+                    + "<add key=\"UpgradeDate\" value=\"" + DateTime.Today.ToString("yyyy-MM-dd") + "\" /></appSettings>");
             File.WriteAllText(config, s);
             try
             {
@@ -454,6 +455,19 @@ namespace Tests
             // NoPay 开启时收费页的收款方式中有 5“暂不支付”
             c.Get("Register/PostSellBill.aspx?StudentID=" + site.Sql("select max(StudentID) from Student"));
             Assert.Contains("<option value=\"5\">暂不支付</option>", c.Body);
+        }
+
+        [Fact]
+        public void Home_page_moves_students_up_a_grade_once_a_year_in_the_upgrade_months()
+        {
+            // 升级日期（UpgradeDate）在本月：首页（上次清理在 30 秒到一小时前时）把此前登记的学员升一个年级，并记下年份
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, Grade, DateAndTime) values ('升级生', 1, '总校', '七年级', '2020-01-01')");
+            site.Sql("update SysInfo set LastClearDate = '" + DateTime.Now.AddMinutes(-10).ToString("yyyy-MM-dd HH:mm:ss") + "'");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("frame/ReadMe.aspx");
+            Assert.Equal("八年级", site.Sql("select Grade from Student where StudentName = '升级生'"));
+            Assert.Equal(DateTime.Today.Year, Convert.ToInt32(site.Sql("select Upgrade from Student where StudentName = '升级生'")));
         }
 
         [Fact]
