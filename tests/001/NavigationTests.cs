@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
 using Xunit;
@@ -46,6 +47,60 @@ namespace Tests
             {
                 Assert.False(c.Get(url).Contains("id=\"labMessage\""), url + "：" + c.Body);
             }
+        }
+
+        [Fact]
+        public void A_user_holding_only_an_entrys_right_finds_the_entry_and_opens_it()
+        {
+            // 每个菜单项：用户组只有其部门与其 PurviewID（0 时只有部门）
+            string[] rows = ((string)site.Sql("select group_concat(Url || ' ' || PurviewGroupID || ' ' || PurviewID, '|') from Menu where parentid > 0")).Split('|');
+            for (int i = 0; i < rows.Length; i++)
+            {
+                string[] f = rows[i].Split(' ');
+                Member("menu" + i, int.Parse(f[1]), 0, int.Parse(f[2]));
+                SiteClient c = new SiteClient(site);
+                c.Login("menu" + i, "pw1");
+                Assert.True(c.Body.Contains("'../" + f[0] + "'"), f[0] + " 不在菜单中");
+                Assert.False(c.Get(f[0]).Contains("id=\"labMessage\""), f[0] + "：" + c.Body);
+            }
+        }
+
+        [Fact]
+        public void A_role_finds_in_its_department_tree_the_entries_its_rights_open()
+        {
+            // 部门树按角色留下节点（咨询报名：前台文员 2、顾问管理者 3；媒体：媒体用户 13、媒体管理员 14）
+            var cases = new[]
+            {
+                new { Tree = "Service", Group = 1, Role = 2, Right = 14, Url = "Register/PostStudent.aspx" },
+                new { Tree = "Service", Group = 1, Role = 3, Right = 38, Url = "ConsultManage/StuAllot.aspx" },
+                new { Tree = "SMS", Group = 8, Role = 13, Right = 124, Url = "weixin/msglist.aspx?type=1" },
+                new { Tree = "SMS", Group = 8, Role = 13, Right = 126, Url = "SMS/sys_Sending_perform.aspx" },
+                new { Tree = "SMS", Group = 8, Role = 14, Right = 136, Url = "SMS/sys_Success_perform.aspx" }
+            };
+            foreach (var k in cases)
+            {
+                Member("tree" + k.Right, k.Group, k.Role, k.Right);
+                // 部门树只在浏览器能执行脚本时按角色删节点
+                SiteClient c = new SiteClient(site) { UserAgent = "Mozilla/5.0 (Windows; U; Windows NT 5.1; en-US; rv:1.9.0.1) Gecko/2008070208 Firefox/3.0.1" };
+                c.Login("tree" + k.Right, "pw1");
+                Assert.Contains("href=\"../" + k.Url + "\"", c.Get("frame/" + k.Tree + "Left.aspx"));
+                Assert.DoesNotContain("id=\"labMessage\"", c.Get(k.Url));
+            }
+        }
+
+        /// <summary>
+        /// 新员工（密码 pw1）与只有他一人的新用户组：部门 group、角色 role、权限项 purview（0 为无）
+        /// </summary>
+        private void Member(string login, int group, int role, int purview)
+        {
+            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('" + login + "', '" + login + "', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
+            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('" + login + "组', '" + Flags(173, purview) + "', '" + Flags(10, group) + "', '" + Flags(16, role) + "', 1, '', 9)");
+            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+        }
+
+        private static string Flags(int count, int on)
+        {
+            return string.Join("|", Enumerable.Range(1, count).Select(i => i == on ? "1" : "0"));
         }
     }
 }

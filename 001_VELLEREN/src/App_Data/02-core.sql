@@ -518,8 +518,8 @@ INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID,
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (807, 8, N'微信基础设置', 'weixin/wxbasic.aspx', '', 0, 8, 129, 7);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (808, 8, N'图文素材', 'weixin/articleList.aspx', '', 0, 8, 129, 8);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (809, 8, N'自动回复', 'weixin/replyList.aspx', '', 0, 8, 129, 9);
-INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (810, 8, N'微信消息', 'weixin/msglist.aspx', '', 0, 8, 0, 10);
-INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (811, 8, N'微信发送日志', 'weixin/sendlog.aspx', '', 0, 8, 0, 11);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (810, 8, N'微信消息', 'weixin/msglist.aspx', '', 0, 8, 137, 10);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (811, 8, N'微信发送日志', 'weixin/sendlog.aspx', '', 0, 8, 138, 11);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (812, 8, N'正在发送微信', 'weixin/sending.aspx?type=1', '', 0, 8, 126, 12);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (813, 8, N'广告板', 'MicroSite/SlideList.aspx', '', 0, 8, 133, 13);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (814, 8, N'扫生二维码', 'weixin/awm.aspx?module=1', '', 0, 8, 130, 14);
