@@ -42,6 +42,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Academic_staff_opens_a_student_from_the_affairs_student_list()
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, StudentType, UserID, DateAndTime, InsertTime) values ('教务名单生', 1, '总校', 1, 1, '2026-12-01', '2026-12-01')");
+            // 教务员：权限组只有教务（3），权限只有学员报名查询（62）
+            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('jw2', '教务乙', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
+            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('教务乙', '"
+                + string.Join("|", Enumerable.Range(1, 173).Select(i => i == 62 ? "1" : "0")) + "', '0|0|1|0|0|0|0|0|0|0', '', 1, '', 9)");
+            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+            SiteClient c = new SiteClient(site);
+            c.Login("jw2", "pw1");
+            // 教务的学员列表（module=1）点开学员，基本信息页仍按教务检查
+            c.Get("Register/StudentList.aspx?module=1");
+            c.Get("Register/" + System.Net.WebUtility.HtmlDecode(Regex.Match(c.Body, "href='(StudentShow[^']+)'>教务名单生<").Groups[1].Value));
+            Assert.DoesNotContain("id=\"labMessage\"", c.Body);
+            Assert.Contains("教务名单生", c.Body);
+        }
+
+        [Fact]
         public void Account_is_added_then_edited_with_remark_and_lock_state()
         {
             SiteClient c = new SiteClient(site);

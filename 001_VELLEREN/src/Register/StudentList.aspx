@@ -24,7 +24,7 @@
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="StudentID" OnRowDataBound="GridView1_RowDataBound" OnRowDeleting="GridView1_RowDeleting">
             <Columns>
                 <asp:BoundField DataField="StudentID" HeaderText="学号" />
-                <asp:HyperLinkField DataTextField="StudentName" DataNavigateUrlFields="StudentID" DataNavigateUrlFormatString="StudentShow.aspx?StudentID={0}" HeaderText="姓名" />
+                <asp:TemplateField HeaderText="姓名"><ItemTemplate><a href='StudentShow.aspx?StudentID=<%# Eval("StudentID") %>&amp;module=<%# (int)ModuleType %>'><%# Eval("StudentName") %></a></ItemTemplate></asp:TemplateField>
                 <asp:BoundField DataField="Phone" HeaderText="手机" />
                 <asp:BoundField DataField="Tel" HeaderText="电话" />
                 <asp:BoundField DataField="SchoolName" HeaderText="校区" />
@@ -35,7 +35,7 @@
                     <ItemTemplate><span id="spanBox" runat="server"><%# Eval("SignInSMS").ToString() == "1" ? "短信" : "" %></span></ItemTemplate>
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="编辑">
-                    <ItemTemplate><asp:LinkButton ID="btnEdit" runat="server" CommandName="Edit" Text="编辑" PostBackUrl='<%# "PostStudent.aspx?StudentID=" + Eval("StudentID") %>'></asp:LinkButton></ItemTemplate>
+                    <ItemTemplate><asp:LinkButton ID="btnEdit" runat="server" CommandName="Edit" Text="编辑" PostBackUrl='<%# "PostStudent.aspx?StudentID=" + Eval("StudentID") + "&module=" + (int)ModuleType %>'></asp:LinkButton></ItemTemplate>
                 </asp:TemplateField>
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
             </Columns>
