@@ -60,6 +60,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Academic_staff_with_the_edit_right_alone_may_edit_but_not_delete_a_listed_student()
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, StudentType, UserID, DateAndTime, InsertTime) values ('教务编辑生', 1, '总校', 1, 1, '2026-12-01', '2026-12-01')");
+            // 教务员：学员报名查询（62）与编辑（63），没有删除（61）
+            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('jw3', '教务丙', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
+            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('教务丙', '"
+                + string.Join("|", Enumerable.Range(1, 173).Select(i => i == 62 || i == 63 ? "1" : "0")) + "', '0|0|1|0|0|0|0|0|0|0', '', 1, '', 9)");
+            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+            SiteClient c = new SiteClient(site);
+            c.Login("jw3", "pw1");
+            c.Get("Register/StudentList.aspx?module=1&StudentName=" + System.Net.WebUtility.UrlEncode("教务编辑生"));
+            Assert.Contains(">编辑</a>", c.Body);
+            Assert.DoesNotContain("Delete$0", c.Body);
+        }
+
+        [Fact]
         public void Account_is_added_then_edited_with_remark_and_lock_state()
         {
             SiteClient c = new SiteClient(site);

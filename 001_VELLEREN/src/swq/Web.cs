@@ -211,7 +211,7 @@ namespace VELLEREN
             /// <summary>
             /// 按权限显示行中的删除与编辑按钮：没有权限的隐藏
             /// </summary>
-            public static void VisualButtons(Control row, bool del, bool edit)
+            public static void VisualButtons(Control row, bool edit, bool del)
             {
                 if (!del) VisualDelButtons(row);
                 if (!edit) VisualEditButtons(row);
