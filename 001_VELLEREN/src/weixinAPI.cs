@@ -47,8 +47,8 @@ namespace VELLEREN
         public static void ClearCacheAccessToken()
         {
             // Both keys are cleared together. caAccessToken is the key GetCacheAccessToken reads.
-            HttpRuntime.Cache["caAccessToken"] = null;
-            HttpRuntime.Cache["caTicketInfo"] = null;
+            HttpRuntime.Cache.Remove("caAccessToken");
+            HttpRuntime.Cache.Remove("caTicketInfo");
         }
         /// <summary>
         /// 获取字符串的AccessToken更新记录表
