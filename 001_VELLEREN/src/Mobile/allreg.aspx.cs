@@ -213,8 +213,8 @@ namespace VELLEREN.Mobile
 			if (tbxTel.Text.Trim() == "" && tbxPhone.Text.Trim() == "")
 				tips.Add(Rs.Messages.电话或手机至少填写一个);
 
-			// 免费版不能添加超过系统限定的学员数
-			if ((swq.VersionType == VersionType.Free) && string.IsNullOrEmpty(Request.QueryString["StudentID"]))
+			// 试用版不能添加超过系统限定的学员数
+			if ((swq.VersionType == VersionType.Trial) && string.IsNullOrEmpty(Request.QueryString["StudentID"]))
 			{
 				if (db.GetCount("Student") >= swq.MaxStudentCount)
 					tips.Add(Rs.Messages.学员数超);

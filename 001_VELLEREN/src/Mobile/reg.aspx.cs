@@ -155,7 +155,7 @@ namespace VELLEREN.Mobile
                 msg.Add("请输入手机号。");
             }
 
-            if (swq.VersionType == VersionType.Advanced && string.IsNullOrEmpty(Request.QueryString["StudentID"]))
+            if (swq.VersionType == VersionType.Trial && string.IsNullOrEmpty(Request.QueryString["StudentID"]))
             {
                 if(!(db.GetCount("Student") < swq.MaxStudentCount))
                 {

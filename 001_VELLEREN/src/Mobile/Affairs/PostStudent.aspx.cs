@@ -1114,10 +1114,10 @@ namespace VELLEREN.Mobile.Affairs
 			if (tbxTel.Text.Trim() == "" && tbxMobileTel.Text.Trim() == "") { msg.Add(Rs.Messages.电话或手机至少填写一个); }
 			switch (swq.VersionType)
 			{
-				case VersionType.Standard:
+				case VersionType.Trial:
 					if (string.IsNullOrEmpty(Request.QueryString["StudentID"]))
 					{
-						// The Standard build limits the total number of students, and only new
+						// The trial edition limits the total number of students, and only new
 						// registrations are checked against the limit.
 						if (db.GetCount("Student") >= swq.MaxStudentCount) { msg.Add(Rs.Messages.学员数超); }
 					}
