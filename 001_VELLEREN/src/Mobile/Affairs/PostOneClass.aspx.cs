@@ -116,7 +116,7 @@ namespace VELLEREN.Mobile.Affairs
 
                 // The class's total lessons start as the amount bought on the contract item, and
                 // the user can still edit it.
-                var nLesson = (int)(dt.Rows[0]["Amount"]);
+                var nLesson = Convert.ToInt32(dt.Rows[0]["Amount"]);
                 tbxLessons.Text = nLesson.ToString();
 
                 tbxDateAndTime.Text = cDateTime.Now.ToString();
