@@ -1,11 +1,49 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text.RegularExpressions;
 using System.Web;
 using Xunit;
 
 namespace Tests
 {
+    /// <summary>
+    /// 试用版授权下网上报名页（Mobile/reg、Mobile/allreg）对学员数的限制。网上报名的开关在站点的 Web.config 中，
+    /// 故同 SmsServiceTests 改好 Web.config 再启动自己的站点，测试后复原；与别的写 Web.config 的测试不并行。
+    /// </summary>
+    [Collection("swq")]
+    public class NetRegTests
+    {
+        [Fact]
+        public void Trial_licence_refuses_the_16th_student_on_the_online_registration_pages()
+        {
+            string config = ServiceTests.WebConfigPath();
+            string old = File.ReadAllText(config);
+            File.WriteAllText(config, old.Replace("<add key=\"NetReg\" value=\"false\" />", "<add key=\"NetReg\" value=\"true\" /><add key=\"SupportNetReg\" value=\"true\" />"));
+            try
+            {
+                using (SiteFixture site = new SiteFixture())
+                {
+                    for (int i = 1; i <= 15; i++)
+                        site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone) values (" + (21040010 + i) + ", '网报已有" + i + "', 1, '总校', '1350000" + (1000 + i) + "')");
+                    foreach (string page in new[] { "Mobile/reg.aspx", "Mobile/allreg.aspx" })
+                    {
+                        SiteClient c = new SiteClient(site);
+                        c.Get(page);
+                        c.Post(new Dictionary<string, string> { { "tbxStudentName", "网报第十六个" }, { "tbxPhone", "13500002016" }, { "rblStudentType", "1" }, { "rblSex", "0" },
+                            { "ddlSchool", "1" }, { "ddlMedia", "1" }, { "ddlLockState", "1" }, { "btnPost", "报 名" } });
+                        Assert.Contains("对不起，学员人数超出试用版范围！", HttpUtility.UrlDecode(c.Url) + c.Body);
+                    }
+                    Assert.Equal(15L, site.Sql("select count(*) from Student"));
+                }
+            }
+            finally
+            {
+                File.WriteAllText(config, old);
+            }
+        }
+    }
+
     /// <summary>
     /// 001 的前台报名（A07/A08）：学员报名（Register/PostStudent）、一对一开班并报班（Register/PostOneClass），
     /// 以及试用版授权（无序列号）下页面自身对学员数与班级数的限制，经 HTTP 访问启动的站点。
@@ -171,6 +209,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Trial_licence_refuses_the_16th_student_on_the_phone_student_page()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            StudentsUpTo(15);
+            c.Get("Mobile/Affairs/PostStudent.aspx");
+            c.Post(new Dictionary<string, string>
+            {
+                { "tbxStudentName", "手机第十六个" }, { "tbxMobileTel", "13800000116" }, { "rblStudentType", "1" }, { "rblSex", "0" }, { "ddlSchool", "1" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "ddlMedia", "1" }, { "ddlUser", "1" }, { "ddlLockState", "1" }, { "btnPost", "保 存" }
+            });
+            Assert.Contains("对不起，学员人数超出试用版范围！", HttpUtility.UrlDecode(c.Url) + c.Body);
+            Assert.Equal(0L, site.Sql("select count(*) from Student where StudentName = '手机第十六个'"));
+        }
+
+        [Fact]
         public void A_lesson_package_opens_a_one_to_one_class_and_enrols_the_student()
         {
             StudentsUpTo(0);
@@ -185,6 +239,29 @@ namespace Tests
             Assert.Contains("钢琴一对一", c.Body);
             Assert.Equal(1L, site.Sql("select count(*) from Class where ClassName = '钢琴一对一' and CourseID = 1 and TeacherID = 1 and ClassroomID = 1"));
             Assert.Equal(1L, site.Sql("select count(*) from StuClass inner join Class on StuClass.ClassID = Class.ClassID where StuClass.StudentID = 209800901 and Class.ClassName = '钢琴一对一'"));
+        }
+
+        [Fact]
+        public void Phone_affairs_page_opens_a_one_to_one_class_for_a_bought_lesson_item()
+        {
+            ClassesUpTo(0);
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone) values (21040001, '手机一对一', 1, '总校', '136')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (21040001, 21040001, '手机一对一', '2026-12-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into StuCourse (StuCourseID, BillItemID, StudentID, CourseID, CourseName, Lessons, UnitPrice, UnitID, UnitName) values (21040001, 0, 21040001, 1, '钢琴', 8, 90, 1, '课时')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName, ServiceID) values (21040001, 1, '钢琴', 1, 90, 8, 1, '课时', 21040001)");
+            string item = site.Sql("select max(BillItemID) from BillItem").ToString();
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 明细的数量（money 列）即班级的总课时
+            c.Get("Mobile/Affairs/PostOneClass.aspx?StudentID=21040001&ProductID=1&BillItemID=" + item);
+            Assert.Contains("value=\"8\"", Regex.Match(c.Body, "<input[^>]*name=\"tbxLessons\"[^>]*>").Value);
+            c.Post(new Dictionary<string, string>
+            {
+                { "tbxClassID", "21040001" }, { "tbxClassName", "手机一对一班" }, { "ddlCourse", "1" }, { "tbxStartDate", "2026-12-20" }, { "ddlTeacher", "1" }, { "ddlSchool", "1" },
+                { "ddlClassroom", "1" }, { "tbxLessons", "8" }, { "tbxLessonMinute", "45" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") },
+                { "ddlContinueReg", "1" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "创建班级" }
+            });
+            Assert.Equal(8m, Convert.ToDecimal(site.Sql("select StuClass.Lessons from StuClass inner join Class on StuClass.ClassID = Class.ClassID where StuClass.StudentID = 21040001 and Class.ClassName = '手机一对一班'")));
         }
 
         [Fact]
