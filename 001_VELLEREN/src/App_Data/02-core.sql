@@ -627,6 +627,7 @@ CREATE TABLE CoursePrice (
     CoursePriceID int IDENTITY(1,1) PRIMARY KEY,
     CourseID int NOT NULL,
     SchoolID int NOT NULL DEFAULT 0,
+    SchoolName nvarchar(50) NULL,
     CoursePriceName nvarchar(50) NULL,
     StartAmount money NOT NULL DEFAULT 0,
     EndAmount money NOT NULL DEFAULT 0,

@@ -459,7 +459,9 @@ CREATE TABLE Reply (
     StatusReasonName nvarchar(50) NULL,
     NextReplyDate datetime NULL,
     UserID int NOT NULL DEFAULT 0,
-    TrueName nvarchar(50) NULL
+    TrueName nvarchar(50) NULL,
+    PostSchoolID int NOT NULL DEFAULT 0,
+    PostSchoolName nvarchar(50) NULL
 );
 CREATE TABLE Reminder (
     ReminderID int IDENTITY(1,1) PRIMARY KEY,

@@ -29,21 +29,29 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 修改校区：名称、电话、地址、硬件授权码、坐标（经度、纬度）与锁定状态
+            /// 修改校区：名称、电话、地址、硬件授权码、坐标（经度、纬度）与锁定状态；名称改了时一并改各处的校区名（Constraint.UpdateSchool）
             /// </summary>
             public static bool UpdateSchoolTran(string SchoolName, string Tel, string Address, string HardwarePwd, decimal Longitude, decimal Latitude, int LockState, int SchoolID)
             {
-                return RunTran(Comm => UpdateRow(Comm, "School", "SchoolName,Tel,Address,HardwarePwd,Longitude,Latitude,LockState", "SchoolID",
-                    SchoolName, Tel, Address, HardwarePwd, Longitude, Latitude, LockState, SchoolID) > 0);
+                return RunTran(Comm =>
+                {
+                    Constraint.UpdateSchool(Comm, SchoolID, SchoolName);
+                    return UpdateRow(Comm, "School", "SchoolName,Tel,Address,HardwarePwd,Longitude,Latitude,LockState", "SchoolID",
+                        SchoolName, Tel, Address, HardwarePwd, Longitude, Latitude, LockState, SchoolID) > 0;
+                });
             }
 
             /// <summary>
-            /// 修改校区：名称、电话、地址、硬件授权码与锁定状态
+            /// 修改校区：名称、电话、地址、硬件授权码与锁定状态；名称改了时一并改各处的校区名（Constraint.UpdateSchool）
             /// </summary>
             public static bool UpdateSchoolTran(string SchoolName, string Tel, string Address, string HardwarePwd, int LockState, int SchoolID)
             {
-                return RunTran(Comm => UpdateRow(Comm, "School", "SchoolName,Tel,Address,HardwarePwd,LockState", "SchoolID",
-                    SchoolName, Tel, Address, HardwarePwd, LockState, SchoolID) > 0);
+                return RunTran(Comm =>
+                {
+                    Constraint.UpdateSchool(Comm, SchoolID, SchoolName);
+                    return UpdateRow(Comm, "School", "SchoolName,Tel,Address,HardwarePwd,LockState", "SchoolID",
+                        SchoolName, Tel, Address, HardwarePwd, LockState, SchoolID) > 0;
+                });
             }
 
             /// <summary>
