@@ -179,6 +179,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Home_page_hourly_clean_up_deletes_downloaded_pictures_of_wechat_messages_older_than_fifteen_days()
+        {
+            site.Sql("insert into wx_Msgs (Title, DateAndTime, PicUrls, DownLoad) values ('旧图文', '2026-11-01 08:00:00', 'p21070001', 1)");
+            // 下载的微信图片在站点的 weixin/downmedia 中（AsyncClass.DownWXMedia 存入，首页每小时的清理删去）
+            string file = Path.Combine(SiteRoot(), "weixin", "downmedia", site.Sql("select max(msgID) from wx_Msgs") + "_p21070001.jpg");
+            File.WriteAllText(file, "jpg");
+            site.Sql("update SysInfo set LastClearDate = '" + DateTime.Now.AddHours(-2).ToString("yyyy-MM-dd HH:mm:ss") + "'");
+            try
+            {
+                Admin().Get("frame/ReadMe.aspx");
+                Assert.False(File.Exists(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void Student_analyzer_shows_the_students_classes_attendance_and_back_lessons()
         {
             long[] s = ServiceTests.Seed(site, "分析生", "80021001", "13800021001");
