@@ -90,6 +90,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Pushed_birthday_reminder_is_queued_and_texted_to_the_student_born_on_this_day()
+        {
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, Phone, Birthday) values ('寿星生', 1, '总校', '13800000104', '" + DateTime.Today.AddYears(-10).ToString("yyyy-MM-dd") + "')");
+            SiteClient c = new SiteClient(site);
+            c.Url = "http://127.0.0.1:" + site.Port + "/webapi/Push.asmx/PostPush";
+            // parm 为 1：生日祝福也发短信
+            c.Post(new Dictionary<string, string> { { "UserName", "" }, { "Password", "" }, { "PushType", "4" }, { "action", "s_birthday" },
+                { "DateAndTime", "" }, { "Content", "" }, { "Mobile", "" }, { "parm", "1" }, { "toUserID", "" }, { "fromUserID", "" } });
+            Assert.Equal(1L, site.Sql("select count(*) from AppSending where ToType = 1 and ToName = '寿星生' and Content like '生日提醒：寿星生同学%'"));
+            Assert.Equal(1L, site.Sql("select count(*) from Sending where TargetNo = '13800000104' and Content like '生日提醒：寿星生同学%【总校】'"));
+        }
+
+        [Fact]
         public void Sms_client_takes_a_queued_message_and_its_sent_result_lists_it_as_sent()
         {
             site.Sql("insert into Sending (ClientID, ClientName, TargetNo, Content, DateAndTime, UserID, TrueName, SchoolID) values (0, '家长', '13800000201', '明天上午九点上课', '2026-12-13 08:00:00', 1, '系统管理员', 1)");

@@ -208,6 +208,10 @@ namespace VELLEREN.webapi
                 text = text.Replace("{姓名}", dr["StudentName"].ToString());
                 text = text.Replace("{校区}", dr["SchoolName"].ToString());
                 text = text + "【" + dr["SchoolName"].ToString() + "】";
+
+                db.LocalMsg.InsertAppSendingTran((int)dr["StudentID"], dr["StudentName"].ToString(), 1, dr["Phone"].ToString(), text, cDateTime.Now.ToString(), 1, 1, 1, 0, "系统消息", 0, 0, 0);
+                if (sms)
+                    db.Sending.Send((int)dr["StudentID"], text, 0, 0);
             }
         }
 
