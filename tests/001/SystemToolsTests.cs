@@ -387,7 +387,7 @@ namespace Tests
                 .Replace("<add key=\"wx\" value=\"0\" />", "<add key=\"wx\" value=\"1\" />")
                 .Replace("</appSettings>", "<add key=\"smsSendMode\" value=\"1\" /><add key=\"AccessTokenKey\" value=\"token21\" />"
                     + "<add key=\"autoBackup\" value=\"true\" /><add key=\"autoBackupInterval\" value=\"0.05\" /><add key=\"NoPay\" value=\"1\" />"
-                    + "<add key=\"UpgradeDate\" value=\"" + DateTime.Today.ToString("yyyy-MM-dd") + "\" /></appSettings>");
+                    + "<add key=\"UpgradeDate\" value=\"" + DateTime.Today.ToString("yyyy-MM-dd") + "\" /><add key=\"AutoAbsent1v1\" value=\"1\" /></appSettings>");
             File.WriteAllText(config, s);
             try
             {
@@ -487,6 +487,23 @@ namespace Tests
             c.Get("frame/ReadMe.aspx");
             Assert.Equal("八年级", site.Sql("select Grade from Student where StudentName = '升级生'"));
             Assert.Equal(DateTime.Today.Year, Convert.ToInt32(site.Sql("select Upgrade from Student where StudentName = '升级生'")));
+        }
+
+        [Fact]
+        public void Home_page_marks_a_one_to_one_student_absent_from_a_lesson_past_with_no_roll_call()
+        {
+            // AutoAbsent1v1 为 1：下课两小时后（七天内）仍未点名的一对一课次，首页为未签到的学员记旷课（4）
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, ClassroomID, Lessons, SchoolID, SchoolName) values (21070001, '自动缺勤班', 0, '钢琴', 1, 0, 10, 1, '总校')");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('缺勤生', 1, '总校')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, DateAndTime, SchoolID, SchoolName) values ((select max(StudentID) from Student), '缺勤生', 21070001, '自动缺勤班', 1, 1, 10, '2026-01-01', 1, '总校')");
+            string day = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, LessonType) values (21070001, '" + day + " 08:00:00', '" + day + " 09:30:00', 2, 1)");
+            site.Sql("update SysInfo set LastAutoAttendDate = null");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("frame/ReadMe.aspx");
+            Assert.Equal("4|自动处理", site.Sql("select Attend.AtStateID || '|' || Attend.Remark from Attend inner join StuClass on Attend.StuClassID = StuClass.StuClassID where StuClass.ClassID = 21070001"));
+            Assert.Equal(1, Convert.ToInt32(site.Sql("select ExeAbsent from LessonTime where ClassID = 21070001")));
         }
 
         [Fact]
