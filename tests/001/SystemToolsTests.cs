@@ -369,7 +369,8 @@ namespace Tests
 
     /// <summary>
     /// 改过 Web.config 后启动的站点：短信开启（经 stubs/SmsService 发送，发不出）、短信帐号（也是数据接口与云存储的帐号）、
-    /// 微信开启（数据接口）、接口密钥 AccessTokenKey、每 3 秒一次的自动备份、可暂不支付（NoPay）。Web.config 一改，Mono 的主机就重启运行中的站点，
+    /// 微信开启（数据接口）、接口密钥 AccessTokenKey、每 3 秒一次的自动备份、可暂不支付（NoPay）、
+    /// 升年级日期为今天（UpgradeDate）、一对一课后自动缺勤（AutoAbsent1v1）。Web.config 一改，Mono 的主机就重启运行中的站点，
     /// 故先改好再启动，测试后停下站点、复原 Web.config、删去自动备份的文件。
     /// </summary>
     public sealed class ConfiguredSiteFixture : IDisposable
