@@ -177,6 +177,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_class_form_lists_the_lesson_times_typed_before_in_its_time_box()
+        {
+            // 上课时间框获得焦点时调用字典控件的 OpenDictionarys：页面要带上代码声明的 Dictionary1
+            site.Sql("insert into Dictionary (DictionaryName, DictionaryType, Orders, LockState) values ('每周六上午', 1, 1, 1)");
+            SiteClient c = Admin();
+            c.Get("Mobile/Class/PostClass.aspx");
+            Assert.Contains("function OpenDictionarys", c.Body);
+            c.Post(new Dictionary<string, string> { { "ScriptManager1", "Dictionary1$UpdatePanel2|Dictionary1$UpdatePanel2" }, { "__EVENTTARGET", "Dictionary1$UpdatePanel2" }, { "__EVENTARGUMENT", "tbxTimeRule$1" }, { "__ASYNCPOST", "true" } });
+            Assert.Contains("divSelect.innerHTML = links", c.Body);
+        }
+
+        [Fact]
         public void Teacher_edits_a_lesson_on_the_phone_with_its_period_chosen()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2208, '手机改课班', 2208, '手机改课课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");

@@ -141,6 +141,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Focusing_the_school_box_of_the_registration_page_lists_the_schools_typed_before()
+        {
+            // 字典控件（UserCol/Dictionary）以异步回发取词，词表脚本只随它所在的 UpdatePanel（up）回来
+            site.Sql("insert into Dictionary (DictionaryName, DictionaryType, Orders, LockState) values ('实验小学', 8, 1, 1)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostStudent.aspx");
+            c.Post(new Dictionary<string, string> { { "ScriptManager1", "Dictionary1$UpdatePanel2|Dictionary1$UpdatePanel2" }, { "__EVENTTARGET", "Dictionary1$UpdatePanel2" }, { "__EVENTARGUMENT", "tbxSchool$8" }, { "__ASYNCPOST", "true" } });
+            Assert.Contains("divSelect.innerHTML = links", c.Body);
+            Assert.Contains(HttpUtility.HtmlEncode("实验小学"), c.Body);
+        }
+
+        [Fact]
         public void Registering_a_prospect_marks_that_prospect_enrolled_though_the_phone_differs()
         {
             StudentsUpTo(0);

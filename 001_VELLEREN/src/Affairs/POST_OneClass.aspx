@@ -13,7 +13,6 @@
     <form id="form1" runat="server">
         <asp:ScriptManager ID="ScriptManager1" runat="server"></asp:ScriptManager>
         <uc:Ann ID="Ann1" runat="server" />
-        <uc:Dictionary ID="Dictionary1" runat="server" />
         <table id="tabPost" runat="server" class="form">
             <tr><th>班号</th><td><asp:TextBox ID="tbxClassID" runat="server"></asp:TextBox> <asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" Checked="true" AutoPostBack="true" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
             <tr><th>班名</th><td><asp:TextBox ID="tbxClassName" runat="server"></asp:TextBox></td></tr>
@@ -52,6 +51,7 @@
                     <tr><th>报名点</th><td><asp:DropDownList ID="ddlPostSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList></td></tr>
                     <tr><th>录入员</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <asp:CheckBox ID="cbxSMS" runat="server" Text="发送短信" /></td></tr>
                 </table>
+                <uc:Dictionary ID="Dictionary1" runat="server" />
             </ContentTemplate>
         </asp:UpdatePanel>
         <asp:Button ID="btnSubmit" runat="server" Text="创建班级" OnClick="btnSubmit_Click" />

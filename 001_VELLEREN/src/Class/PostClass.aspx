@@ -54,8 +54,7 @@
             <tr><th>录入员</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
             <tr><th></th><td><asp:Button ID="btnSubmit" runat="server" Text="保 存" OnClick="btnSubmit_Click" /> <span id="__mt_labBack" runat="server" class="back"><a href="javascript:history.back();">返回</a></span></td></tr>
         </table>
-        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
+        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate><uc:Dictionary ID="Dictionary1" runat="server" /></ContentTemplate></asp:UpdatePanel>
     </form>
 </body>
 </html>

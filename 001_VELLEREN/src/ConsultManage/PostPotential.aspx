@@ -51,9 +51,9 @@
             <asp:Label ID="labDetectMsg" runat="server"></asp:Label>
             <asp:ListBox ID="lbxVMsg" runat="server"></asp:ListBox>
             <asp:Button ID="btnPost" runat="server" Text="保 存" OnClick="btnPost_Click" />
+            <uc:Dictionary ID="Dictionary1" runat="server" />
         </ContentTemplate></asp:UpdatePanel>
         <span id="__mt_labBack" runat="server" class="back"><a href="javascript:history.back();">返回</a></span>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
     </form>
 </body>
 </html>

@@ -59,8 +59,8 @@
             </Columns>
         </asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
+            <uc:Dictionary ID="Dictionary1" runat="server" />
         </ContentTemplate></asp:UpdatePanel>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
     </form>
 </body>
 </html>

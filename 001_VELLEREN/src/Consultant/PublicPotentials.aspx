@@ -52,8 +52,8 @@
             </Columns>
         </asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
+            <uc:Dictionary ID="Dictionary1" runat="server" />
         </ContentTemplate></asp:UpdatePanel>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
         <span id="__mt_labBack" runat="server" class="back"></span>
     </form>
 </body>

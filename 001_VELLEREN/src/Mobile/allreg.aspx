@@ -70,8 +70,7 @@
             <tr id="tr_58" runat="server"><th>状态</th><td><asp:DropDownList ID="ddlLockState" runat="server"><asp:ListItem Value="1">正常</asp:ListItem><asp:ListItem Value="0">锁定</asp:ListItem></asp:DropDownList></td></tr>
         </table>
         <asp:Button ID="btnPost" runat="server" Text="报 名" OnClick="btnPost_Click" />
-        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
+        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate><uc:Dictionary ID="Dictionary1" runat="server" /></ContentTemplate></asp:UpdatePanel>
     </form>
 </body>
 </html>

@@ -33,8 +33,7 @@
         <div><asp:CheckBox ID="cbxXY" runat="server" Text="我已阅读并同意" /> <asp:HyperLink ID="hlkService" runat="server" Text="服务条款"></asp:HyperLink></div>
         <asp:Button ID="btnPost" runat="server" Text="报 名" OnClick="btnPost_Click" />
         <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
+        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate><uc:Dictionary ID="Dictionary1" runat="server" /></ContentTemplate></asp:UpdatePanel>
     </form>
 </body>
 </html>

@@ -11,7 +11,6 @@
 <body>
     <form id="Form1" runat="server">
         <asp:ScriptManager ID="ScriptManager1" runat="server"></asp:ScriptManager>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
         <table class="form">
             <tr><th>学员</th><td><asp:TextBox ID="tbxStudentID" runat="server" Enabled="false"></asp:TextBox> <asp:Literal ID="litStudentName" runat="server"></asp:Literal></td></tr>
             <tr><th>进度</th><td><uc:Progress ID="Progress1" runat="server" /></td></tr>
@@ -52,6 +51,7 @@
                         <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
                     </Columns>
                 </asp:GridView>
+                <uc:Dictionary ID="Dictionary1" runat="server" />
             </ContentTemplate>
         </asp:UpdatePanel>
         <table class="form">

@@ -83,8 +83,7 @@
         </table>
         <asp:Button ID="btnPost" runat="server" Text="保 存" OnClick="btnPost_Click" />
         <span id="__mt_labBack" runat="server" class="back"><a href="javascript:history.back();">返回</a></span>
-        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
+        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate><uc:Dictionary ID="Dictionary1" runat="server" /></ContentTemplate></asp:UpdatePanel>
     </form>
 </body>
 </html>

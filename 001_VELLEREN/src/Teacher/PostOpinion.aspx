@@ -53,9 +53,9 @@
                         <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
                     </Columns>
                 </asp:GridView>
+                <uc:Dictionary ID="Dictionary1" runat="server" />
             </ContentTemplate>
         </asp:UpdatePanel>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
         <table class="form">
             <tr><th>等级</th><td><asp:DropDownList ID="ddlGrade" runat="server"><asp:ListItem Value=""></asp:ListItem><asp:ListItem>优</asp:ListItem><asp:ListItem>良</asp:ListItem><asp:ListItem>中</asp:ListItem><asp:ListItem>差</asp:ListItem></asp:DropDownList></td></tr>
             <tr><th>证书名称</th><td><asp:TextBox ID="tbxCertName" runat="server"></asp:TextBox></td></tr>

@@ -59,8 +59,7 @@
             <tr><th></th><td><asp:CheckBox ID="cbxSMS" runat="server" Text="发送短信" /></td></tr>
             <tr><th></th><td><asp:Button ID="btnSubmit" runat="server" Text="创建班级" OnClick="btnSubmit_Click" /></td></tr>
             <tr><th></th><td><span id="__mt_labBack" runat="server" class="back"></span></td></tr>
-            <tr><th></th><td><asp:UpdatePanel ID="up" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel></td></tr>
-            <tr><th></th><td><uc:Dictionary ID="Dictionary1" runat="server" /></td></tr>
+            <tr><th></th><td><asp:UpdatePanel ID="up" runat="server"><ContentTemplate><uc:Dictionary ID="Dictionary1" runat="server" /></ContentTemplate></asp:UpdatePanel></td></tr>
         </table>
     </form>
 </body>

@@ -3,6 +3,7 @@
 <%@ Register Src="~/Mobile/User_Col/col_Header.ascx" TagPrefix="uc" TagName="col_Header" %>
 <%@ Register Src="~/Mobile/User_Col/col_ClassControlPanel.ascx" TagPrefix="uc" TagName="col_ClassControlPanel" %>
 <%@ Register Src="~/UserCol/SimpleCode.ascx" TagPrefix="uc" TagName="SimpleCode" %>
+<%@ Register Src="~/UserCol/Dictionary.ascx" TagPrefix="uc" TagName="Dictionary" %>
 <!DOCTYPE html>
 <html>
 <head runat="server">
@@ -61,7 +62,7 @@
             <tr><th>录入员</th><td><asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
             <tr><th></th><td><asp:Button ID="btnSubmit" runat="server" Text="保 存" OnClick="btnSubmit_Click" /></td></tr>
             <tr><th></th><td><span id="__mt_labBack" runat="server" class="back"></span></td></tr>
-            <tr><th></th><td><asp:UpdatePanel ID="up" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel></td></tr>
+            <tr><th></th><td><asp:UpdatePanel ID="up" runat="server"><ContentTemplate><uc:Dictionary ID="Dictionary1" runat="server" /></ContentTemplate></asp:UpdatePanel></td></tr>
         </table>
     </form>
 </body>

@@ -54,8 +54,8 @@
             <asp:Label ID="labDetectMsg" runat="server"></asp:Label>
             <asp:ListBox ID="lbxVMsg" runat="server"></asp:ListBox>
             <asp:Button ID="btnPost" runat="server" Text="保 存" OnClick="btnPost_Click" />
+            <uc:Dictionary ID="Dictionary1" runat="server" />
         </ContentTemplate></asp:UpdatePanel>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
     </form>
 </body>
 </html>

@@ -47,8 +47,8 @@
             </ItemTemplate>
         </asp:Repeater>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
+            <uc:Dictionary ID="Dictionary1" runat="server" />
         </ContentTemplate></asp:UpdatePanel>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
     </form>
 </body>
 </html>

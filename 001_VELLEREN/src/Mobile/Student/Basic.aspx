@@ -66,8 +66,7 @@
         </table>
         </ContentTemplate></asp:UpdatePanel>
         <asp:Button ID="btnPost" runat="server" Text="保 存" OnClick="btnPost_Click" />
-        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
+        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate><uc:Dictionary ID="Dictionary1" runat="server" /></ContentTemplate></asp:UpdatePanel>
     </form>
 </body>
 </html>

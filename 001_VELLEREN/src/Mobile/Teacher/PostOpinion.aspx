@@ -61,8 +61,7 @@
         </table>
         <asp:Button ID="btnSubmit" runat="server" Text="保 存" OnClick="btnSubmit_Click" />
         <span id="__mt_labBack" runat="server" class="back"></span>
-        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-        <uc:Dictionary ID="Dictionary1" runat="server" />
+        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate><uc:Dictionary ID="Dictionary1" runat="server" /></ContentTemplate></asp:UpdatePanel>
     </form>
 </body>
 </html>
