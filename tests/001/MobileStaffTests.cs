@@ -135,6 +135,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Card_swipe_page_on_the_phone_holds_the_sound_its_answer_plays()
+        {
+            // 刷卡后的脚本给 html5_bgsound（IE 为 bgsound）设声音并播放
+            SiteClient c = Admin();
+            c.Get("Mobile/Teacher/IDSignIn.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxSignInID", "21060001" }, { "__EVENTTARGET", "btnPost" } });
+            Assert.Contains("document.getElementById('html5_bgsound')", c.Body);
+            Assert.Contains("<audio id=\"html5_bgsound\">", c.Body);
+        }
+
+        [Fact]
         public void Teacher_grades_a_student_on_the_desk_and_the_phone_page_keeps_the_grade()
         {
             site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName) values (220700001, '评语生', 2207, '评语班', '2026-03-01', 1, 10, 1, 1, '总校')");

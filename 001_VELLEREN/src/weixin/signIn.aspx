@@ -33,6 +33,7 @@
                 <div class="block"><%# Eval("ClassName") %> <%# Eval("StartDate", "{0:HH:mm}") %> <asp:LinkButton ID="lbnSelect" runat="server" CommandName="Select" CommandArgument='<%# Eval("StudentID") + "$" + Eval("LessonTimeID") %>' Text="签到"></asp:LinkButton></div>
             </ItemTemplate>
         </asp:Repeater>
+        <bgsound id="bgsound" /><audio id="html5_bgsound"></audio>
     </form>
 </body>
 </html>

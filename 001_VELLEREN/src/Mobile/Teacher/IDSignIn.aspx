@@ -51,6 +51,7 @@
                 </Columns>
             </asp:GridView>
         </ContentTemplate></asp:UpdatePanel>
+        <bgsound id="bgsound" /><audio id="html5_bgsound"></audio>
     </form>
 </body>
 </html>
