@@ -146,6 +146,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Card_swipe_page_on_the_phone_defines_the_photo_and_print_functions_it_calls()
+        {
+            // 照片 onload 调 autoImage(this)；签到后自动打印调 AutoPrint(考勤号)
+            SiteClient c = Admin();
+            c.Get("Mobile/Teacher/IDSignIn.aspx");
+            Assert.Contains("function autoImage(img)", c.Body);
+            Assert.Contains("function AutoPrint(id)", c.Body);
+        }
+
+        [Fact]
         public void Teacher_grades_a_student_on_the_desk_and_the_phone_page_keeps_the_grade()
         {
             site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName) values (220700001, '评语生', 2207, '评语班', '2026-03-01', 1, 10, 1, 1, '总校')");

@@ -203,11 +203,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 照片按比例显示：__mt_autoImage(图片)
+            /// 照片按比例显示：autoImage(图片)
             /// </summary>
             public static void autoImage(string width, string height)
             {
-                AddJs("__mt_autoImage", string.Format("function __mt_autoImage(img){{ var w={0}, h={1}; if(img.width/img.height > w/h){{ img.width=w; }} else {{ img.height=h; }} }}", Tools.GetInt(width), Tools.GetInt(height)));
+                AddJs("__mt_autoImage", string.Format("function autoImage(img){{ var w={0}, h={1}; if(img.width/img.height > w/h){{ img.width=w; }} else {{ img.height=h; }} }}", Tools.GetInt(width), Tools.GetInt(height)));
             }
 
             /// <summary>
@@ -244,11 +244,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 签到后自动打印：__mt_printAuto(考勤号)
+            /// 签到后自动打印：AutoPrint(考勤号)
             /// </summary>
             public static void Print_Auto(int reportID)
             {
-                AddJs("__mt_printAuto", string.Format("function __mt_printAuto(id){{ window.open('{0}Report/GetPreview.aspx?ReportID={1}&KeyID='+id); }}", Quote(SystemVirtualPath), reportID));
+                AddJs("__mt_printAuto", string.Format("function AutoPrint(id){{ window.open('{0}Report/GetPreview.aspx?ReportID={1}&KeyID='+id); }}", Quote(SystemVirtualPath), reportID));
             }
 
             /// <summary>
