@@ -74,6 +74,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_message_page_defines_the_openwindow_its_staff_links_call()
+        {
+            // 页面调 swq.JScript.regWin()，员工链接为 javascript:void(openwindow(地址, 窗口名, 宽, 高, 'no'))
+            SiteClient c = MobileLogin();
+            c.Get("Mobile/Msg/index.aspx");
+            Assert.Contains("void(openwindow(", c.Body);
+            Assert.Contains("function openwindow(url,name,w,h,s)", c.Body);
+        }
+
+        [Fact]
         public void Finance_edits_a_recharge_from_the_mobile_payments_list()
         {
             site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, LockState) values (20260001, '张三', 1, '充值', 1, '现金', 500, '2026-12-01 00:00:00', 1, '总校', 1, '系统管理员', 1)");

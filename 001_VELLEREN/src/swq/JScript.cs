@@ -95,11 +95,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 弹出窗口函数：__mt_openWin(地址, 宽, 高)
+            /// 弹出窗口函数：openwindow(地址, 窗口名, 宽, 高, 滚动条)
             /// </summary>
             public static void regWin()
             {
-                AddJs("__mt_regWin", "function __mt_openWin(url,w,h){ var l=(screen.width-w)/2, t=(screen.height-h)/2; return window.open(url,'_blank','width='+w+',height='+h+',left='+l+',top='+t+',resizable=yes,scrollbars=yes'); }");
+                AddJs("__mt_regWin", "function openwindow(url,name,w,h,s){ var l=(screen.width-w)/2, t=(screen.height-h)/2; return window.open(url,name||'_blank','width='+w+',height='+h+',left='+l+',top='+t+',resizable=yes,scrollbars='+(s||'yes')); }");
             }
 
             /// <summary>
@@ -108,7 +108,7 @@ namespace VELLEREN
             public static void regWin64()
             {
                 regWin();
-                AddJs("__mt_regWin64", "function __mt_openWin64(url,w,h){ return __mt_openWin(url,w,h); }");
+                AddJs("__mt_regWin64", "function __mt_openWin64(url,w,h){ return openwindow(url,'_blank',w,h); }");
             }
 
             /// <summary>
@@ -117,7 +117,7 @@ namespace VELLEREN
             public static string OpenWin(string url, int width, int height, bool center)
             {
                 regWin();
-                return string.Format("__mt_openWin('{0}',{1},{2});return false;", Quote(url), width, height);
+                return string.Format("openwindow('{0}','_blank',{1},{2});return false;", Quote(url), width, height);
             }
 
             /// <summary>
