@@ -135,6 +135,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Card_swipe_page_on_the_phone_holds_the_sound_its_answer_plays()
+        {
+            // 刷卡后的脚本给 html5_bgsound（IE 为 bgsound）设声音并播放
+            SiteClient c = Admin();
+            c.Get("Mobile/Teacher/IDSignIn.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxSignInID", "21060001" }, { "__EVENTTARGET", "btnPost" } });
+            Assert.Contains("document.getElementById('html5_bgsound')", c.Body);
+            Assert.Contains("<audio id=\"html5_bgsound\">", c.Body);
+        }
+
+        [Fact]
+        public void Card_swipe_page_on_the_phone_defines_the_photo_and_print_functions_it_calls()
+        {
+            // 照片 onload 调 autoImage(this)；签到后自动打印调 AutoPrint(考勤号)
+            SiteClient c = Admin();
+            c.Get("Mobile/Teacher/IDSignIn.aspx");
+            Assert.Contains("function autoImage(img)", c.Body);
+            Assert.Contains("function AutoPrint(id)", c.Body);
+        }
+
+        [Fact]
         public void Teacher_grades_a_student_on_the_desk_and_the_phone_page_keeps_the_grade()
         {
             site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName) values (220700001, '评语生', 2207, '评语班', '2026-03-01', 1, 10, 1, 1, '总校')");
@@ -174,6 +195,18 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "tbxSubject", "手机加课" }, { "tbxStartDate", "2026-12-20" }, { "tbxStartTime", "10:00" }, { "tbxEndTime", "" }, { "tbxLessons", "2" }, { "rblLessonType", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", classroomID }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
             Assert.Equal(new DateTime(2026, 12, 20, 11, 30, 0), Convert.ToDateTime(site.Sql("select EndDate from LessonTime where ClassID = 2204 and Subject = '手机加课'")));
             Assert.Equal(classroomID, site.Sql("select ClassroomID from LessonTime where ClassID = 2204").ToString());
+        }
+
+        [Fact]
+        public void Phone_class_form_lists_the_lesson_times_typed_before_in_its_time_box()
+        {
+            // 上课时间框获得焦点时调用字典控件的 OpenDictionarys：页面要带上代码声明的 Dictionary1
+            site.Sql("insert into Dictionary (DictionaryName, DictionaryType, Orders, LockState) values ('每周六上午', 1, 1, 1)");
+            SiteClient c = Admin();
+            c.Get("Mobile/Class/PostClass.aspx");
+            Assert.Contains("function OpenDictionarys", c.Body);
+            c.Post(new Dictionary<string, string> { { "ScriptManager1", "Dictionary1$UpdatePanel2|Dictionary1$UpdatePanel2" }, { "__EVENTTARGET", "Dictionary1$UpdatePanel2" }, { "__EVENTARGUMENT", "tbxTimeRule$1" }, { "__ASYNCPOST", "true" } });
+            Assert.Contains("divSelect.innerHTML = links", c.Body);
         }
 
         [Fact]

@@ -95,11 +95,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 弹出窗口函数：__mt_openWin(地址, 宽, 高)
+            /// 弹出窗口函数：openwindow(地址, 窗口名, 宽, 高, 滚动条)
             /// </summary>
             public static void regWin()
             {
-                AddJs("__mt_regWin", "function __mt_openWin(url,w,h){ var l=(screen.width-w)/2, t=(screen.height-h)/2; return window.open(url,'_blank','width='+w+',height='+h+',left='+l+',top='+t+',resizable=yes,scrollbars=yes'); }");
+                AddJs("__mt_regWin", "function openwindow(url,name,w,h,s){ var l=(screen.width-w)/2, t=(screen.height-h)/2; return window.open(url,name||'_blank','width='+w+',height='+h+',left='+l+',top='+t+',resizable=yes,scrollbars='+(s||'yes')); }");
             }
 
             /// <summary>
@@ -108,7 +108,7 @@ namespace VELLEREN
             public static void regWin64()
             {
                 regWin();
-                AddJs("__mt_regWin64", "function __mt_openWin64(url,w,h){ return __mt_openWin(url,w,h); }");
+                AddJs("__mt_regWin64", "function __mt_openWin64(url,w,h){ return openwindow(url,'_blank',w,h); }");
             }
 
             /// <summary>
@@ -117,7 +117,7 @@ namespace VELLEREN
             public static string OpenWin(string url, int width, int height, bool center)
             {
                 regWin();
-                return string.Format("__mt_openWin('{0}',{1},{2});return false;", Quote(url), width, height);
+                return string.Format("openwindow('{0}','_blank',{1},{2});return false;", Quote(url), width, height);
             }
 
             /// <summary>
@@ -203,11 +203,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 照片按比例显示：__mt_autoImage(图片)
+            /// 照片按比例显示：autoImage(图片)
             /// </summary>
             public static void autoImage(string width, string height)
             {
-                AddJs("__mt_autoImage", string.Format("function __mt_autoImage(img){{ var w={0}, h={1}; if(img.width/img.height > w/h){{ img.width=w; }} else {{ img.height=h; }} }}", Tools.GetInt(width), Tools.GetInt(height)));
+                AddJs("__mt_autoImage", string.Format("function autoImage(img){{ var w={0}, h={1}; if(img.width/img.height > w/h){{ img.width=w; }} else {{ img.height=h; }} }}", Tools.GetInt(width), Tools.GetInt(height)));
             }
 
             /// <summary>
@@ -244,11 +244,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 签到后自动打印：__mt_printAuto(考勤号)
+            /// 签到后自动打印：AutoPrint(考勤号)
             /// </summary>
             public static void Print_Auto(int reportID)
             {
-                AddJs("__mt_printAuto", string.Format("function __mt_printAuto(id){{ window.open('{0}Report/GetPreview.aspx?ReportID={1}&KeyID='+id); }}", Quote(SystemVirtualPath), reportID));
+                AddJs("__mt_printAuto", string.Format("function AutoPrint(id){{ window.open('{0}Report/GetPreview.aspx?ReportID={1}&KeyID='+id); }}", Quote(SystemVirtualPath), reportID));
             }
 
             /// <summary>
