@@ -268,9 +268,12 @@ namespace Tests
             long sid = NewStudent("评价生");
             site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (" + sid + ", '评价生', 20260001, '钢琴一班', '2026-12-01', 1, 10, 100, 1, 1, '总校', 1, '系统管理员')");
             long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
+            site.Sql("update StuClass set CourseProgress = 5 where StuClassID = " + stuClassID);
             SiteClient c = Admin();
             c.Get("Register/PostOpinion.aspx?StuClassID=" + stuClassID);
             Assert.Contains("评价生", c.Body);
+            // 进度条宽 40px，10 课时上了 5 课时：填充 20px
+            Assert.Contains("width:20px", c.Body);
             c.Post(new Dictionary<string, string> { { "tbxOpinionDate", "2026-12-13" }, { "tbxScore", "95" }, { "ddlGrade", "优" }, { "tbxOpinion", "进步很大" }, { "btnSubmit", "保 存" } });
             Assert.Equal("95|优|进步很大", site.Sql("select Score || '|' || Grade || '|' || Opinion from StuClass where StuClassID = " + stuClassID));
 

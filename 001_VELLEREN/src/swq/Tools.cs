@@ -31,12 +31,13 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 转换为整数，不能转换时返回默认值
+            /// 转换为整数，数字后带单位时（如 "40px"）取其数字；不能转换时返回默认值
             /// </summary>
             public static int GetInt(string value, int def)
             {
                 int r;
-                return int.TryParse((value ?? "").Trim(), out r) ? r : def;
+                string v = Regex.Replace((value ?? "").Trim(), @"(?<=\d)[a-zA-Z%]+$", "");
+                return int.TryParse(v, out r) ? r : def;
             }
 
             /// <summary>
