@@ -273,7 +273,7 @@ namespace Tests
             c.Get("Register/PostOpinion.aspx?StuClassID=" + stuClassID);
             Assert.Contains("评价生", c.Body);
             // 进度条宽 40px，10 课时上了 5 课时：填充 20px
-            Assert.Contains("width:20px", c.Body);
+            Assert.Contains("height:8px;width:20px", c.Body);
             c.Post(new Dictionary<string, string> { { "tbxOpinionDate", "2026-12-13" }, { "tbxScore", "95" }, { "ddlGrade", "优" }, { "tbxOpinion", "进步很大" }, { "btnSubmit", "保 存" } });
             Assert.Equal("95|优|进步很大", site.Sql("select Score || '|' || Grade || '|' || Opinion from StuClass where StuClassID = " + stuClassID));
 
