@@ -135,24 +135,17 @@ namespace Tests
         }
 
         [Fact]
-        public void Card_swipe_page_on_the_phone_holds_the_sound_its_answer_plays()
-        {
-            // 刷卡后的脚本给 html5_bgsound（IE 为 bgsound）设声音并播放
-            SiteClient c = Admin();
-            c.Get("Mobile/Teacher/IDSignIn.aspx");
-            c.Post(new Dictionary<string, string> { { "tbxSignInID", "21060001" }, { "__EVENTTARGET", "btnPost" } });
-            Assert.Contains("document.getElementById('html5_bgsound')", c.Body);
-            Assert.Contains("<audio id=\"html5_bgsound\">", c.Body);
-        }
-
-        [Fact]
-        public void Card_swipe_page_on_the_phone_defines_the_photo_and_print_functions_it_calls()
+        public void Card_swipe_page_on_the_phone_holds_the_sound_and_the_functions_its_scripts_call()
         {
             // 照片 onload 调 autoImage(this)；签到后自动打印调 AutoPrint(考勤号)
             SiteClient c = Admin();
             c.Get("Mobile/Teacher/IDSignIn.aspx");
             Assert.Contains("function autoImage(img)", c.Body);
             Assert.Contains("function AutoPrint(id)", c.Body);
+            // 刷卡后的脚本给 html5_bgsound（IE 为 bgsound）设声音并播放
+            c.Post(new Dictionary<string, string> { { "tbxSignInID", "21060001" }, { "__EVENTTARGET", "btnPost" } });
+            Assert.Contains("document.getElementById('html5_bgsound')", c.Body);
+            Assert.Contains("<audio id=\"html5_bgsound\">", c.Body);
         }
 
         [Fact]
