@@ -214,6 +214,33 @@ namespace Tests
         }
 
         [Fact]
+        public void Goods_sold_at_the_desk_leave_the_chosen_storeroom()
+        {
+            int id = NewCommodity("练习本");
+            Batch("PostInBatch.aspx", id, "甲仓", 10);
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, DateAndTime) values ('买本子', 1, '总校', '2026-12-01')");
+            string sid = site.Sql("select max(StudentID) from Student").ToString();
+
+            // 收费页选“商品”分类、商品与仓库，增加一项后现金付清
+            c.Get("Register/PostSellBill.aspx?StudentID=" + sid);
+            Dictionary<string, string> f = new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlPayMethod", "1" }, { "ddlUser", "1" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxBillID", Value("tbxBillID") }, { "ddlProductType", "8$1" }, { "__EVENTTARGET", "ddlProductType" } };
+            c.Post(f);
+            f["ddlProduct"] = id.ToString();
+            f["__EVENTTARGET"] = "ddlProduct";
+            c.Post(f);
+            f["__EVENTTARGET"] = "";
+            f["ddlStoreroom"] = Storeroom("甲仓").ToString();
+            f["tbxAmount"] = "3";
+            f["tbxUnitPrice"] = "2.00";
+            c.Post(new Dictionary<string, string>(f) { { "btnAddItem", "增 加" } });
+            f["tbxThenPaid"] = "6.00";
+            c.Post(new Dictionary<string, string>(f) { { "btnPost", "确定支付" } });
+            Assert.Equal(3, Convert.ToInt32(site.Sql("select Amount from BillItem where ProductType = 8 and ProductID = " + id)));
+            Assert.Equal(7, Stock(id, "甲仓"));
+        }
+
+        [Fact]
         public void Points_exchanged_at_the_finance_desk_take_points_and_stock_and_deleting_gives_them_back()
         {
             int id = NewCommodity("书签");
