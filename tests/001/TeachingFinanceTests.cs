@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
 using Xunit;
@@ -285,6 +286,23 @@ namespace Tests
             c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
             Assert.Contains("学费预存", c.Body);
             Assert.Equal(300m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + stu)));
+        }
+
+        [Fact]
+        public void Finance_clerk_opens_a_new_bill_from_the_students_bill_list()
+        {
+            long stu = NewStudent("财务开单学员");
+            // 财务员：权限组只有财务（4），权限只有学员消费管理（94）
+            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('cw109', '财务甲', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
+            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('财务', '"
+                + string.Join("|", Enumerable.Range(1, 173).Select(i => i == 94 ? "1" : "0")) + "', '0|0|0|1|0|0|0|0|0|0', '', 1, '', 9)");
+            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+            SiteClient c = new SiteClient(site);
+            c.Login("cw109", "pw1");
+            // 财务打开的学员消费单页（module=2）上的“缴费报班”转到财务的开单页，而不是客服的
+            c.Get("Register/StuBill.aspx?StudentID=" + stu + "&module=2");
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href='([^']+)'>缴费报班<").Groups[1].Value));
+            Assert.Contains("增加消费单-财务", c.Body);
         }
 
         [Fact]

@@ -11,7 +11,7 @@
 <body>
     <form id="Form1" runat="server">
         <uc:ReportServer ID="ReportServer1" runat="server" />
-        <div id="divAddBill" runat="server"><a href='<%= "PostSellBill.aspx?StudentID=" + Request.QueryString["StudentID"] %>'>缴费报班</a></div>
+        <div id="divAddBill" runat="server"><a href='<%= "PostSellBill.aspx?StudentID=" + Request.QueryString["StudentID"] + "&module=" + Request.QueryString["module"] %>'>缴费报班</a></div>
         <div id="divOne" runat="server"><a href='<%# "PostOneClass.aspx?StudentID=" + Request.QueryString["StudentID"] %>'>一对一开班</a></div>
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="StuClassID" OnRowDataBound="GridView1_RowDataBound" OnRowDeleting="GridView1_RowDeleting" OnRowEditing="GridView1_RowEditing" OnRowUpdating="GridView1_RowUpdating" OnRowCancelingEdit="GridView1_RowCancelingEdit">
             <Columns>
