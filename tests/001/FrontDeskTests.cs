@@ -183,6 +183,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Desk_bill_goes_on_to_the_students_bill_list_after_asking_to_print()
+        {
+            long sid = NewStudent("开单后列表生");
+            SiteClient c = Admin();
+            Sell(c, sid, "2$0", "1", "2", "10.00");
+            // 询问打印后转去的消费单列表仍是这名学员的
+            c.Get("Register/" + Regex.Match(c.Body, "window.location.href='([^']+)'").Groups[1].Value.Replace("\\u0026", "&"));
+            Assert.Contains(site.Sql("select BillID from Bill where StudentID = " + sid).ToString(), c.Body);
+        }
+
+        [Fact]
         public void Students_class_list_marks_an_enrolment_as_a_renewal()
         {
             long sid = NewStudent("续报生");

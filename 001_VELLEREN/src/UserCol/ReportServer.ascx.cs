@@ -107,8 +107,16 @@ namespace VELLEREN.UserCol
             AskPrint("__mt_PaymentAfterAskPrint", reportID, paymentID.ToString(), name, url);
         }
 
+        /// <summary>
+        /// 询问打印后转到 url；调用的页面交来的地址都去掉了学号，这里接上本页的学号（StudentID），转去的页面仍是这名学员的
+        /// </summary>
         private void AskPrint(string key, int reportID, string keyID, string name, string url)
         {
+            string student = Request.QueryString["StudentID"];
+            if (!string.IsNullOrEmpty(url) && !string.IsNullOrEmpty(student))
+            {
+                url += (url.EndsWith("&") || url.EndsWith("?") ? "" : url.Contains("?") ? "&" : "?") + "StudentID=" + HttpUtility.UrlEncode(student);
+            }
             string go = string.IsNullOrEmpty(url) ? "" : string.Format("window.location.href='{0}';", HttpUtility.JavaScriptStringEncode(url));
             AddScript(key, string.Format(
                 "if(confirm('是否打印{0}？')) window.open('{1}{2}'); {3}",
