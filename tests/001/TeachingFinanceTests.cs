@@ -306,6 +306,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_clerk_pays_a_bill_and_goes_on_to_its_payments()
+        {
+            long stu = NewStudent("财务收款学员");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (21090001, " + stu + ", '财务收款学员', '2026-03-01', 300, 300, 1, '总校', 1, '系统管理员', '2026-03-01')");
+            // 财务员：权限组只有财务（4），权限只有学员充值管理（93）
+            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('cw109b', '财务乙', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
+            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('财务乙', '"
+                + string.Join("|", Enumerable.Range(1, 173).Select(i => i == 93 ? "1" : "0")) + "', '0|0|0|1|0|0|0|0|0|0', '', 1, '', 9)");
+            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+            SiteClient c = new SiteClient(site);
+            c.Login("cw109b", "pw1");
+            c.Get("Register/gopayment.aspx?module=2&studentid=" + stu + "&billid=21090001&geturl=%2fFinance%2fUnpaid.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlPayMethod", "1" }, { "tbxPayMoney", "300" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "确 定" } });
+            // 询问打印后转去的仍是财务的这张账单的支付记录
+            c.Get("Register/" + Regex.Match(c.Body, "window.location.href='([^']+)'").Groups[1].Value.Replace("\\u0026", "&"));
+            Assert.Contains("<span id=\"labBillID\">21090001</span>", c.Body);
+        }
+
+        [Fact]
         public void Fee_item_of_a_bill_is_kept_with_its_period()
         {
             // 前台收费卖出的杂费为其它收费（OtherFee）

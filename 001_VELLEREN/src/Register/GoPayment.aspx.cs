@@ -267,7 +267,7 @@ namespace VELLEREN.Register
                     // refresh does not post the payment again.
                     if (swq.InputPaymentAfterAskPrint)
                     {
-                        ReportServer1.InputPaymentAfterAskPrint(ReportClass.Payment_DefaultID(), paymentid, "充值单", string.Format("GoPayment.aspx?BillID={0}&geturl={1}&",Request.QueryString["BillID"],Server.UrlEncode(Request.QueryString["geturl"])));
+                        ReportServer1.InputPaymentAfterAskPrint(ReportClass.Payment_DefaultID(), paymentid, "充值单", string.Format("GoPayment.aspx?BillID={0}&geturl={1}&module={2}&",Request.QueryString["BillID"],Server.UrlEncode(Request.QueryString["geturl"]),(int)ModuleType));
                     }
                     else
                     {
