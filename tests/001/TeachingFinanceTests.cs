@@ -432,6 +432,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Wallet_top_up_goes_on_to_the_wallet_page_listing_it()
+        {
+            long stu = NewStudent("充值后列出学员");
+            SiteClient c = Admin();
+            c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "现金" }, { "tbxPayMoney", "60" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "tbxRemark", "充值后列出" }, { "btnPost", "保 存" } });
+            // 询问打印后重新打开本页，列出刚录入的收支
+            c.Get(Regex.Match(c.Body, "window.location.href='/([^']+)'").Groups[1].Value.Replace("\\u0026", "&"));
+            Assert.Contains("充值后列出", c.Body);
+        }
+
+        [Fact]
         public void Wallet_record_is_edited_from_the_list()
         {
             long stu = NewStudent("改收支学员");

@@ -92,11 +92,11 @@ namespace VELLEREN.UserCol
         }
 
         /// <summary>
-        /// 录入充值单后询问是否打印
+        /// 录入充值单后询问是否打印，之后重新打开本页（列出刚录入的收支）
         /// </summary>
         public void InputPaymentAfterAskPrint(int reportID, int paymentID, string name)
         {
-            InputPaymentAfterAskPrint(reportID, paymentID, name, null);
+            InputPaymentAfterAskPrint(reportID, paymentID, name, Request.Url.PathAndQuery);
         }
 
         /// <summary>
@@ -108,12 +108,12 @@ namespace VELLEREN.UserCol
         }
 
         /// <summary>
-        /// 询问打印后转到 url；调用的页面交来的地址都去掉了学号，这里接上本页的学号（StudentID），转去的页面仍是这名学员的
+        /// 询问打印后转到 url；调用的页面交来的地址都去掉了学号，这里接上本页的学号（StudentID；地址中已有时不接），转去的页面仍是这名学员的
         /// </summary>
         private void AskPrint(string key, int reportID, string keyID, string name, string url)
         {
             string student = Request.QueryString["StudentID"];
-            if (!string.IsNullOrEmpty(url) && !string.IsNullOrEmpty(student))
+            if (!string.IsNullOrEmpty(url) && !string.IsNullOrEmpty(student) && new QueryString(url.Contains("?") ? url.Substring(url.IndexOf('?')) : "").GetValue("StudentID") == "")
             {
                 url += (url.EndsWith("&") || url.EndsWith("?") ? "" : url.Contains("?") ? "&" : "?") + "StudentID=" + HttpUtility.UrlEncode(student);
             }
