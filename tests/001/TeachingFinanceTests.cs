@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
 using Xunit;
@@ -288,6 +289,42 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_clerk_opens_a_new_bill_from_the_students_bill_list()
+        {
+            long stu = NewStudent("财务开单学员");
+            // 财务员：权限组只有财务（4），权限只有学员消费管理（94）
+            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('cw109', '财务甲', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
+            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('财务', '"
+                + string.Join("|", Enumerable.Range(1, 173).Select(i => i == 94 ? "1" : "0")) + "', '0|0|0|1|0|0|0|0|0|0', '', 1, '', 9)");
+            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+            SiteClient c = new SiteClient(site);
+            c.Login("cw109", "pw1");
+            // 财务打开的学员消费单页（module=2）上的“缴费报班”转到财务的开单页，而不是客服的
+            c.Get("Register/StuBill.aspx?StudentID=" + stu + "&module=2");
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href='([^']+)'>缴费报班<").Groups[1].Value));
+            Assert.Contains("增加消费单-财务", c.Body);
+        }
+
+        [Fact]
+        public void Finance_clerk_pays_a_bill_and_goes_on_to_its_payments()
+        {
+            long stu = NewStudent("财务收款学员");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (21090001, " + stu + ", '财务收款学员', '2026-03-01', 300, 300, 1, '总校', 1, '系统管理员', '2026-03-01')");
+            // 财务员：权限组只有财务（4），权限只有学员充值管理（93）
+            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('cw109b', '财务乙', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
+            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('财务乙', '"
+                + string.Join("|", Enumerable.Range(1, 173).Select(i => i == 93 ? "1" : "0")) + "', '0|0|0|1|0|0|0|0|0|0', '', 1, '', 9)");
+            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+            SiteClient c = new SiteClient(site);
+            c.Login("cw109b", "pw1");
+            c.Get("Register/gopayment.aspx?module=2&studentid=" + stu + "&billid=21090001&geturl=%2fFinance%2fUnpaid.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlPayMethod", "1" }, { "tbxPayMoney", "300" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "确 定" } });
+            // 询问打印后转去的仍是财务的这张账单的支付记录
+            c.Get("Register/" + Regex.Match(c.Body, "window.location.href='([^']+)'").Groups[1].Value.Replace("\\u0026", "&"));
+            Assert.Contains("<span id=\"labBillID\">21090001</span>", c.Body);
+        }
+
+        [Fact]
         public void Fee_item_of_a_bill_is_kept_with_its_period()
         {
             // 前台收费卖出的杂费为其它收费（OtherFee）
@@ -392,6 +429,18 @@ namespace Tests
 
             Assert.Equal(0L, site.Sql("select count(*) from Payment where StudentID = " + stu));
             Assert.Equal(0m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + stu)));
+        }
+
+        [Fact]
+        public void Wallet_top_up_goes_on_to_the_wallet_page_listing_it()
+        {
+            long stu = NewStudent("充值后列出学员");
+            SiteClient c = Admin();
+            c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "现金" }, { "tbxPayMoney", "60" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "tbxRemark", "充值后列出" }, { "btnPost", "保 存" } });
+            // 询问打印后重新打开本页，列出刚录入的收支
+            c.Get(Regex.Match(c.Body, "window.location.href='/([^']+)'").Groups[1].Value.Replace("\\u0026", "&"));
+            Assert.Contains("充值后列出", c.Body);
         }
 
         [Fact]
