@@ -242,7 +242,7 @@ namespace VELLEREN.UserCol
         }
 
         /// <summary>
-        /// 按计量方式显示各行；课时列表由本控件列出时，列 0 到购买数量、总课时、所设课时中最大者
+        /// 按计量方式显示各行；课时列表由本控件列出时，列 0 到购买数量、总课时、所设课时中最大者，所设课时与购买数量带小数时也列出
         /// </summary>
         public override void DataBind()
         {
@@ -257,6 +257,7 @@ namespace VELLEREN.UserCol
                     items.Add(i.ToString());
                 }
                 if (value != decimal.Truncate(value)) items.Add(value.ToString("0.##"));
+                if (Amount != decimal.Truncate(Amount) && Amount != value) items.Add(Amount.ToString("0.##"));
                 // 经数据绑定列出，页面在 DataBind 前所设的 colLessons.Text 随之选中
                 colLessons.DataSource = items;
                 colLessons.DataBind();
