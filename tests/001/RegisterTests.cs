@@ -323,6 +323,24 @@ namespace Tests
         }
 
         [Fact]
+        public void A_leave_remark_typed_as_a_date_is_saved_as_typed()
+        {
+            StudentsUpTo(0);
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21130001, '周五', 1, '总校', 1, 1, '2026-01-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostLeave.aspx?StudentID=21130001");
+            c.Post(new Dictionary<string, string>
+            {
+                { "tbxStartDate", "2026-12-9" }, { "tbxEndDate", "2026/12/14" }, { "tbxRemark", "2026-12-20" }, { "ddlSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+
+            // 备注是文字：照原样保存，不当作日期改写；起止日期按日期保存
+            Assert.Equal("2026-12-20", site.Sql("select Remark from Leave where StudentID = 21130001"));
+            Assert.Equal(new DateTime(2026, 12, 9), Convert.ToDateTime(site.Sql("select StartDate from Leave where StudentID = 21130001")));
+        }
+
+        [Fact]
         public void The_leave_list_finds_a_leave_by_a_card_number_with_leading_zeros()
         {
             StudentsUpTo(0);

@@ -43,7 +43,8 @@ namespace VELLEREN
         }
 
         /// <summary>
-        /// 不指定类型的参数，按值的类型传递（null 为 DBNull）；列名以 Date、Time 结尾或为 Birthday 时，文字按日期传递（空为 DBNull）
+        /// 不指定类型的参数，按值的类型传递（null 为 DBNull）；列名以 Date、Time 结尾或为 Birthday 时，文字按日期传递（空为 DBNull），
+        /// 其余文字按文字传递（备注中的“2026-12-20”照原样保存）
         /// </summary>
         internal static OleDbParameter ParamOf(string name, object value)
         {
@@ -54,6 +55,7 @@ namespace VELLEREN
             }
             OleDbParameter p = new OleDbParameter();
             p.ParameterName = name;
+            if (value is string) p.OleDbType = OleDbType.VarWChar;
             p.Value = value ?? DBNull.Value;
             return p;
         }
