@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -23,10 +22,7 @@ namespace Tests
             site.Sql("insert into Student (StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values ('教务请假生', 1, '总校', 1, 1, '2026-12-01')");
             long sid = (long)site.Sql("select max(StudentID) from Student");
             // 教务员：权限组只有教务（3），权限只有学员请假管理（69）与请假处理（82）
-            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('jw1', '教务甲', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
-            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('教务', '"
-                + string.Join("|", Enumerable.Range(1, 173).Select(i => i == 69 || i == 82 ? "1" : "0")) + "', '0|0|1|0|0|0|0|0|0|0', '', 1, '', 9)");
-            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+            site.Member("jw1", 3, 0, 69, 82);
             SiteClient c = new SiteClient(site);
             c.Login("jw1", "pw1");
             c.Get("Affairs/Leave.aspx");
@@ -46,10 +42,7 @@ namespace Tests
         {
             site.Sql("insert into Student (StudentName, SchoolID, SchoolName, StudentType, UserID, DateAndTime, InsertTime) values ('教务名单生', 1, '总校', 1, 1, '2026-12-01', '2026-12-01')");
             // 教务员：权限组只有教务（3），权限只有学员报名查询（62）
-            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('jw2', '教务乙', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
-            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('教务乙', '"
-                + string.Join("|", Enumerable.Range(1, 173).Select(i => i == 62 ? "1" : "0")) + "', '0|0|1|0|0|0|0|0|0|0', '', 1, '', 9)");
-            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+            site.Member("jw2", 3, 0, 62);
             SiteClient c = new SiteClient(site);
             c.Login("jw2", "pw1");
             // 教务的学员列表（module=1）点开学员，基本信息页仍按教务检查

@@ -287,9 +287,7 @@ namespace Tests
         public void Consultants_phone_home_shows_the_consultant_entries()
         {
             // 只有咨询报名权限组（1）的员工：首页身份为咨询报名，显示 pg1 的客服入口
-            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('gwhome', '顾问首页', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
-            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('顾问首页组', '1|1|1|1|1|1|1|1|1|1', '1|0|0|0|0|0|0|0|0|0', '1|0|0|0|0|0|0|0|0|0|0|0|0|0|0|0', 1, '', 9)");
-            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select UserID from Users where UserName = 'gwhome'), 0)");
+            site.Member("gwhome", 1, 1, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10);
             SiteClient c = new SiteClient(site);
             c.Login("gwhome", "pw1");
             c.Get("Mobile/frame/index.aspx");

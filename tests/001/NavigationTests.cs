@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
 using Xunit;
@@ -57,7 +56,7 @@ namespace Tests
             for (int i = 0; i < rows.Length; i++)
             {
                 string[] f = rows[i].Split(' ');
-                Member("menu" + i, int.Parse(f[1]), 0, int.Parse(f[2]));
+                site.Member("menu" + i, int.Parse(f[1]), 0, int.Parse(f[2]));
                 SiteClient c = new SiteClient(site);
                 c.Login("menu" + i, "pw1");
                 Assert.True(c.Body.Contains("'../" + f[0] + "'"), f[0] + " 不在菜单中");
@@ -79,28 +78,13 @@ namespace Tests
             };
             foreach (var k in cases)
             {
-                Member("tree" + k.Right, k.Group, k.Role, k.Right);
+                site.Member("tree" + k.Right, k.Group, k.Role, k.Right);
                 // 部门树只在浏览器能执行脚本时按角色删节点
                 SiteClient c = new SiteClient(site) { UserAgent = "Mozilla/5.0 (Windows; U; Windows NT 5.1; en-US; rv:1.9.0.1) Gecko/2008070208 Firefox/3.0.1" };
                 c.Login("tree" + k.Right, "pw1");
                 Assert.Contains("href=\"../" + k.Url + "\"", c.Get("frame/" + k.Tree + "Left.aspx"));
                 Assert.DoesNotContain("id=\"labMessage\"", c.Get(k.Url));
             }
-        }
-
-        /// <summary>
-        /// 新员工（密码 pw1）与只有他一人的新用户组：部门 group、角色 role、权限项 purview（0 为无）
-        /// </summary>
-        private void Member(string login, int group, int role, int purview)
-        {
-            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('" + login + "', '" + login + "', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
-            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('" + login + "组', '" + Flags(173, purview) + "', '" + Flags(10, group) + "', '" + Flags(16, role) + "', 1, '', 9)");
-            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
-        }
-
-        private static string Flags(int count, int on)
-        {
-            return string.Join("|", Enumerable.Range(1, count).Select(i => i == on ? "1" : "0"));
         }
     }
 }

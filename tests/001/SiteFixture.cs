@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -68,6 +69,24 @@ namespace Tests
                     return cmd.ExecuteScalar();
                 }
             }
+        }
+
+        /// <summary>
+        /// 新员工 login（姓名同登录名，密码 pw1）与只有他一人的新用户组：部门（权限组）group、角色 role（0 为无）、权限项 purviews
+        /// </summary>
+        public void Member(string login, int group, int role, params int[] purviews)
+        {
+            Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('" + login + "', '" + login + "', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
+            Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('" + login + "组', '" + Flags(173, purviews) + "', '" + Flags(10, group) + "', '" + Flags(16, role) + "', 1, '', 9)");
+            Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+        }
+
+        /// <summary>
+        /// 权限标志串：第 i 项（从 1 起）在 on 中为 1，其余为 0
+        /// </summary>
+        private static string Flags(int count, params int[] on)
+        {
+            return string.Join("|", Enumerable.Range(1, count).Select(i => Array.IndexOf(on, i) >= 0 ? "1" : "0"));
         }
 
         private void Run(string action)

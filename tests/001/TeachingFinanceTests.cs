@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
 using Xunit;
@@ -293,10 +292,7 @@ namespace Tests
         {
             long stu = NewStudent("财务开单学员");
             // 财务员：权限组只有财务（4），权限只有学员消费管理（94）
-            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('cw109', '财务甲', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
-            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('财务', '"
-                + string.Join("|", Enumerable.Range(1, 173).Select(i => i == 94 ? "1" : "0")) + "', '0|0|0|1|0|0|0|0|0|0', '', 1, '', 9)");
-            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+            site.Member("cw109", 4, 0, 94);
             SiteClient c = new SiteClient(site);
             c.Login("cw109", "pw1");
             // 财务打开的学员消费单页（module=2）上的“缴费报班”转到财务的开单页，而不是客服的
@@ -311,10 +307,7 @@ namespace Tests
             long stu = NewStudent("财务收款学员");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (21090001, " + stu + ", '财务收款学员', '2026-03-01', 300, 300, 1, '总校', 1, '系统管理员', '2026-03-01')");
             // 财务员：权限组只有财务（4），权限只有学员充值管理（93）
-            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('cw109b', '财务乙', '" + SiteClient.Md5("pw1") + "', '1.gif', 1, '总校', 1)");
-            site.Sql("insert into UserGroup (UserGroupName, Purview, PurviewGroup, PurviewRole, UserCount, Remark, Orders) values ('财务乙', '"
-                + string.Join("|", Enumerable.Range(1, 173).Select(i => i == 93 ? "1" : "0")) + "', '0|0|0|1|0|0|0|0|0|0', '', 1, '', 9)");
-            site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), (select max(UserID) from Users), 0)");
+            site.Member("cw109b", 4, 0, 93);
             SiteClient c = new SiteClient(site);
             c.Login("cw109b", "pw1");
             c.Get("Register/gopayment.aspx?module=2&studentid=" + stu + "&billid=21090001&geturl=%2fFinance%2fUnpaid.aspx");
