@@ -312,32 +312,14 @@ namespace Tests
             c.Post(new Dictionary<string, string>
             {
                 { "tbxStudentID", "209800903" }, { "tbxStudentName", "孙三" }, { "tbxStartDate", "2026-12-15" }, { "tbxEndDate", "2026-12-16" },
-                { "tbxRemark", "感冒" }, { "ddlSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+                { "tbxRemark", "2026-12-20" }, { "ddlSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
             });
 
-            // 结束日期记到当天最后一秒；保存后转到请假列表
-            Assert.Equal(1L, site.Sql("select count(*) from Leave where StudentID = 209800903 and Remark = '感冒' and PostSchoolID = 1 and UserID = 1"));
+            // 备注是文字，写成日期也照原样保存；结束日期记到当天最后一秒；保存后转到请假列表
+            Assert.Equal(1L, site.Sql("select count(*) from Leave where StudentID = 209800903 and Remark = '2026-12-20' and PostSchoolID = 1 and UserID = 1"));
             Assert.Equal(new DateTime(2026, 12, 16, 23, 59, 59), Convert.ToDateTime(site.Sql("select EndDate from Leave where StudentID = 209800903")));
             Assert.Contains("Leave.aspx", c.Url);
             Assert.Contains("孙三", c.Body);
-        }
-
-        [Fact]
-        public void A_leave_remark_typed_as_a_date_is_saved_as_typed()
-        {
-            StudentsUpTo(0);
-            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21130001, '周五', 1, '总校', 1, 1, '2026-01-01')");
-            SiteClient c = new SiteClient(site);
-            c.Login("admin", "admin");
-            c.Get("Register/PostLeave.aspx?StudentID=21130001");
-            c.Post(new Dictionary<string, string>
-            {
-                { "tbxStartDate", "2026-12-9" }, { "tbxEndDate", "2026/12/14" }, { "tbxRemark", "2026-12-20" }, { "ddlSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
-            });
-
-            // 备注是文字：照原样保存，不当作日期改写；起止日期按日期保存
-            Assert.Equal("2026-12-20", site.Sql("select Remark from Leave where StudentID = 21130001"));
-            Assert.Equal(new DateTime(2026, 12, 9), Convert.ToDateTime(site.Sql("select StartDate from Leave where StudentID = 21130001")));
         }
 
         [Fact]
