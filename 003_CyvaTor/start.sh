@@ -16,7 +16,7 @@ start)
     mkdir -p "$RUN" "$PACKS"
     # 更新程序在站点目录中运行：它检查 bin/VELLEREN.dll 与 web.config，补丁包解到这里
     cp "$OUT"/*.exe "$OUT"/*.dll "$OUT"/*.config "$OUT"/libuser32.so "$SITE/"
-    sed -i "s#http://127.0.0.1:[0-9]*/#http://127.0.0.1:$PORT/#" "$SITE/CyvaTor.exe.config"
+    sed -i "s#http://127.0.0.1:[0-9]*/#http://127.0.0.1:$PORT/#" "$SITE/update.exe.config"
     # 程序找的是 web.config（Windows 不分大小写）；站点中的 Web.config 以链接提供
     if [ ! -e "$SITE/web.config" ] && [ -e "$SITE/Web.config" ]; then
         ln -s Web.config "$SITE/web.config"
@@ -25,14 +25,14 @@ start)
     if ! ls "$PACKS"/*.telbenia >/dev/null 2>&1; then
         mkdir -p "$RUN/pack"
         echo "示例补丁包" > "$RUN/pack/ServicePack.txt"
-        csharp -r:"$SITE/CyvaTor.exe" -e "TELBENIA.TELBENIACompress.Compress(\"$RUN/pack/\", \"$PACKS/VELLEREN_9.001.telbenia\");"
+        csharp -r:"$SITE/update.exe" -e "TELBENIA.TELBENIACompress.Compress(\"$RUN/pack/\", \"$PACKS/VELLEREN_9.001.telbenia\");"
     fi
     mono stubs/UpdateServer/bin/UpdateServer.exe "$PORT" "$PACKS" > "$RUN/server.log" 2>&1 &
     echo $! > "$RUN/server.pid"
     Xvfb ":$DISPLAY_NO" -screen 0 1024x768x24 -nolisten tcp > "$RUN/xvfb.log" 2>&1 &
     echo $! > "$RUN/xvfb.pid"
     sleep 2
-    (cd "$SITE" && DISPLAY=":$DISPLAY_NO" mono CyvaTor.exe > "$RUN/app.log" 2>&1 & echo $! > "$RUN/app.pid")
+    (cd "$SITE" && DISPLAY=":$DISPLAY_NO" mono update.exe > "$RUN/app.log" 2>&1 & echo $! > "$RUN/app.pid")
     echo "更新程序在 DISPLAY=:$DISPLAY_NO 上；截图：DISPLAY=:$DISPLAY_NO import -window root /tmp/shot.png"
     ;;
 stop)

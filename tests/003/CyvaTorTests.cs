@@ -70,6 +70,13 @@ namespace Tests
         }
 
         [Fact]
+        public void Updater_is_the_update_exe_that_the_installers_start_menu_shortcut_opens()
+        {
+            // 005、006 的“升级”快捷方式指向 update.exe，Update 的自我更新也先把 update.exe 移开
+            Assert.Equal("update.exe", Path.GetFileName(typeof(CyvaTor.Default).Assembly.Location));
+        }
+
+        [Fact]
         public void Download_job_fetches_pack_from_server_and_unpacks_it_into_the_program_folder()
         {
             // 更新程序的目录（Application.StartupPath）须有 bin\VELLEREN.dll 与 web.config
