@@ -81,6 +81,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Class_statistics_count_the_bill_items_of_the_class_and_only_renewals_as_renewed()
+        {
+            site.Sql("insert into Course (CourseName, CourseTypeID, UnitPrice, LessonMinute, Orders, LockState, UnitID, UnitName) values ('钢琴', 1, 100, 45, 1, 1, 1, '课时')");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons) values (21170001, '续报班', (select max(CourseID) from Course), '钢琴', 1, '总校', 10)");
+            // 一个新增（1）、一个续报（2）的课程收费项报了此班（KeyID），另一项报的是别的班
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, KeyID, ContinueReg) values (21170001, 1, '钢琴', 1, 100, 10, 21170001, 1)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, KeyID, ContinueReg) values (21170002, 1, '钢琴', 1, 100, 5, 21170001, 2)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, KeyID, ContinueReg) values (21170003, 21170001, '钢琴', 1, 100, 5, 21170099, 2)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            Assert.Contains("<span title='1/2'>", c.Get("Chart/Affairs_Class.aspx?ClassID=21170001"));
+        }
+
+        [Fact]
         public void Teacher_lesson_analysis_counts_lessons_pay_and_consumed_fees()
         {
             SeedLessons();

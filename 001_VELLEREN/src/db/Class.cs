@@ -229,7 +229,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 续报率：{ 选班数, 已续报数 }；Type 为 1 时按选班，否则按消费明细
+            /// 续报率：{ 选班数, 已续报数（ContinueReg 为 2）}；Type 为 1 时按选班，否则按消费明细（KeyID 为所报班级）
             /// </summary>
             public static string[] GetContinueReg(int Type, int ClassID)
             {
@@ -237,12 +237,12 @@ namespace VELLEREN
                 if (Type == 1)
                 {
                     all = getInt("Select count(*) from StuClass where ClassID = @ClassID", true, Param("@ClassID", OleDbType.Integer, ClassID));
-                    reg = getInt("Select count(*) from StuClass where ClassID = @ClassID and ContinueReg > 0", true, Param("@ClassID", OleDbType.Integer, ClassID));
+                    reg = getInt("Select count(*) from StuClass where ClassID = @ClassID and ContinueReg = 2", true, Param("@ClassID", OleDbType.Integer, ClassID));
                 }
                 else
                 {
-                    all = getInt("Select count(*) from BillItem where ProductType = 1 and ProductID = @ClassID", true, Param("@ClassID", OleDbType.Integer, ClassID));
-                    reg = getInt("Select count(*) from BillItem where ProductType = 1 and ProductID = @ClassID and ContinueReg > 0", true, Param("@ClassID", OleDbType.Integer, ClassID));
+                    all = getInt("Select count(*) from BillItem where ProductType = 1 and KeyID = @ClassID", true, Param("@ClassID", OleDbType.Integer, ClassID));
+                    reg = getInt("Select count(*) from BillItem where ProductType = 1 and KeyID = @ClassID and ContinueReg = 2", true, Param("@ClassID", OleDbType.Integer, ClassID));
                 }
                 return new string[] { all.ToString(), reg.ToString() };
             }

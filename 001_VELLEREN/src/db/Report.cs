@@ -222,13 +222,13 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 一个班级的试听（0）、新增（1）、续报（2）人数（Name、ID、Value）：Type 1 按选班，其它按消费单的班级收费项
+            /// 一个班级的试听（0）、新增（1）、续报（2）人数（Name、ID、Value）：Type 1 按选班，其它按消费单中报此班（KeyID）的课程收费项
             /// </summary>
             public static DataTable Affairs_Class_ContinueReg(int ClassID, int Type)
             {
                 string sql = Type == 1
                     ? "Select '' as Name, ContinueReg as ID, count(*) as Value from StuClass where ClassID = @ClassID group by ContinueReg"
-                    : "Select '' as Name, ContinueReg as ID, count(*) as Value from BillItem where ProductType = 1 and ProductID = @ClassID group by ContinueReg";
+                    : "Select '' as Name, ContinueReg as ID, count(*) as Value from BillItem where ProductType = 1 and KeyID = @ClassID group by ContinueReg";
                 return Query(sql + " order by ContinueReg", Param("@ClassID", OleDbType.Integer, ClassID));
             }
 
