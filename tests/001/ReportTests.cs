@@ -67,11 +67,12 @@ namespace Tests
         }
 
         [Fact]
-        public void Course_income_chart_sums_the_class_items_after_discount()
+        public void Course_income_chart_sums_the_course_items_after_discount()
         {
-            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName) values (1090, '收入班', 1, '英语', 1, '总校')");
+            // 收费页记的课程收费项：ProductID 为课程，KeyID 为所报的班级
+            site.Sql("insert into Course (CourseName, CourseTypeID, UnitPrice, LessonMinute, Orders, LockState, UnitID, UnitName) values ('英语', 1, 100, 45, 1, 1, 1, '课时')");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (20260705000001, 1, '张三', '2026-07-05 10:00:00', 1, '总校', 1, '系统管理员')");
-            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount) values (20260705000001, 1090, '收入班', 1, 100, 10, -100)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, KeyID) values (20260705000001, (select max(CourseID) from Course), '英语', 1, 100, 10, -100, 1090)");
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             c.Referer = "http://127.0.0.1:" + site.Port + "/Chart/Finance_Course.aspx";
