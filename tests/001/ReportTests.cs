@@ -67,6 +67,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Income_chart_by_bills_sums_the_sales_bills_without_the_return_bills()
+        {
+            // 一张消费单实收 300，一张退货单（BillTypeID 0）退回 50：按消费单的收入为 300
+            site.Sql("insert into Bill (BillID, BillTypeID, StudentID, StudentName, DateAndTime, Payed, PostSchoolID, PostSchoolName, UserID, TrueName) values (21170011, 1, 1, '张三', '2026-09-10 10:00:00', 300, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into Bill (BillID, BillTypeID, StudentID, StudentName, DateAndTime, Payed, PostSchoolID, PostSchoolName, UserID, TrueName) values (21170012, 0, 1, '张三', '2026-09-10 11:00:00', 50, 1, '总校', 1, '系统管理员')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Referer = "http://127.0.0.1:" + site.Port + "/Chart/Finance_Income.aspx";
+            Assert.Contains("<td>总校</td><td>300</td>", Flat(c.Get("Report/SilverReport.aspx?reportDb=" + Uri.EscapeDataString("今日各校区收入") + "&StartDate=2026-09-10&EndDate=2026-09-10&Type=1")));
+        }
+
+        [Fact]
         public void Course_income_chart_sums_the_course_items_after_discount()
         {
             // 收费页记的课程收费项：ProductID 为课程，KeyID 为所报的班级

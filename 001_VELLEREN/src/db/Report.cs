@@ -147,11 +147,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 各校区消费单的实收（Name、Value、PostSchoolID）
+            /// 各校区消费单（BillTypeID 1，不含退货单）的实收（Name、Value、PostSchoolID）
             /// </summary>
             public static DataTable GetBill(string StartDate, string EndDate, int Items)
             {
-                return DateQuery("Select max(PostSchoolName) as Name, sum(Payed) as Value, PostSchoolID from Bill", "DateAndTime", "PostSchoolID", 0, StartDate, EndDate, "group by PostSchoolID");
+                return DateQuery("Select max(PostSchoolName) as Name, sum(Payed) as Value, PostSchoolID from Bill", "DateAndTime", "PostSchoolID", 0, StartDate, EndDate, "and BillTypeID = 1 group by PostSchoolID");
             }
 
             /// <summary>
@@ -171,11 +171,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 一个校区（0 为所有校区）每张消费单的实收（DateAndTime、PayMoney）
+            /// 一个校区（0 为所有校区）每张消费单（不含退货单）的实收（DateAndTime、PayMoney）
             /// </summary>
             public static DataTable GetBill(int SchoolID, string StartDate, string EndDate)
             {
-                return DateQuery("Select DateAndTime, Payed as PayMoney from Bill", "DateAndTime", "PostSchoolID", SchoolID, StartDate, EndDate, "");
+                return DateQuery("Select DateAndTime, Payed as PayMoney from Bill", "DateAndTime", "PostSchoolID", SchoolID, StartDate, EndDate, "and BillTypeID = 1");
             }
 
             /// <summary>
