@@ -67,17 +67,44 @@ namespace Tests
         }
 
         [Fact]
-        public void Course_income_chart_sums_the_class_items_after_discount()
+        public void Income_chart_by_bills_sums_the_sales_bills_without_the_return_bills()
         {
-            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName) values (1090, '收入班', 1, '英语', 1, '总校')");
+            // 一张消费单实收 300，一张退货单（BillTypeID 0）退回 50：按消费单的收入为 300
+            site.Sql("insert into Bill (BillID, BillTypeID, StudentID, StudentName, DateAndTime, Payed, PostSchoolID, PostSchoolName, UserID, TrueName) values (21170011, 1, 1, '张三', '2026-09-10 10:00:00', 300, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into Bill (BillID, BillTypeID, StudentID, StudentName, DateAndTime, Payed, PostSchoolID, PostSchoolName, UserID, TrueName) values (21170012, 0, 1, '张三', '2026-09-10 11:00:00', 50, 1, '总校', 1, '系统管理员')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Referer = "http://127.0.0.1:" + site.Port + "/Chart/Finance_Income.aspx";
+            Assert.Contains("<td>总校</td><td>300</td>", Flat(c.Get("Report/SilverReport.aspx?reportDb=" + Uri.EscapeDataString("今日各校区收入") + "&StartDate=2026-09-10&EndDate=2026-09-10&Type=1")));
+        }
+
+        [Fact]
+        public void Course_income_chart_sums_the_course_items_after_discount()
+        {
+            // 收费页记的课程收费项：ProductID 为课程，KeyID 为所报的班级
+            site.Sql("insert into Course (CourseName, CourseTypeID, UnitPrice, LessonMinute, Orders, LockState, UnitID, UnitName) values ('英语', 1, 100, 45, 1, 1, 1, '课时')");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (20260705000001, 1, '张三', '2026-07-05 10:00:00', 1, '总校', 1, '系统管理员')");
-            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount) values (20260705000001, 1090, '收入班', 1, 100, 10, -100)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, KeyID) values (20260705000001, (select max(CourseID) from Course), '英语', 1, 100, 10, -100, 1090)");
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             c.Referer = "http://127.0.0.1:" + site.Port + "/Chart/Finance_Course.aspx";
             string b = Flat(c.Get("Report/SilverReport.aspx?reportDb=" + Uri.EscapeDataString("课程收入分布") + "&StartDate=2026-07-01&EndDate=2026-07-31&SchoolID=0&SchoolName=x&items=10&Chart=0"));
             // 10 课时 × 100 − 优惠 100
             Assert.Contains("<td>英语</td><td>900</td>", b);
+        }
+
+        [Fact]
+        public void Class_statistics_count_the_bill_items_of_the_class_and_only_renewals_as_renewed()
+        {
+            site.Sql("insert into Course (CourseName, CourseTypeID, UnitPrice, LessonMinute, Orders, LockState, UnitID, UnitName) values ('钢琴', 1, 100, 45, 1, 1, 1, '课时')");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons) values (21170001, '续报班', (select max(CourseID) from Course), '钢琴', 1, '总校', 10)");
+            // 一个新增（1）、一个续报（2）的课程收费项报了此班（KeyID），另一项报的是别的班
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, KeyID, ContinueReg) values (21170001, 1, '钢琴', 1, 100, 10, 21170001, 1)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, KeyID, ContinueReg) values (21170002, 1, '钢琴', 1, 100, 5, 21170001, 2)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, KeyID, ContinueReg) values (21170003, 21170001, '钢琴', 1, 100, 5, 21170099, 2)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            Assert.Contains("<span title='1/2'>", c.Get("Chart/Affairs_Class.aspx?ClassID=21170001"));
         }
 
         [Fact]

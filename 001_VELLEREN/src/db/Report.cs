@@ -147,11 +147,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 各校区消费单的实收（Name、Value、PostSchoolID）
+            /// 各校区消费单（BillTypeID 1，不含退货单）的实收（Name、Value、PostSchoolID）
             /// </summary>
             public static DataTable GetBill(string StartDate, string EndDate, int Items)
             {
-                return DateQuery("Select max(PostSchoolName) as Name, sum(Payed) as Value, PostSchoolID from Bill", "DateAndTime", "PostSchoolID", 0, StartDate, EndDate, "group by PostSchoolID");
+                return DateQuery("Select max(PostSchoolName) as Name, sum(Payed) as Value, PostSchoolID from Bill", "DateAndTime", "PostSchoolID", 0, StartDate, EndDate, "and BillTypeID = 1 group by PostSchoolID");
             }
 
             /// <summary>
@@ -171,11 +171,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 一个校区（0 为所有校区）每张消费单的实收（DateAndTime、PayMoney）
+            /// 一个校区（0 为所有校区）每张消费单（不含退货单）的实收（DateAndTime、PayMoney）
             /// </summary>
             public static DataTable GetBill(int SchoolID, string StartDate, string EndDate)
             {
-                return DateQuery("Select DateAndTime, Payed as PayMoney from Bill", "DateAndTime", "PostSchoolID", SchoolID, StartDate, EndDate, "");
+                return DateQuery("Select DateAndTime, Payed as PayMoney from Bill", "DateAndTime", "PostSchoolID", SchoolID, StartDate, EndDate, "and BillTypeID = 1");
             }
 
             /// <summary>
@@ -187,12 +187,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 消费单中班级（课程）收费项按课程统计（Name、Value、CourseID）
+            /// 消费单中的课程收费项（ProductID 为课程编号）按课程统计（Name、Value、CourseID）
             /// </summary>
             public static DataTable Finance_Course(int SchoolID, string StartDate, string EndDate, int Items)
             {
-                return DateQuery("Select max(Class.CourseName) as Name, sum(BillItem.UnitPrice * BillItem.Amount + BillItem.Discount) as Value, Class.CourseID from (BillItem inner join Bill on BillItem.BillID = Bill.BillID) inner join Class on BillItem.ProductID = Class.ClassID",
-                    "Bill.DateAndTime", "Bill.PostSchoolID", SchoolID, StartDate, EndDate, "and BillItem.ProductType = 1 group by Class.CourseID");
+                return DateQuery("Select max(Course.CourseName) as Name, sum(BillItem.UnitPrice * BillItem.Amount + BillItem.Discount) as Value, Course.CourseID from (BillItem inner join Bill on BillItem.BillID = Bill.BillID) inner join Course on BillItem.ProductID = Course.CourseID",
+                    "Bill.DateAndTime", "Bill.PostSchoolID", SchoolID, StartDate, EndDate, "and BillItem.ProductType = 1 group by Course.CourseID");
             }
 
             /// <summary>
@@ -222,13 +222,13 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 一个班级的试听（0）、新增（1）、续报（2）人数（Name、ID、Value）：Type 1 按选班，其它按消费单的班级收费项
+            /// 一个班级的试听（0）、新增（1）、续报（2）人数（Name、ID、Value）：Type 1 按选班，其它按消费单中报此班（KeyID）的课程收费项
             /// </summary>
             public static DataTable Affairs_Class_ContinueReg(int ClassID, int Type)
             {
                 string sql = Type == 1
                     ? "Select '' as Name, ContinueReg as ID, count(*) as Value from StuClass where ClassID = @ClassID group by ContinueReg"
-                    : "Select '' as Name, ContinueReg as ID, count(*) as Value from BillItem where ProductType = 1 and ProductID = @ClassID group by ContinueReg";
+                    : "Select '' as Name, ContinueReg as ID, count(*) as Value from BillItem where ProductType = 1 and KeyID = @ClassID group by ContinueReg";
                 return Query(sql + " order by ContinueReg", Param("@ClassID", OleDbType.Integer, ClassID));
             }
 
