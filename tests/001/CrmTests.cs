@@ -73,6 +73,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Follow_up_saved_unchanged_from_its_edit_row_keeps_its_text()
+        {
+            SiteClient c = Admin();
+            PostPotential(c, "周八", "13800000081");
+            long id = (long)site.Sql("select PotentialID from Potential where PotentialName = '周八'");
+            c.Get("Consultant/Reply.aspx?PotentialID=" + id);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlStatus" }, { "ddlStatus", "1" }, { "ddlStatusReason", "0" } });
+            c.Post(new Dictionary<string, string> { { "ddlStatus", "1" }, { "ddlStatusReason", "0" }, { "tbxContent", "约了试听" }, { "tbxNextReplyDate", "2026-12-20" }, { "btnSubmit", "确 定" } });
+
+            // 编辑这条回访，不改内容就保存：浏览器送回编辑框显示的内容（只去掉开头的一个换行）
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "DataList1$ctl00$lbnEdit" } });
+            string shown = System.Text.RegularExpressions.Regex.Match(c.Body, "name=\"DataList1\\$ctl00\\$tBody\"[^>]*>\r?\n?([^<]*)</textarea>").Groups[1].Value;
+            string time = System.Text.RegularExpressions.Regex.Match(c.Body, "value=\"([^\"]*)\" name=\"DataList1\\$ctl00\\$dtime\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "DataList1$ctl00$lbnUpdate" }, { "DataList1$ctl00$dtime", time }, { "DataList1$ctl00$ddlStatus", "1" }, { "DataList1$ctl00$ddlStatusReason", "0" }, { "DataList1$ctl00$tBody", HttpUtility.HtmlDecode(shown) } });
+            Assert.Equal("约了试听", site.Sql("select Content from Reply where PotentialID = " + id));
+        }
+
+        [Fact]
         public void Prospect_registered_on_the_search_end_date_is_listed()
         {
             SiteClient c = Admin();
