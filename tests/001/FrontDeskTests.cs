@@ -209,6 +209,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Trial_enrolment_saved_unchanged_from_the_class_list_stays_a_trial()
+        {
+            long sid = NewStudent("试听生");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, ContinueReg, SchoolID, SchoolName, UserID, TrueName) values (" + sid + ", '试听生', 20260001, '钢琴一班', '2026-12-01', 1, 10, 100, 1, 0, 1, '总校', 1, '系统管理员')");
+            SiteClient c = Admin();
+            c.Get("Register/StuClass.aspx?StudentID=" + sid);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            // 浏览器送回编辑行选中的项（没有选中的项时为第一项）
+            string list = Regex.Match(c.Body, "name=\"GridView1\\$ctl02\\$ddlContinueReg\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Groups[1].Value;
+            Match chosen = Regex.Match(list, "selected=\"selected\" value=\"([^\"]*)\"");
+            string value = chosen.Success ? chosen.Groups[1].Value : Regex.Match(list, "value=\"([^\"]*)\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl00" }, { "__EVENTARGUMENT", "" }, { "GridView1$ctl02$ddlContinueReg", value } });
+            Assert.Equal(0L, Convert.ToInt64(site.Sql("select ContinueReg from StuClass where StudentID = " + sid)));
+        }
+
+        [Fact]
         public void Consumption_sign_in_records_the_students_lessons_and_not_on_a_classmates_page()
         {
             long a = NewStudent("签到甲"), b = NewStudent("签到乙");

@@ -23,7 +23,7 @@
                 <asp:BoundField DataField="DateAndTime" HeaderText="报班日期" ReadOnly="True" DataFormatString="{0:yyyy-MM-dd}" />
                 <asp:TemplateField HeaderText="新增/续报">
                     <ItemTemplate><%# VELLEREN.SafeConverter.Items.GetStuClassType(Eval("ContinueReg")) %></ItemTemplate>
-                    <EditItemTemplate><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="1">新增</asp:ListItem><asp:ListItem Value="2">续报</asp:ListItem></asp:DropDownList></EditItemTemplate>
+                    <EditItemTemplate><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="-1">待定</asp:ListItem><asp:ListItem Value="0">试听</asp:ListItem><asp:ListItem Value="1">新增</asp:ListItem><asp:ListItem Value="2">续报</asp:ListItem></asp:DropDownList></EditItemTemplate>
                 </asp:TemplateField>
                 <asp:CommandField ShowEditButton="True" HeaderText="编辑" />
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />

@@ -23,7 +23,7 @@
                 <asp:BoundField DataField="BackAmount" HeaderText="已退" ReadOnly="True" DataFormatString="{0:0.##}" />
                 <asp:TemplateField HeaderText="新增/续报">
                     <ItemTemplate><%# VELLEREN.SafeConverter.Items.GetStuClassType(Eval("ContinueReg")) %> <asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" Text="编辑"></asp:LinkButton></ItemTemplate>
-                    <EditItemTemplate><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="1">新增</asp:ListItem><asp:ListItem Value="2">续报</asp:ListItem></asp:DropDownList>
+                    <EditItemTemplate><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="-1">待定</asp:ListItem><asp:ListItem Value="0">试听</asp:ListItem><asp:ListItem Value="1">新增</asp:ListItem><asp:ListItem Value="2">续报</asp:ListItem></asp:DropDownList>
                         <asp:LinkButton ID="lbnUpdate" runat="server" CommandName="Update" Text="保存"></asp:LinkButton> <asp:LinkButton ID="lbnCancel" runat="server" CommandName="Cancel" Text="取消"></asp:LinkButton></EditItemTemplate>
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="状态">
