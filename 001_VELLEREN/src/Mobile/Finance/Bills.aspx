@@ -22,7 +22,7 @@
                     <asp:Panel ID="plItem" runat="server">
                         <asp:LinkButton ID="lbnSelect" runat="server" CommandName="Select" CommandArgument='<%# Eval("BillID") %>'><b><%# Eval("BillID") %></b></asp:LinkButton>
                         <%# Eval("StudentID") %> <%# Eval("StudentName") %> <%# Eval("DateAndTime", "{0:yyyy-MM-dd HH:mm}") %> <%# Eval("TrueName") %>
-                        <asp:HyperLink ID="hlkEdit" runat="server" Text="编辑" NavigateUrl='<%# "PostSellBill.aspx?BillID=" + Eval("BillID") + "&StudentID=" + Eval("StudentID") %>'></asp:HyperLink>
+                        <asp:HyperLink ID="hlkEdit" runat="server" Text="编辑" NavigateUrl='<%# (Eval("BillTypeID").ToString() == "0" ? "PostOutBill" : "PostSellBill") + ".aspx?BillID=" + Eval("BillID") + "&StudentID=" + Eval("StudentID") %>'></asp:HyperLink>
                         <a href="#" onclick='return __mt_PrintConfirm(<%# Eval("BillID") %>);'>打印</a>
                         <span id="divDelete" runat="server" class="lab_button"><asp:LinkButton ID="lbnDelete" runat="server" CommandName="Delete" CommandArgument='<%# Eval("BillID") %>' Text="删除" OnClientClick="return confirm('确定删除吗？');"></asp:LinkButton></span>
                     </asp:Panel>
