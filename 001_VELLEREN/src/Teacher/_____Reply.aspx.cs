@@ -195,7 +195,8 @@ namespace VELLEREN.Teacher
             int cid = Convert.ToInt32(DataList1.DataKeys[e.Item.ItemIndex]);
 
 
-            db.Student.UpdateStuReplyTran(dtime.Text, tBody.Text, cid);
+            // 编辑框的内容前带着页面输出时的缩进（制表符），去掉后保存，原样保存不改内容
+            db.Student.UpdateStuReplyTran(dtime.Text, tBody.Text.Trim(), cid);
 
 
             DataList1.EditItemIndex = -1;
