@@ -151,6 +151,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Out_bill_opens_from_the_students_bill_list_on_the_out_bill_form_and_saves()
+        {
+            long sid = NewStudent("退货编辑生");
+            SiteClient c = Admin();
+            Sell(c, sid, "2$0", "1", "5", "10.00");
+            c.Get("Register/StuProduct.aspx?StudentID=" + sid);
+            Match box = Regex.Match(c.Body, "name=\"([^\"]*cbxProductID)\" [^>]*value=\"(\\d+)\"");
+            c.Post(new Dictionary<string, string> { { box.Groups[1].Value, box.Groups[2].Value }, { "btnBack", "退 费" } });
+            Dictionary<string, string> f = new Dictionary<string, string> { { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxPayed", "50.00" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" } };
+            c.Post(new Dictionary<string, string>(f) { { "btnPost", "退 货" } });
+            string bill = site.Sql("select BillID from Bill where BillTypeID = 0 and StudentID = " + sid).ToString();
+
+            // 消费单列表中退货单的“编辑”打开退货页（不是收费页），改备注后保存
+            c.Get("Register/StuBill.aspx?StudentID=" + sid);
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"([^\"]*BillID=" + bill + "[^\"]*)\"").Groups[1].Value));
+            Assert.Contains("学员退货登记", c.Body);
+            c.Post(new Dictionary<string, string>(f) { { "tbxRemark", "退回五次" }, { "btnPost", "更新" } });
+            Assert.Equal("退回五次", site.Sql("select Remark from Bill where BillID = " + bill));
+        }
+
+        [Fact]
         public void Service_bought_on_a_bill_is_opened_and_used_once()
         {
             long sid = NewStudent("服务生");
@@ -206,6 +227,22 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl00" }, { "__EVENTARGUMENT", "" }, { "GridView1$ctl02$ddlContinueReg", "2" } });
             Assert.Equal(2L, Convert.ToInt64(site.Sql("select ContinueReg from StuClass where StudentID = " + sid)));
             Assert.Contains("续报", c.Body);
+        }
+
+        [Fact]
+        public void Trial_enrolment_saved_unchanged_from_the_class_list_stays_a_trial()
+        {
+            long sid = NewStudent("试听生");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, ContinueReg, SchoolID, SchoolName, UserID, TrueName) values (" + sid + ", '试听生', 20260001, '钢琴一班', '2026-12-01', 1, 10, 100, 1, 0, 1, '总校', 1, '系统管理员')");
+            SiteClient c = Admin();
+            c.Get("Register/StuClass.aspx?StudentID=" + sid);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            // 浏览器送回编辑行选中的项（没有选中的项时为第一项）
+            string list = Regex.Match(c.Body, "name=\"GridView1\\$ctl02\\$ddlContinueReg\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Groups[1].Value;
+            Match chosen = Regex.Match(list, "selected=\"selected\" value=\"([^\"]*)\"");
+            string value = chosen.Success ? chosen.Groups[1].Value : Regex.Match(list, "value=\"([^\"]*)\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl00" }, { "__EVENTARGUMENT", "" }, { "GridView1$ctl02$ddlContinueReg", value } });
+            Assert.Equal(0L, Convert.ToInt64(site.Sql("select ContinueReg from StuClass where StudentID = " + sid)));
         }
 
         [Fact]
