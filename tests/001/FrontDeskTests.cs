@@ -117,7 +117,9 @@ namespace Tests
 
             site.Sql("update StuCourse set Remark = '周末用' where StuCourseID = " + pkg);
             Assert.Contains("周末用", c.Get("Register/PostStuCourse.aspx?StudentID=" + sid + "&StuCourseID=" + pkg));
-            c.Post(new Dictionary<string, string> { { "tbxTitle", "钢琴十课时" }, { "ddlUseScope", "0" }, { "ddlStuClass", "0" }, { "ddlLockState", "1" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+            // 选“全部课程”：课时包列表按首版的范围码显示为“共享”
+            string all = Regex.Match(c.Body, "<option[^>]*value=\"(\\d)\">全部课程<").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "tbxTitle", "钢琴十课时" }, { "ddlUseScope", all }, { "ddlStuClass", "0" }, { "ddlLockState", "1" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
             Assert.Contains("钢琴十课时", c.Body);
 
             // 退 2 课时：按课价退回钱包，课时包余 8 课时；退的多于所余的不受理
@@ -126,6 +128,7 @@ namespace Tests
             Assert.Equal(200m, Convert.ToDecimal(site.Sql("select TotalPrice from BackLessons where StuCourseID = " + pkg)));
             Assert.Equal(200m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + sid)));
             Assert.Contains("余：8", c.Get("Register/StuCourse.aspx?StudentID=" + sid));
+            Assert.Contains("共享", c.Body);
             c.Get("Register/BackLessons.aspx?StuCourseID=" + pkg);
             Exception ex = Assert.ThrowsAny<Exception>(() => c.Post(new Dictionary<string, string> { { "tbxLessons", "9" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "退课时" } }));
             Assert.Contains("课时超出总量", ex.Message);

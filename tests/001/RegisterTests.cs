@@ -108,11 +108,11 @@ namespace Tests
         }
 
         /// <summary>
-        /// 学员买了一个 10 课时的钢琴课时包，以一对一开班页用它开班并报班
+        /// 学员买了一个 10 课时、用于钢琴课（范围 1 指定课程）的课时包，以一对一开班页用它开班并报班
         /// </summary>
         private void PostOneClass(SiteClient c, int studentID)
         {
-            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UseScope, LockState) values (" + studentID + ", '钢琴10课时', 1, '钢琴', 1000, 10, 100, 0, 1)");
+            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UseScope, LockState) values (" + studentID + ", '钢琴10课时', 1, '钢琴', 1000, 10, 100, 1, 1)");
             string stuCourseID = site.Sql("select max(StuCourseID) from StuCourse").ToString();
             c.Get("Register/PostOneClass.aspx?StudentID=" + studentID);
             string classID = Regex.Match(c.Body, "value=\"(\\d+)\" name=\"tbxClassID\"").Groups[1].Value;

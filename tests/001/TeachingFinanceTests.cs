@@ -346,7 +346,7 @@ namespace Tests
             long course = (long)site.Sql("select CourseID from Course where CourseName = '钢琴'");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (21030001, " + stu + ", '财务选班学员', '2026-03-01', 1000, 1000, 1, '总校', 1, '系统管理员')");
             site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceState) values (21030001, " + course + ", '钢琴', 1, 1, 100, 10, 1, '课时', 1)");
-            site.Sql("insert into StuCourse (StudentID, Title, CourseType, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UnitID, UnitName, UseState, LockState, PostSchoolID, UserID) values (" + stu + ", '财务钢琴课时包', 1, " + course + ", '钢琴', 1000, 10, 100, 1, '课时', 1, 1, 1, 1)");
+            site.Sql("insert into StuCourse (StudentID, Title, CourseType, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UnitID, UnitName, UseScope, UseState, LockState, PostSchoolID, UserID) values (" + stu + ", '财务钢琴课时包', 1, " + course + ", '钢琴', 1000, 10, 100, 1, '课时', 1, 1, 1, 1, 1)");
             SiteClient c = Admin();
             c.Get("Finance/StuProduct.aspx?StudentID=" + stu);
             c.Get("Finance/" + Href(c.Body, "已选班"));

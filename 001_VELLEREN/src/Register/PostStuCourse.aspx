@@ -17,10 +17,10 @@
             <tr><th>课时单价</th><td><asp:Label ID="labUnitPrice" runat="server"></asp:Label></td></tr>
             <tr><th>有效期</th><td><asp:TextBox ID="tbxStartDate" runat="server"></asp:TextBox> 至 <asp:TextBox ID="tbxEndDate" runat="server"></asp:TextBox></td></tr>
             <tr><th>使用范围</th><td><asp:DropDownList ID="ddlUseScope" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlUseScope_SelectedIndexChanged">
-                <asp:ListItem Value="0">全部课程</asp:ListItem>
-                <asp:ListItem Value="1">本班课程</asp:ListItem>
-                <asp:ListItem Value="2">指定课程</asp:ListItem>
-                <asp:ListItem Value="3">指定单价</asp:ListItem>
+                <asp:ListItem Value="0">本班课程</asp:ListItem>
+                <asp:ListItem Value="1">指定课程</asp:ListItem>
+                <asp:ListItem Value="2">指定单价</asp:ListItem>
+                <asp:ListItem Value="3">全部课程</asp:ListItem>
             </asp:DropDownList></td></tr>
             <tr><th>班级</th><td><asp:DropDownList ID="ddlStuClass" runat="server"></asp:DropDownList></td></tr>
             <tr><th>状态</th><td><asp:DropDownList ID="ddlLockState" runat="server"><asp:ListItem Value="1">正常</asp:ListItem><asp:ListItem Value="0">锁定</asp:ListItem></asp:DropDownList></td></tr>

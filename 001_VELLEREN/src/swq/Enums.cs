@@ -263,14 +263,14 @@ namespace VELLEREN
     /// </summary>
     public enum StuCourseScope
     {
-        /// <summary>任何课程都可用</summary>
-        全部课程 = 0,
-        /// <summary>只用于绑定的选班</summary>
-        本班课程 = 1,
-        /// <summary>只用于同一课程</summary>
-        指定课程 = 2,
-        /// <summary>只用于单价相同的课程</summary>
-        指定单价 = 3
+        /// <summary>只用于绑定的选班（独享）</summary>
+        本班课程 = 0,
+        /// <summary>只用于同一课程（同课享）</summary>
+        指定课程 = 1,
+        /// <summary>只用于单价相同的课程（同价享）</summary>
+        指定单价 = 2,
+        /// <summary>任何课程都可用（共享）</summary>
+        全部课程 = 3
     }
 
     /// <summary>

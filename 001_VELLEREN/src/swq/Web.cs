@@ -276,13 +276,13 @@ namespace VELLEREN
                 switch (useScope)
                 {
                     case 0:
-                        return "全部课程";
-                    case 1:
                         return "本班课程";
-                    case 2:
+                    case 1:
                         return "指定课程";
-                    case 3:
+                    case 2:
                         return "指定单价";
+                    case 3:
+                        return "全部课程";
                     default:
                         return "";
                 }
