@@ -204,6 +204,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Deleting_a_late_or_early_leave_attendance_takes_back_only_the_lessons()
+        {
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(21150010, "撤销班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "撤销生");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=21150010&LessonTimeID=" + lessonTimeID);
+            // 迟到（2）与早退（3）点名时都记入课时进度，删除时也只减课时进度：补课数不动，早退的删除不出错
+            foreach (string state in new[] { "2", "3" })
+            {
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", state }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
+                Assert.Equal(0L, site.Sql("select count(*) from Attend where StuClassID = " + stuClassID));
+                Assert.Equal(0m, Convert.ToDecimal(site.Sql("select BLessons from StuClass where StuClassID = " + stuClassID)));
+            }
+        }
+
+        [Fact]
         public void Attend_page_marks_a_student_whose_lessons_are_used_up()
         {
             // 按课时计（QType 1）的选班，10 课时已上完

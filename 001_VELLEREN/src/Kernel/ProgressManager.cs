@@ -1243,15 +1243,13 @@ namespace VELLEREN.Kernel
         {
             StringBuilder strSql = new StringBuilder();
             strSql.Append("Update StuClass set ");
-            // Only states 1, 2, 4 and 5 are handled here, and state 2 also reduces BLessons.
+            // 与增加时相同：1 至 3 减 CourseProgress，4 减 KLessons，5 减 QLessons（补课的 BLessons 由 StuClass_Sub_MakeUpProgress 减）
             switch (AtStateID)
             {
                 case 1:
-                    strSql.Append("CourseProgress=CourseProgress - @Lessons");
-                    break;
                 case 2:
+                case 3:
                     strSql.Append("CourseProgress=CourseProgress - @Lessons");
-                    strSql.Append(",BLessons=BLessons - @Lessons");
                     break;
                 case 4:
                     strSql.Append("KLessons=KLessons - @Lessons");
