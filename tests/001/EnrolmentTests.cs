@@ -229,6 +229,30 @@ namespace Tests
         }
 
         [Fact]
+        public void Suspending_a_class_entered_with_a_lesson_package_keeps_the_fee_of_the_lesson_taken()
+        {
+            long sid = NewStudent("休学课费生", 0);
+            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UnitID, ConsumeLessons, ConsumeFee, LockState) values (" + sid + ", '钢琴10课时', 1, '钢琴', 1000, 10, 100, 1, 2, 200, 1)");
+            long stuCourseID = (long)site.Sql("select max(StuCourseID) from StuCourse");
+            site.Sql("insert into StuClass (StuClassID, StuCourseID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, CourseProgress, QType, DateAndTime, SchoolID, SchoolName) values (21150020, " + stuCourseID + ", " + sid + ", '休学课费生', 20260201, '钢琴班', 1, 100, 10, 2, 1, '2026-03-01', 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons) values (20260201, '2026-03-02 08:00:00', '2026-03-02 09:30:00', 2)");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price, StuCourseID) values ((select max(LessonTimeID) from LessonTime), 21150020, 1, 2, 200, " + stuCourseID + ")");
+
+            // 选班的课时来自课时包（没有记在选班上的消费明细，即没有课价段）：休学不把已上课的课时费改为 0
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx?StuClassID=21150020");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlChangeType" }, { "ddlChangeType", "4" } });
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlChangeType", "4" }, { "QuantifiedCol1$colLessons", "8" }, { "tbxGetDateTime", "2026-12-31" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "休学" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+            Assert.Equal(1L, site.Sql("select count(*) from Change where StuClassID = 21150020"));
+            Assert.Equal(200m, Money("select Price from Attend where StuClassID = 21150020"));
+        }
+
+        [Fact]
         public void Change_page_offers_only_the_change_types_the_change_record_takes()
         {
             // 异动记录只收 3 转班、4 休学、5 退班、6 弃学；页面不能给出别的选项

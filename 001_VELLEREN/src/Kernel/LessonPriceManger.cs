@@ -124,11 +124,13 @@ namespace VELLEREN.Kernel
         }
 
         /// <summary>
-        /// 按课价模型重算选班各次考勤的课时费（上课先后依次占用课时；超出已购课时的部分为 0）
+        /// 按课价模型重算选班各次考勤的课时费（上课先后依次占用课时；超出已购课时的部分为 0）；
+        /// 没有课价段的选班（以课时包选班，消费明细不记在选班上）保留点名时按课时包记下的课时费
         /// </summary>
         public static void accAttendPrice(OleDbCommand Comm, int StuClassID)
         {
             List<decimal[]> segments = GetSegments(Comm, StuClassID, 0);
+            if (segments.Count == 0) return;
             DataTable dt = pi.db.getDT(Comm, "Select Attend.AttendID, Attend.Lessons from Attend, LessonTime where Attend.LessonTimeID = LessonTime.LessonTimeID and Attend.StuClassID = @StuClassID and Attend.Lessons > 0 order by LessonTime.StartDate asc, Attend.AttendID asc", false, true,
                 pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
             int i = 0;
