@@ -221,6 +221,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Leave_edited_to_present_gives_the_student_the_lesson_as_last_attended()
+        {
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(21150011, "改考勤班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "改考勤生");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=21150011&LessonTimeID=" + lessonTimeID);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "5" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
+            // 唯一的考勤由请假改为正常：这节课成为已上的课，也就是学员最近上课的日期
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl00" }, { "__EVENTARGUMENT", "" }, { "GridView1$ctl02$ddlAtStateID", "1" }, { "GridView1$ctl02$tbxCurrentLessons", "2" }, { "GridView1$ctl02$tbxRemark", "" } });
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where AtStateID = 1 and StuClassID = " + stuClassID));
+            Assert.Equal(new DateTime(2026, 3, 2, 8, 0, 0), Convert.ToDateTime(site.Sql("select LastAttendDate from StuClass where StuClassID = " + stuClassID)));
+        }
+
+        [Fact]
         public void Attend_page_marks_a_student_whose_lessons_are_used_up()
         {
             // 按课时计（QType 1）的选班，10 课时已上完

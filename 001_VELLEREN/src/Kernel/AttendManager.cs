@@ -797,9 +797,10 @@ List<Object> consumeInfo = pi.db.getValues(cmd, "Select LessonTime.ClassID,Lesso
 
                     // Progress is adjusted as old minus new in a single call, so state, lessons
                     // and make-up changes are all reflected without a separate subtract and add.
-                    ProgressManager.StuClass_Edit_Progress(cmd, StuClassID, OldAtStateID, AtStateID, OldLessons, Lessons,OldMakeUp,MakeUp);
+                    // 课次是否已上（LeStateID）先按改后的考勤重算，学员最近上课日期（StuClass_Edit_Progress 中重算）只看已上的课次
                     ProgressManager.LessonTime_Edit_Progress(cmd, LessonTimeID, OldAtStateID, AtStateID, OldMakeUp, MakeUp);
                     ProgressManager.Recount_LessonTimeLeStateID(cmd, LessonTimeID);
+                    ProgressManager.StuClass_Edit_Progress(cmd, StuClassID, OldAtStateID, AtStateID, OldLessons, Lessons,OldMakeUp,MakeUp);
 
                     //重算使用量，包括进度
                     if (newStuCourseID != OldStuCourseID)
