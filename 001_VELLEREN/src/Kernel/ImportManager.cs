@@ -557,6 +557,7 @@ namespace VELLEREN.Kernel
                         string TrueTeacherName = GetValue(dr, "主讲老师姓名").ToString();
 
                         object TeacherClassID = GetValue(dr, "班主任工号", DBNull.Value);
+                        if (TeacherClassID != DBNull.Value) TeacherClassID = Convert.ToInt32(TeacherClassID);
                         object TeacherClassName = GetValue(dr, "班主任姓名", DBNull.Value);
                         string AddInfoDate = GetValue(dr, "开课日期", cDateTime.Now.ToString()).ToString();
                         object ExitInfoDate = GetValue(dr, "结束日期", DBNull.Value);
