@@ -270,6 +270,7 @@ namespace VELLEREN.Admin
                         // 50 rows with i = 3 gives 47 imported.
                         int i = ImportManager.ImportCourseTran(dt1, sourceFileName, sourceFileSize,
                             UserInfo.UserID, UserInfo.TrueName, cbxFilterRepeat.Checked);
+                        swq.Cache.RemoveCache("caCourse");
                         labMsg.Text = string.Format(@"成功导入{0}条课程数据，排除重复数据{1}条。", dt1.Rows.Count - i, i);
                         swq.Web.InsertSysLog(string.Format(@"{0}" + labMsg.Text, UserInfo.TrueName)
                         , UserEvent.Update, true);
