@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.OleDb;
+using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 
 namespace VELLEREN
@@ -14,18 +15,33 @@ namespace VELLEREN
         {
             #region 事件短信
             /// <summary>
-            /// 事件启用时，取 SendEvent 的内容与延迟分钟，给学员排队一条事件短信；返回是否已排队
+            /// 事件启用时，取 SendEvent 的内容与延迟分钟，给学员排队一条事件短信；返回是否已排队。
+            /// Values 为成对的变量名与值，内容中的“{变量名}”（括号内可有空格，不分大小写）换成其值
             /// </summary>
-            static bool SendEvent(SMSEvent e, int StudentID, string Extra)
+            static bool SendEvent(SMSEvent e, int StudentID, params object[] Values)
             {
                 if (StudentID <= 0 || !swq.Web.SMSEvent(e)) return false;
                 DataRow dr = swq.Cache.GetSendEvent().Rows.Find((int)e);
                 string content = Convert.ToString(dr["Content"]);
                 if (string.IsNullOrEmpty(content)) content = Convert.ToString(dr["SendEventName"]);
                 content = content.Replace("{时间}", DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
-                if (!string.IsNullOrEmpty(Extra)) content += Extra;
+                for (int i = 0; i + 1 < Values.Length; i += 2)
+                    content = Regex.Replace(content, "{ *" + Values[i] + " *}", Convert.ToString(Values[i + 1]).Replace("$", "$$"), RegexOptions.IgnoreCase);
                 db.Sending.Send(StudentID, content, swq.Tools.GetInt(dr["DelayMinute"]) * 60, (int)e);
                 return true;
+            }
+
+            /// <summary>
+            /// 签到、签退短信的变量：考勤的班级、课次与选班的课时
+            /// </summary>
+            static object[] AttendValues(int AttendID)
+            {
+                System.Collections.Generic.List<object> a = pi.db.getValues("select Class.ClassName, StuClass.ClassID, StuClass.StuClassID, Attend.AtStateID, Attend.Lessons, Class.TeacherName, Class.ClassroomName, LessonTime.StartDate, LessonTime.EndDate, Attend.Price, StuClass.ExpiryDate, StuClass.Lessons, StuClass.CourseProgress from ((Attend inner join StuClass on Attend.StuClassID = StuClass.StuClassID) inner join LessonTime on Attend.LessonTimeID = LessonTime.LessonTimeID) left join Class on StuClass.ClassID = Class.ClassID where Attend.AttendID = @AttendID", true,
+                    pi.db.Param("@AttendID", OleDbType.Integer, AttendID));
+                if (a == null || a.Count < 13) return new object[0];
+                return new object[] { "班级名称", a[0], "班号", a[1], "选班号", a[2], "考勤状态", SafeConverter.Items.GetAtState(a[3]), "有效课时", a[4], "讲师", a[5], "上课教室", a[6],
+                    "上课时间", a[7] is DateTime ? ((DateTime)a[7]).ToString("HH:mm") : "", "下课时间", a[8] is DateTime ? ((DateTime)a[8]).ToString("HH:mm") : "", "消耗学费", a[9], "到期时间", swq.Tools.GetClearTimeZone(a[10]),
+                    "剩余课时", swq.Tools.GetDecimal(a[11]) - swq.Tools.GetDecimal(a[12]), "已购课时", a[11], "已上课时", a[12] };
             }
 
             /// <summary>
@@ -33,7 +49,7 @@ namespace VELLEREN
             /// </summary>
             public static void Event_SignIn(int StudentID, int AttendID, string SignType, byte[] Photo, int SchoolID, int UserID)
             {
-                SendEvent(SMSEvent.签到, StudentID, string.IsNullOrEmpty(SignType) ? "" : "（" + SignType + "）");
+                SendEvent(SMSEvent.签到, StudentID, AttendValues(AttendID));
             }
 
             /// <summary>
@@ -51,7 +67,7 @@ namespace VELLEREN
             {
                 if (!swq.Web.SMSEvent(SMSEvent.签退)) return;
                 db.Sending.delDelayEventSMS(StudentID);
-                SendEvent(SMSEvent.签退, StudentID, string.IsNullOrEmpty(SignType) ? "" : "（" + SignType + "）");
+                SendEvent(SMSEvent.签退, StudentID, AttendValues(AttendID));
             }
 
             /// <summary>
@@ -75,7 +91,7 @@ namespace VELLEREN
             /// </summary>
             public static void Event_Reg(int StudentID, int SchoolID, int UserID)
             {
-                SendEvent(SMSEvent.录入学员信息后, StudentID, "");
+                SendEvent(SMSEvent.录入学员信息后, StudentID);
             }
 
             /// <summary>
@@ -91,9 +107,11 @@ namespace VELLEREN
             /// </summary>
             public static bool Event_StuClass(int ClassID, int StudentID, int SchoolID, int UserID)
             {
-                object name = pi.db.getValue("select ClassName from Class where ClassID = @ClassID", true,
-                    pi.db.Param("@ClassID", OleDbType.Integer, ClassID));
-                return SendEvent(SMSEvent.录入选班信息后, StudentID, name == null || name is DBNull ? "" : "（" + name + "）");
+                System.Collections.Generic.List<object> c = db.GetValues("Class", "ClassName, TeacherName, StartDate, TimeRule, ClassroomName, SchoolName", "ClassID", ClassID);
+                if (c == null || c.Count < 6) return SendEvent(SMSEvent.录入选班信息后, StudentID, "班号", ClassID);
+                string start = swq.Tools.GetClearTimeZone(c[2]);
+                return SendEvent(SMSEvent.录入选班信息后, StudentID, "班级名称", c[0], "班号", ClassID, "讲师", c[1], "开班日期", start, "开课时间", start,
+                    "上课规律", c[3], "上课教室", c[4], "教室", c[4], "上课校区", c[5]);
             }
 
             /// <summary>
@@ -109,7 +127,7 @@ namespace VELLEREN
             /// </summary>
             public static void Event_Payment(int PaymentID, string PayType, string PayMethod, decimal Money, int StudentID, int SchoolID, int UserID)
             {
-                SendEvent(SMSEvent.录入充值信息后, StudentID, "（" + PayType + " " + PayMethod + " " + Money.ToString("0.##") + "元）");
+                SendEvent(SMSEvent.录入充值信息后, StudentID, "付款方式", PayMethod, "类型", PayType, "金额", Money.ToString("0.##"));
             }
 
             /// <summary>
@@ -125,7 +143,7 @@ namespace VELLEREN
             /// </summary>
             public static bool Event_Bill(long BillID, decimal TotalPay, decimal Discount, decimal Payables, int StudentID, int SchoolID, int UserID)
             {
-                return SendEvent(SMSEvent.录入消费信息后, StudentID, "（应付" + Payables.ToString("0.##") + "元）");
+                return SendEvent(SMSEvent.录入消费信息后, StudentID, "单号", BillID, "应扣金额", TotalPay.ToString("0.##"), "优惠金额", Discount.ToString("0.##"), "实扣金额", Payables.ToString("0.##"));
             }
             #endregion
 
