@@ -44,14 +44,15 @@ namespace Tests
         public void Student_books_a_lesson_day_of_the_one_to_one_class_and_sees_it_in_the_lesson_list()
         {
             long[] s = Seed("约课生", "80023001", "13800023001");
+            site.Sql("insert into wx_Binds (OpenID, CID, UserType) values ('o-teacher1', 1, 3)");
             SiteClient c = StudentLogin(s[0], "pw1");
             string tomorrow = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
 
             c.Get("Mobile/Student/BookLessonDay.aspx?today=" + tomorrow + "&StuClassID=" + s[1]);
             c.Post(new Dictionary<string, string> { { "ddlLessons", "2" }, { "ddlTeacher", "1" }, { "btnSave", "约 课" } });
             Assert.Equal(1L, site.Sql("select count(*) from LessonTime where ClassID = " + s[2] + " and Lessons = 2 and Remark = '学员约课' and StartDate like '" + tomorrow + "%'"));
-            // 老师收到约课申请（微信待发队列）
-            Assert.True((long)site.Sql("select count(*) from wx_Sending") > 0);
+            // 老师收到约课申请（微信待发队列），发往老师绑定的公众号，称呼为老师的姓名
+            Assert.Equal(1L, site.Sql("select count(*) from wx_Sending where UserID = 1 and Json like '%\"touser\":\"o-teacher1\"%系统管理员老师-约课申请。%'"));
 
             c.Get("Mobile/Student/LessonList.aspx");
             Assert.Contains(DateTime.Today.AddDays(1).ToString("M月d日"), c.Body);

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.OleDb;
 using System.Text.RegularExpressions;
-using System.Web.Script.Serialization;
 
 namespace VELLEREN
 {
@@ -212,23 +211,24 @@ namespace VELLEREN
             public static class WeiXin
             {
                 /// <summary>
-                /// 给学员发微信通知（学员未绑定公众号时不发）
+                /// 给学员发微信通知（学员未绑定公众号时不发）；First 中的“{姓名}”换成学员姓名
                 /// </summary>
                 public static void Send_MsgToStudent(string Title, string First, string Msg, int StudentID, int SchoolID, int UserID)
                 {
+                    First = First.Replace("{姓名}", Convert.ToString(db.GetValue("Student", "StudentName", "StudentID", StudentID)));
                     QueueStudent(StudentID, "", First, Title, Msg, DateTime.Now.ToString("yyyy-MM-dd HH:mm"), "", "");
                 }
 
                 /// <summary>
-                /// 给老师（用户）发微信通知
+                /// 给老师（用户）发微信通知，同学员的模板消息，发往老师绑定的公众号（未绑定时不发）；First 中的“{姓名}”换成老师姓名
                 /// </summary>
                 public static void Send_MsgToUser(string Title, string First, string Msg, int ToUserID, int SchoolID, int UserID)
                 {
-                    QueueJson(0, ToUserID, new JavaScriptSerializer().Serialize(new
-                    {
-                        msgtype = "text",
-                        text = new { content = Title + "\n" + First + "\n" + Msg }
-                    }));
+                    string touser;
+                    if (!weixinAPI.MBMsg.IsUserBind(out touser, ToUserID)) return;
+                    First = First.Replace("{姓名}", Convert.ToString(db.GetValue("Users", "TrueName", "UserID", ToUserID)));
+                    string json = weixinAPI.MBMsg.PublicJson(false, "", 0, "", First, Title, Msg, DateTime.Now.ToString("yyyy-MM-dd HH:mm"), "", "");
+                    QueueJson(0, ToUserID, json.Replace("{OPENID}", touser).Replace("{TEMPID}", ""));
                 }
             }
             #endregion
