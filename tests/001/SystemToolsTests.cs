@@ -532,6 +532,34 @@ namespace Tests
         }
 
         [Fact]
+        public void Event_messages_of_a_desk_top_up_and_a_card_swipe_fill_the_event_texts_placeholders()
+        {
+            long[] s = ServiceTests.Seed(site, "事件短信生", "21160001", "13821160001");
+            site.Sql("update School set HardwarePwd = 'hw21' where SchoolID = 1");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 在短信事件设置页开启“签到”（第 1 行）与“录入充值信息后”（第 5 行）并写下内容
+            foreach (string[] e in new[] { new[] { "0", "签到", "{班级名称}{上课时间}签到，剩余{剩余课时}课时" }, new[] { "4", "录入充值信息后", "{类型}{金额}元（{付款方式}）" } })
+            {
+                string row = "GridView1$ctl0" + (int.Parse(e[0]) + 2) + "$";
+                c.Get("SMS/sys_SendEvent.aspx");
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$" + e[0] } });
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", row + "ctl02" }, { "__EVENTARGUMENT", "" }, { row + "ctl00", e[1] }, { row + "ddlLockState", "1" }, { row + "tbxContent", e[2] }, { row + "ctl01", "0" }, { "ddlMBType", "0" } });
+            }
+            c.Get("Register/StuPayment.aspx?StudentID=" + s[0]);
+            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "1" }, { "tbxPayMoney", "300" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "cbxSMS", "on" }, { "btnPost", "保 存" } });
+            Assert.Contains(">1</int>", Call(c, "webapi/SignIn.asmx/SchoolLogin", new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw21") }, { "Params", "" }, { "Version", "1" } }));
+            Call(c, "webapi/SignIn.asmx/StartSignIn", new Dictionary<string, string> { { "id", "21160001" }, { "dateAndTime", "" }, { "sms", "true" }, { "classType", "-1" } });
+
+            // 发送时钟可能已把短信移入发送记录
+            string sent = "select Content from (select Content from Sending where TargetNo = '13821160001' union select Content from SendLog where TargetNo = '13821160001') where Content like ";
+            Assert.Equal("交费300元（现金）", site.Sql(sent + "'交费%'"));
+            string lesson = site.Sql("select ClassName from Class where ClassID = (select ClassID from StuClass where StuClassID = " + s[1] + ")")
+                + Convert.ToDateTime(site.Sql("select StartDate from LessonTime where LessonTimeID = " + s[2])).ToString("HH:mm");
+            Assert.Equal(lesson + "签到，剩余8课时", site.Sql(sent + "'钢琴%'"));
+        }
+
+        [Fact]
         public void Student_api_lists_the_attended_lessons_and_the_classes_of_a_student()
         {
             long[] s = ServiceTests.Seed(site, "接口学员", "80021201", "13800021201");
