@@ -288,6 +288,26 @@ namespace Tests
         }
 
         [Fact]
+        public void Wechat_notice_sent_from_the_phone_puts_the_reminders_opening_and_each_keyword_in_its_field_for_the_student()
+        {
+            long[] s = Seed("通知生", "21160002", "13821160002");
+            site.Sql("insert into wx_Binds (OpenID, CID, UserType) values ('o-notice', " + s[0] + ", 1)");
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/remindPost3.aspx");
+            a.Post(new Dictionary<string, string> { { "tbxRemindName", "停课通知" }, { "ddlRemindType", "ann" }, { "tbxTemplateID", "TPL-3" }, { "tbxFirst", "{姓名}同学：" }, { "tbxFirstColor", "#000000" },
+                { "tbxRemark", "" }, { "tbxRemarkColor", "#000000" }, { "ddlDetails", "1" }, { "ddlArticle", "0" }, { "ddlLockState", "1" }, { "btnPost", "保 存" } });
+            object id = site.Sql("select RemindID from wx_Remind where RemindName = '停课通知'");
+            a.Get("Mobile/sendmsg.aspx?StudentID=" + s[0]);
+            a.Post(new Dictionary<string, string> { { "rblMsgType", id.ToString() }, { "tbxKeyword1Coder", "{姓名}" }, { "tbxKeyword2Coder", "明天停课" }, { "btnPost", "发送" } });
+            string json = (string)site.Sql("select Json from wx_Sending where StudentID = " + s[0]);
+            Assert.Contains("\"touser\":\"o-notice\"", json);
+            Assert.Contains("\"first\":{\"value\":\"通知生同学：\"", json);
+            Assert.Contains("\"keyword1\":{\"value\":\"通知生\"", json);
+            Assert.Contains("\"keyword2\":{\"value\":\"明天停课\"", json);
+        }
+
+        [Fact]
         public void Keyword_reply_added_on_the_site_can_be_renamed()
         {
             SiteClient a = new SiteClient(site);

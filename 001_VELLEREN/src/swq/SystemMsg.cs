@@ -189,7 +189,8 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 公众号群发通知：按提醒类型（wx_Remind）的模板给表中每个学员（StudentID 列）排队一条模板消息；
+            /// 公众号群发通知：按提醒类型（wx_Remind）的模板给表中每个已绑定公众号的学员（StudentID 列）排队一条模板消息，
+            /// 开头、结尾取提醒的设置，关键词 1–5 为所填的（空时取提醒的设置），其中的变量按该学员填入；
             /// SendSMS 为 true 时同时排队一条短信
             /// </summary>
             public static void Send_PublicAnn(DataTable dt, int RemindID, string Keyword1, string Keyword2, string Keyword3, string Keyword4, string Keyword5, string Content, int ClassID, int SchoolID, int UserID, int MsgID, bool SendSMS)
@@ -200,7 +201,13 @@ namespace VELLEREN
                 foreach (DataRow dr in dt.Rows)
                 {
                     int sid = swq.Tools.GetInt(dr["StudentID"]);
-                    QueueStudent(sid, Convert.ToString(tempid), Keyword1, Keyword2, Keyword3, Keyword4, remark, "");
+                    string touser;
+                    if (weixinAPI.MBMsg.IsBind(out touser, sid))
+                    {
+                        weixinAPI.MBMsg.Info info = new weixinAPI.MBMsg.Info { touser = touser, template_id = Convert.ToString(tempid), url = "", topcolor = "#000000" };
+                        info.data = weixinAPI.Template.Replace(RemindID, WXDataField.DataType.Student, sid, Keyword1, Keyword2, Keyword3, Keyword4, Keyword5, Content);
+                        QueueJson(sid, 0, weixinAPI.GetMsgJson(info));
+                    }
                     if (SendSMS) Send_Student(sid, Keyword1 + " " + remark);
                 }
             }
