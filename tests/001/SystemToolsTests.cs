@@ -548,12 +548,17 @@ namespace Tests
             }
             c.Get("Register/StuPayment.aspx?StudentID=" + s[0]);
             c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "1" }, { "tbxPayMoney", "300" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "cbxSMS", "on" }, { "btnPost", "保 存" } });
+            // 欠费账单在收款页收齐：短信中是收款方式的名称
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (21160001, " + s[0] + ", '事件短信生', datetime('now'), 250, 250, 0, 1, '总校', 1, '系统管理员', datetime('now'))");
+            c.Get("Register/GoPayment.aspx?StudentID=" + s[0] + "&BillID=21160001");
+            c.Post(new Dictionary<string, string> { { "ddlPayMethod", "1" }, { "tbxPayMoney", "250" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "cbxSMS", "on" }, { "btnPost", "收 款" } });
             Assert.Contains(">1</int>", Call(c, "webapi/SignIn.asmx/SchoolLogin", new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw21") }, { "Params", "" }, { "Version", "1" } }));
             Call(c, "webapi/SignIn.asmx/StartSignIn", new Dictionary<string, string> { { "id", "21160001" }, { "dateAndTime", "" }, { "sms", "true" }, { "classType", "-1" } });
 
             // 发送时钟可能已把短信移入发送记录
             string sent = "select Content from (select Content from Sending where TargetNo = '13821160001' union select Content from SendLog where TargetNo = '13821160001') where Content like ";
-            Assert.Equal("交费300元（现金）", site.Sql(sent + "'交费%'"));
+            Assert.Equal("交费300元（现金）", site.Sql(sent + "'交费3%'"));
+            Assert.Equal("交费250元（现金）", site.Sql(sent + "'交费2%'"));
             string lesson = site.Sql("select ClassName from Class where ClassID = (select ClassID from StuClass where StuClassID = " + s[1] + ")")
                 + Convert.ToDateTime(site.Sql("select StartDate from LessonTime where LessonTimeID = " + s[2])).ToString("HH:mm");
             Assert.Equal(lesson + "签到，剩余8课时", site.Sql(sent + "'钢琴%'"));

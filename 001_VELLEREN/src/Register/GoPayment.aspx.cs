@@ -259,7 +259,7 @@ namespace VELLEREN.Register
 
                     if (cbxSMS.Checked)
                     {
-                        swq.SystemMsg.Event_Payment(paymentid, "交费", ddlPayMethod.SelectedValue,
+                        swq.SystemMsg.Event_Payment(paymentid, "交费", ddlPayMethod.SelectedItem.Text,
                             decimal.Parse(tbxPayMoney.Text), swq.Tools.GetInt(Request.QueryString["StudentID"]), UserInfo.SchoolID, UserInfo.UserID);
                     }
 
