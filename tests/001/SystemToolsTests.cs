@@ -535,6 +535,9 @@ namespace Tests
         public void Event_messages_of_a_desk_top_up_and_a_card_swipe_fill_the_event_texts_placeholders()
         {
             long[] s = ServiceTests.Seed(site, "事件短信生", "21160001", "13821160001");
+            // 班号移出本年的编号段：新建班级页给出的班号是本年最大的班号加一，会与之后 Seed 的班号相撞
+            object cls = site.Sql("select ClassID from StuClass where StuClassID = " + s[1]);
+            site.Sql("update Class set ClassID = 21160001 where ClassID = " + cls + "; update StuClass set ClassID = 21160001 where ClassID = " + cls + "; update LessonTime set ClassID = 21160001 where ClassID = " + cls);
             site.Sql("update School set HardwarePwd = 'hw21' where SchoolID = 1");
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
