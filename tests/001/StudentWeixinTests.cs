@@ -44,14 +44,15 @@ namespace Tests
         public void Student_books_a_lesson_day_of_the_one_to_one_class_and_sees_it_in_the_lesson_list()
         {
             long[] s = Seed("约课生", "80023001", "13800023001");
+            site.Sql("insert into wx_Binds (OpenID, CID, UserType) values ('o-teacher1', 1, 3)");
             SiteClient c = StudentLogin(s[0], "pw1");
             string tomorrow = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
 
             c.Get("Mobile/Student/BookLessonDay.aspx?today=" + tomorrow + "&StuClassID=" + s[1]);
             c.Post(new Dictionary<string, string> { { "ddlLessons", "2" }, { "ddlTeacher", "1" }, { "btnSave", "约 课" } });
             Assert.Equal(1L, site.Sql("select count(*) from LessonTime where ClassID = " + s[2] + " and Lessons = 2 and Remark = '学员约课' and StartDate like '" + tomorrow + "%'"));
-            // 老师收到约课申请（微信待发队列）
-            Assert.True((long)site.Sql("select count(*) from wx_Sending") > 0);
+            // 老师收到约课申请（微信待发队列），发往老师绑定的公众号，称呼为老师的姓名
+            Assert.Equal(1L, site.Sql("select count(*) from wx_Sending where UserID = 1 and Json like '%\"touser\":\"o-teacher1\"%系统管理员老师-约课申请。%'"));
 
             c.Get("Mobile/Student/LessonList.aspx");
             Assert.Contains(DateTime.Today.AddDays(1).ToString("M月d日"), c.Body);
@@ -284,6 +285,26 @@ namespace Tests
                 Assert.Contains("value=\"寒假通知：\"", a.Body);
                 Assert.Contains("value=\"祝寒假愉快\"", a.Body);
             }
+        }
+
+        [Fact]
+        public void Wechat_notice_sent_from_the_phone_puts_the_reminders_opening_and_each_keyword_in_its_field_for_the_student()
+        {
+            long[] s = Seed("通知生", "21160002", "13821160002");
+            site.Sql("insert into wx_Binds (OpenID, CID, UserType) values ('o-notice', " + s[0] + ", 1)");
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/remindPost3.aspx");
+            a.Post(new Dictionary<string, string> { { "tbxRemindName", "停课通知" }, { "ddlRemindType", "ann" }, { "tbxTemplateID", "TPL-3" }, { "tbxFirst", "{姓名}同学：" }, { "tbxFirstColor", "#000000" },
+                { "tbxRemark", "" }, { "tbxRemarkColor", "#000000" }, { "ddlDetails", "1" }, { "ddlArticle", "0" }, { "ddlLockState", "1" }, { "btnPost", "保 存" } });
+            object id = site.Sql("select RemindID from wx_Remind where RemindName = '停课通知'");
+            a.Get("Mobile/sendmsg.aspx?StudentID=" + s[0]);
+            a.Post(new Dictionary<string, string> { { "rblMsgType", id.ToString() }, { "tbxKeyword1Coder", "{姓名}" }, { "tbxKeyword2Coder", "明天停课" }, { "btnPost", "发送" } });
+            string json = (string)site.Sql("select Json from wx_Sending where StudentID = " + s[0]);
+            Assert.Contains("\"touser\":\"o-notice\"", json);
+            Assert.Contains("\"first\":{\"value\":\"通知生同学：\"", json);
+            Assert.Contains("\"keyword1\":{\"value\":\"通知生\"", json);
+            Assert.Contains("\"keyword2\":{\"value\":\"明天停课\"", json);
         }
 
         [Fact]
