@@ -74,6 +74,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_bill_for_a_class_marks_its_item_as_a_new_enrolment()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21180021, '手机新报课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons, PlanCount) values (21180021, '手机新报班', 21180021, '手机新报课', 0, 1, '系统管理员', 1, '总校', '2026-12-01', 10, 20)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21180021, '手机新报生', 1, '总校', 1, 1, '2026-03-01')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Register/PostSellBill.aspx?StudentID=21180021&ClassID=21180021");
+            c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "ddlPayMethod", "1" }, { "tbxThenPaid", "1000" }, { "btnPost", "保 存" } });
+            // 学员进了班，班级明细如桌面版开单选班记为新增（1），全局续费统计据此计数
+            Assert.Equal(1L, site.Sql("select count(*) from StuClass where StudentID = 21180021 and ClassID = 21180021"));
+            Assert.Equal(1, Convert.ToInt32(site.Sql("select ContinueReg from BillItem where KeyID = 21180021")));
+        }
+
+        [Fact]
         public void Affairs_refunds_a_dropped_class_from_the_phone()
         {
             // 学员付现金 1000，以一笔 10 课时 ×100 的消费报了一对一班

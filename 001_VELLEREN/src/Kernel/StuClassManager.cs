@@ -993,6 +993,8 @@ namespace VELLEREN.Kernel
                 //生成选班，状态 1 在班
                 InsertStuClassTran(StuCourseID, 1, StudentID, "", 1, Auto.UnitPrice, ClassID, ClassName, cDateTime.Now.ToString(), EndDate, UnitID, Amount, 1, "",
                     SchoolID, SchoolName, UserID, TrueName);
+                //明细记为新增报班（同桌面版开单选班 StuBuyManager.AddClass），续费统计按它计数
+                db.Bill.UpdateContinueReg(1, BillItemID);
                 StuBuyManager.ClearLockClass(ClassID, StudentID);
             }
             catch (Exception Ex)
