@@ -17,7 +17,7 @@ namespace VELLEREN
             /// <summary>
             /// 付款方式名称对应的编号；不经收款方式的类型（借款、赠送等，名称为空）记为钱包 2
             /// </summary>
-            static int PayMethodID(string PayMethodName)
+            internal static int PayMethodID(string PayMethodName)
             {
                 if (string.IsNullOrEmpty(PayMethodName)) return (int)PaymentMethods.钱包支付;
                 return getInt("Select PayMethodID from PayMethod where PayMethodName = @PayMethodName", true, Param("@PayMethodName", OleDbType.VarWChar, 50, PayMethodName ?? ""));

@@ -64,7 +64,7 @@
                 </asp:DropDownList>折</td></tr>
             <tr><th>应收</th><td><asp:TextBox ID="tbxPayed" runat="server"></asp:TextBox> <span id="spanAcc" runat="server" visible="false">余额不足，差 <asp:Label ID="labMissing" runat="server"></asp:Label> <asp:HyperLink ID="hlkPayment" runat="server" Text="充值"></asp:HyperLink></span></td></tr>
             <tr><th></th><td><asp:CheckBox ID="cbxInstant" runat="server" Text="立即付款" /></td></tr>
-            <tr><th>付款方式</th><td><asp:DropDownList ID="ddlPayMethod" runat="server" DataTextField="PayMethodName" DataValueField="PayMethodID"></asp:DropDownList></td></tr>
+            <tr><th>付款方式</th><td><asp:DropDownList ID="ddlPayMethod" runat="server" DataTextField="PayMethodName" DataValueField="PayMethodName"></asp:DropDownList></td></tr>
             <tr><th>备注</th><td><asp:TextBox ID="tbxRemark" runat="server"></asp:TextBox></td></tr>
             <tr><th></th><td><asp:CheckBox ID="cbxSMS" runat="server" Text="发送短信" /></td></tr>
             <tr><th>报名点</th><td><asp:DropDownList ID="ddlPostSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList></td></tr>
