@@ -956,13 +956,11 @@ namespace VELLEREN.Kernel
         }
 
         /// <summary>
-        /// 以已开出账单中的一条课程明细给学员选班：生成课时包与选班。Amount 为 -1 时取明细的数量，
+        /// 以已开出账单中的一条课程明细给学员选班：生成课时包与选班（已在此班则续报）。Amount 为 -1 时取明细的数量，
         /// expiryDate 为 DBNull 时取明细的服务截止日期。成功返回 "OK"，否则返回原因
         /// </summary>
         public static string AddNewClass(long BillID, int BillItemID, int StudentID, int ClassID, decimal Amount, object expiryDate)
         {
-            if (db.IsExist("StuClass", "ClassID", ClassID.ToString(), "StudentID=" + StudentID))
-                return "班级已经存在。";
             DataTable dt_class = db.Class.GetClass(ClassID);
             if (dt_class == null || dt_class.Rows.Count == 0)
                 return "给定的班号找不到对应的班级。";
@@ -971,6 +969,9 @@ namespace VELLEREN.Kernel
                 return "给定的消费明细不属于此账单。";
             DataRow c = dt_class.Rows[0];
             DataRow item = dt_item.Rows[0];
+            //学员已在此班：按续报处理（同桌面版开单选班 StuBuyManager.AddClass）
+            if (db.IsExist("StuClass", "ClassID", ClassID.ToString(), "StudentID=" + StudentID))
+                return StuBuyManager.AddClass(BillItemID, ClassID, (int)c["SchoolID"], (int)item["UserID"]);
             if ((int)c["ClassType"] == 1 && db.IsExist("StuClass", "ClassID", ClassID.ToString()))
                 return "一对一班级已绑定其他学员。";
 
