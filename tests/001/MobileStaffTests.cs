@@ -81,7 +81,7 @@ namespace Tests
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21180021, '手机新报生', 1, '总校', 1, 1, '2026-03-01')");
             SiteClient c = Admin();
             c.Get("Mobile/Register/PostSellBill.aspx?StudentID=21180021&ClassID=21180021");
-            c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "ddlPayMethod", "1" }, { "tbxThenPaid", "1000" }, { "btnPost", "保 存" } });
+            c.Post(new Dictionary<string, string> { { "tbxDateAndTime", "2026-03-02 10:00:00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "ddlPayMethod", "1" }, { "tbxThenPaid", "1000" }, { "btnPost", "保 存" } });
             // 学员进了班，班级明细如桌面版开单选班记为新增（1），全局续费统计据此计数
             Assert.Equal(1L, site.Sql("select count(*) from StuClass where StudentID = 21180021 and ClassID = 21180021"));
             Assert.Equal(1, Convert.ToInt32(site.Sql("select ContinueReg from BillItem where KeyID = 21180021")));
@@ -90,17 +90,17 @@ namespace Tests
         [Fact]
         public void Phone_renewal_bill_adds_a_lesson_package_to_the_students_class()
         {
-            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21180022, '手机续报课', 1, 100, 1, '课时', 1, 1)");
-            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons, PlanCount) values (21180022, '手机续报班', 21180022, '手机续报课', 0, 1, '系统管理员', 1, '总校', '2026-12-01', 6, 20)");
-            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21180022, '手机续报生', 1, '总校', 1, 1, '2026-03-01')");
-            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (21180022, '手机续报生', 21180022, '手机续报班', '2026-12-01', 1, 6, 100, 1, 1, '总校', 1, '系统管理员')");
-            string stuClassID = site.Sql("select StuClassID from StuClass where StudentID = 21180022").ToString();
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21180099, '手机续报课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons, PlanCount) values (21180099, '手机续报班', 21180099, '手机续报课', 0, 1, '系统管理员', 1, '总校', '2026-12-01', 6, 20)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21180099, '手机续报生', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (21180099, '手机续报生', 21180099, '手机续报班', '2026-12-01', 1, 6, 100, 1, 1, '总校', 1, '系统管理员')");
+            string stuClassID = site.Sql("select StuClassID from StuClass where StudentID = 21180099").ToString();
             SiteClient c = Admin();
             // 学员选班的“续费”：开出班级余下 6 课时的单据，付清后如桌面版生成绑定原选班的课时包、明细记为续报（不再报“班级已经存在”）
-            c.Get("Mobile/Register/PostSellBill.aspx?StudentID=21180022&StuClassID=" + stuClassID);
-            c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "ddlPayMethod", "1" }, { "tbxThenPaid", "600" }, { "btnPost", "保 存" } });
+            c.Get("Mobile/Register/PostSellBill.aspx?StudentID=21180099&StuClassID=" + stuClassID);
+            c.Post(new Dictionary<string, string> { { "tbxDateAndTime", "2026-03-02 10:00:00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "ddlPayMethod", "1" }, { "tbxThenPaid", "600" }, { "btnPost", "保 存" } });
             Assert.Equal(6m, Convert.ToDecimal(site.Sql("select Lessons from StuCourse where StuClassID = " + stuClassID)));
-            Assert.Equal(2, Convert.ToInt32(site.Sql("select ContinueReg from BillItem where KeyID = 21180022")));
+            Assert.Equal(2, Convert.ToInt32(site.Sql("select ContinueReg from BillItem where KeyID = 21180099")));
         }
 
         [Fact]

@@ -562,7 +562,7 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "2$0" } });
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProduct" }, { "ddlProductType", "2$0" }, { "ddlProduct", fee.ToString() } });
             c.Post(new Dictionary<string, string> { { "ddlProductType", "2$0" }, { "ddlProduct", fee.ToString() }, { "tbxAmount", "1" }, { "tbxUnitPrice", "50.00" }, { "btnAddItem", "增 加" } });
-            c.Post(new Dictionary<string, string> { { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxFavourable", "0" }, { "tbxPayed", "50" }, { "cbxInstant", "on" }, { "ddlPayMethod", "现金" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            c.Post(new Dictionary<string, string> { { "tbxDateAndTime", "2026-03-02 10:00:00" }, { "tbxFavourable", "0" }, { "tbxPayed", "50" }, { "cbxInstant", "on" }, { "ddlPayMethod", "现金" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
             // 账单与收款记下所选的付款方式（名称与编号，如桌面版开单），收款日报按它归类
             Assert.Equal("1|现金", site.Sql("select PayMethodID || '|' || PayMethodName from Bill where StudentID = " + stu));
             Assert.Equal("1|现金", site.Sql("select PayMethodID || '|' || PayMethodName from Payment where PaymentTypeID = 1 and StudentID = " + stu));

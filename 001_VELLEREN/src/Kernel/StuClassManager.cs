@@ -969,9 +969,9 @@ namespace VELLEREN.Kernel
                 return "给定的消费明细不属于此账单。";
             DataRow c = dt_class.Rows[0];
             DataRow item = dt_item.Rows[0];
-            //学员已在此班：按续报处理（同桌面版开单选班 StuBuyManager.AddClass）
+            //学员已在此班：未用过的明细按续报处理（同桌面版开单选班 StuBuyManager.AddClass）
             if (db.IsExist("StuClass", "ClassID", ClassID.ToString(), "StudentID=" + StudentID))
-                return StuBuyManager.AddClass(BillItemID, ClassID, (int)c["SchoolID"], (int)item["UserID"]);
+                return swq.Data.GetInt32(item["ServiceState"], 0) == 0 ? StuBuyManager.AddClass(BillItemID, ClassID, (int)c["SchoolID"], (int)item["UserID"]) : "班级已经存在。";
             if ((int)c["ClassType"] == 1 && db.IsExist("StuClass", "ClassID", ClassID.ToString()))
                 return "一对一班级已绑定其他学员。";
 
