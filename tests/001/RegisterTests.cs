@@ -261,6 +261,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_student_page_keeps_the_province_city_and_area_chosen()
+        {
+            // 省市区下拉框由地址脚本在浏览器中填充，保存时按提交的值记下（同电脑版报名页）
+            StudentsUpTo(0);
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Mobile/Affairs/PostStudent.aspx");
+            c.Post(new Dictionary<string, string>
+            {
+                { "tbxStudentName", "手机地址生" }, { "tbxMobileTel", "13800000117" }, { "rblStudentType", "1" }, { "rblSex", "0" }, { "ddlSchool", "1" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "ddlMedia", "1" }, { "ddlUser", "1" }, { "ddlLockState", "1" },
+                { "ddlProvince", "广东省" }, { "ddlCity", "深圳市" }, { "ddlArea", "南山区" }, { "btnPost", "保 存" }
+            });
+            Assert.Equal("广东省|深圳市|南山区", site.Sql("select Province || '|' || City || '|' || Area from Student where StudentName = '手机地址生'"));
+        }
+
+        [Fact]
         public void A_lesson_package_opens_a_one_to_one_class_and_enrols_the_student()
         {
             StudentsUpTo(0);

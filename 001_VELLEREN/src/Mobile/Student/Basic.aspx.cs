@@ -166,7 +166,7 @@ namespace VELLEREN.Mobile.Student
                     tbxSchool.Text.Trim(), ddlGrade.SelectedItem.Text.Trim(), tbxClass.Text.Trim(), tbxCompany.Text.Trim(), tbxHeadship.Text.Trim(), tbxDiploma.Text.Trim(),
                     (cbxSignInSMS.Checked == true ? 1 : 0), tbxFatherName.Text.Trim(), swq.Tools.ToDBC(tbxFatherPhone.Text), tbxFatherUnit.Text.Trim(), tbxFatherHeadship.Text.Trim(),
                     tbxMotherName.Text.Trim(), swq.Tools.ToDBC(tbxMotherPhone.Text), tbxMotherUnit.Text.Trim(), tbxMotherHeadship.Text.Trim(), swq.Tools.ToDBC(tbxIDcard.Text.Trim()), swq.Tools.ToDBC(tbxSignInID.Text.Trim()),
-                    int.Parse(ddlMedia.SelectedValue), ddlMedia.SelectedItem.Text, tbxCountry.Text.Trim(), tbxNation.Text.Trim(), ddlProvince.Value, ddlCity.Value, ddlArea.Value, tbxStreet.Text.Trim(), tbxConsignee.Text.Trim(), tbxConsigneePhone.Text.Trim(), swq.Tools.GetInt(tbxHeight.Text), swq.Tools.GetInt(tbxWeight.Text),
+                    int.Parse(ddlMedia.SelectedValue), ddlMedia.SelectedItem.Text, tbxCountry.Text.Trim(), tbxNation.Text.Trim(), Request.Form["ddlProvince"] ?? "", Request.Form["ddlCity"] ?? "", Request.Form["ddlArea"] ?? "", tbxStreet.Text.Trim(), tbxConsignee.Text.Trim(), tbxConsigneePhone.Text.Trim(), swq.Tools.GetInt(tbxHeight.Text), swq.Tools.GetInt(tbxWeight.Text),
                     int.Parse(ddlLockState.SelectedValue), StuInfo.StudentID);
 
                 if (b)
