@@ -261,6 +261,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_student_page_keeps_the_province_city_and_area_chosen()
+        {
+            // 省市区下拉框由地址脚本在浏览器中填充，保存时按提交的值记下（同电脑版报名页）
+            StudentsUpTo(0);
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Mobile/Affairs/PostStudent.aspx");
+            c.Post(new Dictionary<string, string>
+            {
+                { "tbxStudentName", "手机地址生" }, { "tbxMobileTel", "13800000117" }, { "rblStudentType", "1" }, { "rblSex", "0" }, { "ddlSchool", "1" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "ddlMedia", "1" }, { "ddlUser", "1" }, { "ddlLockState", "1" },
+                { "ddlProvince", "广东省" }, { "ddlCity", "深圳市" }, { "ddlArea", "南山区" }, { "btnPost", "保 存" }
+            });
+            Assert.Equal("广东省|深圳市|南山区", site.Sql("select Province || '|' || City || '|' || Area from Student where StudentName = '手机地址生'"));
+        }
+
+        [Fact]
         public void A_lesson_package_opens_a_one_to_one_class_and_enrols_the_student()
         {
             StudentsUpTo(0);
@@ -275,6 +292,19 @@ namespace Tests
             Assert.Contains("钢琴一对一", c.Body);
             Assert.Equal(1L, site.Sql("select count(*) from Class where ClassName = '钢琴一对一' and CourseID = 1 and TeacherID = 1 and ClassroomID = 1"));
             Assert.Equal(1L, site.Sql("select count(*) from StuClass inner join Class on StuClass.ClassID = Class.ClassID where StuClass.StudentID = 209800901 and Class.ClassName = '钢琴一对一'"));
+        }
+
+        [Fact]
+        public void The_one_to_one_page_offers_a_package_bought_at_the_desk_for_its_unit_price()
+        {
+            // 前台开单买课（不选班）生成的课时包为“指定单价”（UseScope 3）；开班前尚未选课程，照样列出供选用
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone) values (21180031, '单价包生', 1, '总校', '138')");
+            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UseScope, LockState) values (21180031, '钢琴-(6课时)', 1, '钢琴', 600, 6, 100, 3, 1)");
+            string stuCourseID = site.Sql("select max(StuCourseID) from StuCourse").ToString();
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostOneClass.aspx?StudentID=21180031");
+            Assert.Contains("<option value=\"" + stuCourseID + "\">钢琴-(6课时)(余课6)-指定单价</option>", c.Body);
         }
 
         [Fact]
