@@ -297,9 +297,9 @@ namespace Tests
         [Fact]
         public void The_one_to_one_page_offers_a_package_bought_at_the_desk_for_its_unit_price()
         {
-            // 前台开单买课（不选班）生成的课时包为“指定单价”（UseScope 3）；开班前尚未选课程，照样列出供选用
+            // 前台开单买课（不选班）生成的课时包为“指定单价”（UseScope 2）；开班前尚未选课程，照样列出供选用
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone) values (21180031, '单价包生', 1, '总校', '138')");
-            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UseScope, LockState) values (21180031, '钢琴-(6课时)', 1, '钢琴', 600, 6, 100, 3, 1)");
+            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UseScope, LockState) values (21180031, '钢琴-(6课时)', 1, '钢琴', 600, 6, 100, 2, 1)");
             string stuCourseID = site.Sql("select max(StuCourseID) from StuCourse").ToString();
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
