@@ -454,6 +454,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Package_list_awaiting_a_class_leaves_out_a_package_whose_lessons_were_all_refunded()
+        {
+            // 退课时记为负的 BackLessons：10 课时退 10 课时的课时包已无余课，不再等待选班
+            site.Sql("insert into Course (CourseName, UnitPrice, UnitID, UnitName) values ('待选课', 100, 1, '课时')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (21210001, '退光生', 1, '总校'), (21210002, '余课生', 1, '总校')");
+            site.Sql("insert into StuCourse (StudentID, CourseID, CourseName, Lessons, BackLessons, UnitPrice, LockState) select StudentID, (select max(CourseID) from Course), '待选课', 10, case StudentID when 21210001 then -10 else -2 end, 100, 1 from Student where StudentID in (21210001, 21210002)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/SelectClass.aspx");
+            Assert.Contains("余课生", c.Body);
+            Assert.DoesNotContain("退光生", c.Body);
+        }
+
+        [Fact]
         public void Make_up_lesson_in_another_class_lists_the_other_classes()
         {
             SeedEnrolment(20260011, "补课本班", "钢琴", 0, "", "2025-09-01");

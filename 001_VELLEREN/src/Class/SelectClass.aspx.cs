@@ -114,15 +114,15 @@ public class SelectClass : autoUserInfo
 					cmd.Parameters.Add("@StudentName", System.Data.OleDb.OleDbType.VarChar, 50).Value = "%" + StudentName + "%";
                     cmd.Parameters.Add("@PYSimple", System.Data.OleDb.OleDbType.VarChar, 50).Value = "%" + StudentName + "%";
                 }
-				// A row qualifies when lessons bought minus lessons refunded is still more than
-				// lessons used, and it sits in no class: StuClassCount is 0 and StuClassID is 0 or
-				// less. For example, 20 - 2 = 18 > 10 used, so the row is listed.
+				// A row qualifies when lessons bought plus BackLessons (the refunded lessons, kept
+				// negative) is still more than lessons used, and it sits in no class: StuClassCount
+				// is 0 and StuClassID is 0 or less. For example, 20 + (-2) = 18 > 10 used.
 				selWhere = @"Select  StuCourse.*,Student.StudentName,Course.CourseTypeID
                                     from StuCourse,Student,Course
                                     where StuCourse.StudentID = Student.StudentID
                                     and StuCourse.CourseID = Course.CourseID
 
-                                    and (StuCourse.Lessons - StuCourse.BackLessons) > StuCourse.ConsumeLessons 
+                                    and (StuCourse.Lessons + StuCourse.BackLessons) > StuCourse.ConsumeLessons 
                                     and StuCourse.StuClassCount = 0 
                                     and StuCourse.StuClassID <= 0  
                                     " + (string.IsNullOrEmpty(selWhere) ? "" : " and " + selWhere) + " order by StuCourse.InsertTime desc";
