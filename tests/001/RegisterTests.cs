@@ -278,6 +278,18 @@ namespace Tests
         }
 
         [Fact]
+        public void One_to_one_page_offers_a_same_price_package_sold_at_the_desk()
+        {
+            // 前台售课生成的课时包范围为 2 指定单价（同价享）：开一对一班时可选，选后列出同价的课程
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone) values (21210001, '同价生', 1, '总校', '139')");
+            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UseScope, LockState) values (21210001, '同价十课时', 1, '钢琴', 1000, 10, 100, 2, 1)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostOneClass.aspx?StudentID=21210001");
+            Assert.Contains("同价十课时(余课10)-指定单价", c.Body);
+        }
+
+        [Fact]
         public void Phone_affairs_page_opens_a_one_to_one_class_for_a_bought_lesson_item()
         {
             ClassesUpTo(0);

@@ -669,8 +669,8 @@ namespace VELLEREN.Kernel
         public static DataTable GetUsableStuCourse(OleDbCommand Comm, Int32 StudentID, Int32 CourseID, Int32 StuClassID)
         {
             Decimal UnitPrice = 0;
-            // With no course, UnitPrice stays 0, so only 指定单价 packages whose course is priced 0
-            // survive.
+            // With no course (the one-to-one page), UnitPrice stays 0 and 指定单价 packages, like
+            // 指定课程 ones, pass; the page then offers the courses they fit.
             if (CourseID > 0)
                 UnitPrice = (Decimal)pi.db.getValue(Comm, "Select UnitPrice from Course where CourseID=" + CourseID);
 
@@ -709,7 +709,7 @@ namespace VELLEREN.Kernel
                         // 指定单价 compares the package's course price with the requested course's
                         // price, not the package's own UnitPrice.
                         Decimal _UnitPrice = (Decimal)row["UnitPrice"];
-                        if (UnitPrice != _UnitPrice)
+                        if (CourseID > 0 && UnitPrice != _UnitPrice)
                         {
                             row.Delete();
                         }
