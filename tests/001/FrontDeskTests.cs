@@ -135,6 +135,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Deleting_a_refund_of_a_second_package_gives_the_enrolment_its_lessons_back()
+        {
+            // 选班以课时包 A 上课，续报的课时包 B 也归此选班：退 B 的 2 课时后删去该退课，选班总课时回到 20
+            long sid = NewStudent("续包退课生");
+            SiteClient c = Admin();
+            Sell(c, sid, "1$0", "1", "10", "100.00");
+            Sell(c, sid, "1$0", "1", "10", "100.00");
+            long a = (long)site.Sql("select min(StuCourseID) from StuCourse where StudentID = " + sid), b = a + 1;
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, StuType, StuCourseID, ScStateID, Lessons, UnitPrice, QType, DateAndTime, SchoolID, SchoolName) values (" + sid + ", '续包退课生', 20260001, '钢琴一班', 1, " + a + ", 1, 20, 100, 1, '2026-06-01', 1, '总校')");
+            site.Sql("update StuCourse set StuClassID = (select max(StuClassID) from StuClass), UseState = 1 where StudentID = " + sid);
+            c.Get("Register/BackLessons.aspx?StuCourseID=" + b);
+            c.Post(new Dictionary<string, string> { { "tbxLessons", "2" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "退课时" } });
+            Assert.Equal(18m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StudentID = " + sid)));
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
+            Assert.Equal(20m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StudentID = " + sid)));
+        }
+
+        [Fact]
         public void Sold_item_is_returned_to_the_wallet_by_an_out_bill()
         {
             long sid = NewStudent("退货生");

@@ -1354,6 +1354,7 @@ namespace VELLEREN.Kernel
                         List<Object> l = pi.db.getValues(comm, "Select BillItemID, StuCourseID, PaymentID from BackLessons where BackLessonID=" + BackLessonID);
                         Int32 StuCourseID = (Int32)l[1];
                         Int32 PaymentID = (Int32)l[2];
+                        Int32 StuClassID = Convert.ToInt32(pi.db.getValue(comm, "Select StuClassID from StuCourse where StuCourseID = @StuCourseID", true, pi.db.Param("@StuCourseID", OleDbType.Integer, StuCourseID)));
 
                         DeleteBackLesson(comm, BackLessonID);
                         // The column is recomputed from the remaining BackLessons rows, not
@@ -1369,7 +1370,8 @@ namespace VELLEREN.Kernel
                         if (PaymentID > 0)
                             PaymentManager.DeletePayment(comm, PaymentID);
 
-                        Recount_StuClassCourse(comm, StuCourseID, 0, 0);
+                        // 与退课时一样，课时包所属的选班也重算课时
+                        Recount_StuClassCourse(comm, StuCourseID, 0, StuClassID);
 
                         ot.Commit();
                         return true;
