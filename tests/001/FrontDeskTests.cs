@@ -399,6 +399,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Front_desk_clerk_opens_a_class_from_the_enrolment_class_list()
+        {
+            // 前台文员：咨询报名模块、前台文员角色，有“开班信息查询”而无教务权限
+            site.Member("前台班表", 1, 2, 26);
+            SiteClient c = new SiteClient(site);
+            c.Login("前台班表", "pw1");
+            c.Get("Register/ClassList.aspx");
+            string link = HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(Class\\.aspx\\?ClassID=20260001[^\"]*)\"").Groups[1].Value);
+            c.Get("Register/" + link);
+            Assert.Contains("Register/Class.aspx", c.Url);
+            Assert.Contains("钢琴一班", c.Body);
+        }
+
+        [Fact]
         public void Consultant_lists_own_students_and_opens_one_with_its_classes()
         {
             long sid = NewStudent("顾问生");

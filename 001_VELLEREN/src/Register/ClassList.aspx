@@ -36,7 +36,7 @@
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="ClassID" OnRowDataBound="GridView1_RowDataBound">
             <Columns>
                 <asp:BoundField DataField="ClassID" HeaderText="班号" />
-                <asp:HyperLinkField DataTextField="ClassName" DataNavigateUrlFields="ClassID" DataNavigateUrlFormatString="Class.aspx?ClassID={0}" HeaderText="班名" />
+                <asp:HyperLinkField DataTextField="ClassName" DataNavigateUrlFields="ClassID" DataNavigateUrlFormatString="Class.aspx?ClassID={0}&amp;module=0" HeaderText="班名" />
                 <asp:BoundField DataField="CourseName" HeaderText="课程" />
                 <asp:BoundField DataField="TeacherName" HeaderText="老师" />
                 <asp:BoundField DataField="SchoolName" HeaderText="校区" />
