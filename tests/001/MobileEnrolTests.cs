@@ -150,6 +150,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Mobile_desk_picks_one_of_several_found_students_and_keeps_the_chosen_class()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21230001, '同名课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, ClassType, Lessons, StartDate) values (21230001, '同名选班', 21230001, '同名课', 1, '总校', 0, 10, '2026-03-01')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21230001, '同名学员', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21230002, '同名学员', 1, '总校', 1, 1, '2026-03-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Mobile/Register/AddStudent.aspx?ClassID=21230001");
+            c.Post(new Dictionary<string, string> { { "tbxStudentID", "同名学员" }, { "btnSearch", "查 找" } });
+            // 查到两名学员时从列表选一名，所选班级仍在
+            string link = HttpUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(c.Body, "href=\"(AddStudent\\.aspx\\?StudentID=21230002[^\"]*)\"").Groups[1].Value);
+            c.Get("Mobile/Register/" + link);
+            Assert.Contains("同名选班", c.Body);
+        }
+
+        [Fact]
         public void Mobile_desk_puts_a_student_in_a_class_from_a_bill_item()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (991, '手机选班课', 1, 100, 1, '课时', 45, 1, 1)");

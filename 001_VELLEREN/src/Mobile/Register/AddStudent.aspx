@@ -17,7 +17,7 @@
         <div id="divStu" runat="server" visible="false">
             <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="false">
                 <Columns>
-                    <asp:HyperLinkField DataTextField="StudentName" DataNavigateUrlFields="StudentID" DataNavigateUrlFormatString="AddStudent.aspx?StudentID={0}" HeaderText="姓名" />
+                    <asp:TemplateField HeaderText="姓名"><ItemTemplate><asp:HyperLink ID="hlkSelect" runat="server" Text='<%# Eval("StudentName") %>' NavigateUrl='<%# "AddStudent.aspx?StudentID=" + Eval("StudentID") + "&selects=" + Server.UrlEncode(Request.QueryString["selects"] ?? "") + "&ClassID=" + Server.UrlEncode(Request.QueryString["ClassID"] ?? "") %>'></asp:HyperLink></ItemTemplate></asp:TemplateField>
                     <asp:BoundField DataField="StudentID" HeaderText="学号" />
                     <asp:BoundField DataField="SchoolName" HeaderText="校区" />
                 </Columns>
