@@ -320,6 +320,7 @@ namespace VELLEREN.Search
                         GetSelected(),
                         int.Parse(Request.QueryString["SearchID"] ?? hfdSearchID.Value));
                 }
+                swq.Cache.RemoveCache("caSearch");
             }
         }
 
