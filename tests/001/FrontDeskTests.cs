@@ -339,6 +339,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Score_item_renamed_in_the_grid_is_offered_by_the_item_list_at_once()
+        {
+            long sid = NewStudent("评分生");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName) values (" + sid + ", '评分生', 20260001, '钢琴一班', '2026-12-01', 1, 10, 1, 1, '总校')");
+            SiteClient c = Admin();
+            c.Get("Register/PostOpinion.aspx?StuClassID=" + site.Sql("select max(StuClassID) from StuClass"));
+            c.Post(new Dictionary<string, string> { { "tbxScoreName", "节奏" }, { "tbxSubScore", "90" }, { "btnAddItem", "增 加" } });
+            Dictionary<string, string> list = new Dictionary<string, string> { { "__EVENTTARGET", "Dictionary1$UpdatePanel2" }, { "__EVENTARGUMENT", "tbxScoreName$9" } };
+            Assert.Contains("Select('节奏')", c.Post(list));
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl00" }, { "GridView1$ctl02$tbxScoreName", "音准" }, { "GridView1$ctl02$tbxDateAndTime", "2026-12-14" }, { "GridView1$ctl02$tbxScore", "90" } });
+            // 改名与“增加”一样清除词典缓存：成绩项的词典（类别 9）随即有新名
+            Assert.Contains("Select('音准')", c.Post(list));
+        }
+
+        [Fact]
         public void A_coupon_chosen_on_a_desk_bill_lowers_the_amount_and_is_marked_used_deleting_the_bill_frees_it()
         {
             long sid = NewStudent("用券生");

@@ -163,6 +163,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Score_item_renamed_on_the_phone_is_offered_by_the_item_list_at_once()
+        {
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName) values (21220002, '手机评分生', 21220002, '评分班', '2026-03-01', 1, 10, 1, 1, '总校')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Teacher/PostOpinion.aspx?StuClassID=" + site.Sql("select StuClassID from StuClass where StudentID = 21220002"));
+            c.Post(new Dictionary<string, string> { { "tbxScoreName", "力度" }, { "tbxSubScore", "80" }, { "btnAddItem", "增 加" } });
+            Dictionary<string, string> list = new Dictionary<string, string> { { "__EVENTTARGET", "Dictionary1$UpdatePanel2" }, { "__EVENTARGUMENT", "tbxScoreName$9" } };
+            Assert.Contains("Select('力度')", c.Post(list));
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBlock$ctl00$lbnEdit" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBlock$ctl00$lbnUpdate" }, { "repBlock$ctl00$tbxScoreName", "速度" }, { "repBlock$ctl00$tbxScore", "80" }, { "repBlock$ctl00$tbxDateAndTime", "2026-03-02" } });
+            // 改名与“增加”一样清除词典缓存：评分项目的词典（类别 9）随即有新名
+            Assert.Contains("Select('速度')", c.Post(list));
+        }
+
+        [Fact]
         public void Phone_class_student_list_shows_the_sex_as_a_word()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (20990001, '手机学员班', 0, '钢琴', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");

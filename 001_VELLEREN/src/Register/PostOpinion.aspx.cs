@@ -146,6 +146,7 @@ namespace VELLEREN.Register
             //更新字典
             string ScoreName = string.Format("{0}‖9", txtScoreName.Text.Trim());
             db.Dictionary.setDictionary(ScoreName);
+            swq.Cache.RemoveCache("caDictionary");
             // Leaving edit mode has to come before Bind, or the rebind would show the row in edit
             // mode again.
             GridView1.EditIndex = -1;

@@ -78,6 +78,7 @@ namespace VELLEREN.Teacher
 
             string a = string.Format("{0}‖9", tb0.Text.Trim());
             db.Dictionary.setDictionary(a);
+            seltevio.Cache.RemoveCache("caDictionary");
             GridView1.EditIndex = -1;
             Bind();
 

@@ -166,6 +166,7 @@ namespace VELLEREN.Mobile.Affairs
                 //记忆评分项目
                 var strSetDict = string.Format("{0}‖9", tbxScoreName.Text.Trim());
                 db.Dictionary.setDictionary(strSetDict);
+                swq.Cache.RemoveCache(swq.Cache.KeyName.caDictionary);
 
                 this.id = -1;
             }

@@ -193,6 +193,7 @@ namespace VELLEREN.Mobile.Teacher
                 //增加评分事由新词条
                 string s = String.Format("{0}‖9", tbxScoreName.Text.Trim());
                 db.Dictionary.setDictionary(s);
+                swq.Cache.RemoveCache("caDictionary");
                 //增加评分事由新词条
 
                 id = -1;
