@@ -12,7 +12,7 @@
     <form id="Form1" runat="server">
         <uc:Remark ID="imgBig" runat="server" />
         <table class="form">
-            <tr><th>学号</th><td><asp:TextBox ID="tbxStudentID" runat="server"></asp:TextBox></td></tr>
+            <tr><th>学号</th><td><asp:TextBox ID="tbxStudentID" runat="server" AutoPostBack="true" OnTextChanged="tbxStudentID_TextChanged"></asp:TextBox></td></tr>
             <tr><th>姓名</th><td><asp:TextBox ID="tbxStudentName" runat="server"></asp:TextBox></td></tr>
             <tr><th>选班</th><td><asp:DropDownList ID="ddlStuClass" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlStuClass_SelectedIndexChanged"></asp:DropDownList></td></tr>
             <tr><th>班级</th><td>

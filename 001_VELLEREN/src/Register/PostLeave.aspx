@@ -9,7 +9,7 @@
 <body>
     <form id="Form1" runat="server">
         <table class="form">
-            <tr><th>学号</th><td><asp:TextBox ID="tbxStudentID" runat="server"></asp:TextBox></td></tr>
+            <tr><th>学号</th><td><asp:TextBox ID="tbxStudentID" runat="server" AutoPostBack="true" OnTextChanged="tbxStudentID_TextChanged"></asp:TextBox></td></tr>
             <tr><th>姓名</th><td><asp:TextBox ID="tbxStudentName" runat="server"></asp:TextBox></td></tr>
             <tr><th>录入日期</th><td><asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox></td></tr>
             <tr><th>开始日期</th><td><asp:TextBox ID="tbxStartDate" runat="server"></asp:TextBox></td></tr>
