@@ -295,6 +295,34 @@ namespace Tests
         }
 
         [Fact]
+        public void Enrolling_into_a_class_with_a_lesson_package_takes_the_package_lessons_and_price()
+        {
+            StudentsUpTo(0);
+            ClassesUpTo(0);
+            site.Sql("update Course set UnitID = 1, UnitName = '课时' where CourseID = 1");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21240002, '吴六', 1, '总校', 1, 1, '2026-01-01')");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, SchoolID, SchoolName, StartDate, Lessons) values (21240002, '钢琴大班', 1, '钢琴', 0, 1, '总校', '2026-12-01', 30)");
+            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UseScope, LockState, EndDate, InsertTime) values (21240002, '钢琴20课时', 1, '钢琴', 1600, 20, 80, 1, 1, '2027-06-30', '2026-12-01')");
+            string stuCourseID = site.Sql("select max(StuCourseID) from StuCourse").ToString();
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, UserID, TrueName, InsertTime) values (212412010001, 21240002, '吴六', '2026-12-01', 1600, 1600, 1600, 1, '系统管理员', '2026-12-01')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (212412010001, 1, '钢琴', 1, 1, 80, 20, 1, '课时')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostStuClass.aspx?StudentID=21240002&ProductID=1&ClassID=21240002&BillItemID=" + site.Sql("select max(BillItemID) from BillItem") + "&GetUrl=StuClass.aspx");
+            Dictionary<string, string> f = new Dictionary<string, string>
+            {
+                { "ddlStuType", "0" }, { "ddlStuCourse", stuCourseID }, { "ddlLessonClip", "0" }, { "ddlScState", "1" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "__EVENTTARGET", "ddlStuCourse" }
+            };
+            c.Post(f);
+            // 选了课时包，课时与单价框锁住且为空：保存后选班按课时包记 20 课时、单价 80
+            f["__EVENTTARGET"] = "";
+            f["btnSave"] = "保 存";
+            c.Post(f);
+            Assert.Equal(20m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StudentID = 21240002 and ClassID = 21240002")));
+            Assert.Equal(80m, Convert.ToDecimal(site.Sql("select UnitPrice from StuClass where StudentID = 21240002 and ClassID = 21240002")));
+        }
+
+        [Fact]
         public void The_one_to_one_page_offers_a_package_bought_at_the_desk_for_its_unit_price()
         {
             // 前台开单买课（不选班）生成的课时包为“指定单价”（UseScope 2）；开班前尚未选课程，照样列出供选用
@@ -350,6 +378,23 @@ namespace Tests
             Assert.Equal(new DateTime(2026, 12, 16, 23, 59, 59), Convert.ToDateTime(site.Sql("select EndDate from Leave where StudentID = 209800903")));
             Assert.Contains("Leave.aspx", c.Url);
             Assert.Contains("孙三", c.Body);
+        }
+
+        [Fact]
+        public void Typing_a_student_number_on_the_leave_and_change_pages_loads_that_student()
+        {
+            StudentsUpTo(0);
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21240001, '周五', 1, '总校', 1, 1, '2026-01-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 学号框改动即回发（tbxStudentID_TextChanged）：按学号重载本页，填上姓名，请假不会存成无名
+            foreach (string page in new[] { "Register/PostLeave.aspx", "Affairs/PostChange.aspx" })
+            {
+                c.Get(page);
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "tbxStudentID" }, { "tbxStudentID", "21240001" }, { "tbxStudentName", "" } });
+                Assert.Contains("StudentID=21240001", c.Url);
+                Assert.Contains("value=\"周五\"", c.Body);
+            }
         }
 
         [Fact]

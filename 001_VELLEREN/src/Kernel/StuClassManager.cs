@@ -167,7 +167,8 @@ namespace VELLEREN.Kernel
                         pi.db.exc(Comm, string.Format(@"update StuCourse set StuClassID = {0},UseState = 1 where StuCourseID = {1}",
                             StuClassID,
                             StuCourseID));
-                        
+                        // 同编辑选班与课时包绑定选班：选班的课时、单价、到期日按课时包重算
+                        StuCourseManager.Refresh_StuClassCourse(Comm, StuClassID);
                     }
 
                     myTrans.Commit();
