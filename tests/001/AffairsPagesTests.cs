@@ -27,6 +27,9 @@ namespace Tests
             c.Login("jw1", "pw1");
             c.Get("Affairs/Leave.aspx");
             c.Get("Affairs/" + Regex.Match(c.Body, "href=\"([^\"]+)\">请假登记").Groups[1].Value);
+            // 学号框改动即回发，按学号重载（仍在教务下）并填上姓名
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "tbxStudentID" }, { "tbxStudentID", sid.ToString() } });
+            Assert.Contains("value=\"教务请假生\"", c.Body);
             c.Post(new Dictionary<string, string> { { "tbxStudentID", sid.ToString() }, { "tbxStudentName", "教务请假生" }, { "tbxStartDate", "2026-12-21" }, { "tbxEndDate", "2026-12-21" },
                 { "tbxRemark", "看病" }, { "ddlSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
             Assert.Equal(1L, site.Sql("select count(*) from Leave where Remark = '看病' and StudentID = " + sid));

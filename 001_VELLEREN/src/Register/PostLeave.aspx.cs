@@ -246,9 +246,9 @@ namespace VELLEREN.Register
             DataTable studentTable = db.Student.GetStudent(swq.Tools.GetInt(tbxStudentID.Text));
             if (studentTable.Rows.Count > 0)
             {
-                // The trimmed id is what goes into the query string, and the current module is not
-                // carried over.
-                Response.Redirect(Request.Path + "?StudentID=" + tbxStudentID.Text.Trim());
+                // The trimmed id is what goes into the query string; the current module is carried
+                // over as the "sid$" reload above does.
+                Response.Redirect(Request.Path + "?StudentID=" + tbxStudentID.Text.Trim() + "&module=" + (int)this.ModuleType);
             }
             else
             {
