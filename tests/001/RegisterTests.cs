@@ -449,6 +449,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Typing_a_negative_refund_on_the_change_page_warns_at_once()
+        {
+            StudentsUpTo(0);
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21240003, '郑七', 1, '总校', 1, 1, '2026-01-01')");
+            // 按期计费的课程：选班的计费方式（QType 2）与课程单位相同，退费金额可填
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (21240003, '声乐', 1, 1000, 2, '期', 45, 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, SchoolID, SchoolName, StartDate, Lessons) values (21240003, '声乐期班', 21240003, '声乐', 0, 1, '总校', '2026-12-01', 10)");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (21240003, '郑七', 21240003, '声乐期班', '2026-12-01', 2, 10, 100, 1, 1, '总校', 1, '系统管理员')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx?StuClassID=" + site.Sql("select StuClassID from StuClass where StudentID = 21240003"));
+            // 退费金额框改动即回发（tbxIntoAccount_TextChanged），当场提示
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "tbxIntoAccount" }, { "tbxIntoAccount", "-5" }, { "ddlChangeType", "5" }, { "ddlUser", "1" } });
+            Assert.Contains("退费金额不能为负数", c.Body);
+        }
+
+        [Fact]
         public void Trial_licence_refuses_the_6th_class_on_the_one_to_one_page()
         {
             StudentsUpTo(0);

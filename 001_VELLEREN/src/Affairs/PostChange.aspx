@@ -31,7 +31,7 @@
                 <asp:ListItem Value="6">弃学</asp:ListItem>
             </asp:RadioButtonList></td></tr>
             <tr><th>退课时</th><td><uc:QuantifiedCol ID="QuantifiedCol1" runat="server" /></td></tr>
-            <tr><th>退费金额</th><td><asp:TextBox ID="tbxIntoAccount" runat="server"></asp:TextBox> <asp:Label ID="labMsg" runat="server"></asp:Label></td></tr>
+            <tr><th>退费金额</th><td><asp:TextBox ID="tbxIntoAccount" runat="server" AutoPostBack="true" OnTextChanged="tbxIntoAccount_TextChanged"></asp:TextBox> <asp:Label ID="labMsg" runat="server"></asp:Label></td></tr>
             <tr><th>办理日期</th><td><asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox></td></tr>
             <tr><th>说明</th><td><asp:TextBox ID="tbxRemark" runat="server" TextMode="MultiLine" Rows="3" Columns="40"></asp:TextBox></td></tr>
             <tr id="trGetDate" runat="server"><th>复课日期</th><td><asp:TextBox ID="tbxGetDateTime" runat="server"></asp:TextBox></td></tr>
