@@ -295,6 +295,34 @@ namespace Tests
         }
 
         [Fact]
+        public void Enrolling_into_a_class_with_a_lesson_package_takes_the_package_lessons_and_price()
+        {
+            StudentsUpTo(0);
+            ClassesUpTo(0);
+            site.Sql("update Course set UnitID = 1, UnitName = '课时' where CourseID = 1");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21240002, '吴六', 1, '总校', 1, 1, '2026-01-01')");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, SchoolID, SchoolName, StartDate, Lessons) values (21240002, '钢琴大班', 1, '钢琴', 0, 1, '总校', '2026-12-01', 30)");
+            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UseScope, LockState, EndDate, InsertTime) values (21240002, '钢琴20课时', 1, '钢琴', 1600, 20, 80, 1, 1, '2027-06-30', '2026-12-01')");
+            string stuCourseID = site.Sql("select max(StuCourseID) from StuCourse").ToString();
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, UserID, TrueName, InsertTime) values (212412010001, 21240002, '吴六', '2026-12-01', 1600, 1600, 1600, 1, '系统管理员', '2026-12-01')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (212412010001, 1, '钢琴', 1, 1, 80, 20, 1, '课时')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostStuClass.aspx?StudentID=21240002&ProductID=1&ClassID=21240002&BillItemID=" + site.Sql("select max(BillItemID) from BillItem") + "&GetUrl=StuClass.aspx");
+            Dictionary<string, string> f = new Dictionary<string, string>
+            {
+                { "ddlStuType", "0" }, { "ddlStuCourse", stuCourseID }, { "ddlLessonClip", "0" }, { "ddlScState", "1" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "__EVENTTARGET", "ddlStuCourse" }
+            };
+            c.Post(f);
+            // 选了课时包，课时与单价框锁住且为空：保存后选班按课时包记 20 课时、单价 80
+            f["__EVENTTARGET"] = "";
+            f["btnSave"] = "保 存";
+            c.Post(f);
+            Assert.Equal(20m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StudentID = 21240002 and ClassID = 21240002")));
+            Assert.Equal(80m, Convert.ToDecimal(site.Sql("select UnitPrice from StuClass where StudentID = 21240002 and ClassID = 21240002")));
+        }
+
+        [Fact]
         public void The_one_to_one_page_offers_a_package_bought_at_the_desk_for_its_unit_price()
         {
             // 前台开单买课（不选班）生成的课时包为“指定单价”（UseScope 2）；开班前尚未选课程，照样列出供选用
@@ -353,6 +381,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Typing_a_student_number_on_the_leave_and_change_pages_loads_that_student()
+        {
+            StudentsUpTo(0);
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21240001, '周五', 1, '总校', 1, 1, '2026-01-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 学号框改动即回发（tbxStudentID_TextChanged）：按学号重载本页，填上姓名，请假不会存成无名
+            foreach (string page in new[] { "Register/PostLeave.aspx", "Affairs/PostChange.aspx" })
+            {
+                c.Get(page);
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "tbxStudentID" }, { "tbxStudentID", "21240001" }, { "tbxStudentName", "" } });
+                Assert.Contains("StudentID=21240001", c.Url);
+                Assert.Contains("value=\"周五\"", c.Body);
+            }
+        }
+
+        [Fact]
         public void The_leave_list_finds_a_leave_by_a_card_number_with_leading_zeros()
         {
             StudentsUpTo(0);
@@ -401,6 +446,23 @@ namespace Tests
             // 保存后转到异动列表，列出这次退班
             Assert.Contains("Affairs/Change.aspx", c.Url);
             Assert.Contains("家长要求退班", c.Body);
+        }
+
+        [Fact]
+        public void Typing_a_negative_refund_on_the_change_page_warns_at_once()
+        {
+            StudentsUpTo(0);
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21240003, '郑七', 1, '总校', 1, 1, '2026-01-01')");
+            // 按期计费的课程：选班的计费方式（QType 2）与课程单位相同，退费金额可填
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (21240003, '声乐', 1, 1000, 2, '期', 45, 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, SchoolID, SchoolName, StartDate, Lessons) values (21240003, '声乐期班', 21240003, '声乐', 0, 1, '总校', '2026-12-01', 10)");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (21240003, '郑七', 21240003, '声乐期班', '2026-12-01', 2, 10, 100, 1, 1, '总校', 1, '系统管理员')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx?StuClassID=" + site.Sql("select StuClassID from StuClass where StudentID = 21240003"));
+            // 退费金额框改动即回发（tbxIntoAccount_TextChanged），当场提示
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "tbxIntoAccount" }, { "tbxIntoAccount", "-5" }, { "ddlChangeType", "5" }, { "ddlUser", "1" } });
+            Assert.Contains("退费金额不能为负数", c.Body);
         }
 
         [Fact]
