@@ -32,7 +32,7 @@ namespace Tests
             Assert.Equal(1L, site.Sql("select count(*) from Leave where Remark = '看病' and StudentID = " + sid));
             // 保存后到的请假列表（Register/Leave.aspx?module=1）与学员控制面板的请假页签，编辑同样在教务的权限下打开
             c.Get("Register/StuLeave.aspx?module=1&StudentID=" + sid);
-            c.Get("Register/" + System.Net.WebUtility.HtmlDecode(Regex.Match(c.Body, "href='(PostLeave[^']+)'>编辑").Groups[1].Value));
+            c.Get("Register/" + System.Net.WebUtility.HtmlDecode(Regex.Match(c.Body, "location.href=&quot;(PostLeave[^&]+&amp;LeaveID=\\d+)&quot;").Groups[1].Value));
             c.Post(new Dictionary<string, string> { { "tbxRemark", "看牙" }, { "btnSubmit", "保 存" } });
             Assert.Contains("看牙", c.Get("Affairs/Leave.aspx"));
         }

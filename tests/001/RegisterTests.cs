@@ -367,6 +367,20 @@ namespace Tests
         }
 
         [Fact]
+        public void A_clerk_sees_no_edit_link_on_a_leave_another_user_entered()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21250001, '他人假生', 1, '总校', 1, 1, '2026-01-01')");
+            site.Sql("insert into Leave (StudentID, StudentName, DateAndTime, StartDate, EndDate, PostSchoolID, PostSchoolName, UserID, TrueName, Remark, InsertTime) " +
+                "values (21250001, '他人假生', '2026-12-14 00:00:00', '2026-12-22 00:00:00', '2026-12-22 23:59:59', 1, '总校', 1, '系统管理员', '他人的假', '2026-12-14 00:00:00')");
+            // 前台文员只有“学员请假登记”（19）：管理员录入的请假行照列，编辑与删除都不给
+            site.Member("qj125", 1, 0, 19);
+            SiteClient c = new SiteClient(site);
+            c.Login("qj125", "pw1");
+            Assert.Contains("他人的假", c.Get("Register/Leave.aspx"));
+            Assert.DoesNotContain("PostLeave.aspx?module=0&amp;LeaveID=", c.Body);
+        }
+
+        [Fact]
         public void Dropping_a_one_to_one_class_refunds_the_unused_lessons_at_their_purchase_price()
         {
             StudentsUpTo(0);

@@ -23,7 +23,7 @@
                 <asp:BoundField DataField="Remark" HeaderText="原因" />
                 <asp:BoundField DataField="PostSchoolName" HeaderText="办理校区" />
                 <asp:BoundField DataField="TrueName" HeaderText="录入员" />
-                <asp:HyperLinkField Text="编辑" DataNavigateUrlFields="LeaveID" DataNavigateUrlFormatString="../Register/PostLeave.aspx?module=1&amp;LeaveID={0}" HeaderText="编辑" />
+                <asp:TemplateField HeaderText="编辑"><ItemTemplate><asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" OnClientClick='<%# "location.href=\"../Register/PostLeave.aspx?module=1&LeaveID=" + Eval("LeaveID") + "\";return false;" %>'>编辑</asp:LinkButton></ItemTemplate></asp:TemplateField>
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
             </Columns>
         </asp:GridView>

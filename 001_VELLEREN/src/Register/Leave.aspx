@@ -23,7 +23,7 @@
                 <asp:BoundField DataField="Remark" HeaderText="原因" />
                 <asp:BoundField DataField="PostSchoolName" HeaderText="办理校区" />
                 <asp:BoundField DataField="TrueName" HeaderText="录入员" />
-                <asp:TemplateField HeaderText="编辑"><ItemTemplate><a href='PostLeave.aspx?module=<%# (int)ModuleType %>&amp;LeaveID=<%# Eval("LeaveID") %>'>编辑</a></ItemTemplate></asp:TemplateField>
+                <asp:TemplateField HeaderText="编辑"><ItemTemplate><asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" OnClientClick='<%# "location.href=\"PostLeave.aspx?module=" + (int)ModuleType + "&LeaveID=" + Eval("LeaveID") + "\";return false;" %>'>编辑</asp:LinkButton></ItemTemplate></asp:TemplateField>
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
             </Columns>
         </asp:GridView>

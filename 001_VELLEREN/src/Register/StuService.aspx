@@ -18,7 +18,7 @@
                 <asp:BoundField DataField="PostSchoolName" HeaderText="报名点" />
                 <asp:BoundField DataField="TrueName" HeaderText="录入员" />
                 <asp:HyperLinkField Text="使用/退费" DataNavigateUrlFields="StuServiceID,StudentID" DataNavigateUrlFormatString="StuServiceSub.aspx?StuServiceID={0}&StudentID={1}" HeaderText="使用" />
-                <asp:HyperLinkField Text="编辑" DataNavigateUrlFields="StuServiceID,StudentID" DataNavigateUrlFormatString="PostStuService.aspx?StuServiceID={0}&StudentID={1}" HeaderText="编辑" />
+                <asp:TemplateField HeaderText="编辑"><ItemTemplate><asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" OnClientClick='<%# "location.href=\"PostStuService.aspx?StuServiceID=" + Eval("StuServiceID") + "&StudentID=" + Eval("StudentID") + "\";return false;" %>'>编辑</asp:LinkButton></ItemTemplate></asp:TemplateField>
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
             </Columns>
         </asp:GridView>

@@ -22,7 +22,7 @@
                 <asp:BoundField DataField="Remark" HeaderText="原因" />
                 <asp:BoundField DataField="PostSchoolName" HeaderText="办理校区" />
                 <asp:BoundField DataField="TrueName" HeaderText="录入员" />
-                <asp:HyperLinkField Text="编辑" DataNavigateUrlFields="LeaveID" DataNavigateUrlFormatString="PostLeave.aspx?LeaveID={0}" HeaderText="编辑" />
+                <asp:TemplateField HeaderText="编辑"><ItemTemplate><asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" OnClientClick='<%# "location.href=\"PostLeave.aspx?LeaveID=" + Eval("LeaveID") + "\";return false;" %>'>编辑</asp:LinkButton></ItemTemplate></asp:TemplateField>
                 <asp:HyperLinkField Text="查看" DataNavigateUrlFields="LeaveID" DataNavigateUrlFormatString="LeaveShow.aspx?LeaveID={0}" HeaderText="查看" />
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
             </Columns>
