@@ -470,6 +470,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Consultant_without_the_edit_right_is_refused_the_managers_prospect_form()
+        {
+            site.Sql("insert into Potential (PotentialName, CourseID, CourseName, DateAndTime, Phone, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, LastPostTime, InsertTime) values ('无权改', 1, '英语', '2026-12-01', '13911114444', 1, '一般', 1, '系统管理员', 1, '总校', '2026-12-01', '2026-12-01')");
+            long pid = (long)site.Sql("select max(PotentialID) from Potential");
+            // 咨询报名模块、无“咨询信息编辑”（30）：管理者的编辑页按此权限拒绝
+            site.Member("无编辑顾问", 1, 0, 29);
+            SiteClient c = new SiteClient(site);
+            c.Login("无编辑顾问", "pw1");
+            c.Get("ConsultManage/PostPotential.aspx?PotentialID=" + pid);
+            Assert.Contains("咨询信息编辑", HttpUtility.UrlDecode(c.Url) + c.Body);
+            Assert.DoesNotContain("value=\"无权改\"", c.Body);
+        }
+
+        [Fact]
         public void Academic_affairs_opens_a_one_to_one_class_for_a_bought_lesson_item()
         {
             long sid = NewStudent("一对一生");

@@ -215,6 +215,14 @@ namespace VELLEREN
         }
 
         /// <summary>
+        /// 检查权限及数据行的校区与录入人（不查录入时间），没有权限时转到错误页
+        /// </summary>
+        public void CallPurview(int UserID, int SchoolID, Purviews purview)
+        {
+            CallPurview(UserID, SchoolID, null, purview);
+        }
+
+        /// <summary>
         /// 检查权限及数据行的校区、录入人与录入时间，没有权限时转到错误页
         /// </summary>
         public void CallPurview(int UserID, int SchoolID, object InsertTime, Purviews purview)
