@@ -236,6 +236,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Leave_taken_at_the_roll_call_is_counted_as_leave_lessons_by_the_background_count()
+        {
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(21260001, "请假计数班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "请假计数生");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=21260001&LessonTimeID=" + lessonTimeID);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "5" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
+            // 异步计数（默认开）每 5 秒处理队列：记下请假次数时也记下请假课时（学员自助请假按它限数，评语页的缺课数读它）
+            for (int i = 0; i < 40 && Convert.ToInt64(site.Sql("select LeaveCount from StuClass where StuClassID = " + stuClassID)) == 0; i++) System.Threading.Thread.Sleep(500);
+            c.Get("Register/PostOpinion.aspx?StuClassID=" + stuClassID);
+            Assert.Contains("value=\"2\" name=\"tbxKLessons\"", c.Body);
+        }
+
+        [Fact]
         public void Attend_page_marks_a_student_whose_lessons_are_used_up()
         {
             // 按课时计（QType 1）的选班，10 课时已上完

@@ -79,7 +79,11 @@ namespace VELLEREN.Kernel
                 and LessonTime.LeStateID = 1 
                 order by LessonTime.StartDate desc", true, pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
 
-                cmd.CommandText = @"Update StuClass set CourseProgress=@CourseProgress,FactCount=@FactCount,MakeUpCount=@MakeUpCount,TruancyCount=@TruancyCount,LeaveCount=@LeaveCount,LastAttendDate=@LastAttendDate where StuClass.StuClassID = @StuClassID";
+                // 旷课、请假的课时（同步计数的 KLessons、QLessons；学员自助请假按 QLessons 限数）
+                decimal KLessons = pi.db.getDecimal(cmd, "Select Sum(Lessons) From Attend where AtStateID = 4 and StuClassID = @StuClassID", true, pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
+                decimal QLessons = pi.db.getDecimal(cmd, "Select Sum(Lessons) From Attend where AtStateID = 5 and StuClassID = @StuClassID", true, pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
+
+                cmd.CommandText = @"Update StuClass set CourseProgress=@CourseProgress,FactCount=@FactCount,MakeUpCount=@MakeUpCount,TruancyCount=@TruancyCount,LeaveCount=@LeaveCount,LastAttendDate=@LastAttendDate,KLessons=@KLessons,QLessons=@QLessons where StuClass.StuClassID = @StuClassID";
                 // OLE DB binds parameters by position, not by name, so the Add calls below must
                 // follow the order of the placeholders in CommandText.
                 cmd.Parameters.Clear();
@@ -89,6 +93,8 @@ namespace VELLEREN.Kernel
                 cmd.Parameters.Add("@TruancyCount", OleDbType.Integer).Value = Truancy;
                 cmd.Parameters.Add("@LeaveCount", OleDbType.Integer).Value = Leave;
                 cmd.Parameters.Add("@LastAttendDate", OleDbType.DBTimeStamp).Value = seltevio.Data.InputDateTime(LastAttendDate);
+                cmd.Parameters.Add("@KLessons", OleDbType.Decimal).Value = KLessons;
+                cmd.Parameters.Add("@QLessons", OleDbType.Decimal).Value = QLessons;
                 cmd.Parameters.Add("@StuClassID", OleDbType.Integer).Value = StuClassID;
                 cmd.ExecuteNonQuery();
 
