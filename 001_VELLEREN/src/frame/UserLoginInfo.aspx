@@ -30,6 +30,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server"></asp:ScriptManager>
         <div id="mt-top">
             <%= VELLEREN.swq.SystemName %>　<%= Server.HtmlEncode(UserInfo.TrueName) %>
             <asp:DropDownList ID="ddlSchool" runat="server" AutoPostBack="true" DataTextField="SchoolName" DataValueField="SchoolID" OnSelectedIndexChanged="ddlSchool_SelectedIndexChanged"></asp:DropDownList>
