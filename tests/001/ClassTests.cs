@@ -126,6 +126,14 @@ namespace Tests
         }
 
         /// <summary>
+        /// 在已打开的点名页（Class/Attend.aspx）给一名学员点名，考勤状态为 state，记 2 课时
+        /// </summary>
+        private static void RollCall(SiteClient c, long stuClassID, string state)
+        {
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", state }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
+        }
+
+        /// <summary>
         /// 开一个 10 课时、每课时 45 分钟的班（ClassType：0 班级，1 一对一；教室按名称找，空为无教室）；
         /// 给出课题时在班级的教室排一节 2 课时的课，给出学员时再报入 10 课时、已上 progress 课时。返回课次号与选班号
         /// </summary>
@@ -178,7 +186,7 @@ namespace Tests
             Assert.Contains("李四", c.Body);
             // 点名只收 1～5 的考勤状态（ConstraintManager、考勤表的 GetAtState），“免课”不在选项中
             Assert.DoesNotContain("value=\"6\">免课", c.Body);
-            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "1" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
+            RollCall(c, stuClassID, "1");
 
             Assert.Equal(1L, site.Sql("select count(*) from Attend where LessonTimeID = " + lessonTimeID + " and StuClassID = " + stuClassID + " and AtStateID = 1"));
             Assert.Equal(lessonTimeID.ToString(), Convert.ToString(site.Sql("select LessonDegreeID from Attend where StuClassID = " + stuClassID)));
@@ -198,7 +206,7 @@ namespace Tests
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             c.Get("Class/Attend.aspx?ClassID=20260019&LessonTimeID=" + lessonTimeID);
-            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "2" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
+            RollCall(c, stuClassID, "2");
             c.Get("Teacher/PostOpinion.aspx?StuClassID=" + stuClassID);
             Assert.Matches("id=\"tbxLateCount\"[^>]*value=\"1\"|value=\"1\"[^>]*id=\"tbxLateCount\"", c.Body);
         }
@@ -213,7 +221,7 @@ namespace Tests
             // 迟到（2）与早退（3）点名时都记入课时进度，删除时也只减课时进度：补课数不动，早退的删除不出错
             foreach (string state in new[] { "2", "3" })
             {
-                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", state }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
+                RollCall(c, stuClassID, state);
                 c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
                 Assert.Equal(0L, site.Sql("select count(*) from Attend where StuClassID = " + stuClassID));
                 Assert.Equal(0m, Convert.ToDecimal(site.Sql("select BLessons from StuClass where StuClassID = " + stuClassID)));
@@ -227,7 +235,7 @@ namespace Tests
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             c.Get("Class/Attend.aspx?ClassID=21150011&LessonTimeID=" + lessonTimeID);
-            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "5" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
+            RollCall(c, stuClassID, "5");
             // 唯一的考勤由请假改为正常：这节课成为已上的课，也就是学员最近上课的日期
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl00" }, { "__EVENTARGUMENT", "" }, { "GridView1$ctl02$ddlAtStateID", "1" }, { "GridView1$ctl02$tbxCurrentLessons", "2" }, { "GridView1$ctl02$tbxRemark", "" } });
@@ -242,7 +250,7 @@ namespace Tests
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             c.Get("Class/Attend.aspx?ClassID=21260001&LessonTimeID=" + lessonTimeID);
-            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "5" }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
+            RollCall(c, stuClassID, "5");
             // 异步计数（默认开）每 5 秒处理队列：记下请假次数时也记下请假课时（学员自助请假按它限数，评语页的缺课数读它）
             for (int i = 0; i < 40 && Convert.ToInt64(site.Sql("select LeaveCount from StuClass where StuClassID = " + stuClassID)) == 0; i++) System.Threading.Thread.Sleep(500);
             c.Get("Register/PostOpinion.aspx?StuClassID=" + stuClassID);
