@@ -318,6 +318,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Unpaid_bill_opened_in_the_list_shows_its_items_under_its_row()
+        {
+            long stu = NewStudent("暂不付学员");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PayMethodID, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (21270001, " + stu + ", '暂不付学员', '2026-03-01', 0, 300, 0, 5, 1, '总校', 1, '系统管理员', '2026-03-01')");
+            SiteClient c = Admin();
+            c.Get("Finance/Unpaid.aspx?BillID=21270001");
+            c.Post(new Dictionary<string, string> { { "GridView1$ctl02$ibnSelect.x", "5" }, { "GridView1$ctl02$ibnSelect.y", "5" } });
+            // 明细由启动脚本移到所选行（第 1 行，9 列）之下
+            Assert.Contains("CreateSubMenu(1,9)", c.Body);
+        }
+
+        [Fact]
         public void Fee_item_of_a_bill_is_kept_with_its_period()
         {
             // 前台收费卖出的杂费为其它收费（OtherFee）

@@ -17,6 +17,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
+        <asp:ScriptManager ID="ScriptManager1" runat="server"></asp:ScriptManager>
         校区：<asp:DropDownList ID="ddlSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList>
         学员：<asp:TextBox ID="tbxStudentID" runat="server"></asp:TextBox>
         单号：<asp:TextBox ID="tbxBillID" runat="server"></asp:TextBox>
