@@ -401,8 +401,10 @@ namespace Tests
             Assert.Contains("无-(从钱包扣款)", c.Body);
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "rblStuType" }, { "rblStuType", "1" }, { "ddlStuCourse", "0" } });
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "tbxLessons" }, { "rblStuType", "1" }, { "ddlStuCourse", "0" }, { "tbxLessons", "2" } });
-            c.Post(new Dictionary<string, string> { { "rblStuType", "1" }, { "ddlStuCourse", "0" }, { "tbxLessons", "2" }, { "tbxUnitPrice", "50" }, { "tbxExpiryDate", "" }, { "cbxAttend", "on" }, { "btnPost", "保 存" } });
+            c.Post(new Dictionary<string, string> { { "rblStuType", "1" }, { "ddlStuCourse", "0" }, { "tbxLessons", "2" }, { "tbxUnitPrice", "50" }, { "tbxExpiryDate", today }, { "cbxAttend", "on" }, { "btnPost", "保 存" } });
 
+            // 有效期当天整天有效：存为当天 23:59:59
+            Assert.Equal(DateTime.Today.AddDays(1).AddSeconds(-1), Convert.ToDateTime(site.Sql("select ExpiryDate from StuClass where StudentID = " + stu)));
             Assert.Equal("2|100", site.Sql("select Attend.Lessons || '|' || Attend.Price from Attend, StuClass where Attend.StuClassID = StuClass.StuClassID and StuClass.StudentID = " + stu + " and Attend.LessonTimeID = " + lt));
             Assert.Equal(200m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + stu)));
         }

@@ -147,7 +147,7 @@ namespace VELLEREN.Attend
                         int.Parse(rblStuType.SelectedValue),
                         decimal.Parse(tbxLessons.Text),
                         decimal.Parse(tbxUnitPrice.Text),
-                        tbxExpiryDate.Text.Trim(),
+                        swq.Data.GetDayMaxTime(tbxExpiryDate.Text.Trim()),
                         cbxAttend.Checked,
                         int.Parse(ddlStuCourse.SelectedValue), UserInfo.SchoolID, UserInfo.UserID);
                     swq.Web.Goto();
