@@ -67,13 +67,12 @@ namespace Tests
 
         #region 辅助
         /// <summary>
-        /// 学员表补到 count 个学员（多出的只删补上的）
+        /// 学员表恰为 count 个补上的学员（试用版按学员总数限制：先删去本类其他测试留下的学员）
         /// </summary>
         private void StudentsUpTo(int count)
         {
-            site.Sql("delete from Student where StudentName like 'filler%'");
-            long n = (long)site.Sql("select count(*) from Student");
-            for (long i = n; i < count; i++)
+            site.Sql("delete from Student");
+            for (long i = 0; i < count; i++)
             {
                 site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (" + (209900000 + i) + ", 'filler" + i + "', 1, '总校', 1, 1, '2026-01-01')");
             }
