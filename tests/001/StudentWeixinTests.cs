@@ -63,6 +63,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Lesson_booked_in_a_class_without_head_teacher_has_no_assistant()
+        {
+            long[] s = Seed("无班主任生", "80023002", "13800023002");
+            SiteClient c = StudentLogin(s[0], "pw1");
+            string day = DateTime.Today.AddDays(2).ToString("yyyy-MM-dd");
+
+            c.Get("Mobile/Student/BookLessonDay.aspx?today=" + day + "&StuClassID=" + s[1]);
+            c.Post(new Dictionary<string, string> { { "ddlLessons", "1" }, { "ddlTeacher", "1" }, { "btnSave", "约 课" } });
+            // 班级无班主任（Seed 不设）：约的课不记助教（不是 -1）
+            Assert.Equal(1L, site.Sql("select count(*) from LessonTime where ClassID = " + s[2] + " and Remark = '学员约课' and AssistantID is null"));
+        }
+
+        [Fact]
         public void Students_month_lesson_table_shows_a_first_that_falls_on_a_sunday()
         {
             long[] s = Seed("周日生", "80023011", "13800023011");
