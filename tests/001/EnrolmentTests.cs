@@ -339,42 +339,24 @@ namespace Tests
         }
 
         [Fact]
-        public void Renewal_of_a_bought_half_lesson_adds_it_to_the_class()
-        {
-            long sid = NewStudent("半课时生", 0);
-            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (" + sid + ", '半课时生', 20260201, '钢琴班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
-            long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
-            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (7000000 + sid) + ", " + sid + ", '半课时生', '2026-03-01', 250, 250, 250, 1, '总校', 1, '系统管理员')");
-            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (" + (7000000 + sid) + ", 1, '钢琴', 1, 1, 100, 2.5, 1, '课时')");
-            SiteClient c = new SiteClient(site);
-            c.Login("admin", "admin");
-            c.Get("Register/EditStuClass.aspx?module=1&StudentID=" + sid + "&ProductID=1&BillItemID=" + site.Sql("select max(BillItemID) from BillItem") + "&GetUrl=%2fRegister%2fStuProduct.aspx");
-            string option = Regex.Match(c.Body, "value=\"(20260201\\$" + stuClassID + "\\$\\d+)\"").Groups[1].Value;
-            // 所买的 2.5 课时在课时列表中列出并选中（锁定为购买数量），续报加到选班上
-            c.Post(new Dictionary<string, string> { { "ddlClass", option }, { "__EVENTTARGET", "ddlClass" } });
-            c.Post(new Dictionary<string, string> { { "ddlClass", option }, { "EditQuantifiedCol1$colLessons", "2.5" }, { "ddlContinueReg", "2" }, { "btnSubmit", "保 存" } });
-            Assert.Equal(12.5m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StuClassID = " + stuClassID)));
-        }
-
-        [Fact]
         public void Renewal_into_a_class_the_student_is_in_adds_the_bought_lessons()
         {
             long sid = NewStudent("续费生", 0);
             site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (" + sid + ", '续费生', 20260201, '钢琴班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
             long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
-            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (7000000 + sid) + ", " + sid + ", '续费生', '2026-03-01', 500, 500, 500, 1, '总校', 1, '系统管理员')");
-            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (" + (7000000 + sid) + ", 1, '钢琴', 1, 1, 100, 5, 1, '课时')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + (7000000 + sid) + ", " + sid + ", '续费生', '2026-03-01', 250, 250, 250, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (" + (7000000 + sid) + ", 1, '钢琴', 1, 1, 100, 2.5, 1, '课时')");
             long billItemID = (long)site.Sql("select max(BillItemID) from BillItem");
 
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
-            // 选班方式页的“选择已选班级”：选出学员所在的班级（取选班的 SyncClassLessons、SyncClassTime），续报所买的 5 课时
+            // 选班方式页的“选择已选班级”：选出学员所在的班级（取选班的 SyncClassLessons、SyncClassTime），续报所买的 2.5 课时（课时列表列出并选中所买的数量）
             c.Get("Register/EditStuClass.aspx?module=1&StudentID=" + sid + "&ProductID=1&BillItemID=" + billItemID + "&GetUrl=%2fRegister%2fStuProduct.aspx");
             string option = Regex.Match(c.Body, "value=\"(20260201\\$" + stuClassID + "\\$\\d+)\"").Groups[1].Value;
             c.Post(new Dictionary<string, string> { { "ddlClass", option }, { "__EVENTTARGET", "ddlClass" } });
-            c.Post(new Dictionary<string, string> { { "ddlClass", option }, { "EditQuantifiedCol1$colLessons", "5" }, { "ddlContinueReg", "2" }, { "btnSubmit", "保 存" } });
+            c.Post(new Dictionary<string, string> { { "ddlClass", option }, { "EditQuantifiedCol1$colLessons", "2.5" }, { "ddlContinueReg", "2" }, { "btnSubmit", "保 存" } });
 
-            Assert.Equal("15|" + billItemID + "|2", site.Sql("select Lessons || '|' || LastBillItemID || '|' || ContinueReg from StuClass where StuClassID = " + stuClassID));
+            Assert.Equal("12.5|" + billItemID + "|2", site.Sql("select Lessons || '|' || LastBillItemID || '|' || ContinueReg from StuClass where StuClassID = " + stuClassID));
             Assert.Equal(stuClassID.ToString(), site.Sql("select ServiceID from BillItem where BillItemID = " + billItemID).ToString());
         }
     }

@@ -162,29 +162,17 @@ namespace Tests
             Match box = Regex.Match(c.Body, "name=\"([^\"]*cbxProductID)\" [^>]*value=\"(\\d+)\"");
             c.Post(new Dictionary<string, string> { { box.Groups[1].Value, box.Groups[2].Value }, { "btnBack", "退 费" } });
             Assert.Contains("PostOutBill.aspx", c.Url);
-            c.Post(new Dictionary<string, string> { { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxPayed", "50.00" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "退 货" } });
+            Dictionary<string, string> f = new Dictionary<string, string> { { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxPayed", "50.00" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" } };
+            c.Post(new Dictionary<string, string>(f) { { "btnPost", "退 货" } });
 
             // 退货单（BillTypeID 0）的行指向所退的消费明细，其状态为已退；50 元回到钱包
             Assert.Equal(1L, site.Sql("select count(*) from Bill where BillTypeID = 0 and StudentID = " + sid));
             Assert.Equal(-1L, Convert.ToInt64(site.Sql("select ServiceState from BillItem where BillItemID = " + box.Groups[2].Value)));
             Assert.Equal(1L, site.Sql("select count(*) from BillItem where SellID = " + box.Groups[2].Value));
             Assert.Equal(50m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + sid)));
-        }
-
-        [Fact]
-        public void Out_bill_opens_from_the_students_bill_list_on_the_out_bill_form_and_saves()
-        {
-            long sid = NewStudent("退货编辑生");
-            SiteClient c = Admin();
-            Sell(c, sid, "2$0", "1", "5", "10.00");
-            c.Get("Register/StuProduct.aspx?StudentID=" + sid);
-            Match box = Regex.Match(c.Body, "name=\"([^\"]*cbxProductID)\" [^>]*value=\"(\\d+)\"");
-            c.Post(new Dictionary<string, string> { { box.Groups[1].Value, box.Groups[2].Value }, { "btnBack", "退 费" } });
-            Dictionary<string, string> f = new Dictionary<string, string> { { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxPayed", "50.00" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" } };
-            c.Post(new Dictionary<string, string>(f) { { "btnPost", "退 货" } });
-            string bill = site.Sql("select BillID from Bill where BillTypeID = 0 and StudentID = " + sid).ToString();
 
             // 消费单列表中退货单的“编辑”打开退货页（不是收费页），改备注后保存
+            string bill = site.Sql("select BillID from Bill where BillTypeID = 0 and StudentID = " + sid).ToString();
             c.Get("Register/StuBill.aspx?StudentID=" + sid);
             c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"([^\"]*BillID=" + bill + "[^\"]*)\"").Groups[1].Value));
             Assert.Contains("学员退货登记", c.Body);
