@@ -46,6 +46,29 @@ namespace Tests
                 swq.webconfig = null;
             }
         }
+
+        [Fact]
+        public void WalletSpendEarnsPointsByAFractionalPointsPropor()
+        {
+            string path = swq.GetRootConfigPath();
+            bool existed = File.Exists(path);
+            string old = existed ? File.ReadAllText(path) : null;
+            try
+            {
+                // 积分比例 0.5：钱包消费 301 元（自动计算模式）得 150 积分
+                File.WriteAllText(path, "<?xml version=\"1.0\"?>\n<configuration>\n  <appSettings>\n    <add key=\"PointsPropor\" value=\"0.5\" />\n  </appSettings>\n</configuration>\n");
+                CoreDatabase.Ensure();
+                pi.db.exc1("Insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (21330001, '积分比例', 1, '总校')");
+                pi.db.exc1("Insert into Payment (StudentID, StudentName, PaymentTypeID, PayMethodID, PayMoney) values (21330001, '积分比例', 1, 1, 500), (21330001, '积分比例', 5, 2, -301)");
+                db.RunTran(Comm => VELLEREN.Kernel.ProgressManager.Recount_StuPurse(Comm, 21330001, false));
+                Assert.Equal(150, pi.db.getInt("Select Points from Student where StudentID = 21330001"));
+            }
+            finally
+            {
+                if (existed) File.WriteAllText(path, old); else File.Delete(path);
+                swq.webconfig = null;
+            }
+        }
     }
 
     public class SwqToolsTests

@@ -810,7 +810,7 @@ namespace VELLEREN
         public static int PointsMode { get { return GetInt("PointsMode", 0); } }
 
         /// <summary>积分比例</summary>
-        public static int PointsPropor { get { return GetInt("PointsPropor", 1); } }
+        public static decimal PointsPropor { get { return GetDecimal("PointsPropor", 1m); } }
 
         /// <summary>商品赠送方式</summary>
         public static int CommodityGiveState { get { return GetInt("CommodityGiveState", 0); } }
