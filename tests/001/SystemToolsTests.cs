@@ -508,6 +508,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_roll_call_wechat_link_carries_the_students_called_in_this_lesson()
+        {
+            // 考勤通知页（sendmsg.aspx?action=attend）只列出这次课有考勤的选班，链接须带已点名的学员而不是待点名的学员
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, ClassroomID, TeacherID, TeacherName, Lessons, SchoolID, SchoolName) values (21350001, '通知班', 0, '钢琴', 2, 0, 1, '系统管理员', 10, 1, '总校')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, DateAndTime, SchoolID, SchoolName) values (21350001, '已点名', 21350001, '通知班', 1, 1, 10, '2026-01-01', 1, '总校'), (21350002, '未点名', 21350001, '通知班', 1, 1, 10, '2026-01-01', 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName) values (21350001, '2026-03-02 08:00:00', '2026-03-02 09:30:00', 2, 1, 1, '系统管理员')");
+            string lessonTimeID = site.Sql("select LessonTimeID from LessonTime where ClassID = 21350001").ToString();
+            string called = site.Sql("select StuClassID from StuClass where StudentID = 21350001").ToString();
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Remark) values (" + lessonTimeID + ", " + called + ", 1, 2, '')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Mobile/Teacher/Attend.aspx?ClassID=21350001&LessonTimeID=" + lessonTimeID);
+            Assert.Contains("sendmsg.aspx?action=attend&amp;classid=21350001&amp;LessonTimeID=" + lessonTimeID + "&amp;StuClassID=" + called + "\"", c.Body);
+        }
+
+        [Fact]
         public void Message_the_sms_service_fails_to_send_is_listed_with_the_failures_and_sent_again()
         {
             long[] s = ServiceTests.Seed(site, "失败短信生", "80021101", "13800021101");

@@ -33,8 +33,8 @@
             <tr><th>备注</th><td><asp:TextBox ID="tbxRemark" runat="server"></asp:TextBox></td></tr>
         </table>
         <asp:Button ID="btnExe" runat="server" Text="点 名" OnClick="btnExe_Click" />
-        <asp:HyperLink ID="hlkWX" runat="server" Text="微信通知" NavigateUrl='<%# "../sendmsg.aspx?action=attend&classid=" + Request.QueryString["ClassID"] + "&LessonTimeID=" + Request.QueryString["LessonTimeID"] + "&StuClassID=" + string.Join(",", cblStudents.Items.Cast<ListItem>().Select(i => i.Value).ToArray()) %>'></asp:HyperLink>
-        <asp:HyperLink ID="hlkSMS" runat="server" Text="短信通知" NavigateUrl='<%# "../SMS/SendHighToStudent.aspx?action=attend&LessonTimeID=" + Request.QueryString["LessonTimeID"] + "&StuClassID=" + string.Join(",", cblStudents.Items.Cast<ListItem>().Select(i => i.Value).ToArray()) %>'></asp:HyperLink>
+        <asp:HyperLink ID="hlkWX" runat="server" Text="微信通知" NavigateUrl='<%# "../sendmsg.aspx?action=attend&classid=" + Request.QueryString["ClassID"] + "&LessonTimeID=" + Request.QueryString["LessonTimeID"] + "&StuClassID=" + string.Join(",", ((System.Data.DataTable)repBlock.DataSource).Rows.Cast<System.Data.DataRow>().Select(r => r["StuClassID"].ToString()).ToArray()) %>'></asp:HyperLink>
+        <asp:HyperLink ID="hlkSMS" runat="server" Text="短信通知" NavigateUrl='<%# "../SMS/SendHighToStudent.aspx?action=attend&LessonTimeID=" + Request.QueryString["LessonTimeID"] + "&StuClassID=" + string.Join(",", ((System.Data.DataTable)repBlock.DataSource).Rows.Cast<System.Data.DataRow>().Select(r => r["StuClassID"].ToString()).ToArray()) %>'></asp:HyperLink>
         <asp:Repeater ID="repBlock" runat="server" OnItemCommand="repBlock_ItemCommand" OnItemDataBound="repBlock_ItemDataBound">
             <ItemTemplate>
                 <div class="block">
