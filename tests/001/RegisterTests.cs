@@ -322,6 +322,26 @@ namespace Tests
         }
 
         [Fact]
+        public void Editing_an_enrolment_logs_a_readable_line_with_the_user_and_time_filled_in()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21340002, '改班生', 1, '总校', 1, 1, '2026-01-01')");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, SchoolID, SchoolName, StartDate, Lessons) values (21340002, '改班班', 1, '钢琴', 0, 1, '总校', '2026-12-01', 30)");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, PostSchoolID, UserID, TrueName) values (21340002, '改班生', 21340002, '改班班', '2026-12-01', 1, 10, 100, 1, 1, '总校', 1, 1, '系统管理员')");
+            long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostStuClass.aspx?module=1&StudentID=21340002&StuClassID=" + stuClassID + "&ClassID=21340002");
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlStuType", "0" }, { "ddlStuCourse", "0" }, { "ddlLessonClip", "0" }, { "tbxLessons", "10" }, { "tbxUnitPrice", "100" }, { "ddlScState", "1" },
+                { "tbxDateAndTime", "2026-12-01 00:00:00" }, { "tbxRemark", "周六上课" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" }
+            });
+            // 首版以 false 传入带 <员工>、<日期> 的内容：日志中也填入员工与时间
+            string remark = (string)site.Sql("select Remark from SysLog where SysLogType = 2 and SourceURL like '%StuClassID=" + stuClassID + "&%'");
+            Assert.Matches("^系统管理员于\\d{4}-\\d{2}-\\d{2} \\d{2}:\\d{2}:\\d{2}编辑了选班号" + stuClassID + "，隶属于学员改班生。$", remark);
+        }
+
+        [Fact]
         public void The_one_to_one_page_offers_a_package_bought_at_the_desk_for_its_unit_price()
         {
             // 前台开单买课（不选班）生成的课时包为“指定单价”（UseScope 2）；开班前尚未选课程，照样列出供选用
@@ -377,6 +397,25 @@ namespace Tests
             Assert.Equal(new DateTime(2026, 12, 16, 23, 59, 59), Convert.ToDateTime(site.Sql("select EndDate from Leave where StudentID = 209800903")));
             Assert.Contains("Leave.aspx", c.Url);
             Assert.Contains("孙三", c.Body);
+        }
+
+        [Fact]
+        public void Editing_a_leave_writes_the_update_to_the_system_log_before_going_to_the_list()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21340001, '改假生', 1, '总校', 1, 1, '2026-01-01')");
+            site.Sql("insert into Leave (StudentID, StudentName, DateAndTime, StartDate, EndDate, PostSchoolID, PostSchoolName, UserID, TrueName, Remark, InsertTime) " +
+                "values (21340001, '改假生', '2026-12-14 00:00:00', '2026-12-22 00:00:00', '2026-12-22 23:59:59', 1, '总校', 1, '系统管理员', '感冒', '2026-12-14 00:00:00')");
+            long leaveID = (long)site.Sql("select max(LeaveID) from Leave");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostLeave.aspx?LeaveID=" + leaveID + "&StudentID=21340001");
+            c.Post(new Dictionary<string, string>
+            {
+                { "tbxDateAndTime", "2026-12-14 09:00:00" }, { "tbxStartDate", "2026-12-22" }, { "tbxEndDate", "2026-12-22" },
+                { "tbxRemark", "发烧" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+            Assert.Equal("发烧", site.Sql("select Remark from Leave where LeaveID = " + leaveID));
+            Assert.Equal(1L, site.Sql("select count(*) from SysLog where SysLogType = 2 and UserID = 1 and SourceURL like '%PostLeave.aspx?LeaveID=" + leaveID + "&%'"));
         }
 
         [Fact]

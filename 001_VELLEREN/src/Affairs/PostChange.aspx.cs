@@ -371,8 +371,8 @@ namespace VELLEREN.Affairs
                     bool ret = ChangeManager.UpdateChangeTran(int.Parse(ddlChangeType.SelectedValue), tbxDateAndTime.Text, QuantifiedCol1.LessonValue, IntoAccount, GetDateTime, NewStuClassID, int.Parse(ddlUser.SelectedValue), ddlUser.SelectedItem.Text, tbxRemark.Text, (int)this.ViewState["UnitID"], swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(QuantifiedCol1.DateValue)), Convert.ToInt32(Request.QueryString["ChangeID"]));
                     if (ret)
                     {
-                        swq.Web.Goto("Change.aspx");
                         swq.Web.InsertSysLog(UserEvent.Update);
+                        swq.Web.Goto("Change.aspx");
                     }
                 }
             }

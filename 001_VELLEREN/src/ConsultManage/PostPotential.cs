@@ -359,8 +359,8 @@ namespace VELLEREN.ConsultManage
                         // The cached dictionary is dropped so the next read does not reuse the
                         // copy taken before this save.
                         swq.Cache.RemoveCache("caDictionary");
-                        swq.Web.Goto("PotentialList.aspx");
                         swq.Web.InsertSysLog(UserEvent.Update);
+                        swq.Web.Goto("PotentialList.aspx");
                     }
 
                 }

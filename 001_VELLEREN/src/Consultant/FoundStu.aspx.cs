@@ -175,10 +175,10 @@ namespace VELLEREN.Consultant
             bool b = db.Potential.DeletePotentialTran(id);
             if (b)
             {
+                swq.Web.InsertSysLog(UserEvent.Delete);
                 Response.Redirect(Request.Url.PathAndQuery);
             }
             Bind();
-            swq.Web.InsertSysLog(UserEvent.Delete);
         }
 
         protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)

@@ -201,8 +201,8 @@ namespace VELLEREN.Consultant
                         string str2 = string.Format("{0}‖8;{1}‖3;{2}‖4", this.tbxSchool.Text.Trim(), "", this.tbxClass.Text.Trim());
                         VELLEREN.db.Dictionary.setDictionary(str2);
                         swq.Cache.RemoveCache("caDictionary");
-                        swq.Web.Goto("PotentialList.aspx");
                         swq.Web.InsertSysLog(UserEvent.Update);
+                        swq.Web.Goto("PotentialList.aspx");
                     }
                 }
             }

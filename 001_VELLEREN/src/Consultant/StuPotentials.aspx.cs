@@ -39,14 +39,12 @@ namespace VELLEREN.Consultant
         {
             int PotentialID = Convert.ToInt32(this.GridView1.DataKeys[e.RowIndex].Value);
             bool HasOrders = db.Potential.DeletePotentialTran(PotentialID);
-            // Response.Redirect ends the request here, so the rebind and the log below run only
-            // when HasOrders is false.
             if (HasOrders)
             {
+                swq.Web.InsertSysLog(UserEvent.Delete);
                 Response.Redirect(Request.Url.PathAndQuery);
             }
             this.Bind();
-            swq.Web.InsertSysLog(UserEvent.Delete);
         }
 
         protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)

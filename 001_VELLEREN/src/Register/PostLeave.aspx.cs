@@ -186,9 +186,8 @@ namespace VELLEREN.Register
                         );
                     if (b)
                     {
-                        swq.Web.Goto("Leave.aspx?module=" + (int)ModuleType);
-                        // Web.Goto may end the response before this line runs.
                         swq.Web.InsertSysLog(UserEvent.Update);
+                        swq.Web.Goto("Leave.aspx?module=" + (int)ModuleType);
                     }
                 }
             }

@@ -113,8 +113,8 @@ namespace VELLEREN.Teacher
                         );
                     if (success)
                     {
-                        swq.Web.Goto("Leave.aspx");
                         swq.Web.InsertSysLog(UserEvent.Update);
+                        swq.Web.Goto("Leave.aspx");
                     }
                 }
             }

@@ -28,7 +28,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 写入系统日志；replace 为 true 时把内容中的 &lt;员工&gt;、&lt;日期&gt; 换成当前员工姓名与时间
+            /// 写入系统日志；内容中的 &lt;员工&gt;、&lt;日期&gt; 换成当前员工姓名与时间（replace 不论真假）
             /// </summary>
             public static void InsertSysLog(string content, bool replace, UserEvent userEvent)
             {
@@ -36,7 +36,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 写入系统日志；replace 为 true 时把内容中的 &lt;员工&gt;、&lt;日期&gt; 换成当前员工姓名与时间
+            /// 写入系统日志；内容中的 &lt;员工&gt;、&lt;日期&gt; 换成当前员工姓名与时间（replace 不论真假）
             /// </summary>
             public static void InsertSysLog(string content, UserEvent userEvent, bool replace)
             {
@@ -70,10 +70,8 @@ namespace VELLEREN
                 }
                 DateTime now = cDateTime.Now;
                 if (string.IsNullOrEmpty(content)) content = "<员工>于<日期>" + EventText(userEvent) + "。";
-                if (replace)
-                {
-                    content = content.Replace("<员工>", userInfo.TrueName).Replace("<日期>", now.ToString("yyyy-MM-dd HH:mm:ss"));
-                }
+                // 首版的调用有的以 false 传入仍带 <员工>、<日期> 的内容：一律填入，日志中不留占位符
+                content = content.Replace("<员工>", userInfo.TrueName).Replace("<日期>", now.ToString("yyyy-MM-dd HH:mm:ss"));
                 try
                 {
                     using (OleDbConnection conn = new OleDbConnection(db.ConnectionString))

@@ -226,8 +226,8 @@ namespace VELLEREN.Mobile.Affairs
           bool result = db.Change.UpdateChangeTran(int.Parse(ddlChangeType.SelectedValue), tbxDateAndTime.Text, swq.Tools.GetInt(QuantifiedCol1.LessonValue), swq.Tools.GetDecimal(tbxIntoAccount.Text), GetDate, NewCsID, Convert.ToInt32(ddlUser.SelectedValue), ddlUser.SelectedItem.Text, tbxRemark.Text, (int)ViewState["UnitID"], swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(QuantifiedCol1.DataValue)), Convert.ToInt32(Request.QueryString["ChangeID"]));
           if (result)
           {
-            swq.Web.Goto("Change.aspx");
             swq.Web.InsertSysLog(UserEvent.Update);
+            swq.Web.Goto("Change.aspx");
           }
         }
       }

@@ -454,8 +454,8 @@ namespace VELLEREN.Mobile.Consultant
                         string onDisplayValue = string.Format("{0}‖8;{1}‖3;{2}‖4", tbxSchool.Text.Trim(), "", tbxClass.Text.Trim());
                         VELLEREN.db.Dictionary.setDictionary(onDisplayValue);
                         swq.Cache.RemoveCache("caDictionary");
-                        swq.Web.Goto("PotentialList.aspx");
                         swq.Web.InsertSysLog(UserEvent.Update);
+                        swq.Web.Goto("PotentialList.aspx");
                     }
                 }
             }

@@ -155,10 +155,13 @@ namespace VELLEREN.Mobile.Consultant {
             if (e.CommandName == "Delete") {
                 int id = Convert.ToInt32(e.CommandArgument);
                 bool IsSuccess = db.Potential.DeletePotentialTran(id);
-                if (IsSuccess) Response.Redirect(Request.Url.PathAndQuery);
+                if (IsSuccess)
+                {
+                    swq.Web.InsertSysLog(UserEvent.Delete);
+                    Response.Redirect(Request.Url.PathAndQuery);
+                }
                 Bind();
                 ResMax();
-                swq.Web.InsertSysLog(UserEvent.Delete);
             }
             if (e.CommandName == "private") {
                 int minc = pi.db.getInt("Select Count(*) from Potential where Potential.IsPublic = 0 and Potential.UserID = " + UserInfo.UserID + " and Potential.StatusID not in (2,3)");
