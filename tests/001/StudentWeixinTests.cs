@@ -318,6 +318,8 @@ namespace Tests
             Assert.Contains("\"first\":{\"value\":\"通知生同学：\"", json);
             Assert.Contains("\"keyword1\":{\"value\":\"通知生\"", json);
             Assert.Contains("\"keyword2\":{\"value\":\"明天停课\"", json);
+            // 队列记下提醒类型，发送日志（weixin/sendlog.aspx）按它筛选
+            Assert.Equal(Convert.ToInt64(id), Convert.ToInt64(site.Sql("select MsgType from wx_Sending where StudentID = " + s[0])));
         }
 
         [Fact]

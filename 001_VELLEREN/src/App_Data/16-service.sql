@@ -8,6 +8,7 @@ ALTER TABLE StuClass ADD QLessons money NOT NULL DEFAULT 0;
 -- 微信发送日志页（weixin/sendlog）按 LogID、消息类型与日期查询；微信时钟写入的发送时间即 DateAndTime
 ALTER TABLE wx_SendLog RENAME COLUMN SendLogID TO LogID;
 ALTER TABLE wx_SendLog ADD MsgType int NOT NULL DEFAULT 0;
+ALTER TABLE wx_Sending ADD MsgType int NOT NULL DEFAULT 0;
 ALTER TABLE wx_SendLog ADD DateAndTime datetime GENERATED ALWAYS AS (SendTime) VIRTUAL;
 -- 网上选班时为学员暂留的座位（Kernel/StuBuyManager）：付款期限（PayMinutes）过后由学员账单页等清除
 CREATE TABLE GrabClass (

@@ -115,14 +115,15 @@ namespace VELLEREN
                 Comm.Transaction = Tran;
                 try
                 {
-                    pi.db.exc(Comm, "insert into wx_SendLog (msgID, StudentID, UserID, Json, Result, Msg, SendTime) values (@msgID, @StudentID, @UserID, @Json, @Result, @Msg, @SendTime)", true,
+                    pi.db.exc(Comm, "insert into wx_SendLog (msgID, StudentID, UserID, Json, Result, Msg, SendTime, MsgType) values (@msgID, @StudentID, @UserID, @Json, @Result, @Msg, @SendTime, @MsgType)", true,
                         pi.db.Param("@msgID", OleDbType.Integer, Convert.ToInt32(Row["msgID"])),
                         pi.db.Param("@StudentID", OleDbType.Integer, swq.Tools.GetInt(Row["StudentID"])),
                         pi.db.Param("@UserID", OleDbType.Integer, swq.Tools.GetInt(Row["UserID"])),
                         pi.db.Param("@Json", OleDbType.VarWChar, Convert.ToString(Row["Json"])),
                         pi.db.Param("@Result", OleDbType.Integer, Result),
                         pi.db.Param("@Msg", OleDbType.VarWChar, Msg ?? ""),
-                        pi.db.Param("@SendTime", OleDbType.DBTimeStamp, cDateTime.Now));
+                        pi.db.Param("@SendTime", OleDbType.DBTimeStamp, cDateTime.Now),
+                        pi.db.Param("@MsgType", OleDbType.Integer, swq.Tools.GetInt(Row["MsgType"])));
                     pi.db.exc(Comm, "delete from wx_Sending where msgID = @msgID", true,
                         pi.db.Param("@msgID", OleDbType.Integer, Convert.ToInt32(Row["msgID"])));
                     Tran.Commit();

@@ -166,15 +166,16 @@ namespace VELLEREN
 
             #region 微信
             /// <summary>
-            /// 把一条消息体放入 wx_Sending 队列，由微信时钟发出
+            /// 把一条消息体放入 wx_Sending 队列，由微信时钟发出；MsgType 为提醒类型（wx_Remind 的 RemindID，发送日志按它筛选）
             /// </summary>
-            static void QueueJson(int StudentID, int UserID, string Json)
+            static void QueueJson(int StudentID, int UserID, string Json, int MsgType = 0)
             {
-                pi.db.exc("insert into wx_Sending (StudentID, UserID, Json, DateAndTime) values (@StudentID, @UserID, @Json, @DateAndTime)", true,
+                pi.db.exc("insert into wx_Sending (StudentID, UserID, Json, DateAndTime, MsgType) values (@StudentID, @UserID, @Json, @DateAndTime, @MsgType)", true,
                     pi.db.Param("@StudentID", OleDbType.Integer, StudentID),
                     pi.db.Param("@UserID", OleDbType.Integer, UserID),
                     pi.db.Param("@Json", OleDbType.VarWChar, Json),
-                    pi.db.Param("@DateAndTime", OleDbType.Date, DateTime.Now));
+                    pi.db.Param("@DateAndTime", OleDbType.Date, DateTime.Now),
+                    pi.db.Param("@MsgType", OleDbType.Integer, MsgType));
             }
 
             /// <summary>
@@ -206,7 +207,7 @@ namespace VELLEREN
                     {
                         weixinAPI.MBMsg.Info info = new weixinAPI.MBMsg.Info { touser = touser, template_id = Convert.ToString(tempid), url = "", topcolor = "#000000" };
                         info.data = weixinAPI.Template.Replace(RemindID, WXDataField.DataType.Student, sid, Keyword1, Keyword2, Keyword3, Keyword4, Keyword5, Content);
-                        QueueJson(sid, 0, weixinAPI.GetMsgJson(info));
+                        QueueJson(sid, 0, weixinAPI.GetMsgJson(info), RemindID);
                     }
                     if (SendSMS) Send_Student(sid, Keyword1 + " " + remark);
                 }
