@@ -364,13 +364,13 @@ namespace VELLEREN
             #region 课酬结算（Finance/EditLesson）
             /// <summary>
             /// 要结算课酬的排课：所选班级（ClassIDs 为逗号分隔的班号）在期间内（含结束日当天）的课，老师、助教大于 0 时只取其课，
-            /// 课时类型与上课状态为 -1 时不限；带人次 FactCount、班级的每课时提成 ClassLessonFee 与这次课的消耗学费 Fee
+            /// 课时类型与上课状态为 -1 时不限；带人次 FactCount、班级的每课时提成 ClassLessonFee、助教每课时提成 ClassTALessonFee 与这次课的消耗学费 Fee
             /// </summary>
             public static DataTable CreateLessonFee(string ClassIDs, int TeacherID, int AssistantID, string StartDate, string EndDate, int LessonType, int LeStateID)
             {
                 if (!swq.Tools.StrIntArray(ClassIDs)) return null;
                 List<OleDbParameter> ps = new List<OleDbParameter>();
-                string sql = "Select LessonTime.LessonTimeID, LessonTime.Lessons, LessonTime.FactCount, Class.LessonFee as ClassLessonFee,"
+                string sql = "Select LessonTime.LessonTimeID, LessonTime.Lessons, LessonTime.FactCount, Class.LessonFee as ClassLessonFee, Class.TALessonFee as ClassTALessonFee,"
                     + " (Select sum(Attend.Price) from Attend where Attend.LessonTimeID = LessonTime.LessonTimeID) as Fee"
                     + " from LessonTime inner join Class on LessonTime.ClassID = Class.ClassID"
                     + Between(StartDate, swq.Tools.GetDayMaxTime(EndDate), ps) + " and LessonTime.ClassID in (" + IdParams(ClassIDs, ps) + ")";
@@ -411,12 +411,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 按班级的每课时提成：课时 × 班级的 LessonFee
+            /// 按班级的每课时提成：课时 × 班级的 LessonFee，助教为课时 × 班级的 TALessonFee
             /// </summary>
             public static void SetLessonFee(DataTable dt, int To)
             {
-                Func<DataRow, decimal> f = dr => Dec(dr["Lessons"]) * Dec(dr["ClassLessonFee"]);
-                SetFee(dt, To, f, f);
+                SetFee(dt, To, dr => Dec(dr["Lessons"]) * Dec(dr["ClassLessonFee"]), dr => Dec(dr["Lessons"]) * Dec(dr["ClassTALessonFee"]));
             }
 
             /// <summary>
