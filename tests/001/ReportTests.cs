@@ -33,9 +33,9 @@ namespace Tests
             site.Sql("insert into Users (UserName, TrueName, Password, SchoolID, SchoolName, LockState, BasePay, HourFee) values ('wang', '王老师', 'x', 1, '总校', 1, 3000, 50)");
             long tid = (long)site.Sql("select max(UserID) from Users");
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, LessonFee, LessonMinute, SchoolID, SchoolName) values (1001, '钢琴一班', 1, '钢琴', 1, " + tid + ", '王老师', 40, 90, 1, '总校')");
-            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, FactCount) values (1001, '第一课', '2026-05-02 09:00:00', '2026-05-02 10:30:00', 2, 1, " + tid + ", '王老师', 2)");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, FactCount, LeStateID) values (1001, '第一课', '2026-05-02 09:00:00', '2026-05-02 10:30:00', 2, 1, " + tid + ", '王老师', 2, 1)");
             long l1 = (long)site.Sql("select max(LessonTimeID) from LessonTime");
-            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, FactCount) values (1001, '第二课', '2026-05-09 09:00:00', '2026-05-09 10:30:00', 2, 1, " + tid + ", '王老师', 1)");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, FactCount, LeStateID) values (1001, '第二课', '2026-05-09 09:00:00', '2026-05-09 10:30:00', 2, 1, " + tid + ", '王老师', 1, 1)");
             site.Sql("insert into StuClass (StudentID, StudentName, UnitPrice, ClassID, ClassName, DateAndTime, Lessons, CourseProgress, SchoolID, SchoolName) values (1, '张三', 60, 1001, '钢琴一班', '2026-05-01 08:00:00', 20, 4, 1, '总校')");
             long s1 = (long)site.Sql("select max(StuClassID) from StuClass");
             site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (" + l1 + ", " + s1 + ", 1, 2, 120)");
@@ -122,6 +122,21 @@ namespace Tests
             // 2 次课、4 课时，基本课时费 50 × 4 课时，3 次考勤各 120
             Assert.Contains("<td>王老师</td><td>2</td><td>4.00</td><td>200.00</td><td>360.00</td>", b);
             Assert.DoesNotContain("Sort$基本工资", b);
+        }
+
+        [Fact]
+        public void Teacher_pay_counts_only_the_lessons_held()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, ClassType, TeacherID, TeacherName, SchoolID) values (21320002, '未上课班', 1, 21320002, '孙老师', 1)");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, FactCount, LeStateID) values (21320002, '2026-08-03 09:00:00', '2026-08-03 10:30:00', 2, 1, 21320002, '孙老师', 1, 1)");
+            // 排到月底、还没点名的课（上课状态 0）不计老师的课次与课时费
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName) values (21320002, '2026-08-31 09:00:00', '2026-08-31 10:30:00', 2, 1, 21320002, '孙老师')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("EasyAnalyzer/TeachersCount.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxStartDate", "2026-08-01" }, { "tbxEndDate", "2026-08-31" }, { "ddlUnit", "1" }, { "fee", "RadioButton1" }, { "tbxC", "30" },
+                { "cblColumn$0", "工号" }, { "cblColumn$1", "老师" }, { "cblColumn$2", "课次" }, { "cblColumn$3", "人次" }, { "cblColumn$4", "课时费" }, { "Button1", "计 算" } });
+            Assert.Contains("<td>孙老师</td><td>1.00</td><td>1</td><td>30.00</td>", Flat(c.Body));
         }
 
         [Fact]

@@ -21,7 +21,7 @@ namespace VELLEREN
             {
                 #region 取数
                 /// <summary>
-                /// 一段日期内的上课记录（带班级、教室与这次课的消耗学费 Fee）
+                /// 一段日期内已上的课（LeStateID 为 1，同课酬结算；带班级、教室与这次课的消耗学费 Fee）
                 /// </summary>
                 private static DataTable GetLessons(int TeacherID, int SchoolID, int ClassType, int LessonType, string StartDate, string EndDate)
                 {
@@ -32,7 +32,7 @@ namespace VELLEREN
                         + " (Select sum(Attend.Price) from Attend where Attend.LessonTimeID = LessonTime.LessonTimeID) as Fee"
                         + " from (LessonTime inner join Class on LessonTime.ClassID = Class.ClassID) left join Classroom on LessonTime.ClassroomID = Classroom.ClassroomID"
                         + Where(ps, "LessonTime.StartDate", StartDate, EndDate, "Class.SchoolID", SchoolID, ClassType)
-                        + " and LessonTime.TeacherID > 0";
+                        + " and LessonTime.TeacherID > 0 and LessonTime.LeStateID = 1";
                     if (LessonType >= 0)
                     {
                         sql += " and LessonTime.LessonType = @LessonType";
