@@ -288,6 +288,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_bill_and_wallet_lists_offer_the_receipt_print_of_each_entry()
+        {
+            long stu = NewStudent("收据学员");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (21310001, " + stu + ", '收据学员', '2026-03-01', 120, 120, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID, LockState, InsertTime) values (" + stu + ", '收据学员', 1, 300, '2026-03-01 10:00:00', 1, '总校', 1, 1, '2026-03-01 10:00:00')");
+            long pid = (long)site.Sql("select max(PaymentID) from Payment");
+            SiteClient c = Admin();
+            // 页面注册了打印确认（消费单、充值单的默认报表），每行的“打印”以单号调用它
+            Assert.Contains("__mt_PrintConfirm(21310001);", c.Get("Finance/StuBill.aspx?StudentID=" + stu));
+            Assert.Contains("__mt_PrintConfirm(" + pid + ");", c.Get("Finance/StuPayment.aspx?StudentID=" + stu));
+        }
+
+        [Fact]
         public void Finance_clerk_opens_a_new_bill_from_the_students_bill_list()
         {
             long stu = NewStudent("财务开单学员");

@@ -68,6 +68,7 @@
                 <asp:BoundField DataField="TrueName" HeaderText="经办人" ReadOnly="true" />
                 <asp:CommandField ShowEditButton="True" HeaderText="编辑" />
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
+                <asp:TemplateField HeaderText="打印"><ItemTemplate><a href="#" onclick='return __mt_PrintConfirm(<%# Eval("PaymentID") %>);'>打印</a></ItemTemplate></asp:TemplateField>
             </Columns>
         </asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
