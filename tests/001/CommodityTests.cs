@@ -152,6 +152,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Stock_in_out_and_scrapped_lists_offer_the_print_of_each_entry()
+        {
+            int id = NewCommodity("订书机");
+            // 列表页注册了打印确认（出入库单、损溢单的默认报表），每行的“打印”以单号调用它
+            Assert.Contains("__mt_PrintConfirm(" + Batch("PostInBatch.aspx", id, "甲仓", 5) + ");", c.Body);
+            Assert.Contains("__mt_PrintConfirm(" + Batch("StockOutput.aspx", id, "甲仓", 1) + ");", c.Body);
+            site.Sql("insert into Scrapped (StoCommodityID, CommodityID, CommodityName, Amount, UserID, TrueName, DateAndTime) select StoCommodityID, CommodityID, CommodityName, 1, 1, '系统管理员', '"
+                + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "' from StoCommodity where CommodityID = " + id + " and StoreroomID = " + Storeroom("甲仓"));
+            Assert.Contains("__mt_PrintConfirm(" + site.Sql("select max(ScrappedID) from Scrapped") + ");", c.Get("Commodity/Scrapped.aspx"));
+        }
+
+        [Fact]
         public void Issue_lowers_the_stock_and_a_returned_loan_gives_it_back()
         {
             int id = NewCommodity("订书机");

@@ -25,6 +25,7 @@
                 <asp:BoundField DataField="TotalPurchasePrice" HeaderText="金额" DataFormatString="{0:0.00}" />
                 <asp:BoundField DataField="TrueName" HeaderText="录入员" />
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
+                <asp:TemplateField HeaderText="打印"><ItemTemplate><a href="#" onclick='return __mt_PrintConfirm(<%# Eval("BatchID") %>);'>打印</a></ItemTemplate></asp:TemplateField>
             </Columns>
         </asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>

@@ -28,6 +28,7 @@
                 <asp:BoundField DataField="Remark" HeaderText="备注" />
                 <asp:BoundField DataField="TrueName" HeaderText="录入员" />
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
+                <asp:TemplateField HeaderText="打印"><ItemTemplate><a href="#" onclick='return __mt_PrintConfirm(<%# Eval("ScrappedID") %>);'>打印</a></ItemTemplate></asp:TemplateField>
             </Columns>
         </asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
