@@ -349,6 +349,26 @@ namespace Tests
         }
 
         [Fact]
+        public void Week_timetable_export_keeps_a_lesson_of_one_and_a_half_lessons()
+        {
+            long lt = SeedEnrolment(21310001, "钢琴半课班", "钢琴", 0, "一号教室", "2026-09-01", "半课", "2026-09-09 08:00:00", "2026-09-09 09:30:00").LessonTimeID;
+            site.Sql("update LessonTime set Lessons = 1.5 where LessonTimeID = " + lt);
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/LessonTable.aspx?SchoolID=1&DateAndTime=2026-09-09");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxDateAndTime", "2026-09-09" }, { "ddlWeekStart", "2" }, { "btnExportExcel", "导出 Excel" } });
+            // 导出的工作簿先存到站点 Temp 目录：“本次课时”为 1.5，不取整
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "001_VELLEREN"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            using (FileStream f = File.OpenRead(Path.Combine(dir, "001_VELLEREN", "src", "Temp", "LessonTable.xls")))
+            {
+                NPOI.SS.UserModel.IRow row = new NPOI.HSSF.UserModel.HSSFWorkbook(f).GetSheetAt(0).GetRow(1);
+                Assert.Equal("半课", row.GetCell(4).StringCellValue);
+                Assert.Equal(1.5, row.GetCell(7).NumericCellValue);
+            }
+        }
+
+        [Fact]
         public void Lesson_calendar_shows_a_first_of_the_month_that_falls_on_a_sunday()
         {
             SeedEnrolment(20260017, "钢琴17班", "钢琴", 0, "一号教室", "2026-10-01", "周日课", "2026-11-01 10:00:00", "2026-11-01 11:30:00");

@@ -646,7 +646,7 @@ namespace VELLEREN.Class
             dtOut.Columns.Add("Subject", typeof(string));
             dtOut.Columns.Add("StartDate", typeof(DateTime));
             dtOut.Columns.Add("EndDate", typeof(DateTime));
-            dtOut.Columns.Add("Lessons", typeof(int));
+            dtOut.Columns.Add("Lessons", typeof(decimal));
             dtOut.Columns.Add("TeacherName", typeof(string));
             dtOut.Columns.Add("AssistantName", typeof(string));
             dtOut.Columns.Add("FactCount", typeof(int));

@@ -271,7 +271,7 @@ namespace VELLEREN.Class
             table2.Columns.Add("Subject", typeof(string));
             table2.Columns.Add("StartDate", typeof(DateTime));
             table2.Columns.Add("EndDate", typeof(DateTime));
-            table2.Columns.Add("Lessons", typeof(int));
+            table2.Columns.Add("Lessons", typeof(decimal));
             table2.Columns.Add("TeacherName", typeof(string));
             table2.Columns.Add("AssistantName", typeof(string));
             table2.Columns.Add("FactCount", typeof(int));

@@ -648,7 +648,7 @@ namespace VELLEREN.Class
             dtTarget.Columns.Add("Subject", typeof(string));
             dtTarget.Columns.Add("StartDate", typeof(DateTime));
             dtTarget.Columns.Add("EndDate", typeof(DateTime));
-            dtTarget.Columns.Add("Lessons", typeof(int));
+            dtTarget.Columns.Add("Lessons", typeof(decimal));
             dtTarget.Columns.Add("FactCount", typeof(int));
             dtTarget.Columns.Add("MakeUpCount", typeof(int));
             dtTarget.Columns.Add("TruancyCount", typeof(int));

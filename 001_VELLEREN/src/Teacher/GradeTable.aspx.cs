@@ -653,7 +653,7 @@ namespace VELLEREN.Teacher
             dt2x.Columns.Add("Subject", typeof(string));
             dt2x.Columns.Add("StartDate", typeof(DateTime));
             dt2x.Columns.Add("EndDate", typeof(DateTime));
-            dt2x.Columns.Add("Lessons", typeof(int));
+            dt2x.Columns.Add("Lessons", typeof(decimal));
             dt2x.Columns.Add("TeacherName", typeof(string));
             dt2x.Columns.Add("AssistantName", typeof(string));
             dt2x.Columns.Add("FactCount", typeof(int));
