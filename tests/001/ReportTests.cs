@@ -26,10 +26,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// 一位老师（工号返回）、他的一个班、两次课与三次考勤
+        /// 一位老师（工号返回）、他的一个班、两次课与三次考勤（同一站点只写一次）
         /// </summary>
         private long SeedLessons()
         {
+            object seeded = site.Sql("select UserID from Users where UserName = 'wang'");
+            if (seeded != null) return Convert.ToInt64(seeded);
             site.Sql("insert into Users (UserName, TrueName, Password, SchoolID, SchoolName, LockState, BasePay, HourFee) values ('wang', '王老师', 'x', 1, '总校', 1, 3000, 50)");
             long tid = (long)site.Sql("select max(UserID) from Users");
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, LessonFee, LessonMinute, SchoolID, SchoolName) values (1001, '钢琴一班', 1, '钢琴', 1, " + tid + ", '王老师', 40, 90, 1, '总校')");
@@ -122,6 +124,23 @@ namespace Tests
             // 2 次课、4 课时，基本课时费 50 × 4 课时，3 次考勤各 120
             Assert.Contains("<td>王老师</td><td>2</td><td>4.00</td><td>200.00</td><td>360.00</td>", b);
             Assert.DoesNotContain("Sort$基本工资", b);
+        }
+
+        [Fact]
+        public void Teacher_lesson_analysis_keeps_its_own_rows_after_a_teachers_detail_is_opened()
+        {
+            SeedLessons();
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("EasyAnalyzer/BasicLesson.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxStartDate", "2026-05-01" }, { "tbxEndDate", "2026-05-31" }, { "cblColumn$0", "工号" }, { "cblColumn$1", "老师姓名" }, { "btnAcc", "计 算" } });
+            // 老师的“明细”在新窗口打开（同一登录）；回到汇总页按列排序（与导出一样读本页存下的结果），仍是老师的汇总
+            string detail = System.Net.WebUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(BasicLessonShow\\.aspx[^\"]+)\"").Groups[1].Value);
+            SiteClient d = new SiteClient(site);
+            d.Login("admin", "admin");
+            Assert.Contains("班级名称", d.Get("EasyAnalyzer/" + detail));
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Sort$老师姓名" }, { "tbxStartDate", "2026-05-01" }, { "tbxEndDate", "2026-05-31" }, { "cblColumn$0", "工号" }, { "cblColumn$1", "老师姓名" } });
+            Assert.Contains("<td>王老师</td>", Flat(c.Body));
         }
 
         [Fact]

@@ -160,9 +160,6 @@ namespace VELLEREN.EasyAnalyzer
             this.ViewState["loadxml"] = true;
             }
 
-        /// <summary>
-        /// BasicLessonShow uses the same name, so both pages read and write one file per user.
-        /// </summary>
         public string data_temp_filename
             {
             get

@@ -156,13 +156,13 @@ namespace VELLEREN.EasyAnalyzer
             }
 
         /// <summary>
-        /// Same name as in BasicLesson, so both pages share one file per user.
+        /// 本页的结果文件，与打开它的 BasicLesson 分开（明细在新窗口打开后，汇总页的排序、导出仍读汇总）
         /// </summary>
         public string data_temp_filename
             {
             get
                 {
-                return string.Format("dsEasyAnalyzer_01_{0}.tmp", this.UserInfo.UserID);
+                return string.Format("dsEasyAnalyzer_01_show_{0}.tmp", this.UserInfo.UserID);
                 }
             }
         /// <summary>

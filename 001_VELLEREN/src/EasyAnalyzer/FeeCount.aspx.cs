@@ -159,8 +159,7 @@ namespace VELLEREN.EasyAnalyzer
         {
             get
             {
-                // The _02_ name keeps this page's file apart from the one shared by the two lesson
-                // pages.
+                // The _02_ name keeps this page's file apart from the lesson pages' files.
                 return string.Format("dsEasyAnalyzer_02_{0}.tmp", this.UserInfo.UserID);
             }
         }
