@@ -322,6 +322,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Editing_a_suspended_enrolment_keeps_its_state_selected()
+        {
+            // 休学（4）的选班打开编辑：状态列表选中休学，照原样保存不会把学员改回在读（1）
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, SchoolID, SchoolName, StartDate, Lessons) values (21360001, '休学班', 1, '钢琴', 0, 1, '总校', '2026-12-01', 30)");
+            site.Sql("insert into StuClass (StuClassID, StuCourseID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (21360001, 0, 21360001, '休学生', 21360001, '休学班', 4, 100, 0, 1, '2026-12-01', 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostStuClass.aspx?module=1&StudentID=21360001&StuClassID=21360001&ClassID=21360001");
+            Assert.Contains("<option selected=\"selected\" value=\"4\">休学</option>", c.Body);
+        }
+
+        [Fact]
         public void The_one_to_one_page_offers_a_package_bought_at_the_desk_for_its_unit_price()
         {
             // 前台开单买课（不选班）生成的课时包为“指定单价”（UseScope 2）；开班前尚未选课程，照样列出供选用

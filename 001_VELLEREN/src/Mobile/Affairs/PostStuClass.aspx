@@ -23,7 +23,7 @@
         </asp:FormView>
         <table class="form">
             <tr><th>课时</th><td><uc:QuantifiedCol ID="QuantifiedCol1" runat="server" /></td></tr>
-            <tr><th>状态</th><td><asp:DropDownList ID="ddlScState" runat="server"><asp:ListItem Value="1">在班</asp:ListItem><asp:ListItem Value="2">停课</asp:ListItem><asp:ListItem Value="3">结课</asp:ListItem></asp:DropDownList></td></tr>
+            <tr><th>状态</th><td><asp:DropDownList ID="ddlScState" runat="server"><asp:ListItem Value="1">正常</asp:ListItem><asp:ListItem Value="2">插班</asp:ListItem><asp:ListItem Value="3">转班</asp:ListItem><asp:ListItem Value="4">休学</asp:ListItem><asp:ListItem Value="5">退班</asp:ListItem><asp:ListItem Value="6">弃学</asp:ListItem><asp:ListItem Value="0">离班</asp:ListItem></asp:DropDownList></td></tr>
             <tr><th>日期</th><td><asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox></td></tr>
             <tr><th>续报</th><td><asp:DropDownList ID="ddlContinueReg" runat="server"><asp:ListItem Value="1">新增</asp:ListItem><asp:ListItem Value="2">续报</asp:ListItem></asp:DropDownList></td></tr>
             <tr><th>备注</th><td><asp:TextBox ID="tbxRemark" runat="server"></asp:TextBox></td></tr>
