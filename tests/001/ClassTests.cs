@@ -415,6 +415,30 @@ namespace Tests
         }
 
         [Fact]
+        public void Moving_a_student_back_to_a_former_class_puts_the_student_on_its_roll_again()
+        {
+            // 集体转班转回曾在的班：原选班（转班态 3）续上转来的课时并回到正常态，班级人数随之
+            site.Sql("insert into Course (CourseID, CourseName, UnitID, UnitName, Lessons, Price) values (21360001, '转班课', 1, '课时', 10, 1000)");
+            foreach (int id in new[] { 21360001, 21360002 })
+            {
+                site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, SchoolID, SchoolName, StartDate, Lessons) values (" + id + ", '转班" + id + "', 21360001, '转班课', 0, 1, '总校', '2026-12-01', 10)");
+                site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (" + id + ", 21360001, '转回生', " + id + ", '转班" + id + "', " + (id == 21360001 ? 3 : 1) + ", 100, " + (id == 21360001 ? 0 : 10) + ", 1, '2026-12-01', 1, '总校')");
+            }
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (21360001, '转回生', 1, '总校')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID) values (21360001, 21360002, '转班21360002', 1, 1, 100, 10, 1, '课时', 21360002)");
+            site.Sql("update StuClass set LastBillItemID = (select max(BillItemID) from BillItem) where StuClassID = 21360002");
+            // 充值 1000 元、买课扣 1000 元：转班退回钱包的课时费再开单买入转去的班
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime) values (21360001, '转回生', 1, '充值', 1, '现金', 1000, '2026-12-01'), (21360001, '转回生', 5, '业务扣费', 2, '钱包', -1000, '2026-12-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/CollChangeClass.aspx?ClassID=21360002");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlClass" }, { "ddlClass", "21360001" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "ddlClass", "21360001" }, { "lbxSelected", "21360002" }, { "btnAddStudent", "转班 >>" } });
+            Assert.Equal("1|10", site.Sql("select ScStateID || '|' || cast(Lessons as integer) from StuClass where StuClassID = 21360001"));
+            Assert.Equal(1L, Convert.ToInt64(site.Sql("select StuCount from Class where ClassID = 21360001")));
+        }
+
+        [Fact]
         public void Post_lesson_page_adds_one_lesson_to_the_class()
         {
             SeedEnrolment(20260005, "舞蹈5班", "舞蹈", 1, "", "2026-06-01");

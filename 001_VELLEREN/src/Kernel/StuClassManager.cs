@@ -1008,7 +1008,7 @@ namespace VELLEREN.Kernel
         }
 
         /// <summary>
-        /// 以一笔消费明细续报已有的选班：课时加上 Lessons，有效期改为 ExpiryDate（DBNull 时不改），续报标记记为 ContinueReg，
+        /// 以一笔消费明细续报已有的选班（转班转回原班时也用它）：选班回到正常态（1）并重计班级人数，课时加上 Lessons，有效期改为 ExpiryDate（DBNull 时不改），续报标记记为 ContinueReg，
         /// 最近消费明细记为 BillItemID 且该明细记为服务于此选班；SyncTime 记为选班的 SyncClassTime，为 1 时班级的结课日期同步为此有效期
         /// </summary>
         public static bool ReStuClassTran(int ContinueReg, decimal Lessons, object ExpiryDate, int SyncTime, int StuClassID, int BillItemID)
@@ -1027,8 +1027,10 @@ namespace VELLEREN.Kernel
                 ps.Add(pi.db.Param("@SyncClassTime", OleDbType.Integer, SyncTime));
                 if (expiry) ps.Add(pi.db.Param("@ExpiryDate", OleDbType.DBTimeStamp, ExpiryDate));
                 ps.Add(pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
-                pi.db.exc(Comm, "Update StuClass set Lessons = Lessons + @Lessons, ContinueReg = @ContinueReg, LastBillItemID = @LastBillItemID, SyncClassTime = @SyncClassTime"
+                pi.db.exc(Comm, "Update StuClass set Lessons = Lessons + @Lessons, ContinueReg = @ContinueReg, LastBillItemID = @LastBillItemID, SyncClassTime = @SyncClassTime, ScStateID = 1"
                     + (expiry ? ", ExpiryDate = @ExpiryDate" : "") + " where StuClassID = @StuClassID", true, ps.ToArray());
+                ProgressManager.Recount_ClassStuCount(Comm, (int)dt.Rows[0]["ClassID"]);
+                ProgressManager.Recount_StuClassCount(Comm, (int)dt.Rows[0]["StudentID"]);
                 if (BillItemID > 0)
                     pi.db.exc(Comm, "Update BillItem set ServiceID = @ServiceID, ServiceState = 1 where BillItemID = @BillItemID", true,
                         pi.db.Param("@ServiceID", OleDbType.Integer, StuClassID), pi.db.Param("@BillItemID", OleDbType.Integer, BillItemID));
