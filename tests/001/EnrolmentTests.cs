@@ -229,6 +229,26 @@ namespace Tests
         }
 
         [Fact]
+        public void Suspension_edited_to_keep_lessons_counts_the_student_in_the_class_again()
+        {
+            // 全部课时休学后班级人数为 0；修改为只退 4 课时，选班回到正常态，班级人数随之回到 1
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, SchoolID, SchoolName, StartDate, Lessons, StuCount) values (21360003, '复课班', 1, '钢琴', 0, 1, '总校', '2026-03-01', 10, 1)");
+            site.Sql("insert into StuClass (StuClassID, StuCourseID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (21360003, 0, " + NewStudent("复课生", 0) + ", '复课生', 21360003, '复课班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx?ChangeType=4&StuClassID=21360003");
+            var f = new Dictionary<string, string> { { "ddlChangeType", "4" }, { "QuantifiedCol1$colLessons", "10" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "休学" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } };
+            c.Post(f);
+            Assert.Equal(0L, Convert.ToInt64(site.Sql("select StuCount from Class where ClassID = 21360003")));
+            c.Get("Affairs/PostChange.aspx?ChangeID=" + site.Sql("select ChangeID from Change where StuClassID = 21360003") + "&StuClassID=21360003");
+            f["QuantifiedCol1$colLessons"] = "4";
+            f["ddlNewStuClass"] = "0";
+            c.Post(f);
+            Assert.Equal("1|6", site.Sql("select ScStateID || '|' || cast(Lessons as integer) from StuClass where StuClassID = 21360003"));
+            Assert.Equal(1L, Convert.ToInt64(site.Sql("select StuCount from Class where ClassID = 21360003")));
+        }
+
+        [Fact]
         public void Suspending_a_class_entered_with_a_lesson_package_keeps_the_fee_of_the_lesson_taken()
         {
             long sid = NewStudent("休学课费生", 0);

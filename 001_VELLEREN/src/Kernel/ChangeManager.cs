@@ -860,6 +860,7 @@ namespace VELLEREN.Kernel
                         if (Convert.ToDateTime(ExpiryDate).Date > cDateTime.Now.Date) ChangeType = 1;//如果是在展示前选择正常态，则正常态
                     }
                     ChangeManager.accScStateID(Comm, StuClassID, ChangeType, DateAndTime);
+                    ProgressManager.Recount_ClassStuCount(Comm, pi.db.getInt(Comm, "Select ClassID from StuClass where StuClassID = " + StuClassID));//状态可能改变，同增删一样重计班级人数
                     #endregion
                     #region 一对一，更新单价清单
                     // The breakdown is rebuilt only when the lesson count changed. An edit to the
