@@ -256,10 +256,12 @@ namespace VELLEREN.Kernel
                             }
                         }
 
+                        // 只删本行新建的学员：带学号的行可能指向已有的学员
+                        bool existed = VELLEREN.db.IsExist("Student", "StudentID", StudentID);
                         string mess = ToClass(dr, CustomStudentID, StudentID, filterRepeat, inputClass, ImportBatchID);
                         if (!String.IsNullOrEmpty(mess))
                         {
-                            VELLEREN.db.Student.DeleteStudentTran(StudentID);
+                            if (!existed) VELLEREN.db.Student.DeleteStudentTran(StudentID);
                             DataRow drr = rdt.NewRow();
                             //+ 失败数据获取
                             drr[0] = CustomStudentID ? StudentID : 0;
