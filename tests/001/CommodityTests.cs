@@ -62,7 +62,7 @@ namespace Tests
         /// <summary>
         /// 以入库（PostInBatch）或出库（StockOutput）页录一张单：选分类、商品、仓库，添加一项后保存，返回单号
         /// </summary>
-        private string Batch(string page, int commodityID, string storeroom, int amount)
+        private string Batch(string page, int commodityID, string storeroom, int amount, Action beforeSave = null)
         {
             string id = commodityID.ToString(), room = Storeroom(storeroom).ToString();
             c.Get("Commodity/" + page);
@@ -70,6 +70,7 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCommodity" }, { "ddlCommodityType", "1" }, { "ddlCommodity", id } });
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "ddlCommodityType", "1" }, { "ddlCommodity", id }, { "ddlStoreroom", room }, { "tbxPurchasePrice", "1.5" }, { "tbxAmount", amount.ToString() }, { "btnAddItem", "添 加" } });
             string batchID = Value("tbxBatchID");
+            if (beforeSave != null) beforeSave();
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "tbxBatchID", batchID }, { "ddlProvider", "1" }, { "ddlUser", "1" }, { "tbxRemark", "" }, { "btnPost", "保 存" } });
             return batchID;
         }
@@ -124,6 +125,22 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
             Assert.Equal(0, Convert.ToInt32(site.Sql("select count(*) from Batch where BatchID = " + batchID)));
             Assert.Equal(0, Stock(id, "甲仓"));
+        }
+
+        [Fact]
+        public void Stock_in_form_saved_after_another_form_took_its_number_is_saved_under_the_next()
+        {
+            int id = NewCommodity("橡皮");
+            // 两张入库单同时打开，显示同一单号；后存的一张以保存时的下一个单号存下
+            Batch("PostInBatch.aspx", id, "甲仓", 1, () =>
+            {
+                string body = c.Body, url = c.Url;
+                Batch("PostInBatch.aspx", id, "甲仓", 2);
+                c.Body = body;
+                c.Url = url;
+            });
+            Assert.EndsWith("/Commodity/InBatch.aspx", c.Url);
+            Assert.Equal(3, Stock(id, "甲仓"));
         }
 
         [Fact]

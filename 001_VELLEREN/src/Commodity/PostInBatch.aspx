@@ -36,7 +36,7 @@
             </Columns>
         </asp:GridView>
         <table>
-            <tr><td>单号：</td><td><asp:TextBox ID="tbxBatchID" runat="server" MaxLength="14"></asp:TextBox> <asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" AutoPostBack="True" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
+            <tr><td>单号：</td><td><asp:TextBox ID="tbxBatchID" runat="server" MaxLength="14"></asp:TextBox> <asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" Checked="true" AutoPostBack="True" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
             <tr><td>日期：</td><td><asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox></td></tr>
             <tr><td>供应商：</td><td><asp:DropDownList ID="ddlProvider" runat="server" DataTextField="ProviderName" DataValueField="ProviderID"></asp:DropDownList></td></tr>
             <tr><td>总数量：</td><td><asp:TextBox ID="tbxTotalAmount" runat="server" ReadOnly="True">0</asp:TextBox></td></tr>

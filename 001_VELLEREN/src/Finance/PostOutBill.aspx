@@ -30,7 +30,7 @@
             </Columns>
         </asp:GridView>
         <table class="form">
-            <tr><th>单号</th><td><asp:TextBox ID="tbxBillID" runat="server"></asp:TextBox> <asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" AutoPostBack="true" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
+            <tr><th>单号</th><td><asp:TextBox ID="tbxBillID" runat="server"></asp:TextBox> <asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" Checked="true" AutoPostBack="true" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
             <tr><th>日期</th><td><asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox></td></tr>
             <tr><th>合计</th><td><asp:TextBox ID="tbxTotalPay" runat="server" Enabled="false"></asp:TextBox></td></tr>
             <tr><th>优惠</th><td><asp:TextBox ID="tbxFavourable" runat="server" AutoPostBack="true" OnTextChanged="tbxFavourable_TextChanged"></asp:TextBox>

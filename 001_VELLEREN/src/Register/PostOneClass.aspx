@@ -21,7 +21,7 @@
             <tr id="trExpiryDate" runat="server"><th>结课日期</th><td><asp:TextBox ID="tbxExpiryDate" runat="server"></asp:TextBox></td></tr>
             <tr><th>录入日期</th><td><asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox></td></tr>
             <tr><th>班号</th><td><asp:TextBox ID="tbxClassID" runat="server"></asp:TextBox></td></tr>
-            <tr><th></th><td><asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" AutoPostBack="true" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
+            <tr><th></th><td><asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" Checked="true" AutoPostBack="true" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
             <tr><th>班名</th><td><asp:TextBox ID="tbxClassName" runat="server"></asp:TextBox></td></tr>
             <tr><th>课程分类</th><td><asp:DropDownList ID="ddlCourseType" runat="server" DataTextField="CourseTypeName" DataValueField="CourseTypeID" AutoPostBack="true" OnSelectedIndexChanged="ddlCourseType_SelectedIndexChanged"></asp:DropDownList></td></tr>
             <tr><th>课程</th><td><asp:DropDownList ID="ddlCourse" runat="server" DataTextField="CourseName" DataValueField="CourseID" AutoPostBack="true" OnSelectedIndexChanged="ddlCourse_SelectedIndexChanged"></asp:DropDownList></td></tr>

@@ -22,7 +22,7 @@
             <tr><th>课时数</th><td><asp:TextBox ID="tbxLessons" runat="server"></asp:TextBox></td></tr>
             <tr><th>有效期至</th><td><asp:TextBox ID="tbxExpiryDate" runat="server"></asp:TextBox></td></tr>
             <tr><th>录入日期</th><td><asp:TextBox ID="tbxDateAndTime" runat="server"></asp:TextBox></td></tr>
-            <tr><th>班号</th><td><asp:TextBox ID="tbxClassID" runat="server"></asp:TextBox> <asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" AutoPostBack="true" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
+            <tr><th>班号</th><td><asp:TextBox ID="tbxClassID" runat="server"></asp:TextBox> <asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" Checked="true" AutoPostBack="true" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
             <tr><th>班名</th><td><asp:TextBox ID="tbxClassName" runat="server"></asp:TextBox></td></tr>
             <tr><th>课程</th><td><asp:DropDownList ID="ddlCourse" runat="server" DataTextField="CourseName" DataValueField="CourseID" ></asp:DropDownList></td></tr>
             <tr><th></th><td><uc:SimpleCode ID="SimpleCode2" runat="server" UsersControlID="ddlCourse" /></td></tr>

@@ -20,7 +20,7 @@
         <uc:Ann ID="Ann1" runat="server" />
         <table class="form">
             <tr><th>班号</th><td><asp:TextBox ID="tbxClassID" runat="server"></asp:TextBox></td></tr>
-            <tr><th></th><td><asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" AutoPostBack="true" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
+            <tr><th></th><td><asp:CheckBox ID="cbxAutoID" runat="server" Text="自动编号" Checked="true" AutoPostBack="true" OnCheckedChanged="cbxAutoID_CheckedChanged" /></td></tr>
             <tr><th>班名</th><td><asp:TextBox ID="tbxClassName" runat="server"></asp:TextBox></td></tr>
             <tr><th>课程分类</th><td><asp:DropDownList ID="ddlCourseType" runat="server" DataTextField="CourseTypeName" DataValueField="CourseTypeID" AutoPostBack="true" OnSelectedIndexChanged="ddlCourseType_SelectedIndexChanged"></asp:DropDownList><asp:Label ID="labCourseTypeName" runat="server"></asp:Label></td></tr>
             <tr><th>课程</th><td><asp:DropDownList ID="ddlCourse" runat="server" DataTextField="CourseName" DataValueField="CourseID" AutoPostBack="true" OnSelectedIndexChanged="ddlCourse_SelectedIndexChanged"></asp:DropDownList><asp:Label ID="labCourseName" runat="server"></asp:Label> <asp:Label ID="labPayment" runat="server"></asp:Label></td></tr>
