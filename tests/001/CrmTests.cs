@@ -73,6 +73,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Old_student_consulting_again_is_registered_from_the_students_consult_list()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone) values (21370001, '老学员甲', 1, '总校', '13700013701')");
+            SiteClient c = Admin();
+            // 学员咨询记录页的“新增”转来，表单带着这名学员的学号与手机：查重不把他本人算作重复
+            c.Get("Consultant/PostPotential.aspx?StudentID=21370001");
+            c.Post(new Dictionary<string, string> { { "tbxPotentialName", "老学员甲" }, { "tbxPhone", "13700013701" }, { "rblSex", "1" }, { "ddlSchool", "1" }, { "ddlCourse", "1" }, { "ddlMedia", "1" }, { "ddlStatus", "1" }, { "ddlUser", "1" }, { "ddlGather", "0" }, { "btnPost", "保 存" } });
+            Assert.EndsWith("/Consultant/PotentialList.aspx", c.Url);
+            Assert.Equal(1L, site.Sql("select count(*) from Potential where StudentID = 21370001"));
+        }
+
+        [Fact]
         public void Follow_up_saved_unchanged_from_its_edit_row_keeps_its_text()
         {
             SiteClient c = Admin();

@@ -138,6 +138,8 @@ namespace VELLEREN.Consultant
                         potential.Rows.Remove(row);
                     }
                 }
+                // 学号栏所填的学员即本条咨询的学员（老学员再咨询、已报名的咨询），不算重复
+                foreach (DataRow self in student.Select("StudentID = " + swq.Tools.GetInt(this.tbxStudentID.Text.Trim(), 0))) student.Rows.Remove(self);
                 if (Request.QueryString["PotentialID"] == null)
                 {
                     if ((potential.Rows.Count + student.Rows.Count) > 0)
