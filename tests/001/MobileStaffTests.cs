@@ -329,6 +329,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Consult_that_became_a_student_is_edited_on_the_phone()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone) values (21370002, '转正生', 1, '总校', '13700013702')");
+            site.Sql("insert into Potential (PotentialName, Phone, StudentID, SchoolID, SchoolName, CourseID, CourseName, MediaID, MediaName, StatusID, StatusName, UserID, TrueName, DateAndTime, InsertTime) values ('转正生', '13700013702', 21370002, 1, '总校', 1, '英语', 1, '网络', 3, '已报名', 1, '系统管理员', '2026-12-01', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "')");
+            long id = (long)site.Sql("select PotentialID from Potential where StudentID = 21370002");
+            SiteClient c = Admin();
+            c.Get("Mobile/Consultant/PostPotential.aspx?PotentialID=" + id);
+            // 已报名的咨询带着学员的学号：查重不把这名学员算作重复
+            c.Post(new Dictionary<string, string> { { "tbxPotentialName", "转正生" }, { "rblSex", "1" }, { "tbxPhone", "13700013702" }, { "tbxStudentID", "21370002" }, { "tbxDateAndTime", "2026-12-01 08:00:00" },
+                { "ddlSchool", "1" }, { "ddlCourse", "1" }, { "ddlMedia", "1" }, { "ddlStatus", "3" }, { "ddlUser", "1" }, { "tbxRemark", "手机改" }, { "btnPost", "保 存" } });
+            Assert.Equal("手机改", site.Sql("select Remark from Potential where PotentialID = " + id));
+        }
+
+        [Fact]
         public void Consultants_phone_home_shows_the_consultant_entries()
         {
             // 只有咨询报名权限组（1）的员工：首页身份为咨询报名，显示 pg1 的客服入口

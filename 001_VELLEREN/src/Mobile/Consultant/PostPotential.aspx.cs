@@ -286,8 +286,7 @@ namespace VELLEREN.Mobile.Consultant
 
                 // Rows.Find needs dtPotential to have a primary key, or it throws
                 // MissingPrimaryKeyException. Only the record being edited is dropped, so an
-                // edited prospect never counts as its own duplicate. Matching enrolled students
-                // are not filtered.
+                // edited prospect never counts as its own duplicate.
                 if (!string.IsNullOrEmpty(Request.QueryString["PotentialID"]))//排除自己
                 {
                     // int.Parse throws FormatException on a non-numeric PotentialID.
@@ -296,6 +295,8 @@ namespace VELLEREN.Mobile.Consultant
                     if (currdr != null)
                         dtPotential.Rows.Remove(currdr);
                 }
+                // 学号栏所填的学员即本条咨询的学员（已报名的咨询），不算重复
+                foreach (System.Data.DataRow self in dtStudent.Select("StudentID = " + swq.Tools.GetInt(tbxStudentID.Text.Trim(), 0))) dtStudent.Rows.Remove(self);
 
 
                 if (Request.QueryString["PotentialID"] == null)//判断显示
