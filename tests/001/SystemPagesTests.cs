@@ -84,6 +84,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Home_page_reminder_with_only_a_count_query_links_to_no_list()
+        {
+            // 首页提醒的链接看明细语句（ContentSql）：只有计数语句的提醒照样显示条数，但不链到没有语句可查的 User/Reminder.aspx
+            SiteClient c = Admin();
+            c.Get("Admin/PostReminder.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxTitle", "只计数" }, { "tbxMessage", "共{0}个用户" }, { "tbxCountSql$tbxHtmlEdit", "select count(*) from Users" },
+                { "tbxContentSql$tbxHtmlEdit", "" }, { "ddlGroupAndUsers", "0" }, { "ddlAllow", "0" }, { "rblLockState", "1" }, { "btnSubmit", "提 交" } });
+            object rid = site.Sql("select ReminderID from Reminder where Title = '只计数'");
+            c.Get("frame/ReadMe.aspx");
+            Assert.Contains("共<span style='color:red'>", c.Body);
+            Assert.DoesNotContain("Reminder.aspx?ReminderID=" + rid, c.Body);
+        }
+
+        [Fact]
         public void Setting_saved_under_the_lower_case_config_name_goes_into_the_sites_Web_config()
         {
             // 事件短信、微信设置等页写 "web.config"：应写回站点的 Web.config，不另建文件

@@ -42,7 +42,7 @@
         <h3>系统提醒</h3>
         <asp:Repeater ID="Repeater1" runat="server">
             <ItemTemplate>
-                <div><a href="<%# GetNavigateUrl(Eval("CountSql"), Eval("NavigateUrl"), Eval("ReminderID")) %>"><%# Eval("Message") %></a></div>
+                <div><a href="<%# GetNavigateUrl(Eval("ContentSql"), Eval("NavigateUrl"), Eval("ReminderID")) %>"><%# Eval("Message") %></a></div>
             </ItemTemplate>
         </asp:Repeater>
         <h3>我的任务</h3>
