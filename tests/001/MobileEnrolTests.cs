@@ -66,7 +66,7 @@ namespace Tests
         public void LessonFeeFormulasWriteTheTeacherOrAssistantFee()
         {
             CoreDatabase.NewDatabase();
-            Sql("insert into Class (ClassID, ClassName, LessonFee) values (7, '钢琴一班', 30)");
+            Sql("insert into Class (ClassID, ClassName, LessonFee, TALessonFee) values (7, '钢琴一班', 30, 20)");
             Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID) values (1, 7, '2026-03-02 08:00', '2026-03-02 10:00', 2, 3, 1)");
             Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID) values (2, 7, '2026-03-09 08:00', '2026-03-09 10:00', 2, 8, 1)");
             Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID) values (3, 7, '2026-04-06 08:00', '2026-04-06 10:00', 2, 8, 1)");
@@ -79,9 +79,9 @@ namespace Tests
             Assert.Equal(80m, Convert.ToDecimal(pi.db.getValue("select LessonFee from LessonTime where LessonTimeID = 2")));
             Assert.Equal(0m, Convert.ToDecimal(pi.db.getValue("select TALessonFee from LessonTime where LessonTimeID = 2")));
 
-            // 班级的每课时提成，只记助教；月外的课不动
+            // 班级的每课时提成，只记助教（班级的助教每课时提成）；月外的课不动
             db.LessonTime.SetLessonFee(dt, 2);
-            Assert.Equal(60m, Convert.ToDecimal(pi.db.getValue("select TALessonFee from LessonTime where LessonTimeID = 1")));
+            Assert.Equal(40m, Convert.ToDecimal(pi.db.getValue("select TALessonFee from LessonTime where LessonTimeID = 1")));
             Assert.Equal(50m, Convert.ToDecimal(pi.db.getValue("select LessonFee from LessonTime where LessonTimeID = 1")));
             Assert.Equal(0m, Convert.ToDecimal(pi.db.getValue("select TALessonFee from LessonTime where LessonTimeID = 3")));
         }
