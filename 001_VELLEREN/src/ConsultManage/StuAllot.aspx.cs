@@ -169,7 +169,8 @@ namespace VELLEREN.ConsultManage
                         index++;
 
                         #region 学校设置
-                        if (CommingSchoolID == 0)
+                        //未选校区（所有校区）时，每条都取这次接收的顾问的校区
+                        if (int.Parse(ddlSchool.SelectedValue) == 0)
                         {
                             CommingSchoolID = (int)VELLEREN.db.GetValue("Users", "SchoolID", "UserID", (int)drUser["UserID"]);
                             CommingSchoolName = (string)VELLEREN.db.GetValue("School", "SchoolName", "SchoolID", CommingSchoolID);
