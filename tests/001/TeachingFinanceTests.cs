@@ -331,6 +331,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_out_bill_returns_a_discounted_item_at_its_amount_after_the_discount()
+        {
+            long stu = NewStudent("财务退货学员");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Discount, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, BillTypeID) values (21410001, " + stu + ", '财务退货学员', '2026-03-01', 30, -6, 24, 1, '总校', 1, '系统管理员', 1)");
+            site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('退货校车', 1, '次', 10, 9)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, UnitID, UnitName) select 21410001, OtherFeeID, '退货校车', 2, 10, 3, -6, 1, '次' from OtherFee where OtherFeeName = '退货校车'");
+            SiteClient c = Admin();
+            // 明细的优惠列为 Discount（页面曾按旧名 Favorable 读取而报错）
+            c.Get("Finance/PostOutBill.aspx?StudentID=" + stu + "&BillItemID=" + site.Sql("select BillItemID from BillItem where BillID = 21410001"));
+            c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            Assert.Equal("30|-6|24", site.Sql("select Pay || '|' || Discount || '|' || Payables from Bill where BillTypeID = 0 and StudentID = " + stu));
+        }
+
+        [Fact]
         public void Unpaid_bill_opened_in_the_list_shows_its_items_under_its_row()
         {
             long stu = NewStudent("暂不付学员");

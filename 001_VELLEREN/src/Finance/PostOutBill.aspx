@@ -21,8 +21,8 @@
                 </asp:TemplateField>
                 <asp:BoundField DataField="UnitName" HeaderText="单位" ReadOnly="true" />
                 <asp:TemplateField HeaderText="优惠">
-                    <ItemTemplate><%# Eval("Favorable", "{0:0.00}") %></ItemTemplate>
-                    <EditItemTemplate><asp:TextBox ID="tbxFavorable" runat="server" Text='<%# Eval("Favorable", "{0:0.00}") %>' Width="60px"></asp:TextBox></EditItemTemplate>
+                    <ItemTemplate><%# Eval("Discount", "{0:0.00}") %></ItemTemplate>
+                    <EditItemTemplate><asp:TextBox ID="tbxFavorable" runat="server" Text='<%# Eval("Discount", "{0:0.00}") %>' Width="60px"></asp:TextBox></EditItemTemplate>
                 </asp:TemplateField>
                 <asp:BoundField DataField="TotalPrice" HeaderText="金额" DataFormatString="{0:0.00}" ReadOnly="true" />
                 <asp:CommandField ShowEditButton="True" HeaderText="编辑" />

@@ -77,7 +77,7 @@ namespace VELLEREN.Finance
                     tbxBillID.Text = bill.Rows[0]["BillID"].ToString();
                     // If the stored date is missing, it falls back to the current time.
                     tbxDateAndTime.Text = bill.Rows[0]["DateAndTime"] == Convert.DBNull ? cDateTime.Now.ToString() : bill.Rows[0]["DateAndTime"].ToString();
-                    tbxFavourable.Text = string.Format("{0:f2}", bill.Rows[0]["Favourable"]);
+                    tbxFavourable.Text = string.Format("{0:f2}", bill.Rows[0]["Discount"]);
                     tbxPayed.Text = string.Format("{0:f2}", bill.Rows[0]["Payed"]);
                     tbxRemark.Text = bill.Rows[0]["Remark"].ToString();
                     swq.Web.Selected(ddlPostSchool, bill.Rows[0]["PostSchoolID"], HistoryKeys.SchoolID);
@@ -110,11 +110,11 @@ namespace VELLEREN.Finance
                 DataTable dataTable = (DataTable)ViewState["data"];
                 dataTable.Rows[e.RowIndex]["UnitPrice"] = unitPrice.Text;
                 dataTable.Rows[e.RowIndex]["Amount"] = amount.Text;
-                dataTable.Rows[e.RowIndex]["Favorable"] = swq.Tools.GetDecimal(favorable.Text);
+                dataTable.Rows[e.RowIndex]["Discount"] = swq.Tools.GetDecimal(favorable.Text);
                 // TotalPrice is the gross plus the item discount, which is negative or zero,
-                // formatted with two decimals. Amount must parse as an integer, otherwise this
+                // formatted with two decimals. Amount must parse as a number, otherwise this
                 // throws.
-                dataTable.Rows[e.RowIndex]["TotalPrice"] = (Convert.ToDecimal(unitPrice.Text) * int.Parse(amount.Text) + swq.Tools.GetDecimal(favorable.Text)).ToString("f2");
+                dataTable.Rows[e.RowIndex]["TotalPrice"] = (Convert.ToDecimal(unitPrice.Text) * decimal.Parse(amount.Text) + swq.Tools.GetDecimal(favorable.Text)).ToString("f2");
             }
 
 
@@ -148,7 +148,7 @@ namespace VELLEREN.Finance
 
         /// <summary>
         /// Recomputes the totals from the line items: the gross goes into ViewState["total"], the
-        /// discounts are summed from each row's Favorable, and the paid amount is gross plus
+        /// discounts are summed from each row's Discount, and the paid amount is gross plus
         /// discount, because discounts are negative. The discount dropdown is reset, since any
         /// earlier discount has been overwritten by the per-row sum.
         /// </summary>
@@ -163,10 +163,10 @@ namespace VELLEREN.Finance
                 decimal fav=0;
                 foreach (DataRow item in dataTable.Rows)
                 {
-                    // The casts require UnitPrice to be decimal and Amount to be int in the table.
+                    // The casts require UnitPrice and Amount to be decimal in the table.
                     // A DBNull value in either column would throw here.
-                    totalPay += (decimal)item["UnitPrice"] * (int)item["Amount"];
-                    fav+=(decimal)item["Favorable"];
+                    totalPay += (decimal)item["UnitPrice"] * (decimal)item["Amount"];
+                    fav+=(decimal)item["Discount"];
                 }
 
                 // btnPost_Click and the discount handlers read the gross from here. They only act
@@ -299,7 +299,7 @@ namespace VELLEREN.Finance
 
         /// <summary>
         /// The column types here must match the casts in Bind and autoScaleFav, which are decimal
-        /// UnitPrice and Favorable and int Amount.
+        /// UnitPrice, Discount and Amount.
         /// </summary>
         private DataTable ItemData()
         {
@@ -312,9 +312,9 @@ namespace VELLEREN.Finance
             dataTable.Columns.Add("UnitID", Type.GetType("System.Int32"));
             dataTable.Columns.Add("UnitName", Type.GetType("System.String"));
             dataTable.Columns.Add("UnitPrice", Type.GetType("System.Decimal"));
-            dataTable.Columns.Add("Favorable", Type.GetType("System.Decimal"));
+            dataTable.Columns.Add("Discount", Type.GetType("System.Decimal"));
             dataTable.Columns.Add("TotalPrice", Type.GetType("System.Decimal"));
-            dataTable.Columns.Add("Amount", Type.GetType("System.Int32"));
+            dataTable.Columns.Add("Amount", Type.GetType("System.Decimal"));
             dataTable.Columns.Add("StoCommodityID", Type.GetType("System.Int32"));
             dataTable.Columns.Add("StoreroomName", Type.GetType("System.String"));
             return dataTable;
@@ -352,7 +352,7 @@ namespace VELLEREN.Finance
                     if (i < dataTable.Rows.Count - 1)
                     {
 
-                        decimal itemTotal = (decimal)dataTable.Rows[i]["UnitPrice"] * (int)dataTable.Rows[i]["Amount"];
+                        decimal itemTotal = (decimal)dataTable.Rows[i]["UnitPrice"] * (decimal)dataTable.Rows[i]["Amount"];
                         // This is itemTotal * (-scale), so each share comes out negative, matching
                         // the sign convention where a discount is stored as a negative amount.
                         decimal itemFavRaw = itemTotal* - scale;
@@ -360,16 +360,16 @@ namespace VELLEREN.Finance
                         // worth 55 gives -8.25, which rounds to -8.
                         int itemFav = (int)Math.Round(itemFavRaw, 0);
                         dataTable.Rows[i]["TotalPrice"] = itemTotal+itemFav;
-                        dataTable.Rows[i]["Favorable"] = itemFav;
+                        dataTable.Rows[i]["Discount"] = itemFav;
                         favTotal -= itemFav;
                     }
                     else
                     {
-                        decimal itemTotal = (decimal)dataTable.Rows[i]["UnitPrice"] * (int)dataTable.Rows[i]["Amount"];
+                        decimal itemTotal = (decimal)dataTable.Rows[i]["UnitPrice"] * (decimal)dataTable.Rows[i]["Amount"];
                         // The last row absorbs the rounding remainder. For example, a discount of
                         // -30 over items of 55 and 145 gives -8 and then -22.
                         dataTable.Rows[i]["TotalPrice"] = itemTotal + favTotal;
-                        dataTable.Rows[i]["Favorable"] = favTotal;
+                        dataTable.Rows[i]["Discount"] = favTotal;
                     }
                 }
                 GridView1.DataSource = dataTable;
