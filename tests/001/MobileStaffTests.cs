@@ -411,6 +411,8 @@ namespace Tests
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (220800001, '退货生', 1, '总校', 1, 1, '2026-03-01')");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, BillTypeID) values (220803010001, 220800001, '退货生', '2026-03-01', 300, 300, 1, '总校', 1, '系统管理员', 1)");
             site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName) values (220803010001, 2208, '手机退货课', 1, 100, 3, 1, '课时')");
+            // 所退的消费已从钱包扣付（退货单按应付退回钱包）
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, BillID) values (220800001, '退货生', 1, '交费', 1, '现金', 300, '2026-03-01', 220803010001), (220800001, '退货生', 5, '业务扣费', 2, '钱包', -300, '2026-03-01', 220803010001)");
             string billItemID = site.Sql("select BillItemID from BillItem where BillID = 220803010001").ToString();
             SiteClient c = Admin();
             c.Get("Mobile/Finance/PostOutBill.aspx?StudentID=220800001&BillItemID=" + billItemID);
@@ -422,12 +424,29 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_out_bill_puts_the_returned_amount_back_in_the_wallet()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21410002, '退回钱包课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21410003, '退回钱包生', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Discount, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, BillTypeID) values (21410004, 21410003, '退回钱包生', '2026-03-01', 200, -20, 180, 1, '总校', 1, '系统管理员', 1)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, UnitID, UnitName) values (21410004, 21410002, '退回钱包课', 1, 100, 2, -20, 1, '课时')");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, BillID) values (21410003, '退回钱包生', 1, '交费', 1, '现金', 180, '2026-03-01', 21410004), (21410003, '退回钱包生', 5, '业务扣费', 2, '钱包', -180, '2026-03-01', 21410004)");
+            SiteClient c = Admin();
+            c.Get("Mobile/Finance/PostOutBill.aspx?StudentID=21410003&BillItemID=" + site.Sql("select BillItemID from BillItem where BillID = 21410004"));
+            c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            // 退货单（未立即付款）按应付退回钱包，如前台退货
+            Assert.Equal(180m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = 21410003")));
+        }
+
+        [Fact]
         public void Finance_edits_an_out_bill_keeping_its_discount_off_what_is_owed()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (2209, '折扣退货课', 1, 100, 1, '课时', 1, 1)");
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (220900001, '改退货生', 1, '总校', 1, 1, '2026-03-01')");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Discount, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, BillTypeID) values (220903010001, 220900001, '改退货生', '2026-03-01', 1000, -100, 900, 1, '总校', 1, '系统管理员', 1)");
             site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, UnitID, UnitName) values (220903010001, 2209, '折扣退货课', 1, 100, 10, -100, 1, '课时')");
+            // 所退的消费已从钱包扣付（退货单按应付退回钱包）
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, BillID) values (220900001, '改退货生', 1, '交费', 1, '现金', 900, '2026-03-01', 220903010001), (220900001, '改退货生', 5, '业务扣费', 2, '钱包', -900, '2026-03-01', 220903010001)");
             SiteClient c = Admin();
             c.Get("Mobile/Finance/PostOutBill.aspx?StudentID=220900001&BillItemID=" + site.Sql("select BillItemID from BillItem where BillID = 220903010001"));
             c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });

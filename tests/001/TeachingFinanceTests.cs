@@ -337,6 +337,7 @@ namespace Tests
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Discount, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, BillTypeID) values (21410001, " + stu + ", '财务退货学员', '2026-03-01', 30, -6, 24, 1, '总校', 1, '系统管理员', 1)");
             site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('退货校车', 1, '次', 10, 9)");
             site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, UnitID, UnitName) select 21410001, OtherFeeID, '退货校车', 2, 10, 3, -6, 1, '次' from OtherFee where OtherFeeName = '退货校车'");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, BillID) values (" + stu + ", '财务退货学员', 1, '交费', 1, '现金', 24, '2026-03-01', 21410001), (" + stu + ", '财务退货学员', 5, '业务扣费', 2, '钱包', -24, '2026-03-01', 21410001)");
             SiteClient c = Admin();
             // 明细的优惠列为 Discount（页面曾按旧名 Favorable 读取而报错）
             c.Get("Finance/PostOutBill.aspx?StudentID=" + stu + "&BillItemID=" + site.Sql("select BillItemID from BillItem where BillID = 21410001"));
@@ -599,6 +600,9 @@ namespace Tests
             site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('资料费', 0, '份', 120, 9)");
             long fee = (long)site.Sql("select OtherFeeID from OtherFee where OtherFeeName = '资料费'");
             long stu = NewStudent("手机开单学员");
+            // 不立即付款的账单从钱包扣付，钱包先有 240
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime) values (" + stu + ", '手机开单学员', 1, '交费', 1, '现金', 240, '2026-03-01')");
+            site.Sql("update Student set AvailableMoney = 240 where StudentID = " + stu);
             SiteClient c = Admin();
             c.Get("Mobile/Finance/PostSellBill.aspx?StudentID=" + stu);
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "2$0" } });
