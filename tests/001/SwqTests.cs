@@ -16,15 +16,31 @@ namespace Tests
     [Collection("swq")]
     public class SwqSettingsTests
     {
-        [Fact]
-        public void SettingWrittenThroughWebConfigIsReadBackButLicenceCapsAreNot()
+        /// <summary>
+        /// 以只含 appSettings 的根 Web.config 运行 body，之后还原原文件
+        /// </summary>
+        private static void WithRootConfig(string appSettings, Action body)
         {
             string path = swq.GetRootConfigPath();
             bool existed = File.Exists(path);
             string old = existed ? File.ReadAllText(path) : null;
             try
             {
-                File.WriteAllText(path, "<?xml version=\"1.0\"?>\n<configuration>\n  <appSettings>\n  </appSettings>\n</configuration>\n");
+                File.WriteAllText(path, "<?xml version=\"1.0\"?>\n<configuration>\n  <appSettings>\n" + appSettings + "  </appSettings>\n</configuration>\n");
+                body();
+            }
+            finally
+            {
+                if (existed) File.WriteAllText(path, old); else File.Delete(path);
+                swq.webconfig = null;
+            }
+        }
+
+        [Fact]
+        public void SettingWrittenThroughWebConfigIsReadBackButLicenceCapsAreNot()
+        {
+            WithRootConfig("", () =>
+            {
                 Assert.False(swq.SMSState);
 
                 var config = swq.webconfig;
@@ -39,35 +55,21 @@ namespace Tests
                 Assert.Equal(1, swq.SchoolCount);
                 Assert.Equal(VersionType.Trial, swq.VersionType);
                 Assert.Equal(15, swq.MaxStudentCount);
-            }
-            finally
-            {
-                if (existed) File.WriteAllText(path, old); else File.Delete(path);
-                swq.webconfig = null;
-            }
+            });
         }
 
         [Fact]
         public void WalletSpendEarnsPointsByAFractionalPointsPropor()
         {
-            string path = swq.GetRootConfigPath();
-            bool existed = File.Exists(path);
-            string old = existed ? File.ReadAllText(path) : null;
-            try
+            // 积分比例 0.5：钱包消费 301 元（自动计算模式）得 150 积分
+            WithRootConfig("    <add key=\"PointsPropor\" value=\"0.5\" />\n", () =>
             {
-                // 积分比例 0.5：钱包消费 301 元（自动计算模式）得 150 积分
-                File.WriteAllText(path, "<?xml version=\"1.0\"?>\n<configuration>\n  <appSettings>\n    <add key=\"PointsPropor\" value=\"0.5\" />\n  </appSettings>\n</configuration>\n");
                 CoreDatabase.Ensure();
                 pi.db.exc1("Insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (21330001, '积分比例', 1, '总校')");
                 pi.db.exc1("Insert into Payment (StudentID, StudentName, PaymentTypeID, PayMethodID, PayMoney) values (21330001, '积分比例', 1, 1, 500), (21330001, '积分比例', 5, 2, -301)");
                 db.RunTran(Comm => VELLEREN.Kernel.ProgressManager.Recount_StuPurse(Comm, 21330001, false));
                 Assert.Equal(150, pi.db.getInt("Select Points from Student where StudentID = 21330001"));
-            }
-            finally
-            {
-                if (existed) File.WriteAllText(path, old); else File.Delete(path);
-                swq.webconfig = null;
-            }
+            });
         }
     }
 
