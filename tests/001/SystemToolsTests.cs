@@ -80,6 +80,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Announcement_in_plain_text_shows_its_lines_on_the_staff_home_page()
+        {
+            SiteClient c = Admin();
+            c.Get("Admin/AnnPost.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxSubject", "两行通告" }, { "ddlViewer", "2" }, { "tbxContent$hidContent", "周一 开会\n周二 放假" }, { "ddlUser", "1" }, { "btnPost", "提 交" } });
+            // 首页的通告链到 User/AnnShow
+            string link = Regex.Match(c.Get("frame/ReadMe.aspx"), "'\\.\\./(User/AnnShow\\.aspx\\?AnnID=\\d+)'\\)\">两行通告<").Groups[1].Value;
+            Assert.Contains("周一&nbsp;开会<br />周二&nbsp;放假", c.Get(link));
+        }
+
+        [Fact]
         public void Fields_left_out_for_a_student_role_are_hidden_on_the_registration_form()
         {
             SiteClient c = Admin();

@@ -258,7 +258,7 @@ namespace VELLEREN
             public static string HtmlEncode(string value)
             {
                 if (string.IsNullOrEmpty(value)) return "";
-                return HttpUtility.HtmlEncode(value).Replace("\r\n", "<br />").Replace("\n", "<br />").Replace(" ", "&nbsp;");
+                return HttpUtility.HtmlEncode(value).Replace(" ", "&nbsp;").Replace("\r\n", "<br />").Replace("\n", "<br />");
             }
 
             /// <summary>
