@@ -84,6 +84,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_announcement_page_shows_the_lines_of_a_plain_text_announcement()
+        {
+            site.Sql("insert into Ann (AnnID, Subject, Viewer, Content, DateAndTime, TrueName, UserID) values (21450001, '手机两行通告', 2, '周一开会' || char(10) || '周二放假', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', '系统管理员', 1)");
+            SiteClient c = MobileLogin();
+            Assert.Contains("../AnnShow.aspx?AnnID=21450001", c.Body);
+            c.Get("Mobile/AnnShow.aspx?AnnID=21450001");
+            Assert.Contains("周一开会<br />周二放假", c.Body);
+        }
+
+        [Fact]
         public void Finance_edits_a_recharge_from_the_mobile_payments_list()
         {
             site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, LockState) values (20260001, '张三', 1, '充值', 1, '现金', 500, '2026-12-01 00:00:00', 1, '总校', 1, '系统管理员', 1)");

@@ -63,7 +63,7 @@ namespace Tests
         public void Student_reads_an_announcement_and_each_reading_is_counted()
         {
             long[] s = ServiceTests.Seed(site, "读通告生", "80009102", "13800000102");
-            site.Sql("insert into Ann (Subject, Viewer, Content, DateAndTime, TrueName, UserID) values ('元旦放假', 1, '一月一日放假一天', '2026-12-13 08:00:00', '系统管理员', 1)");
+            site.Sql("insert into Ann (Subject, Viewer, Content, DateAndTime, TrueName, UserID) values ('元旦放假', 1, '一月一日' || char(10) || '放假一天', '2026-12-13 08:00:00', '系统管理员', 1)");
             long ann = (long)site.Sql("select max(AnnID) from Ann");
             SiteClient c = new SiteClient(site);
             c.Login("nobody", "x");
@@ -71,7 +71,7 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
 
             c.Get("Mobile/Student/AnnShow.aspx?AnnID=" + ann);
-            Assert.Contains("一月一日放假一天", c.Body);
+            Assert.Contains("一月一日<br />放假一天", c.Body);
             c.Get("Mobile/Student/AnnShow.aspx?AnnID=" + ann);
             Assert.Contains("浏览 2", c.Body);
             Assert.Equal(2L, Convert.ToInt64(site.Sql("select BrowseNum from Ann where AnnID = " + ann)));

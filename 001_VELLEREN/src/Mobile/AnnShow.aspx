@@ -13,7 +13,7 @@
             <ItemTemplate>
                 <h3><%# Eval("Subject") %></h3>
                 <p><%# Eval("TrueName") %> <%# Eval("DateAndTime", "{0:yyyy-MM-dd HH:mm}") %> 浏览 <%# Eval("BrowseNum") %></p>
-                <div><%# Eval("Content") %></div>
+                <div><%# HtmlEncode(Eval("Content")) %></div>
             </ItemTemplate>
         </asp:FormView>
     </form>

@@ -14,7 +14,7 @@
             <ItemTemplate>
                 <h3><%# Eval("Subject") %></h3>
                 <p><%# Eval("TrueName") %> <%# Eval("DateAndTime") %> 浏览 <%# Eval("BrowseNum") %></p>
-                <div><%# Eval("Content") %></div>
+                <div><%# HtmlEncode(Eval("Content")) %></div>
             </ItemTemplate>
         </asp:FormView>
     </form>
