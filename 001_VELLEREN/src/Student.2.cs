@@ -18,13 +18,11 @@ namespace VELLEREN
             /// <returns></returns>
             public static Boolean UpdateStudent(OleDbCommand Comm, string StudentName, string PYSimple, string Byname, string Appellation, int Sex, int StudentType, object Birthday, int SchoolID, string SchoolName, object Photo, string Password, int Points, string DateAndTime, string Tel, string Phone, string Tel1, string Tel2, string Tel3, string QQ, string Email, string HomeAddress, string PostCode, string School, string Grade, string Class, string Company, string Headship, string Diploma, object VIPLastDate, int SignInSMS, string FatherName, string FatherPhone, string FatherUnit, string FatherHeadship, string MotherName, string MotherPhone, string MotherUnit, string MotherHeadship, string IDcard, string Custom1, string Custom2, string Custom3, string Custom4, string Custom5, string SignInID, object ConsultantID, object ConsultantName, int MediaID, string MediaName, string Remark, object NextReplyDate, int FingerState, string FingerCode, int UserID, string TrueName, string Country, string Nation, string Province, string City, string Area, string Street, string Consignee, string ConsigneePhone, string WeiXin, int Height, int Weight, int LockState, int StudentID)
             {
-                string SqlStr = "Update Student set StudentName=@StudentName,PYSimple=@PYSimple,Byname=@Byname,Appellation=@Appellation,Sex=@Sex,StudentType=@StudentType,Birthday=@Birthday,SchoolID=@SchoolID,SchoolName=@SchoolName,{0}ExistPhoto=@ExistPhoto,[Password]=@Password,Points=@Points,DateAndTime=@DateAndTime,Tel=@Tel,Phone=@Phone,Tel1=@Tel1,Tel2=@Tel2,Tel3=@Tel3,QQ=@QQ,Email=@Email,HomeAddress=@HomeAddress,PostCode=@PostCode,School=@School,Grade=@Grade,Class=@Class,Company=@Company,Headship=@Headship,Diploma = @Diploma, VIPLastDate = @VIPLastDate, SignInSMS = @SignInSMS, FatherName = @FatherName, FatherPhone = @FatherPhone, FatherUnit = @FatherUnit, FatherHeadship = @FatherHeadship, MotherName = @MotherName, MotherPhone = @MotherPhone, MotherUnit = @MotherUnit, MotherHeadship = @MotherHeadship, IDcard=@IDcard, Custom1 = @Custom1, Custom2 = @Custom2, Custom3 = @Custom3, Custom4 = @Custom4, Custom5 = @Custom5,SignInID=@SignInID,ConsultantID=@ConsultantID,ConsultantName=@ConsultantName,MediaID=@MediaID,MediaName=@MediaName,Remark=@Remark,NextReplyDate=@NextReplyDate,FingerState=@FingerState,FingerCode=@FingerCode,UserID=@UserID,TrueName=@TrueName, Country = @Country, Nation = @Nation, Province = @Province, City = @City, Area = @Area, Street = @Street, Consignee = @Consignee, ConsigneePhone = @ConsigneePhone, WeiXin = @WeiXin, Height = @Height, Weight = @Weight, LockState = @LockState where StudentID=@StudentID";
+                string SqlStr = "Update Student set StudentName=@StudentName,PYSimple=@PYSimple,Byname=@Byname,Appellation=@Appellation,Sex=@Sex,StudentType=@StudentType,Birthday=@Birthday,SchoolID=@SchoolID,SchoolName=@SchoolName,{0}[Password]=@Password,Points=@Points,DateAndTime=@DateAndTime,Tel=@Tel,Phone=@Phone,Tel1=@Tel1,Tel2=@Tel2,Tel3=@Tel3,QQ=@QQ,Email=@Email,HomeAddress=@HomeAddress,PostCode=@PostCode,School=@School,Grade=@Grade,Class=@Class,Company=@Company,Headship=@Headship,Diploma = @Diploma, VIPLastDate = @VIPLastDate, SignInSMS = @SignInSMS, FatherName = @FatherName, FatherPhone = @FatherPhone, FatherUnit = @FatherUnit, FatherHeadship = @FatherHeadship, MotherName = @MotherName, MotherPhone = @MotherPhone, MotherUnit = @MotherUnit, MotherHeadship = @MotherHeadship, IDcard=@IDcard, Custom1 = @Custom1, Custom2 = @Custom2, Custom3 = @Custom3, Custom4 = @Custom4, Custom5 = @Custom5,SignInID=@SignInID,ConsultantID=@ConsultantID,ConsultantName=@ConsultantName,MediaID=@MediaID,MediaName=@MediaName,Remark=@Remark,NextReplyDate=@NextReplyDate,FingerState=@FingerState,FingerCode=@FingerCode,UserID=@UserID,TrueName=@TrueName, Country = @Country, Nation = @Nation, Province = @Province, City = @City, Area = @Area, Street = @Street, Consignee = @Consignee, ConsigneePhone = @ConsigneePhone, WeiXin = @WeiXin, Height = @Height, Weight = @Weight, LockState = @LockState where StudentID=@StudentID";
 
-                // Puts the optional Photo assignment into the {0} slot. With a photo the text
-                // reads "SchoolName=@SchoolName,Photo=@Photo,ExistPhoto=@ExistPhoto". With null it
-                // reads "SchoolName=@SchoolName,ExistPhoto=@ExistPhoto", so the stored Photo is
-                // left as it is.
-                SqlStr = string.Format(SqlStr, Photo == null ? "" : "Photo=@Photo,");
+                // Puts the optional Photo and ExistPhoto assignments into the {0} slot. With null
+                // both are left out, so the stored photo and its flag stay as they are.
+                SqlStr = string.Format(SqlStr, Photo == null ? "" : "Photo=@Photo,ExistPhoto=@ExistPhoto,");
 
                 Comm.CommandText = SqlStr;
                 // Comm is shared with the other statements in the caller's transaction. Parameters
@@ -42,16 +40,13 @@ namespace VELLEREN
                 Comm.Parameters.Add("@Birthday", OleDbType.DBTimeStamp).Value = Birthday;
                 Comm.Parameters.Add("@SchoolID", OleDbType.Integer).Value = SchoolID;
                 Comm.Parameters.Add("@SchoolName", OleDbType.VarChar, 50).Value = SchoolName;
-                // This Add must come right after SchoolName and before ExistPhoto, and only when
-                // the Photo slot was filled. Otherwise every later value would bind to the wrong
-                // column.
+                // These Adds must come right after SchoolName, and only when the Photo slot was
+                // filled. Otherwise every later value would bind to the wrong column.
                 if (Photo != null)
                 {
                     Comm.Parameters.Add("@Photo", OleDbType.VarBinary).Value = Photo;
+                    Comm.Parameters.Add("@ExistPhoto", OleDbType.Boolean).Value = true;
                 }
-                // ExistPhoto is written on every call. When Photo is null it is set to false even
-                // though the Photo column is not touched.
-                Comm.Parameters.Add("@ExistPhoto", OleDbType.Boolean).Value = Photo == null ? false : true;
                 Comm.Parameters.Add("@Password", OleDbType.VarChar, 50).Value = Password;
                 Comm.Parameters.Add("@Points", OleDbType.Integer).Value = Points;
                 Comm.Parameters.Add("@DateAndTime", OleDbType.DBTimeStamp).Value = DateAndTime;
@@ -202,13 +197,13 @@ namespace VELLEREN
                 // This overload writes only a subset of the columns. PYSimple, Byname, Points,
                 // DateAndTime, VIPLastDate, Custom1-5, the consultant, Remark, NextReplyDate,
                 // finger fields, UserID, TrueName and WeiXin keep their stored values.
-                string SqlStr = "Update Student set StudentName=@StudentName,Sex=@Sex,StudentType=@StudentType,Birthday=@Birthday,SchoolID=@SchoolID,SchoolName=@SchoolName,{0}ExistPhoto=@ExistPhoto,[Password]=@Password,Tel=@Tel,Phone=@Phone,Tel1=@Tel1,Tel2=@Tel2,Tel3=@Tel3,QQ=@QQ,Email=@Email,HomeAddress=@HomeAddress,PostCode=@PostCode,School=@School,Grade=@Grade,Class=@Class,Company=@Company,Headship=@Headship,Diploma = @Diploma, SignInSMS = @SignInSMS, FatherName = @FatherName, FatherPhone = @FatherPhone, FatherUnit = @FatherUnit, FatherHeadship = @FatherHeadship, MotherName = @MotherName, MotherPhone = @MotherPhone, MotherUnit = @MotherUnit, MotherHeadship = @MotherHeadship, IDcard=@IDcard, SignInID=@SignInID,MediaID=@MediaID,MediaName=@MediaName,Country = @Country, Nation = @Nation, Province = @Province, City = @City, Area = @Area, Street = @Street, Consignee = @Consignee, ConsigneePhone = @ConsigneePhone, Height = @Height, Weight = @Weight, LockState = @LockState where StudentID=@StudentID";
+                string SqlStr = "Update Student set StudentName=@StudentName,Sex=@Sex,StudentType=@StudentType,Birthday=@Birthday,SchoolID=@SchoolID,SchoolName=@SchoolName,{0}[Password]=@Password,Tel=@Tel,Phone=@Phone,Tel1=@Tel1,Tel2=@Tel2,Tel3=@Tel3,QQ=@QQ,Email=@Email,HomeAddress=@HomeAddress,PostCode=@PostCode,School=@School,Grade=@Grade,Class=@Class,Company=@Company,Headship=@Headship,Diploma = @Diploma, SignInSMS = @SignInSMS, FatherName = @FatherName, FatherPhone = @FatherPhone, FatherUnit = @FatherUnit, FatherHeadship = @FatherHeadship, MotherName = @MotherName, MotherPhone = @MotherPhone, MotherUnit = @MotherUnit, MotherHeadship = @MotherHeadship, IDcard=@IDcard, SignInID=@SignInID,MediaID=@MediaID,MediaName=@MediaName,Country = @Country, Nation = @Nation, Province = @Province, City = @City, Area = @Area, Street = @Street, Consignee = @Consignee, ConsigneePhone = @ConsigneePhone, Height = @Height, Weight = @Weight, LockState = @LockState where StudentID=@StudentID";
 
-                SqlStr = string.Format(SqlStr, Photo == null ? "" : "Photo=@Photo,");
+                SqlStr = string.Format(SqlStr, Photo == null ? "" : "Photo=@Photo,ExistPhoto=@ExistPhoto,");
 
                 // As above, parameters bind by position. The Add calls below follow the
-                // placeholder order in SqlStr, including the optional Photo slot between
-                // SchoolName and ExistPhoto.
+                // placeholder order in SqlStr, including the optional Photo slot after
+                // SchoolName.
                 Comm.CommandText = SqlStr;
                 Comm.Parameters.Clear();
                 Comm.Parameters.Add("@StudentName", OleDbType.VarChar, 50).Value = StudentName;
@@ -220,8 +215,8 @@ namespace VELLEREN
                 if (Photo != null)
                 {
                     Comm.Parameters.Add("@Photo", OleDbType.VarBinary).Value = Photo;
+                    Comm.Parameters.Add("@ExistPhoto", OleDbType.Boolean).Value = true;
                 }
-                Comm.Parameters.Add("@ExistPhoto", OleDbType.Boolean).Value = Photo == null ? false : true;
                 Comm.Parameters.Add("@Password", OleDbType.VarChar, 50).Value = Password;
                 Comm.Parameters.Add("@Tel", OleDbType.VarChar, 50).Value = Tel;
                 Comm.Parameters.Add("@Phone", OleDbType.VarChar, 50).Value = Phone;

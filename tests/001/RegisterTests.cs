@@ -190,6 +190,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Editing_a_student_without_a_new_photo_keeps_the_photo_shown_on_the_leave_page()
+        {
+            string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, DateAndTime, InsertTime, Photo, ExistPhoto) values (21470001, '有照片', 1, '总校', 1, 1, '" + now + "', '" + now + "', X'89504E47', 1)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            PostStudent(c, "有照片改名", "13800000071", "?StudentID=21470001");
+            Assert.Equal(1L, site.Sql("select count(*) from Student where StudentID = 21470001 and StudentName = '有照片改名'"));
+            // 老师的请假页按 ExistPhoto 显示学员相片
+            Assert.Contains("id=\"imgPhoto\"", c.Get("Teacher/PostLeave.aspx?StudentID=21470001"));
+        }
+
+        [Fact]
         public void Typing_the_consultant_name_in_the_short_code_box_chooses_the_consultant()
         {
             StudentsUpTo(0);
