@@ -270,6 +270,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Goods_on_a_bill_are_marked_handed_out_and_back()
+        {
+            int id = NewCommodity("发货本");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, DateAndTime) values (21440001, '领货生', 1, '总校', '2026-12-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (21440001, 21440001, '领货生', '2026-12-01', 2, 2, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName) values (21440001, " + id + ", '发货本', 8, 2, 1, '个')");
+
+            // 已购项目中商品的“未发”按钮改为已发（曾把状态写成产品类型 8，按钮变空、不能再退货），再点回到未发
+            c.Get("Register/StuProduct.aspx?StudentID=21440001");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$lbnState" } });
+            Assert.Contains(">已发</a>", c.Body);
+            Assert.Equal(1, Convert.ToInt32(site.Sql("select ServiceState from BillItem where BillID = 21440001")));
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$lbnState" } });
+            Assert.Contains(">未发</a>", c.Body);
+        }
+
+        [Fact]
         public void Points_exchanged_at_the_finance_desk_take_points_and_stock_and_deleting_gives_them_back()
         {
             int id = NewCommodity("书签");

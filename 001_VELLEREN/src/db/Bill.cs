@@ -172,12 +172,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 设置消费明细的服务状态
+            /// 切换某类产品（商品为 8）消费明细的发放状态：未发（0）与已发（1）互换，已退的不变
             /// </summary>
-            public static void BillItemState(int BillItemID, int ServiceState)
+            public static void BillItemState(int BillItemID, int ProductType)
             {
-                exc("Update BillItem set ServiceState = @ServiceState where BillItemID = @BillItemID",
-                    Param("@ServiceState", OleDbType.Integer, ServiceState), Param("@BillItemID", OleDbType.Integer, BillItemID));
+                exc("Update BillItem set ServiceState = 1 - ServiceState where BillItemID = @BillItemID and ProductType = @ProductType and ServiceState in (0, 1)",
+                    Param("@BillItemID", OleDbType.Integer, BillItemID), Param("@ProductType", OleDbType.Integer, ProductType));
             }
 
             /// <summary>
