@@ -124,6 +124,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Finding_a_prospect_offers_its_delete_only_to_staff_with_the_right()
+        {
+            site.Sql("insert into Potential (PotentialID, PotentialName, CourseID, CourseName, DateAndTime, Phone, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, LastPostTime, InsertTime) values (21420001, '查找甲', 1, '英语', '2026-12-01', '13914200001', 1, '一般', 1, '系统管理员', 1, '总校', '2026-12-01', '2026-12-01')");
+            // 咨询报名模块、只有“潜在学员登记”（9），没有“潜在学员删除”（7）
+            site.Member("查找无删", 1, 0, 9);
+            SiteClient c = new SiteClient(site);
+            c.Login("查找无删", "pw1");
+            c.Get("Consultant/FoundStu.aspx?Tel=13914200001");
+            Assert.Contains("查找甲", c.Body);
+            Assert.DoesNotContain("Delete$0", c.Body);
+        }
+
+        [Fact]
         public void Ticked_prospects_are_handed_from_the_list_to_another_consultant()
         {
             SiteClient c = Admin();

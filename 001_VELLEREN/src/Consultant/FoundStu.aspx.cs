@@ -193,6 +193,7 @@ namespace VELLEREN.Consultant
 
                 bool EditPurview = IsPurview(UserID, SchoolID, InsertTime, Purviews.客服_顾问_潜在学员编辑);
                 bool DeletePurview = IsPurview(UserID, SchoolID, InsertTime, Purviews.客服_顾问_潜在学员删除);
+                swq.Web.VisualButtons(e.Row, EditPurview, DeletePurview);
             }
         }
     }
