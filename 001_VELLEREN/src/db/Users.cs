@@ -126,12 +126,13 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 修改用户及其所属用户组；密码为空时不改密码
+            /// 修改用户及其所属用户组；密码为空时不改密码；姓名改了时一并改各处的员工姓名（Constraint.UpdateUser）
             /// </summary>
             public static bool UpdateUserTran(string UserName, string TrueName, string Password, string UserFace, string Phone, int SchoolID, string SchoolName, string Remark, int LockState, int UserID, EditParams ep)
             {
                 return RunTran(Comm =>
                 {
+                    Constraint.UpdateUser(Comm, UserID, TrueName);
                     UpdateRow(Comm, "Users", "UserName,TrueName,UserFace,Phone,SchoolID,SchoolName,LockState", "UserID",
                         UserName, TrueName, UserFace, Phone, SchoolID, SchoolName, LockState, UserID);
                     if (!string.IsNullOrEmpty(Password))
