@@ -63,6 +63,7 @@ namespace VELLEREN.Frame
                     // Binds the whole page, which fills ddlSchool from the DataSource set just
                     // above.
                     base.DataBind();
+                    swq.Web.Selected(this.ddlSchool, this.UserInfo.SchoolID);
                     this.ddlSchool.Enabled = true;
                     StringID.ItemCollection items = this.UserInfo.PurviewInfo.ReadSchools.Items;
                     if (!this.UserInfo.PurviewInfo.ReadSchools.Items.Contains(0))
