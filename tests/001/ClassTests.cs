@@ -549,5 +549,27 @@ namespace Tests
             Assert.Contains("value=\"20260012\">补课他班</option>", c.Body);
             Assert.DoesNotContain("value=\"20260011\"", c.Body);
         }
+
+        /// <summary>
+        /// 教室月课表（Class/ClassroomTimeMonth）的教室列表（经 swq.Cache.Fill 取自教室缓存）
+        /// </summary>
+        private static string ClassroomList(SiteClient c)
+        {
+            return Regex.Match(c.Get("Class/ClassroomTimeMonth.aspx"), "<select[^>]*ddlClassroom.*?</select>", RegexOptions.Singleline).Value;
+        }
+
+        [Fact]
+        public void Classroom_list_of_a_form_follows_the_order_of_the_classroom_page()
+        {
+            // 编号在前的教室排在后面（Orders 大）
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID, Orders, LockState) values (21480001, '排后教室', 1, 21480011, 1), (21480002, '排前教室', 1, 21480010, 1)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 在教室页加一间教室（清教室缓存）
+            c.Get("Class/Classroom.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxClassroomName", "新加教室" }, { "tbxSeating", "10" }, { "btnAdd", "添 加" } });
+            string list = ClassroomList(c);
+            Assert.True(list.IndexOf("排前教室") >= 0 && list.IndexOf("排前教室") < list.IndexOf("排后教室"), list);
+        }
     }
 }

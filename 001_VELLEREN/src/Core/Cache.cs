@@ -108,6 +108,14 @@ namespace VELLEREN
             {
                 DataTable r = dt.Clone();
                 DataRow[] rows = dt.Select(string.IsNullOrEmpty(Filter) ? null : Filter, string.IsNullOrEmpty(Sort) ? null : Sort);
+                if (string.IsNullOrEmpty(Sort))
+                {
+                    // 不给 Sort 时 Select 按主键排：改按表中的次序（缓存 SQL 的 order by Orders，即列表页上移下移所排）
+                    HashSet<DataRow> found = new HashSet<DataRow>(rows);
+                    List<DataRow> inOrder = new List<DataRow>();
+                    foreach (DataRow dr in dt.Rows) if (found.Contains(dr)) inOrder.Add(dr);
+                    rows = inOrder.ToArray();
+                }
                 if (!string.IsNullOrEmpty(FirstItem))
                 {
                     DataRow first = r.NewRow();
