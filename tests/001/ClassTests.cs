@@ -571,5 +571,23 @@ namespace Tests
             string list = ClassroomList(c);
             Assert.True(list.IndexOf("排前教室") >= 0 && list.IndexOf("排前教室") < list.IndexOf("排后教室"), list);
         }
+
+        [Fact]
+        public void Classroom_moved_up_on_the_classroom_page_moves_up_in_the_forms_at_once()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Classroom.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxClassroomName", "甲上移教室" }, { "tbxSeating", "10" }, { "btnAdd", "添 加" } });
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxClassroomName", "乙上移教室" }, { "tbxSeating", "10" }, { "btnAdd", "添 加" } });
+            string list = ClassroomList(c);
+            Assert.True(list.IndexOf("甲上移教室") < list.IndexOf("乙上移教室"), list);
+            // 教室页上把乙上移一行
+            c.Get("Class/Classroom.aspx");
+            string up = Regex.Match(c.Body, "乙上移教室</td>.*?__doPostBack\\(&#39;(GridView1\\$ctl\\d+\\$btnUp)", RegexOptions.Singleline).Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", up }, { "__EVENTARGUMENT", "" } });
+            list = ClassroomList(c);
+            Assert.True(list.IndexOf("乙上移教室") >= 0 && list.IndexOf("乙上移教室") < list.IndexOf("甲上移教室"), list);
+        }
     }
 }

@@ -166,6 +166,8 @@ namespace VELLEREN
                         throw;
                     }
                 }
+                // 表的缓存（"ca" + 表名）按 Orders 排：如增删改后一样清除，各表单的列表即按新次序
+                Cache.RemoveCache("ca" + table);
                 return true;
             }
 
