@@ -258,6 +258,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Desk_leave_is_taken_at_the_roll_call_and_not_counted_as_lessons_taken()
+        {
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(21490001, "请假班", "钢琴", 0, "", "2026-03-02", "第一课", "2026-03-04 08:00:00", "2026-03-04 09:30:00", "前台请假生");
+            string studentID = site.Sql("select StudentID from StuClass where StuClassID = " + stuClassID).ToString();
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostLeave.aspx?StudentID=" + studentID);
+            c.Post(new Dictionary<string, string> { { "tbxStudentID", studentID }, { "tbxStudentName", "前台请假生" }, { "tbxStartDate", "2026-03-03" }, { "tbxEndDate", "2026-03-05" }, { "tbxRemark", "生病" }, { "ddlSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            c.Get("Class/Attend.aspx?ClassID=21490001&LessonTimeID=" + lessonTimeID);
+            RollCall(c, stuClassID, "1");
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where AtStateID = 5 and Remark = '生病' and StuClassID = " + stuClassID));
+            // 后台计数（异步，默认开）与同步计数一样：请假的课时记为请假课时，不算已上
+            for (int i = 0; i < 40 && Convert.ToInt64(site.Sql("select LeaveCount from StuClass where StuClassID = " + stuClassID)) == 0; i++) System.Threading.Thread.Sleep(500);
+            c.Get("Teacher/ClassStudents.aspx?ClassID=21490001");
+            Assert.Matches("前台请假生</a></td>(<td>[^<]*</td>){3}<td>10</td><td>0</td>", Regex.Replace(c.Body, "\\s+", ""));
+        }
+
+        [Fact]
         public void Attend_page_marks_a_student_whose_lessons_are_used_up()
         {
             // 按课时计（QType 1）的选班，10 课时已上完

@@ -66,9 +66,9 @@ namespace VELLEREN.Kernel
                 // = 1.
                 int MakeUp = pi.db.getInt(cmd, "select count(*) from Attend where Attend.AtStateID in(1,2,3) and Attend.MakeUp = 1 and StuClassID = " + StuClassID);
 
-                // Sums Lessons over every Attend row of this student class, whatever its state.
+                // 已上课时：与同步计数（ProgressManager.Recount_StuClassProgress）相同，只计状态 1 至 3，旷课、请假另记
                 CourseProgress = pi.db.getDecimal(cmd, @"Select Sum(Attend.Lessons) From Attend 
-                where Attend.StuClassID = @StuClassID", true, pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
+                where Attend.AtStateID in (1,2,3) and Attend.StuClassID = @StuClassID", true, pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
 
                 // The latest start date among this class's sessions with LeStateID = 1. It stays
                 // null when there is none.
