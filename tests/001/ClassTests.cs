@@ -276,6 +276,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Make_up_lesson_taken_is_counted_as_make_up_lessons_by_the_background_count()
+        {
+            long stuClassID = SeedEnrolment(21490002, "补课计数班", "钢琴", 0, "一号教室", "2026-03-02", student: "补课生").StuClassID;
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/PostLessonTime.aspx?ClassID=21490002");
+            c.Post(new Dictionary<string, string> { { "tbxSubject", "补一课" }, { "tbxStartDate", "2026-03-06" }, { "ddlPeriodTime", "请选择" }, { "tbxStartTime", "08:00" }, { "tbxEndTime", "09:30" }, { "tbxLessons", "2" }, { "rblLessonType", "0" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", site.Sql("select ClassroomID from Class where ClassID = 21490002").ToString() }, { "tbxRemark", "" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            c.Get("Class/Attend.aspx?ClassID=21490002&LessonTimeID=" + site.Sql("select LessonTimeID from LessonTime where ClassID = 21490002 and LessonType = 0"));
+            RollCall(c, stuClassID, "1");
+            // 后台计数（异步，默认开）与同步计数一样记下补课课时，评语页读它
+            for (int i = 0; i < 40 && Convert.ToInt64(site.Sql("select MakeUpCount from StuClass where StuClassID = " + stuClassID)) == 0; i++) System.Threading.Thread.Sleep(500);
+            c.Get("Register/PostOpinion.aspx?StuClassID=" + stuClassID);
+            Assert.Contains("value=\"2\" name=\"tbxBLessons\"", c.Body);
+        }
+
+        [Fact]
         public void Attend_page_marks_a_student_whose_lessons_are_used_up()
         {
             // 按课时计（QType 1）的选班，10 课时已上完

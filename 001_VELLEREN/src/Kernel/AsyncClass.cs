@@ -82,8 +82,10 @@ namespace VELLEREN.Kernel
                 // 旷课、请假的课时（同步计数的 KLessons、QLessons；学员自助请假按 QLessons 限数）
                 decimal KLessons = pi.db.getDecimal(cmd, "Select Sum(Lessons) From Attend where AtStateID = 4 and StuClassID = @StuClassID", true, pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
                 decimal QLessons = pi.db.getDecimal(cmd, "Select Sum(Lessons) From Attend where AtStateID = 5 and StuClassID = @StuClassID", true, pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
+                // 补课课时（同步计数的 BLessons，评语页读它）
+                decimal BLessons = pi.db.getDecimal(cmd, "Select Sum(Lessons) From Attend where AtStateID in (1,2,3) and MakeUp = 1 and StuClassID = @StuClassID", true, pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
 
-                cmd.CommandText = @"Update StuClass set CourseProgress=@CourseProgress,FactCount=@FactCount,MakeUpCount=@MakeUpCount,TruancyCount=@TruancyCount,LeaveCount=@LeaveCount,LastAttendDate=@LastAttendDate,KLessons=@KLessons,QLessons=@QLessons where StuClass.StuClassID = @StuClassID";
+                cmd.CommandText = @"Update StuClass set CourseProgress=@CourseProgress,FactCount=@FactCount,MakeUpCount=@MakeUpCount,TruancyCount=@TruancyCount,LeaveCount=@LeaveCount,LastAttendDate=@LastAttendDate,KLessons=@KLessons,QLessons=@QLessons,BLessons=@BLessons where StuClass.StuClassID = @StuClassID";
                 // OLE DB binds parameters by position, not by name, so the Add calls below must
                 // follow the order of the placeholders in CommandText.
                 cmd.Parameters.Clear();
@@ -95,6 +97,7 @@ namespace VELLEREN.Kernel
                 cmd.Parameters.Add("@LastAttendDate", OleDbType.DBTimeStamp).Value = seltevio.Data.InputDateTime(LastAttendDate);
                 cmd.Parameters.Add("@KLessons", OleDbType.Decimal).Value = KLessons;
                 cmd.Parameters.Add("@QLessons", OleDbType.Decimal).Value = QLessons;
+                cmd.Parameters.Add("@BLessons", OleDbType.Decimal).Value = BLessons;
                 cmd.Parameters.Add("@StuClassID", OleDbType.Integer).Value = StuClassID;
                 cmd.ExecuteNonQuery();
 
