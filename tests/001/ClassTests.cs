@@ -292,6 +292,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Lesson_list_hides_the_edit_link_of_a_held_lesson_from_staff_who_may_edit_only_lessons_not_held()
+        {
+            long held = SeedEnrolment(21490003, "调课权限班", "钢琴", 0, "一号教室", "2026-03-02", "已上", "2026-03-02 08:00:00", "2026-03-02 09:30:00").LessonTimeID;
+            site.Sql("update LessonTime set LeStateID = 1 where LessonTimeID = " + held);
+            long open = SeedEnrolment(21490004, "调课权限班2", "钢琴", 0, "一号教室", "2026-03-02", "未上", "2026-03-04 08:00:00", "2026-03-04 09:30:00").LessonTimeID;
+            site.Sql("update LessonTime set ClassID = 21490003 where LessonTimeID = " + open);
+            // 排课专员：班级浏览、编辑未上课排课，没有编辑已上课排课
+            site.Member("pk149", 3, 6, 80, 89);
+            SiteClient c = new SiteClient(site);
+            c.Login("pk149", "pw1");
+            c.Get("Class/LessonTime.aspx?ClassID=21490003");
+            Assert.Contains("PostLessonTime.aspx?LessonTimeID=" + open + "&amp;ClassID=21490003", c.Body);
+            Assert.DoesNotContain("PostLessonTime.aspx?LessonTimeID=" + held + "&amp;", c.Body);
+        }
+
+        [Fact]
         public void Attend_page_marks_a_student_whose_lessons_are_used_up()
         {
             // 按课时计（QType 1）的选班，10 课时已上完

@@ -71,7 +71,7 @@
                 <asp:BoundField DataField="TeacherName" HeaderText="老师" />
                 <asp:BoundField DataField="ClassroomName" HeaderText="教室" />
                 <asp:BoundField DataField="Subject" HeaderText="主题" />
-                <asp:HyperLinkField HeaderText="编辑" Text="编辑" DataNavigateUrlFields="LessonDegreeID,ClassID" DataNavigateUrlFormatString="PostLessonDegree.aspx?LessonDegreeID={0}&ClassID={1}" />
+                <asp:TemplateField HeaderText="编辑"><ItemTemplate><asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" OnClientClick='<%# "location.href=\"PostLessonDegree.aspx?LessonDegreeID=" + Eval("LessonDegreeID") + "&ClassID=" + Eval("ClassID") + "\";return false;" %>'>编辑</asp:LinkButton></ItemTemplate></asp:TemplateField>
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
             </Columns>
         </asp:GridView>

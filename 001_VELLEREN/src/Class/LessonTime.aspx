@@ -72,7 +72,7 @@
                 <asp:BoundField DataField="TeacherName" HeaderText="老师" />
                 <asp:BoundField DataField="ClassroomName" HeaderText="教室" />
                 <asp:BoundField DataField="Subject" HeaderText="主题" />
-                <asp:HyperLinkField HeaderText="编辑" Text="编辑" DataNavigateUrlFields="LessonTimeID,ClassID" DataNavigateUrlFormatString="PostLessonTime.aspx?LessonTimeID={0}&ClassID={1}" />
+                <asp:TemplateField HeaderText="编辑"><ItemTemplate><asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" OnClientClick='<%# "location.href=\"PostLessonTime.aspx?LessonTimeID=" + Eval("LessonTimeID") + "&ClassID=" + Eval("ClassID") + "\";return false;" %>'>编辑</asp:LinkButton></ItemTemplate></asp:TemplateField>
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
             </Columns>
         </asp:GridView>

@@ -76,7 +76,7 @@
                 <div class="block">
                     <%# Eval("StartDate", "{0:yyyy-MM-dd HH:mm}") %>-<%# EndDate(Eval("EndDate")) %> <%# GetWeek(Eval("StartDate")) %>
                     <%# Eval("Lessons", "{0:0.##}") %>课时 <%# Eval("TeacherName") %> <%# Eval("ClassroomName") %> <%# Eval("Subject") %>
-                    <a href='PostLessonTime.aspx?LessonTimeID=<%# Eval("LessonTimeID") %>&ClassID=<%# Eval("ClassID") %>'>编辑</a>
+                    <asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" OnClientClick='<%# "location.href=\"PostLessonTime.aspx?LessonTimeID=" + Eval("LessonTimeID") + "&ClassID=" + Eval("ClassID") + "\";return false;" %>'>编辑</asp:LinkButton>
                     <a href='Attend.aspx?ClassID=<%# Eval("ClassID") %>&LessonTimeID=<%# Eval("LessonTimeID") %>'>点名</a>
                     <asp:LinkButton ID="lbnDelete" runat="server" CommandName="Delete" CommandArgument='<%# Eval("LessonTimeID") %>' Text="删除" OnClientClick="return confirm('确定删除吗？');"></asp:LinkButton>
                 </div>
