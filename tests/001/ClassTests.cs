@@ -258,6 +258,56 @@ namespace Tests
         }
 
         [Fact]
+        public void Desk_leave_is_taken_at_the_roll_call_and_not_counted_as_lessons_taken()
+        {
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(21490001, "请假班", "钢琴", 0, "", "2026-03-02", "第一课", "2026-03-04 08:00:00", "2026-03-04 09:30:00", "前台请假生");
+            string studentID = site.Sql("select StudentID from StuClass where StuClassID = " + stuClassID).ToString();
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostLeave.aspx?StudentID=" + studentID);
+            c.Post(new Dictionary<string, string> { { "tbxStudentID", studentID }, { "tbxStudentName", "前台请假生" }, { "tbxStartDate", "2026-03-03" }, { "tbxEndDate", "2026-03-05" }, { "tbxRemark", "生病" }, { "ddlSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            c.Get("Class/Attend.aspx?ClassID=21490001&LessonTimeID=" + lessonTimeID);
+            RollCall(c, stuClassID, "1");
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where AtStateID = 5 and Remark = '生病' and StuClassID = " + stuClassID));
+            // 后台计数（异步，默认开）与同步计数一样：请假的课时记为请假课时，不算已上
+            for (int i = 0; i < 40 && Convert.ToInt64(site.Sql("select LeaveCount from StuClass where StuClassID = " + stuClassID)) == 0; i++) System.Threading.Thread.Sleep(500);
+            c.Get("Teacher/ClassStudents.aspx?ClassID=21490001");
+            Assert.Matches("前台请假生</a></td>(<td>[^<]*</td>){3}<td>10</td><td>0</td>", Regex.Replace(c.Body, "\\s+", ""));
+        }
+
+        [Fact]
+        public void Make_up_lesson_taken_is_counted_as_make_up_lessons_by_the_background_count()
+        {
+            long stuClassID = SeedEnrolment(21490002, "补课计数班", "钢琴", 0, "一号教室", "2026-03-02", student: "补课生").StuClassID;
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/PostLessonTime.aspx?ClassID=21490002");
+            c.Post(new Dictionary<string, string> { { "tbxSubject", "补一课" }, { "tbxStartDate", "2026-03-06" }, { "ddlPeriodTime", "请选择" }, { "tbxStartTime", "08:00" }, { "tbxEndTime", "09:30" }, { "tbxLessons", "2" }, { "rblLessonType", "0" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", site.Sql("select ClassroomID from Class where ClassID = 21490002").ToString() }, { "tbxRemark", "" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            c.Get("Class/Attend.aspx?ClassID=21490002&LessonTimeID=" + site.Sql("select LessonTimeID from LessonTime where ClassID = 21490002 and LessonType = 0"));
+            RollCall(c, stuClassID, "1");
+            // 后台计数（异步，默认开）与同步计数一样记下补课课时，评语页读它
+            for (int i = 0; i < 40 && Convert.ToInt64(site.Sql("select MakeUpCount from StuClass where StuClassID = " + stuClassID)) == 0; i++) System.Threading.Thread.Sleep(500);
+            c.Get("Register/PostOpinion.aspx?StuClassID=" + stuClassID);
+            Assert.Contains("value=\"2\" name=\"tbxBLessons\"", c.Body);
+        }
+
+        [Fact]
+        public void Lesson_list_hides_the_edit_link_of_a_held_lesson_from_staff_who_may_edit_only_lessons_not_held()
+        {
+            long held = SeedEnrolment(21490003, "调课权限班", "钢琴", 0, "一号教室", "2026-03-02", "已上", "2026-03-02 08:00:00", "2026-03-02 09:30:00").LessonTimeID;
+            site.Sql("update LessonTime set LeStateID = 1 where LessonTimeID = " + held);
+            long open = SeedEnrolment(21490004, "调课权限班2", "钢琴", 0, "一号教室", "2026-03-02", "未上", "2026-03-04 08:00:00", "2026-03-04 09:30:00").LessonTimeID;
+            site.Sql("update LessonTime set ClassID = 21490003 where LessonTimeID = " + open);
+            // 排课专员：班级浏览、编辑未上课排课，没有编辑已上课排课
+            site.Member("pk149", 3, 6, 80, 89);
+            SiteClient c = new SiteClient(site);
+            c.Login("pk149", "pw1");
+            c.Get("Class/LessonTime.aspx?ClassID=21490003");
+            Assert.Contains("PostLessonTime.aspx?LessonTimeID=" + open + "&amp;ClassID=21490003", c.Body);
+            Assert.DoesNotContain("PostLessonTime.aspx?LessonTimeID=" + held + "&amp;", c.Body);
+        }
+
+        [Fact]
         public void Attend_page_marks_a_student_whose_lessons_are_used_up()
         {
             // 按课时计（QType 1）的选班，10 课时已上完
