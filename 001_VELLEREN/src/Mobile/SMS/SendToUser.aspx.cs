@@ -265,6 +265,7 @@ namespace VELLEREN.Mobile.SMS
                         if (!phoneArr.Items.Contains(phone)) phoneArr.Items.Add(phone);
                     }
                 }
+                if (phoneArr.Items.Count == 0) return sendCount;
                 string[] phones = phoneArr.Ids.Split(',');
                 List<string> phonesList = new List<string>();
                 StringArr targetIdSA = new StringArr();
