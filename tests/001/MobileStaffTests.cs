@@ -528,6 +528,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Sms_to_searched_prospects_without_a_phone_queues_nothing()
+        {
+            WithSms(site =>
+            {
+                site.Sql("insert into Potential (PotentialID, PotentialName, Phone, DateAndTime, UserID, SchoolID) values (21500011, '无号咨询', '', '2026-12-01', 1, 1)");
+                site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState) values ('无号咨询', 0, 'select PotentialID as 编号, PotentialName as 姓名, Phone as 手机 from Potential where PotentialID = 21500011', '1,2,3,4,5,6,7', 1)");
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                c.Get("Mobile/Search/Search.aspx?SearchID=" + site.Sql("select SearchID from Search where SearchName = '无号咨询'"));
+                c.Post(new Dictionary<string, string> { { "cblColumn$0", "编号" }, { "cblColumn$1", "姓名" }, { "cblColumn$2", "手机" }, { "btnPost", "查 询" } });
+                c.Post(new Dictionary<string, string> { { "ibnHighSMS.x", "1" }, { "ibnHighSMS.y", "1" } });
+                // 不带变量的内容按号码成组排队：没有号码时与带变量的内容一样不排队
+                c.Post(new Dictionary<string, string> { { "ddlClientMobileTelField", "手机" }, { "tbxContent", "周末试听。" }, { "ddlUserLevel", "1" }, { "btnPost", "发 送" } });
+                Assert.Contains("成功提交0条短信进入待发队列。", Uri.UnescapeDataString(c.Url));
+                Assert.Equal(0L, site.Sql("select (select count(*) from Sending) + (select count(*) from SendLog)"));
+            });
+        }
+
+        [Fact]
         public void Sms_to_searched_class_students_fails_into_the_failed_list()
         {
             WithSms(site =>

@@ -345,6 +345,7 @@ namespace VELLEREN.Mobile.SMS
                                 sw.Add(sx.Ids);
                                 foreach (string s5 in sw)
                                 {
+                                    if (s5.Length == 0) continue;
                                     int schoolid = (UserInfo.SchoolID > 0) ? UserInfo.SchoolID : (int)db.GetValue("Users", "SchoolID", "UserID", UserInfo.UserID);
                                     db.Sending.InsertSendingTran(0, "", s5, this.tbxContent.Text.Trim(), GetNowDateTime(tbxDateAndTime.Text)
                                         , dataLevel, int.Parse(ddlUserLevel.SelectedValue), dt.Rows.Count, UserInfo.UserID, UserInfo.TrueName, schoolid);
