@@ -14,8 +14,10 @@ namespace Tests
     [Collection("swq")]
     public class NetRegTests
     {
-        [Fact]
-        public void Trial_licence_refuses_the_16th_student_on_the_online_registration_pages()
+        /// <summary>
+        /// 开着网上报名的站点（改好 Web.config 再启动，测试后复原）
+        /// </summary>
+        private static void OnlineSite(Action<SiteFixture> test)
         {
             string config = ServiceTests.WebConfigPath();
             string old = File.ReadAllText(config);
@@ -24,23 +26,54 @@ namespace Tests
             {
                 using (SiteFixture site = new SiteFixture())
                 {
-                    for (int i = 1; i <= 15; i++)
-                        site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone) values (" + (21040010 + i) + ", '网报已有" + i + "', 1, '总校', '1350000" + (1000 + i) + "')");
-                    foreach (string page in new[] { "Mobile/reg.aspx", "Mobile/allreg.aspx" })
-                    {
-                        SiteClient c = new SiteClient(site);
-                        c.Get(page);
-                        c.Post(new Dictionary<string, string> { { "tbxStudentName", "网报第十六个" }, { "tbxPhone", "13500002016" }, { "rblStudentType", "1" }, { "rblSex", "0" },
-                            { "ddlSchool", "1" }, { "ddlMedia", "1" }, { "ddlLockState", "1" }, { "btnPost", "报 名" } });
-                        Assert.Contains("对不起，学员人数超出试用版范围！", HttpUtility.UrlDecode(c.Url) + c.Body);
-                    }
-                    Assert.Equal(15L, site.Sql("select count(*) from Student"));
+                    test(site);
                 }
             }
             finally
             {
                 File.WriteAllText(config, old);
             }
+        }
+
+        [Fact]
+        public void Trial_licence_refuses_the_16th_student_on_the_online_registration_pages()
+        {
+            OnlineSite(site =>
+            {
+                for (int i = 1; i <= 15; i++)
+                    site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone) values (" + (21040010 + i) + ", '网报已有" + i + "', 1, '总校', '1350000" + (1000 + i) + "')");
+                foreach (string page in new[] { "Mobile/reg.aspx", "Mobile/allreg.aspx" })
+                {
+                    SiteClient c = new SiteClient(site);
+                    c.Get(page);
+                    c.Post(new Dictionary<string, string> { { "tbxStudentName", "网报第十六个" }, { "tbxPhone", "13500002016" }, { "rblStudentType", "1" }, { "rblSex", "0" },
+                        { "ddlSchool", "1" }, { "ddlMedia", "1" }, { "ddlLockState", "1" }, { "cbxXY", "on" }, { "btnPost", "报 名" } });
+                    Assert.Contains("对不起，学员人数超出试用版范围！", HttpUtility.UrlDecode(c.Url) + c.Body);
+                }
+                Assert.Equal(15L, site.Sql("select count(*) from Student"));
+            });
+        }
+
+        [Fact]
+        public void Online_registration_takes_the_student_who_ticks_the_agreement()
+        {
+            OnlineSite(site =>
+            {
+                SiteClient c = new SiteClient(site);
+                c.Get("Mobile/reg.aspx");
+                Dictionary<string, string> f = new Dictionary<string, string> { { "tbxStudentName", "网报同意" }, { "tbxPhone", "13500002151" }, { "rblStudentType", "1" }, { "rblSex", "0" },
+                    { "ddlSchool", "1" }, { "ddlMedia", "1" }, { "ddlLockState", "1" }, { "btnPost", "报 名" } };
+                // 未勾选“我已阅读并同意”服务条款：不收
+                c.Post(f);
+                Assert.Contains("未同意协议无法注册。", HttpUtility.UrlDecode(c.Url) + c.Body);
+                Assert.Equal(0L, site.Sql("select count(*) from Student"));
+                // 勾选后报名成功
+                f["cbxXY"] = "on";
+                c.Get("Mobile/reg.aspx");
+                c.Post(f);
+                Assert.Contains("报名成功。", c.Body);
+                Assert.Equal(1L, site.Sql("select count(*) from Student where StudentName = '网报同意'"));
+            });
         }
     }
 

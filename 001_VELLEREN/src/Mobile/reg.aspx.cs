@@ -131,7 +131,7 @@ namespace VELLEREN.Mobile
             {
                 msg.Add(Rs.Messages.请选择获知广告的方式);
             }
-            if (cbxXY.Checked)
+            if (!cbxXY.Checked)
             {
                 msg.Add("未同意协议无法注册。");
             }
