@@ -119,6 +119,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_buys_the_last_seat_of_a_class_from_the_wallet()
+        {
+            // 只剩一个座位的班：学员打开购课页时为自己占下这个座位，买下时不算作别人占的
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, PlanCount, Lessons, StartDate, SchoolID, SchoolName) values (21510001, '末座班', 1, '钢琴', 1, 12, '2026-03-01', 1, '总校')");
+            long sid = NewStudent("末座生", 3000);
+            SiteClient c = StudentLogin(sid);
+            c.Get("Mobile/Student/BuyClass.aspx?ClassID=21510001");
+            c.Post(new Dictionary<string, string> { { "ddlAmount", "10" }, { "btnBuy", "购 买" } });
+
+            Assert.Equal("10|1", site.Sql("select Lessons || '|' || ScStateID from StuClass where StudentID = " + sid + " and ClassID = 21510001"));
+            Assert.Equal("1|0", site.Sql("select StuCount || '|' || ProspectStuCount from Class where ClassID = 21510001"));
+        }
+
+        [Fact]
         public void One_to_one_class_paid_from_the_wallet_charges_the_course_price_per_lesson()
         {
             long sid = NewStudent("钱包生", 0);

@@ -551,9 +551,12 @@ namespace VELLEREN.Kernel
                     stuClass = pi.db.getValues("Select PlanCount,ProspectStuCount,StuCount,ClassType from Class where ClassID = @ClassID", true,
                                                                                 pi.db.Param("@ClassID", OleDbType.Integer, ClassID));
                     // A new enrollment needs a free seat: PlanCount − ProspectStuCount − StuCount
-                    // > 0. Callers that release the hold afterwards have the buyer's own hold
-                    // counted against the class here.
-                    if ((int)stuClass[0] - (int)stuClass[1] - (int)stuClass[2] > 0)
+                    // > 0, where the buyer's own hold (released by the callers afterwards) is the
+                    // seat being taken and is not counted against the class.
+                    int ownHold = (int)pi.db.getValue("Select Count(*) from GrabClass where ClassID = @ClassID and StudentID = @StudentID", true,
+                                                                                pi.db.Param("@ClassID", OleDbType.Integer, ClassID),
+                                                                                pi.db.Param("@StudentID", OleDbType.Integer, StudentID));
+                    if ((int)stuClass[0] - ((int)stuClass[1] - ownHold) - (int)stuClass[2] > 0)
                     {
                         int ClassType = (int)stuClass[3];
                         // ClassType 1 allows exactly one student, so any existing StuClass row for
