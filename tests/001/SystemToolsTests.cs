@@ -594,6 +594,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_api_adds_a_student_with_the_country_and_the_company_sent()
+        {
+            // 报名机经接口新增学员（action=addstudent，JSON 报名表）：国籍、工作单位各记在自己的栏
+            using (WebClient w = new WebClient { Encoding = Encoding.UTF8 })
+            {
+                Assert.Contains("\"errcode\":0", w.UploadString("http://127.0.0.1:" + site.Port + "/api/student.ashx?access_token=token21&action=addstudent",
+                    "{\"studentname\":\"接口报名生\",\"mediaid\":1,\"country\":\"中国\",\"company\":\"某公司\",\"lockstate\":1}"));
+            }
+            Assert.Equal("中国|某公司", site.Sql("select Country || '|' || Company from Student where StudentName = '接口报名生'"));
+        }
+
+        [Fact]
         public void Payment_api_charges_the_wallet_and_bills_a_class_the_student_then_joins()
         {
             long[] s = ServiceTests.Seed(site, "接口缴费生", "80021202", "13800021202");

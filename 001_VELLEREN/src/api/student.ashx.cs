@@ -655,7 +655,7 @@ namespace VELLEREN.api
                                 "", //param_emoneypassword 
                                 1, 
                                 staffname, 
-                                student.company ?? "", 
+                                student.country ?? "", 
                                 student.nation ?? "", 
                                 student.province ?? "", 
                                 student.city ?? "",
