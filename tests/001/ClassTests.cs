@@ -392,6 +392,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_and_classroom_week_tables_give_each_teacher_and_classroom_one_row()
+        {
+            // 系统管理员在一号教室的两节课之间，另一位老师在二号教室上一节：两张课表仍各是一行
+            SeedEnrolment(21530001, "课表1班", "钢琴", 0, "一号教室", "2031-05-01", "一", "2031-05-05 08:00:00", "2031-05-05 09:30:00");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) select 21530001, '二', '2031-05-06 08:00:00', '2031-05-06 09:30:00', 2, 1, 21530001, '甲老师', ClassroomID from Classroom where ClassroomName = '二号教室'");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) select 21530001, '三', '2031-05-07 08:00:00', '2031-05-07 09:30:00', 2, 1, 1, '系统管理员', ClassroomID from Classroom where ClassroomName = '一号教室'");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(c.Get("Class/LessonTeacherTable.aspx?SchoolID=1&DateAndTime=2031-05-07"), "<td>系统管理员</td>"));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(c.Get("Class/LessonRoomTable.aspx?SchoolID=1&DateAndTime=2031-05-07"), "<td>一号教室</td>"));
+        }
+
+        [Fact]
         public void Teacher_lesson_record_lists_and_deletes_the_class_lessons()
         {
             long classroomID = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '二号教室'");

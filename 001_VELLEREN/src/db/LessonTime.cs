@@ -38,25 +38,33 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 校区期间内的排课（校区为 0 时不限）
+            /// 校区期间内的排课（校区为 0 时不限），按教室排序：教室周课表把相邻的同一教室的课并为一行
             /// </summary>
             public static DataTable GetLessonTime(string StartDate, string EndDate, int SchoolID)
             {
-                return GetLessonTime(StartDate, EndDate, SchoolID, 0, 0);
+                return GetLessonTime(StartDate, EndDate, SchoolID, 0, 0, "LessonTime.ClassroomID, ");
             }
 
             /// <summary>
-            /// 校区、老师期间内的排课（为 0 时不限）
+            /// 校区、老师期间内的排课（为 0 时不限），按老师排序：老师周课表把相邻的同一老师的课并为一行
             /// </summary>
             public static DataTable GetLessonTime(string StartDate, string EndDate, int SchoolID, int TeacherID)
             {
-                return GetLessonTime(StartDate, EndDate, SchoolID, TeacherID, 0);
+                return GetLessonTime(StartDate, EndDate, SchoolID, TeacherID, 0, "LessonTime.TeacherID, ");
             }
 
             /// <summary>
             /// 校区、老师、教室期间内的排课（为 0 时不限）
             /// </summary>
             public static DataTable GetLessonTime(string StartDate, string EndDate, int SchoolID, int TeacherID, int ClassroomID)
+            {
+                return GetLessonTime(StartDate, EndDate, SchoolID, TeacherID, ClassroomID, "");
+            }
+
+            /// <summary>
+            /// 校区、老师、教室期间内的排课（为 0 时不限），先按 OrderBy（空或以逗号结尾的列）再按上课时间排序
+            /// </summary>
+            static DataTable GetLessonTime(string StartDate, string EndDate, int SchoolID, int TeacherID, int ClassroomID, string OrderBy)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 string sql = Fields + Between(StartDate, EndDate, ps);
@@ -68,7 +76,7 @@ namespace VELLEREN
                     ps.Add(Param("@AssistantID", OleDbType.Integer, TeacherID));
                 }
                 if (ClassroomID > 0) { sql += " and LessonTime.ClassroomID = @ClassroomID"; ps.Add(Param("@ClassroomID", OleDbType.Integer, ClassroomID)); }
-                return Query(sql + " order by LessonTime.StartDate", ps.ToArray());
+                return Query(sql + " order by " + OrderBy + "LessonTime.StartDate", ps.ToArray());
             }
 
             /// <summary>
