@@ -54,6 +54,7 @@ namespace VELLEREN
             foreach (int StuClassID in sStuClassID.Items)
             {
                 ProgressManager.Recount_StuClassProgress(Comm, StuClassID);
+                ProgressManager.Recount_LastAttendDate(Comm, StuClassID);
             }
         }
     }

@@ -258,6 +258,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Deleting_an_attended_lesson_takes_it_from_the_students_last_attended_date()
+        {
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(21530002, "删课班", "钢琴", 0, "一号教室", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "删课生");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=21530002&LessonTimeID=" + lessonTimeID);
+            RollCall(c, stuClassID, "1");
+            for (int i = 0; i < 40 && site.Sql("select LastAttendDate from StuClass where StuClassID = " + stuClassID) is DBNull; i++) System.Threading.Thread.Sleep(500);
+            // 在班级的课次列表删去这节已点名的课：学员不再有上过的课
+            c.Get("Class/LessonTime.aspx?ClassID=21530002");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
+            Assert.Equal(0L, site.Sql("select count(*) from LessonTime where ClassID = 21530002"));
+            Assert.IsType<DBNull>(site.Sql("select LastAttendDate from StuClass where StuClassID = " + stuClassID));
+        }
+
+        [Fact]
         public void Attend_page_marks_a_student_whose_lessons_are_used_up()
         {
             // 按课时计（QType 1）的选班，10 课时已上完
