@@ -422,6 +422,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Month_table_by_classroom_gives_each_classroom_one_row()
+        {
+            // 一号教室的两节课之间二号教室有一节：按教室排的月课表一号教室仍是一行
+            SeedEnrolment(21530003, "月表1班", "钢琴", 0, "一号教室", "2031-07-01", "一", "2031-07-01 08:00:00", "2031-07-01 09:30:00");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) select 21530003, '二', '2031-07-02 08:00:00', '2031-07-02 09:30:00', 2, 1, 1, '系统管理员', ClassroomID from Classroom where ClassroomName = '二号教室'");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) select 21530003, '三', '2031-07-03 08:00:00', '2031-07-03 09:30:00', 2, 1, 1, '系统管理员', ClassroomID from Classroom where ClassroomName = '一号教室'");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(c.Get("Class/LessonTable_Month.aspx?SchoolID=1&DateAndTime=2031-07-15&SortType=0"), "/>一号教室</td>"));
+        }
+
+        [Fact]
         public void Teacher_lesson_record_lists_and_deletes_the_class_lessons()
         {
             long classroomID = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '二号教室'");

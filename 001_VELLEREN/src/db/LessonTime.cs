@@ -193,14 +193,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 校区期间内的排课；SortType 1 按教室、2 按老师，其它按上课时间
+            /// 校区期间内的排课；SortType 0 按教室、1 按老师、2 按班级（月课表的三种排法），其它按上课时间
             /// </summary>
             public static DataTable GetLessonTimes(string StartDate, string EndDate, int SchoolID, int SortType)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 string sql = Fields + Between(StartDate, EndDate, ps);
                 if (SchoolID > 0) { sql += " and Class.SchoolID = @SchoolID"; ps.Add(Param("@SchoolID", OleDbType.Integer, SchoolID)); }
-                sql += SortType == 1 ? " order by LessonTime.ClassroomID, LessonTime.StartDate" : SortType == 2 ? " order by LessonTime.TeacherID, LessonTime.StartDate" : " order by LessonTime.StartDate";
+                sql += SortType == 0 ? " order by LessonTime.ClassroomID, LessonTime.StartDate" : SortType == 1 ? " order by LessonTime.TeacherID, LessonTime.StartDate" : SortType == 2 ? " order by LessonTime.ClassID, LessonTime.StartDate" : " order by LessonTime.StartDate";
                 return Query(sql, ps.ToArray());
             }
 
