@@ -260,6 +260,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Make_up_lesson_edited_on_the_phone_is_linked_to_the_lesson_chosen_in_another_class()
+        {
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (21530004, '补课教室', 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName, ClassroomID) values (21530004, '补课甲班', 21530004, '补课课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员', 21530004)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName, ClassroomID) values (21530005, '补课乙班', 21530004, '补课课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员', 21530004)");
+            site.Sql("insert into LessonTime (LessonTimeID, ClassID, Subject, StartDate, EndDate, Lessons, TeacherID, TeacherName, ClassroomID, LessonType, Place, UserID) values (21530001, 21530004, '补一', '2032-03-01 10:00:00', '2032-03-01 11:30:00', 2, 1, '系统管理员', 21530004, 0, 0, 1), (21530002, 21530004, '补二', '2032-03-02 10:00:00', '2032-03-02 11:30:00', 2, 1, '系统管理员', 21530004, 0, 0, 1), (21530003, 21530005, '乙班课', '2032-03-05 10:00:00', '2032-03-05 11:30:00', 2, 1, '系统管理员', 21530004, 1, null, 1)");
+            SiteClient c = Admin();
+            // 教务与老师的手机排课页：补课改到他班，选乙班的课次后保存
+            foreach (string page in new[] { "Mobile/Class/PostLessonTime.aspx?ClassID=21530004&LessonTimeID=21530001", "Mobile/Teacher/PostLessonTime.aspx?ClassID=21530004&LessonTimeID=21530002" })
+            {
+                c.Get(page);
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ExtraLessons1$rblPlace$1" }, { "ExtraLessons1$rblPlace", "1" } });
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ExtraLessons1$ddlClass" }, { "ExtraLessons1$ddlClass", "21530005" } });
+                c.Post(new Dictionary<string, string> { { "btnPost", "保 存" } });
+            }
+            Assert.Equal(2L, site.Sql("select count(*) from LessonTime where Place = '1' and ToLessonTimeID = 21530003"));
+        }
+
+        [Fact]
         public void Lesson_table_of_the_teachers_on_the_phone_starts_the_week_on_the_day_chosen()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2209, '手机课表班', 2209, '手机课表课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");

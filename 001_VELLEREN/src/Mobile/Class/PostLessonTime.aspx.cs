@@ -151,7 +151,7 @@ namespace VELLEREN.Mobile.Class
                     if (ExtraLessons1.Place == 1)
                     {
                         //调课，到上课
-                        if (ExtraLessons1.ToLessonTimeID <= 0)
+                        if (ExtraLessons1.SelectedLessonTimeID <= 0)
                         {
                             msg.Add("请选择其他班级课次。");
                         }

@@ -206,7 +206,7 @@ namespace VELLEREN.Mobile.Teacher
                 {
                     if (ExtraLessons1.Place == 1)
                     {
-                        if (!(ExtraLessons1.ToLessonTimeID > 0))
+                        if (!(ExtraLessons1.SelectedLessonTimeID > 0))
                             m.Add("请选择其他班级课次。");
                     }
                 }
