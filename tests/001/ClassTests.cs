@@ -577,6 +577,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Class_lesson_list_shows_the_arranged_lessons_with_their_fraction()
+        {
+            // 10 课时的班已排 2.5 课时（一节 1.5、一节 1）：课次页的进度是 2.5/10，可再排 7 课时
+            SeedEnrolment(21530006, "半课时班", "钢琴", 0, "一号教室", "2031-08-01");
+            site.Sql("update Class set ArrangeLessons = 2.5 where ClassID = 21530006");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/LessonDegree.aspx?ClassID=21530006");
+            Assert.Contains("title='2.5/10'", c.Body);
+            Assert.Contains("<option value=\"7\">7</option>", c.Body);
+            Assert.DoesNotContain("<option value=\"8\">8</option>", c.Body);
+        }
+
+        [Fact]
         public void Make_up_lesson_in_another_class_lists_the_other_classes()
         {
             SeedEnrolment(20260011, "补课本班", "钢琴", 0, "", "2025-09-01");

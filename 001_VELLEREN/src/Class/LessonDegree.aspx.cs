@@ -183,14 +183,14 @@ namespace VELLEREN.Class
             ddlWeek.SelectedValue = ((DateTime)dt.Rows[0]["StartDate"]).DayOfWeek.ToString("d");
             swq.Web.Selected(ddlTeacher, dt.Rows[0]["TeacherID"]);
             swq.Web.Selected(ddlClassroom, dt.Rows[0]["ClassroomID"]);
-            Progress1.MaxNum = Convert.ToInt32(dt.Rows[0]["Lessons"]);
-            Progress1.MinNum = Convert.ToInt32(dt.Rows[0]["ArrangeLessons"]);
+            Progress1.MaxNum = Convert.ToDecimal(dt.Rows[0]["Lessons"]);
+            Progress1.MinNum = Convert.ToDecimal(dt.Rows[0]["ArrangeLessons"]);
             Progress1.DataBind();
             ViewState["ClassInfo"] = dt;
-            int alredy = Convert.ToInt32(dt.Rows[0]["Lessons"]);
-            int lastArr = Convert.ToInt32(dt.Rows[0]["ArrangeLessons"]);
+            decimal alredy = Convert.ToDecimal(dt.Rows[0]["Lessons"]);
+            decimal lastArr = Convert.ToDecimal(dt.Rows[0]["ArrangeLessons"]);
             ddlLessons.Items.Clear();
-            for (int i = alredy - lastArr; i >= 1; i--)
+            for (int i = (int)(alredy - lastArr); i >= 1; i--)
                 ddlLessons.Items.Add(i.ToString());
             if (lastArr == 0)
                 tbxStartDate.Text = dt.Rows[0]["StartDate"].ToString();
