@@ -308,6 +308,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Deleting_an_attended_lesson_takes_it_from_the_students_last_attended_date()
+        {
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(21530002, "删课班", "钢琴", 0, "一号教室", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "删课生");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=21530002&LessonTimeID=" + lessonTimeID);
+            RollCall(c, stuClassID, "1");
+            for (int i = 0; i < 40 && site.Sql("select LastAttendDate from StuClass where StuClassID = " + stuClassID) is DBNull; i++) System.Threading.Thread.Sleep(500);
+            // 在班级的课次列表删去这节已点名的课：学员不再有上过的课
+            c.Get("Class/LessonTime.aspx?ClassID=21530002");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
+            Assert.Equal(0L, site.Sql("select count(*) from LessonTime where ClassID = 21530002"));
+            Assert.IsType<DBNull>(site.Sql("select LastAttendDate from StuClass where StuClassID = " + stuClassID));
+        }
+
+        [Fact]
         public void Attend_page_marks_a_student_whose_lessons_are_used_up()
         {
             // 按课时计（QType 1）的选班，10 课时已上完
@@ -439,6 +455,33 @@ namespace Tests
             c.Get("Class/LessonTable.aspx?SchoolID=1&DateAndTime=2026-07-12");
             Assert.Contains("周日(07-12)", c.Body);
             Assert.Contains("围棋18班", c.Body);
+        }
+
+        [Fact]
+        public void Teacher_and_classroom_week_tables_give_each_teacher_and_classroom_one_row()
+        {
+            // 系统管理员在一号教室的两节课之间，另一位老师在二号教室上一节：两张课表仍各是一行
+            SeedEnrolment(21530001, "课表1班", "钢琴", 0, "一号教室", "2031-05-01", "一", "2031-05-05 08:00:00", "2031-05-05 09:30:00");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) select 21530001, '二', '2031-05-06 08:00:00', '2031-05-06 09:30:00', 2, 1, 21530001, '甲老师', ClassroomID from Classroom where ClassroomName = '二号教室'");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) select 21530001, '三', '2031-05-07 08:00:00', '2031-05-07 09:30:00', 2, 1, 1, '系统管理员', ClassroomID from Classroom where ClassroomName = '一号教室'");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(c.Get("Class/LessonTeacherTable.aspx?SchoolID=1&DateAndTime=2031-05-07"), "<td>系统管理员</td>"));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(c.Get("Class/LessonRoomTable.aspx?SchoolID=1&DateAndTime=2031-05-07"), "<td>一号教室</td>"));
+        }
+
+        [Fact]
+        public void Month_table_by_classroom_gives_each_classroom_one_row()
+        {
+            // 一号教室的两节课之间二号教室有一节：按教室排的月课表一号教室仍是一行
+            SeedEnrolment(21530003, "月表1班", "钢琴", 0, "一号教室", "2031-07-01", "一", "2031-07-01 08:00:00", "2031-07-01 09:30:00");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) select 21530003, '二', '2031-07-02 08:00:00', '2031-07-02 09:30:00', 2, 1, 1, '系统管理员', ClassroomID from Classroom where ClassroomName = '二号教室'");
+            site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) select 21530003, '三', '2031-07-03 08:00:00', '2031-07-03 09:30:00', 2, 1, 1, '系统管理员', ClassroomID from Classroom where ClassroomName = '一号教室'");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(c.Get("Class/LessonTable_Month.aspx?SchoolID=1&DateAndTime=2031-07-15&SortType=0"), "/>一号教室</td>"));
         }
 
         [Fact]
@@ -581,6 +624,21 @@ namespace Tests
             c.Get("Class/SelectClass.aspx");
             Assert.Contains("余课生", c.Body);
             Assert.DoesNotContain("退光生", c.Body);
+        }
+
+        [Fact]
+        public void Class_lesson_list_shows_the_arranged_lessons_with_their_fraction()
+        {
+            // 10 课时的班已排 2.5 课时（一节 1.5、一节 1）：课次页的进度是 2.5/10，可再排 7 课时
+            SeedEnrolment(21530006, "半课时班", "钢琴", 0, "一号教室", "2031-08-01");
+            site.Sql("update Class set ArrangeLessons = 2.5 where ClassID = 21530006");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/LessonDegree.aspx?ClassID=21530006");
+            Assert.Contains("title='2.5/10'", c.Body);
+            Assert.Contains("<option value=\"7\">7</option>", c.Body);
+            Assert.DoesNotContain("<option value=\"8\">8</option>", c.Body);
         }
 
         [Fact]

@@ -38,25 +38,33 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 校区期间内的排课（校区为 0 时不限）
+            /// 校区期间内的排课（校区为 0 时不限），按教室排序：教室周课表把相邻的同一教室的课并为一行
             /// </summary>
             public static DataTable GetLessonTime(string StartDate, string EndDate, int SchoolID)
             {
-                return GetLessonTime(StartDate, EndDate, SchoolID, 0, 0);
+                return GetLessonTime(StartDate, EndDate, SchoolID, 0, 0, "LessonTime.ClassroomID, ");
             }
 
             /// <summary>
-            /// 校区、老师期间内的排课（为 0 时不限）
+            /// 校区、老师期间内的排课（为 0 时不限），按老师排序：老师周课表把相邻的同一老师的课并为一行
             /// </summary>
             public static DataTable GetLessonTime(string StartDate, string EndDate, int SchoolID, int TeacherID)
             {
-                return GetLessonTime(StartDate, EndDate, SchoolID, TeacherID, 0);
+                return GetLessonTime(StartDate, EndDate, SchoolID, TeacherID, 0, "LessonTime.TeacherID, ");
             }
 
             /// <summary>
             /// 校区、老师、教室期间内的排课（为 0 时不限）
             /// </summary>
             public static DataTable GetLessonTime(string StartDate, string EndDate, int SchoolID, int TeacherID, int ClassroomID)
+            {
+                return GetLessonTime(StartDate, EndDate, SchoolID, TeacherID, ClassroomID, "");
+            }
+
+            /// <summary>
+            /// 校区、老师、教室期间内的排课（为 0 时不限），先按 OrderBy（空或以逗号结尾的列）再按上课时间排序
+            /// </summary>
+            static DataTable GetLessonTime(string StartDate, string EndDate, int SchoolID, int TeacherID, int ClassroomID, string OrderBy)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 string sql = Fields + Between(StartDate, EndDate, ps);
@@ -68,7 +76,7 @@ namespace VELLEREN
                     ps.Add(Param("@AssistantID", OleDbType.Integer, TeacherID));
                 }
                 if (ClassroomID > 0) { sql += " and LessonTime.ClassroomID = @ClassroomID"; ps.Add(Param("@ClassroomID", OleDbType.Integer, ClassroomID)); }
-                return Query(sql + " order by LessonTime.StartDate", ps.ToArray());
+                return Query(sql + " order by " + OrderBy + "LessonTime.StartDate", ps.ToArray());
             }
 
             /// <summary>
@@ -185,14 +193,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 校区期间内的排课；SortType 1 按教室、2 按老师，其它按上课时间
+            /// 校区期间内的排课；SortType 0 按教室、1 按老师、2 按班级（月课表的三种排法），其它按上课时间
             /// </summary>
             public static DataTable GetLessonTimes(string StartDate, string EndDate, int SchoolID, int SortType)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 string sql = Fields + Between(StartDate, EndDate, ps);
                 if (SchoolID > 0) { sql += " and Class.SchoolID = @SchoolID"; ps.Add(Param("@SchoolID", OleDbType.Integer, SchoolID)); }
-                sql += SortType == 1 ? " order by LessonTime.ClassroomID, LessonTime.StartDate" : SortType == 2 ? " order by LessonTime.TeacherID, LessonTime.StartDate" : " order by LessonTime.StartDate";
+                sql += SortType == 0 ? " order by LessonTime.ClassroomID, LessonTime.StartDate" : SortType == 1 ? " order by LessonTime.TeacherID, LessonTime.StartDate" : SortType == 2 ? " order by LessonTime.ClassID, LessonTime.StartDate" : " order by LessonTime.StartDate";
                 return Query(sql, ps.ToArray());
             }
 
