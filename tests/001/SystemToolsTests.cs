@@ -234,6 +234,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Attendance_price_recount_writes_each_attendance_its_own_new_price()
+        {
+            long[] s = ServiceTests.Seed(site, "课价生", "21520001", "13821520001");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID) values (21520001, 21520001, 1, '钢琴', 1, 1, 50, 10, 1, '课时', " + s[1] + ")");
+            site.Sql("update StuClass set LastBillItemID = 21520001 where StuClassID = " + s[1]);
+            site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons) select 21520001, ClassID, '2026-01-02 09:00', '2026-01-02 10:00', 1 from StuClass where StuClassID = " + s[1]);
+            site.Sql("insert into Attend (AttendID, LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (21520001, 21520001, " + s[1] + ", 1, 1, 0)");
+            site.Sql("insert into Attend (AttendID, LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (21520002, " + s[2] + ", " + s[1] + ", 1, 2, 0)");
+            SiteClient c = Admin();
+            c.Get("Admin_Tools/AttendPrice.aspx?StudentID=" + s[0] + "&StuClassID=" + s[1]);
+            c.Post(new Dictionary<string, string> { { "tbxStudentID", s[0].ToString() }, { "btnRe", "重 算" } });
+            // 第一次考勤占第 1 课时，第二次占第 2、3 课时
+            Assert.Equal("50|100", site.Sql("select group_concat(cast(Price as int), '|') from (select Price from Attend where StuClassID = " + s[1] + " order by AttendID)"));
+        }
+
+        [Fact]
         public void Merging_a_campus_backs_up_the_database_and_moves_its_classes_and_students()
         {
             site.Sql("insert into School (SchoolName, Orders, LockState) values ('合并分校', 9, 1)");

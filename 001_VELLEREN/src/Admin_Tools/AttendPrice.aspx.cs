@@ -226,21 +226,8 @@ namespace VELLEREN.Admin_Tools
             {
                 switch (UnitID)
                 {
-                    // For unit 1, every changed row gets the new price of the first changed row in
-                    // a single IN update.
+                    // Each changed row is updated one by one with its own new price.
                     case 1:
-                        StringID sid = new StringID();
-                        foreach (int AttendID in dicChange.Keys)
-                        {
-                            sid.Items.Add(AttendID);
-                        }
-                        if (sid.Items.Count > 0)
-                        {
-                            Comm.CommandText = "Update Attend set Price = " + dicChange[sid.Items[0]] + " where AttendID in (" + sid.Ids + ")";
-                            Comm.ExecuteNonQuery();
-                        }
-                        break;
-                    // For unit 2, each changed row is updated one by one with its own new price.
                     case 2:
                         foreach (int AttendID in dicChange.Keys)
                         {
