@@ -234,6 +234,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_analyzer_deletes_a_service_of_the_student_typed_in_the_box()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (21520002, '服务生', 1, '总校')");
+            site.Sql("insert into StuService (StuServiceID, StudentID, StudentName, Amount, DateAndTime) values (21520002, 21520002, '服务生', 1, '2026-01-01')");
+            SiteClient c = Admin();
+            c.Get("Admin_Tools/AnalyzerStudent.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxStudentID", "21520002" }, { "btnShow", "查 看" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "gdvStuService$ctl02$lbnDelete" } });
+            Assert.Equal(0L, site.Sql("select count(*) from StuService where StuServiceID = 21520002"));
+        }
+
+        [Fact]
         public void Attendance_price_recount_writes_each_attendance_its_own_new_price()
         {
             long[] s = ServiceTests.Seed(site, "课价生", "21520001", "13821520001");

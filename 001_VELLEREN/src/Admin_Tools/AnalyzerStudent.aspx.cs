@@ -302,9 +302,7 @@ namespace VELLEREN.Admin_Tools
         {
             int StuServiceID = Convert.ToInt32(gdvStuService.DataKeys[e.RowIndex].Value);
 
-            // The student number comes from the query string, not the text box, so it matches the
-            // box only when the page was opened or redirected with ?StudentID.
-            bool validate = db.StuService.DeleteStuServiceTran(swq.Tools.GetInt(Request.QueryString["StudentID"]), StuServiceID);
+            bool validate = db.StuService.DeleteStuServiceTran(swq.Tools.GetInt(tbxStudentID.Text), StuServiceID);
             if (validate)
             {
                 Bind();
