@@ -511,6 +511,10 @@ namespace VELLEREN.Kernel
                         if (!VELLEREN.db.Student.ExistClass(ReID, CourseClassID))
                         {
                             string mess = StuClassManager.AddClass(ReID, CourseClassID, ApplyDate, CourseQty, Price, ShouldMoney, UseLimit, NeedSignUp, remark, ClerkID);
+                            if (mess != "OK")
+                            {
+                                return mess;
+                            }
                         }
                         else
                             return "学员已存在，不能重复导入。";
