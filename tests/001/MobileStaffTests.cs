@@ -279,6 +279,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Make_up_lesson_set_from_the_teachers_week_on_the_phone_is_linked_to_the_lesson_chosen_in_another_class()
+        {
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (21550001, '约课教室', 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName, ClassroomID) values (21550001, '约课一对一', 21550001, '约课课', 1, 1, '总校', 20, 1, 45, '2026-03-01', 1, '系统管理员', 21550001), (21550002, '约课他班', 21550001, '约课课', 0, 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员', 21550001)");
+            site.Sql("insert into LessonTime (LessonTimeID, ClassID, Subject, StartDate, EndDate, Lessons, TeacherID, TeacherName, ClassroomID, LessonType, Place, UserID) values (21550001, 21550001, '约补', '2032-04-05 10:00:00', '2032-04-05 11:30:00', 2, 1, '系统管理员', 21550001, 0, 0, 1), (21550002, 21550002, '他班课', '2032-04-09 10:00:00', '2032-04-09 11:30:00', 2, 1, '系统管理员', 21550001, 1, null, 1)");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (21550001, '约课生', 21550001, '约课一对一', '2026-03-01', 1, 20, 100, 1, 1, '总校', 1, '系统管理员')");
+            SiteClient c = Admin();
+            // 老师手机周课表（约课）中一对一的补课：改到他班，选他班的课次后保存
+            c.Get("Mobile/Teacher/" + Link(c.Get("Mobile/Teacher/StuTime.aspx?DateAndTime=2032-04-05"), "SetStuTime\\.aspx\\?ClassID=21550001[^\"]*"));
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ExtraLessons1$rblPlace$1" }, { "ExtraLessons1$rblPlace", "1" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ExtraLessons1$ddlClass" }, { "ExtraLessons1$ddlClass", "21550002" } });
+            c.Post(new Dictionary<string, string> { { "btnPost", "保 存" } });
+            Assert.Equal(1L, site.Sql("select count(*) from LessonTime where LessonTimeID = 21550001 and Place = '1' and ToLessonTimeID = 21550002"));
+        }
+
+        [Fact]
         public void Lesson_table_of_the_teachers_on_the_phone_starts_the_week_on_the_day_chosen()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2209, '手机课表班', 2209, '手机课表课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");

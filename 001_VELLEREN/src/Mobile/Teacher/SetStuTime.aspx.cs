@@ -137,7 +137,7 @@ namespace VELLEREN.Mobile.Teacher
             {
                 message.Add(Rs.Messages.请选择上课类型);
             }
-            else if (((this.rblLessonType.SelectedValue == "0") && (this.ExtraLessons1.Place == 1)) && !(this.ExtraLessons1.ToLessonTimeID > 0))
+            else if (((this.rblLessonType.SelectedValue == "0") && (this.ExtraLessons1.Place == 1)) && !(this.ExtraLessons1.SelectedLessonTimeID > 0))
             {
                 message.Add("请选择其他班级课次。");
             }
