@@ -301,6 +301,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Template_ids_pasted_with_spaces_after_their_names_are_all_recognised()
+        {
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/remind_adds.aspx");
+            // 模板名与模板编号之间为空格（而非制表符）
+            a.Post(new Dictionary<string, string> { { "tbxAdds", "学员考勤通知 OPENTM-abcdefghijklmnopqrstu1\r\n上课提醒通知  OPENTM-abcdefghijklmnopqrstu2" }, { "btnF", "识 别" } });
+            Assert.Contains("成功识别到2个模板ID。", a.Body);
+        }
+
+        [Fact]
         public void Wechat_notice_sent_from_the_phone_puts_the_reminders_opening_and_each_keyword_in_its_field_for_the_student()
         {
             long[] s = Seed("通知生", "21160002", "13821160002");

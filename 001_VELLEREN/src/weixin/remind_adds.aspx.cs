@@ -394,7 +394,7 @@ namespace VELLEREN.weixin
             Dictionary<string, int> dic = MB();
 
             string input = tbxAdds.Text;
-            input = Regex.Replace(input, " +", "[\r\n]|\t", RegexOptions.Multiline);
+            input = Regex.Replace(input, " +", "\t", RegexOptions.Multiline);
             
             string[] arr = Regex.Split(input, "[\r\n]|\t", RegexOptions.Compiled);
 
