@@ -138,6 +138,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_unbinds_the_wechat_bound_by_the_helper_scan_on_the_password_page()
+        {
+            long[] s = Seed("解绑生", "21580002", "13821580002");
+            site.Sql("insert into wx_Binds (OpenID, NickName, CID, UserType, UsingFor) values ('o-unbind-1', '解绑家长', " + s[0] + ", 1, 1)");
+            SiteClient c = StudentLogin(s[0], "pw1");
+            c.Get("Mobile/Student/Password.aspx");
+            Assert.Contains("解绑家长", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBinds$ctl00$lbnUnBind" }, { "__EVENTARGUMENT", "" } });
+            Assert.Equal(0L, site.Sql("select count(*) from wx_Binds where CID = " + s[0]));
+        }
+
+        [Fact]
         public void Coupon_group_made_in_weixin_is_taken_once_by_a_student_and_listed_as_hers()
         {
             long[] s = Seed("领券生", "80023005", "13800023005");

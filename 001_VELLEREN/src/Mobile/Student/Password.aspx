@@ -19,7 +19,8 @@
         </table>
         <div id="divBinds" runat="server">
             <asp:Repeater ID="repBinds" runat="server" OnItemCommand="repBinds_ItemCommand">
-                <ItemTemplate><p><%# Eval("NickName") %></p></ItemTemplate>
+                <ItemTemplate><p><%# Eval("NickName") %>
+                    <asp:LinkButton ID="lbnUnBind" runat="server" CommandName="select" CommandArgument='<%# Eval("OpenID") + "$" + Eval("CID") + "$" + Eval("UsingFor") %>' Text="解除绑定"></asp:LinkButton></p></ItemTemplate>
             </asp:Repeater>
         </div>
     </form>
