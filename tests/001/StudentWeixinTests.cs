@@ -138,6 +138,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_unbinds_the_wechat_bound_by_the_helper_scan_on_the_password_page()
+        {
+            long[] s = Seed("解绑生", "21580002", "13821580002");
+            site.Sql("insert into wx_Binds (OpenID, NickName, CID, UserType, UsingFor) values ('o-unbind-1', '解绑家长', " + s[0] + ", 1, 1)");
+            SiteClient c = StudentLogin(s[0], "pw1");
+            c.Get("Mobile/Student/Password.aspx");
+            Assert.Contains("解绑家长", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBinds$ctl00$lbnUnBind" }, { "__EVENTARGUMENT", "" } });
+            Assert.Equal(0L, site.Sql("select count(*) from wx_Binds where CID = " + s[0]));
+        }
+
+        [Fact]
         public void Coupon_group_made_in_weixin_is_taken_once_by_a_student_and_listed_as_hers()
         {
             long[] s = Seed("领券生", "80023005", "13800023005");
@@ -298,6 +310,17 @@ namespace Tests
                 Assert.Contains("value=\"寒假通知：\"", a.Body);
                 Assert.Contains("value=\"祝寒假愉快\"", a.Body);
             }
+        }
+
+        [Fact]
+        public void Template_ids_pasted_with_spaces_after_their_names_are_all_recognised()
+        {
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/remind_adds.aspx");
+            // 模板名与模板编号之间为空格（而非制表符）
+            a.Post(new Dictionary<string, string> { { "tbxAdds", "学员考勤通知 OPENTM-abcdefghijklmnopqrstu1\r\n上课提醒通知  OPENTM-abcdefghijklmnopqrstu2" }, { "btnF", "识 别" } });
+            Assert.Contains("成功识别到2个模板ID。", a.Body);
         }
 
         [Fact]
