@@ -6,7 +6,8 @@ export MONO_IOMAP=all
 dotnet build VELLEREN.sln -nologo -v:q -clp:NoSummary
 cd tests/bin/Debug
 set +e
-mono xunit.console.exe Tests.dll -noshadow -nologo -parallel none 2>&1 | tee xunit.log
+# -noappdomain：测试在默认域中运行；另建的测试域在结束卸载时，Mono 偶尔与计时器线程死锁，进程不退出
+mono xunit.console.exe Tests.dll -noshadow -noappdomain -nologo -parallel none 2>&1 | tee xunit.log
 rc=${PIPESTATUS[0]}
 set -e
 line=$(grep -E 'Total: [0-9]+' xunit.log | tail -1)
