@@ -86,5 +86,18 @@ namespace Tests
                 Assert.DoesNotContain("id=\"labMessage\"", c.Get(k.Url));
             }
         }
+
+        [Fact]
+        public void Academic_staff_open_the_class_list_from_the_class_node_of_their_tree()
+        {
+            // 教务（录入排课）：教务树的“班级”打开教务的班级列表，不是只给前台的报名班级
+            site.Member("jwbj", 3, 0, 87);
+            // 收起的“班级管理”之下的节点只在浏览器能执行脚本时输出
+            SiteClient c = new SiteClient(site) { UserAgent = "Mozilla/5.0 (Windows; U; Windows NT 5.1; en-US; rv:1.9.0.1) Gecko/2008070208 Firefox/3.0.1" };
+            c.Login("jwbj", "pw1");
+            string url = Regex.Match(c.Get("frame/AffairsLeft.aspx"), "href=\"\\.\\./([^\"]+)\"[^>]*><span[^>]*>班级<").Groups[1].Value;
+            Assert.NotEqual("", url);
+            Assert.DoesNotContain("id=\"labMessage\"", c.Get(url));
+        }
     }
 }

@@ -11,7 +11,7 @@
         <asp:TreeView ID="TreeView1" runat="server" ShowLines="false" ExpandDepth="1">
             <Nodes>
                 <asp:TreeNode Text="班级管理" Value="bjgl" SelectAction="Expand" Expanded="false">
-                    <asp:TreeNode Text="班级" NavigateUrl="../Register/ClassList.aspx" Target="__mt_iframe_right"></asp:TreeNode>
+                    <asp:TreeNode Text="班级" NavigateUrl="../Class/ArrangeCourse.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="排课" NavigateUrl="../Class/ArrangeCourse.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="课表" NavigateUrl="../Class/LessonTable.aspx" Target="__mt_iframe_right"></asp:TreeNode>
                     <asp:TreeNode Text="考勤" NavigateUrl="../Class/LessonTable.aspx" Target="__mt_iframe_right"></asp:TreeNode>
