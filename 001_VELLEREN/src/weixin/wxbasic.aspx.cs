@@ -135,7 +135,7 @@ namespace VELLEREN.weixin
             //当配置文件检测到有变化时，asp.net的机制是重启它.
             //这里重启也得确定页面地址是对的.
 
-            Response.Redirect("Basic.aspx");
+            Response.Redirect("wxbasic.aspx");
         }
  
 
