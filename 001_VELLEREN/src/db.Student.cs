@@ -702,9 +702,9 @@ namespace VELLEREN
                  Comm.Transaction = Tran;
                  try
                  {
-                     VELLEREN.db.Student.UpdateStudentPassword(Comm,OldPassword, Password, StudentID);
+                     bool updated = VELLEREN.db.Student.UpdateStudentPassword(Comm,OldPassword, Password, StudentID);
                      Tran.Commit();
-                     return true;
+                     return updated;
                  }
                  catch (System.Data.OleDb.OleDbException e)
                  {
@@ -726,9 +726,8 @@ namespace VELLEREN
              Comm.Parameters.Add("@Password", System.Data.OleDb.OleDbType.VarChar, 50).Value = Password;
              Comm.Parameters.Add("@OldPassword", System.Data.OleDb.OleDbType.VarChar, 50).Value = OldPassword;
              Comm.Parameters.Add("@StudentID", System.Data.OleDb.OleDbType.Integer).Value = StudentID;
-             Comm.ExecuteNonQuery();
-         
-             return true;
+             //原密码不符时不更新
+             return Comm.ExecuteNonQuery() > 0;
          }
          #endregion
 

@@ -138,6 +138,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_changing_the_password_with_a_wrong_old_one_is_told_so_and_keeps_it()
+        {
+            long[] s = Seed("改密生", "81560101", "13815600101");
+            SiteClient c = StudentLogin(s[0], "pw1");
+            c.Get("Mobile/Student/Password.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxOldPassword", "wrong" }, { "tbxPassword", "pw2" }, { "tbxPassword2", "pw2" }, { "btnPost", "保 存" } });
+            Assert.Contains("原始密码不正确", c.Body);
+            Assert.Equal("pw1", site.Sql("select Password from Student where StudentID = " + s[0]));
+        }
+
+        [Fact]
         public void Coupon_group_made_in_weixin_is_taken_once_by_a_student_and_listed_as_hers()
         {
             long[] s = Seed("领券生", "80023005", "13800023005");

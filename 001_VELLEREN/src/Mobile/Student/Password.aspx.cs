@@ -45,7 +45,10 @@ namespace VELLEREN.Mobile.Student
             {
                 Message.Show(Rs.Messages.两次密码不同, true, true);
             }
-            db.Student.UpdateStudentPasswordTran(tbxOldPassword.Text.Trim(),tbxPassword.Text.Trim(),StuInfo.StudentID);
+            if (!db.Student.UpdateStudentPasswordTran(tbxOldPassword.Text.Trim(),tbxPassword.Text.Trim(),StuInfo.StudentID))
+            {
+                Message.Show("原始密码不正确。", true, true);
+            }
             StuInfo.StuPassword = tbxPassword.Text.Trim();
             labMsg.Text = Rs.Messages.设置成功;
         }
