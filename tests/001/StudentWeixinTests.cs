@@ -149,6 +149,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_who_changes_the_password_in_the_profile_stays_signed_in()
+        {
+            long[] s = Seed("改资料生", "81560102", "13815600102");
+            SiteClient c = StudentLogin(s[0], "pw1");
+            c.Get("Mobile/Student/Basic.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxStudentName", "改资料生" }, { "rblSex", "1" }, { "rblStudentType", "1" }, { "ddlSchool", "1" }, { "tbxPassword", "pw2" },
+                { "tbxTel", "02081560102" }, { "ddlMedia", "1" }, { "ddlGrade", "" }, { "ddlLockState", "1" }, { "btnPost", "保 存" } });
+            Assert.Equal("pw2", site.Sql("select Password from Student where StudentID = " + s[0]));
+            Assert.EndsWith("/Mobile/Student/Basic.aspx", c.Url);
+        }
+
+        [Fact]
         public void Coupon_group_made_in_weixin_is_taken_once_by_a_student_and_listed_as_hers()
         {
             long[] s = Seed("领券生", "80023005", "13800023005");

@@ -171,6 +171,8 @@ namespace VELLEREN.Mobile.Student
 
                 if (b)
                 {
+                    //改了密码仍在登录中（同修改密码页）
+                    StuInfo.StuPassword = swq.Tools.Md5_32(swq.Tools.Md5(tbxPassword.Text.Trim()));
                     string ap = string.Format("{0}于<日期>编辑了学员{0}信息。", tbxStudentName.Text.Trim());
 
                     swq.Web.InsertSysLog(ap, false, UserEvent.Update);
