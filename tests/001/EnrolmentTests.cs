@@ -96,6 +96,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_renews_a_term_class_by_one_term_from_the_wallet()
+        {
+            long sid = NewStudent("续期生", 2400);
+            SiteClient c = StudentLogin(sid);
+            c.Get("Mobile/Student/BuyClass.aspx?ClassID=20260202");
+            c.Post(new Dictionary<string, string> { { "ddlAmount", "1" }, { "btnBuy", "购 买" } });
+            long stuClassID = (long)site.Sql("select StuClassID from StuClass where StudentID = " + sid);
+
+            // 按期续费：数量为 1，价格为一期
+            c.Get("Mobile/Student/BuyStuClass.aspx?StuClassID=" + stuClassID);
+            Assert.Contains("￥1,200.00", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlAmount", "1" }, { "btnBuy", "购 买" } });
+            Assert.Equal(2m, Money("select Lessons from StuClass where StuClassID = " + stuClassID));
+            Assert.Equal(0m, Money("select AvailableMoney from Student where StudentID = " + sid));
+        }
+
+        [Fact]
         public void Roll_call_on_a_bought_package_writes_the_attendance_and_uses_up_its_lessons()
         {
             long sid = NewStudent("点名生", 0);
