@@ -373,6 +373,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Storeroom_keepers_phone_home_opens_without_entry_blocks()
+        {
+            // 只有仓库管理权限组（5）的员工：手机首页没有可选的身份，仍打开首页（服务器错误时 Get 抛出）
+            site.Member("ckhome", 5, 9, 102);
+            SiteClient c = new SiteClient(site);
+            c.Login("ckhome", "pw1");
+            c.Get("Mobile/frame/index.aspx");
+            Assert.DoesNotContain("display:inline-block;", c.Body);
+            Assert.DoesNotContain("Remind.aspx?remindtype=", c.Body);
+        }
+
+        [Fact]
         public void Consultant_changes_the_order_of_the_public_resources_outside_their_mode()
         {
             SiteClient c = Admin();

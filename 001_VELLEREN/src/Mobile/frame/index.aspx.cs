@@ -87,6 +87,12 @@ namespace VELLEREN.Mobile.frame
             {
                 if (ddlPurviewGroup.SelectedItem != null) Response.Cookies["DefaultPGID" + swq.Partition].Value = ddlPurviewGroup.SelectedValue;
             }
+            //没有客服、教师、教务、财务、校长的身份时没有入口与提醒可显示
+            if (ddlPurviewGroup.SelectedItem == null)
+            {
+                divRemind.Visible = false;
+                return;
+            }
             ((HtmlContainerControl)Page.FindControl("pg" + ddlPurviewGroup.SelectedValue)).Style[HtmlTextWriterStyle.Display] = "inline-block";
             switch (int.Parse(ddlPurviewGroup.SelectedValue))
             {
@@ -144,7 +150,8 @@ namespace VELLEREN.Mobile.frame
         private int GetRemindCount()
         {
             decimal iReminds = 0;
-            switch (int.Parse(ddlPurviewGroup.SelectedValue))
+            //没有身份可选时（SelectedValue 为空）不计提醒
+            switch (swq.Tools.GetInt(ddlPurviewGroup.SelectedValue))
             {
                 case (int)PurviewGroup.客服:
                     List<decimal> serviceReminders = db.Mobile.GetServiceReminder(UserInfo.SchoolID, UserInfo.UserID);
