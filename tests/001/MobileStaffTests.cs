@@ -596,4 +596,42 @@ namespace Tests
             });
         }
     }
+    /// <summary>
+    /// 手机刷卡时一对一班的自动排课考勤。开关 AutoPPAttend 在站点的 Web.config 中（见 SmsServiceTests），故改好再启动自己的站点，测试后复原。
+    /// </summary>
+    [Collection("swq")]
+    public class OneToOneSignInTests
+    {
+        [Fact]
+        public void Card_swiped_on_the_phone_for_two_one_to_one_classes_signs_in_the_class_chosen()
+        {
+            string config = ServiceTests.WebConfigPath();
+            string old = File.ReadAllText(config);
+            File.WriteAllText(config, old.Replace("<appSettings>", "<appSettings><add key=\"AutoPPAttend\" value=\"1\" />"));
+            try
+            {
+                using (SiteFixture site = new SiteFixture())
+                {
+                    site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, SignInID) values (21590031, '一对一生', 1, '总校', '21590031')");
+                    foreach (int k in new[] { 1, 2 })
+                    {
+                        site.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, ClassType, AutoLT, StartDate, LessonMinute, TeacherID, SchoolID, SchoolName) values (2159003" + k + ", '一对一" + k + "', 0, 0, 10, 1, -1, '2026-01-01', 60, 1, 1, '总校')");
+                        site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, DateAndTime, SchoolID, SchoolName) values (2159004" + k + ", 21590031, '一对一生', 2159003" + k + ", '一对一" + k + "', 1, 1, 10, '2026-01-01', 1, '总校')");
+                    }
+                    SiteClient c = new SiteClient(site);
+                    c.Login("admin", "admin");
+                    c.Get("Mobile/Teacher/IDSignIn.aspx");
+                    c.Post(new Dictionary<string, string> { { "tbxSignInID", "21590031" }, { "__EVENTTARGET", "btnPost" } });
+                    Assert.Contains("发现多门课程，请选择！", c.Body);
+                    // 选第二个班签到：考勤记在该班的选班上
+                    c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "gvStu2$ctl03$lbnSelect" } });
+                    Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = 21590042"));
+                }
+            }
+            finally
+            {
+                File.WriteAllText(config, old);
+            }
+        }
+    }
 }

@@ -268,7 +268,7 @@ namespace VELLEREN.Mobile.Teacher
 
         protected void gvStu2_RowCommand(object sender, GridViewCommandEventArgs e)
         {
-            if (e.CommandName == "Select")
+            if (e.CommandName == "SignIn")
             {
                 string[] args = e.CommandArgument.ToString().Split(new char[] { '$' });
                 int StudentID = int.Parse(args[0]);
