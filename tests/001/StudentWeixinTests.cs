@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -402,6 +406,71 @@ namespace Tests
             a.Get("wxweb/data.ashx?action=getlessontimelist&classid=" + s[2]);
             Assert.Contains("\"assistantname\":\"\"", a.Body);
             Assert.Contains("\"classid\":" + s[2], a.Body);
+        }
+    }
+    /// <summary>
+    /// 学员在微信中签到（weixin/signIn）。开关 StuWXSignIn、AutoPPAttend 与微信接口地址 wx_ApiUrl 在站点的 Web.config 中（见 SmsServiceTests），
+    /// 故改好再启动自己的站点，测试后复原；本机一个 HttpListener 代替微信服务器答 access_token 与 jsapi ticket。
+    /// </summary>
+    [Collection("swq")]
+    public class WeixinSignInTests
+    {
+        /// <summary>
+        /// 学员 21590061（密码 pw1）以微信登录后打开签到页，再做 body
+        /// </summary>
+        private static void Run(Action<SiteFixture, SiteClient> body)
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            HttpListener wx = new HttpListener();
+            wx.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            wx.Start();
+            new Thread(() =>
+            {
+                byte[] b = Encoding.UTF8.GetBytes("{\"access_token\":\"t\",\"errcode\":\"0\",\"ticket\":\"k\"}");
+                while (wx.IsListening)
+                {
+                    try { HttpListenerContext x = wx.GetContext(); x.Response.OutputStream.Write(b, 0, b.Length); x.Response.Close(); } catch (HttpListenerException) { }
+                }
+            }) { IsBackground = true }.Start();
+            string config = ServiceTests.WebConfigPath();
+            string old = File.ReadAllText(config);
+            File.WriteAllText(config, Regex.Replace(old, "<add key=\"wx_ApiUrl\" value=\"[^\"]*\" />", "<add key=\"wx_ApiUrl\" value=\"http://127.0.0.1:" + port + "\" />")
+                .Replace("<appSettings>", "<appSettings><add key=\"StuWXSignIn\" value=\"1\" /><add key=\"AutoPPAttend\" value=\"1\" />"));
+            try
+            {
+                using (SiteFixture site = new SiteFixture())
+                {
+                    site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Password) values (21590061, '微信签到生', 1, '总校', 'pw1')");
+                    SiteClient c = new SiteClient(site);
+                    c.Login("nobody", "x");
+                    c.Get("Mobile/Login.aspx");
+                    c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", "21590061" }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+                    c.Cookies.Add(new Cookie("openid_", "o-21590061", "/", "127.0.0.1"));
+                    c.UserAgent = "Mozilla/5.0 MicroMessenger/8.0";
+                    body(site, c);
+                }
+            }
+            finally
+            {
+                File.WriteAllText(config, old);
+                wx.Stop();
+            }
+        }
+
+        [Fact]
+        public void Student_opens_the_WeChat_sign_in_page_with_the_places_of_the_schools()
+        {
+            Run((site, c) =>
+            {
+                site.Sql("update School set Longitude = 114.3, Latitude = 30.5 where SchoolID = 1");
+                c.Get("weixin/signIn.aspx");
+                Assert.Contains("微信签到生(21590061)", c.Body);
+                // 校区的纬度、经度（基础资料的校区页所写）供定位找最近的校区
+                Assert.Contains("var _schools = new Array(\"30.5,114.3,1,总校\");", c.Body);
+            });
         }
     }
 }

@@ -183,7 +183,7 @@ namespace VELLEREN.weixin
             {
                 if (i > 0) { b.Append(","); }
 
-                b.Append("\"" + dr["lat"] + "," + dr["lng"] + "," + dr["SchoolID"].ToString() + "," + dr["SchoolName"].ToString().Replace("\"","\\\"") + "\"");
+                b.Append("\"" + dr["Latitude"] + "," + dr["Longitude"] + "," + dr["SchoolID"].ToString() + "," + dr["SchoolName"].ToString().Replace("\"","\\\"") + "\"");
                 i++;
             }
             b.Append(");");
