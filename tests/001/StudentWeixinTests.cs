@@ -472,5 +472,24 @@ namespace Tests
                 Assert.Contains("var _schools = new Array(\"30.5,114.3,1,总校\");", c.Body);
             });
         }
+
+        [Fact]
+        public void Student_with_two_one_to_one_classes_signs_in_on_WeChat_to_the_class_chosen()
+        {
+            Run((site, c) =>
+            {
+                foreach (int k in new[] { 1, 2 })
+                {
+                    site.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, ClassType, AutoLT, StartDate, LessonMinute, TeacherID, SchoolID, SchoolName) values (2159006" + k + ", '微信一对一" + k + "', 0, 0, 10, 1, -1, '2026-01-01', 60, 1, 1, '总校')");
+                    site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, DateAndTime, SchoolID, SchoolName) values (2159007" + k + ", 21590061, '微信签到生', 2159006" + k + ", '微信一对一" + k + "', 1, 1, 10, '2026-01-01', 1, '总校')");
+                }
+                c.Get("weixin/signIn.aspx");
+                // 定位后页面填上校区与坐标再签到
+                c.Post(new Dictionary<string, string> { { "hfdZB", "1" }, { "hfSchoolID", "1" }, { "btnPost", "签 到" } });
+                Assert.Contains("发现多门一对一课程，请选择！", c.Body);
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repOne$ctl01$lbnSelect" } });
+                Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = 21590072"));
+            });
+        }
     }
 }

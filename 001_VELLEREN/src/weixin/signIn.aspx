@@ -25,7 +25,7 @@
         <asp:Button ID="btnPost" runat="server" Text="签 到" OnClick="btnPost_Click" />
         <asp:Repeater ID="repOne" runat="server" OnItemCommand="repOne_ItemCommand">
             <ItemTemplate>
-                <div class="block"><%# Eval("ClassName") %> <asp:LinkButton ID="lbnSelect" runat="server" CommandName="Select" CommandArgument='<%# Eval("StudentID") + "$" + Eval("ClassID") %>' Text="签到"></asp:LinkButton></div>
+                <div class="block"><%# Eval("ClassName") %> <asp:LinkButton ID="lbnSelect" runat="server" CommandName="Select" CommandArgument='<%# Eval("StudentID") + "$" + Eval("StuClassID") %>' Text="签到"></asp:LinkButton></div>
             </ItemTemplate>
         </asp:Repeater>
         <asp:Repeater ID="repCross" runat="server" OnItemCommand="repCross_ItemCommand" OnItemDataBound="repCross_ItemDataBound">
