@@ -634,4 +634,43 @@ namespace Tests
             }
         }
     }
+    /// <summary>
+    /// 签到方式 B（Web.config 的 StuSignMode 为 1，基础参数所写）：改好再启动自己的站点，测试后复原（见 SmsServiceTests）。
+    /// </summary>
+    [Collection("swq")]
+    public class SignInModeBTests
+    {
+        [Fact]
+        public void Card_swiped_after_an_unsigned_lesson_signs_it_in_and_out()
+        {
+            string config = ServiceTests.WebConfigPath();
+            string old = File.ReadAllText(config);
+            File.WriteAllText(config, old.Replace("<appSettings>", "<appSettings><add key=\"StuSignMode\" value=\"1\" />"));
+            try
+            {
+                using (SiteFixture site = new SiteFixture())
+                {
+                    // 今天的两节课：前一节已签到，后一节 10 分钟前下课、未签
+                    Func<int, string> at = m => DateTime.Now.AddMinutes(m).ToString("yyyy-MM-dd HH:mm:ss");
+                    site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (21590091, '补签教室', 1)");
+                    site.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, SchoolID, SchoolName) values (21590091, '补签班', 0, 21590091, 10, 1, '总校')");
+                    site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, SignInID) values (21590091, '补签生', 1, '总校', '21590091')");
+                    site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, CourseProgress, DateAndTime, SchoolID, SchoolName) values (21590091, 21590091, '补签生', 21590091, '补签班', 1, 1, 10, 1, '2026-01-01', 1, '总校')");
+                    site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, TeacherID, LessonType, ClassroomID) values (21590091, 21590091, '" + at(-120) + "', '" + at(-90) + "', 1, 1, 1, 21590091)");
+                    site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, TeacherID, LessonType, ClassroomID) values (21590092, 21590091, '" + at(-60) + "', '" + at(-10) + "', 1, 1, 1, 21590091)");
+                    site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, MakeUp) values (21590091, 21590091, 1, 1, 0)");
+                    SiteClient c = new SiteClient(site);
+                    c.Login("admin", "admin");
+                    c.Get("Mobile/Teacher/IDSignIn.aspx");
+                    c.Post(new Dictionary<string, string> { { "tbxSignInID", "21590091" }, { "__EVENTTARGET", "btnPost" } });
+                    Assert.Contains("签退成功！", c.Body);
+                    Assert.Equal(1L, site.Sql("select count(*) from Attend where LessonTimeID = 21590092 and SignOut is not null"));
+                }
+            }
+            finally
+            {
+                File.WriteAllText(config, old);
+            }
+        }
+    }
 }

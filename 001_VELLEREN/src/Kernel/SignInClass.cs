@@ -411,6 +411,7 @@ namespace VELLEREN.Kernel
                                     // progress use that state.
                                     item.AtStateID = 1;
                                     int idCC = InsertAttend(myCommand, item, null, "自助");
+                                    item.AttendID = idCC;
                                     ret.AttendID = idCC;
                                     ret.Item = item;
                                 }
