@@ -545,6 +545,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Home_page_absence_of_a_one_to_one_student_is_counted_on_the_lesson_package()
+        {
+            // 课时包付的一对一：自动记的旷课如点名所记，课时包重算其旷课课时（KLessons）
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, ClassroomID, Lessons, SchoolID, SchoolName) values (21650001, '包缺勤班', 0, '钢琴', 1, 0, 10, 1, '总校')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (21650001, '包缺勤生', 1, '总校')");
+            site.Sql("insert into StuCourse (StuCourseID, StuClassID, StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UseScope, LockState) values (21650001, 21650001, 21650001, '钢琴10课时', 0, '钢琴', 1000, 10, 100, 1, 1)");
+            site.Sql("insert into StuClass (StuClassID, StuCourseID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, UnitPrice, Lessons, DateAndTime, SchoolID, SchoolName) values (21650001, 21650001, 21650001, '包缺勤生', 21650001, '包缺勤班', 1, 1, 100, 10, '2026-01-01', 1, '总校')");
+            string day = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, LessonType) values (21650001, '" + day + " 08:00:00', '" + day + " 09:30:00', 2, 1)");
+            site.Sql("update SysInfo set LastAutoAttendDate = null");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("frame/ReadMe.aspx");
+            Assert.Equal("4|21650001", site.Sql("select AtStateID || '|' || StuCourseID from Attend where StuClassID = 21650001"));
+            Assert.Equal(2m, Convert.ToDecimal(site.Sql("select KLessons from StuCourse where StuCourseID = 21650001")));
+        }
+
+        [Fact]
         public void Phone_roll_call_wechat_link_carries_the_students_called_in_this_lesson()
         {
             // 考勤通知页（sendmsg.aspx?action=attend）只列出这次课有考勤的选班，链接须带已点名的学员而不是待点名的学员

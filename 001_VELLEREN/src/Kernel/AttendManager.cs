@@ -1079,6 +1079,8 @@ List<Object> consumeInfo = pi.db.getValues(cmd, "Select LessonTime.ClassID,Lesso
                             ProgressManager.StuClass_Add_Progress(cmd, StuClassID, AttendProgress, LessonType, Lessons);
                             ProgressManager.StuClass_Add_MakeUpProgress(cmd, StuClassID, AttendProgress, MakeUp, Lessons);
                             ProgressManager.Recount_LastAttendDate(cmd, StuClassID, DateTime.Parse(StartDate));
+                            // 与点名相同：记在课时包上的考勤，重算课时包的消耗
+                            if (consumeinfo.StuCourseID > 0 && consumeinfo.PaymentID == 0) StuCourseManager.Recount_StuCourse_ConsumeLessons(cmd, consumeinfo.StuCourseID);
 
                             LateCount++;
                         }
