@@ -173,6 +173,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_agrees_to_a_students_booking_from_the_teachers_appointments_week()
+        {
+            // 老师工作台的一对一约课（Teacher/StuTime）：学员约的课链到约课页（教师模块），老师同意后不再待审
+            site.Member("js165", 2, 0, 46);
+            long teacher = (long)site.Sql("select max(UserID) from Users");
+            NewClass(21650001, "老师约课班", 1);
+            Enrol("老师约课生", 21650001, out long stu);
+            string day = DateTime.Today.AddDays(3).ToString("yyyy-MM-dd");
+            long lt = Lesson(21650001, "学员约课", day + " 10:00:00", day + " 11:30:00");
+            site.Sql("update LessonTime set CreateType = 2, StudentID = " + stu + ", TeacherID = " + teacher + " where LessonTimeID = " + lt);
+            SiteClient c = new SiteClient(site);
+            c.Login("js165", "pw1");
+            c.Get("Teacher/StuTime.aspx?DateAndTime=" + day);
+            c.Get("Teacher/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "[^'\"]*SetStuTime\\.aspx\\?ClassID=21650001[^'\"]*").Value));
+            c.Post(new Dictionary<string, string> { { "tbxSubject", "学员约课" }, { "tbxStartTime", "10:00" }, { "tbxEndTime", "11:30" }, { "tbxLessons", "2" }, { "rblLessonType", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", ClassroomID().ToString() }, { "tbxRemark", "" }, { "ddlUser", "1" }, { "tbxContent", "" }, { "btnYes", "同 意" } });
+            Assert.Equal(0, Convert.ToInt32(site.Sql("select CreateType from LessonTime where LessonTimeID = " + lt)));
+        }
+
+        [Fact]
         public void Lesson_parameters_show_the_room_conflicts()
         {
             NewClass(20261007, "占用班", 0);

@@ -59,7 +59,6 @@ namespace VELLEREN.Class
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            this.CallPurviewGroup(PurviewGroup.教务管理权限);
             switch (ModuleType)
             {
                 case ModuleType.Affairs:

@@ -173,7 +173,7 @@ namespace VELLEREN.Teacher
                     if (CreateType == 2 && LeStateID == 0)
                     {
                         LessonColor = "#ff0000";
-                        LessonUrl = string.Format("SetStuTime.aspx?ClassID={0}&StudentID={1}&LessonTimeID={2}&GetUrl={3}", dr["ClassID"], dr["StudentID"], dr["LessonTimeID"], Server.UrlEncode(Request.Url.PathAndQuery));
+                        LessonUrl = string.Format("../Class/SetStuTime.aspx?ClassID={0}&StudentID={1}&LessonTimeID={2}&module=" + (int)ModuleType.Teacher + "&CreateType=2&GetUrl={3}", dr["ClassID"], dr["StudentID"], dr["LessonTimeID"], Server.UrlEncode(Request.Url.PathAndQuery));
                     }
                     switch (((DateTime)(dr["StartDate"])).DayOfWeek)
                     {
