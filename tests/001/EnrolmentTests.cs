@@ -345,6 +345,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Change_page_fills_the_refund_of_a_term_class_not_yet_attended_with_the_amount_it_recommends()
+        {
+            // 按期 1200 元、已过三分之一的期、一节课也没上：提示推荐退还实收 1200，退费框也填 1200（不按天数折算）
+            long sid = NewStudent("期未上生", 0);
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (21640001, " + sid + ", '期未上生', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID) values (21640001, 2, '美术', 1, 2, 1200, 1, 2, '期', 21640001)");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, ExpiryDate, LastBillItemID, SchoolID, SchoolName) values (21640001, " + sid + ", '期未上生', 20260202, '美术班', 1, 1200, 12, 2, '"
+                + DateTime.Now.AddDays(-30).ToString("yyyy-MM-dd HH:mm:ss") + "', '" + DateTime.Now.AddDays(60).ToString("yyyy-MM-dd") + " 23:59:59', (select max(BillItemID) from BillItem), 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx?StuClassID=21640001");
+            Assert.Contains("系统推荐退费：￥1,200.00", c.Body);
+            Assert.Matches("value=\"1200\"[^>]*name=\"tbxIntoAccount\"", c.Body);
+        }
+
+        [Fact]
         public void Leaving_a_term_class_the_student_bought_and_paid_at_the_desk_takes_the_expiry_entered()
         {
             long sid = NewStudent("期退生", 0);

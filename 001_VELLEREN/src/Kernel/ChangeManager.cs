@@ -272,7 +272,7 @@ namespace VELLEREN.Kernel
                         info.Account = acc;
                     else
                         info.Account = orAllAccount;
-                    info.OptimizeValue = Math.Round(acc, 0);
+                    info.OptimizeValue = CourseProgress > 0 ? Math.Round(acc, 0) : orAllAccount;
                     if (info.OptimizeValue > orAllAccount)
                     {
                         info.OptimizeValue = orAllAccount;
