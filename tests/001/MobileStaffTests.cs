@@ -129,6 +129,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Affairs_refund_from_the_phone_saves_the_amount_the_page_fills_in()
+        {
+            // 付 250 元买 3 课时 ×100 优惠 50（每课时 83.33…），已上 1 课时：退 2 课时，页面填入的退费额保存得下
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21640002, '手机零头课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21640002, '手机零头生', 1, '总校', 1, 1, '2026-01-01')");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons) values (21640002, '手机零头班', 21640002, '手机零头课', 1, 1, '系统管理员', 1, '总校', '2026-12-01', 3)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, Discount, UnitID, UnitName, ServiceID, ServiceState) values (21640002, 21640002, '手机零头课', 1, 1, 100, 3, -50, 1, '课时', 21640002, 1)");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, CourseProgress, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName, LastBillItemID) values (21640002, 21640002, '手机零头生', 21640002, '手机零头班', '2026-12-01', 1, 3, 1, 100, 1, 1, '总校', 1, '系统管理员', (select max(BillItemID) from BillItem))");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMoney, DateAndTime, UserID, TrueName, InsertTime) values (21640002, '手机零头生', 1, '现金', 1, 250, '2026-12-01', 1, '系统管理员', '2026-12-01'), (21640002, '手机零头生', 11, '钱包消费', 0, -250, '2026-12-01', 1, '系统管理员', '2026-12-01')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Affairs/PostChange.aspx?StuClassID=21640002");
+            c.Post(new Dictionary<string, string> { { "QuantifiedCol1$colLessons", "2" }, { "tbxRemark", "手机零头退班" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            Assert.Equal(167m, Convert.ToDecimal(site.Sql("select IntoAccount from Change where StuClassID = 21640002")));
+        }
+
+        [Fact]
         public void Teacher_takes_the_roll_of_a_lesson_from_the_class_lessons()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate) values (2203, '手机点名班', 2203, '手机点名课', 1, '总校', 20, 10, 45, '2026-03-01')");

@@ -315,7 +315,7 @@ namespace VELLEREN.Mobile.Affairs
     private void accIntoAccountAndLessons(int backLessons)
     {
       Kernel.ChangeFeeAndLessons feeAndLessons = Kernel.ChangeManager.accIntoAccountAndLessons(backLessons,Int32.Parse(Request.QueryString["StuClassID"]));
-      tbxIntoAccount.Text = feeAndLessons.Account.ToString("f2");
+      tbxIntoAccount.Text = feeAndLessons.OptimizeValue.ToString("f2");
       ViewState["QuantifiedType"] = feeAndLessons.QType;
       ViewState["backinfo"] = feeAndLessons.backInfo;
       labMsg.Text = feeAndLessons.Msg;
