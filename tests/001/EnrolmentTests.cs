@@ -361,6 +361,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Leaving_a_term_class_after_some_lessons_refunds_the_amount_the_page_recommends()
+        {
+            // 买 1 期 1200 元、已上 2 课时、期过三分之一：退班按天数推荐退费，保存得下（不拿 1 期减 2 课时去乘单价作上限）
+            long sid = NewStudent("期上课生", 0);
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMoney, DateAndTime) values (" + sid + ", '期上课生', 1, '交费', 1, 1200, '2026-03-01'), (" + sid + ", '期上课生', 5, '业务扣费', 2, -1200, '2026-03-01')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID) values (21640003, 2, '美术', 1, 2, 1200, 1, 2, '期', 21640003)");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, CourseProgress, QType, DateAndTime, ExpiryDate, LastBillItemID, SchoolID, SchoolName) values (21640003, " + sid + ", '期上课生', 20260202, '美术班', 1, 1200, 1, 2, 2, '"
+                + DateTime.Now.AddDays(-30).ToString("yyyy-MM-dd HH:mm:ss") + "', '" + DateTime.Now.AddDays(60).ToString("yyyy-MM-dd") + " 23:59:59', (select max(BillItemID) from BillItem), 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx?StuClassID=21640003");
+            string refund = Regex.Match(c.Body, "value=\"(\\d+)\"[^>]*name=\"tbxIntoAccount\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "ddlChangeType", "5" }, { "tbxIntoAccount", refund }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "退班" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            Assert.Equal(Convert.ToDecimal(refund), Money("select PayMoney from Payment where PaymentTypeID = 6 and StudentID = " + sid));
+        }
+
+        [Fact]
         public void Leaving_a_term_class_the_student_bought_and_paid_at_the_desk_takes_the_expiry_entered()
         {
             long sid = NewStudent("期退生", 0);

@@ -74,10 +74,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 选班剩余课时的金额（剩余课时×单价）
+            /// 选班剩余课时的金额（剩余课时×单价）；按期的选班为实收未退的金额（同退费计算）
             /// </summary>
             public static decimal GetStuClassMoney(int StuClassID)
             {
+                if (getInt("Select QType from StuClass where StuClassID = @StuClassID", true, Param("@StuClassID", OleDbType.Integer, StuClassID)) == 2)
+                    return ChangeManager.accIntoAccountAndLessons(0, StuClassID).orAllAccount;
                 object o = getValue("Select (Lessons - CourseProgress) * UnitPrice from StuClass where StuClassID = @StuClassID", true, Param("@StuClassID", OleDbType.Integer, StuClassID));
                 return o == null || o == DBNull.Value ? 0 : Convert.ToDecimal(o);
             }
