@@ -449,5 +449,25 @@ namespace Tests
             Assert.Contains("\"assistantname\":\"\"", a.Body);
             Assert.Contains("\"classid\":" + s[2], a.Body);
         }
+
+        [Fact]
+        public void Data_handlers_list_and_show_a_lesson_booked_by_the_student_without_an_assistant()
+        {
+            long[] s = Seed("手机接口生", "80023170", "13800023170");
+            site.Sql("delete from LessonTime where ClassID = " + s[2]);
+            SiteClient c = StudentLogin(s[0], "pw1");
+            c.Get("Mobile/Student/BookLessonDay.aspx?today=" + DateTime.Today.AddDays(3).ToString("yyyy-MM-dd") + "&StuClassID=" + s[1]);
+            c.Post(new Dictionary<string, string> { { "ddlLessons", "1" }, { "ddlTeacher", "1" }, { "btnSave", "约 课" } });
+            long lesson = Convert.ToInt64(site.Sql("select max(LessonTimeID) from LessonTime where ClassID = " + s[2]));
+
+            // 班级无班主任时学员约的课没有助教（AssistantID 为空）：三个数据接口的列表与明细都列出它
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            foreach (string h in new[] { "Mobile/data.ashx", "weixin/data.ashx", "wxweb/data.ashx" })
+            {
+                Assert.Contains("\"lessontimeid\":" + lesson + ",\"classid\":" + s[2], a.Get(h + "?action=getlessontimelist&classid=" + s[2]));
+                Assert.Contains("\"remark\":\"学员约课\"", a.Get(h + "?action=getlessontime&lessontimeid=" + lesson));
+            }
+        }
     }
 }

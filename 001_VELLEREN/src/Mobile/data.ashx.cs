@@ -120,8 +120,8 @@ namespace VELLEREN.Mobile
                             lessontimeinfo.lessontype = (int)dr["LessonType"];
                             lessontimeinfo.teacherid = (int)dr["TeacherID"];
                             lessontimeinfo.teachername = (string)dr["TeacherName"];
-                            lessontimeinfo.assistantid = (int)dr["AssistantID"];
-                            lessontimeinfo.assistantname = (string)dr["AssistantName"];
+                            lessontimeinfo.assistantid = swq.Data.GetInt32(dr["AssistantID"], 0);
+                            lessontimeinfo.assistantname = dr["AssistantName"].ToString();
                             lessontimeinfo.startdate = dr["StartDate"].ToString();
                             lessontimeinfo.enddate = dr["EndDate"].ToString();
                             lessontimeinfo.classroomid = (int)dr["ClassroomID"];
@@ -158,8 +158,8 @@ namespace VELLEREN.Mobile
                             lessontimeinfo.lessontype = (int)dr["LessonType"];
                             lessontimeinfo.teacherid = (int)dr["TeacherID"];
                             lessontimeinfo.teachername = (string)dr["TeacherName"];
-                            lessontimeinfo.assistantid = (int)dr["AssistantID"];
-                            lessontimeinfo.assistantname = (string)dr["AssistantName"];
+                            lessontimeinfo.assistantid = swq.Data.GetInt32(dr["AssistantID"], 0);
+                            lessontimeinfo.assistantname = dr["AssistantName"].ToString();
                             lessontimeinfo.startdate = dr["StartDate"].ToString();
                             lessontimeinfo.enddate = dr["EndDate"].ToString();
                             lessontimeinfo.classroomid = (int)dr["ClassroomID"];

@@ -361,7 +361,7 @@ namespace VELLEREN.weixin
                                 info.lessontype = (int)dr["LessonType"];
                                 info.teacherid = (int)dr["TeacherID"];
                                 info.teachername = (string)dr["TeacherName"];
-                                info.assistantid = (int)dr["AssistantID"];
+                                info.assistantid = swq.Data.GetInt32(dr["AssistantID"], 0);
                                 info.assistantname = dr["AssistantName"].ToString();
                                 info.startdate = dr["StartDate"].ToString();
                                 info.enddate = dr["EndDate"].ToString();
@@ -403,7 +403,7 @@ namespace VELLEREN.weixin
                                 info.lessontype = (int)dr["LessonType"];
                                 info.teacherid = (int)dr["TeacherID"];
                                 info.teachername = (string)dr["TeacherName"];
-                                info.assistantid = (int)dr["AssistantID"];
+                                info.assistantid = swq.Data.GetInt32(dr["AssistantID"], 0);
                                 info.assistantname = dr["AssistantName"].ToString();
                                 info.startdate = dr["StartDate"].ToString();
                                 info.enddate = dr["EndDate"].ToString();
