@@ -620,8 +620,7 @@ namespace VELLEREN
                  Comm.Parameters.Add("@Password", OleDbType.VarChar, 50).Value = Password;
                  conn.Open();
                  OleDbDataReader Dr = Comm.ExecuteReader();
-                 Dr.Read();
-                 string Phone = swq.Data.GetString(Dr[0], "");
+                 string Phone = Dr.Read() ? swq.Data.GetString(Dr[0], "") : "";
                  Dr.Close();
                  return Phone;
              }

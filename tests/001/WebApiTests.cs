@@ -122,6 +122,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Sms_client_gets_the_students_phone_for_the_right_password_and_nothing_for_a_wrong_one()
+        {
+            long[] s = ServiceTests.Seed(site, "取手机生", "80021701", "13800217001");
+            SiteClient c = new SiteClient(site);
+            c.Url = "http://127.0.0.1:" + site.Port + "/webapi/SMS.asmx/GetMobileTel";
+            Assert.Contains(">13800217001</string>", c.Post(new Dictionary<string, string> { { "StudentID", s[0].ToString() }, { "Password", "pw1" } }));
+            Assert.Contains("<string xmlns=\"http://tempuri.org/\" />", c.Post(new Dictionary<string, string> { { "StudentID", s[0].ToString() }, { "Password", "wrong" } }));
+        }
+
+        [Fact]
         public void Staff_member_signs_in_with_the_key_the_wechat_service_pushed()
         {
             SiteClient c = new SiteClient(site);
