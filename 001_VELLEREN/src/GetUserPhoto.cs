@@ -6,7 +6,7 @@ namespace VELLEREN
     /// <summary>
     /// GetUserPhoto照片读取类
     /// </summary>
-    public class GetUserPhoto : autoUserInfo
+    public class GetUserPhoto : staticUserInfo
     {
         protected System.Web.UI.HtmlControls.HtmlForm form1;
 

@@ -504,6 +504,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Api_photo_link_of_a_staff_member_sends_the_photo_to_a_client_not_signed_in()
+        {
+            site.Sql("insert into Users (UserID, UserName, TrueName, Password, SchoolID, SchoolName, LockState, Sex, Photo) values (21700001, 'photo217', '照片员工', '', 1, '总校', 1, 0, X'FFD8FFE0000A4A464946')");
+            SiteClient c = new SiteClient(site);
+            // 接口给出的照片地址带 sin（外访的校验），不用登录
+            string face = Regex.Match(c.Get("api/_basic.ashx?access_token=token21&action=getuser&id=21700001"), "\"face\":\"[^\"]*/(GetUserPhoto[^\"]+)\"").Groups[1].Value;
+            Assert.StartsWith("GetUserPhoto.aspx?userid=21700001&sin=", face);
+            c.Get(face);
+            Assert.EndsWith("JFIF", c.Body);
+        }
+
+        [Fact]
         public void Bill_page_offers_paying_later_when_the_setting_allows_it()
         {
             site.Sql("insert into Student (StudentName, SchoolID, SchoolName) values ('暂不支付生', 1, '总校')");
