@@ -91,8 +91,8 @@ namespace VELLEREN
             string order = "(select 0)";
             // Everything from the first "order by", in any case, is cut before wrapping. For
             // example, "select a from t order by a" becomes "select count(*) from (select a from t
-            // ) as mtb".
-            int oI = newSql2.IndexOf("order by", StringComparison.CurrentCultureIgnoreCase);
+            // ) as mtb". A query with " over" keeps it, as Search's column list does.
+            int oI = newSql2.IndexOf(" over", StringComparison.CurrentCultureIgnoreCase) > -1 ? -1 : newSql2.IndexOf("order by", StringComparison.CurrentCultureIgnoreCase);
             if (oI > -1)
             {
                 order = newSql2.Substring(oI + 8);
