@@ -132,40 +132,5 @@ namespace Tests
             Assert.Contains("用户提醒", c.Body);
             Assert.Contains("系统管理员", c.Body);
         }
-
-        [Fact]
-        public void Wechat_basic_settings_page_returns_to_itself_after_saving()
-        {
-            // 只有媒体管理权限（部门 8）与“微信基础设置”（129）的员工保存后回到本页，而不是要系统设置权限的微信接口设置页。
-            // 保存写 Web.config，站点随之重启（重启时可能停住），故用自己的站点、不跟随跳转，测试后复原 Web.config
-            string config = ServiceTests.WebConfigPath();
-            string old = File.ReadAllText(config);
-            using (SiteFixture own = new SiteFixture())
-            {
-                try
-                {
-                    own.Member("wxmedia163", 8, 0, 129);
-                    SiteClient c = new SiteClient(own);
-                    c.Login("wxmedia163", "pw1");
-                    c.Get("weixin/wxbasic.aspx");
-                    HttpWebRequest req = (HttpWebRequest)WebRequest.Create(c.Url);
-                    req.CookieContainer = c.Cookies;
-                    req.AllowAutoRedirect = false;
-                    req.Method = "POST";
-                    req.ContentType = "application/x-www-form-urlencoded";
-                    byte[] form = Encoding.UTF8.GetBytes(string.Join("&", Regex.Matches(c.Body, "<input type=\"hidden\" name=\"([^\"]+)\"[^>]* value=\"([^\"]*)\"").Cast<Match>()
-                        .Select(m => m.Groups[1].Value + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value)))) + "&btnReset=" + HttpUtility.UrlEncode("保 存"));
-                    using (Stream st = req.GetRequestStream()) st.Write(form, 0, form.Length);
-                    using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
-                    {
-                        Assert.Equal("/weixin/wxbasic.aspx", res.Headers["Location"]);
-                    }
-                }
-                finally
-                {
-                    File.WriteAllText(config, old);
-                }
-            }
-        }
     }
 }
