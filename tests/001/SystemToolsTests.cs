@@ -530,10 +530,14 @@ namespace Tests
         public void Home_page_moves_students_up_a_grade_once_a_year_in_the_upgrade_months()
         {
             // 升级日期（UpgradeDate）在本月：首页（上次清理在 30 秒到一小时前时）把此前登记的学员升一个年级，并记下年份
-            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, Grade, DateAndTime) values ('升级生', 1, '总校', '七年级', '2020-01-01')");
-            site.Sql("update SysInfo set LastClearDate = '" + DateTime.Now.AddMinutes(-10).ToString("yyyy-MM-dd HH:mm:ss") + "'");
+            // 学员在报名页登记，年级从页面的年级表中选（升年级按首版的年级名称走）
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
+            c.Get("Register/PostStudent.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxStudentName", "升级生" }, { "tbxPhone", "13821750001" }, { "rblStudentType", "1" }, { "rblSex", "1" }, { "ddlSchool", "1" },
+                { "tbxDateAndTime", "2020-01-01 08:00:00" }, { "ddlMedia", "1" }, { "ddlUser", "1" }, { "ddlConsultant", "1" }, { "ddlGrade", "七年级" }, { "ddlFingerState", "0" },
+                { "ddlLockState", "1" }, { "btnPost", "保 存" } });
+            site.Sql("update SysInfo set LastClearDate = '" + DateTime.Now.AddMinutes(-10).ToString("yyyy-MM-dd HH:mm:ss") + "'");
             c.Get("frame/ReadMe.aspx");
             Assert.Equal("八年级", site.Sql("select Grade from Student where StudentName = '升级生'"));
             Assert.Equal(DateTime.Today.Year, Convert.ToInt32(site.Sql("select Upgrade from Student where StudentName = '升级生'")));
