@@ -38,6 +38,10 @@ namespace Tests
             c.Get("Register/" + System.Net.WebUtility.HtmlDecode(Regex.Match(c.Body, "location.href=&quot;(PostLeave[^&]+&amp;LeaveID=\\d+)&quot;").Groups[1].Value));
             c.Post(new Dictionary<string, string> { { "tbxRemark", "看牙" }, { "btnSubmit", "保 存" } });
             Assert.Contains("看牙", c.Get("Affairs/Leave.aspx"));
+            // 请假页签的编号打开请假信息（Register/LeaveShow），同样在教务的权限下
+            c.Get("Register/StuLeave.aspx?module=1&StudentID=" + sid);
+            c.Get("Register/" + System.Net.WebUtility.HtmlDecode(Regex.Match(c.Body, "href=[\"'](LeaveShow[^\"']+)").Groups[1].Value));
+            Assert.Contains("看牙", c.Body);
         }
 
         [Fact]

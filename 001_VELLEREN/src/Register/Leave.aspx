@@ -17,7 +17,7 @@
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="LeaveID" OnRowDataBound="GridView1_RowDataBound" OnRowDeleting="GridView1_RowDeleting">
             <Columns>
                 <asp:BoundField DataField="StudentID" HeaderText="学号" />
-                <asp:HyperLinkField DataTextField="StudentName" DataNavigateUrlFields="LeaveID" DataNavigateUrlFormatString="LeaveShow.aspx?LeaveID={0}" HeaderText="姓名" />
+                <asp:TemplateField HeaderText="姓名"><ItemTemplate><a href='<%# "LeaveShow.aspx?module=" + (int)ModuleType + "&LeaveID=" + Eval("LeaveID") %>'><%# Server.HtmlEncode(Convert.ToString(Eval("StudentName"))) %></a></ItemTemplate></asp:TemplateField>
                 <asp:BoundField DataField="StartDate" HeaderText="开始" DataFormatString="{0:yyyy-MM-dd}" />
                 <asp:BoundField DataField="EndDate" HeaderText="结束" DataFormatString="{0:yyyy-MM-dd}" />
                 <asp:BoundField DataField="Remark" HeaderText="原因" />

@@ -11,7 +11,7 @@
         <a href='<%= "PostLeave.aspx?module=" + (int)ModuleType + "&StudentID=" + Server.UrlEncode(Request.QueryString["StudentID"] ?? "") %>'>请假登记</a>
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="LeaveID" OnRowDataBound="GridView1_RowDataBound" OnRowDeleting="GridView1_RowDeleting">
             <Columns>
-                <asp:HyperLinkField DataTextField="LeaveID" DataNavigateUrlFields="LeaveID" DataNavigateUrlFormatString="LeaveShow.aspx?LeaveID={0}" HeaderText="编号" />
+                <asp:TemplateField HeaderText="编号"><ItemTemplate><a href='<%# "LeaveShow.aspx?module=" + (int)ModuleType + "&LeaveID=" + Eval("LeaveID") %>'><%# Eval("LeaveID") %></a></ItemTemplate></asp:TemplateField>
                 <asp:TemplateField HeaderText="开始"><ItemTemplate><%# ClearZone(Eval("StartDate")) %></ItemTemplate></asp:TemplateField>
                 <asp:TemplateField HeaderText="结束"><ItemTemplate><%# ClearZone(Eval("EndDate")) %></ItemTemplate></asp:TemplateField>
                 <asp:BoundField DataField="Remark" HeaderText="原因" />
