@@ -212,6 +212,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_comment_page_shows_the_lessons_taken_as_the_decimal_they_are()
+        {
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(21770001, "进度班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "进度生");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=21770001&LessonTimeID=" + lessonTimeID);
+            c.Post(new Dictionary<string, string> { { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "1" }, { "tbxLessons", "2.5" }, { "tbxSubject", "第一课" }, { "btnExe", "点 名" } });
+            for (int i = 0; i < 40 && Convert.ToDecimal(site.Sql("select CourseProgress from StuClass where StuClassID = " + stuClassID)) == 0; i++) System.Threading.Thread.Sleep(500);
+            // 上了 2.5 课时（10 课时中），出勤率 25.00，不取整为 2 课时
+            c.Get("Teacher/PostOpinion.aspx?StuClassID=" + stuClassID);
+            Assert.Matches("value=\"25.00\"[^>]*id=\"tbxAttendance\"", c.Body);
+        }
+
+        [Fact]
         public void Deleting_a_late_or_early_leave_attendance_takes_back_only_the_lessons()
         {
             (long lessonTimeID, long stuClassID) = SeedEnrolment(21150010, "撤销班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "撤销生");

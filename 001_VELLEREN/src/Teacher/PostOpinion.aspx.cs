@@ -42,12 +42,12 @@ namespace VELLEREN.Teacher
                     tbxCertNumber.Text = dt.Rows[0]["CertNumber"].ToString();
                     tbxOpinion.Text = dt.Rows[0]["Opinion"].ToString();
 
-                    int progress = Convert.ToInt32(dt.Rows[0]["CourseProgress"]);
-                    int Lessons = Convert.ToInt32(dt.Rows[0]["Lessons"]);
+                    decimal progress = Convert.ToDecimal(dt.Rows[0]["CourseProgress"]);
+                    decimal Lessons = Convert.ToDecimal(dt.Rows[0]["Lessons"]);
                     Progress1.MinNum = progress;
                     Progress1.MaxNum = Lessons;
 
-                    tbxAttendance.Text = ((decimal)progress / (Lessons > 0 ? (decimal)Lessons : 1) * 100).ToString("f2");
+                    tbxAttendance.Text = (progress / (Lessons > 0 ? Lessons : 1) * 100).ToString("f2");
 
                 }
                 Bind();
