@@ -521,6 +521,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_added_lesson_over_the_class_lessons_is_refused()
+        {
+            long classroomID = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '二号教室'");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, ArrangeLessons, SchoolID, SchoolName) values (21770003, '超排班', 0, '书法', 1, 1, '系统管理员', " + classroomID + ", '二号教室', '2026-05-01 00:00:00', 10, 45, 2, 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Teacher/LessonDegree.aspx?ClassID=21770003");
+            c.Post(new Dictionary<string, string> { { "btnAddOneLessonDegree", "补充排课" } });
+            // 已排 2 课时，再排 9 课时超过班级的 10 课时：提示且不保存
+            c.Post(new Dictionary<string, string> { { "tbxSubject", "超排" }, { "tbxStartDate", "2026-05-04" }, { "tbxStartTime", "08:00" }, { "tbxEndTime", "09:30" }, { "ddlLessons", "9" }, { "rblLessonType", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", classroomID.ToString() }, { "tbxRemark", "" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            Assert.Contains("不得超课时排课。", c.Body);
+            Assert.Equal(0L, site.Sql("select count(*) from LessonTime where ClassID = 21770003"));
+        }
+
+        [Fact]
         public void Arrange_list_deletes_a_class_with_no_students_and_refuses_one_with_a_student()
         {
             SeedEnrolment(21010001, "删班甲", "书法", 0, "一号教室", "2026-06-01", "一课", "2026-06-01 08:00:00", "2026-06-01 09:30:00");

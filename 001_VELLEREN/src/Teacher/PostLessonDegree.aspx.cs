@@ -211,6 +211,7 @@ namespace VELLEREN.Teacher
                     if ((Lessons - (ArrangeLessons + willLessons)) < 0)
                     {
                         Message.Show("不得超课时排课。", MessageMode.Script);
+                        return;
                     }
 
 
@@ -252,6 +253,7 @@ namespace VELLEREN.Teacher
                     if ((Lessons - ((willLessons - oldLessons) + ArrangeLessons)) < 0)
                     {
                         Message.Show("不得超课时排课。", MessageMode.Script);
+                        return;
                     }
                     #endregion
 
