@@ -212,6 +212,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_comment_page_shows_the_lessons_taken_as_the_decimal_they_are()
+        {
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(21770001, "进度班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "进度生");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=21770001&LessonTimeID=" + lessonTimeID);
+            c.Post(new Dictionary<string, string> { { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "1" }, { "tbxLessons", "2.5" }, { "tbxSubject", "第一课" }, { "btnExe", "点 名" } });
+            for (int i = 0; i < 40 && Convert.ToDecimal(site.Sql("select CourseProgress from StuClass where StuClassID = " + stuClassID)) == 0; i++) System.Threading.Thread.Sleep(500);
+            // 上了 2.5 课时（10 课时中），出勤率 25.00，不取整为 2 课时
+            c.Get("Teacher/PostOpinion.aspx?StuClassID=" + stuClassID);
+            Assert.Matches("value=\"25.00\"[^>]*id=\"tbxAttendance\"", c.Body);
+        }
+
+        [Fact]
         public void Deleting_a_late_or_early_leave_attendance_takes_back_only_the_lessons()
         {
             (long lessonTimeID, long stuClassID) = SeedEnrolment(21150010, "撤销班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "撤销生");
@@ -504,6 +518,21 @@ namespace Tests
             Assert.DoesNotContain("行书", c.Body);
             // 删除后重算班级已排课时
             Assert.Equal("2", Convert.ToString(site.Sql("select ArrangeLessons from Class where ClassID = 20260004")));
+        }
+
+        [Fact]
+        public void Teacher_added_lesson_over_the_class_lessons_is_refused()
+        {
+            long classroomID = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '二号教室'");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, ArrangeLessons, SchoolID, SchoolName) values (21770003, '超排班', 0, '书法', 1, 1, '系统管理员', " + classroomID + ", '二号教室', '2026-05-01 00:00:00', 10, 45, 2, 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Teacher/LessonDegree.aspx?ClassID=21770003");
+            c.Post(new Dictionary<string, string> { { "btnAddOneLessonDegree", "补充排课" } });
+            // 已排 2 课时，再排 9 课时超过班级的 10 课时：提示且不保存
+            c.Post(new Dictionary<string, string> { { "tbxSubject", "超排" }, { "tbxStartDate", "2026-05-04" }, { "tbxStartTime", "08:00" }, { "tbxEndTime", "09:30" }, { "ddlLessons", "9" }, { "rblLessonType", "1" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", classroomID.ToString() }, { "tbxRemark", "" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            Assert.Contains("不得超课时排课。", c.Body);
+            Assert.Equal(0L, site.Sql("select count(*) from LessonTime where ClassID = 21770003"));
         }
 
         [Fact]
