@@ -529,28 +529,18 @@ namespace Tests
         [Fact]
         public void Consultant_takes_a_public_prospect_into_own_list()
         {
-            string config = ServiceTests.WebConfigPath();
-            string old = File.ReadAllText(config);
-            File.WriteAllText(config, old.Replace("</appSettings>", "<add key=\"PotentialMode\" value=\"3\" /></appSettings>"));
-            try
+            ServiceTests.WithConfig(old => old.Replace("</appSettings>", "<add key=\"PotentialMode\" value=\"3\" /></appSettings>"), site =>
             {
-                using (SiteFixture site = new SiteFixture())
-                {
-                    site.Sql("insert into Potential (PotentialName, CourseID, CourseName, DateAndTime, Phone, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, IsPublic, LastPostTime, InsertTime) values ('公共甲', 1, '英语', '2026-12-01', '13911113333', 1, '一般', 0, '', 1, '总校', 1, '2026-12-01', '2026-12-01')");
-                    SiteClient c = new SiteClient(site);
-                    c.Login("admin", "admin");
-                    c.Get("Consultant/PublicPotentials.aspx");
-                    Assert.Contains("公共甲", c.Body);
-                    Match take = Regex.Match(c.Body, "__doPostBack\\(&#39;([^&]*btnPrivate)&#39;");
-                    c.Post(new Dictionary<string, string> { { "__EVENTTARGET", take.Groups[1].Value }, { "__EVENTARGUMENT", "" } });
-                    Assert.Equal("0|1", site.Sql("select IsPublic || '|' || UserID from Potential where PotentialName = '公共甲'"));
-                    Assert.DoesNotContain("公共甲", c.Body);
-                }
-            }
-            finally
-            {
-                File.WriteAllText(config, old);
-            }
+                site.Sql("insert into Potential (PotentialName, CourseID, CourseName, DateAndTime, Phone, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, IsPublic, LastPostTime, InsertTime) values ('公共甲', 1, '英语', '2026-12-01', '13911113333', 1, '一般', 0, '', 1, '总校', 1, '2026-12-01', '2026-12-01')");
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                c.Get("Consultant/PublicPotentials.aspx");
+                Assert.Contains("公共甲", c.Body);
+                Match take = Regex.Match(c.Body, "__doPostBack\\(&#39;([^&]*btnPrivate)&#39;");
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", take.Groups[1].Value }, { "__EVENTARGUMENT", "" } });
+                Assert.Equal("0|1", site.Sql("select IsPublic || '|' || UserID from Potential where PotentialName = '公共甲'"));
+                Assert.DoesNotContain("公共甲", c.Body);
+            });
         }
     }
 }

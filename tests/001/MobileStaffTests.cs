@@ -558,18 +558,8 @@ namespace Tests
         /// </summary>
         private static void WithSms(Action<SiteFixture> run)
         {
-            string config = ServiceTests.WebConfigPath();
-            string old = File.ReadAllText(config);
-            File.WriteAllText(config, old.Replace("<add key=\"SMSState\" value=\"false\" />", "<add key=\"SMSState\" value=\"1\" /><add key=\"smsSendMode\" value=\"1\" />")
-                .Replace("<add key=\"smsAccount\" value=\"\" />", "<add key=\"smsAccount\" value=\"a\" />").Replace("<add key=\"smsPassword\" value=\"\" />", "<add key=\"smsPassword\" value=\"p\" />"));
-            try
-            {
-                using (SiteFixture site = new SiteFixture()) run(site);
-            }
-            finally
-            {
-                File.WriteAllText(config, old);
-            }
+            ServiceTests.WithConfig(old => old.Replace("<add key=\"SMSState\" value=\"false\" />", "<add key=\"SMSState\" value=\"1\" /><add key=\"smsSendMode\" value=\"1\" />")
+                .Replace("<add key=\"smsAccount\" value=\"\" />", "<add key=\"smsAccount\" value=\"a\" />").Replace("<add key=\"smsPassword\" value=\"\" />", "<add key=\"smsPassword\" value=\"p\" />"), run);
         }
 
         [Fact]
@@ -649,33 +639,23 @@ namespace Tests
         [Fact]
         public void Card_swiped_on_the_phone_for_two_one_to_one_classes_signs_in_the_class_chosen()
         {
-            string config = ServiceTests.WebConfigPath();
-            string old = File.ReadAllText(config);
-            File.WriteAllText(config, old.Replace("<appSettings>", "<appSettings><add key=\"AutoPPAttend\" value=\"1\" />"));
-            try
+            ServiceTests.WithConfig(old => old.Replace("<appSettings>", "<appSettings><add key=\"AutoPPAttend\" value=\"1\" />"), site =>
             {
-                using (SiteFixture site = new SiteFixture())
+                site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, SignInID) values (21590031, '一对一生', 1, '总校', '21590031')");
+                foreach (int k in new[] { 1, 2 })
                 {
-                    site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, SignInID) values (21590031, '一对一生', 1, '总校', '21590031')");
-                    foreach (int k in new[] { 1, 2 })
-                    {
-                        site.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, ClassType, AutoLT, StartDate, LessonMinute, TeacherID, SchoolID, SchoolName) values (2159003" + k + ", '一对一" + k + "', 0, 0, 10, 1, -1, '2026-01-01', 60, 1, 1, '总校')");
-                        site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, DateAndTime, SchoolID, SchoolName) values (2159004" + k + ", 21590031, '一对一生', 2159003" + k + ", '一对一" + k + "', 1, 1, 10, '2026-01-01', 1, '总校')");
-                    }
-                    SiteClient c = new SiteClient(site);
-                    c.Login("admin", "admin");
-                    c.Get("Mobile/Teacher/IDSignIn.aspx");
-                    c.Post(new Dictionary<string, string> { { "tbxSignInID", "21590031" }, { "__EVENTTARGET", "btnPost" } });
-                    Assert.Contains("发现多门课程，请选择！", c.Body);
-                    // 选第二个班签到：考勤记在该班的选班上
-                    c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "gvStu2$ctl03$lbnSelect" } });
-                    Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = 21590042"));
+                    site.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, ClassType, AutoLT, StartDate, LessonMinute, TeacherID, SchoolID, SchoolName) values (2159003" + k + ", '一对一" + k + "', 0, 0, 10, 1, -1, '2026-01-01', 60, 1, 1, '总校')");
+                    site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, DateAndTime, SchoolID, SchoolName) values (2159004" + k + ", 21590031, '一对一生', 2159003" + k + ", '一对一" + k + "', 1, 1, 10, '2026-01-01', 1, '总校')");
                 }
-            }
-            finally
-            {
-                File.WriteAllText(config, old);
-            }
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                c.Get("Mobile/Teacher/IDSignIn.aspx");
+                c.Post(new Dictionary<string, string> { { "tbxSignInID", "21590031" }, { "__EVENTTARGET", "btnPost" } });
+                Assert.Contains("发现多门课程，请选择！", c.Body);
+                // 选第二个班签到：考勤记在该班的选班上
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "gvStu2$ctl03$lbnSelect" } });
+                Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = 21590042"));
+            });
         }
     }
     /// <summary>
@@ -687,34 +667,24 @@ namespace Tests
         [Fact]
         public void Card_swiped_after_an_unsigned_lesson_signs_it_in_and_out()
         {
-            string config = ServiceTests.WebConfigPath();
-            string old = File.ReadAllText(config);
-            File.WriteAllText(config, old.Replace("<appSettings>", "<appSettings><add key=\"StuSignMode\" value=\"1\" />"));
-            try
+            ServiceTests.WithConfig(old => old.Replace("<appSettings>", "<appSettings><add key=\"StuSignMode\" value=\"1\" />"), site =>
             {
-                using (SiteFixture site = new SiteFixture())
-                {
-                    // 今天的两节课：前一节已签到，后一节 10 分钟前下课、未签
-                    Func<int, string> at = m => DateTime.Now.AddMinutes(m).ToString("yyyy-MM-dd HH:mm:ss");
-                    site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (21590091, '补签教室', 1)");
-                    site.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, SchoolID, SchoolName) values (21590091, '补签班', 0, 21590091, 10, 1, '总校')");
-                    site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, SignInID) values (21590091, '补签生', 1, '总校', '21590091')");
-                    site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, CourseProgress, DateAndTime, SchoolID, SchoolName) values (21590091, 21590091, '补签生', 21590091, '补签班', 1, 1, 10, 1, '2026-01-01', 1, '总校')");
-                    site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, TeacherID, LessonType, ClassroomID) values (21590091, 21590091, '" + at(-120) + "', '" + at(-90) + "', 1, 1, 1, 21590091)");
-                    site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, TeacherID, LessonType, ClassroomID) values (21590092, 21590091, '" + at(-60) + "', '" + at(-10) + "', 1, 1, 1, 21590091)");
-                    site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, MakeUp) values (21590091, 21590091, 1, 1, 0)");
-                    SiteClient c = new SiteClient(site);
-                    c.Login("admin", "admin");
-                    c.Get("Mobile/Teacher/IDSignIn.aspx");
-                    c.Post(new Dictionary<string, string> { { "tbxSignInID", "21590091" }, { "__EVENTTARGET", "btnPost" } });
-                    Assert.Contains("签退成功！", c.Body);
-                    Assert.Equal(1L, site.Sql("select count(*) from Attend where LessonTimeID = 21590092 and SignOut is not null"));
-                }
-            }
-            finally
-            {
-                File.WriteAllText(config, old);
-            }
+                // 今天的两节课：前一节已签到，后一节 10 分钟前下课、未签
+                Func<int, string> at = m => DateTime.Now.AddMinutes(m).ToString("yyyy-MM-dd HH:mm:ss");
+                site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (21590091, '补签教室', 1)");
+                site.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, SchoolID, SchoolName) values (21590091, '补签班', 0, 21590091, 10, 1, '总校')");
+                site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, SignInID) values (21590091, '补签生', 1, '总校', '21590091')");
+                site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, CourseProgress, DateAndTime, SchoolID, SchoolName) values (21590091, 21590091, '补签生', 21590091, '补签班', 1, 1, 10, 1, '2026-01-01', 1, '总校')");
+                site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, TeacherID, LessonType, ClassroomID) values (21590091, 21590091, '" + at(-120) + "', '" + at(-90) + "', 1, 1, 1, 21590091)");
+                site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, TeacherID, LessonType, ClassroomID) values (21590092, 21590091, '" + at(-60) + "', '" + at(-10) + "', 1, 1, 1, 21590091)");
+                site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, MakeUp) values (21590091, 21590091, 1, 1, 0)");
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                c.Get("Mobile/Teacher/IDSignIn.aspx");
+                c.Post(new Dictionary<string, string> { { "tbxSignInID", "21590091" }, { "__EVENTTARGET", "btnPost" } });
+                Assert.Contains("签退成功！", c.Body);
+                Assert.Equal(1L, site.Sql("select count(*) from Attend where LessonTimeID = 21590092 and SignOut is not null"));
+            });
         }
     }
 }

@@ -19,20 +19,10 @@ namespace Tests
         /// </summary>
         private static void OnlineSite(Action<SiteFixture> test)
         {
-            string config = ServiceTests.WebConfigPath();
-            string old = File.ReadAllText(config);
-            File.WriteAllText(config, old.Replace("<add key=\"NetReg\" value=\"false\" />", "<add key=\"NetReg\" value=\"true\" /><add key=\"SupportNetReg\" value=\"true\" />"));
-            try
+            ServiceTests.WithConfig(old => old.Replace("<add key=\"NetReg\" value=\"false\" />", "<add key=\"NetReg\" value=\"true\" /><add key=\"SupportNetReg\" value=\"true\" />"), site =>
             {
-                using (SiteFixture site = new SiteFixture())
-                {
-                    test(site);
-                }
-            }
-            finally
-            {
-                File.WriteAllText(config, old);
-            }
+                test(site);
+            });
         }
 
         [Fact]

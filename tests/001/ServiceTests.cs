@@ -63,6 +63,24 @@ namespace Tests
             return Path.Combine(dir, "001_VELLEREN", "src", "Web.config");
         }
 
+        /// <summary>
+        /// 以 edit 改过的 Web.config 启动自己的站点运行 test，之后复原 Web.config（Web.config 一改，Mono 的主机就重启运行中的站点，故改好再启动）
+        /// </summary>
+        internal static void WithConfig(Func<string, string> edit, Action<SiteFixture> test)
+        {
+            string config = WebConfigPath();
+            string old = File.ReadAllText(config);
+            File.WriteAllText(config, edit(old));
+            try
+            {
+                using (SiteFixture site = new SiteFixture()) test(site);
+            }
+            finally
+            {
+                File.WriteAllText(config, old);
+            }
+        }
+
         [Fact]
         public void Card_swipe_on_the_sign_in_service_writes_the_attendance_of_the_current_lesson()
         {
@@ -184,38 +202,28 @@ namespace Tests
         [Fact]
         public void Sms_to_the_students_of_a_lesson_is_queued_with_each_students_values()
         {
-            string config = ServiceTests.WebConfigPath();
-            string old = File.ReadAllText(config);
             // 开着短信启动站点（Web.config 的 SMSState，短信帐户页所写）
-            File.WriteAllText(config, old.Replace("<add key=\"SMSState\" value=\"false\" />", "<add key=\"SMSState\" value=\"1\" />"));
-            try
+            ServiceTests.WithConfig(old => old.Replace("<add key=\"SMSState\" value=\"false\" />", "<add key=\"SMSState\" value=\"1\" />"), site =>
             {
-                using (SiteFixture site = new SiteFixture())
-                {
-                    long[] s = ServiceTests.Seed(site, "短信生", "80005678", "13800000002");
-                    site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Remark) values (" + s[2] + ", " + s[1] + ", 1, 2, '认真')");
-                    site.Sql("update StuClass set CourseProgress = 2 where StuClassID = " + s[1]);
-                    SiteClient c = new SiteClient(site);
-                    c.Login("admin", "admin");
-                    Assert.Contains("停止", c.Get("SMS/sys_Account_perform.aspx"));
+                long[] s = ServiceTests.Seed(site, "短信生", "80005678", "13800000002");
+                site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Remark) values (" + s[2] + ", " + s[1] + ", 1, 2, '认真')");
+                site.Sql("update StuClass set CourseProgress = 2 where StuClassID = " + s[1]);
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                Assert.Contains("停止", c.Get("SMS/sys_Account_perform.aspx"));
 
-                    string page = "SMS/SendHighToStudent.aspx?action=attend&StuClassID=" + s[1] + "&LessonTimeID=" + s[2];
-                    Assert.Contains("短信生", c.Get(page));
-                    c.Post(new Dictionary<string, string> { { "tbxContent", "{姓名}同学，剩余课时{剩余课时}，课堂表现：{课堂表现}。" }, { "ddlUserLevel", "1" }, { "ddlGangway", "2" }, { "btnPost", "发 送" } });
-                    Assert.Contains("成功提交1条短信进入待发队列。", Uri.UnescapeDataString(c.Url));
-                    Assert.Equal("短信生同学，剩余课时8，课堂表现：认真。", site.Sql("select Content from Sending where TargetNo = '13800000002'"));
-                    Assert.Equal(s[0], Convert.ToInt64(site.Sql("select ClientID from Sending where TargetNo = '13800000002'")));
+                string page = "SMS/SendHighToStudent.aspx?action=attend&StuClassID=" + s[1] + "&LessonTimeID=" + s[2];
+                Assert.Contains("短信生", c.Get(page));
+                c.Post(new Dictionary<string, string> { { "tbxContent", "{姓名}同学，剩余课时{剩余课时}，课堂表现：{课堂表现}。" }, { "ddlUserLevel", "1" }, { "ddlGangway", "2" }, { "btnPost", "发 送" } });
+                Assert.Contains("成功提交1条短信进入待发队列。", Uri.UnescapeDataString(c.Url));
+                Assert.Equal("短信生同学，剩余课时8，课堂表现：认真。", site.Sql("select Content from Sending where TargetNo = '13800000002'"));
+                Assert.Equal(s[0], Convert.ToInt64(site.Sql("select ClientID from Sending where TargetNo = '13800000002'")));
 
-                    // 模板中不是数据列的变量不受理
-                    c.Get(page);
-                    c.Post(new Dictionary<string, string> { { "tbxContent", "{生日}快乐" }, { "ddlUserLevel", "1" }, { "ddlGangway", "2" }, { "btnPost", "发 送" } });
-                    Assert.Equal(1L, site.Sql("select count(*) from Sending where TargetNo = '13800000002'"));
-                }
-            }
-            finally
-            {
-                File.WriteAllText(config, old);
-            }
+                // 模板中不是数据列的变量不受理
+                c.Get(page);
+                c.Post(new Dictionary<string, string> { { "tbxContent", "{生日}快乐" }, { "ddlUserLevel", "1" }, { "ddlGangway", "2" }, { "btnPost", "发 送" } });
+                Assert.Equal(1L, site.Sql("select count(*) from Sending where TargetNo = '13800000002'"));
+            });
         }
     }
 }

@@ -501,13 +501,10 @@ namespace Tests
                     try { HttpListenerContext x = wx.GetContext(); x.Response.OutputStream.Write(b, 0, b.Length); x.Response.Close(); } catch (HttpListenerException) { }
                 }
             }) { IsBackground = true }.Start();
-            string config = ServiceTests.WebConfigPath();
-            string old = File.ReadAllText(config);
-            File.WriteAllText(config, Regex.Replace(old, "<add key=\"wx_ApiUrl\" value=\"[^\"]*\" />", "<add key=\"wx_ApiUrl\" value=\"http://127.0.0.1:" + port + "\" />")
-                .Replace("<appSettings>", "<appSettings><add key=\"StuWXSignIn\" value=\"1\" /><add key=\"AutoPPAttend\" value=\"1\" />"));
             try
             {
-                using (SiteFixture site = new SiteFixture())
+                ServiceTests.WithConfig(old => Regex.Replace(old, "<add key=\"wx_ApiUrl\" value=\"[^\"]*\" />", "<add key=\"wx_ApiUrl\" value=\"http://127.0.0.1:" + port + "\" />")
+                    .Replace("<appSettings>", "<appSettings><add key=\"StuWXSignIn\" value=\"1\" /><add key=\"AutoPPAttend\" value=\"1\" />"), site =>
                 {
                     site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Password) values (21590061, '微信签到生', 1, '总校', 'pw1')");
                     SiteClient c = new SiteClient(site);
@@ -517,11 +514,10 @@ namespace Tests
                     c.Cookies.Add(new Cookie("openid_", "o-21590061", "/", "127.0.0.1"));
                     c.UserAgent = "Mozilla/5.0 MicroMessenger/8.0";
                     body(site, c);
-                }
+                });
             }
             finally
             {
-                File.WriteAllText(config, old);
                 wx.Stop();
             }
         }
