@@ -145,6 +145,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Affairs_puts_a_paid_item_into_a_class_from_the_phone_class_choice()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21790001, '教务选班课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons, PlanCount) values (21790001, '教务选班班', 21790001, '教务选班课', 0, 1, '系统管理员', 1, '总校', '2026-12-01', 10, 20)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21790001, '教务选班生', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, UserID, TrueName, InsertTime) values (21790001, 21790001, '教务选班生', '2026-12-01', 1000, 1000, 1000, 1, '系统管理员', '2026-12-01')");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (21790001, 21790001, 21790001, '教务选班课', 1, 1, 100, 10, 1, '课时')");
+            SiteClient c = Admin();
+            // 选班列表的“选择”打开选班页（消费明细的数量为 money），保存后回到选班列表（站内地址 /Mobile/...）
+            c.Get("Mobile/Affairs/FoundClass.aspx?StudentID=21790001&ProductID=21790001&BillItemID=21790001");
+            c.Get("Mobile/Affairs/" + Link(c.Body, "PostStuClass.aspx"));
+            c.Post(new Dictionary<string, string> { { "QuantifiedCol1$colLessons", "10" }, { "tbxDateAndTime", "2026-12-01 10:00:00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+            Assert.Contains("/Mobile/Affairs/FoundClass.aspx", c.Url);
+            Assert.Equal(10m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StudentID = 21790001 and ClassID = 21790001 and LastBillItemID = 21790001")));
+        }
+
+        [Fact]
         public void Teacher_takes_the_roll_of_a_lesson_from_the_class_lessons()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate) values (2203, '手机点名班', 2203, '手机点名课', 1, '总校', 20, 10, 45, '2026-03-01')");

@@ -72,7 +72,7 @@ namespace VELLEREN.Mobile.Affairs
                     DataTable billItemTable = db.Bill.GetBillItem(int.Parse(Request.QueryString["BillItemID"]));
                     // For a new enrolment, the amount and unit come from the bill item, and the
                     // progress control is hidden.
-                    ViewState["Amount"] = (int)billItemTable.Rows[0]["Amount"];
+                    ViewState["Amount"] = Convert.ToInt32(billItemTable.Rows[0]["Amount"]);
                     ViewState["TermUnit"] = billItemTable.Rows[0]["UnitName"].ToString();
 
                     ViewState["ClassID"] = int.Parse(Request.QueryString["ClassID"]);
@@ -94,7 +94,7 @@ namespace VELLEREN.Mobile.Affairs
                     QuantifiedCol1.colProgress.Visible = false;
 
                     QuantifiedCol1.UnitID = (int)drow["UnitID"];
-                    QuantifiedCol1.Amount = (int)billItemTable.Rows[0]["Amount"];
+                    QuantifiedCol1.Amount = (decimal)billItemTable.Rows[0]["Amount"];
                     QuantifiedCol1.TermUnit = billItemTable.Rows[0]["UnitName"].ToString();
                     QuantifiedCol1.DataBind();
                 }
@@ -250,7 +250,7 @@ namespace VELLEREN.Mobile.Affairs
                     object dayValue = swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(QuantifiedCol1.DataValue));
 
                     int stuClassID = db.StuClass.InsertStuClassTran(int.Parse(Request.QueryString["BillItemID"]), swq.Tools.GetInt(Request.QueryString["StudentID"]), (int)ViewState["ClassID"], ViewState["ClassName"].ToString(), base.GetNowDateTime(tbxDateAndTime.Text)
-                    , (int)qtype, (int)lessonValue, dayValue, (QuantifiedCol1.colSyncClassLessons.Checked ? 1 : 0), (QuantifiedCol1.colSyncClassTime.Checked ? 1 : 0), short.Parse(ddlScState.SelectedValue), int.Parse(ddlContinueReg.SelectedValue), tbxRemark.Text.Trim(), (int)ViewState["SchoolID"], (string)ViewState["SchoolName"], int.Parse(ddlPostSchool.SelectedValue), ddlPostSchool.SelectedItem.Text,
+                    , (int)qtype, Convert.ToInt32(lessonValue), dayValue, (QuantifiedCol1.colSyncClassLessons.Checked ? 1 : 0), (QuantifiedCol1.colSyncClassTime.Checked ? 1 : 0), short.Parse(ddlScState.SelectedValue), int.Parse(ddlContinueReg.SelectedValue), tbxRemark.Text.Trim(), (int)ViewState["SchoolID"], (string)ViewState["SchoolName"], int.Parse(ddlPostSchool.SelectedValue), ddlPostSchool.SelectedItem.Text,
                         int.Parse(ddlUser.SelectedValue), ddlUser.SelectedItem.Text);
 
                     if (cbxSMS.Checked)
@@ -358,10 +358,11 @@ namespace VELLEREN.Mobile.Affairs
             string value = url.TrimStart();
             Uri uri;
             // Relative and absolute forms are both accepted here; an absolute result is held to
-            // http or https on the same host as the current request.
+            // http or https on the same host as the current request. Mono reads a site path
+            // ("/Mobile/...", as FoundClass passes) as an absolute file address; it stays relative.
             if (!Uri.TryCreate(value, UriKind.RelativeOrAbsolute, out uri))
                 return false;
-            if (uri.IsAbsoluteUri)
+            if (uri.IsAbsoluteUri && !value.StartsWith("/"))
                 return (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)
                     && string.Equals(uri.Host, Request.Url.Host, StringComparison.OrdinalIgnoreCase);
             // A relative value is rejected when it starts with "//", "/\" or "\", since a browser
