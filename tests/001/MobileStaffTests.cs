@@ -162,6 +162,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Affairs_phone_class_choice_lists_the_classes_of_the_school_searched()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons, PlanCount) values (21790011, '本校选班班', 21790011, '校区选班课', 0, 1, '系统管理员', 1, '总校', '2026-12-01', 10, 20), (21790012, '别校选班班', 21790011, '校区选班课', 0, 1, '系统管理员', 21790012, '别校', '2026-12-01', 10, 20)");
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21790011, '校区选班课', 1, 100, 1, '课时', 1, 1)");
+            SiteClient c = Admin();
+            // “查 询”带着所选校区重开本页，列表只列该校区的班级，校区框仍选着它
+            c.Get("Mobile/Affairs/FoundClass.aspx?StudentID=21790011&ProductID=21790011&BillItemID=21790011");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "ddlTeacher", "0" }, { "ddlDateFilter", "4" }, { "btnSelect", "查 询" } });
+            Assert.Contains("本校选班班", c.Body);
+            Assert.DoesNotContain("别校选班班", c.Body);
+        }
+
+        [Fact]
         public void Teacher_takes_the_roll_of_a_lesson_from_the_class_lessons()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate) values (2203, '手机点名班', 2203, '手机点名课', 1, '总校', 20, 10, 45, '2026-03-01')");

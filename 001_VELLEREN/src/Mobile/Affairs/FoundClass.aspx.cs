@@ -28,7 +28,7 @@ namespace VELLEREN.Mobile.Affairs
 
         ddlSchool.DataBind();
         ddlTeacher.DataBind();
-        if (!ddlSchool.Enabled)
+        if (ddlSchool.Enabled)
         {
           swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
         }
