@@ -252,6 +252,29 @@ namespace Tests
         }
 
         [Fact]
+        public void Affairs_edits_a_lesson_plan_row_on_the_phone_and_the_lessons_keep_its_assistant()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (21810001, '手机助教班', 21810001, '手机助教课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");
+            SiteClient c = Admin();
+            // 时间段分组与时间段在桌面页设置，教室在手机页
+            c.Get("Class/PeriodTimeGroup.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxPeriodTimeGroupName", "助教时段" }, { "btnAdd", "添 加" } });
+            string group = site.Sql("select PeriodTimeGroupID from PeriodTimeGroup where PeriodTimeGroupName = '助教时段'").ToString();
+            c.Get("Class/PeriodTime.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlGroupType", group }, { "tbxPeriodTimeName", "14:00~15:30" }, { "btnAdd", "添 加" } });
+            c.Get("Mobile/Class/Classroom.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxClassroomName", "助教教室" }, { "tbxSeating", "12" }, { "btnAdd", "添 加" } });
+            c.Get("Mobile/Class/LessonTime.aspx?ClassID=21810001");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlGroupType" }, { "ddlGroupType", group } });
+            c.Post(new Dictionary<string, string> { { "ddlWeek", "1" }, { "ddlTimes", site.Sql("select max(PeriodTimeID) from PeriodTime").ToString() }, { "ddlTeacher", "1" }, { "ddlAssistant", "1" }, { "ddlClassroom", site.Sql("select ClassroomID from Classroom where ClassroomName = '助教教室'").ToString() }, { "tbxSubject", "助教课" }, { "btnAddTime", "添加参数" } });
+            // 编辑排课参数的课时后保存：助教仍是所选的那位
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repSmallBlock$ctl00$lbnEdit" } });
+            c.Post(new Dictionary<string, string> { { "repSmallBlock$ctl00$tbxLessons", "2" }, { "__EVENTTARGET", "repSmallBlock$ctl00$lbnUpdate" } });
+            c.Post(new Dictionary<string, string> { { "ddlLessons", "2" }, { "tbxStartDate", "2026-12-20" }, { "tbxEndDate", "" }, { "btnAutoAddLessonTime", "自动排课" } });
+            Assert.Equal(1L, site.Sql("select count(*) from LessonTime where ClassID = 21810001 and AssistantID = 1"));
+        }
+
+        [Fact]
         public void Phone_class_form_lists_the_lesson_times_typed_before_in_its_time_box()
         {
             // 上课时间框获得焦点时调用字典控件的 OpenDictionarys：页面要带上代码声明的 Dictionary1

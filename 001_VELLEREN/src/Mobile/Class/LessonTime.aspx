@@ -53,7 +53,7 @@
                     <asp:Panel ID="plEdit" runat="server">
                         <asp:TextBox ID="tbxLessons" runat="server" Text='<%# Eval("Lessons", "{0:0.##}") %>' Width="40px"></asp:TextBox>
                         <asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID" DataSource='<%# VELLEREN.swq.Cache.GetUsers() %>' SelectedValue='<%# Eval("TeacherID") %>'></asp:DropDownList>
-                        <asp:DropDownList ID="ddlAssistant" runat="server" DataTextField="TrueName" DataValueField="UserID" AppendDataBoundItems="true" DataSource='<%# VELLEREN.swq.Cache.GetUsers() %>'><asp:ListItem Value="0"> </asp:ListItem></asp:DropDownList>
+                        <asp:DropDownList ID="ddlAssistant" runat="server" DataTextField="TrueName" DataValueField="UserID" AppendDataBoundItems="true" DataSource='<%# VELLEREN.swq.Cache.GetUsers() %>' SelectedValue='<%# Eval("AssistantID") %>'><asp:ListItem Value="0"> </asp:ListItem></asp:DropDownList>
                         <asp:DropDownList ID="ddlClassroom" runat="server" DataTextField="ClassroomName" DataValueField="ClassroomID" DataSource='<%# VELLEREN.swq.Cache.GetClassroom() %>' SelectedValue='<%# Eval("ClassroomID") %>'></asp:DropDownList>
                         <asp:TextBox ID="tbxSubject" runat="server" Text='<%# Eval("Subject") %>'></asp:TextBox>
                         <asp:LinkButton ID="lbnUpdate" runat="server" CommandName="Update" Text="保存"></asp:LinkButton>
