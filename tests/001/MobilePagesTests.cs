@@ -74,6 +74,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_lesson_plan_page_links_to_the_period_time_page_it_asks_to_set_first()
+        {
+            // 还没有时间段：排课页提示先设置时间段，链接到站点的时间段页
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (21810002, '无时段班', 31, '钢琴', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");
+            SiteClient c = MobileLogin();
+            c.Get("Mobile/Class/LessonTime.aspx?ClassID=21810002");
+            c.Get("Mobile/Class/" + System.Text.RegularExpressions.Regex.Match(c.Body, "<a href='([^']*)'>排课前请先设置上课“时间段”</a>").Groups[1].Value);
+            Assert.Contains("tbxPeriodTimeName", c.Body);
+        }
+
+        [Fact]
         public void Phone_message_page_defines_the_openwindow_its_staff_links_call()
         {
             // 页面调 swq.JScript.regWin()，员工链接为 javascript:void(openwindow(地址, 窗口名, 宽, 高, 'no'))

@@ -34,7 +34,7 @@ namespace VELLEREN.Mobile.Class
                 StringBuilder sb = new StringBuilder();
                 if (swq.Cache.GetPeriodTime().Rows.Count == 0)
                 {
-                    sb.AppendFormat("<a href='{0}'>排课前请先设置上课“时间段”</a>。", "PeriodTime.aspx");
+                    sb.AppendFormat("<a href='{0}'>排课前请先设置上课“时间段”</a>。", "../../Class/PeriodTime.aspx");
                 }
                 this.Ann1.Text = sb.ToString();
 
