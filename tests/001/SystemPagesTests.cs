@@ -132,5 +132,23 @@ namespace Tests
             Assert.Contains("用户提醒", c.Body);
             Assert.Contains("系统管理员", c.Body);
         }
+
+        [Fact]
+        public void Reminder_list_exported_after_sorting_leaves_out_the_key_columns_it_hides()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21830001, '提醒导出生', 1, '总校', 1, 1, '2026-12-03')");
+            SiteClient c = Admin();
+            c.Get("Admin/PostReminder.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxTitle", "导出提醒" }, { "tbxMessage", "有{0}人" }, { "tbxCountSql$tbxHtmlEdit", "select count(*) from Student" },
+                { "tbxContentSql$tbxHtmlEdit", "select StudentID as 学号, StudentName as 姓名, StudentID as StudentKey0 from Student where StudentID = 21830001" },
+                { "ddlGroupAndUsers", "0" }, { "ddlAllow", "0" }, { "rblLockState", "1" }, { "btnSubmit", "提 交" } });
+            long rid = (long)site.Sql("select ReminderID from Reminder where Title = '导出提醒'");
+            c.Get("User/Reminder.aspx?ReminderID=" + rid);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Sort$姓名" } });
+            // 导出与表格一样不带隐藏的键列（StudentKey0 只供“学员控制面板”的链接）
+            c.Post(new Dictionary<string, string> { { "btnExportExcel", "导出 Excel" } });
+            Assert.Contains("提醒导出生", c.Body);
+            Assert.DoesNotContain("StudentKey0", c.Body);
+        }
     }
 }

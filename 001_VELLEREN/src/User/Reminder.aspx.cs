@@ -111,8 +111,6 @@ namespace VELLEREN.User
 
         private DataSet Bind(DataTable dt, string Sort)
         {
-            this.SaveColumns(dt);
-
             GridView1.Columns.Clear();
             for (int i = 0; i < dt.Columns.Count; i++)
             {
@@ -369,13 +367,13 @@ namespace VELLEREN.User
         //导出到Excel
         protected void btnExportExcel_Click(object sender, System.EventArgs e)
         {
-            // Export reads the temp file, so it matches the last displayed order. Only a column
-            // named exactly ShowKey is dropped.
+            // Export reads the temp file, so it matches the last displayed order. The key columns
+            // the grid hides are dropped, as the query page's export does.
             var ds = Data2File.Read(this.data_temp_filename);
             if (ds != null)
             {
                 var dt = ds.Tables[0];
-                if (dt.Columns.Contains("ShowKey")) dt.Columns.Remove("ShowKey");
+                RemoveColumns(dt);
                 if (ds != null)
                 {
                     // The log entry is written before CreateExcel because that method ends the
@@ -409,6 +407,8 @@ namespace VELLEREN.User
                 Data2File.Write(ds, this.data_temp_filename);
                 if (ds != null)
                 {
+                    // 键列只在首次查询时记下一次，排序重绑时不再追加
+                    this.SaveColumns(ds.Tables[0]);
                     Bind(ds.Tables[0], "");
                 }
             }
