@@ -123,6 +123,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Staff_card_swipe_of_an_evening_is_kept_as_the_night_time()
+        {
+            site.Sql("insert into Users (UserName, TrueName, Password, SignInID, SchoolID, SchoolName, LockState) values ('kq2', '晚班员', 'x', '90002222', 1, '总校', 1)");
+            site.Sql("update School set HardwarePwd = 'hw123' where SchoolID = 1");
+            SiteClient c = new SiteClient(site);
+            Call(c, "SignIn.asmx/SchoolLogin", new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw123") }, { "Params", "" }, { "Version", "1" } });
+            // 终端送来的刷卡时间（明天 19:30）按它自己的钟点归入晚上，不看服务器此刻的时间
+            DateTime t = DateTime.Today.AddDays(1).AddHours(19).AddMinutes(30);
+            Assert.Contains("<ReturnNum>1</ReturnNum>", Call(c, "SignIn.asmx/StartSignIn", new Dictionary<string, string> { { "id", "90002222" }, { "dateAndTime", t.ToString("yyyy-MM-dd HH:mm:ss") }, { "sms", "false" }, { "classType", "-1" } }));
+            c.Login("admin", "admin");
+            c.Get("Personnel/UserSignIn.aspx?DateAndTime=" + t.ToString("yyyy-MM-dd"));
+            Assert.Contains("<div class='night'>19:30<br />", c.Body);
+        }
+
+        [Fact]
         public void Student_attendance_analysis_lists_todays_lesson_under_its_class_and_lesson_numbers()
         {
             long[] s = Seed("考勤分析生", "80001235", "13800000004");

@@ -480,7 +480,7 @@ namespace VELLEREN.webapi
                 }
                 if (timeLabel == Timecard.None)
                 {
-                    if (cDateTime.Now >= swq.Tools.AddTime(currentTime.Date, swq.AN))
+                    if (currentTime >= swq.Tools.AddTime(currentTime.Date, swq.AN))
                     {
                         timeLabel = Timecard.Night;
                     }
