@@ -472,6 +472,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Teachers_week_table_tool_starting_on_Monday_shows_for_a_Sunday_the_week_that_Sunday_ends()
+        {
+            // 周一开始的一周里，周日是最后一天：选周日（2031-06-15）看的是 06-09 起的那一周，周一的课在内
+            SeedEnrolment(21830001, "工具课表班", "钢琴", 1, "一号教室", "2031-06-01", "周一课", "2031-06-09 10:00:00", "2031-06-09 11:30:00");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Tools/LessonTeacherTable.aspx?SchoolID=1&DateAndTime=2031-06-15");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxDateAndTime", "2031-06-15" }, { "ddlTeacher", "0" }, { "ddlWeekStart", "2" }, { "__EVENTTARGET", "ddlWeekStart" } });
+            Assert.Contains("周日(06-15)", c.Body);
+            Assert.Contains("工具课表班", c.Body);
+        }
+
+        [Fact]
         public void Teacher_and_classroom_week_tables_give_each_teacher_and_classroom_one_row()
         {
             // 系统管理员在一号教室的两节课之间，另一位老师在二号教室上一节：两张课表仍各是一行

@@ -238,6 +238,9 @@ namespace VELLEREN.Tools
 			}
 			#region 星期一开始
 			int w = int.Parse(ddlWeekStart.SelectedValue);
+			// 周一开始时，周日是一周的最后一天
+			if(w == 2 && d.DayOfWeek == DayOfWeek.Sunday)
+				temp = temp.AddDays(-7);
 			if(w == 2)
 				temp = temp.AddDays(1);
 			#endregion
