@@ -394,6 +394,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Consultant_deletes_a_prospect_due_for_a_call_back_on_the_phone_and_the_delete_is_logged()
+        {
+            site.Member("gwdel", 1, 1, 7, 10);
+            long user = (long)site.Sql("select UserID from Users where UserName = 'gwdel'");
+            site.Sql("insert into Potential (PotentialName, Phone, SchoolID, SchoolName, CourseID, CourseName, MediaID, MediaName, StatusID, StatusName, UserID, TrueName, NextReplyDate, DateAndTime, InsertTime) values ('待回访删', '13718200001', 1, '总校', 1, '英语', 1, '网络', 1, '一般', " + user + ", 'gwdel', '2026-12-01', '2026-12-01', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "')");
+            SiteClient c = new SiteClient(site);
+            c.Login("gwdel", "pw1");
+            Assert.Contains("待回访删", c.Get("Mobile/Consultant/ReplyDate.aspx"));
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", Regex.Match(c.Body, "__doPostBack\\(&#39;(repBlock\\$ctl\\d+\\$lbnDelete)&#39;").Groups[1].Value } });
+            Assert.Equal(0L, site.Sql("select count(*) from Potential where PotentialName = '待回访删'"));
+            // 删除成功即转回本页：日志在转页之前写下
+            Assert.Equal(1L, site.Sql("select count(*) from SysLog where SysLogType = 3 and UserID = " + user + " and SourceURL like '%/Mobile/Consultant/ReplyDate.aspx%'"));
+        }
+
+        [Fact]
         public void Consultants_phone_home_shows_the_consultant_entries()
         {
             // 只有咨询报名权限组（1）的员工：首页身份为咨询报名，显示 pg1 的客服入口

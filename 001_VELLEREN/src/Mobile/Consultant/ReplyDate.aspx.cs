@@ -155,11 +155,11 @@ namespace VELLEREN.Mobile.Consultant
                 {
                     // Response.Redirect ends the response here, so Bind below runs only when the
                     // delete was refused or failed.
+                    swq.Web.InsertSysLog(UserEvent.Delete);
                     Response.Redirect(Request.Url.PathAndQuery);
                 }
 
                 Bind();
-                swq.Web.InsertSysLog(UserEvent.Delete);
 
             }
         }
