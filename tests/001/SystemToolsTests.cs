@@ -347,6 +347,26 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void Phone_error_report_page_sends_a_report_when_no_error_was_recorded()
+        {
+            string log = Path.Combine(site.DataDir, "bug-mobile.log");
+            BugServer.Server server = new BugServer.Server(3368, log);
+            server.Start();
+            try
+            {
+                // 没有记下的出错（如找不到文件的提示页上的“发送错误报告”，或报告已发出后再点）：同电脑版，只发送站点信息
+                SiteClient c = Admin();
+                c.Get("Mobile/SendBug.aspx");
+                Assert.Contains("发送成功", WebUtility.UrlDecode(c.Url) + c.Body);
+                Assert.Contains("trueName: 系统管理员", File.ReadAllText(log));
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
         /// <summary>
         /// 以 HTTP POST 调用 Web 服务的方法（cookie 随客户端保存）
         /// </summary>

@@ -25,7 +25,7 @@ namespace VELLEREN.Mobile
             if (UserInfo.Login)
                 ret = s.InsertMessage(swq.SchoolName, UserInfo.UserID.ToString(), UserInfo.TrueName, swq.SoftName + swq.Version, swq.VersionType.ToString(),
                     iscode,
-                    caBug.ToString() + "\n" + mtcode,
+                    (caBug == null ? "" : caBug.ToString()) + "\n" + mtcode,
                     Chl.MacCode.ToString());
             else
                 ret = s.InsertMessage(swq.SchoolName, "0", "mt", swq.SoftName + swq.Version, swq.VersionType.ToString(),
