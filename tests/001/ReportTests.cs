@@ -159,6 +159,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Teachers_lesson_detail_recalculates_for_the_dates_in_its_boxes()
+        {
+            long tid = SeedLessons();
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 明细从六月的汇总打开，日期改为五月（或点“上月”）再“计算”，列出的是五月的课
+            c.Get("EasyAnalyzer/BasicLessonShow.aspx?teacherid=" + tid + "&schoolid=0&classtype=-1&lessontype=-1&startdate=2026-06-01&enddate=2026-06-30");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "ddlClassType", "-1" }, { "ddlLessonType", "-1" }, { "tbxStartDate", "2026-05-01" }, { "tbxEndDate", "2026-05-31" }, { "ddlDetailsType", "1" },
+                { "cblColumn$0", "班号" }, { "cblColumn$1", "班级名称" }, { "cblColumn$2", "总课次" }, { "btnAcc", "计 算" } });
+            Assert.Contains("<td>钢琴一班</td><td>2</td>", Flat(c.Body));
+        }
+
+        [Fact]
         public void Income_calendar_shows_spending_and_income_of_each_day()
         {
             site.Sql("insert into Income (Income, IncomeClassID, IncomeClassName, Price, AccountDate, SchoolID, SchoolName, UserID) values (1, 1, '学费', 120.5, '2026-02-10 00:00:00', 1, '总校', 1)");

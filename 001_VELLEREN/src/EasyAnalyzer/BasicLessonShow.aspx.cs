@@ -136,16 +136,14 @@ namespace VELLEREN.EasyAnalyzer
             }
         protected void btnAcc_Click(object sender, EventArgs e)
             {
-            // Recalculation takes school, types and dates from the query string, not from the
-            // controls; only the detail type comes from the page. Missing dates become empty
-            // strings.
+            // 按页面上的校区、类型与日期（本周、本月、上月等按钮改的是日期框）重算，老师取自地址
             DataTable dt = db.EasyAnalyzer.TeacherLessons.GetBasicShow(int.Parse(Request.QueryString["teacherid"]),
                 int.Parse(ddlDetailsType.SelectedValue),
-                int.Parse(Request.QueryString["schoolid"]),
-                int.Parse(Request.QueryString["classtype"]), 
-                int.Parse(Request.QueryString["lessontype"]),
-                Request.QueryString["startdate"] ?? "",
-                Request.QueryString["enddate"] ?? "");
+                int.Parse(ddlSchool.SelectedValue),
+                int.Parse(ddlClassType.SelectedValue), 
+                int.Parse(ddlLessonType.SelectedValue),
+                tbxStartDate.Text,
+                tbxEndDate.Text);
             DataSet ds = dt.DataSet;
             Data2File.Write(ds,data_temp_filename);
             if (ds != null)
