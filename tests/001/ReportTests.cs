@@ -127,6 +127,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_lesson_analysis_shows_its_rows_without_the_staff_number_column()
+        {
+            SeedLessons();
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("EasyAnalyzer/BasicLesson.aspx");
+            // 不勾选“工号”：明细链接取不到工号，不加链接列，其余各列照常列出
+            c.Post(new Dictionary<string, string> { { "tbxStartDate", "2026-05-01" }, { "tbxEndDate", "2026-05-31" }, { "cblColumn$1", "老师姓名" }, { "cblColumn$4", "总课次" }, { "btnAcc", "计 算" } });
+            Assert.Contains("<td>王老师</td><td>2</td>", Flat(c.Body));
+        }
+
+        [Fact]
         public void Teacher_pay_counts_only_the_lessons_held()
         {
             site.Sql("insert into Class (ClassID, ClassName, ClassType, TeacherID, TeacherName, SchoolID) values (21320002, '未上课班', 1, 21320002, '孙老师', 1)");

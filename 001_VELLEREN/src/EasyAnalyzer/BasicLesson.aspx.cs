@@ -120,7 +120,11 @@ namespace VELLEREN.EasyAnalyzer
             string format = string.Format("BasicLessonShow.aspx?teacherid={{0}}&schoolid={0}&classtype={1}&lessontype={2}&startdate={3}&enddate={4}",
                                             int.Parse(ddlSchool.SelectedValue), int.Parse(ddlClassType.SelectedValue),int.Parse(ddlLessonType.SelectedValue),tbxStartDate.Text,tbxEndDate.Text);
             h.DataNavigateUrlFormatString = format;
-            this.GridView1.Columns.Add(h);
+            // 明细链接取工号列：工号未勾选时不加（否则绑定时找不到“工号”而出错）
+            if (dt.Columns.Contains("工号"))
+                {
+                this.GridView1.Columns.Add(h);
+                }
            
             DataView dv = dt.DefaultView;
             //控制列排序显示
