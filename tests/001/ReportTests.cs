@@ -127,6 +127,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_lesson_analysis_shows_its_rows_without_the_staff_number_column()
+        {
+            SeedLessons();
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("EasyAnalyzer/BasicLesson.aspx");
+            // 不勾选“工号”：明细链接取不到工号，不加链接列，其余各列照常列出
+            c.Post(new Dictionary<string, string> { { "tbxStartDate", "2026-05-01" }, { "tbxEndDate", "2026-05-31" }, { "cblColumn$1", "老师姓名" }, { "cblColumn$4", "总课次" }, { "btnAcc", "计 算" } });
+            Assert.Contains("<td>王老师</td><td>2</td>", Flat(c.Body));
+        }
+
+        [Fact]
         public void Teacher_pay_counts_only_the_lessons_held()
         {
             site.Sql("insert into Class (ClassID, ClassName, ClassType, TeacherID, TeacherName, SchoolID) values (21320002, '未上课班', 1, 21320002, '孙老师', 1)");
@@ -156,6 +168,19 @@ namespace Tests
             Assert.Contains("班级名称", d.Get("EasyAnalyzer/" + detail));
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Sort$老师姓名" }, { "tbxStartDate", "2026-05-01" }, { "tbxEndDate", "2026-05-31" }, { "cblColumn$0", "工号" }, { "cblColumn$1", "老师姓名" } });
             Assert.Contains("<td>王老师</td>", Flat(c.Body));
+        }
+
+        [Fact]
+        public void Teachers_lesson_detail_recalculates_for_the_dates_in_its_boxes()
+        {
+            long tid = SeedLessons();
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 明细从六月的汇总打开，日期改为五月（或点“上月”）再“计算”，列出的是五月的课
+            c.Get("EasyAnalyzer/BasicLessonShow.aspx?teacherid=" + tid + "&schoolid=0&classtype=-1&lessontype=-1&startdate=2026-06-01&enddate=2026-06-30");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "ddlClassType", "-1" }, { "ddlLessonType", "-1" }, { "tbxStartDate", "2026-05-01" }, { "tbxEndDate", "2026-05-31" }, { "ddlDetailsType", "1" },
+                { "cblColumn$0", "班号" }, { "cblColumn$1", "班级名称" }, { "cblColumn$2", "总课次" }, { "btnAcc", "计 算" } });
+            Assert.Contains("<td>钢琴一班</td><td>2</td>", Flat(c.Body));
         }
 
         [Fact]
