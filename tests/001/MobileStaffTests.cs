@@ -24,6 +24,9 @@ namespace Tests
             {
                 site.Sql("insert into PeriodTime (PeriodTimeName, StartTime, EndTime, Orders) values ('10:00~11:30', '10:00', '11:30', 1)");
                 site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('cx1', '查询员', 'x', '1.gif', 1, '总校', 1)");
+                // 课程与其阶梯价（金额列）同样缓存
+                site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21800001, '阶梯价课', 1, 100, 1, '课时', 1, 1)");
+                site.Sql("insert into CoursePrice (CourseID, SchoolID, CoursePriceName, StartAmount, EndAmount, UnitPrice) values (21800001, 0, '', 1, 0, 80)");
             }
         }
 
@@ -465,6 +468,18 @@ namespace Tests
             Assert.Contains("321.00", c.Body);
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repAll$ctl00$lbnSelect" }, { "__EVENTARGUMENT", "" } });
             Assert.Contains("明细生", c.Body);
+        }
+
+        [Fact]
+        public void Finance_bill_on_the_phone_prices_a_course_with_its_tier_price()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21800001, '阶梯价生', 1, '总校', 1, 1, '2026-03-01')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Finance/PostSellBill.aspx?StudentID=21800001");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "1$0" } });
+            // 阶梯价的起止数量是金额列（如 BillManager.GetMorePrice 所读）：1 课时起每课时 80
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProduct" }, { "ddlProductType", "1$0" }, { "ddlProduct", "21800001" } });
+            Assert.Matches("value=\"80.00\"[^>]*name=\"tbxUnitPrice\"", c.Body);
         }
 
         [Fact]

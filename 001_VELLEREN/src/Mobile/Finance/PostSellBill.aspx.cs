@@ -799,8 +799,8 @@ namespace VELLEREN.Mobile.Finance
 					
 					foreach(DataRow dr in drs)
 					{
-						int StartAmount = (int)dr["StartAmount"];
-						int EndAmount = (int)dr["EndAmount"];
+						decimal StartAmount = (decimal)dr["StartAmount"];
+						decimal EndAmount = (decimal)dr["EndAmount"];
 						
 						if(t >= StartAmount && (t <= EndAmount || EndAmount == 0))
 						{
@@ -815,8 +815,8 @@ namespace VELLEREN.Mobile.Finance
 						
 						foreach(DataRow dr in drs)
 						{
-							int StartAmount = (int)dr["StartAmount"];
-							int EndAmount = (int)dr["EndAmount"];
+							decimal StartAmount = (decimal)dr["StartAmount"];
+							decimal EndAmount = (decimal)dr["EndAmount"];
 							
 							if(t >= StartAmount && (t <= EndAmount || EndAmount == 0))
 							{
