@@ -107,6 +107,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Desk_lists_the_classes_of_the_school_chosen_for_a_bill_item_on_the_phone()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21800002, '两校课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, StartDate) values (21800002, '总校两校班', 21800002, '两校课', 1, '总校', 10, 10, '2027-03-01')");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, StartDate) values (21800003, '分校两校班', 21800002, '两校课', 2, '分校', 10, 10, '2027-03-01')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Register/SelectClass.aspx?StudentID=21800002&ProductID=21800002&BillItemID=1");
+            Assert.Contains("分校两校班", c.Body);
+            // 查询所选的校区随地址带回，列表只有该校区的班级（同 FoundClass）
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "ddlDateFilter", "0" }, { "ddlTeacher", "0" }, { "btnSelect", "查 询" } });
+            Assert.Contains("总校两校班", c.Body);
+            Assert.DoesNotContain("分校两校班", c.Body);
+        }
+
+        [Fact]
         public void Affairs_refunds_a_dropped_class_from_the_phone()
         {
             // 学员付现金 1000，以一笔 10 课时 ×100 的消费报了一对一班

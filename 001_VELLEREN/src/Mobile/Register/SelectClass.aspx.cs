@@ -33,9 +33,7 @@ namespace VELLEREN.Mobile.Register
                 ddlSchool.DataBind();
                 ddlTeacher.DataBind();
 
-                // Unlike FoundClass, the query-string school is applied only when ddlSchool is
-                // disabled. An enabled dropdown stays on its first entry.
-                if (!ddlSchool.Enabled)
+                if (ddlSchool.Enabled)
                 {
                     swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
                 }
