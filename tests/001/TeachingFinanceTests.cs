@@ -649,6 +649,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Mobile_finance_bill_not_paid_yet_is_listed_as_owed()
+        {
+            site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('手机暂欠费', 0, '份', 80, 9)");
+            long fee = (long)site.Sql("select OtherFeeID from OtherFee where OtherFeeName = '手机暂欠费'");
+            long stu = NewStudent("手机暂欠学员");
+            SiteClient c = Admin();
+            c.Get("Mobile/Finance/PostSellBill.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "2$0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProduct" }, { "ddlProductType", "2$0" }, { "ddlProduct", fee.ToString() } });
+            c.Post(new Dictionary<string, string> { { "ddlProductType", "2$0" }, { "ddlProduct", fee.ToString() }, { "tbxAmount", "1" }, { "tbxUnitPrice", "80.00" }, { "btnAddItem", "增 加" } });
+            c.Post(new Dictionary<string, string> { { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxFavourable", "0" }, { "tbxPayed", "80" }, { "cbxInstant", "on" }, { "ddlPayMethod", "暂不支付" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            // 暂不支付不收款（同桌面开单的实收 0）：账单已收 0，欠费列表列出欠 80
+            Assert.Equal(0m, Convert.ToDecimal(site.Sql("select Payed from Bill where StudentID = " + stu)));
+            Assert.Matches("手机暂欠学员[^<]*应收 80.00 已收 0.00 欠 80.00", c.Get("Mobile/Finance/Arrearage.aspx"));
+        }
+
+        [Fact]
         public void Lessons_are_not_arranged_on_holidays_set_up_on_the_pages()
         {
             SiteClient c = Admin();

@@ -117,12 +117,13 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 新建账单（BillManager.InsertBillTran），按应付金额结清：Paid 为 true 时以所选付款方式即充即扣（编号按其名称查得），否则从学员钱包扣付（退货则退回钱包），返回账单号
+            /// 新建账单（BillManager.InsertBillTran），按应付金额结清：Paid 为 true 时以所选付款方式即充即扣（编号按其名称查得；微信、免费（暂不支付）不收款，实付为 0，同桌面开单），否则从学员钱包扣付（退货则退回钱包），返回账单号
             /// </summary>
             public static long InsertBillTran(bool IsSell, long BillID, int StudentID, string DateAndTime, decimal Pay, decimal Discount, decimal Payables, string Remark, int PostSchoolID, string PostSchoolName, int UserID, string TrueName, bool Paid, string PayMethodName, DataTable dataCurrent)
             {
                 ItemColumns(IsSell, dataCurrent);
-                BillManager.InsertBillTran(IsSell, BillID, StudentID, DateAndTime, Pay, Discount, Payables, Payables, 0, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, !Paid ? (int)PaymentMethods.钱包支付 : string.IsNullOrEmpty(PayMethodName) ? 0 : Payment.PayMethodID(PayMethodName), Paid ? PayMethodName : "钱包", dataCurrent);
+                int PayMethodID = !Paid ? (int)PaymentMethods.钱包支付 : string.IsNullOrEmpty(PayMethodName) ? 0 : Payment.PayMethodID(PayMethodName);
+                BillManager.InsertBillTran(IsSell, BillID, StudentID, DateAndTime, Pay, Discount, Payables, PayMethodID == (int)PaymentMethods.微信 || PayMethodID == (int)PaymentMethods.免费 ? 0 : Payables, 0, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, PayMethodID, Paid ? PayMethodName : "钱包", dataCurrent);
                 return BillID;
             }
 
