@@ -24,6 +24,9 @@ namespace Tests
             {
                 site.Sql("insert into PeriodTime (PeriodTimeName, StartTime, EndTime, Orders) values ('10:00~11:30', '10:00', '11:30', 1)");
                 site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values ('cx1', '查询员', 'x', '1.gif', 1, '总校', 1)");
+                // 课程与其阶梯价（金额列）同样缓存
+                site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21800001, '阶梯价课', 1, 100, 1, '课时', 1, 1)");
+                site.Sql("insert into CoursePrice (CourseID, SchoolID, CoursePriceName, StartAmount, EndAmount, UnitPrice) values (21800001, 0, '', 1, 0, 80)");
             }
         }
 
@@ -101,6 +104,21 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "tbxDateAndTime", "2026-03-02 10:00:00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "ddlPayMethod", "1" }, { "tbxThenPaid", "600" }, { "btnPost", "保 存" } });
             Assert.Equal(6m, Convert.ToDecimal(site.Sql("select Lessons from StuCourse where StuClassID = " + stuClassID)));
             Assert.Equal(2, Convert.ToInt32(site.Sql("select ContinueReg from BillItem where KeyID = 21180099")));
+        }
+
+        [Fact]
+        public void Desk_lists_the_classes_of_the_school_chosen_for_a_bill_item_on_the_phone()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21800002, '两校课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, StartDate) values (21800002, '总校两校班', 21800002, '两校课', 1, '总校', 10, 10, '2027-03-01')");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, StartDate) values (21800003, '分校两校班', 21800002, '两校课', 2, '分校', 10, 10, '2027-03-01')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Register/SelectClass.aspx?StudentID=21800002&ProductID=21800002&BillItemID=1");
+            Assert.Contains("分校两校班", c.Body);
+            // 查询所选的校区随地址带回，列表只有该校区的班级（同 FoundClass）
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "ddlDateFilter", "0" }, { "ddlTeacher", "0" }, { "btnSelect", "查 询" } });
+            Assert.Contains("总校两校班", c.Body);
+            Assert.DoesNotContain("分校两校班", c.Body);
         }
 
         [Fact]
@@ -533,6 +551,18 @@ namespace Tests
             Assert.Contains("321.00", c.Body);
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repAll$ctl00$lbnSelect" }, { "__EVENTARGUMENT", "" } });
             Assert.Contains("明细生", c.Body);
+        }
+
+        [Fact]
+        public void Finance_bill_on_the_phone_prices_a_course_with_its_tier_price()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21800001, '阶梯价生', 1, '总校', 1, 1, '2026-03-01')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Finance/PostSellBill.aspx?StudentID=21800001");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "1$0" } });
+            // 阶梯价的起止数量是金额列（如 BillManager.GetMorePrice 所读）：1 课时起每课时 80
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProduct" }, { "ddlProductType", "1$0" }, { "ddlProduct", "21800001" } });
+            Assert.Matches("value=\"80.00\"[^>]*name=\"tbxUnitPrice\"", c.Body);
         }
 
         [Fact]
