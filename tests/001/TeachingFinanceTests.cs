@@ -415,6 +415,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_class_choice_of_a_bill_item_paid_at_the_desk_lists_the_class_it_pays_for()
+        {
+            NewClass(21850001, "明细选班班", 0);
+            long stu = NewStudent("明细选班学员");
+            SiteClient c = Admin();
+            c.Get("Register/AddStudent.aspx?StudentID=" + stu + "&ClassID=21850001");
+            c.Post(new Dictionary<string, string> { { "btnPay", "缴费报班" } });
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "iframe[^>]*src='([^']*)'").Groups[1].Value));
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlPostSchool", "1" }, { "ddlProductType", "0$0" }, { "tbxAmount", "1" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" }, { "ddlPayMethod", "1" }, { "ddlUser", "1" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxBillID", Regex.Match(c.Body, "value=\"(\\d+)\" name=\"tbxBillID\"").Groups[1].Value },
+                { "tbxThenPaid", Regex.Match(c.Body, "value=\"([^\"]*)\"[^>]*name=\"tbxThenPaid\"").Groups[1].Value }, { "btnPost", "确定支付" }
+            });
+            // 消费明细的“已选班”列出以该明细的课时包上课的选班（前台缴费报班不记 LastBillItemID）
+            c.Get("Finance/StuProduct.aspx?StudentID=" + stu);
+            c.Get("Finance/" + Href(c.Body, "已选班"));
+            Assert.Contains("明细选班班", c.Body);
+        }
+
+        [Fact]
         public void Wallet_lists_show_surplus_and_arrears()
         {
             long rich = NewStudent("余额学员");
