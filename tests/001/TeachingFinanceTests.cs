@@ -696,4 +696,27 @@ namespace Tests
             Assert.Equal("2026-04-27 18:00:00,2026-05-11 18:00:00", site.Sql("select group_concat(StartDate) from (select StartDate from LessonTime where ClassID = 20261013 order by StartDate)"));
         }
     }
+
+    /// <summary>
+    /// 显示课时库存（Web.config 的 LessonStock）时财务的学员选班列表：改好 Web.config 再启动自己的站点，测试后复原（见 SmsServiceTests）。
+    /// </summary>
+    [Collection("swq")]
+    public class FinanceLessonStockTests
+    {
+        [Fact]
+        public void Finance_enrolment_list_shows_the_lessons_in_stock_as_the_affairs_list_does()
+        {
+            ServiceTests.WithConfig(old => old.Replace("<appSettings>", "<appSettings><add key=\"LessonStock\" value=\"1\" />"), site =>
+            {
+                site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (21850011, '库存生', 1, '总校')");
+                site.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, SchoolID, SchoolName) values (21850011, '库存班', 0, 0, 10, 1, '总校')");
+                site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, CourseProgress, LessonClip, DateAndTime, SchoolID, SchoolName) values (21850011, 21850011, '库存生', 21850011, '库存班', 1, 1, 10, 4, 1, '2026-01-01', 1, '总校')");
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                // 课时库存为总课时减已上（10 - 4），与教务的学员选班相同
+                Assert.Contains("<td>4</td><td>6</td>", c.Get("Affairs/StuClass.aspx?StudentID=21850011"));
+                Assert.Contains("<td>4</td><td>6</td>", c.Get("Finance/StuClass.aspx?StudentID=21850011"));
+            });
+        }
+    }
 }

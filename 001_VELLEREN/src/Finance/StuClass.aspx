@@ -16,7 +16,7 @@
                 <asp:HyperLinkField DataTextField="ClassName" DataNavigateUrlFields="StuClassID" DataNavigateUrlFormatString="StuClassShow.aspx?StuClassID={0}" HeaderText="班级" />
                 <asp:BoundField DataField="Lessons" HeaderText="课时" DataFormatString="{0:0.##}" />
                 <asp:BoundField DataField="CourseProgress" HeaderText="已上" DataFormatString="{0:0.##}" />
-                <asp:BoundField DataField="LessonClip" HeaderText="课时库存" />
+                <asp:TemplateField HeaderText="课时库存"><ItemTemplate><%# ((decimal)Eval("Lessons") - (decimal)Eval("CourseProgress")).ToString("0.##") %></ItemTemplate></asp:TemplateField>
                 <asp:BoundField DataField="UnitPrice" HeaderText="单价" DataFormatString="{0:0.##}" />
                 <asp:BoundField DataField="DateAndTime" HeaderText="报班日期" DataFormatString="{0:yyyy-MM-dd}" />
                 <asp:TemplateField HeaderText="新增/续报"><ItemTemplate><%# VELLEREN.SafeConverter.Items.GetStuClassType(Eval("ContinueReg")) %></ItemTemplate></asp:TemplateField>
