@@ -415,6 +415,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_class_choice_of_a_bill_item_paid_at_the_desk_lists_the_class_it_pays_for()
+        {
+            NewClass(21850001, "明细选班班", 0);
+            long stu = NewStudent("明细选班学员");
+            SiteClient c = Admin();
+            c.Get("Register/AddStudent.aspx?StudentID=" + stu + "&ClassID=21850001");
+            c.Post(new Dictionary<string, string> { { "btnPay", "缴费报班" } });
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "iframe[^>]*src='([^']*)'").Groups[1].Value));
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlPostSchool", "1" }, { "ddlProductType", "0$0" }, { "tbxAmount", "1" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" }, { "ddlPayMethod", "1" }, { "ddlUser", "1" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxBillID", Regex.Match(c.Body, "value=\"(\\d+)\" name=\"tbxBillID\"").Groups[1].Value },
+                { "tbxThenPaid", Regex.Match(c.Body, "value=\"([^\"]*)\"[^>]*name=\"tbxThenPaid\"").Groups[1].Value }, { "btnPost", "确定支付" }
+            });
+            // 消费明细的“已选班”列出以该明细的课时包上课的选班（前台缴费报班不记 LastBillItemID）
+            c.Get("Finance/StuProduct.aspx?StudentID=" + stu);
+            c.Get("Finance/" + Href(c.Body, "已选班"));
+            Assert.Contains("明细选班班", c.Body);
+        }
+
+        [Fact]
         public void Wallet_lists_show_surplus_and_arrears()
         {
             long rich = NewStudent("余额学员");
@@ -690,6 +711,29 @@ namespace Tests
 
             // 每周一两课时：4 月 27 日、（5 月 4 日是假日）5 月 11 日
             Assert.Equal("2026-04-27 18:00:00,2026-05-11 18:00:00", site.Sql("select group_concat(StartDate) from (select StartDate from LessonTime where ClassID = 20261013 order by StartDate)"));
+        }
+    }
+
+    /// <summary>
+    /// 显示课时库存（Web.config 的 LessonStock）时财务的学员选班列表：改好 Web.config 再启动自己的站点，测试后复原（见 SmsServiceTests）。
+    /// </summary>
+    [Collection("swq")]
+    public class FinanceLessonStockTests
+    {
+        [Fact]
+        public void Finance_enrolment_list_shows_the_lessons_in_stock_as_the_affairs_list_does()
+        {
+            ServiceTests.WithConfig(old => old.Replace("<appSettings>", "<appSettings><add key=\"LessonStock\" value=\"1\" />"), site =>
+            {
+                site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (21850011, '库存生', 1, '总校')");
+                site.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, SchoolID, SchoolName) values (21850011, '库存班', 0, 0, 10, 1, '总校')");
+                site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, CourseProgress, LessonClip, DateAndTime, SchoolID, SchoolName) values (21850011, 21850011, '库存生', 21850011, '库存班', 1, 1, 10, 4, 1, '2026-01-01', 1, '总校')");
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                // 课时库存为总课时减已上（10 - 4），与教务的学员选班相同
+                Assert.Contains("<td>4</td><td>6</td>", c.Get("Affairs/StuClass.aspx?StudentID=21850011"));
+                Assert.Contains("<td>4</td><td>6</td>", c.Get("Finance/StuClass.aspx?StudentID=21850011"));
+            });
         }
     }
 }
