@@ -373,6 +373,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Wechat_notice_sent_by_a_media_member_is_in_his_own_sending_queue()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Password) values (21900011, '队列生', 1, '总校', 'pw1')");
+            site.Sql("insert into wx_Binds (OpenID, CID, UserType) values ('o-21900011', 21900011, 1)");
+            site.Sql("insert into wx_Remind (RemindID, RemindName, RemindType, template_id, Details, LockState) values (21900001, '队列通知', 'ann', 'TPL-Q', 1, 1)");
+            // 媒体部门的员工，只有“查看正在发送微信”（媒体用户）
+            site.Member("wx190", 8, 0, 126);
+            SiteClient m = new SiteClient(site);
+            m.Login("wx190", "pw1");
+            m.Get("Mobile/sendmsg.aspx?StudentID=21900011");
+            m.Post(new Dictionary<string, string> { { "rblMsgType", "21900001" }, { "tbxKeyword1Coder", "停课" }, { "btnPost", "发送" } });
+            m.Get("weixin/sending.aspx?type=1");
+            Assert.Contains("o-21900011", m.Body);
+        }
+
+        [Fact]
         public void Keyword_reply_added_on_the_site_can_be_renamed()
         {
             SiteClient a = new SiteClient(site);

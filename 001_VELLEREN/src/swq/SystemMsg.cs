@@ -207,7 +207,7 @@ namespace VELLEREN
                     {
                         weixinAPI.MBMsg.Info info = new weixinAPI.MBMsg.Info { touser = touser, template_id = Convert.ToString(tempid), url = "", topcolor = "#000000" };
                         info.data = weixinAPI.Template.Replace(RemindID, WXDataField.DataType.Student, sid, Keyword1, Keyword2, Keyword3, Keyword4, Keyword5, Content);
-                        QueueJson(sid, 0, weixinAPI.GetMsgJson(info), RemindID);
+                        QueueJson(sid, UserID, weixinAPI.GetMsgJson(info), RemindID);
                     }
                     if (SendSMS) Send_Student(sid, Keyword1 + " " + remark);
                 }
