@@ -389,6 +389,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Wechat_message_list_and_send_log_offer_all_staff_as_their_first_choice()
+        {
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            foreach (string page in new[] { "weixin/msglist.aspx", "weixin/sendlog.aspx" })
+            {
+                a.Get(page);
+                Assert.Contains("value=\"-1\">全部</option>", a.Body);
+            }
+        }
+
+        [Fact]
         public void Keyword_reply_added_on_the_site_can_be_renamed()
         {
             SiteClient a = new SiteClient(site);

@@ -63,7 +63,7 @@ namespace VELLEREN.weixin
 
                 // The -1 ID of the "全部" row makes bind skip the user filter.
                 dr[0] = -1;
-                dr[1] = "全部";
+                dr["TrueName"] = "全部";
                 tb.Rows.InsertAt(dr, 0);
                 ddlUser.DataSource = tb;
                 ddlUser.DataBind();

@@ -69,10 +69,10 @@ namespace VELLEREN.weixin
                 DataTable tb = swq.Cache.FillSchoolUsers(this.UserInfo, "","系统");
                 DataRow dr = tb.NewRow();
 
-                // Column 0 holds the user ID and column 1 the display text. -1 is the value bind
+                // Column 0 holds the user ID and TrueName the display text. -1 is the value bind
                 // treats as "no user filter".
                 dr[0] = -1;
-                dr[1] = "全部";
+                dr["TrueName"] = "全部";
                 // Inserted at index 0 so "全部" is the first entry.
                 tb.Rows.InsertAt(dr, 0);
                 ddlUser.DataSource = tb;
