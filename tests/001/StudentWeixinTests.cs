@@ -503,7 +503,7 @@ namespace Tests
         }
     }
     /// <summary>
-    /// 学员在微信中签到（weixin/signIn）。开关 StuWXSignIn、AutoPPAttend 与微信接口地址 wx_ApiUrl 在站点的 Web.config 中（见 SmsServiceTests），
+    /// 学员在微信中签到（weixin/signIn）与微信时钟发送队列中的通知。开关 StuWXSignIn、AutoPPAttend、wx 与微信接口地址 wx_ApiUrl 在站点的 Web.config 中（见 SmsServiceTests），
     /// 故改好再启动自己的站点，测试后复原；本机一个 HttpListener 代替微信服务器答 access_token 与 jsapi ticket。
     /// </summary>
     [Collection("swq")]
@@ -514,21 +514,8 @@ namespace Tests
         /// </summary>
         private static void Run(Action<SiteFixture, SiteClient> body)
         {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            HttpListener wx = new HttpListener();
-            wx.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            wx.Start();
-            new Thread(() =>
-            {
-                byte[] b = Encoding.UTF8.GetBytes("{\"access_token\":\"t\",\"errcode\":\"0\",\"ticket\":\"k\"}");
-                while (wx.IsListening)
-                {
-                    try { HttpListenerContext x = wx.GetContext(); x.Response.OutputStream.Write(b, 0, b.Length); x.Response.Close(); } catch (HttpListenerException) { }
-                }
-            }) { IsBackground = true }.Start();
+            int port;
+            HttpListener wx = Listen(out port);
             try
             {
                 ServiceTests.WithConfig(old => Regex.Replace(old, "<add key=\"wx_ApiUrl\" value=\"[^\"]*\" />", "<add key=\"wx_ApiUrl\" value=\"http://127.0.0.1:" + port + "\" />")
@@ -542,6 +529,61 @@ namespace Tests
                     c.Cookies.Add(new Cookie("openid_", "o-21590061", "/", "127.0.0.1"));
                     c.UserAgent = "Mozilla/5.0 MicroMessenger/8.0";
                     body(site, c);
+                });
+            }
+            finally
+            {
+                wx.Stop();
+            }
+        }
+
+        /// <summary>
+        /// 本机代替微信服务器的 HttpListener（答 access_token、jsapi ticket 与发送成功），port 为其端口
+        /// </summary>
+        internal static HttpListener Listen(out int port)
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            HttpListener wx = new HttpListener();
+            wx.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            wx.Start();
+            new Thread(() =>
+            {
+                byte[] b = Encoding.UTF8.GetBytes("{\"access_token\":\"t\",\"errcode\":\"0\",\"ticket\":\"k\"}");
+                while (wx.IsListening)
+                {
+                    try { HttpListenerContext x = wx.GetContext(); x.Response.OutputStream.Write(b, 0, b.Length); x.Response.Close(); } catch (HttpListenerException) { }
+                }
+            }) { IsBackground = true }.Start();
+            return wx;
+        }
+
+        [Fact]
+        public void Wechat_notices_queued_one_after_another_are_each_sent_and_logged()
+        {
+            int port;
+            HttpListener wx = Listen(out port);
+            try
+            {
+                ServiceTests.WithConfig(old => Regex.Replace(old, "<add key=\"wx_ApiUrl\" value=\"[^\"]*\" />", "<add key=\"wx_ApiUrl\" value=\"http://127.0.0.1:" + port + "\" />")
+                    .Replace("<add key=\"wx\" value=\"0\" />", "<add key=\"wx\" value=\"1\" />"), site =>
+                {
+                    site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Password) values (21900021, '发送生', 1, '总校', 'pw1')");
+                    site.Sql("insert into wx_Binds (OpenID, CID, UserType) values ('o-21900021', 21900021, 1)");
+                    site.Sql("insert into wx_Remind (RemindID, RemindName, RemindType, template_id, Details, LockState) values (21900002, '发送通知', 'ann', 'TPL-S', 1, 1)");
+                    SiteClient a = new SiteClient(site);
+                    a.Login("admin", "admin");
+                    // 微信时钟每 5 秒发一批：时钟见过空的队列之后排的一条也发出
+                    for (long n = 1; n <= 2; n++)
+                    {
+                        Thread.Sleep(6000);
+                        a.Get("Mobile/sendmsg.aspx?StudentID=21900021");
+                        a.Post(new Dictionary<string, string> { { "rblMsgType", "21900002" }, { "tbxKeyword1Coder", "第" + n + "条" }, { "btnPost", "发送" } });
+                        for (int i = 0; i < 40 && (long)site.Sql("select count(*) from wx_SendLog where StudentID = 21900021 and Result = 1") < n; i++) Thread.Sleep(500);
+                        Assert.Equal(n, site.Sql("select count(*) from wx_SendLog where StudentID = 21900021 and Result = 1"));
+                    }
                 });
             }
             finally

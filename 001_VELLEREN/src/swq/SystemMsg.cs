@@ -166,7 +166,7 @@ namespace VELLEREN
 
             #region 微信
             /// <summary>
-            /// 把一条消息体放入 wx_Sending 队列，由微信时钟发出；MsgType 为提醒类型（wx_Remind 的 RemindID，发送日志按它筛选）
+            /// 把一条消息体放入 wx_Sending 队列（清除“有待发消息”的缓存），由微信时钟发出；MsgType 为提醒类型（wx_Remind 的 RemindID，发送日志按它筛选）
             /// </summary>
             static void QueueJson(int StudentID, int UserID, string Json, int MsgType = 0)
             {
@@ -176,6 +176,7 @@ namespace VELLEREN
                     pi.db.Param("@Json", OleDbType.VarWChar, Json),
                     pi.db.Param("@DateAndTime", OleDbType.Date, DateTime.Now),
                     pi.db.Param("@MsgType", OleDbType.Integer, MsgType));
+                swq.Cache.RemoveCache("caPushWX");
             }
 
             /// <summary>
