@@ -166,7 +166,7 @@ namespace VELLEREN
 
             #region 微信
             /// <summary>
-            /// 把一条消息体放入 wx_Sending 队列，由微信时钟发出；MsgType 为提醒类型（wx_Remind 的 RemindID，发送日志按它筛选）
+            /// 把一条消息体放入 wx_Sending 队列（清除“有待发消息”的缓存），由微信时钟发出；MsgType 为提醒类型（wx_Remind 的 RemindID，发送日志按它筛选）
             /// </summary>
             static void QueueJson(int StudentID, int UserID, string Json, int MsgType = 0)
             {
@@ -176,6 +176,7 @@ namespace VELLEREN
                     pi.db.Param("@Json", OleDbType.VarWChar, Json),
                     pi.db.Param("@DateAndTime", OleDbType.Date, DateTime.Now),
                     pi.db.Param("@MsgType", OleDbType.Integer, MsgType));
+                swq.Cache.RemoveCache("caPushWX");
             }
 
             /// <summary>
@@ -207,7 +208,7 @@ namespace VELLEREN
                     {
                         weixinAPI.MBMsg.Info info = new weixinAPI.MBMsg.Info { touser = touser, template_id = Convert.ToString(tempid), url = "", topcolor = "#000000" };
                         info.data = weixinAPI.Template.Replace(RemindID, WXDataField.DataType.Student, sid, Keyword1, Keyword2, Keyword3, Keyword4, Keyword5, Content);
-                        QueueJson(sid, 0, weixinAPI.GetMsgJson(info), RemindID);
+                        QueueJson(sid, UserID, weixinAPI.GetMsgJson(info), RemindID);
                     }
                     if (SendSMS) Send_Student(sid, Keyword1 + " " + remark);
                 }
