@@ -194,11 +194,34 @@ namespace Tests
 
             // 在服务列表点“使用”，用掉一次
             c.Get("Register/StuService.aspx?StudentID=" + sid);
-            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(StuServiceSub\\.aspx[^\"]*)\"").Groups[1].Value));
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=[\"'](StuServiceSub\\.aspx[^\"']*)").Groups[1].Value));
             Assert.Contains("校车", c.Body);
             c.Post(new Dictionary<string, string> { { "rblType", "1" }, { "tbxAmount", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "接送" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
             Assert.Equal(4m, Convert.ToDecimal(site.Sql("select Amount from StuService where StuServiceID = " + service)));
             Assert.Equal(1L, site.Sql("select count(*) from StuServiceSub where SubType = 1 and StuServiceID = " + service));
+        }
+
+        [Fact]
+        public void Finance_staff_open_the_service_and_file_pages_from_the_tabs_under_their_own_rights()
+        {
+            // 财务员（权限组只有财务）在控制面板的页签（module=2）中：服务的“使用/退费”“编辑”与档案的“查看”都在财务的权限下打开
+            long sid = NewStudent("财务页签生");
+            site.Member("cw186", 4, 0);
+            site.Sql("insert into StuService (StuServiceID, OtherFeeID, StudentID, StudentName, QType, Amount, NextPrice, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (21860001, 1, " + sid + ", '财务页签生', 1, 5, 10, '2026-12-01', 1, '总校', 1, '系统管理员', '2026-12-01')");
+            site.Sql("insert into StuFiles (StudentID, FileName, FilePath, FileSize, Extension, PostSchoolID, PostSchoolName, UserID, TrueName, DateAndTime) values (" + sid + ", '标志', '/images/logo.png', 1, '.png', 1, '总校', (select max(UserID) from Users), 'cw186', '2026-12-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("cw186", "pw1");
+            c.Get("Register/StuService.aspx?module=2&StudentID=" + sid);
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=[\"'](StuServiceSub\\.aspx[^\"']*)").Groups[1].Value));
+            Assert.Contains("其它服务处理-财务", c.Body);
+            c.Get("Register/StuService.aspx?module=2&StudentID=" + sid);
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "location.href=&quot;(PostStuService\\.aspx[^&]*(&amp;[^&]+)*?)&quot;").Groups[1].Value));
+            c.Post(new Dictionary<string, string> { { "tbxRemark", "财务改" }, { "btnSave", "保 存" } });
+            Assert.Contains("学员其它服务-财务", c.Body);
+            Assert.Contains("财务改", c.Body);
+            c.Get("Register/StuFiles.aspx?module=2&StudentID=" + sid);
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "window.open\\(&quot;(StuFileShow\\.aspx[^&]*(&amp;[^&]+)*?)&quot;").Groups[1].Value));
+            Assert.Contains("PNG", c.Body);
         }
 
         [Fact]

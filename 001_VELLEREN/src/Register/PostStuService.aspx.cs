@@ -209,7 +209,7 @@ namespace VELLEREN.Register
                     {
                         swq.Web.InsertSysLog(UserEvent.Update);
                     }
-                    swq.Web.Goto("StuService.aspx?StudentID=" + Request.QueryString["StudentID"]);
+                    swq.Web.Goto("StuService.aspx?module=" + (int)ModuleType + "&StudentID=" + Request.QueryString["StudentID"]);
                 }
             }
         }

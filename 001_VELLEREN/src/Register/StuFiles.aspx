@@ -22,7 +22,7 @@
                 <asp:BoundField DataField="PostSchoolName" HeaderText="校区" />
                 <asp:BoundField DataField="TrueName" HeaderText="上传人" />
                 <asp:BoundField DataField="DateAndTime" HeaderText="日期" />
-                <asp:TemplateField HeaderText="查看"><ItemTemplate><asp:LinkButton ID="lbnShow" runat="server" CommandName="Select" OnClientClick='<%# "window.open(\"StuFileShow.aspx?id=" + Eval("StuFileID") + "\");return false;" %>'>查看</asp:LinkButton></ItemTemplate></asp:TemplateField>
+                <asp:TemplateField HeaderText="查看"><ItemTemplate><asp:LinkButton ID="lbnShow" runat="server" CommandName="Select" OnClientClick='<%# "window.open(\"StuFileShow.aspx?module=" + (int)ModuleType + "&id=" + Eval("StuFileID") + "\");return false;" %>'>查看</asp:LinkButton></ItemTemplate></asp:TemplateField>
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
             </Columns>
         </asp:GridView>

@@ -17,8 +17,8 @@
                 <asp:BoundField DataField="Remark" HeaderText="备注" />
                 <asp:BoundField DataField="PostSchoolName" HeaderText="报名点" />
                 <asp:BoundField DataField="TrueName" HeaderText="录入员" />
-                <asp:HyperLinkField Text="使用/退费" DataNavigateUrlFields="StuServiceID,StudentID" DataNavigateUrlFormatString="StuServiceSub.aspx?StuServiceID={0}&StudentID={1}" HeaderText="使用" />
-                <asp:TemplateField HeaderText="编辑"><ItemTemplate><asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" OnClientClick='<%# "location.href=\"PostStuService.aspx?StuServiceID=" + Eval("StuServiceID") + "&StudentID=" + Eval("StudentID") + "\";return false;" %>'>编辑</asp:LinkButton></ItemTemplate></asp:TemplateField>
+                <asp:TemplateField HeaderText="使用"><ItemTemplate><a href='<%# "StuServiceSub.aspx?module=" + (int)ModuleType + "&StuServiceID=" + Eval("StuServiceID") + "&StudentID=" + Eval("StudentID") %>'>使用/退费</a></ItemTemplate></asp:TemplateField>
+                <asp:TemplateField HeaderText="编辑"><ItemTemplate><asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" OnClientClick='<%# "location.href=\"PostStuService.aspx?module=" + (int)ModuleType + "&StuServiceID=" + Eval("StuServiceID") + "&StudentID=" + Eval("StudentID") + "\";return false;" %>'>编辑</asp:LinkButton></ItemTemplate></asp:TemplateField>
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
             </Columns>
         </asp:GridView>
