@@ -181,7 +181,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Service_bought_on_a_bill_is_opened_and_used_once()
+        public void Service_bought_on_a_bill_is_opened_used_once_and_partly_refunded()
         {
             long sid = NewStudent("服务生");
             SiteClient c = Admin();
@@ -199,6 +199,13 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "rblType", "1" }, { "tbxAmount", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "接送" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
             Assert.Equal(4m, Convert.ToDecimal(site.Sql("select Amount from StuService where StuServiceID = " + service)));
             Assert.Equal(1L, site.Sql("select count(*) from StuServiceSub where SubType = 1 and StuServiceID = " + service));
+
+            // 保存后页面重新载入；选“退费”退回两次（按均价 10 元一次，20 元）：服务余下两次
+            c.Get(new Uri(c.Url).PathAndQuery.TrimStart('/'));
+            c.Post(new Dictionary<string, string> { { "rblType", "0" } });
+            c.Post(new Dictionary<string, string> { { "rblType", "0" }, { "tbxAmount", "2" }, { "tbxBackPrice", "10.00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+            Assert.Equal("20", Convert.ToDecimal(site.Sql("select NextPrice from StuServiceSub where SubType = 0 and StuServiceID = " + service)).ToString("0.##"));
+            Assert.Equal(2m, Convert.ToDecimal(site.Sql("select Amount from StuService where StuServiceID = " + service)));
         }
 
         [Fact]

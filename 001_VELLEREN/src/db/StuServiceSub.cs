@@ -8,17 +8,17 @@ namespace VELLEREN
     {
         #region 学员服务流水
         /// <summary>
-        /// 学员服务的流水：SubType 0 为续期（加数量、改续费单价与到期日），其它为消耗（减数量）
+        /// 学员服务的流水：SubType 0 为退回（退费：减数量、改续费单价与到期日），其它为消耗（减数量）
         /// </summary>
         public class StuServiceSub
         {
             /// <summary>
-            /// 按流水增减服务的数量（Sign 为 1 记入，-1 冲回）
+            /// 按流水减去服务的数量（Sign 为 1 记入，-1 冲回）
             /// </summary>
             static void Apply(OleDbCommand Comm, int StuServiceID, int SubType, decimal Amount, int Sign)
             {
                 exc(Comm, "Update StuService set Amount = Amount + @Amount where StuServiceID = @StuServiceID", true,
-                    Param("@Amount", OleDbType.Currency, SubType == 0 ? Sign * Amount : -Sign * Amount), Param("@StuServiceID", OleDbType.Integer, StuServiceID));
+                    Param("@Amount", OleDbType.Currency, -Sign * Amount), Param("@StuServiceID", OleDbType.Integer, StuServiceID));
             }
 
             /// <summary>
