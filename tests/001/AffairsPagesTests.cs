@@ -60,6 +60,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Academic_staff_choose_class_enrolment_for_a_bought_course_under_their_own_rights()
+        {
+            // 教务员（教务组，选班处理 84 与学员选班处理 72）在教务的选班处理页（Register/p90_Affairs）选“班级选班”，选班页在教务的权限下打开
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, LessonMinute, Orders, LockState, UnitID, UnitName) values (21860001, '钢琴', 1, 100, 45, 1, 1, 1, '课时')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21860001, '教务选班生', 1, '总校', 1, 1, '2026-12-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (21860001, 21860001, '教务选班生', '2026-12-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (21860001, 21860001, 21860001, '钢琴', 1, 1, 100, 10, 1, '课时')");
+            site.Member("jw186", 3, 0, 72, 84);
+            SiteClient c = new SiteClient(site);
+            c.Login("jw186", "pw1");
+            c.Get("Register/p90_Affairs.aspx?StudentID=21860001&ProductID=21860001&BillItemID=21860001");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "rblType$1" }, { "rblType", "1" } });
+            Assert.Contains("PostStuClass.aspx", c.Url);
+            Assert.Contains("选班办理-教务", c.Body);
+        }
+
+        [Fact]
         public void Account_is_added_then_edited_with_remark_and_lock_state()
         {
             SiteClient c = new SiteClient(site);

@@ -59,7 +59,7 @@ namespace VELLEREN.Register
             }
             if (int.Parse(rblType.SelectedValue) == 0)
             {
-                Response.Redirect(string.Format("EditStuClass.aspx?StudentID={0}&ProductID={1}&BillItemID={2}&GetUrl={3}&GetUrl2={4}",
+                Response.Redirect(string.Format("EditStuClass.aspx?module=1&StudentID={0}&ProductID={1}&BillItemID={2}&GetUrl={3}&GetUrl2={4}",
                     int.Parse(Request.QueryString["StudentID"]),int.Parse(Request.QueryString["ProductID"]),
                     int.Parse(Request.QueryString["BillItemID"]),swq.Web.PathAndQuery(),GetUrl2));
             }
@@ -71,7 +71,7 @@ namespace VELLEREN.Register
             }
             if (int.Parse(rblType.SelectedValue) == 1)
             {
-                Response.Redirect(string.Format("PostStuClass.aspx?StudentID={0}&ProductID={1}&BillItemID={2}&GetUrl={3}&GetUrl2={4}",
+                Response.Redirect(string.Format("PostStuClass.aspx?module=1&StudentID={0}&ProductID={1}&BillItemID={2}&GetUrl={3}&GetUrl2={4}",
                     int.Parse(Request.QueryString["StudentID"]), int.Parse(Request.QueryString["ProductID"]),
                     int.Parse(Request.QueryString["BillItemID"]), swq.Web.PathAndQuery(), GetUrl2));
             }
