@@ -209,6 +209,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Refund_of_a_service_by_dates_moves_its_end_date_and_leaves_its_amount()
+        {
+            // 按时段的服务（QType 2）退费：结束日期提前，没有数量可减（上课登记页的服务列表显示数量）
+            long sid = NewStudent("时段退费生");
+            site.Sql("insert into StuService (StuServiceID, OtherFeeID, StudentID, StudentName, QType, StartDate, EndDate, Amount, NextPrice, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (21860002, 1, " + sid + ", '时段退费生', 2, '2026-12-01', '2027-03-01', 0, 300, '2026-12-01', 1, '总校', 1, '系统管理员', '2026-12-01')");
+            SiteClient c = Admin();
+            c.Get("Register/StuServiceSub.aspx?StuServiceID=21860002&StudentID=" + sid);
+            c.Post(new Dictionary<string, string> { { "rblType", "0" }, { "tbxEndDate", "2027-02-01" }, { "tbxBackPrice", "100.00" }, { "btnSave", "保 存" } });
+            Assert.Equal("2027-02-01|0", site.Sql("select substr(EndDate, 1, 10) || '|' || Amount from StuService where StuServiceID = 21860002"));
+        }
+
+        [Fact]
         public void Finance_staff_open_the_service_and_file_pages_from_the_tabs_under_their_own_rights()
         {
             // 财务员（权限组只有财务）在控制面板的页签（module=2）中：服务的“使用/退费”“编辑”与档案的“查看”都在财务的权限下打开

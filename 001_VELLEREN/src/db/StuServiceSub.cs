@@ -13,11 +13,11 @@ namespace VELLEREN
         public class StuServiceSub
         {
             /// <summary>
-            /// 按流水减去服务的数量（Sign 为 1 记入，-1 冲回）
+            /// 按流水减去按次服务（QType 1）的数量（Sign 为 1 记入，-1 冲回）；按时段的服务没有数量
             /// </summary>
             static void Apply(OleDbCommand Comm, int StuServiceID, int SubType, decimal Amount, int Sign)
             {
-                exc(Comm, "Update StuService set Amount = Amount + @Amount where StuServiceID = @StuServiceID", true,
+                exc(Comm, "Update StuService set Amount = Amount + @Amount where StuServiceID = @StuServiceID and QType = 1", true,
                     Param("@Amount", OleDbType.Currency, -Sign * Amount), Param("@StuServiceID", OleDbType.Integer, StuServiceID));
             }
 
