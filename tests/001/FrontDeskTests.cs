@@ -181,7 +181,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Service_bought_on_a_bill_is_opened_and_used_once()
+        public void Service_bought_on_a_bill_is_opened_used_once_and_partly_refunded()
         {
             long sid = NewStudent("服务生");
             SiteClient c = Admin();
@@ -194,11 +194,53 @@ namespace Tests
 
             // 在服务列表点“使用”，用掉一次
             c.Get("Register/StuService.aspx?StudentID=" + sid);
-            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(StuServiceSub\\.aspx[^\"]*)\"").Groups[1].Value));
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=[\"'](StuServiceSub\\.aspx[^\"']*)").Groups[1].Value));
             Assert.Contains("校车", c.Body);
             c.Post(new Dictionary<string, string> { { "rblType", "1" }, { "tbxAmount", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "接送" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
             Assert.Equal(4m, Convert.ToDecimal(site.Sql("select Amount from StuService where StuServiceID = " + service)));
             Assert.Equal(1L, site.Sql("select count(*) from StuServiceSub where SubType = 1 and StuServiceID = " + service));
+
+            // 保存后页面重新载入；选“退费”退回两次（按均价 10 元一次，20 元）：服务余下两次
+            c.Get(new Uri(c.Url).PathAndQuery.TrimStart('/'));
+            c.Post(new Dictionary<string, string> { { "rblType", "0" } });
+            c.Post(new Dictionary<string, string> { { "rblType", "0" }, { "tbxAmount", "2" }, { "tbxBackPrice", "10.00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+            Assert.Equal("20", Convert.ToDecimal(site.Sql("select NextPrice from StuServiceSub where SubType = 0 and StuServiceID = " + service)).ToString("0.##"));
+            Assert.Equal(2m, Convert.ToDecimal(site.Sql("select Amount from StuService where StuServiceID = " + service)));
+        }
+
+        [Fact]
+        public void Refund_of_a_service_by_dates_moves_its_end_date_and_leaves_its_amount()
+        {
+            // 按时段的服务（QType 2）退费：结束日期提前，没有数量可减（上课登记页的服务列表显示数量）
+            long sid = NewStudent("时段退费生");
+            site.Sql("insert into StuService (StuServiceID, OtherFeeID, StudentID, StudentName, QType, StartDate, EndDate, Amount, NextPrice, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (21860002, 1, " + sid + ", '时段退费生', 2, '2026-12-01', '2027-03-01', 0, 300, '2026-12-01', 1, '总校', 1, '系统管理员', '2026-12-01')");
+            SiteClient c = Admin();
+            c.Get("Register/StuServiceSub.aspx?StuServiceID=21860002&StudentID=" + sid);
+            c.Post(new Dictionary<string, string> { { "rblType", "0" }, { "tbxEndDate", "2027-02-01" }, { "tbxBackPrice", "100.00" }, { "btnSave", "保 存" } });
+            Assert.Equal("2027-02-01|0", site.Sql("select substr(EndDate, 1, 10) || '|' || Amount from StuService where StuServiceID = 21860002"));
+        }
+
+        [Fact]
+        public void Finance_staff_open_the_service_and_file_pages_from_the_tabs_under_their_own_rights()
+        {
+            // 财务员（权限组只有财务）在控制面板的页签（module=2）中：服务的“使用/退费”“编辑”与档案的“查看”都在财务的权限下打开
+            long sid = NewStudent("财务页签生");
+            site.Member("cw186", 4, 0);
+            site.Sql("insert into StuService (StuServiceID, OtherFeeID, StudentID, StudentName, QType, Amount, NextPrice, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (21860001, 1, " + sid + ", '财务页签生', 1, 5, 10, '2026-12-01', 1, '总校', 1, '系统管理员', '2026-12-01')");
+            site.Sql("insert into StuFiles (StudentID, FileName, FilePath, FileSize, Extension, PostSchoolID, PostSchoolName, UserID, TrueName, DateAndTime) values (" + sid + ", '标志', '/images/logo.png', 1, '.png', 1, '总校', (select max(UserID) from Users), 'cw186', '2026-12-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("cw186", "pw1");
+            c.Get("Register/StuService.aspx?module=2&StudentID=" + sid);
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=[\"'](StuServiceSub\\.aspx[^\"']*)").Groups[1].Value));
+            Assert.Contains("其它服务处理-财务", c.Body);
+            c.Get("Register/StuService.aspx?module=2&StudentID=" + sid);
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "location.href=&quot;(PostStuService\\.aspx[^&]*(&amp;[^&]+)*?)&quot;").Groups[1].Value));
+            c.Post(new Dictionary<string, string> { { "tbxRemark", "财务改" }, { "btnSave", "保 存" } });
+            Assert.Contains("学员其它服务-财务", c.Body);
+            Assert.Contains("财务改", c.Body);
+            c.Get("Register/StuFiles.aspx?module=2&StudentID=" + sid);
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "window.open\\(&quot;(StuFileShow\\.aspx[^&]*(&amp;[^&]+)*?)&quot;").Groups[1].Value));
+            Assert.Contains("PNG", c.Body);
         }
 
         [Fact]
