@@ -527,6 +527,29 @@ namespace Tests
         }
 
         [Fact]
+        public void Event_message_of_an_enrolment_is_taken_by_the_sms_clock_at_once()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 发送时钟见到队列中没有待发的短信（并记入缓存）之后，才有事件短信排队
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (!c.Get("SMS/sys_Account_perform.aspx").Contains("短信:False") && DateTime.Now < end) System.Threading.Thread.Sleep(1000);
+            // 在短信事件设置页开启“录入学员信息后”（第 3 行），再在报名页登记一个有手机的学员
+            c.Get("SMS/sys_SendEvent.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$2" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl04$ctl02" }, { "__EVENTARGUMENT", "" }, { "GridView1$ctl04$ctl00", "录入学员信息后" },
+                { "GridView1$ctl04$ddlLockState", "1" }, { "GridView1$ctl04$tbxContent", "欢迎报名" }, { "GridView1$ctl04$ctl01", "0" }, { "ddlMBType", "0" } });
+            c.Get("Register/PostStudent.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxStudentName", "事件报名生" }, { "tbxPhone", "13821880001" }, { "rblStudentType", "1" }, { "rblSex", "1" }, { "ddlSchool", "1" },
+                { "tbxDateAndTime", "2026-12-01 08:00:00" }, { "ddlMedia", "1" }, { "ddlUser", "1" }, { "ddlConsultant", "1" }, { "ddlFingerState", "0" }, { "ddlLockState", "1" }, { "btnPost", "保 存" } });
+
+            // 时钟每 5 秒试发一次，替身网关不收，三次后转入失败记录
+            end = DateTime.Now.AddSeconds(60);
+            while ((long)site.Sql("select count(*) from SendLog where TargetNo = '13821880001'") == 0 && DateTime.Now < end) System.Threading.Thread.Sleep(1000);
+            Assert.Equal("欢迎报名", site.Sql("select Content from SendLog where TargetNo = '13821880001' and Result = 0"));
+        }
+
+        [Fact]
         public void Home_page_moves_students_up_a_grade_once_a_year_in_the_upgrade_months()
         {
             // 升级日期（UpgradeDate）在本月：首页（上次清理在 30 秒到一小时前时）把此前登记的学员升一个年级，并记下年份

@@ -50,6 +50,8 @@ namespace VELLEREN
                 List<object> s = GetValues("Student", "StudentName, Phone, SchoolID", "StudentID", StudentID);
                 if (s == null || s.Count < 3 || string.IsNullOrEmpty(s[1] as string)) return;
                 InsertSendingTran(StudentID, s[0].ToString(), s[1].ToString(), Content, DateTime.Now.AddSeconds(DelaySeconds).ToString("yyyy-MM-dd HH:mm:ss"), 1, 1, 1, 0, "系统", s[2] is int ? (int)s[2] : 0, 0, EventID);
+                // 同各发送页：排队后清除“是否有待发短信”的缓存，发送时钟随即取到
+                swq.Cache.RemoveCache("caExistSMS");
             }
 
             /// <summary>
