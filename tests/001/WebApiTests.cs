@@ -103,6 +103,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Pushed_sms_reply_is_listed_with_the_received_messages_of_the_staff_member_told_of_it()
+        {
+            site.Member("dx188", 8, 0, 142);
+            object staff = site.Sql("select UserID from Users where UserName = 'dx188'");
+            SiteClient c = new SiteClient(site);
+            c.Url = "http://127.0.0.1:" + site.Port + "/webapi/Push.asmx/PostPush";
+            // 短信回复（PushType 1，msg）：toUserID 是收到回复通知的员工
+            c.Post(new Dictionary<string, string> { { "UserName", "" }, { "Password", "" }, { "PushType", "1" }, { "action", "msg" },
+                { "DateAndTime", "2026-12-14 09:30:00" }, { "Content", "周六改到下午" }, { "Mobile", "13821880021" }, { "parm", "" }, { "toUserID", staff.ToString() }, { "fromUserID", "" } });
+            c.Login("dx188", "pw1");
+            Assert.Contains("周六改到下午", c.Get("Mobile/SMS/SmsReceive.aspx"));
+        }
+
+        [Fact]
         public void Sms_client_takes_a_queued_message_and_its_sent_result_lists_it_as_sent()
         {
             site.Sql("insert into Sending (ClientID, ClientName, TargetNo, Content, DateAndTime, UserID, TrueName, SchoolID) values (0, '家长', '13800000201', '明天上午九点上课', '2026-12-13 08:00:00', 1, '系统管理员', 1)");

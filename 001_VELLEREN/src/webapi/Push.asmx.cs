@@ -74,7 +74,7 @@ namespace VELLEREN.webapi
                                     lastHashCode = curHashCode;
                                 }
                             }
-                            db.SMSReceive.InsertSmsReceiveTran(_Mobile, _Content, _DateTime, _UserID, int.Parse(fromUserID));
+                            db.SMSReceive.InsertSmsReceiveTran(_Mobile, _Content, _DateTime, int.Parse(fromUserID), _UserID);
                             db.SMSReceive.PhoneSource ps = db.SMSReceive.GetPhoneSource(_Mobile, _UserID);
                             string guest_trueName = db.Users.GetUser(_UserID).Rows[0]["TrueName"].ToString();
                             string title = "手机用户" + (string.IsNullOrEmpty(ps.ClientName) ? _Mobile : ps.ClientName) + "给您回复了，内容是：" + _Content;
