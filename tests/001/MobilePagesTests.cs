@@ -64,6 +64,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_fee_item_page_deletes_an_item_whose_number_an_other_fee_on_a_bill_shares()
+        {
+            // 手机版收费项目用 FeeItem 表；消费明细的杂费（ProductType 2）记的是 OtherFeeID，同号不算用过
+            SiteClient c = MobileLogin();
+            c.Get("Mobile/Admin/FeeItem.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxFeeItemName", "删项" }, { "tbxPrice", "5" }, { "btnAdd", "新 增" } });
+            object id = site.Sql("select FeeItemID from FeeItem where FeeItemName = '删项'");
+            site.Sql("update FeeItem set Orders = -1 where FeeItemID = " + id);
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (21910001, " + id + ", '杂费', 2, 1, 5, 1, 0, '个')");
+            c.Get("Mobile/Admin/FeeItem.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBlock$ctl00$lbnDelete" } });
+            Assert.Equal(0L, site.Sql("select count(*) from FeeItem where FeeItemID = " + id));
+        }
+
+        [Fact]
         public void Administrator_opens_a_group_from_the_phone_group_list_to_edit_it()
         {
             SiteClient c = MobileLogin();

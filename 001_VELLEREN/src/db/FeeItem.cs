@@ -37,14 +37,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 删除收费项目；已有消费明细（ProductType 2）用它时不能删除
+            /// 删除收费项目（消费明细中 ProductType 2 的 ProductID 是 OtherFeeID，不指向此表）
             /// </summary>
             public static bool DeleteFeeItemTran(int FeeItemID)
             {
                 return RunTran(Comm =>
                 {
-                    if (getInt(Comm, "Select count(*) from BillItem where ProductType = 2 and ProductID = @FeeItemID", true, Param("@FeeItemID", OleDbType.Integer, FeeItemID)) > 0)
-                        throw new Exception("该收费项目已有消费记录，不能删除。");
                     return exc(Comm, "Delete from FeeItem where FeeItemID = @FeeItemID", true, Param("@FeeItemID", OleDbType.Integer, FeeItemID)) > 0;
                 });
             }
