@@ -45,6 +45,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Academic_staff_makes_a_lesson_package_from_the_affairs_pending_list()
+        {
+            site.Sql("insert into Course (CourseName, UnitName, UnitID, LessonMinute, Lessons, Price, CourseTypeID, CourseTypeName) values ('待建课程', '课时', 1, 45, 10, 1000, 1, '默认类别')");
+            site.Sql("insert into Student (StudentName, SchoolID, SchoolName, StudentType, UserID, DateAndTime, InsertTime) values ('待建包生', 1, '总校', 1, 1, '2026-12-01', '2026-12-01')");
+            site.Sql("insert into Bill (BillID, BillTypeID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PostSchoolID, PostSchoolName, UserID, TrueName) select 21870001, 1, max(StudentID), '待建包生', '2026-12-01', 1000, 1000, 1000, 1, '总校', 1, '系统管理员' from Student");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName, ServiceState) select 21870001, max(CourseID), '待建课程', 1, 100, 10, 1, '课时', 0 from Course");
+            // 教务员：权限组只有教务（3），权限只有学员课时包管理（70）
+            site.Member("jw3", 3, 0, 70);
+            SiteClient c = new SiteClient(site);
+            c.Login("jw3", "pw1");
+            // 教务菜单的“待建课时包”按姓名查询，“未创建课时包”打开的建课时包页仍按教务检查
+            c.Get("Class/" + Regex.Match(c.Get("frame/UserLoginInfo.aspx"), "'\\.\\./Class/(SelectCourse[^']*)'").Groups[1].Value);
+            c.Post(new Dictionary<string, string> { { "tbxStudentName", "待建包生" }, { "btnSearch", "查 询" } });
+            c.Get("Class/" + System.Net.WebUtility.HtmlDecode(Regex.Match(c.Body, "href=\"([^\"]+)\">未创建课时包").Groups[1].Value));
+            Assert.Contains("选班办理-教务", c.Body);
+        }
+
+        [Fact]
         public void Academic_staff_opens_a_student_from_the_affairs_student_list()
         {
             site.Sql("insert into Student (StudentName, SchoolID, SchoolName, StudentType, UserID, DateAndTime, InsertTime) values ('教务名单生', 1, '总校', 1, 1, '2026-12-01', '2026-12-01')");

@@ -38,7 +38,7 @@ INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID,
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2008, 3, N'教室月课表', 'Class/ClassroomTimeMonth.aspx', '', 0, 3, 83, 28);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2009, 3, N'一对一约课', 'Class/StuTime.aspx', '', 0, 3, 0, 29);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2010, 3, N'待分班学员', 'Class/SelectClass.aspx', '', 0, 3, 0, 30);
-INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2011, 3, N'待建课时包', 'Class/SelectCourse.aspx', '', 0, 3, 0, 31);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2011, 3, N'待建课时包', 'Class/SelectCourse.aspx?module=1', '', 0, 3, 0, 31);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2020, 2, N'周课程表', 'Teacher/GradeTable.aspx', '', 0, 2, 46, 20);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2021, 2, N'我的月课表', 'Teacher/TeacherTimeMonth.aspx', '', 0, 2, 46, 21);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (2022, 2, N'一对一约课', 'Teacher/StuTime.aspx', '', 0, 2, 46, 22);

@@ -167,6 +167,7 @@ public class SelectCourse : autoUserInfo
 			para.Add("SchoolID", ddlSchool.SelectedValue);
 			para.Add("CourseID", ddlCourse.SelectedValue);
 			para.Add("CourseTypeID", ddlCourseType.SelectedValue);
+			para.Add("module", (int)ModuleType);
 			// Sends the browser to the URL rebuilt from the filters. The results are drawn by
 			// Page_Load on that request, not in this handler.
 			para.Go();
