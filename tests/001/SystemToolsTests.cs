@@ -91,6 +91,15 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_role_list_opens_the_fields_of_a_role()
+        {
+            SiteClient c = Admin();
+            c.Get("Admin/StuRole.aspx");
+            c.Get("Admin/" + Regex.Match(c.Body, "href='([^']+)'>报名表字段<").Groups[1].Value);
+            Assert.Contains("<span id=\"labRoleName\">普通学员</span>", c.Body);
+        }
+
+        [Fact]
         public void Fields_left_out_for_a_student_role_are_hidden_on_the_registration_form()
         {
             SiteClient c = Admin();

@@ -20,6 +20,7 @@
                 <asp:TemplateField HeaderText="排序"><ItemTemplate><asp:LinkButton ID="btnUp" runat="server" CommandName="Up">上移</asp:LinkButton> <asp:LinkButton ID="btnDo" runat="server" CommandName="Do">下移</asp:LinkButton></ItemTemplate></asp:TemplateField>
                 <asp:CommandField ShowEditButton="True" HeaderText="编辑" />
                 <asp:TemplateField HeaderText="删除"><ItemTemplate><asp:LinkButton ID="lbnDelete" runat="server" CommandName="Delete" OnClientClick="return confirm('确定删除吗？');">删除</asp:LinkButton></ItemTemplate></asp:TemplateField>
+                <asp:TemplateField HeaderText="字段"><ItemTemplate><a href='SetStuField.aspx?StuRoleID=<%# Eval("StuRoleID") %>'>报名表字段</a></ItemTemplate></asp:TemplateField>
             </Columns>
         </asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
