@@ -136,6 +136,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Campus_list_opens_the_courses_of_a_campus()
+        {
+            SiteClient c = Admin();
+            c.Get("Admin/School.aspx");
+            c.Get("Admin/" + System.Net.WebUtility.HtmlDecode(Regex.Match(c.Body, "href=\"([^\"]+)\">课程<").Groups[1].Value));
+            Assert.Contains("<span id=\"labSchoolName\">总校</span>", c.Body);
+            Assert.Contains("href=\"School.aspx\">返回<", c.Body);
+        }
+
+        [Fact]
         public void Course_list_of_a_campus_shows_the_courses_chosen_for_it()
         {
             site.Sql("insert into Course (CourseName, CourseTypeID, CourseTypeName, UnitID, UnitName, LessonMinute, Lessons, Price) values ('校区书法', 1, '默认类别', 1, '课时', 45, 20, 900)");

@@ -41,6 +41,7 @@
                     </asp:DropDownList></EditItemTemplate>
                 </asp:TemplateField>
                 <asp:HyperLinkField HeaderText="用户" Text="用户" DataNavigateUrlFields="SchoolID" DataNavigateUrlFormatString="SchoolUsers.aspx?SchoolID={0}" />
+                <asp:HyperLinkField HeaderText="课程" Text="课程" DataNavigateUrlFields="SchoolID" DataNavigateUrlFormatString="SchoolCourses.aspx?SchoolID={0}&amp;GetURL=School.aspx" />
                 <asp:TemplateField HeaderText="排序">
                     <ItemTemplate><asp:LinkButton ID="btnUp" runat="server" CommandName="Up" Text="↑"></asp:LinkButton> <asp:LinkButton ID="btnDo" runat="server" CommandName="Do" Text="↓"></asp:LinkButton></ItemTemplate>
                 </asp:TemplateField>
