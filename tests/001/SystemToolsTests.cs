@@ -107,8 +107,8 @@ namespace Tests
             Dictionary<string, string> fields = new Dictionary<string, string> { { "btnSave", "保 存" } };
             foreach (Match m in Regex.Matches(c.Body, "name=\"(cblField\\$\\d+)\"[^>]*value=\"(\\d+)\""))
             {
-                // 不选 QQ（第 18 行）
-                if (m.Groups[2].Value != "18") fields[m.Groups[1].Value] = m.Groups[2].Value;
+                // 不选 QQ（第 18 行）与状态（第 58 行）
+                if (m.Groups[2].Value != "18" && m.Groups[2].Value != "58") fields[m.Groups[1].Value] = m.Groups[2].Value;
             }
             c.Post(fields);
             string states = (string)site.Sql("select FieldStates from StuRole where StuRoleID = 1");
@@ -118,6 +118,7 @@ namespace Tests
             c.Get("Register/PostStudent.aspx");
             Assert.Contains("id=\"tr_19\"", c.Body);
             Assert.DoesNotContain("id=\"tr_18\"", c.Body);
+            Assert.DoesNotContain("id=\"tr_58\"", c.Body);
         }
 
         [Fact]

@@ -1,8 +1,8 @@
 -- 13-register.sql：学员报名与档案、选班、异动与请假（A07/A08/A09）。
--- 学员角色的字段配置：FieldStates 为报名表中显示的行号（逗号分隔；0–57 为 tr_0–tr_57，101–105 为自定义字段）。
+-- 学员角色的字段配置：FieldStates 为报名表中显示的行号（逗号分隔；0–58 为 tr_0–tr_58，101–105 为自定义字段）。
 -- 默认角色“普通学员”显示全部基本字段。
 ALTER TABLE StuRole ADD FieldStates nvarchar(1000) NULL;
-UPDATE StuRole SET FieldStates = N'0,1,2,3,4,5,6,7,8,9,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,27,28,29,30,31,32,33,34,35,36,37,38,39,40,41,42,43,44,45,46,47,48,49,50,51,52,53,54,55,56,57' WHERE DefaultRole = 1;
+UPDATE StuRole SET FieldStates = N'0,1,2,3,4,5,6,7,8,9,10,11,12,13,14,15,16,17,18,19,20,21,22,23,24,25,26,27,28,29,30,31,32,33,34,35,36,37,38,39,40,41,42,43,44,45,46,47,48,49,50,51,52,53,54,55,56,57,58' WHERE DefaultRole = 1;
 -- 学员与班级的自定义字段（Custom1–Custom5）：CustomIndex 1–5，CustomState 1 为启用，CustomWidth 为输入框宽度（像素）。
 CREATE TABLE IF NOT EXISTS CustomFields (
     CustomID int IDENTITY(1,1) PRIMARY KEY,

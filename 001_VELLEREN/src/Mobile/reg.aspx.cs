@@ -350,7 +350,7 @@ namespace VELLEREN.Mobile
             }
 
             Control c;
-            for (int i = 0; i < 58; i++)
+            for (int i = 0; i <= 58; i++)
             {
                 c = this.Page.FindControl("tr_" + i);
                 if (c != null)

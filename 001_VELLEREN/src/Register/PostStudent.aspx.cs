@@ -859,7 +859,7 @@ namespace VELLEREN.Register
             StringID sid = new StringID();
             if (!string.IsNullOrEmpty(states))
                 sid = new StringID(states);
-            for (int i = 0; i < 58; i++)
+            for (int i = 0; i <= 58; i++)
             {
                 (Page.FindControl("tr_" + i) as HtmlTableRow).Visible = sid.Items.Contains(i);
             }

@@ -228,7 +228,7 @@ namespace VELLEREN.Mobile.Student
                 sets = new StringID(fieldStates);
             }
 
-            for (int i = 0; i < 58; i++)
+            for (int i = 0; i <= 58; i++)
             {
                 if (i == 0)
                 {
