@@ -91,6 +91,15 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_role_list_opens_the_fields_of_a_role()
+        {
+            SiteClient c = Admin();
+            c.Get("Admin/StuRole.aspx");
+            c.Get("Admin/" + Regex.Match(c.Body, "href='([^']+)'>报名表字段<").Groups[1].Value);
+            Assert.Contains("<span id=\"labRoleName\">普通学员</span>", c.Body);
+        }
+
+        [Fact]
         public void Fields_left_out_for_a_student_role_are_hidden_on_the_registration_form()
         {
             SiteClient c = Admin();
@@ -98,8 +107,8 @@ namespace Tests
             Dictionary<string, string> fields = new Dictionary<string, string> { { "btnSave", "保 存" } };
             foreach (Match m in Regex.Matches(c.Body, "name=\"(cblField\\$\\d+)\"[^>]*value=\"(\\d+)\""))
             {
-                // 不选 QQ（第 18 行）
-                if (m.Groups[2].Value != "18") fields[m.Groups[1].Value] = m.Groups[2].Value;
+                // 不选 QQ（第 18 行）与状态（第 58 行）
+                if (m.Groups[2].Value != "18" && m.Groups[2].Value != "58") fields[m.Groups[1].Value] = m.Groups[2].Value;
             }
             c.Post(fields);
             string states = (string)site.Sql("select FieldStates from StuRole where StuRoleID = 1");
@@ -109,6 +118,7 @@ namespace Tests
             c.Get("Register/PostStudent.aspx");
             Assert.Contains("id=\"tr_19\"", c.Body);
             Assert.DoesNotContain("id=\"tr_18\"", c.Body);
+            Assert.DoesNotContain("id=\"tr_58\"", c.Body);
         }
 
         [Fact]
@@ -124,6 +134,16 @@ namespace Tests
             c.Get("Register/Class.aspx?ClassID=20269901");
             Assert.Contains("乐器等级", c.Body);
             Assert.Contains("八级证书", c.Body);
+        }
+
+        [Fact]
+        public void Campus_list_opens_the_courses_of_a_campus()
+        {
+            SiteClient c = Admin();
+            c.Get("Admin/School.aspx");
+            c.Get("Admin/" + System.Net.WebUtility.HtmlDecode(Regex.Match(c.Body, "href=\"([^\"]+)\">课程<").Groups[1].Value));
+            Assert.Contains("<span id=\"labSchoolName\">总校</span>", c.Body);
+            Assert.Contains("href=\"School.aspx\">返回<", c.Body);
         }
 
         [Fact]
