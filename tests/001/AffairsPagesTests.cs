@@ -77,6 +77,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Academic_staff_add_a_lesson_package_from_the_bought_items_tab_and_return_to_the_package_list()
+        {
+            // 教务员（教务组，学员课时包管理 70）在学员控制面板的已购项目页签（module=1）为买的课程建课时包，保存后回到课时包页签，仍在教务的权限下
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, LessonMinute, Orders, LockState, UnitID, UnitName) values (21960001, '钢琴', 1, 100, 45, 1, 1, 1, '课时')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21960001, '教务课包生', 1, '总校', 1, 1, '2026-12-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (21960001, 21960001, '教务课包生', '2026-12-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (21960001, 21960001, 21960001, '钢琴', 1, 1, 100, 10, 1, '课时')");
+            site.Member("jw196", 3, 0, 70);
+            SiteClient c = new SiteClient(site);
+            c.Login("jw196", "pw1");
+            c.Get("Register/StuProduct.aspx?module=1&StudentID=21960001");
+            c.Get("Register/" + System.Net.WebUtility.HtmlDecode(Regex.Match(c.Body, "(PostStuCourse\\.aspx[^\"']+)").Groups[1].Value));
+            c.Post(new Dictionary<string, string> { { "tbxTitle", "教务钢琴包" }, { "tbxStartDate", "2026-12-01" }, { "tbxEndDate", "2027-12-01" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+            Assert.Equal(1L, site.Sql("select count(*) from StuCourse where Title = '教务钢琴包' and StudentID = 21960001"));
+            Assert.DoesNotContain("您没有此模块的权限", c.Body);
+            Assert.Contains("教务钢琴包", c.Body);
+        }
+
+        [Fact]
         public void Account_is_added_then_edited_with_remark_and_lock_state()
         {
             SiteClient c = new SiteClient(site);

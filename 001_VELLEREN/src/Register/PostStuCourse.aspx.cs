@@ -250,7 +250,7 @@ namespace VELLEREN.Register
 
 					// The StudentID is taken from the query string, so both branches return to the
 					// list of the same student.
-					swq.Web.Goto("StuCourse.aspx?StudentID="+Request.QueryString["StudentID"]);      
+					swq.Web.Goto("StuCourse.aspx?StudentID="+Request.QueryString["StudentID"] + "&module=" + (int)ModuleType);      
                 }
                 else
                 {
@@ -265,7 +265,7 @@ namespace VELLEREN.Register
                     string logWord = string.Format("<员工>于<日期>编辑了课时包{0}，隶属于学员{1}。",Convert.ToInt32(Request.QueryString["StuCourseID"]), sName);
                     swq.Web.InsertSysLog(logWord, false, UserEvent.Update);
 
-                    swq.Web.Goto("StuCourse.aspx?StudentID="+Request.QueryString["StudentID"]);  
+                    swq.Web.Goto("StuCourse.aspx?StudentID="+Request.QueryString["StudentID"] + "&module=" + (int)ModuleType);  
                 }
             }
         }
