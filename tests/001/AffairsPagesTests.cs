@@ -96,6 +96,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Academic_staff_edit_an_enrolment_from_the_class_choice_tab_and_keep_their_buttons_on_the_class_list()
+        {
+            // 教务员（教务组，学员选班处理 72 与选班处理 84）在学员控制面板的选班页签编辑选班，保存后到的选班列表（Register/StuClass）按教务的权限给出编辑、删除
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21960002, '教务改班生', 1, '总校', 1, 1, '2026-12-01')");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons, PlanCount) values (21960002, '教务改班', 0, '钢琴', 0, 1, '系统管理员', 1, '总校', '2026-12-01', 20, 10)");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, UnitPrice, QType, DateAndTime, InsertTime, SchoolID, SchoolName, PostSchoolID, PostSchoolName, UserID, TrueName) values (21960002, 21960002, '教务改班生', 21960002, '教务改班', 1, 10, 100, 1, '2026-12-01', '2026-12-01', 1, '总校', 1, '总校', 1, '系统管理员')");
+            site.Member("jw196b", 3, 0, 72, 84);
+            SiteClient c = new SiteClient(site);
+            c.Login("jw196b", "pw1");
+            c.Get("Affairs/StuClass.aspx?StudentID=21960002");
+            c.Get("Register/" + System.Net.WebUtility.HtmlDecode(Regex.Match(c.Body, "href=\"\\.\\./Register/(PostStuClass[^\"]+)\"").Groups[1].Value));
+            c.Post(new Dictionary<string, string> { { "tbxRemark", "教务改备注" }, { "btnSave", "保 存" } });
+            Assert.Equal("教务改备注", site.Sql("select Remark from StuClass where StuClassID = 21960002"));
+            Assert.Contains("Delete$0", c.Body);
+        }
+
+        [Fact]
         public void Account_is_added_then_edited_with_remark_and_lock_state()
         {
             SiteClient c = new SiteClient(site);

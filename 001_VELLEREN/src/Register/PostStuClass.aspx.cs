@@ -310,7 +310,7 @@ namespace VELLEREN.Register
                         , Convert.ToInt32(Request.QueryString["StuClassID"])
                         , studentname);
                     swq.Web.InsertSysLog(str , false, UserEvent.Update);
-                    swq.Web.Goto("StuClass.aspx?StudentID=" + Request.QueryString["StudentID"]);
+                    swq.Web.Goto("StuClass.aspx?StudentID=" + Request.QueryString["StudentID"] + "&module=" + (int)ModuleType);
                 }
             }
         }
