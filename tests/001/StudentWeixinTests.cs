@@ -538,7 +538,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// 本机代替微信服务器的 HttpListener（答 access_token、jsapi ticket 与发送成功），port 为其端口
+        /// 本机代替微信服务器的 HttpListener（答 access_token、jsapi ticket、发送成功与网页授权的用户 o-wx），port 为其端口
         /// </summary>
         internal static HttpListener Listen(out int port)
         {
@@ -551,7 +551,7 @@ namespace Tests
             wx.Start();
             new Thread(() =>
             {
-                byte[] b = Encoding.UTF8.GetBytes("{\"access_token\":\"t\",\"errcode\":\"0\",\"ticket\":\"k\"}");
+                byte[] b = Encoding.UTF8.GetBytes("{\"access_token\":\"t\",\"errcode\":\"0\",\"ticket\":\"k\",\"openid\":\"o-wx\",\"sex\":\"1\"}");
                 while (wx.IsListening)
                 {
                     try { HttpListenerContext x = wx.GetContext(); x.Response.OutputStream.Write(b, 0, b.Length); x.Response.Close(); } catch (HttpListenerException) { }
@@ -590,6 +590,21 @@ namespace Tests
             {
                 wx.Stop();
             }
+        }
+
+        [Fact]
+        public void Wechat_user_already_bound_binds_a_second_student_with_the_bind_scan()
+        {
+            Run((site, c) =>
+            {
+                site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Password) values (21940002, '二宝', 1, '总校', 'pw2')");
+                site.Sql("insert into wx_Users (OpenID, CID, CName, Password, UserType) values ('o-wx', 21590061, '微信签到生', 'pw1', 1)");
+                // 扫码绑定（weixin/bindwx、loginv 的 oauth_login.ashx?action=bind）经微信授权回到绑定页：已绑定的微信号再绑定一名学员
+                SiteClient p = new SiteClient(site);
+                p.Get("weixin/oauth_response.aspx?action=bind&code=c1");
+                p.Post(new Dictionary<string, string> { { "tbxUserName", "21940002" }, { "tbxPassword", "pw2" }, { "btnPost", "绑 定" } });
+                Assert.Equal(1L, site.Sql("select count(*) from wx_Users where OpenID = 'o-wx' and CID = 21940002 and UserType = 1"));
+            });
         }
 
         [Fact]

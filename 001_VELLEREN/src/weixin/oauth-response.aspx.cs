@@ -84,6 +84,9 @@ namespace VELLEREN.WeiXin
                             Response.Cookies["country_" + swq.Partition].Value = Server.UrlEncode(userInfo.country);
                             Response.Redirect("voucher.aspx?recommend=" + userInfo.unionid);
                             break;
+                        case "bind":
+                            //扫码绑定：已绑定的微信号也留在本页再绑定帐号，不自动登录
+                            break;
                         default:
                             wxData = db.WeiXin.GetWXUsers(userInfo.openid ?? "", userInfo.unionid ?? "");
                             if (wxData.Rows.Count > 0)
