@@ -608,6 +608,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Staff_signing_in_through_WeChat_keeps_the_campus_chosen_on_the_phone()
+        {
+            Run((site, c) =>
+            {
+                site.Member("wx21940003", 1, 0);
+                object uid = site.Sql("select UserID from Users where UserName = 'wx21940003'");
+                // 员工的用户组在全局（0）与总校（1）；手机首页上选过总校（Mobile/frame/index 记下 DefaultSchoolID）
+                site.Sql("insert into GroupUsers (UserGroupID, UserID, SchoolID) values ((select max(UserGroupID) from UserGroup), " + uid + ", 1)");
+                site.Sql("insert into wx_Users (OpenID, CID, CName, Password, UserType) values ('o-wx', " + uid + ", 'wx21940003', 'pw1', 3)");
+                SiteClient p = new SiteClient(site);
+                p.Cookies.Add(new Cookie("DefaultSchoolID", "1", "/", "127.0.0.1"));
+                p.Get("weixin/oauth_response.aspx?code=c2");
+                Assert.Contains("<option selected=\"selected\" value=\"1\">总校</option>", p.Body);
+            });
+        }
+
+        [Fact]
         public void Student_opens_the_WeChat_sign_in_page_with_the_places_of_the_schools()
         {
             Run((site, c) =>

@@ -320,7 +320,7 @@ namespace VELLEREN.WeiXin
                 cSchoolID = swq.Tools.GetInt(ckSchoolID.Value);
             }
 
-            if (NormalSchool(cSchoolID))
+            if (!NormalSchool(cSchoolID))
             {
                 cSchoolID = -1;
             }
