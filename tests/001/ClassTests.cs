@@ -384,6 +384,28 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_editing_a_wallet_paid_attendance_charges_the_lessons_of_the_row()
+        {
+            // 老师（只有老师工作台的查看班级、给自己学员考勤、编辑学员考勤）在点名页把从钱包扣费的考勤改为 1 课时：课价与钱包扣款按该行的课时乘单价
+            site.Member("js198", 2, 0, 45, 50, 53);
+            string day = DateTime.Today.ToString("yyyy-MM-dd");
+            SeedEnrolment(21980001, "钱包考勤班", "钢琴", 0, "一号教室", "2026-03-02");
+            site.Sql("update Class set TeacherID = (select UserID from Users where UserName = 'js198') where ClassID = 21980001");
+            site.Sql("insert into LessonTime (LessonTimeID, ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (21980001, 21980001, '第一课', '" + day + " 08:00:00', '" + day + " 09:30:00', 2, 1, 1, '系统管理员', 0)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, AvailableMoney) values (21980001, '钱包考勤生', 1, '总校', 1000)");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, UnitPrice, QType, DateAndTime, SchoolID, SchoolName) values (21980001, 21980001, '钱包考勤生', 21980001, '钱包考勤班', 1, 10, 100, 1, '2026-03-01', 1, '总校')");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMoney, DateAndTime) values (21980001, '钱包考勤生', 1, '交费', 1, 1000, '2026-03-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("js198", "pw1");
+            c.Get("Class/Attend.aspx?module=3&ClassID=21980001&LessonTimeID=21980001");
+            RollCall(c, 21980001, "1");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl00" }, { "__EVENTARGUMENT", "" }, { "GridView1$ctl02$ddlAtStateID", "1" }, { "GridView1$ctl02$tbxCurrentLessons", "1" }, { "GridView1$ctl02$tbxRemark", "" } });
+            Assert.Equal("1|100", site.Sql("select printf('%g|%g', Lessons, Price) from Attend where StuClassID = 21980001"));
+            Assert.Equal(-100m, Convert.ToDecimal(site.Sql("select PayMoney from Payment where PaymentID = (select PaymentID from Attend where StuClassID = 21980001)")));
+        }
+
+        [Fact]
         public void Class_control_panel_without_module_opens_its_pages_for_affairs()
         {
             SeedEnrolment(20260010, "钢琴10班", "钢琴", 0, "一号教室", "2026-10-01");

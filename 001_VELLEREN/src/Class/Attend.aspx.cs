@@ -324,14 +324,14 @@ namespace VELLEREN.Class
             if (swq.TeacherAttendStuCourse != 2 && ModuleType == ModuleType.Teacher)
             {
                 // For teachers, a StuCourseID of 0 means a manually entered fee. The posted price
-                // is then replaced by the page's lesson-count box times the unit price: 2 × 75.5
+                // is then replaced by the row's lesson count times the unit price: 2 × 75.5
                 // gives "151.00". The decimal cast throws if no row or a NULL price comes back.
                 if (swq.Tools.GetInt(tbxStuCourseID.Text, 0) == 0)
                 {
                     //Update。StuCourseID=0视为：手工录入考勤费用。
                     //服务器端重新计算，防止Bug被Cheat。(仅老师端有效，教务有特权)
                     decimal UnitPrice = (decimal)pi.db.getValue("Select StuClass.UnitPrice from StuClass,Attend where StuClass.StuClassID = Attend.StuClassID and Attend.AttendID = " + AttendID);
-                    tbxPrice.Text = (swq.Tools.GetDecimal(tbxLessons.Text) * UnitPrice).ToString("f2");
+                    tbxPrice.Text = (CurrentLessons * UnitPrice).ToString("f2");
                 }
             }
 
