@@ -398,6 +398,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Fee_item_edited_from_the_finance_list_keeps_its_bill_item()
+        {
+            // 财务员在收费项目列表（Finance/StuFeeItem）中“编辑”保存后，收费项仍属它的消费明细（BillItemID 不被清零）
+            long stu = NewStudent("收费项编辑生");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName) values (21950001, 21950001, 1, '校车费', 2, 10, 4, '次')");
+            site.Sql("insert into StuFeeItem (StuFeeItemID, FeeItemID, BillItemID, StudentID, StudentName, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (21950001, 1, 21950001, " + stu + ", '收费项编辑生', '2026-03-01', '2026-04-01', 4, '2026-03-01', 10, '', 1, '总校', 1, '系统管理员', '2026-03-01')");
+            site.Member("cw195", 4, 0);
+            SiteClient c = new SiteClient(site);
+            c.Login("cw195", "pw1");
+            c.Get("Finance/StuFeeItem.aspx?StudentID=" + stu);
+            c.Get("Finance/" + Href(c.Body, "编辑"));
+            c.Post(new Dictionary<string, string> { { "tbxStartDate", "2026-03-01" }, { "tbxEndDate", "2026-05-01" }, { "tbxAmount", "4" }, { "tbxNextPrice", "10" }, { "tbxRemark", "改期" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+
+            Assert.Equal("21950001|改期", site.Sql("select BillItemID || '|' || Remark from StuFeeItem where StuFeeItemID = 21950001"));
+        }
+
+        [Fact]
         public void Finance_class_choice_of_a_bill_item_opens_the_choice_with_the_items_course()
         {
             // 已选班的课单行“已选班”→ Finance/StuClass 的“选 班”带上该行的课程与明细到 Register/PostStuClass

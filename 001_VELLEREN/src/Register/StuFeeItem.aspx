@@ -19,7 +19,7 @@
                 <asp:BoundField DataField="PostSchoolName" HeaderText="报名点" />
                 <asp:BoundField DataField="TrueName" HeaderText="录入员" />
                 <asp:TemplateField HeaderText="编辑">
-                    <ItemTemplate><div id="divEdit" runat="server" class="lab_button_sub"><asp:HyperLink ID="hlkEdit" runat="server" Text="编辑" NavigateUrl='<%# "PostStuFeeItem.aspx?StudentID=" + Eval("StudentID") + "&StuFeeItemID=" + Eval("StuFeeItemID") %>'></asp:HyperLink></div></ItemTemplate>
+                    <ItemTemplate><div id="divEdit" runat="server" class="lab_button_sub"><asp:HyperLink ID="hlkEdit" runat="server" Text="编辑" NavigateUrl='<%# "PostStuFeeItem.aspx?StudentID=" + Eval("StudentID") + "&BillItemID=" + Eval("BillItemID") + "&StuFeeItemID=" + Eval("StuFeeItemID") %>'></asp:HyperLink></div></ItemTemplate>
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="删除">
                     <ItemTemplate><div id="divDelete" runat="server" class="lab_button_sub"><asp:LinkButton ID="lbnDelete" runat="server" CommandName="Delete" Text="删除" OnClientClick="return confirm('确定删除吗？');"></asp:LinkButton></div></ItemTemplate>
