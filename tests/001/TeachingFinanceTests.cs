@@ -365,6 +365,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_clerk_refunds_a_ticked_item_on_the_finance_out_bill()
+        {
+            // 财务员（只有财务权限）在消费明细（Finance/StuProduct）勾选一项“退 费”，到财务的退费单（Finance/PostOutBill），不被前台的页面拒绝
+            long stu = NewStudent("财务勾选退费生");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, BillTypeID) values (21950002, " + stu + ", '财务勾选退费生', '2026-03-01', 20, 20, 1, '总校', 1, '系统管理员', 1)");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, UnitID, UnitName, ServiceState) values (21950002, 21950002, 1, '勾选校车', 2, 10, 2, 0, 1, '次', 0)");
+            site.Member("cw195b", 4, 0, 94);
+            SiteClient c = new SiteClient(site);
+            c.Login("cw195b", "pw1");
+            c.Get("Finance/StuProduct.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { Regex.Match(c.Body, "name=\"([^\"]+)\"[^>]*value=\"21950002\"").Groups[1].Value, "21950002" }, { "btnBack", "退 费" } });
+            Assert.Contains("Finance/PostOutBill.aspx", c.Url);
+            Assert.Contains("勾选校车", c.Body);
+        }
+
+        [Fact]
         public void Unpaid_bill_opened_in_the_list_shows_its_items_under_its_row()
         {
             long stu = NewStudent("暂不付学员");

@@ -185,7 +185,7 @@ namespace VELLEREN.Finance
             }
             // This redirects even when nothing is ticked; ids.Ids is then whatever StringID gives
             // for an empty list.
-            Response.Redirect(string.Format("../Register/PostOutBill.aspx?StudentID={0}&BillItemID={1}&GetUrl={2}", Request.QueryString["StudentID"], ids.Ids, swq.Web.PathAndQuery()));
+            Response.Redirect(string.Format("PostOutBill.aspx?StudentID={0}&BillItemID={1}&GetUrl={2}", Request.QueryString["StudentID"], ids.Ids, swq.Web.PathAndQuery()));
         }
 
         protected void GridView1_RowCommand(object sender, GridViewCommandEventArgs e)
