@@ -381,6 +381,26 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_clerk_edits_a_refund_from_the_students_bill_list()
+        {
+            // 财务员（只有财务权限）退货后，在学员消费单（Register/StuBill?module=2）打开退货单的“编辑”（PostOutBill，module=2）并保存，不被前台的权限拒绝
+            long stu = NewStudent("财务改退单生");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, BillTypeID, PayMethodID, PaymentState, InsertTime) values (21950003, " + stu + ", '财务改退单生', '2026-03-01', 10, 10, 1, '总校', 1, '系统管理员', 1, 1, 1, '2026-03-01')");
+            site.Sql("insert into OtherFee (OtherFeeID, OtherFeeName, QType, UnitName, Price, Orders) values (21950003, '退单校车', 1, '次', 10, 9)");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, UnitID, UnitName) values (21950003, 21950003, 21950003, '退单校车', 2, 10, 1, 0, 1, '次')");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, BillID) values (" + stu + ", '财务改退单生', 1, '交费', 1, '现金', 10, '2026-03-01', 21950003), (" + stu + ", '财务改退单生', 5, '业务扣费', 2, '钱包', -10, '2026-03-01', 21950003)");
+            site.Member("cw195c", 4, 0, 94);
+            SiteClient c = new SiteClient(site);
+            c.Login("cw195c", "pw1");
+            c.Get("Finance/PostOutBill.aspx?StudentID=" + stu + "&BillItemID=21950003");
+            c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            c.Get("Register/StuBill.aspx?module=2&StudentID=" + stu);
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(PostOutBill\\.aspx[^\"]*)\"").Groups[1].Value));
+            c.Post(new Dictionary<string, string> { { "tbxRemark", "财务改" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "更新" } });
+            Assert.Equal("财务改", site.Sql("select Remark from Bill where BillTypeID = 0 and StudentID = " + stu));
+        }
+
+        [Fact]
         public void Unpaid_bill_opened_in_the_list_shows_its_items_under_its_row()
         {
             long stu = NewStudent("暂不付学员");

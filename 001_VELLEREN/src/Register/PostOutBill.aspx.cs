@@ -16,8 +16,15 @@ namespace VELLEREN.Register
 	{
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
-			//录入员权限
-			CallPurviewGroup(PurviewGroup.咨询报名权限);
+			//录入员权限（财务的学员消费单带 module=2 打开，按财务权限）
+			if (ModuleType != VELLEREN.ModuleType.Finance)
+			{
+				CallPurviewGroup(PurviewGroup.咨询报名权限);
+			}
+			else
+			{
+				CallPurviewGroup(PurviewGroup.财务管理权限);
+			}
 
 			//将隐藏域自增ID改为灰色
 			if (!swq.CustomID)
