@@ -334,6 +334,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_bill_short_of_the_wallet_offers_the_finance_wallet_top_up()
+        {
+            // 财务开单（Register/PostSellBill?module=2）钱包不足应付时的“充值”打开财务的钱包页（module=2），不被前台的权限拒绝
+            long stu = NewStudent("财务充值生");
+            site.Sql("update Student set AvailableMoney = 5 where StudentID = " + stu);
+            site.Member("cw195d", 4, 0, 93, 94);
+            SiteClient c = new SiteClient(site);
+            c.Login("cw195d", "pw1");
+            c.Get("Register/PostSellBill.aspx?module=2&StudentID=" + stu);
+            Dictionary<string, string> f = new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlProductType", "1$0" }, { "__EVENTTARGET", "ddlProductType" } };
+            c.Post(f);
+            f["ddlProduct"] = "1";
+            f["__EVENTTARGET"] = "ddlProduct";
+            c.Post(f);
+            f["__EVENTTARGET"] = "";
+            c.Post(new Dictionary<string, string>(f) { { "tbxAmount", "1" }, { "tbxUnitPrice", "100" }, { "btnAddItem", "增 加" } });
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "data-url=\"([^\"]*StuPayment[^\"]*)\"").Groups[1].Value));
+            Assert.Contains("钱包管理-财务", c.Body);
+        }
+
+        [Fact]
         public void Finance_clerk_pays_a_bill_and_goes_on_to_its_payments()
         {
             long stu = NewStudent("财务收款学员");
@@ -370,12 +391,13 @@ namespace Tests
             // 财务员（只有财务权限）在消费明细（Finance/StuProduct）勾选一项“退 费”，到财务的退费单（Finance/PostOutBill），不被前台的页面拒绝
             long stu = NewStudent("财务勾选退费生");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, BillTypeID) values (21950002, " + stu + ", '财务勾选退费生', '2026-03-01', 20, 20, 1, '总校', 1, '系统管理员', 1)");
-            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, UnitID, UnitName, ServiceState) values (21950002, 21950002, 1, '勾选校车', 2, 10, 2, 0, 1, '次', 0)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, UnitID, UnitName, ServiceState) values (21950002, 1, '勾选校车', 2, 10, 2, 0, 1, '次', 0)");
+            string item = site.Sql("select BillItemID from BillItem where BillID = 21950002").ToString();
             site.Member("cw195b", 4, 0, 94);
             SiteClient c = new SiteClient(site);
             c.Login("cw195b", "pw1");
             c.Get("Finance/StuProduct.aspx?StudentID=" + stu);
-            c.Post(new Dictionary<string, string> { { Regex.Match(c.Body, "name=\"([^\"]+)\"[^>]*value=\"21950002\"").Groups[1].Value, "21950002" }, { "btnBack", "退 费" } });
+            c.Post(new Dictionary<string, string> { { Regex.Match(c.Body, "name=\"([^\"]+)\"[^>]*value=\"" + item + "\"").Groups[1].Value, item }, { "btnBack", "退 费" } });
             Assert.Contains("Finance/PostOutBill.aspx", c.Url);
             Assert.Contains("勾选校车", c.Body);
         }
@@ -386,13 +408,13 @@ namespace Tests
             // 财务员（只有财务权限）退货后，在学员消费单（Register/StuBill?module=2）打开退货单的“编辑”（PostOutBill，module=2）并保存，不被前台的权限拒绝
             long stu = NewStudent("财务改退单生");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, BillTypeID, PayMethodID, PaymentState, InsertTime) values (21950003, " + stu + ", '财务改退单生', '2026-03-01', 10, 10, 1, '总校', 1, '系统管理员', 1, 1, 1, '2026-03-01')");
-            site.Sql("insert into OtherFee (OtherFeeID, OtherFeeName, QType, UnitName, Price, Orders) values (21950003, '退单校车', 1, '次', 10, 9)");
-            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, UnitID, UnitName) values (21950003, 21950003, 21950003, '退单校车', 2, 10, 1, 0, 1, '次')");
+            site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('退单校车', 1, '次', 10, 9)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, UnitID, UnitName) select 21950003, OtherFeeID, '退单校车', 2, 10, 1, 0, 1, '次' from OtherFee where OtherFeeName = '退单校车'");
             site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, BillID) values (" + stu + ", '财务改退单生', 1, '交费', 1, '现金', 10, '2026-03-01', 21950003), (" + stu + ", '财务改退单生', 5, '业务扣费', 2, '钱包', -10, '2026-03-01', 21950003)");
             site.Member("cw195c", 4, 0, 94);
             SiteClient c = new SiteClient(site);
             c.Login("cw195c", "pw1");
-            c.Get("Finance/PostOutBill.aspx?StudentID=" + stu + "&BillItemID=21950003");
+            c.Get("Finance/PostOutBill.aspx?StudentID=" + stu + "&BillItemID=" + site.Sql("select BillItemID from BillItem where BillID = 21950003"));
             c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
             c.Get("Register/StuBill.aspx?module=2&StudentID=" + stu);
             c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(PostOutBill\\.aspx[^\"]*)\"").Groups[1].Value));
@@ -438,8 +460,8 @@ namespace Tests
         {
             // 财务员在收费项目列表（Finance/StuFeeItem）中“编辑”保存后，收费项仍属它的消费明细（BillItemID 不被清零）
             long stu = NewStudent("收费项编辑生");
-            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName) values (21950001, 21950001, 1, '校车费', 2, 10, 4, '次')");
-            site.Sql("insert into StuFeeItem (StuFeeItemID, FeeItemID, BillItemID, StudentID, StudentName, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (21950001, 1, 21950001, " + stu + ", '收费项编辑生', '2026-03-01', '2026-04-01', 4, '2026-03-01', 10, '', 1, '总校', 1, '系统管理员', '2026-03-01')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName) values (21950001, 1, '校车费', 2, 10, 4, '次')");
+            site.Sql("insert into StuFeeItem (FeeItemID, BillItemID, StudentID, StudentName, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) select 1, BillItemID, " + stu + ", '收费项编辑生', '2026-03-01', '2026-04-01', 4, '2026-03-01', 10, '', 1, '总校', 1, '系统管理员', '2026-03-01' from BillItem where BillID = 21950001");
             site.Member("cw195", 4, 0);
             SiteClient c = new SiteClient(site);
             c.Login("cw195", "pw1");
@@ -447,7 +469,7 @@ namespace Tests
             c.Get("Finance/" + Href(c.Body, "编辑"));
             c.Post(new Dictionary<string, string> { { "tbxStartDate", "2026-03-01" }, { "tbxEndDate", "2026-05-01" }, { "tbxAmount", "4" }, { "tbxNextPrice", "10" }, { "tbxRemark", "改期" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
 
-            Assert.Equal("21950001|改期", site.Sql("select BillItemID || '|' || Remark from StuFeeItem where StuFeeItemID = 21950001"));
+            Assert.Equal("1|改期", site.Sql("select (BillItemID = (select BillItemID from BillItem where BillID = 21950001)) || '|' || Remark from StuFeeItem where StudentID = " + stu));
         }
 
         [Fact]

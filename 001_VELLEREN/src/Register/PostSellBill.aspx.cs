@@ -489,7 +489,7 @@ namespace VELLEREN.Register
                     decimal payed = decimal.Parse(tbxPayables.Text);
                     if (money == 0)
                     {
-                        string eurl = this.modulePath + string.Format("../Register/StuPayment.aspx?StudentID={0}&Payed={1}", Request.QueryString["StudentID"], tbxPayables.Text);
+                        string eurl = this.modulePath + string.Format("../Register/StuPayment.aspx?StudentID={0}&Payed={1}&module={2}", Request.QueryString["StudentID"], tbxPayables.Text, (int)ModuleType);
                         labMoneyMsg.Text = string.Format("帐户余额：{2}{0:0.####}。<div title=\"我要充值\" data-toggle=\"tooltip\" class=\"btn btn-default mt-modal\" data-url=\"{1}\" data-action=\"cz\">充值</div>", money, eurl, swq.CurrentCurrencySymbol);
                     }
                     else
@@ -500,7 +500,7 @@ namespace VELLEREN.Register
                         }
                         else
                         {
-                            string eurl = this.modulePath + string.Format("../Register/StuPayment.aspx?StudentID={0}&Payed={1}", Request.QueryString["StudentID"], tbxPayables.Text);
+                            string eurl = this.modulePath + string.Format("../Register/StuPayment.aspx?StudentID={0}&Payed={1}&module={2}", Request.QueryString["StudentID"], tbxPayables.Text, (int)ModuleType);
                             labMoneyMsg.Text = string.Format("帐户余额：{2}{0:0.####}。<div title=\"我要充值\" data-toggle=\"tooltip\" class=\"btn btn-default mt-modal\" data-url=\"{1}\" data-action=\"cz\">充值</div>", money, eurl, swq.CurrentCurrencySymbol);
                         }
 
