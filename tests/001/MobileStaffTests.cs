@@ -257,6 +257,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Affairs_comment_page_on_the_phone_shows_the_lessons_taken_as_the_decimals_they_are()
+        {
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, CourseProgress, ScStateID, SchoolID, SchoolName) values (21970001, 21970001, '半课时生', 21970001, '半课时班', '2026-03-01', 1, 10.5, 2.5, 1, 1, '总校')");
+            SiteClient c = Admin();
+            // 上课进度 2.5/10.5，如桌面评语页，不取整为 2/10
+            c.Get("Mobile/Affairs/PostOpinion.aspx?StuClassID=21970001");
+            Assert.Contains("2.5</span>/10.5", c.Body);
+        }
+
+        [Fact]
         public void Score_item_renamed_on_the_phone_is_offered_by_the_item_list_at_once()
         {
             site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName) values (21220002, '手机评分生', 21220002, '评分班', '2026-03-01', 1, 10, 1, 1, '总校')");

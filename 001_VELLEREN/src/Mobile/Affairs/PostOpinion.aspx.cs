@@ -55,8 +55,8 @@ namespace VELLEREN.Mobile.Affairs
 
                     // Progress goes from the lessons done (CourseProgress) to the total lessons.
                     // Both must be non-null, or Convert throws.
-                    int minNum = Convert.ToInt32(dtStuClass.Rows[0]["CourseProgress"]);
-                    int maxNum = Convert.ToInt32(dtStuClass.Rows[0]["Lessons"]);
+                    decimal minNum = Convert.ToDecimal(dtStuClass.Rows[0]["CourseProgress"]);
+                    decimal maxNum = Convert.ToDecimal(dtStuClass.Rows[0]["Lessons"]);
 
                     Progress1.MinNum = minNum;
                     Progress1.MaxNum = maxNum;
