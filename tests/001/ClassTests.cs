@@ -212,6 +212,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Class_report_shows_the_students_average_lessons_as_the_decimal_it_scores()
+        {
+            SeedEnrolment(21970002, "报告半课时班", "钢琴", 0, "", "2026-03-02", student: "报告生");
+            site.Sql("update StuClass set Lessons = 10.5 where ClassID = 21970002");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 课时完成率：学员平均 10.5 课时（班级 10 课时），如质量分数所用，不取整为 10
+            c.Get("Class/ClassReport.aspx?ClassID=21970002");
+            Assert.Contains("10.5</span>/10%", c.Body);
+        }
+
+        [Fact]
         public void Teacher_comment_page_shows_the_lessons_taken_as_the_decimal_they_are()
         {
             (long lessonTimeID, long stuClassID) = SeedEnrolment(21770001, "进度班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "进度生");

@@ -136,8 +136,8 @@ namespace VELLEREN.Class
             DataTable dt2 = MSChartReport.GetFullLesson(int.Parse(Request.QueryString["ClassID"]));
             if (dt2.Rows.Count > 0)
             {
-                progress3.MaxNum = Data.GetInt32(dt2.Rows[0]["Class_Lessons"], 0);
-                progress3.MinNum = Data.GetInt32(dt2.Rows[0]["StuClass_Lessons"], 0);
+                progress3.MaxNum = Data.GetDecimal(dt2.Rows[0]["Class_Lessons"], 0);
+                progress3.MinNum = Data.GetDecimal(dt2.Rows[0]["StuClass_Lessons"], 0);
                 progress3.Mode = Progress.ProgressMode.Proport;
                 progress3.Text = "%";
                 //算出学生的课时量的比例(自当前班级)
