@@ -163,6 +163,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Affairs_refunds_the_half_lessons_left_from_the_phone()
+        {
+            // 付 1250 元买 12.5 课时 ×100，已上 5 课时：余下的 7.5 课时全退
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21970003, '手机半课时课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21970003, '手机半课时生', 1, '总校', 1, 1, '2026-01-01')");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons) values (21970003, '手机半课时班', 21970003, '手机半课时课', 0, 1, '系统管理员', 1, '总校', '2026-12-01', 20)");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, CourseProgress, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (21970003, '手机半课时生', 21970003, '手机半课时班', '2026-12-01', 1, 12.5, 5, 100, 1, 1, '总校', 1, '系统管理员')");
+            string stuClassID = site.Sql("select StuClassID from StuClass where StudentID = 21970003").ToString();
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID, ServiceState) values (21970003, 21970003, '手机半课时课', 1, 1, 100, 12.5, 1, '课时', " + stuClassID + ", 1)");
+            site.Sql("update StuClass set LastBillItemID = (select max(BillItemID) from BillItem) where StuClassID = " + stuClassID);
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMoney, DateAndTime, UserID, TrueName, InsertTime) values (21970003, '手机半课时生', 1, '现金', 1, 1250, '2026-12-01', 1, '系统管理员', '2026-12-01'), (21970003, '手机半课时生', 11, '钱包消费', 0, -1250, '2026-12-01', 1, '系统管理员', '2026-12-01')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Affairs/PostChange.aspx?StuClassID=" + stuClassID);
+            c.Post(new Dictionary<string, string> { { "QuantifiedCol1$colLessons", "7.5" }, { "tbxRemark", "手机退半课时" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            Assert.Equal("7.5|750", site.Sql("select Lessons || '|' || IntoAccount from Change where StuClassID = " + stuClassID));
+        }
+
+        [Fact]
         public void Affairs_puts_a_paid_item_into_a_class_from_the_phone_class_choice()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21790001, '教务选班课', 1, 100, 1, '课时', 1, 1)");
@@ -259,10 +277,10 @@ namespace Tests
         [Fact]
         public void Affairs_comment_page_on_the_phone_shows_the_lessons_taken_as_the_decimals_they_are()
         {
-            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, CourseProgress, ScStateID, SchoolID, SchoolName) values (21970001, 21970001, '半课时生', 21970001, '半课时班', '2026-03-01', 1, 10.5, 2.5, 1, 1, '总校')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, CourseProgress, ScStateID, SchoolID, SchoolName) values (21970001, '半课时生', 21970001, '半课时班', '2026-03-01', 1, 10.5, 2.5, 1, 1, '总校')");
             SiteClient c = Admin();
             // 上课进度 2.5/10.5，如桌面评语页，不取整为 2/10
-            c.Get("Mobile/Affairs/PostOpinion.aspx?StuClassID=21970001");
+            c.Get("Mobile/Affairs/PostOpinion.aspx?StuClassID=" + site.Sql("select StuClassID from StuClass where StudentID = 21970001"));
             Assert.Contains("2.5</span>/10.5", c.Body);
         }
 

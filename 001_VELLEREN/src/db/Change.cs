@@ -87,7 +87,7 @@ namespace VELLEREN
             /// <summary>
             /// 新建异动（ChangeManager.InsertChangeTran，退回的课时明细由它按消费明细算出），返回异动编号
             /// </summary>
-            public static int InsertChangeTran(int StuClassID, int ChangeType, string DateAndTime, int Lessons, decimal IntoAccount, object GetDateTime, object NewStuClassID, int UserID, string TrueName, string Remark, bool OverLessons, int UnitID, object ExpiryDate, DataTable BackInfo)
+            public static int InsertChangeTran(int StuClassID, int ChangeType, string DateAndTime, decimal Lessons, decimal IntoAccount, object GetDateTime, object NewStuClassID, int UserID, string TrueName, string Remark, bool OverLessons, int UnitID, object ExpiryDate, DataTable BackInfo)
             {
                 return ChangeManager.InsertChangeTran(StuClassID, ChangeType, DateAndTime, Lessons, IntoAccount, GetDateTime, NewStuClassID, UserID, TrueName, Remark, OverLessons, ExpiryDate);
             }

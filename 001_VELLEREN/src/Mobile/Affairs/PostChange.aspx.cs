@@ -144,7 +144,7 @@ namespace VELLEREN.Mobile.Affairs
 
     protected void btnSubmit_Click(object sender, EventArgs e)
     {
-      int Lessons = swq.Tools.GetInt(QuantifiedCol1.colLessons.SelectedValue);
+      decimal Lessons = swq.Tools.GetDecimal(QuantifiedCol1.colLessons.SelectedValue);
       decimal UsedMoney = swq.Tools.GetDecimal(tbxIntoAccount.Text);
       decimal maxMoney = db.Change.GetStuClassMoney(Int32.Parse(Request.QueryString["StuClassID"]));
       decimal maxLessons = db.Change.GetStuClassLessons(Int32.Parse(Request.QueryString["StuClassID"]));
@@ -218,7 +218,7 @@ namespace VELLEREN.Mobile.Affairs
         {
           VerifyPost();
           DataTable _backinfo = (DataTable)ViewState["backinfo"];
-          db.Change.InsertChangeTran(int.Parse(Request.QueryString["StuClassID"]), int.Parse(ddlChangeType.SelectedValue), GetNowDateTime(tbxDateAndTime.Text), swq.Tools.GetInt(QuantifiedCol1.LessonValue), swq.Tools.GetDecimal(tbxIntoAccount.Text), GetDate, NewCsID, Convert.ToInt32(ddlUser.SelectedValue), ddlUser.SelectedItem.Text, tbxRemark.Text, (Lessons == maxLessons ? false : true), (int)ViewState["UnitID"], swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(QuantifiedCol1.DataValue)), _backinfo);          
+          db.Change.InsertChangeTran(int.Parse(Request.QueryString["StuClassID"]), int.Parse(ddlChangeType.SelectedValue), GetNowDateTime(tbxDateAndTime.Text), QuantifiedCol1.LessonValue, swq.Tools.GetDecimal(tbxIntoAccount.Text), GetDate, NewCsID, Convert.ToInt32(ddlUser.SelectedValue), ddlUser.SelectedItem.Text, tbxRemark.Text, (Lessons == maxLessons ? false : true), (int)ViewState["UnitID"], swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(QuantifiedCol1.DataValue)), _backinfo);          
           swq.Web.Goto("Change.aspx");
         }
         else
@@ -265,13 +265,14 @@ namespace VELLEREN.Mobile.Affairs
         QuantifiedCol1.colProgress.MaxNum = Convert.ToInt16(dt.Rows[0]["Lessons"]);
         
         QuantifiedCol1.UIQuantifiedType = (QuantifiedType)((int)dt.Rows[0]["QuantifiedType"]);
-        int Lessons = Convert.ToInt32(dt.Rows[0]["Lessons"])-Convert.ToInt32(dt.Rows[0]["CourseProgress"]);
+        decimal Lessons = Convert.ToDecimal(dt.Rows[0]["Lessons"])-Convert.ToDecimal(dt.Rows[0]["CourseProgress"]);
         QuantifiedCol1.colLessons.Items.Clear();
         for (int i = 0; i <= Lessons; i++)
         {
           QuantifiedCol1.colLessons.Items.Add(i.ToString());
         }
-        swq.Web.Selected(QuantifiedCol1.colLessons, Lessons);
+        if (Lessons != decimal.Truncate(Lessons)) QuantifiedCol1.colLessons.Items.Add(Lessons.ToString("0.##"));
+        swq.Web.Selected(QuantifiedCol1.colLessons, Lessons.ToString("0.##"));
         if (dt.Rows[0]["ExpiryDate"] is DateTime) QuantifiedCol1.colExpiryDate.Text = ((DateTime)dt.Rows[0]["ExpiryDate"]).ToString("d");
         QuantifiedCol1.DataBind();
         switch (UnitID)
@@ -299,7 +300,7 @@ namespace VELLEREN.Mobile.Affairs
 
     private void colLessons_SelectedIndexChanged(object sender, EventArgs e)
     {
-          accIntoAccountAndLessons(swq.Tools.GetInt(QuantifiedCol1.colLessons.SelectedValue));
+          accIntoAccountAndLessons(swq.Tools.GetDecimal(QuantifiedCol1.colLessons.SelectedValue));
     }
 
     #endregion
@@ -312,7 +313,7 @@ namespace VELLEREN.Mobile.Affairs
     {
     }
 
-    private void accIntoAccountAndLessons(int backLessons)
+    private void accIntoAccountAndLessons(decimal backLessons)
     {
       Kernel.ChangeFeeAndLessons feeAndLessons = Kernel.ChangeManager.accIntoAccountAndLessons(backLessons,Int32.Parse(Request.QueryString["StuClassID"]));
       tbxIntoAccount.Text = feeAndLessons.OptimizeValue.ToString("f2");
@@ -323,7 +324,7 @@ namespace VELLEREN.Mobile.Affairs
 
     protected void tbxIntoAccount_TextChanged(object sender, EventArgs e)
     {
-      int Lessons = swq.Tools.GetInt(QuantifiedCol1.colLessons.SelectedValue);
+      decimal Lessons = swq.Tools.GetDecimal(QuantifiedCol1.colLessons.SelectedValue);
       decimal UsedMoney = swq.Tools.GetDecimal(tbxIntoAccount.Text);
       decimal maxMoney = db.Change.GetStuClassMoney(Int32.Parse(Request.QueryString["StuClassID"]));
       var msg = new Message(true);
