@@ -270,13 +270,13 @@ namespace Tests
         {
             site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, DateAndTime, SchoolID, SchoolName, LastBillItemID) values (21520001, 21520001, '课价生', 21520001, '课价班', 1, 1, 10, '2026-01-01', 1, '总校', 21520001)");
             site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID) values (21520001, 21520001, 1, '钢琴', 1, 1, 50, 10, 1, '课时', 21520001)");
-            site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons) values (21520001, 21520001, '2026-01-02 09:00', '2026-01-02 10:00', 1), (21520002, 21520001, '2026-01-09 09:00', '2026-01-09 11:00', 2)");
-            site.Sql("insert into Attend (AttendID, LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (21520001, 21520001, 21520001, 1, 1, 0), (21520002, 21520002, 21520001, 1, 2, 0)");
+            site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons) values (21520001, 21520001, '2026-01-02 09:00', '2026-01-02 10:30', 1.5), (21520002, 21520001, '2026-01-09 09:00', '2026-01-09 11:00', 2)");
+            site.Sql("insert into Attend (AttendID, LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (21520001, 21520001, 21520001, 1, 1.5, 0), (21520002, 21520002, 21520001, 1, 2, 0)");
             SiteClient c = Admin();
             c.Get("Admin_Tools/AttendPrice.aspx?StudentID=21520001&StuClassID=21520001");
             c.Post(new Dictionary<string, string> { { "tbxStudentID", "21520001" }, { "btnRe", "重 算" } });
-            // 第一次考勤占第 1 课时，第二次占第 2、3 课时
-            Assert.Equal("50|100", site.Sql("select group_concat(cast(Price as int), '|') from (select Price from Attend where StuClassID = 21520001 order by AttendID)"));
+            // 第一次考勤占 1.5 课时（半课时按半价），第二次占其后的 2 课时
+            Assert.Equal("75|100", site.Sql("select group_concat(cast(Price as int), '|') from (select Price from Attend where StuClassID = 21520001 order by AttendID)"));
         }
 
         [Fact]

@@ -151,13 +151,14 @@ namespace VELLEREN.Admin_Tools
         /// Walks the attendances in lesson start order and gives each lesson a running index. Each
         /// attendance's new price is the sum of the unit prices for its lessons. Example: the first
         /// attendance has 2 lessons and the second has 1; the first gets unit prices 1+2 and the
-        /// second gets price 3. Returns null for any unit other than 1 or 2.
+        /// second gets price 3; a part lesson takes its part of the unit price (1.5 lessons: price 1 and
+        /// half of price 2). Returns null for any unit other than 1 or 2.
         /// </summary>
         public DataTable accAttendPrice(OleDbCommand Comm, int StuClassID, int UnitID, bool re)
         {
             DataTable dt = new DataTable();
             dt.Columns.Add("AttendID", Type.GetType("System.Int32"));
-            dt.Columns.Add("Lessons", Type.GetType("System.Int32"));
+            dt.Columns.Add("Lessons", Type.GetType("System.Decimal"));
             dt.Columns.Add("Price", Type.GetType("System.Decimal"));
             dt.Columns.Add("NewPrice", Type.GetType("System.Decimal"));
             dt.Columns.Add("Change", Type.GetType("System.Boolean"));
@@ -174,11 +175,7 @@ namespace VELLEREN.Admin_Tools
 
             Dictionary<int, decimal> dicChange = new Dictionary<int, decimal>();
             var lpd = db.Attend.GetLessonPrice(Comm, StuClassID, UnitID, true);
-            int lessons = db.Attend.GetLessons(lpd);
             int ii = 0;
-            // This stays 0, so lessons past the end of the price table add nothing to the new
-            // price.
-            decimal newprice = 0;
             Comm.CommandText = "Select Attend.AttendID,Attend.Lessons,Attend.Price From Attend,LessonDegree where Attend.LessonDegreeID = LessonDegree.LessonDegreeID and Attend.StuClassID = @StuClassID and Attend.Lessons > 0 order by LessonDegree.StartDate asc";
             
             // The command is shared with the caller, so parameters from earlier use are cleared
@@ -189,22 +186,18 @@ namespace VELLEREN.Admin_Tools
             while (dr.Read())
             {
                 int AttendID = (int)dr[0];
-                int Lessons = Convert.ToInt32(dr[1]);
-                int OrigLessons = Convert.ToInt32(dr[1]);
+                decimal Lessons = Convert.ToDecimal(dr[1]);
+                decimal OrigLessons = Convert.ToDecimal(dr[1]);
                 decimal OldPrice = Convert.ToDecimal(dr[2]);
                 decimal NewPrice = 0;
-                while (Lessons > 0)
+                // 依次占用课价段的课时，不足一课时的按所占部分计价（如 LessonPriceManger.accAttendPrice）；超出已购课时的部分为 0
+                while (Lessons > 0 && ii < lpd.Count)
                 {
-                    if (lessons > ii)
-                    {
-                        NewPrice += db.Attend.GetUnitPrice(lpd, ii + 1);
-                    }
-                    else
-                    {
-                        NewPrice += newprice;
-                    }
-                    Lessons--;
-                    ii++;
+                    decimal n = Math.Min(Lessons, lpd[ii][1]);
+                    NewPrice += n * lpd[ii][0];
+                    lpd[ii][1] -= n;
+                    Lessons -= n;
+                    if (lpd[ii][1] <= 0) ii++;
                 }
                 DataRow newRow = dt.NewRow();
                 newRow["AttendID"] = AttendID;
