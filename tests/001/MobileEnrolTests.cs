@@ -222,8 +222,8 @@ namespace Tests
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (209980003, '一对一学员', 1, '总校', 1, 1, '2026-03-01')");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (20260301000992, 209980003, '一对一学员', '2026-03-01', 1, '总校', 1, '系统管理员')");
             // 消费明细的 ServiceID 指向所购课程的课时包（编号与明细不同）
-            site.Sql("insert into StuCourse (StuCourseID, BillItemID, StudentID, CourseID, CourseName, Lessons, UnitPrice, UnitID, UnitName) values (99201, 0, 209980003, 992, '手机一对一课', 8, 90, 1, '课时')");
-            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName, ServiceID) values (20260301000992, 992, '手机一对一课', 1, 90, 8, 1, '课时', 99201)");
+            site.Sql("insert into StuCourse (StuCourseID, BillItemID, StudentID, CourseID, CourseName, Lessons, UnitPrice, UnitID, UnitName) values (99201, 0, 209980003, 992, '手机一对一课', 8.5, 90, 1, '课时')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName, ServiceID) values (20260301000992, 992, '手机一对一课', 1, 90, 8.5, 1, '课时', 99201)");
             string billItemID = site.Sql("select max(BillItemID) from BillItem").ToString();
             long classroom = (long)site.Sql("select ClassroomID from Classroom where ClassroomName = '一对一室'");
             SiteClient c = new SiteClient(site);
@@ -234,12 +234,14 @@ namespace Tests
             Assert.Contains("/Mobile/Register/PostOneClass.aspx", c.Url);
             c.Post(new Dictionary<string, string>
             {
-                { "tbxLessons", "8" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxClassName", "一对一学员班" }, { "ddlCourse", "992" },
+                { "tbxLessons", "8.5" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxClassName", "一对一学员班" }, { "ddlCourse", "992" },
                 { "tbxStartDate", "2026-12-16" }, { "ddlTeacher", "1" }, { "ddlSchool", "1" }, { "ddlClassroom", classroom.ToString() }, { "tbxLessonMinute", "45" },
                 { "ddlAutoAbsent", "-1" }, { "ddlAbsentDepleteLesson", "-1" }, { "ddlLeaveDepleteLesson", "-1" }, { "ddlAutoAttendLD", "-1" },
                 { "ddlContinueReg", "1" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSubmit", "创建班级" }
             });
             Assert.Equal(99201L, Convert.ToInt64(site.Sql("select StuCourseID from StuClass where StudentID = 209980003")));
+            // 买的 8.5 课时即班级与选班的课时
+            Assert.Equal(8.5m, Convert.ToDecimal(site.Sql("select Lessons from Class where ClassID = (select ClassID from StuClass where StudentID = 209980003)")));
         }
 
         [Fact]

@@ -207,7 +207,7 @@ namespace VELLEREN.Mobile.Register
             if (ddlTeacher.SelectedValue == "0") msg.Add(Rs.Messages.请选择主讲老师);
             if (ddlSchool.SelectedItem == null || ddlSchool.SelectedItem.Value == "0") msg.Add(Rs.Messages.请选择校区);
             if (ddlClassroom.SelectedItem == null || ddlClassroom.SelectedItem.Value == "0") msg.Add(Rs.Messages.请选择教室);
-            if (swq.Tools.GetInt(tbxLessons.Text) == 0) msg.Add(Rs.Messages.请输入总课时);
+            if (swq.Tools.GetDecimal(tbxLessons.Text) == 0) msg.Add(Rs.Messages.请输入总课时);
             if (swq.Tools.GetInt(tbxLessonMinute.Text) == 0) msg.Add(Rs.Messages.请输入课时分钟数);
             if (tbxStartDate.Text.Trim() == "") msg.Add(Rs.Messages.请选择开课日期);
 
@@ -251,7 +251,7 @@ namespace VELLEREN.Mobile.Register
                     int.Parse(ddlHeadTeacher.SelectedValue) == 0 ? ddlTeacher.SelectedItem.Text : ddlHeadTeacher.SelectedItem.Text, //班级信息表 班主任
                     swq.Tools.ToDBC(tbxTimeRule.Text), //班级信息表 时间安排规则
                     int.Parse(ddlClassroom.SelectedValue), ddlClassroom.SelectedItem.Text, tbxStartDate.Text, swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(tbxEndDate.Text.Trim())),
-                    1, swq.Tools.GetInt(tbxLessons.Text), swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(tbxExpiryDate.Text)), 
+                    1, swq.Tools.GetDecimal(tbxLessons.Text), swq.Tools.AllowDBNull(swq.Tools.GetDayMaxTime(tbxExpiryDate.Text)), 
                     swq.Tools.GetInt(tbxLessonMinute.Text), swq.Tools.GetDecimal(tbxLessonFee.Text), 
                     swq.Tools.GetDecimal(tbxTALessonFee.Text), tbxCustom1.Text.Trim(), 
                     tbxCustom2.Text.Trim(), tbxCustom3.Text.Trim(), tbxCustom4.Text.Trim(), tbxCustom5.Text.Trim(), 
