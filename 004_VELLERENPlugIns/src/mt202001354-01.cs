@@ -531,7 +531,7 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
             foreach (DataRow dr in dt.Rows)
             {
                 decimal baodi = swq.Tools.GetDecimal(dr["保底金额"]);
-                int lessons = swq.Tools.GetInt(dr["本节课课时"]);
+                decimal lessons = swq.Tools.GetDecimal(dr["本节课课时"]);
                 // The guaranteed minimum is stored per lesson hour in Custom1, so it is multiplied
                 // by this lesson's hours. Example: 50 per hour for 2 hours gives 100.
                 dr["保底金额"] = baodi * lessons;
@@ -544,13 +544,13 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
                 {
                     for (int i = 0; i < bukearr.Length; i++)
                     {
-                        int lesson = swq.Tools.GetInt(bukearr[i]["出勤课时数量"]);
+                        decimal lesson = swq.Tools.GetDecimal(bukearr[i]["出勤课时数量"]);
                         int facount = swq.Tools.GetInt(bukearr[i]["补课人数"]);
                         decimal fee = swq.Tools.GetDecimal(dr["班级每课时提成金额"]);
 
                         dr["总出勤人数"] = swq.Tools.GetInt(dr["总出勤人数"]) + facount;
                         dr["他班补课出勤课时数量"] = swq.Tools.GetInt(dr["他班补课出勤课时数量"]) + lesson;
-                        dr["总出勤课时数量"] = swq.Tools.GetInt(dr["总出勤课时数量"]) + lesson;
+                        dr["总出勤课时数量"] = swq.Tools.GetDecimal(dr["总出勤课时数量"]) + lesson;
                         dr["课时费"] = swq.Tools.GetDecimal(dr["课时费"]) + lesson * fee;
                     }
                 }
