@@ -80,6 +80,29 @@ namespace Tests
         #endregion
 
         [Fact]
+        public void Desk_bill_lets_the_quantity_of_a_lesson_course_be_typed_and_locks_a_term_course()
+        {
+            SiteClient c = Admin();
+            // 课程页新增一门按期的课（单位下拉“期”为 1，存为单位 2）
+            c.Get("Mobile/Admin/Course.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlCourseType", "1" }, { "tbxCourseName", "前台期课" }, { "ddlUnit", "1" }, { "tbxUnitPrice", "1200" }, { "tbxLessonMinute", "45" }, { "btnAdd", "新 增" } });
+            string term = site.Sql("select CourseID from Course where CourseName = '前台期课'").ToString();
+            c.Get("Register/PostSellBill.aspx?StudentID=" + NewStudent("数量生"));
+            Dictionary<string, string> f = BillForm(c);
+            // 不设 SemesterMultiAmount 时按期的课只卖一份，数量框锁住；按课时的课（钢琴）可填课时数
+            foreach (string[] step in new[] { new[] { "ddlProductType", "1$0" }, new[] { "ddlProduct", "1" } })
+            {
+                f[step[0]] = step[1];
+                f["__EVENTTARGET"] = step[0];
+                c.Post(f);
+            }
+            Assert.DoesNotMatch("name=\"tbxAmount\"[^>]*disabled", c.Body);
+            f["ddlProduct"] = term;
+            c.Post(f);
+            Assert.Matches("name=\"tbxAmount\"[^>]*disabled", c.Body);
+        }
+
+        [Fact]
         public void Registered_student_picks_a_class_and_pays_the_bill_from_the_control_panel()
         {
             long sid = NewStudent("报班生");

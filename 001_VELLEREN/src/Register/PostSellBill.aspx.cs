@@ -1050,15 +1050,15 @@ namespace VELLEREN.Register
 
                         if (!swq.SemesterMultiAmount)
                         {
-                            // Unless SemesterMultiAmount is set, courses with UnitID 1 are sold
+                            // Unless SemesterMultiAmount is set, courses with UnitID 2 (期) are sold
                             // one at a time.
-                            if ((int)dt.Rows[0]["UnitID"] == 1)
+                            if ((int)dt.Rows[0]["UnitID"] == 2)
                             {
                                 tbxAmount.Enabled = false;
                             }
                             else
                             {
-                                tbxAmount.Enabled = true;//学期课重置为可编辑
+                                tbxAmount.Enabled = true;//课时课重置为可编辑
                             }
                         }
                         int schoolid = swq.Tools.GetInt(this.ddlPostSchool.SelectedValue, 0);
