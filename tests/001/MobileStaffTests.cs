@@ -66,6 +66,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_bill_lets_the_quantity_of_a_lesson_course_be_typed_and_keeps_a_term_class_at_one()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21990001, '手机期课', 1, 1200, 2, '期', 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons, PlanCount) values (21990001, '手机期班', 21990001, '手机期课', 0, 1, '系统管理员', 1, '总校', '2026-12-01', 12, 20)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21990001, '手机期生', 1, '总校', 1, 1, '2026-03-01')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Register/PostSellBill.aspx?StudentID=21990001&ClassID=21990001");
+            // 按期的明细改为 2 份，确定后仍为 1 期（不设 SemesterMultiAmount 时按期只卖一份）
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBlock$ctl00$lbnEdit" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBlock$ctl00$lbnUpdate" }, { "repBlock$ctl00$tbxAmount", "2" } });
+            Assert.Contains("1200.00 × 1 期", c.Body);
+            // 按课时的课（阶梯价课）可填课时数
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "1$0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProduct" }, { "ddlProductType", "1$0" }, { "ddlProduct", "21800001" } });
+            Assert.DoesNotMatch("name=\"tbxAmount\"[^>]*disabled", c.Body);
+        }
+
+        [Fact]
         public void Desk_picks_all_courses_as_the_item_type_of_a_phone_bill()
         {
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (221200001, '类别生', 1, '总校', 1, 1, '2026-03-01')");

@@ -861,7 +861,7 @@ namespace VELLEREN.Mobile.Register
                         ViewState["UnitID"] = (int)dt.Rows[0]["UnitID"];
                         if (!swq.SemesterMultiAmount)
                         {
-                            if ((int)dt.Rows[0]["UnitID"] == 1)
+                            if ((int)dt.Rows[0]["UnitID"] == 2)
                             {
                                 tbxAmount.Enabled = false;
                             }
@@ -1349,7 +1349,7 @@ namespace VELLEREN.Mobile.Register
                     int UnitID = (int)dt.Rows[e.Item.ItemIndex]["UnitID"];
                     if (!swq.SemesterMultiAmount)
                     {
-                        if (UnitID == (int)QType.期)
+                        if (UnitID == 2)
                             tbxAmount.Text = "1";
                     }
                     dt.Rows[e.Item.ItemIndex]["UnitPrice"] = tbxUnitPrice.Text;
