@@ -621,6 +621,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Mobile_finance_bill_lets_the_quantity_of_a_lesson_course_be_typed()
+        {
+            SiteClient c = Admin();
+            // 课程页新增一门按课时的课（单位下拉“课时”为 2，存为单位 1）
+            c.Get("Mobile/Admin/Course.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlCourseType", "1" }, { "tbxCourseName", "手机课时课" }, { "ddlUnit", "2" }, { "tbxUnitPrice", "100" }, { "tbxLessonMinute", "45" }, { "btnAdd", "新 增" } });
+            string course = site.Sql("select CourseID from Course where CourseName = '手机课时课'").ToString();
+            c.Get("Mobile/Finance/PostSellBill.aspx?StudentID=" + NewStudent("手机数量生"));
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "1$0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProduct" }, { "ddlProductType", "1$0" }, { "ddlProduct", course } });
+            // 数量框不锁（只有按期的课在不设 SemesterMultiAmount 时锁为一份）
+            Assert.Matches("name=\"tbxAmount\"", c.Body);
+            Assert.DoesNotMatch("name=\"tbxAmount\"[^>]*disabled", c.Body);
+        }
+
+        [Fact]
         public void Mobile_finance_bill_prices_an_other_fee_from_its_list()
         {
             site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('考级费', 0, '次', 260, 9)");

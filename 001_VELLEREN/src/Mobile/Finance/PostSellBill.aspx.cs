@@ -654,9 +654,9 @@ namespace VELLEREN.Mobile.Finance
 
                         if (!swq.SemesterMultiAmount)
                         {
-                            // Unit 1 locks the quantity unless SemesterMultiAmount allows more
+                            // Unit 2 (期) locks the quantity unless SemesterMultiAmount allows more
                             // than one.
-                            this.tbxAmount.Enabled = (int)t.Rows[0]["UnitID"] != 1;
+                            this.tbxAmount.Enabled = (int)t.Rows[0]["UnitID"] != 2;
                         }
                         
                         // Replaces the list price with the tiered price for the current quantity.
@@ -883,9 +883,9 @@ namespace VELLEREN.Mobile.Finance
 					
 					if(!swq.SemesterMultiAmount)
 					{
-						// Unit 1 items are kept at a quantity of 1 unless SemesterMultiAmount
+						// Unit 2 (期) items are kept at a quantity of 1 unless SemesterMultiAmount
 						// allows more.
-						if(UnitID == 1)
+						if(UnitID == 2)
 							t1.Text = "1";
 					}
 
