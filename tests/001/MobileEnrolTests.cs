@@ -193,6 +193,26 @@ namespace Tests
         }
 
         [Fact]
+        public void Mobile_desk_puts_a_student_in_a_term_class_for_the_lessons_the_class_has_left()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (21990001, '手机期课', 1, 1200, 2, '期', 45, 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, CourseProgress, PlanCount, StartDate) values (21990001, '手机期班', 21990001, '手机期课', 1, '总校', 12, 2, 10, '2026-03-01')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21990001, '期班学员', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (20260301219901, 21990001, '期班学员', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName) values (20260301219901, 21990001, '手机期课', 1, 1200, 1, 2, '期')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Mobile/Register/PostStuClass.aspx?StudentID=21990001&ProductID=21990001&ClassID=21990001&BillItemID=" + site.Sql("select max(BillItemID) from BillItem"));
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlScState", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "ddlContinueReg", "1" },
+                { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" }
+            });
+            // 按期的一期即班级余下的 10 课时（12 课时已上 2），不是购买的数量 1
+            Assert.Equal("2|10", site.Sql("select QType || '|' || Lessons from StuClass where StudentID = 21990001 and ClassID = 21990001"));
+        }
+
+        [Fact]
         public void Mobile_desk_renews_a_students_class_with_the_lessons_of_a_new_bill_item()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (993, '手机续费课', 1, 100, 1, '课时', 45, 1, 1)");

@@ -362,9 +362,9 @@ namespace VELLEREN.Mobile.Register
                     if (nClassProgress < nClassLessons) nSurpLessons = nClassLessons - nClassProgress;
                 }
 
-                // A 期 unit shows the class's remaining lessons. Other units show the purchased
-                // Amount and cap progress at it.
-                if ((int)this.ViewState["UnitID"] == (int)QType.期)
+                // A 期 unit (course unit 2) shows the class's remaining lessons. Other units show
+                // the purchased Amount and cap progress at it.
+                if ((int)this.ViewState["UnitID"] == 2)
                 {
                     this.QuantifiedCol1.LessonValue = nSurpLessons; // 班级课时减实际上课量 得到剩余
                     
