@@ -80,6 +80,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Lesson_booked_on_a_term_enrolment_without_expiry_is_made()
+        {
+            long[] s = Seed("期约课生", "80021990", "13800021990");
+            // 按期（QType 2）报的一对一选班，没有到期日（自助购课、开单选班都不写）
+            site.Sql("update StuClass set QType = 2, ExpiryDate = null where StuClassID = " + s[1]);
+            SiteClient c = StudentLogin(s[0], "pw1");
+            c.Get("Mobile/Student/BookLessonDay.aspx?today=" + DateTime.Today.AddDays(4).ToString("yyyy-MM-dd") + "&StuClassID=" + s[1]);
+            c.Post(new Dictionary<string, string> { { "ddlLessons", "1" }, { "ddlTeacher", "1" }, { "btnSave", "约 课" } });
+            Assert.Equal(1L, site.Sql("select count(*) from LessonTime where ClassID = " + s[2] + " and Remark = '学员约课'"));
+        }
+
+        [Fact]
         public void Students_month_lesson_table_shows_a_first_that_falls_on_a_sunday()
         {
             long[] s = Seed("周日生", "80023011", "13800023011");

@@ -838,7 +838,7 @@ namespace VELLEREN.Mobile.Student
                             }
                             break;
                         case 2:
-                            if ((DateTime)expiryDate < li.StartDate)
+                            if (expiryDate is DateTime && (DateTime)expiryDate < li.StartDate)
                             {
                                 Call.Add("课程已到期。");
                             }
