@@ -423,6 +423,28 @@ namespace Tests
         }
 
         [Fact]
+        public void Renewal_pages_repair_the_unit_of_the_chosen_term_enrolment()
+        {
+            long sid = NewStudent("修复生", 0);
+            // 按期的美术班选班记成了按课时（QType 1），此前的一期明细服务于它
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (21990001, " + sid + ", '修复生', 20260202, '美术班', 1, 100, 12, 1, '2026-03-01', 1, '总校')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (21990001, " + sid + ", '修复生', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID, ServiceState) values (21990001, 21990001, 2, '美术', 1, 2, 1200, 1, 2, '期', 21990001, 1)");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (21990002, 21990001, 2, '美术', 1, 2, 1200, 1, 2, '期')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 续报页（桌面、手机）选出这个选班时按最后的明细修复它的计量方式，请操作员重试（地址中没有 StuClassID）
+            foreach (string page in new[] { "Register/EditStuClass.aspx?module=1&", "Mobile/Register/EditStuClass.aspx?" })
+            {
+                site.Sql("update StuClass set QType = 1 where StuClassID = 21990001");
+                c.Get(page + "StudentID=" + sid + "&ProductID=2&BillItemID=21990002");
+                Exception ex = Assert.ThrowsAny<Exception>(() => c.Post(new Dictionary<string, string> { { "ddlClass", "20260202$21990001$0" }, { "__EVENTTARGET", "ddlClass" } }));
+                Assert.Contains("系统已自动修复", ex.Message);
+                Assert.Equal(2, Convert.ToInt32(site.Sql("select QType from StuClass where StuClassID = 21990001")));
+            }
+        }
+
+        [Fact]
         public void Renewal_into_a_class_the_student_is_in_adds_the_bought_lessons()
         {
             long sid = NewStudent("续费生", 0);

@@ -168,8 +168,7 @@ namespace VELLEREN.Register
 					if((int)dt.Rows[0]["QType"]!=(int)dt.Rows[0]["UnitID"])
 					{
                         db.StuClass.UpdateLastBillItemID(StudentStuClassID);
-                        // This repair uses StuClassID from the query string, not the selected row.
-                        db.StuClass.UpdateStuClassQType(int.Parse(Request.QueryString["StuClassID"]));
+                        db.StuClass.UpdateStuClassQType(StudentStuClassID);
 						throw new Exception("发现异常数据，系统已自动修复，请重试操作。");
 					}
 					int intUnitID = (int) ViewState["UnitID"]; //购买单位

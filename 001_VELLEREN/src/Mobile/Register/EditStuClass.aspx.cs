@@ -135,7 +135,7 @@ namespace VELLEREN.Mobile.Register
                     if ((int)dtStuClass.Rows[0]["QType"] != (int)dtStuClass.Rows[0]["UnitID"])
                     {
                         db.StuClass.UpdateLastBillItemID(StuClassID);
-                        db.StuClass.UpdateStuClassQType(int.Parse(Request.QueryString["StuClassID"]));
+                        db.StuClass.UpdateStuClassQType(StuClassID);
                         throw new Exception("发现异常数据，系统已自动修复，请重试操作。");
                     }
                     int unitID = (int)ViewState["UnitID"];
