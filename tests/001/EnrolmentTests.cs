@@ -403,6 +403,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Editing_a_term_class_change_with_the_expiry_cleared_is_refused_as_an_empty_expiry()
+        {
+            long sid = NewStudent("清期生", 0);
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, ExpiryDate, SchoolID, SchoolName) values (22050001, " + sid + ", '清期生', 20260202, '美术班', 1, 1200, 1, 2, '2026-03-01', '2026-06-30 23:59:59', 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            Dictionary<string, string> f = new Dictionary<string, string>
+            {
+                { "ddlChangeType", "5" }, { "QuantifiedCol1$colExpiryDate", "2026-06-30" }, { "tbxIntoAccount", "0" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "退班" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            };
+            c.Get("Affairs/PostChange.aspx?StuClassID=22050001");
+            c.Post(f);
+            // 修改这笔异动时清空到期日：按期的选班须有到期日，报的是这一条（不是类型转换出错）
+            c.Get("Affairs/PostChange.aspx?ChangeID=" + site.Sql("select ChangeID from Change where StuClassID = 22050001"));
+            f["QuantifiedCol1$colExpiryDate"] = "";
+            Exception ex = Assert.ThrowsAny<Exception>(() => c.Post(f));
+            Assert.Contains("到期时间不能为空。", ex.Message);
+        }
+
+        [Fact]
         public void Renewal_ticked_to_follow_the_class_time_shows_ticked_when_opened_again()
         {
             long sid = NewStudent("同步生", 0);

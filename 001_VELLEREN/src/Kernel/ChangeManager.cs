@@ -815,7 +815,7 @@ namespace VELLEREN.Kernel
                     dr.Close();
                     if (QType == 2)
                     {
-                        if (ExpiryDate == null || ((string)ExpiryDate).Length == 0) ErrorManger.Throw("到期时间不能为空。");
+                        if (ExpiryDate == null || ExpiryDate.ToString().Length == 0) ErrorManger.Throw("到期时间不能为空。");
                     }
                     #endregion
                     #region 修改支付类型
