@@ -75,7 +75,7 @@ namespace VELLEREN
             {
                 sid = swq.Tools.GetInt(cookie.Value);
             }
-            if (NormalSchool(sid))
+            if (!NormalSchool(sid))
             {
                 sid = (-1);
             }
