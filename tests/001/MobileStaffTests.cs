@@ -216,6 +216,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Affairs_puts_a_term_item_into_a_class_from_the_phone_with_the_lessons_the_class_has_left()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (22030001, '教务期课', 1, 1200, 2, '期', 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons, PlanCount) values (22030001, '教务期班', 22030001, '教务期课', 0, 1, '系统管理员', 1, '总校', '2026-12-01', 12, 20)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (22030001, '教务期生', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, UserID, TrueName, InsertTime) values (22030001, 22030001, '教务期生', '2026-12-01', 1200, 1200, 1200, 1, '系统管理员', '2026-12-01')");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (22030001, 22030001, 22030001, '教务期课', 1, 2, 1200, 1, 2, '期')");
+            SiteClient c = Admin();
+            // 按期（单位 2）的明细如手机前台的选班页：选班记为 QType 2，课时为班级余下的 12 课时（不是购买的 1 期）
+            c.Get("Mobile/Affairs/FoundClass.aspx?StudentID=22030001&ProductID=22030001&BillItemID=22030001");
+            c.Get("Mobile/Affairs/" + Link(c.Body, "PostStuClass.aspx"));
+            c.Post(new Dictionary<string, string> { { "QuantifiedCol1$colExpiryDate", "2027-06-30" }, { "tbxDateAndTime", "2026-12-01 10:00:00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+            Assert.Equal("2|12", site.Sql("select QType || '|' || Lessons from StuClass where StudentID = 22030001"));
+        }
+
+        [Fact]
         public void Affairs_phone_class_choice_lists_the_classes_of_the_school_searched()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons, PlanCount) values (21790011, '本校选班班', 21790011, '校区选班课', 0, 1, '系统管理员', 1, '总校', '2026-12-01', 10, 20), (21790012, '别校选班班', 21790011, '校区选班课', 0, 1, '系统管理员', 21790012, '别校', '2026-12-01', 10, 20)");

@@ -94,6 +94,7 @@ namespace VELLEREN.Mobile.Affairs
                     QuantifiedCol1.colProgress.Visible = false;
 
                     QuantifiedCol1.UnitID = (int)drow["UnitID"];
+                    QuantifiedCol1.QType = (QType)drow["UnitID"];
                     QuantifiedCol1.Amount = (decimal)billItemTable.Rows[0]["Amount"];
                     QuantifiedCol1.TermUnit = billItemTable.Rows[0]["UnitName"].ToString();
                     QuantifiedCol1.DataBind();
@@ -398,7 +399,7 @@ namespace VELLEREN.Mobile.Affairs
                     if (courseProgress < classLessons)
                         lessons = classLessons - courseProgress;
                 }
-                if ((int)ViewState["UnitID"] == (int)QType.课时)
+                if ((int)ViewState["UnitID"] == 2)
                 {
 
                     QuantifiedCol1.colLessons.Items.Clear();
