@@ -232,6 +232,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Affairs_types_the_refund_of_a_term_class_on_the_phone()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (22030002, '手机期退课', 1, 1200, 2, '期', 1, 1)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (22030002, '手机期退生', 1, '总校', 1, 1, '2026-01-01')");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons) values (22030002, '手机期退班', 22030002, '手机期退课', 0, 1, '系统管理员', 1, '总校', '2026-12-01', 12)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID, ServiceState) values (22030002, 22030002, '手机期退课', 1, 2, 1200, 1, 2, '期', 22030002, 1)");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, CourseProgress, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName, ExpiryDate, LastBillItemID) values (22030002, 22030002, '手机期退生', 22030002, '手机期退班', '2026-12-01', 2, 12, 0, 1200, 1, 1, '总校', 1, '系统管理员', '2027-06-30 23:59:59', (select max(BillItemID) from BillItem))");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMoney, DateAndTime, UserID, TrueName, InsertTime) values (22030002, '手机期退生', 1, '现金', 1, 1200, '2026-12-01', 1, '系统管理员', '2026-12-01'), (22030002, '手机期退生', 11, '钱包消费', 0, -1200, '2026-12-01', 1, '系统管理员', '2026-12-01')");
+            SiteClient c = Admin();
+            // 按期（单位 2）的退费如电脑版异动页由教务填写（按课时的由所退课时算出，不可改）
+            c.Get("Mobile/Affairs/PostChange.aspx?StuClassID=22030002");
+            Assert.DoesNotMatch("name=\"tbxIntoAccount\"[^>]*disabled", c.Body);
+            c.Post(new Dictionary<string, string> { { "tbxIntoAccount", "1000" }, { "tbxRemark", "手机期退班" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            Assert.Equal(1000m, Convert.ToDecimal(site.Sql("select IntoAccount from Change where StuClassID = 22030002")));
+        }
+
+        [Fact]
         public void Affairs_phone_class_choice_lists_the_classes_of_the_school_searched()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, SchoolID, SchoolName, StartDate, Lessons, PlanCount) values (21790011, '本校选班班', 21790011, '校区选班课', 0, 1, '系统管理员', 1, '总校', '2026-12-01', 10, 20), (21790012, '别校选班班', 21790011, '校区选班课', 0, 1, '系统管理员', 21790012, '别校', '2026-12-01', 10, 20)");

@@ -277,11 +277,11 @@ namespace VELLEREN.Mobile.Affairs
         QuantifiedCol1.DataBind();
         switch (UnitID)
         {
-          case 1:
+          case 2:
             tbxIntoAccount.Enabled = true;
             QuantifiedCol1.colLessons.Enabled = true;
             break;
-          case 2:
+          case 1:
             tbxIntoAccount.Enabled = false;
             QuantifiedCol1.colLessons.Enabled = true;
             break;
