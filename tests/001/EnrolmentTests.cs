@@ -361,6 +361,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Change_page_lets_the_refund_of_a_term_class_be_typed_after_a_lesson_class_was_chosen()
+        {
+            // 学员有一个按课时的班与一个按期（QType 2）的班：先选按课时的（退费由课时算出，锁住），再选按期的，退费框可填
+            long sid = NewStudent("两班异动生", 0);
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID) values (22030003, 2, '美术', 1, 2, 1200, 1, 2, '期', 22030004)");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (22030003, " + sid + ", '两班异动生', 20260201, '钢琴班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, ExpiryDate, LastBillItemID, SchoolID, SchoolName) values (22030004, " + sid + ", '两班异动生', 20260202, '美术班', 1, 1200, 12, 2, '2026-03-01', '2027-06-30 23:59:59', (select max(BillItemID) from BillItem), 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx?StudentID=" + sid);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlStuClass" }, { "ddlStuClass", "22030003" } });
+            Assert.Matches("name=\"tbxIntoAccount\"[^>]*disabled", c.Body);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlStuClass" }, { "ddlStuClass", "22030004" } });
+            Assert.DoesNotMatch("name=\"tbxIntoAccount\"[^>]*disabled", c.Body);
+        }
+
+        [Fact]
         public void Leaving_a_term_class_after_some_lessons_refunds_the_amount_the_page_recommends()
         {
             // 买 1 期 1200 元、已上 2 课时、期过三分之一：退班按天数推荐退费，保存得下（不拿 1 期减 2 课时去乘单价作上限）

@@ -425,7 +425,7 @@ namespace VELLEREN.Affairs
                     case QType.Number:
                         tbxIntoAccount.Enabled = false;
                         break;
-                    case QType.Class:
+                    case (QType)2: // 期（课程单位 2）
                         tbxIntoAccount.Enabled = true;
                         break;
                 }
