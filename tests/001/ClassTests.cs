@@ -660,6 +660,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Moving_an_attended_lesson_moves_the_students_last_attended_date()
+        {
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(22120001, "移课班", "钢琴", 0, "一号教室", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "移课生");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=22120001&LessonTimeID=" + lessonTimeID);
+            RollCall(c, stuClassID, "1");
+            for (int i = 0; i < 40 && site.Sql("select LastAttendDate from StuClass where StuClassID = " + stuClassID) is DBNull; i++) System.Threading.Thread.Sleep(500);
+            // 在调课页把这节已点名的课改到 3 月 9 日：学员最近上课的日期随之改为 3 月 9 日
+            c.Get("Class/ChangeLessons.aspx?StartDate=2026-03-02");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "tbxStartDate", "2026-03-02" }, { "id", lessonTimeID.ToString() }, { "rblMode", "1" }, { "tbxToDate", "2026-03-09" }, { "btnTo", "执 行" } });
+            Assert.Equal(new DateTime(2026, 3, 9, 8, 0, 0), Convert.ToDateTime(site.Sql("select StartDate from LessonTime where LessonTimeID = " + lessonTimeID)));
+            Assert.Equal(new DateTime(2026, 3, 9, 8, 0, 0), Convert.ToDateTime(site.Sql("select LastAttendDate from StuClass where StuClassID = " + stuClassID)));
+        }
+
+        [Fact]
         public void Roll_call_that_records_nobody_does_not_count_the_lesson_for_the_class()
         {
             (long lt, long sc) = SeedEnrolment(20260015, "欠费班", "钢琴", 0, "一号教室", "2026-08-03", "第一课", "2026-08-03 08:00:00", "2026-08-03 09:30:00", "欠费生");

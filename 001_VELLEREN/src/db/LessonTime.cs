@@ -325,7 +325,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 把排课改到另一天（时刻不变），并重算班级结课日期
+            /// 把排课改到另一天（时刻不变），并重算班级结课日期与已点名学员的最近上课日期
             /// </summary>
             public static void UpdateLessonTimeDateTran(string ToDate, int LessonTimeID)
             {
@@ -340,6 +340,8 @@ namespace VELLEREN
                         Param("@EndDate", OleDbType.DBTimeStamp, day.AddDays((e.Date - s.Date).Days) + e.TimeOfDay),
                         Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
                     ProgressManager.Recount_ClassEndDate(Comm, Convert.ToInt32(v[2]));
+                    foreach (DataRow dr in getDT(Comm, "Select distinct StuClassID from Attend where LessonTimeID = @LessonTimeID", false, true, Param("@LessonTimeID", OleDbType.Integer, LessonTimeID)).Rows)
+                        ProgressManager.Recount_LastAttendDate(Comm, Convert.ToInt32(dr[0]));
                     return true;
                 });
             }
