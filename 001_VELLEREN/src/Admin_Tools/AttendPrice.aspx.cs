@@ -186,19 +186,10 @@ namespace VELLEREN.Admin_Tools
             while (dr.Read())
             {
                 int AttendID = (int)dr[0];
-                decimal Lessons = Convert.ToDecimal(dr[1]);
                 decimal OrigLessons = Convert.ToDecimal(dr[1]);
                 decimal OldPrice = Convert.ToDecimal(dr[2]);
-                decimal NewPrice = 0;
-                // 依次占用课价段的课时，不足一课时的按所占部分计价（如 LessonPriceManger.accAttendPrice）；超出已购课时的部分为 0
-                while (Lessons > 0 && ii < lpd.Count)
-                {
-                    decimal n = Math.Min(Lessons, lpd[ii][1]);
-                    NewPrice += n * lpd[ii][0];
-                    lpd[ii][1] -= n;
-                    Lessons -= n;
-                    if (lpd[ii][1] <= 0) ii++;
-                }
+                // 依次占用课价段的课时，不足一课时的按所占部分计价，如点名重算；超出已购课时的部分为 0
+                decimal NewPrice = Kernel.LessonPriceManger.TakePrice(lpd, ref ii, OrigLessons);
                 DataRow newRow = dt.NewRow();
                 newRow["AttendID"] = AttendID;
                 newRow["Lessons"] = OrigLessons;

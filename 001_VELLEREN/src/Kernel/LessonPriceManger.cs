@@ -136,20 +136,28 @@ namespace VELLEREN.Kernel
             int i = 0;
             foreach (DataRow dr in dt.Rows)
             {
-                decimal need = swq.Data.GetDecimal(dr["Lessons"], 0);
-                decimal price = 0;
-                while (need > 0 && i < segments.Count)
-                {
-                    decimal n = Math.Min(need, segments[i][1]);
-                    price += n * segments[i][0];
-                    segments[i][1] -= n;
-                    need -= n;
-                    if (segments[i][1] <= 0) i++;
-                }
+                decimal price = TakePrice(segments, ref i, swq.Data.GetDecimal(dr["Lessons"], 0));
                 pi.db.exc(Comm, "Update Attend set Price = @Price where AttendID = @AttendID", true,
                     pi.db.Param("@Price", OleDbType.Currency, price),
                     pi.db.Param("@AttendID", OleDbType.Integer, (int)dr["AttendID"]));
             }
+        }
+
+        /// <summary>
+        /// 从第 i 段起依次占用课价段的 Lessons 课时，返回这些课时的课时费（不足一课时的按所占部分计价；超出课价段的部分为 0）
+        /// </summary>
+        public static decimal TakePrice(List<decimal[]> segments, ref int i, decimal Lessons)
+        {
+            decimal price = 0;
+            while (Lessons > 0 && i < segments.Count)
+            {
+                decimal n = Math.Min(Lessons, segments[i][1]);
+                price += n * segments[i][0];
+                segments[i][1] -= n;
+                Lessons -= n;
+                if (segments[i][1] <= 0) i++;
+            }
+            return price;
         }
         #endregion
     }
