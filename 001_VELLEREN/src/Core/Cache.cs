@@ -618,11 +618,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 启用的自定义查询（锁定的不上菜单）
+            /// 启用的自定义查询（锁定的不上菜单），按查询管理中上移下移所排的次序
             /// </summary>
             public static DataTable GetSearch()
             {
-                return Get("caSearch", "select * from Search where LockState = 1 order by SearchID", "SearchID");
+                return Get("caSearch", "select * from Search where LockState = 1 order by Orders, SearchID", "SearchID");
             }
 
             /// <summary>
