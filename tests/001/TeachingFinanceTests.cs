@@ -669,6 +669,28 @@ namespace Tests
         }
 
         [Fact]
+        public void Pay_of_a_teacher_locked_after_teaching_stays_in_the_months_lesson_fees_and_shares()
+        {
+            site.Sql("insert into Users (UserID, UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState) values (22170001, 'lzls', '离职老师', 'x', '1.gif', 1, '总校', 1)");
+            NewClass(22170001, "离职课酬班", 0);
+            long lesson = Lesson(22170001, "离职前一课", "2027-06-07 08:00:00", "2027-06-07 09:30:00");
+            site.Sql("update LessonTime set LeStateID = 1, TeacherID = 22170001, TeacherName = '离职老师', LessonFee = 150 where LessonTimeID = " + lesson);
+            site.Sql("insert into Cake (BillItemID, ToUserID, ToTrueName, CakeMoney, Ratio, SchoolID, SchoolName, UserID, TrueName, DateAndTime) values (0, 22170001, '离职老师', 80, 10, 1, '总校', 1, '系统管理员', '2027-06-08 10:00:00')");
+            SiteClient c = Admin();
+            // 老师离职：在系统用户页锁定其帐号
+            c.Get("Admin/PostUser.aspx?UserID=22170001");
+            c.Post(new Dictionary<string, string> { { "tbxUserName", "lzls" }, { "tbxTrueName", "离职老师" }, { "ddlLockState", "0" }, { "btnAdd", "提 交" } });
+            Assert.Equal(0, Convert.ToInt32(site.Sql("select LockState from Users where UserID = 22170001")));
+
+            // 月度课消与月度业绩分配仍计他离职前的课酬与业绩
+            c.Get("Finance/LessonFee.aspx?DateAndTime=2027-06-01");
+            Assert.Matches("离职老师</td><td>[^<]*150.00<", c.Body);
+            Assert.Matches("本月合计：</td><td>[^<]*150.00<", c.Body);
+            c.Get("Finance/CakeFee.aspx?DateAndTime=2027-06-01");
+            Assert.Matches("离职老师</td><td>[^<]*80.00<", c.Body);
+        }
+
+        [Fact]
         public void Class_rate_settlement_pays_the_assistant_the_classs_assistant_rate()
         {
             NewClass(21320001, "助教课酬班", 0);

@@ -47,7 +47,8 @@ namespace VELLEREN.Finance
                 // Only recipients among the campus users are listed and counted in the total.
                 StringID sUsers = new StringID();
 
-                DataTable dt = swq.Cache.FillSchoolUsers(UserInfo.SchoolID, "", "");
+                // Locked users (staff who left) stay in the set, so their shares still count.
+                DataTable dt = swq.Cache.Fill(swq.Cache.GetUsers(), UserInfo.SchoolID > 0 ? "SchoolID = " + UserInfo.SchoolID : "", "");
                 foreach (DataRow dr in dt.Rows)
                 {
                     sUsers.Items.Add((int)dr["UserID"]);

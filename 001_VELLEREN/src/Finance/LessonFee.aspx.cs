@@ -44,7 +44,8 @@ namespace VELLEREN.Finance
                 // left out of the total as well.
                 StringID sUsers = new StringID();
 
-                DataTable dt = swq.Cache.FillSchoolUsers(UserInfo.SchoolID, "", "");
+                // Locked users (staff who left) stay in the set, so the lessons they taught still count.
+                DataTable dt = swq.Cache.Fill(swq.Cache.GetUsers(), UserInfo.SchoolID > 0 ? "SchoolID = " + UserInfo.SchoolID : "", "");
                 foreach (DataRow dr in dt.Rows)
                 {
                     sUsers.Items.Add((int)dr["UserID"]);
