@@ -112,6 +112,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Prospect_age_filter_counts_the_age_by_birth_year_as_the_student_list_does()
+        {
+            // 生于六年前的 12 月 31 日：按年份算 6 岁（学员列表的算法），按生日算多半还是 5 岁
+            string birthday = (DateTime.Now.Year - 6) + "-12-31";
+            site.Sql("insert into Potential (PotentialID, PotentialName, CourseID, CourseName, DateAndTime, Birthday, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, LastPostTime, InsertTime, ReCount) values (22160001, '年末生', 1, '英语', '2026-12-01', '" + birthday + "', 1, '一般', 1, '系统管理员', 1, '总校', '2026-12-01', '2026-12-01', 0)");
+            SiteClient c = Admin();
+            c.Get("Consultant/PotentialList.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlAgeStart", "6" }, { "ddlAgeEnd", "6" }, { "btnSelect", "查 询" } });
+            Assert.Contains("年末生", c.Body);
+        }
+
+        [Fact]
         public void Prospect_is_edited_without_counting_itself_as_a_duplicate()
         {
             SiteClient c = Admin();

@@ -49,8 +49,9 @@ namespace VELLEREN
                 DateTime d;
                 if (DateTime.TryParse(StartDate, out d)) { sql += " and Potential.DateAndTime >= @StartDate"; ps.Add(Param("@StartDate", OleDbType.DBTimeStamp, d)); }
                 if (DateTime.TryParse(EndDate, out d)) { sql += " and Potential.DateAndTime < @EndDate"; ps.Add(Param("@EndDate", OleDbType.DBTimeStamp, d.Date.AddDays(1))); }
-                if (AgeStart >= 0) { sql += " and Potential.Birthday <= @BirthdayMax"; ps.Add(Param("@BirthdayMax", OleDbType.DBTimeStamp, DateTime.Today.AddYears(-AgeStart))); }
-                if (AgeEnd >= 0) { sql += " and Potential.Birthday > @BirthdayMin"; ps.Add(Param("@BirthdayMin", OleDbType.DBTimeStamp, DateTime.Today.AddYears(-AgeEnd - 1))); }
+                // 年龄按出生年份算（今年减出生年），与学员的年龄筛选（db.Student.GetStudent）相同
+                if (AgeStart >= 0) { sql += " and Potential.Birthday < @BirthdayMax"; ps.Add(Param("@BirthdayMax", OleDbType.DBTimeStamp, new DateTime(cDateTime.Now.Year - AgeStart + 1, 1, 1))); }
+                if (AgeEnd >= 0) { sql += " and Potential.Birthday >= @BirthdayMin"; ps.Add(Param("@BirthdayMin", OleDbType.DBTimeStamp, new DateTime(cDateTime.Now.Year - AgeEnd, 1, 1))); }
                 if (!string.IsNullOrEmpty(School)) { sql += " and Potential.School like @School"; ps.Add(Param("@School", OleDbType.VarWChar, 100, "%" + School + "%")); }
                 if (!string.IsNullOrEmpty(Grade)) { sql += " and Potential.Grade = @Grade"; ps.Add(Param("@Grade", OleDbType.VarWChar, 50, Grade)); }
                 if (!string.IsNullOrEmpty(Class)) { sql += " and Potential.Class = @Class"; ps.Add(Param("@Class", OleDbType.VarWChar, 50, Class)); }
