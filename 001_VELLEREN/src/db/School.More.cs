@@ -28,7 +28,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 校区（SchoolID 为 0 时全部校区）某类员工（Users.UserType：1 管理员、2 坐席/顾问、3 教师、4 教学管理）：
+            /// 校区（SchoolID 为 0 时全部校区）某类员工（1 管理员、2 坐席/顾问、3 教师、4 教学管理，见 Users.RoleWhere）：
             /// UserID、TrueName、跟进中的潜在学员数 ServiceNum，与供勾选的 State（初为 false）
             /// </summary>
             public static DataTable GetSchoolUsers(int SchoolID, int UserType)
@@ -38,10 +38,10 @@ namespace VELLEREN
                 dt.Columns.Add("TrueName", typeof(string));
                 dt.Columns.Add("ServiceNum", typeof(int));
                 dt.Columns.Add("State", typeof(bool));
-                string sql = "Select UserID, TrueName, (Select count(*) from Potential where Potential.UserID = Users.UserID) as ServiceNum from Users where LockState = 1 and UserType = @UserType";
+                string sql = "Select UserID, TrueName, (Select count(*) from Potential where Potential.UserID = Users.UserID) as ServiceNum from Users where LockState = 1" + Users.RoleWhere;
                 DataTable src = SchoolID > 0
-                    ? getDT(sql + " and SchoolID = @SchoolID order by Orders, UserID", false, true, Param("@UserType", OleDbType.Integer, UserType), Param("@SchoolID", OleDbType.Integer, SchoolID))
-                    : getDT(sql + " order by Orders, UserID", false, true, Param("@UserType", OleDbType.Integer, UserType));
+                    ? getDT(sql + " and SchoolID = @SchoolID order by Orders, UserID", false, true, Param("@UserType", OleDbType.Integer, UserType), Users.RoleParam(UserType), Param("@SchoolID", OleDbType.Integer, SchoolID))
+                    : getDT(sql + " order by Orders, UserID", false, true, Param("@UserType", OleDbType.Integer, UserType), Users.RoleParam(UserType));
                 foreach (DataRow dr in src.Rows)
                 {
                     dt.Rows.Add(Convert.ToInt32(dr["UserID"]), Convert.ToString(dr["TrueName"]), Convert.ToInt32(dr["ServiceNum"]), false);

@@ -158,15 +158,28 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 某类员工（Users.UserType：1 管理员、2 坐席/顾问、3 教师、4 教学管理），SchoolID 大于 0 时只取该校区的，均为未锁定的
+            /// 某类员工（1 管理员、2 坐席/顾问、3 教师、4 教学管理）的条件：Users.UserType 记下的，或所在用户组的角色标志串 UserGroup.PurviewRole
+            /// 有对应角色（PurviewRole 的系统管理员、顾问、教师、教务）的，参数 @UserType、@Role（RoleParam）
+            /// </summary>
+            internal const string RoleWhere = " and (UserType = @UserType or UserID in (Select GroupUsers.UserID from GroupUsers, UserGroup where GroupUsers.UserGroupID = UserGroup.UserGroupID and UserGroup.PurviewRole like @Role))";
+
+            internal static OleDbParameter RoleParam(int UserType)
+            {
+                int[] roles = { 0, (int)PurviewRole.系统管理员, (int)PurviewRole.顾问, (int)PurviewRole.教师, (int)PurviewRole.教务 };
+                int role = UserType > 0 && UserType < roles.Length ? roles[UserType] : 0;
+                return Param("@Role", OleDbType.VarWChar, 100, role > 0 ? new System.Text.StringBuilder().Insert(0, "_|", role - 1) + "1%" : "");
+            }
+
+            /// <summary>
+            /// 某类员工（见 RoleWhere），SchoolID 大于 0 时只取该校区的，均为未锁定的
             /// </summary>
             public static DataTable GetRoleUsers(int SchoolID, int UserType)
             {
                 if (SchoolID > 0)
-                    return getDT("Select UserID, TrueName from Users where LockState = 1 and UserType = @UserType and SchoolID = @SchoolID order by Orders, UserID", false, true,
-                        Param("@UserType", OleDbType.Integer, UserType), Param("@SchoolID", OleDbType.Integer, SchoolID));
-                return getDT("Select UserID, TrueName from Users where LockState = 1 and UserType = @UserType order by Orders, UserID", false, true,
-                    Param("@UserType", OleDbType.Integer, UserType));
+                    return getDT("Select UserID, TrueName from Users where LockState = 1" + RoleWhere + " and SchoolID = @SchoolID order by Orders, UserID", false, true,
+                        Param("@UserType", OleDbType.Integer, UserType), RoleParam(UserType), Param("@SchoolID", OleDbType.Integer, SchoolID));
+                return getDT("Select UserID, TrueName from Users where LockState = 1" + RoleWhere + " order by Orders, UserID", false, true,
+                    Param("@UserType", OleDbType.Integer, UserType), RoleParam(UserType));
             }
 
             /// <summary>
@@ -174,12 +187,12 @@ namespace VELLEREN
             /// </summary>
             public static DataTable GetRoleUsers(string EndTime, int UserType, int SchoolID)
             {
-                string sql = "Select UserID, TrueName, (Select count(*) from Potential where Potential.UserID = Users.UserID and Potential.DateAndTime >= @EndTime) as ServiceNum from Users where LockState = 1 and UserType = @UserType";
+                string sql = "Select UserID, TrueName, (Select count(*) from Potential where Potential.UserID = Users.UserID and Potential.DateAndTime >= @EndTime) as ServiceNum from Users where LockState = 1" + RoleWhere;
                 if (SchoolID > 0)
                     return getDT(sql + " and SchoolID = @SchoolID order by Orders, UserID", false, true,
-                        Param("@EndTime", OleDbType.DBTimeStamp, DateTime.Parse(EndTime)), Param("@UserType", OleDbType.Integer, UserType), Param("@SchoolID", OleDbType.Integer, SchoolID));
+                        Param("@EndTime", OleDbType.DBTimeStamp, DateTime.Parse(EndTime)), Param("@UserType", OleDbType.Integer, UserType), RoleParam(UserType), Param("@SchoolID", OleDbType.Integer, SchoolID));
                 return getDT(sql + " order by Orders, UserID", false, true,
-                    Param("@EndTime", OleDbType.DBTimeStamp, DateTime.Parse(EndTime)), Param("@UserType", OleDbType.Integer, UserType));
+                    Param("@EndTime", OleDbType.DBTimeStamp, DateTime.Parse(EndTime)), Param("@UserType", OleDbType.Integer, UserType), RoleParam(UserType));
             }
 
             /// <summary>
