@@ -652,6 +652,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_clerk_opens_the_students_panel_from_the_profit_split_under_the_finance_rights()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, DateAndTime, InsertTime, UserID, StudentType) values (22180001, '分配学员', 1, '总校', '2026-03-01', '2026-03-01', 1, 1)");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName) values (22180001, 22180001, '分配学员', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "', 500, 500, 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName, Profit) values (22180001, 22180001, 1, '钢琴', 1, 500, 1, '课时', 500)");
+            site.Member("cw100", 4, 0, 100);
+            SiteClient c = new SiteClient(site);
+            c.Login("cw100", "pw1");
+            // 业绩分配页的“控制面板”以财务模块打开学员（同消费明细的学员链接），面板的首页签不转到客服的权限提示
+            string panel = HttpUtility.HtmlDecode(Regex.Match(c.Get("Finance/Cake.aspx?BillItemID=22180001&profit=500.00"), "onClickLink\\(this, &#39;/([^&]+[^#]*?)&#39;\\)").Groups[1].Value);
+            Assert.StartsWith("Register/StuControlPanel.aspx?", panel);
+            string tab = HttpUtility.HtmlDecode(Regex.Match(c.Get(panel), "<iframe[^>]*src='([^']+)'").Groups[1].Value);
+            Assert.DoesNotContain("id=\"labMessage\"", c.Get("Register/" + tab));
+            Assert.Contains("分配学员", c.Body);
+        }
+
+        [Fact]
         public void Teacher_commission_entered_on_the_lesson_details_is_summed_in_the_months_lesson_fees()
         {
             NewClass(20261020, "课酬班", 0);

@@ -74,7 +74,7 @@ namespace VELLEREN.Finance
                     if (!String.IsNullOrEmpty(Row[1].ToString())) ddlTeacher.Items.Add(Row[1].ToString()+"(助教)" + Row[2].ToString());
                 }
                 labConsult.Text = List3[0].ToString();
-                hlkControlPanel.Attributes.Add("onclick", String.Format("parent.parent.onClickLink(this, '{0}');", swq.SystemVirtualPath + "Register/StuControlPanel.aspx?StudentID=" + StudentID + "&geturl=" + swq.Web.PathAndQuery()));
+                hlkControlPanel.Attributes.Add("onclick", String.Format("parent.parent.onClickLink(this, '{0}');", swq.SystemVirtualPath + "Register/StuControlPanel.aspx?module=2&StudentID=" + StudentID + "&geturl=" + swq.Web.PathAndQuery()));
             }
 		}
 
