@@ -585,6 +585,31 @@ namespace Tests
     }
 
     /// <summary>
+    /// 学员列表只列自己录入的学员（Web.config 的 PrivateStudentList）：本测试改好 Web.config 再启动自己的站点，测试后复原。
+    /// </summary>
+    [Collection("swq")]
+    public class PrivateStudentListTests
+    {
+        [Fact]
+        public void Campus_member_sees_only_the_students_he_entered()
+        {
+            ServiceTests.WithConfig(old => old.Replace("</appSettings>", "<add key=\"PrivateStudentList\" value=\"true\" /></appSettings>"), site =>
+            {
+                // 属于校区 1 的前台文员（学员报名查询）
+                site.Member("lb22190001", 1, 0, 13);
+                site.Sql("update GroupUsers set SchoolID = 1 where UserID = (select UserID from Users where UserName = 'lb22190001')");
+                site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, UserID, InsertTime, DateAndTime) select 22190001, '本人录入生', 1, '总校', UserID, '2026-01-01', '2026-01-01' from Users where UserName = 'lb22190001'");
+                site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, UserID, InsertTime, DateAndTime) values (22190002, '他人录入生', 1, '总校', 1, '2026-01-01', '2026-01-01')");
+                SiteClient c = new SiteClient(site);
+                c.Login("lb22190001", "pw1");
+                c.Get("Register/StudentList.aspx");
+                Assert.Contains("本人录入生", c.Body);
+                Assert.DoesNotContain("他人录入生", c.Body);
+            });
+        }
+    }
+
+    /// <summary>
     /// 顾问占有公共资源中的潜在学员。公共资源模式（PotentialMode 3）在站点的 Web.config 中，故本测试改好 Web.config
     /// 再启动自己的站点，测试后复原；与别的写 Web.config 的测试不并行。
     /// </summary>

@@ -61,9 +61,10 @@ namespace VELLEREN.Register
                 this.ddlUser.DataBind();
 
                 // When private student lists are on and the user belongs to a school (SchoolID >
-                // 0), the user filter is locked.
+                // 0), the user filter is locked on the user.
                 if (swq.PrivateStudentList && this.UserInfo.SchoolID > 0)
                 {
+                    swq.Web.Selected(this.ddlUser, this.UserInfo.UserID);
                     this.ddlUser.Enabled = false;
                 }
                 else
