@@ -175,6 +175,33 @@ namespace Tests
         }
 
         [Fact]
+        public void Lesson_plan_row_changed_to_no_classroom_is_not_arranged_and_the_timetable_opens()
+        {
+            SeedEnrolment(22220001, "无教室班", "钢琴", 0, "一号教室", "2033-03-01");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 课次页（班级控制面板“课次”）的时间段按分组列出：先加一个分组，选它再选回全部
+            c.Get("Class/PeriodTimeGroup.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxPeriodTimeGroupName", "无教室组" }, { "btnAdd", "添 加" } });
+            c.Get("Class/LessonDegree.aspx?ClassID=22220001");
+            Dictionary<string, string> form = new Dictionary<string, string> { { "__EVENTTARGET", "ddlGroupType" }, { "__EVENTARGUMENT", "" }, { "ddlWeek", "3" }, { "ddlGroupType", site.Sql("select max(PeriodTimeGroupID) from PeriodTimeGroup").ToString() }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", site.Sql("select ClassroomID from Class where ClassID = 22220001").ToString() }, { "tbxSubject", "" }, { "tbxStartDate", "2033-03-07" }, { "tbxEndDate", "" }, { "ddlLessons", "2" } };
+            c.Post(form);
+            form["ddlGroupType"] = "0";
+            c.Post(form);
+            form["__EVENTTARGET"] = "";
+            form["ddlTimes"] = site.Sql("select PeriodTimeID from PeriodTime where PeriodTimeName = '08:00~09:30'").ToString();
+            c.Post(new Dictionary<string, string>(form) { { "btnAddTime", "添加参数" } });
+            c.Post(new Dictionary<string, string>(form) { ["__EVENTTARGET"] = "gvCycPeriodTime", ["__EVENTARGUMENT"] = "Edit$0" });
+            // 参数行的教室改为“请选择”后自动排课：如排课页（教室不能为空）与单节排课（编号为0的教室不存在），不排
+            c.Post(new Dictionary<string, string>(form) { ["__EVENTTARGET"] = "gvCycPeriodTime$ctl02$ctl00", ["gvCycPeriodTime$ctl02$tbxLessons"] = "2", ["gvCycPeriodTime$ctl02$ddlTeacher"] = "1", ["gvCycPeriodTime$ctl02$ddlAssistant"] = "0", ["gvCycPeriodTime$ctl02$ddlClassroom"] = "0", ["gvCycPeriodTime$ctl02$tbxSubject"] = "" });
+            Exception ex = Assert.ThrowsAny<Exception>(() => c.Post(new Dictionary<string, string>(form) { { "btnAutoAddLessonDegree", "自动排课" } }));
+            Assert.Contains("编号为0的教室不存在。", ex.Message);
+            Assert.Equal(0L, site.Sql("select count(*) from LessonTime where ClassID = 22220001"));
+            c.Get("Class/LessonTable.aspx?SchoolID=1&DateAndTime=2033-03-09");
+            Assert.Contains("周三(03-09)", c.Body);
+        }
+
+        [Fact]
         public void Attend_page_takes_the_roll_of_a_lesson()
         {
             (long lessonTimeID, long stuClassID) = SeedEnrolment(20260002, "钢琴2班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "李四");

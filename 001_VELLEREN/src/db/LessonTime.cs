@@ -295,6 +295,8 @@ namespace VELLEREN
                     foreach (DataRow dr in Lessons.Rows)
                     {
                         object aid = dr["AssistantID"];
+                        // 教室须存在（参数行的教室改为“请选择”即 0 的不收），如 LesssonTimeManager.InsertLessonTimeTran
+                        new ConstraintManager.ExistForeignKey(Comm).ClassroomID = swq.Data.GetInt32(dr["ClassroomID"], 0);
                         LesssonTimeManager.InsertLessonTime(Comm, ClassID, dr["Subject"].ToString(), dr["StartDate"].ToString(), dr["EndDate"].ToString(), Convert.ToDecimal(dr["Lessons"]), 1,
                             Convert.ToInt32(dr["TeacherID"]), dr["TeacherName"].ToString(),
                             aid is int && (int)aid > 0 ? aid : DBNull.Value, aid is int && (int)aid > 0 ? dr["AssistantName"] : DBNull.Value,
