@@ -280,6 +280,32 @@ namespace Tests
         }
 
         [Fact]
+        public void Suspending_a_package_class_does_not_price_its_lessons_by_a_package_of_the_same_number()
+        {
+            // 另一名学员的课时包恰与本选班同号（22200010）：它的消费明细记 ServiceID = 课时包号，不是本选班的课价段
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, BackAmount, UnitName, ServiceID, ServiceState) values (1, 1, '钢琴', 1, 50, 10, 0, 0, '课时', 22200010, 1)");
+            site.Sql("insert into StuCourse (StuCourseID, BillItemID, StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UnitID, LockState) values (22200010, (select max(BillItemID) from BillItem), " + NewStudent("同号包生", 0) + ", '钢琴10课时', 1, '钢琴', 500, 10, 50, 1, 1)");
+            long sid = NewStudent("同号休学生", 0);
+            site.Sql("insert into StuCourse (StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UnitID, ConsumeLessons, ConsumeFee, LockState, StuClassID) values (" + sid + ", '钢琴10课时', 1, '钢琴', 1000, 10, 100, 1, 2, 200, 1, 22200010)");
+            site.Sql("insert into StuClass (StuClassID, StuCourseID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, CourseProgress, QType, DateAndTime, SchoolID, SchoolName) values (22200010, (select StuCourseID from StuCourse where StudentID = " + sid + "), " + sid + ", '同号休学生', 20260201, '钢琴班', 1, 100, 10, 2, 1, '2026-03-01', 1, '总校')");
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons) values (20260201, '2026-03-03 08:00:00', '2026-03-03 09:30:00', 2)");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price, StuCourseID) values ((select max(LessonTimeID) from LessonTime), 22200010, 1, 2, 200, (select StuCourseID from StuCourse where StudentID = " + sid + "))");
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx?StuClassID=22200010");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlChangeType" }, { "ddlChangeType", "4" } });
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlChangeType", "4" }, { "QuantifiedCol1$colLessons", "8" }, { "tbxGetDateTime", "2026-12-31" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "休学" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" }
+            });
+            Assert.Equal(1L, site.Sql("select count(*) from Change where StuClassID = 22200010"));
+            // 已上的 2 课时仍按本学员课时包的 100 计，不按那个课时包的 50
+            Assert.Equal(200m, Money("select Price from Attend where StuClassID = 22200010"));
+        }
+
+        [Fact]
         public void Suspending_a_class_entered_with_a_lesson_package_keeps_the_fee_of_the_lesson_taken()
         {
             long sid = NewStudent("休学课费生", 0);

@@ -22,7 +22,9 @@ namespace VELLEREN.Kernel
         private static List<decimal[]> GetSegments(OleDbCommand Comm, int StuClassID, int ChangeID)
         {
             List<decimal[]> list = new List<decimal[]>();
-            DataTable dt = pi.db.getDT(Comm, "Select BillItemID, UnitPrice, Amount, Discount, BackAmount from BillItem where ProductType = 1 and ServiceID = @StuClassID order by BillItemID asc", false, true,
+            // 生成课时包的消费明细，ServiceID 记的是课时包编号，不是选班编号
+            DataTable dt = pi.db.getDT(Comm, "Select BillItemID, UnitPrice, Amount, Discount, BackAmount from BillItem where ProductType = 1 and ServiceID = @StuClassID"
+                + " and not exists (Select StuCourseID from StuCourse where StuCourse.StuCourseID = BillItem.ServiceID and StuCourse.BillItemID = BillItem.BillItemID) order by BillItemID asc", false, true,
                 pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
             foreach (DataRow dr in dt.Rows)
             {
