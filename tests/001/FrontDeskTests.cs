@@ -77,6 +77,45 @@ namespace Tests
             if (discount != null) f["tbxDiscount"] = discount;
             c.Post(new Dictionary<string, string>(f) { { "btnPost", "确定支付" } });
         }
+
+        /// <summary>
+        /// 新学员在收费页缴费报班（钢琴一班，课时包 A），再以续报单续报（课时包 B 归此选班备用），busFee 时续报单上另加一项校车费；返回学号
+        /// </summary>
+        private long SellClassAndRenew(SiteClient c, string name, bool busFee)
+        {
+            long sid = NewStudent(name);
+            // 别的测试直接写入此班的学员也占座位
+            site.Sql("update Class set PlanCount = 100 where ClassID = 20260001");
+            foreach (string url in new[] { "ClassID=20260001", "StuClassID=" })
+            {
+                c.Get("Register/PostSellBill.aspx?StudentID=" + sid + "&" + url + (url.EndsWith("=") ? site.Sql("select StuClassID from StuClass where StudentID = " + sid).ToString() : ""));
+                Dictionary<string, string> f = BillForm(c);
+                if (busFee && url.EndsWith("="))
+                {
+                    foreach (string[] step in new[] { new[] { "ddlProductType", "2$0" }, new[] { "ddlProduct", "1" } })
+                    {
+                        f[step[0]] = step[1];
+                        f["__EVENTTARGET"] = step[0];
+                        c.Post(f);
+                    }
+                    f["__EVENTTARGET"] = "";
+                    c.Post(new Dictionary<string, string>(f) { { "tbxUnitPrice", "10.00" }, { "btnAddItem", "增 加" } });
+                }
+                PayBill(c, f);
+            }
+            return sid;
+        }
+
+        /// <summary>
+        /// 以页面给出的实收付清收费页（已打开）上的账单
+        /// </summary>
+        private static void PayBill(SiteClient c, Dictionary<string, string> f)
+        {
+            f["__EVENTTARGET"] = "";
+            f["__EVENTARGUMENT"] = "";
+            f["tbxThenPaid"] = Regex.Match(c.Body, "value=\"([^\"]*)\"[^>]*name=\"tbxThenPaid\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string>(f) { { "btnPost", "确定支付" } });
+        }
         #endregion
 
         [Fact]
@@ -173,6 +212,45 @@ namespace Tests
             Assert.Equal(18m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StudentID = " + sid)));
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
             Assert.Equal(20m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StudentID = " + sid)));
+        }
+
+        [Fact]
+        public void Editing_a_renewal_bill_recounts_the_class_its_package_belongs_to()
+        {
+            // 缴费报班（课时包 A）后续报 10 课时（课时包 B 归此选班备用），再把续报单改为 5 课时
+            SiteClient c = Admin();
+            long sid = SellClassAndRenew(c, "改续报生", false);
+            string bill = site.Sql("select max(BillID) from Bill where StudentID = " + sid).ToString();
+            c.Get("Register/PostSellBill.aspx?BillID=" + bill + "&StudentID=" + sid);
+            Dictionary<string, string> f = BillForm(c);
+            f["__EVENTTARGET"] = "GridView1";
+            f["__EVENTARGUMENT"] = "Edit$0";
+            c.Post(f);
+            f["__EVENTTARGET"] = "GridView1$ctl02$ctl00";
+            f["__EVENTARGUMENT"] = "";
+            c.Post(new Dictionary<string, string>(f) { { "GridView1$ctl02$tbxUnitPrice", "100" }, { "GridView1$ctl02$tbxAmount", "5" }, { "GridView1$ctl02$tbxDiscount", "0" }, { "GridView1$ctl02$tbxServiceStart", "" }, { "GridView1$ctl02$tbxServiceEnd", "" } });
+            PayBill(c, f);
+            // 课时包 B 改为 5 课时，选班的总课时（尚未上课）按它的两个课时包重算
+            Assert.Equal(5m, Convert.ToDecimal(site.Sql("select Lessons from StuCourse where BillItemID = (select max(BillItemID) from BillItem where BillID = " + bill + ")")));
+            Assert.Equal(Convert.ToDecimal(site.Sql("select sum(Lessons) from StuCourse where StudentID = " + sid)), Convert.ToDecimal(site.Sql("select Lessons from StuClass where StudentID = " + sid)));
+        }
+
+        [Fact]
+        public void Taking_the_renewal_off_its_bill_takes_its_lessons_off_the_class()
+        {
+            // 续报单上另有一项校车费；改单时删去续报这一项，课时包 B 随之删去
+            SiteClient c = Admin();
+            long sid = SellClassAndRenew(c, "删续报生", true);
+            string bill = site.Sql("select max(BillID) from Bill where StudentID = " + sid).ToString();
+            c.Get("Register/PostSellBill.aspx?BillID=" + bill + "&StudentID=" + sid);
+            Dictionary<string, string> f = BillForm(c);
+            f["__EVENTTARGET"] = "GridView1";
+            f["__EVENTARGUMENT"] = "Delete$0";
+            c.Post(f);
+            PayBill(c, f);
+            // 选班只余课时包 A，总课时（尚未上课）按它重算
+            Assert.Equal(1L, site.Sql("select count(*) from StuCourse where StudentID = " + sid));
+            Assert.Equal(Convert.ToDecimal(site.Sql("select sum(Lessons) from StuCourse where StudentID = " + sid)), Convert.ToDecimal(site.Sql("select Lessons from StuClass where StudentID = " + sid)));
         }
 
         [Fact]

@@ -983,7 +983,9 @@ namespace VELLEREN.Kernel
                                             pi.db.Param("@Lessons", OleDbType.Decimal, unit.Lessons),
                                             pi.db.Param("@TotalFee", OleDbType.Decimal, TotalFee)
                                             );
-                                        Kernel.StuCourseManager.Recount_StuClassCourse(Comm, oldServiceID, 0, 0);
+                                        // 课时包所属的选班（续报的备用包）也重算，同删除账单
+                                        int PackStuClassID = Convert.ToInt32(pi.db.getValue(Comm, "Select StuClassID from StuCourse where StuCourseID = @StuCourseID", true, pi.db.Param("@StuCourseID", OleDbType.Integer, oldServiceID)));
+                                        Kernel.StuCourseManager.Recount_StuClassCourse(Comm, oldServiceID, 0, PackStuClassID);
                                         Kernel.StuCourseManager.Recount_AttendPrice(Comm, oldServiceID);
                                         updated = true;
                                     }
@@ -1038,8 +1040,10 @@ namespace VELLEREN.Kernel
                                 decimal BackLessons = (decimal)StuCourseObj[1];
                                 if (ConsumeLessons == 0 && BackLessons == 0)
                                 {
+                                    // 课时包所属的选班（续报的备用包）也重算，同删除账单
+                                    int PackStuClassID = Convert.ToInt32(pi.db.getValue(Comm, "Select StuClassID from StuCourse where StuCourseID = @StuCourseID", true, pi.db.Param("@StuCourseID", OleDbType.Integer, StuCourseID)));
                                     pi.db.exc(Comm, "Delete from StuCourse where StuCourseID=" + StuCourseID);
-                                    Kernel.StuCourseManager.Recount_StuClassCourse(Comm, StuCourseID, 0, 0);
+                                    Kernel.StuCourseManager.Recount_StuClassCourse(Comm, StuCourseID, 0, PackStuClassID);
                                     pi.db.exc(Comm, "Update StuClass set StuCourseID=0 where StuCourseID=" + StuCourseID);
                                 }
                                 else
