@@ -201,6 +201,24 @@ namespace Tests
             Assert.Contains("周三(03-09)", c.Body);
         }
 
+        [Theory]
+        [InlineData("Class/LessonDegree.aspx", "btnAutoAddLessonDegree", 22250001)]
+        [InlineData("Class/LessonTime.aspx", "btnAutoAddLessonTime", 22250002)]
+        public void Lesson_plan_pages_list_the_period_times_when_opened(string page, string arrange, int classID)
+        {
+            // 打开课次页或排课页时时间段即列出全部（未选时段组），不必先换分组或刷新
+            SeedEnrolment(classID, "时段班" + classID, "钢琴", 0, "一号教室", "2034-03-01");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get(page + "?ClassID=" + classID);
+            Assert.Contains(">08:00~09:30</option>", c.Body);
+            Dictionary<string, string> form = new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "ddlWeek", "3" }, { "ddlGroupType", "0" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", site.Sql("select ClassroomID from Class where ClassID = " + classID).ToString() }, { "tbxSubject", "" }, { "tbxStartDate", "2034-03-01" }, { "tbxEndDate", "" }, { "ddlLessons", "2" } };
+            form["ddlTimes"] = site.Sql("select PeriodTimeID from PeriodTime where PeriodTimeName = '08:00~09:30'").ToString();
+            c.Post(new Dictionary<string, string>(form) { { "btnAddTime", "添加参数" } });
+            c.Post(new Dictionary<string, string>(form) { { arrange, "自动排课" } });
+            Assert.Equal(new DateTime(2034, 3, 1, 8, 0, 0), Convert.ToDateTime(site.Sql("select StartDate from LessonTime where ClassID = " + classID)));
+        }
+
         [Fact]
         public void Attend_page_takes_the_roll_of_a_lesson()
         {

@@ -402,6 +402,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_lesson_plan_page_lists_the_period_times_when_opened()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (22250003, '手机时段班', 0, '钢琴', 1, '总校', 2, 10, 45, '2034-03-01', 1, '系统管理员')");
+            SiteClient c = Admin();
+            c.Get("Mobile/Class/Classroom.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxClassroomName", "时段教室" }, { "tbxSeating", "12" }, { "btnAdd", "添 加" } });
+            // 打开手机排课页时时间段即列出全部（未选时段组），不必先换分组
+            c.Get("Mobile/Class/LessonTime.aspx?ClassID=22250003");
+            Assert.Contains(">10:00~11:30</option>", c.Body);
+            c.Post(new Dictionary<string, string> { { "ddlWeek", "3" }, { "ddlGroupType", "0" }, { "ddlTimes", site.Sql("select PeriodTimeID from PeriodTime where PeriodTimeName = '10:00~11:30'").ToString() }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", site.Sql("select ClassroomID from Classroom where ClassroomName = '时段教室'").ToString() }, { "tbxSubject", "" }, { "btnAddTime", "添加参数" } });
+            c.Post(new Dictionary<string, string> { { "ddlLessons", "2" }, { "tbxStartDate", "2034-03-01" }, { "tbxEndDate", "" }, { "btnAutoAddLessonTime", "自动排课" } });
+            Assert.Equal(new DateTime(2034, 3, 1, 10, 0, 0), Convert.ToDateTime(site.Sql("select StartDate from LessonTime where ClassID = 22250003")));
+        }
+
+        [Fact]
         public void Phone_class_form_lists_the_lesson_times_typed_before_in_its_time_box()
         {
             // 上课时间框获得焦点时调用字典控件的 OpenDictionarys：页面要带上代码声明的 Dictionary1

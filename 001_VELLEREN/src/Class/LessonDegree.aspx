@@ -21,7 +21,7 @@
                 <asp:ListItem Value="4">星期四</asp:ListItem><asp:ListItem Value="5">星期五</asp:ListItem><asp:ListItem Value="6">星期六</asp:ListItem><asp:ListItem Value="0">星期日</asp:ListItem>
             </asp:DropDownList></td></tr>
             <tr><th>时间段</th><td><asp:DropDownList ID="ddlTimes" runat="server" DataTextField="PeriodTimeName" DataValueField="PeriodTimeID"></asp:DropDownList>
-                <asp:DropDownList ID="ddlGroupType" runat="server" DataTextField="PeriodTimeGroupName" DataValueField="PeriodTimeGroupID" AutoPostBack="true" OnSelectedIndexChanged="ddlGroupType_SelectedIndexChanged"></asp:DropDownList></td></tr>
+                <asp:DropDownList ID="ddlGroupType" runat="server" DataTextField="PeriodTimeGroupName" DataValueField="PeriodTimeGroupID" AutoPostBack="true" OnSelectedIndexChanged="ddlGroupType_SelectedIndexChanged" OnDataBound="ddlGroupType_SelectedIndexChanged"></asp:DropDownList></td></tr>
             <tr><th>主讲老师</th><td><asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlTeacher" /></td></tr>
             <tr><th>助教</th><td><asp:DropDownList ID="ddlAssistant" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList><uc:SimpleCode ID="SimpleCode2" runat="server" UsersControlID="ddlAssistant" /></td></tr>
             <tr><th>教室</th><td><asp:DropDownList ID="ddlClassroom" runat="server" DataTextField="ClassroomName" DataValueField="ClassroomID"></asp:DropDownList></td></tr>

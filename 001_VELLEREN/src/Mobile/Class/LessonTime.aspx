@@ -32,7 +32,7 @@
                     <asp:ListItem Value="6">周六</asp:ListItem>
                     <asp:ListItem Value="0">周日</asp:ListItem>
                 </asp:DropDownList></td></tr>
-            <tr><td>时段：</td><td><asp:DropDownList ID="ddlGroupType" runat="server" DataTextField="PeriodTimeGroupName" DataValueField="PeriodTimeGroupID" AutoPostBack="true" OnSelectedIndexChanged="ddlGroupType_SelectedIndexChanged"></asp:DropDownList>
+            <tr><td>时段：</td><td><asp:DropDownList ID="ddlGroupType" runat="server" DataTextField="PeriodTimeGroupName" DataValueField="PeriodTimeGroupID" AutoPostBack="true" OnSelectedIndexChanged="ddlGroupType_SelectedIndexChanged" OnDataBound="ddlGroupType_SelectedIndexChanged"></asp:DropDownList>
                 <asp:DropDownList ID="ddlTimes" runat="server" DataTextField="PeriodTimeName" DataValueField="PeriodTimeID"></asp:DropDownList></td></tr>
             <tr><td>老师：</td><td><asp:DropDownList ID="ddlTeacher" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
             <tr><td>助教：</td><td><asp:DropDownList ID="ddlAssistant" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList></td></tr>
