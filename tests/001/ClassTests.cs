@@ -220,6 +220,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Lesson_page_opens_its_conflict_check()
+        {
+            SeedEnrolment(22250004, "冲突检查班", "钢琴", 0, "一号教室", "2034-05-01");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/LessonTime.aspx?ClassID=22250004");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "ddlWeek", "1" }, { "ddlGroupType", "0" }, { "ddlTimes", site.Sql("select PeriodTimeID from PeriodTime where PeriodTimeName = '08:00~09:30'").ToString() }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", site.Sql("select ClassroomID from Class where ClassID = 22250004").ToString() }, { "tbxSubject", "" }, { "tbxStartDate", "2034-05-01" }, { "tbxEndDate", "" }, { "ddlLessons", "2" }, { "btnAddTime", "添加参数" } });
+            // 加了参数后“排课冲突检查”打开它的 data-url（Class/TimeConflict），列出本次要排的课
+            Match ct = Regex.Match(c.Body, "<span id=\"ct\" onclick=\"window.open\\(this.getAttribute\\(&#39;data-url&#39;\\)\\)\" data-url=\"([^\"]+)\"");
+            Assert.True(ct.Success);
+            c.Get("Class/" + System.Web.HttpUtility.HtmlDecode(ct.Groups[1].Value));
+            Assert.Contains("（本次排课）", c.Body);
+        }
+
+        [Fact]
         public void Attend_page_takes_the_roll_of_a_lesson()
         {
             (long lessonTimeID, long stuClassID) = SeedEnrolment(20260002, "钢琴2班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "李四");

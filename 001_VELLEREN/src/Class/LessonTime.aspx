@@ -59,7 +59,7 @@
             <tr><th>排课截止日</th><td><asp:TextBox ID="tbxEndDate" runat="server" AutoPostBack="true"></asp:TextBox></td></tr>
             <tr><th>排课课时</th><td><asp:DropDownList ID="ddlLessons" runat="server" AutoPostBack="true"></asp:DropDownList> <uc:Progress ID="Progress1" runat="server" /></td></tr>
         </table>
-        <span id="ct" runat="server" visible="false">排课冲突检查</span>
+        <span id="ct" runat="server" visible="false" onclick="window.open(this.getAttribute('data-url'))">排课冲突检查</span>
         <asp:Button ID="btnAutoAddLessonTime" runat="server" Text="自动排课" OnClick="btnAutoAddLessonTime_Click" />
         <asp:Button ID="btnAddOneLessonTime" runat="server" Text="补充排课" OnClick="btnAddOneLessonTime_Click" />
         <asp:Button ID="btnClearLessonTime" runat="server" Text="清除过期未上课" OnClick="btnClearLessonTime_Click" />
