@@ -148,6 +148,11 @@ namespace Tests
             SiteClient c = Admin();
             c.Get("Register/AddStudent.aspx?StudentID=" + sid + "&ClassID=20260001");
             Assert.Contains("钢琴一班", c.Body);
+            // “时间冲突检查”打开它的 data-url（Register/TimeConflict），所选班级与学员的课没有冲突
+            Match ct = Regex.Match(c.Body, "<div id=\"ct\" onclick=\"window.open\\(this.getAttribute\\(&#39;data-url&#39;\\)\\)\" data-url=\"([^\"]+)\"");
+            Assert.True(ct.Success);
+            Assert.Contains("没有上课时间冲突。", c.Get("Register/" + HttpUtility.HtmlDecode(ct.Groups[1].Value).Substring("../Register/".Length)));
+            c.Get("Register/AddStudent.aspx?StudentID=" + sid + "&ClassID=20260001");
             // 缴费报班转到学员的控制面板，打开的页签为以所选班级开单的收费页
             c.Post(new Dictionary<string, string> { { "btnPay", "缴费报班" } });
             Assert.Contains("StuControlPanel.aspx", c.Url);

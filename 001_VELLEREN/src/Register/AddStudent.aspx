@@ -40,7 +40,7 @@
                 </div>
             </ItemTemplate>
         </asp:Repeater>
-        <div id="ct" runat="server" visible="false">时间冲突检查</div>
+        <div id="ct" runat="server" visible="false" onclick="window.open(this.getAttribute('data-url'))">时间冲突检查</div>
         <asp:Button ID="btnAddClass" runat="server" Text="继续增加班级" OnClick="btnAddClass_Click" />
         <asp:Button ID="btnPay" runat="server" Text="缴费报班" OnClick="btnPay_Click" />
         <asp:Button ID="btnPost" runat="server" Text="直接报班" Visible="false" OnClick="btnPost_Click" />
