@@ -509,6 +509,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Repairing_an_enrolment_does_not_take_a_package_of_the_same_number_as_its_last_bill_item()
+        {
+            // 按期的美术班选班 22260001 记成了按课时；另一名学员后来买的钢琴课时包恰也是 22260001 号（明细 ServiceID = 课时包号）
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (22260001, '修复甲', 1, '总校')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (22260002, '同号包生', 1, '总校')");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName, PostSchoolID, UserID, InsertTime) values (22260001, 22260001, '修复甲', 20260202, '美术班', 1, 100, 12, 1, '2026-03-01', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (22260001, 22260001, '修复甲', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID, ServiceState) values (22260001, 22260001, 2, '美术', 1, 2, 1200, 1, 2, '期', 22260001, 1)");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID, ServiceState) values (22260002, 22260001, 1, '钢琴', 1, 1, 50, 10, 1, '课时', 22260001, 1)");
+            site.Sql("insert into StuCourse (StuCourseID, BillItemID, StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UnitID, LockState) values (22260001, 22260002, 22260002, '钢琴10课时', 1, '钢琴', 500, 10, 50, 1, 1)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 异动页打开这个选班时按它的最后明细修复计量方式
+            Exception ex = Assert.ThrowsAny<Exception>(() => c.Get("Affairs/PostChange.aspx?StuClassID=22260001"));
+            Assert.Contains("系统已自动修复", ex.Message);
+            Assert.Equal("22260001|2", site.Sql("select LastBillItemID || '|' || QType from StuClass where StuClassID = 22260001"));
+        }
+
+        [Fact]
         public void Renewal_into_a_class_the_student_is_in_adds_the_bought_lessons()
         {
             long sid = NewStudent("续费生", 0);

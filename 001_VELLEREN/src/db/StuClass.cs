@@ -131,11 +131,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 把选班的最后消费明细改为为它服务的最新一条
+            /// 把选班的最后消费明细改为为它服务的最新一条（生成课时包的明细 ServiceID 记的是课时包编号，不算）
             /// </summary>
             public static void UpdateLastBillItemID(int StuClassID)
             {
-                exc("Update StuClass set LastBillItemID = ISNULL((Select max(BillItemID) from BillItem where ServiceID = @ServiceID and ProductType = 1), 0) where StuClassID = @StuClassID",
+                exc("Update StuClass set LastBillItemID = ISNULL((Select max(BillItemID) from BillItem where ServiceID = @ServiceID and ProductType = 1"
+                    + " and not exists (Select StuCourseID from StuCourse where StuCourse.StuCourseID = BillItem.ServiceID and StuCourse.BillItemID = BillItem.BillItemID)), 0) where StuClassID = @StuClassID",
                     Param("@ServiceID", OleDbType.Integer, StuClassID), Param("@StuClassID", OleDbType.Integer, StuClassID));
             }
 
