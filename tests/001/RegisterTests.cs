@@ -358,6 +358,30 @@ namespace Tests
         }
 
         [Fact]
+        public void Enrolling_at_the_desk_as_normal_stores_a_formal_enrolment_not_a_trial()
+        {
+            // 选班类型“正常”存为正式（StuClassType.正式 = 1）；0 是试听，考勤从钱包扣费时记“试听-”
+            StudentsUpTo(0);
+            ClassesUpTo(0);
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (22270001, '正常生', 1, '总校', 1, 1, '2026-01-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, SchoolID, SchoolName, StartDate, Lessons) values (22270001, '正常班', 1, '钢琴', 0, 1, '总校', '2026-12-01', 30)");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, UserID, TrueName, InsertTime) values (22270001, 22270001, '正常生', '2026-12-01', 1000, 1000, 1000, 1, '系统管理员', '2026-12-01')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (22270001, 1, '钢琴', 1, 1, 100, 10, 1, '课时')");
+            c.Get("Register/PostStuClass.aspx?StudentID=22270001&ProductID=1&ClassID=22270001&BillItemID=" + site.Sql("select max(BillItemID) from BillItem") + "&GetUrl=StuClass.aspx");
+            string normal = Regex.Match(c.Body, "name=\"ddlStuType\"[^<]*(<option[^>]*>[^<]*</option>\\s*)*?<option[^>]*value=\"(\\d+)\">正常</option>").Groups[2].Value;
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlStuType", normal }, { "ddlStuCourse", "0" }, { "ddlLessonClip", "0" }, { "tbxLessons", "10" }, { "tbxUnitPrice", "100" }, { "ddlScState", "1" },
+                { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" }
+            });
+            object stuType = site.Sql("select StuType from StuClass where StudentID = 22270001 and ClassID = 22270001");
+            site.Sql("delete from Class where ClassID = 22270001");
+            Assert.Equal(1, Convert.ToInt32(stuType));
+        }
+
+        [Fact]
         public void Editing_an_enrolment_logs_a_readable_line_with_the_user_and_time_filled_in()
         {
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21340002, '改班生', 1, '总校', 1, 1, '2026-01-01')");

@@ -12,7 +12,7 @@
     <form id="Form1" runat="server">
         <uc:Ann ID="Ann1" runat="server" />
         <table class="form">
-            <tr><th>选班类型</th><td><asp:DropDownList ID="ddlStuType" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlStuType_SelectedIndexChanged"><asp:ListItem Value="0">正常</asp:ListItem><asp:ListItem Value="1">体验</asp:ListItem><asp:ListItem Value="2">补课时</asp:ListItem></asp:DropDownList></td></tr>
+            <tr><th>选班类型</th><td><asp:DropDownList ID="ddlStuType" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlStuType_SelectedIndexChanged"><asp:ListItem Value="1">正常</asp:ListItem><asp:ListItem Value="0">体验</asp:ListItem><asp:ListItem Value="2">补课时</asp:ListItem></asp:DropDownList></td></tr>
             <tr><th>课时包</th><td><asp:DropDownList ID="ddlStuCourse" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlStuCourse_SelectedIndexChanged"></asp:DropDownList> <uc:StuClassPackage ID="StuClassPackage1" runat="server" /></td></tr>
             <tr><th>课节折抵</th><td><asp:DropDownList ID="ddlLessonClip" runat="server"><asp:ListItem Value="0">无</asp:ListItem></asp:DropDownList></td></tr>
             <tr><th>已上课时</th><td><asp:Label ID="labCourseProgress" runat="server"></asp:Label></td></tr>

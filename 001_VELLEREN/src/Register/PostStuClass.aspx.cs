@@ -391,9 +391,9 @@ namespace VELLEREN.Register
                 switch (_typeid)
                 {
                     case 0:
+                        //0体验 
                         break;
                     case 1:
-                        //1体验 
                         break;
                     case 2:
                         //2补课时
