@@ -213,6 +213,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Mobile_desk_enrolment_of_a_bought_class_is_formal_not_a_trial()
+        {
+            // 手机版选班（db.StuClass 不写选班类型）记为正式（1）：前台的选班编辑页选中“正常”，不是“体验”（0 试听）
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (22270003, '正式课', 1, 100, 1, '课时', 45, 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, StartDate) values (22270003, '正式班', 22270003, '正式课', 1, '总校', 20, 10, '2026-03-01')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (22270003, '正式学员', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (22270003, 22270003, '正式学员', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName) values (22270003, 22270003, '正式课', 1, 100, 10, 1, '课时')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Mobile/Register/PostStuClass.aspx?StudentID=22270003&ProductID=22270003&ClassID=22270003&BillItemID=" + site.Sql("select max(BillItemID) from BillItem"));
+            c.Post(new Dictionary<string, string>
+            {
+                { "ddlScState", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "ddlContinueReg", "1" },
+                { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" }
+            });
+            c.Get("Register/PostStuClass.aspx?module=1&StudentID=22270003&StuClassID=" + site.Sql("select StuClassID from StuClass where StudentID = 22270003") + "&ClassID=22270003");
+            Assert.Matches("name=\"ddlStuType\"[^<]*(<option[^>]*>[^<]*</option>\\s*)*<option selected=\"selected\" value=\"\\d+\">正常</option>", c.Body);
+        }
+
+        [Fact]
         public void Mobile_desk_renews_a_students_class_with_the_lessons_of_a_new_bill_item()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (993, '手机续费课', 1, 100, 1, '课时', 45, 1, 1)");

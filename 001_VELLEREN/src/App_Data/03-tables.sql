@@ -176,7 +176,7 @@ CREATE TABLE StuClass (
     LessonClip int NOT NULL DEFAULT 0,
     StudentID int NOT NULL,
     StudentName nvarchar(50) NULL,
-    StuType int NOT NULL DEFAULT 0,
+    StuType int NOT NULL DEFAULT 1,
     UnitPrice money NOT NULL DEFAULT 0,
     ClassID int NOT NULL,
     ClassName nvarchar(100) NULL,
