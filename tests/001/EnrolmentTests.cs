@@ -528,6 +528,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Deleting_an_enrolment_is_not_refused_for_a_package_of_the_same_number()
+        {
+            // 选班 22370001 没有消费明细；另一名学员的钢琴课时包恰也是 22370001 号（明细 ServiceID = 课时包号）
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (22370001, '删选班生', 1, '总校')");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName, UserID, InsertTime) values (22370001, 22370001, '删选班生', 20260201, '钢琴班', 1, 100, 12, 1, '2026-03-01', 1, '总校', 1, '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (22370001, 22370002, '同号包生', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID, ServiceState) values (22370001, 22370001, 1, '钢琴', 1, 1, 50, 10, 1, '课时', 22370001, 1)");
+            site.Sql("insert into StuCourse (StuCourseID, BillItemID, StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UnitID, LockState) values (22370001, 22370001, 22370002, '钢琴10课时', 1, '钢琴', 500, 10, 50, 1, 1)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/StuClass.aspx?StudentID=22370001");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
+            Assert.Equal(0L, (long)site.Sql("select count(*) from StuClass where StuClassID = 22370001"));
+        }
+
+        [Fact]
         public void Renewal_into_a_class_the_student_is_in_adds_the_bought_lessons()
         {
             long sid = NewStudent("续费生", 0);

@@ -36,13 +36,13 @@ namespace VELLEREN
 
             #region 选班
             /// <summary>
-            /// 删除选班前检查：仍有考勤记录或课程消费明细（BillItem.ServiceID 为选班编号，ProductType 为 1）时抛出异常
+            /// 删除选班前检查：仍有考勤记录或课程消费明细（BillItem.ServiceID 为选班编号，ProductType 为 1；生成课时包的明细 ServiceID 记的是课时包编号，不算）时抛出异常
             /// </summary>
             public static bool DelStuClass(System.Data.OleDb.OleDbCommand Comm, int StuClassID)
             {
                 List<string> tables = new List<string>();
                 tables.Add("考勤表∫Attend∫StuClassID");
-                tables.Add("消费明细表∫BillItem∫ServiceID∫ProductType=1");
+                tables.Add("消费明细表∫BillItem∫ServiceID∫ProductType=1 and not exists (Select StuCourseID from StuCourse where StuCourse.StuCourseID = BillItem.ServiceID and StuCourse.BillItemID = BillItem.BillItemID)");
                 return ExeDelete(Comm, tables, StuClassID);
             }
             #endregion
