@@ -569,6 +569,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Campus_member_picks_the_students_classes_in_the_lesson_details()
+        {
+            // 只管总校的前台（用户组校区 1）：课时明细的班级下拉列出学员在本校区的选班
+            long sid = NewStudent("校区课时生");
+            site.Member("qs22350001", 1, 0);
+            site.Sql("update GroupUsers set SchoolID = 1 where UserID = (select max(UserID) from Users)");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, UnitPrice, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (" + sid + ", '校区课时生', 22350001, '校区甲班', '2026-12-01', 1, 10, 100, 1, 1, '总校', 1, '系统管理员')");
+            SiteClient c = new SiteClient(site);
+            c.Login("qs22350001", "pw1");
+            Assert.Contains(">校区甲班</option>", c.Get("Register/StuLessons.aspx?StudentID=" + sid));
+        }
+
+        [Fact]
         public void Front_desk_clerk_opens_a_class_from_the_enrolment_class_list()
         {
             // 前台文员：咨询报名模块、前台文员角色，有“开班信息查询”而无教务权限

@@ -49,13 +49,13 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 学员的选班（ClassID、StudentID 为 0 时不限）
+            /// 学员的选班（SchoolID 为选班所在校区，SchoolID、StudentID 为 0 时不限）
             /// </summary>
-            public static DataTable GetStuClass(int ClassID, int StudentID)
+            public static DataTable GetStuClass(int SchoolID, int StudentID)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 string sql = Fields + " where 1 = 1";
-                if (ClassID > 0) { sql += " and StuClass.ClassID = @ClassID"; ps.Add(Param("@ClassID", OleDbType.Integer, ClassID)); }
+                if (SchoolID > 0) { sql += " and StuClass.SchoolID = @SchoolID"; ps.Add(Param("@SchoolID", OleDbType.Integer, SchoolID)); }
                 if (StudentID > 0) { sql += " and StuClass.StudentID = @StudentID"; ps.Add(Param("@StudentID", OleDbType.Integer, StudentID)); }
                 return Query(sql + " order by StuClass.DateAndTime desc", ps.ToArray());
             }
