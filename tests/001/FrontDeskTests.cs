@@ -315,6 +315,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Renewing_a_service_adds_to_the_students_latest_service_of_that_item()
+        {
+            // 学员有两条校车服务（旧的余 2 次，新增的余 10 次）；再买 5 次续费：页面与保存都按最新的一条，10 + 5 = 15
+            long sid = NewStudent("续服务生");
+            foreach (string[] r in new[] { new[] { "22350011", "2" }, new[] { "22350012", "10" } })
+                site.Sql("insert into StuService (StuServiceID, OtherFeeID, StudentID, StudentName, QType, Amount, NextPrice, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (" + r[0] + ", 1, " + sid + ", '续服务生', 1, " + r[1] + ", 10, '2026-12-01', 1, '总校', 1, '系统管理员', '2026-12-01')");
+            SiteClient c = Admin();
+            Sell(c, sid, "2$0", "1", "5", "10.00");
+            c.Get("Register/StuProduct.aspx?StudentID=" + sid);
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(PostStuService\\.aspx[^\"]*)\"").Groups[1].Value));
+            c.Post(new Dictionary<string, string> { { "rblType", "1" }, { "tbxNextPrice", "50.00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+            Assert.Equal("2|15", site.Sql("select group_concat(cast(Amount as int), '|') from (select Amount from StuService where StudentID = " + sid + " order by StuServiceID)"));
+        }
+
+        [Fact]
         public void Refund_of_a_service_by_dates_moves_its_end_date_and_leaves_its_amount()
         {
             // 按时段的服务（QType 2）退费：结束日期提前，没有数量可减（上课登记页的服务列表显示数量）

@@ -27,11 +27,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 学员某收费项目的服务
+            /// 学员某收费项目的服务，最新的在前（续费按它，与 GetStuServiceID 同一条）
             /// </summary>
             public static DataTable GetStuService(int StudentID, int ProductID)
             {
-                return Query("Select StuService.*, OtherFee.OtherFeeName as ProductName, OtherFee.UnitName from StuService left join OtherFee on StuService.OtherFeeID = OtherFee.OtherFeeID where StuService.StudentID = @StudentID and StuService.OtherFeeID = @ProductID",
+                return Query("Select StuService.*, OtherFee.OtherFeeName as ProductName, OtherFee.UnitName from StuService left join OtherFee on StuService.OtherFeeID = OtherFee.OtherFeeID where StuService.StudentID = @StudentID and StuService.OtherFeeID = @ProductID order by StuService.StuServiceID desc",
                     Param("@StudentID", OleDbType.Integer, StudentID), Param("@ProductID", OleDbType.Integer, ProductID));
             }
 
