@@ -648,6 +648,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_student_panel_on_the_phone_opens_the_wallet_under_finance_rights()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (22390001, '面板生', 1, '总校', 1, 1, '2026-03-01')");
+            site.Member("cw22390001", 4, 0, 93, 94);
+            SiteClient c = new SiteClient(site);
+            c.Login("cw22390001", "pw1");
+            c.Get("Mobile/Finance/PostSellBill.aspx?StudentID=22390001");
+            // 学员面板的钱包（第 4 项）：pages[3] + '?StudentID=' + 学号 + 财务模块（__ControlPanel_Module=3）的参数
+            Match m = Regex.Match(c.Body, @"__ControlPanel_StudentID =(\d+); __ControlPanel_SelectIndex=\d+; __ControlPanel_Module=3;[\s\S]*?'\.\./Register/PostSellBill\.aspx', '\.\./(Register/StuPayment\.aspx)'\];\s+(?://.*\s+)?window\.location\.href = pages\[i\] \+ '\?StudentID=' \+ __ControlPanel_StudentID(?: \+ \(__ControlPanel_Module == 3 \? '([^']*)' : ''\))?;");
+            Assert.True(m.Success);
+            c.Get("Mobile/" + m.Groups[2].Value + "?StudentID=" + m.Groups[1].Value + m.Groups[3].Value);
+            Assert.Contains("学员钱包-财务", c.Body);
+        }
+
+        [Fact]
         public void Finance_bill_on_the_phone_prices_a_course_with_its_tier_price()
         {
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21800001, '阶梯价生', 1, '总校', 1, 1, '2026-03-01')");

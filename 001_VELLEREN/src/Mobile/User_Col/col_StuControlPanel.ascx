@@ -5,7 +5,8 @@
 <script type="text/javascript">
     function __mt_StuPanel(i) {
         var pages = ['../Affairs/PostStudent.aspx', '../Register/FoundClass.aspx', '../Register/PostSellBill.aspx', '../Register/StuPayment.aspx'];
-        window.location.href = pages[i] + '?StudentID=' + __ControlPanel_StudentID;
+        // 财务模块（Module.caiwu = 3）的面板以财务权限打开消费与钱包（module=2，ModuleType.Finance）
+        window.location.href = pages[i] + '?StudentID=' + __ControlPanel_StudentID + (__ControlPanel_Module == 3 ? '&module=2' : '');
         return false;
     }
 </script>
