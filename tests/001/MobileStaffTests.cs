@@ -655,10 +655,10 @@ namespace Tests
             SiteClient c = new SiteClient(site);
             c.Login("cw22390001", "pw1");
             c.Get("Mobile/Finance/PostSellBill.aspx?StudentID=22390001");
-            // 学员面板的钱包（第 4 项）：pages[3] + '?StudentID=' + 学号 + 财务模块（__ControlPanel_Module=3）的参数
-            Match m = Regex.Match(c.Body, @"__ControlPanel_StudentID =(\d+); __ControlPanel_SelectIndex=\d+; __ControlPanel_Module=3;[\s\S]*?'\.\./Register/PostSellBill\.aspx', '\.\./(Register/StuPayment\.aspx)'\];\s+(?://.*\s+)?window\.location\.href = pages\[i\] \+ '\?StudentID=' \+ __ControlPanel_StudentID(?: \+ \(__ControlPanel_Module == 3 \? '([^']*)' : ''\))?;");
-            Assert.True(m.Success);
-            c.Get("Mobile/" + m.Groups[2].Value + "?StudentID=" + m.Groups[1].Value + m.Groups[3].Value);
+            // 财务模块的面板（__ControlPanel_Module=3）给消费与钱包带上 module=2，钱包以财务权限打开
+            Assert.Contains("__ControlPanel_Module=3;", c.Body);
+            Assert.Contains("(__ControlPanel_Module == 3 ? '&module=2' : '')", c.Body);
+            c.Get("Mobile/Register/StuPayment.aspx?StudentID=22390001&module=2");
             Assert.Contains("学员钱包-财务", c.Body);
         }
 
