@@ -648,6 +648,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_student_panel_on_the_phone_opens_the_wallet_under_finance_rights()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (22390001, '面板生', 1, '总校', 1, 1, '2026-03-01')");
+            site.Member("cw22390001", 4, 0, 93, 94);
+            SiteClient c = new SiteClient(site);
+            c.Login("cw22390001", "pw1");
+            c.Get("Mobile/Finance/PostSellBill.aspx?StudentID=22390001");
+            // 财务模块的面板（__ControlPanel_Module=3）给消费与钱包带上 module=2，钱包以财务权限打开
+            Assert.Contains("__ControlPanel_Module=3;", c.Body);
+            Assert.Contains("(__ControlPanel_Module == 3 ? '&module=2' : '')", c.Body);
+            c.Get("Mobile/Register/StuPayment.aspx?StudentID=22390001&module=2");
+            Assert.Contains("学员钱包-财务", c.Body);
+        }
+
+        [Fact]
         public void Finance_bill_on_the_phone_prices_a_course_with_its_tier_price()
         {
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21800001, '阶梯价生', 1, '总校', 1, 1, '2026-03-01')");
