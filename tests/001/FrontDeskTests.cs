@@ -241,6 +241,31 @@ namespace Tests
         }
 
         [Fact]
+        public void Goods_added_to_a_bill_being_edited_are_sold_with_it()
+        {
+            // 学员账单列表的“编辑”打开收费页改单，增加一项仓库商品（曾因改单的明细表没有 ServiceName 列而出错）
+            long sid = NewStudent("改单加货生");
+            SiteClient c = Admin();
+            Sell(c, sid, "2$0", "1", "1", "10.00");
+            string bill = site.Sql("select BillID from Bill where StudentID = " + sid).ToString();
+            c.Get("Register/PostSellBill.aspx?BillID=" + bill + "&StudentID=" + sid);
+            Dictionary<string, string> f = BillForm(c);
+            foreach (string[] step in new[] { new[] { "ddlProductType", "8$0" }, new[] { "ddlProduct", "1" } })
+            {
+                f[step[0]] = step[1];
+                f["__EVENTTARGET"] = step[0];
+                c.Post(f);
+            }
+            f["__EVENTTARGET"] = "";
+            f["ddlStoreroom"] = "1";
+            c.Post(new Dictionary<string, string>(f) { { "tbxUnitPrice", "5.00" }, { "btnAddItem", "增 加" } });
+            // 改单多出的 5 元从钱包扣
+            site.Sql("update Student set AvailableMoney = 5 where StudentID = " + sid);
+            c.Post(new Dictionary<string, string>(f) { { "tbxThenPaid", "15.00" }, { "btnPost", "确定支付" } });
+            Assert.Equal("15|2", site.Sql("select Payables || '|' || (select count(*) from BillItem where BillID = " + bill + ") from Bill where BillID = " + bill));
+        }
+
+        [Fact]
         public void Taking_the_renewal_off_its_bill_takes_its_lessons_off_the_class()
         {
             // 续报单上另有一项校车费；改单时删去续报这一项，课时包 B 随之删去
