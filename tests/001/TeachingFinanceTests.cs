@@ -800,6 +800,26 @@ namespace Tests
         }
 
         [Fact]
+        public void Mobile_finance_bill_being_edited_takes_an_added_fee()
+        {
+            // 手机账单列表（Mobile/Finance/Bills）的“编辑”改单，增加一项收费（曾因新增行的 KeyID 为空，保存时出错）
+            site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('改单加费', 0, '份', 20, 9)");
+            long fee = (long)site.Sql("select OtherFeeID from OtherFee where OtherFeeName = '改单加费'");
+            long stu = NewStudent("手机改单学员");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PayMethodID, PayMethodName, PostSchoolID, PostSchoolName, UserID, TrueName) values (22330001000001, " + stu + ", '手机改单学员', '2026-12-01', 80, 80, 80, 1, '现金', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('改单原费', 0, '份', 80, 9)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName) select 22330001000001, OtherFeeID, '改单原费', 2, 80, 1, '份' from OtherFee where OtherFeeName = '改单原费'");
+            site.Sql("update Student set AvailableMoney = 20 where StudentID = " + stu);
+            SiteClient c = Admin();
+            c.Get("Mobile/Finance/PostSellBill.aspx?BillID=22330001000001&StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "2$0" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProduct" }, { "ddlProductType", "2$0" }, { "ddlProduct", fee.ToString() } });
+            c.Post(new Dictionary<string, string> { { "ddlProductType", "2$0" }, { "ddlProduct", fee.ToString() }, { "tbxAmount", "1" }, { "tbxUnitPrice", "20.00" }, { "btnAddItem", "增 加" } });
+            c.Post(new Dictionary<string, string> { { "tbxDateAndTime", "2026-12-01 10:00:00" }, { "tbxFavourable", "0" }, { "tbxPayed", "100" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            Assert.Equal("100|2", site.Sql("select Payables || '|' || (select count(*) from BillItem where BillID = 22330001000001) from Bill where BillID = 22330001000001"));
+        }
+
+        [Fact]
         public void Mobile_finance_bill_not_paid_yet_is_listed_as_owed()
         {
             site.Sql("insert into OtherFee (OtherFeeName, QType, UnitName, Price, Orders) values ('手机暂欠费', 0, '份', 80, 9)");

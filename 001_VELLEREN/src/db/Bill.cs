@@ -48,12 +48,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 账单的消费明细；ServiceName（课程包名、仓库名）留给改单时收费页新增的行
+            /// 账单的消费明细；ServiceName（课程包名、仓库名）与 KeyID 的默认 0 留给改单时收费页新增的行
             /// </summary>
             public static DataTable GetBillItems(long BillID)
             {
-                return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount + BillItem.Discount as TotalPrice, '' as ServiceName from BillItem where BillID = @BillID order by BillItemID",
+                DataTable dt = Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount + BillItem.Discount as TotalPrice, '' as ServiceName from BillItem where BillID = @BillID order by BillItemID",
                     Param("@BillID", OleDbType.BigInt, BillID));
+                dt.Columns["KeyID"].DefaultValue = 0;
+                return dt;
             }
 
             /// <summary>
