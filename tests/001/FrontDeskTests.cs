@@ -301,6 +301,8 @@ namespace Tests
             Assert.Equal(-1L, Convert.ToInt64(site.Sql("select ServiceState from BillItem where BillItemID = " + box.Groups[2].Value)));
             Assert.Equal(1L, site.Sql("select count(*) from BillItem where SellID = " + box.Groups[2].Value));
             Assert.Equal(50m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + sid)));
+            // 已购项目只列所购的一项（已退），不把退货单的行列作又买了一次、可再退
+            Assert.Single(Regex.Matches(c.Get("Register/StuProduct.aspx?StudentID=" + sid), "cbxProductID\" type"));
 
             // 消费单列表中退货单的“编辑”打开退货页（不是收费页），改备注后保存
             string bill = site.Sql("select BillID from Bill where BillTypeID = 0 and StudentID = " + sid).ToString();

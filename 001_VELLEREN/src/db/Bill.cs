@@ -67,14 +67,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 学员的消费明细（含账单日期与学员）；BillItemIDs 为以逗号分隔的明细编号，空时为全部。
+            /// 学员所购（收费单，不含退货单的行）的消费明细（含账单日期与学员）；BillItemIDs 为以逗号分隔的明细编号，空时为全部。
             /// 退货单以这些行为退货行，其 SellID 为所退的消费明细编号
             /// </summary>
             public static DataTable GetBillItems(int StudentID, string BillItemIDs)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 ps.Add(Param("@StudentID", OleDbType.Integer, StudentID));
-                string sql = "Select BillItem.*, BillItem.UnitPrice * BillItem.Amount + BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.StudentID, Bill.StudentName from BillItem, Bill where BillItem.BillID = Bill.BillID and Bill.StudentID = @StudentID";
+                string sql = "Select BillItem.*, BillItem.UnitPrice * BillItem.Amount + BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.StudentID, Bill.StudentName from BillItem, Bill where BillItem.BillID = Bill.BillID and Bill.BillTypeID = 1 and Bill.StudentID = @StudentID";
                 string marks = IdParams(BillItemIDs, ps);
                 if (marks != "") sql += " and BillItem.BillItemID in (" + marks + ")";
                 DataTable dt = Query(sql + " order by BillItem.BillItemID", ps.ToArray());
