@@ -95,6 +95,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_bill_leaves_the_other_pages_their_pay_methods()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (22380001, '付款方式生', 1, '总校', 1, 1, '2026-03-01')");
+            SiteClient c = Admin();
+            // 手机开单页从收款方式中去掉微信、支付宝、暂不支付后，前台充值页仍有支付宝（4）
+            c.Get("Mobile/Register/PostSellBill.aspx?StudentID=22380001");
+            c.Get("Register/StuPayment.aspx?StudentID=22380001");
+            Assert.Contains("<option value=\"4\">支付宝</option>", c.Body);
+        }
+
+        [Fact]
         public void Phone_bill_for_a_class_marks_its_item_as_a_new_enrolment()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21180021, '手机新报课', 1, 100, 1, '课时', 1, 1)");

@@ -105,8 +105,8 @@ namespace VELLEREN.Mobile.Register
                         ddlStoreroom.SelectedIndex = 1;
                     }
                 }
-                // ddlPayMethod
-                DataTable tb = swq.Cache.GetPayMethod();
+                // ddlPayMethod（缓存中的表各页共用：取副本再去掉不用的收款方式）
+                DataTable tb = swq.Cache.GetPayMethod().Copy();
 
                 Application.Lock();
                 if (!swq.StuWXSM) swq.Data.Remove(tb, 3);
