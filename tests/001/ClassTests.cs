@@ -794,6 +794,29 @@ namespace Tests
         }
 
         [Fact]
+        public void Lesson_record_pages_open_on_the_page_of_today()
+        {
+            // 今天以前 20 节、以后 10 节，每页 15 节：课次页像排课页一样打开今天起的 10 节，而不是最早的 5 节
+            SeedEnrolment(22450001, "今日页班", "钢琴", 0, "", "2026-01-01");
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (22450001, '今日页教室', 1)");
+            List<string> rows = new List<string>();
+            for (int i = -20; i <= 10; i++)
+            {
+                if (i != 0) rows.Add("(22450001, '" + DateTime.Today.AddDays(i).ToString("yyyy-MM-dd") + " 12:00:00', '" + DateTime.Today.AddDays(i).ToString("yyyy-MM-dd") + " 13:00:00', 1, 1, 1, '系统管理员', 22450001)");
+            }
+            site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values " + string.Join(", ", rows));
+
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            foreach (string page in new[] { "Class/LessonDegree.aspx?ClassID=22450001", "Teacher/LessonDegree.aspx?ClassID=22450001" })
+            {
+                c.Get(page);
+                Assert.Contains("总记录：30 当前：10", c.Body);
+                Assert.Contains(DateTime.Today.AddDays(10).ToString("yyyy-MM-dd"), c.Body);
+            }
+        }
+
+        [Fact]
         public void Make_up_lesson_in_another_class_lists_the_other_classes()
         {
             SeedEnrolment(20260011, "补课本班", "钢琴", 0, "", "2025-09-01");

@@ -26,8 +26,8 @@ namespace VELLEREN
         public CurrentPageDefalut CurrentPageDefalut = CurrentPageDefalut.Start;
         /// <summary>今天之前的记录数（默认显示今天所在页时使用）</summary>
         public int TodayTopCount = 0;
-        /// <summary>是否显示今天所在页</summary>
-        public bool ShowTodayPage = false;
+        /// <summary>是否显示今天所在页：设为 true 时未指定页码即显示今天所在页（CurrentPageDefalut.Today）</summary>
+        public bool ShowTodayPage { get { return CurrentPageDefalut == CurrentPageDefalut.Today; } set { if (value) CurrentPageDefalut = CurrentPageDefalut.Today; } }
         /// <summary>是否可由用户选择每页条数</summary>
         public bool autoPageSize = false;
         /// <summary>每页条数 Cookie 名的附加部分（同一页面多个分页时区分）</summary>
