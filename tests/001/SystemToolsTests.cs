@@ -137,6 +137,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Employee_custom_field_named_on_the_fields_page_shows_on_the_personnel_page()
+        {
+            // 自定义字段页“全部”按 CustomID 排列：员工（Users）第 1 个字段所在的行
+            long i = (long)site.Sql("select count(*) from CustomFields where CustomID < (select min(CustomID) from CustomFields where TableName = 'Users')");
+            string row = "GridView1$ctl" + (i + 2).ToString("00");
+            SiteClient c = Admin();
+            c.Get("Admin/Fields.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$" + i } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", row + "$ctl00" }, { row + "$ctl03", "工号" }, { row + "$tbxCustomWidth", "120" }, { row + "$ddlCustomState", "1" } });
+            c.Get("Personnel/PostUser.aspx");
+            Assert.Contains("工号", c.Body);
+        }
+
+        [Fact]
         public void Campus_list_opens_the_courses_of_a_campus()
         {
             SiteClient c = Admin();

@@ -71,3 +71,5 @@ INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, Custo
 INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, CustomState) VALUES (N'Class', 3, N'自定义3', 120, 0);
 INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, CustomState) VALUES (N'Class', 4, N'自定义4', 120, 0);
 INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, CustomState) VALUES (N'Class', 5, N'自定义5', 120, 0);
+-- 员工的自定义字段（Users.Custom1–Custom5；人事的员工录入页按表名 Users 显示），同班级的一样默认不显示
+INSERT INTO CustomFields (TableName, CustomIndex, CustomName, CustomWidth, CustomState) SELECT N'Users', CustomIndex, CustomName, CustomWidth, CustomState FROM CustomFields WHERE TableName = N'Class';
