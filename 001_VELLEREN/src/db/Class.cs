@@ -105,14 +105,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 查找班级：前 TopCount 条（0 为全部），状态、校区、老师、科目、班级类型（-1 为不限）、班号，OrderByID 为 1 时按班号升序，否则按班号降序
+            /// 查找班级：前 TopCount 条（0 为全部），状态、校区、老师、科目、班级类型（-1 为不限）、班号，OpenDisplay 为公开招生（1 只列公开招生的班，接口与学员自助选班如此；-1 不限），按班号降序
             /// </summary>
-            public static DataTable GetClass(int TopCount, int StateID, int SchoolID, int TeacherID, int CourseID, int ClassType, int ClassID, int OrderByID)
+            public static DataTable GetClass(int TopCount, int StateID, int SchoolID, int TeacherID, int CourseID, int ClassType, int ClassID, int OpenDisplay)
             {
-                return Find(TopCount, StateID, SchoolID, TeacherID, CourseID, ClassType, ClassID, OrderByID, DateTime.Now);
+                return Find(TopCount, StateID, SchoolID, TeacherID, CourseID, ClassType, ClassID, OpenDisplay, DateTime.Now);
             }
 
-            static DataTable Find(int TopCount, int StateID, int SchoolID, int TeacherID, int CourseID, int ClassType, int ClassID, int OrderByID, DateTime Now)
+            static DataTable Find(int TopCount, int StateID, int SchoolID, int TeacherID, int CourseID, int ClassType, int ClassID, int OpenDisplay, DateTime Now)
             {
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 string sql = Fields + " where 1 = 1";
@@ -121,8 +121,9 @@ namespace VELLEREN
                 if (CourseID > 0) { sql += " and Class.CourseID = @CourseID"; ps.Add(Param("@CourseID", OleDbType.Integer, CourseID)); }
                 if (ClassType >= 0) { sql += " and Class.ClassType = @ClassType"; ps.Add(Param("@ClassType", OleDbType.Integer, ClassType)); }
                 if (ClassID > 0) { sql += " and Class.ClassID = @ClassID"; ps.Add(Param("@ClassID", OleDbType.Integer, ClassID)); }
+                if (OpenDisplay >= 0) { sql += " and Class.OpenDisplay = @OpenDisplay"; ps.Add(Param("@OpenDisplay", OleDbType.Integer, OpenDisplay)); }
                 sql += ClassStateWhere(StateID, ps, Now);
-                sql += OrderByID == 1 ? " order by Class.ClassID" : " order by Class.ClassID desc";
+                sql += " order by Class.ClassID desc";
                 if (TopCount > 0) sql = "Select top " + TopCount + " * from (" + sql + ") t";
                 return Query(sql, ps.ToArray());
             }
