@@ -40,7 +40,7 @@
             <tr><th>课时分钟数</th><td><asp:TextBox ID="tbxLessonMinute" runat="server"></asp:TextBox></td></tr>
             <tr><th>课酬</th><td><asp:TextBox ID="tbxLessonFee" runat="server"></asp:TextBox></td></tr>
             <tr><th>助教课酬</th><td><asp:TextBox ID="tbxTALessonFee" runat="server"></asp:TextBox></td></tr>
-            <tr><th></th><td><asp:CheckBox ID="cbxOpenDisplay" runat="server" Text="公开显示" /></td></tr>
+            <tr><th></th><td><asp:CheckBox ID="cbxOpenDisplay" runat="server" Text="公开显示" Checked="true" /></td></tr>
             <tr id="c1" runat="server"><th><asp:Label ID="labCustom1" runat="server"></asp:Label></th><td><asp:TextBox ID="tbxCustom1" runat="server"></asp:TextBox></td></tr>
             <tr id="c2" runat="server"><th><asp:Label ID="labCustom2" runat="server"></asp:Label></th><td><asp:TextBox ID="tbxCustom2" runat="server"></asp:TextBox></td></tr>
             <tr id="c3" runat="server"><th><asp:Label ID="labCustom3" runat="server"></asp:Label></th><td><asp:TextBox ID="tbxCustom3" runat="server"></asp:TextBox></td></tr>
