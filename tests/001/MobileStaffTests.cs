@@ -720,6 +720,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_out_bill_refunding_less_than_the_item_keeps_that_refund_as_owed_when_edited()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (22470001, '少退课', 1, 100, 1, '课时', 1, 1)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (22470001, '少退生', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, BillTypeID) values (22470001, 22470001, '少退生', '2026-03-01', 300, 300, 1, '总校', 1, '系统管理员', 1)");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName) values (22470001, 22470001, '少退课', 1, 100, 3, 1, '课时')");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, BillID) values (22470001, '少退生', 1, '交费', 1, '现金', 300, '2026-03-01', 22470001), (22470001, '少退生', 5, '业务扣费', 2, '钱包', -300, '2026-03-01', 22470001)");
+            SiteClient c = Admin();
+            // 300 的项目只退 250；再从消费单的“编辑”打开退货单，原样更新
+            c.Get("Mobile/Finance/PostOutBill.aspx?StudentID=22470001&BillItemID=" + site.Sql("select BillItemID from BillItem where BillID = 22470001"));
+            c.Post(new Dictionary<string, string> { { "tbxPayed", "250.00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            string bill = site.Sql("select BillID from Bill where StudentID = 22470001 and BillTypeID = 0").ToString();
+            c.Get("Mobile/Finance/PostOutBill.aspx?StudentID=22470001&BillID=" + bill);
+            c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "更新" } });
+            // 退货单的应付为实退，与已退回钱包的相同（前台退货单亦然），不留下 50 的欠费
+            Assert.Equal("250|250", site.Sql("select Payables || '|' || Payed from Bill where BillID = " + bill));
+        }
+
+        [Fact]
         public void Finance_edits_an_out_bill_keeping_its_discount_off_what_is_owed()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (2209, '折扣退货课', 1, 100, 1, '课时', 1, 1)");
@@ -733,7 +752,7 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
             string bill = site.Sql("select BillID from Bill where StudentID = 220900001 and BillTypeID = 0").ToString();
             c.Get("Mobile/Finance/PostOutBill.aspx?StudentID=220900001&BillID=" + bill);
-            c.Post(new Dictionary<string, string> { { "tbxBillID", bill }, { "tbxDateAndTime", "2026-03-02 10:00:00" }, { "tbxFavourable", "-100.00" }, { "tbxPayed", "0.00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "更新" } });
+            c.Post(new Dictionary<string, string> { { "tbxBillID", bill }, { "tbxDateAndTime", "2026-03-02 10:00:00" }, { "tbxFavourable", "-100.00" }, { "tbxPayed", "900.00" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "更新" } });
             // 应付 = 1000 + 优惠（-100）
             Assert.Equal(900m, Convert.ToDecimal(site.Sql("select Payables from Bill where BillID = " + bill)));
         }

@@ -130,7 +130,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 修改账单（BillManager.UpdateBillTran）：总额、优惠、实付；应付为总额＋优惠（优惠为负数），付款方式不变
+            /// 修改账单（BillManager.UpdateBillTran）：总额、优惠、实付；应付为总额＋优惠（优惠为负数），退货单的应付为实退（同前台退货单与 InsertBillTran），付款方式不变
             /// </summary>
             public static bool UpdateBillTran(bool IsSell, string DateAndTime, decimal Pay, decimal Discount, decimal ThenPaid, string Remark, int PostSchoolID, string PostSchoolName, int UserID, string TrueName, long BillID, DataTable dataCurrent)
             {
@@ -138,7 +138,7 @@ namespace VELLEREN
                 int PayMethodID = pm != null && pm.Count > 0 ? Convert.ToInt32(pm[0]) : 0;
                 string PayMethodName = pm != null && pm.Count > 1 ? pm[1].ToString() : "";
                 ItemColumns(IsSell, dataCurrent);
-                return BillManager.UpdateBillTran(IsSell, DateAndTime, Pay, Discount, Pay + Discount, ThenPaid, 0, PayMethodID, PayMethodName, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, BillID, dataCurrent);
+                return BillManager.UpdateBillTran(IsSell, DateAndTime, Pay, Discount, IsSell ? Pay + Discount : ThenPaid, ThenPaid, 0, PayMethodID, PayMethodName, Remark, PostSchoolID, PostSchoolName, UserID, TrueName, BillID, dataCurrent);
             }
 
             /// <summary>
