@@ -87,6 +87,9 @@ namespace Tests
             site.Sql("insert into Course (CourseName, CourseTypeID, UnitPrice, LessonMinute, Orders, LockState, UnitID, UnitName) values ('英语', 1, 100, 45, 1, 1, 1, '课时')");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (20260705000001, 1, '张三', '2026-07-05 10:00:00', 1, '总校', 1, '系统管理员')");
             site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, Discount, KeyID) values (20260705000001, (select max(CourseID) from Course), '英语', 1, 100, 10, -100, 1090)");
+            // 退货单（BillTypeID 0）退回的 3 课时不算作课程收入
+            site.Sql("insert into Bill (BillID, BillTypeID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (22470001, 0, 1, '张三', '2026-07-06 10:00:00', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount) values (22470001, (select max(CourseID) from Course), '英语', 1, -1, 100, 3)");
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             c.Referer = "http://127.0.0.1:" + site.Port + "/Chart/Finance_Course.aspx";

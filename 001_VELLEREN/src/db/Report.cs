@@ -187,12 +187,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 消费单中的课程收费项（ProductID 为课程编号）按课程统计（Name、Value、CourseID）
+            /// 消费单（BillTypeID 1，不含退货单）中的课程收费项（ProductID 为课程编号）按课程统计（Name、Value、CourseID）
             /// </summary>
             public static DataTable Finance_Course(int SchoolID, string StartDate, string EndDate, int Items)
             {
                 return DateQuery("Select max(Course.CourseName) as Name, sum(BillItem.UnitPrice * BillItem.Amount + BillItem.Discount) as Value, Course.CourseID from (BillItem inner join Bill on BillItem.BillID = Bill.BillID) inner join Course on BillItem.ProductID = Course.CourseID",
-                    "Bill.DateAndTime", "Bill.PostSchoolID", SchoolID, StartDate, EndDate, "and BillItem.ProductType = 1 group by Course.CourseID");
+                    "Bill.DateAndTime", "Bill.PostSchoolID", SchoolID, StartDate, EndDate, "and BillItem.ProductType = 1 and Bill.BillTypeID = 1 group by Course.CourseID");
             }
 
             /// <summary>
