@@ -226,6 +226,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Editing_a_student_at_the_desk_keeps_the_stored_province_city_and_area_selected()
+        {
+            // 编辑学员时省市区下拉框列出并选中档案中的值（地址默认选值），保存时随表单提交；此前下拉框为空，保存即清空
+            string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, DateAndTime, InsertTime, Province, City, Area) values (22550001, '地址生', 1, '总校', 1, 1, '" + now + "', '" + now + "', '广东省', '深圳市', '南山区')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostStudent.aspx?StudentID=22550001");
+            Assert.Contains("'ddlProvince','广东省','ddlCity','深圳市','ddlArea','南山区'", c.Body);
+        }
+
+        [Fact]
         public void Typing_the_consultant_name_in_the_short_code_box_chooses_the_consultant()
         {
             StudentsUpTo(0);

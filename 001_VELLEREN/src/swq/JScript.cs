@@ -171,10 +171,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 省市区选择：选择控件库不在站点中，省、市、区作为普通输入框使用
+            /// 省市区选择的默认选值：选择控件库不在站点中，省、市、区下拉框（ddlProvince、ddlCity、ddlArea）只列出并选中所给的值，保存时随表单提交
             /// </summary>
             public static void AddressInit(string province, string city, string area)
             {
+                AddStartupJs("__mt_addressInit", string.Format("(function(){{var v=['ddlProvince','{0}','ddlCity','{1}','ddlArea','{2}'];for(var i=0;i<v.length;i+=2){{var s=document.getElementById(v[i]);if(s&&v[i+1])s.options.add(new Option(v[i+1],v[i+1],true,true));}}}})();",
+                    Quote(province), Quote(city), Quote(area)));
             }
 
             /// <summary>
