@@ -556,8 +556,8 @@ namespace Tests
             Assert.Contains("\"classid\":" + classID + ",\"classname\":\"接口钢琴班\"", c.Get("api/_class.ashx?access_token=token21&action=getclasslist"));
             Assert.Contains("\"classname\":\"接口钢琴班\"", c.Get("api/_basic.ashx?access_token=token21&action=getclasslist&schoolid=1"));
             // 不公开招生的班（班级页“公开招生”未勾）不列出（opendisplay 默认 1）
-            site.Sql("update Class set OpenDisplay = 0 where ClassID = " + SystemToolsTests.NewClass(site, c, "内部钢琴"));
-            Assert.DoesNotContain("内部钢琴班", c.Get("api/_class.ashx?access_token=token21&action=getclasslist"));
+            site.Sql("update Class set OpenDisplay = 0 where ClassID = " + classID);
+            Assert.DoesNotContain("接口钢琴班", c.Get("api/_class.ashx?access_token=token21&action=getclasslist"));
         }
 
         [Fact]
