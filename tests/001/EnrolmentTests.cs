@@ -487,6 +487,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Renewal_ticked_to_follow_a_group_class_time_leaves_the_class_end_date()
+        {
+            // 班课（ClassType 0）续报时勾选“同步班级时间”（选班的到期随班级）并填了到期：班级的结课日期不随这一名学员改
+            long sid = NewStudent("随班生", 0);
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, PlanCount, Lessons, StartDate, EndDate, SchoolID, SchoolName) values (22560001, '随班班', 1, '钢琴', 10, 12, '2026-03-01', '2027-06-30', 1, '总校')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (" + sid + ", '随班生', 22560001, '随班班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (22560001, " + sid + ", '随班生', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (22560001, 1, '钢琴', 1, 1, 100, 5, 1, '课时')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/EditStuClass.aspx?module=1&StudentID=" + sid + "&ProductID=1&BillItemID=" + site.Sql("select max(BillItemID) from BillItem") + "&GetUrl=%2fRegister%2fStuProduct.aspx");
+            string option = Regex.Match(c.Body, "value=\"(22560001\\$\\d+\\$\\d+)\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "ddlClass", option }, { "__EVENTTARGET", "ddlClass" } });
+            c.Post(new Dictionary<string, string> { { "ddlClass", option }, { "EditQuantifiedCol1$colLessons", "5" }, { "EditQuantifiedCol1$colExpiryDate", "2027-01-31" }, { "ddlContinueReg", "2" }, { "EditQuantifiedCol1$colSyncClassTime", "on" }, { "btnSubmit", "保 存" } });
+            object r = site.Sql("select substr(Class.EndDate, 1, 10) || '|' || StuClass.SyncClassTime || '|' || substr(StuClass.ExpiryDate, 1, 10) from Class, StuClass where Class.ClassID = StuClass.ClassID and Class.ClassID = 22560001");
+            site.Sql("delete from StuClass where ClassID = 22560001");
+            site.Sql("delete from Class where ClassID = 22560001"); // 试用版限班级数，不占其它测试的名额
+            Assert.Equal("2027-06-30|1|2027-01-31", r);
+        }
+
+        [Fact]
         public void Renewal_pages_repair_the_unit_of_the_chosen_term_enrolment()
         {
             long sid = NewStudent("修复生", 0);

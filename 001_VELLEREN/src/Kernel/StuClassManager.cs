@@ -1009,7 +1009,7 @@ namespace VELLEREN.Kernel
 
         /// <summary>
         /// 以一笔消费明细续报已有的选班（转班转回原班时也用它）：选班回到正常态（1）并重计班级人数，课时加上 Lessons，有效期改为 ExpiryDate（DBNull 时不改），续报标记记为 ContinueReg，
-        /// 最近消费明细记为 BillItemID 且该明细记为服务于此选班；SyncTime 记为选班的 SyncClassTime，为 1 时班级的结课日期同步为此有效期
+        /// 最近消费明细记为 BillItemID 且该明细记为服务于此选班；SyncTime 记为选班的 SyncClassTime，为 1 时一对一班级的结课日期同步为此有效期
         /// </summary>
         public static bool ReStuClassTran(int ContinueReg, decimal Lessons, object ExpiryDate, int SyncTime, int StuClassID, int BillItemID)
         {

@@ -159,7 +159,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 按消费明细为学员选班，SyncLessons、SyncTime 记为选班的 SyncClassLessons、SyncClassTime；为 1 时把班级的课时、结课日期同步为本选班的，返回选班编号
+            /// 按消费明细为学员选班，SyncLessons、SyncTime 记为选班的 SyncClassLessons、SyncClassTime；为 1 时把一对一班级的课时、结课日期同步为本选班的，返回选班编号
             /// </summary>
             public static int InsertStuClassTran(int BillItemID, int StudentID, int ClassID, string ClassName, string DateAndTime, int QType, int Lessons, object ExpiryDate, int SyncLessons, int SyncTime, int ScStateID, int ContinueReg, string Remark, int SchoolID, string SchoolName, int PostSchoolID, string PostSchoolName, int UserID, string TrueName)
             {
@@ -214,15 +214,15 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 一对一班级随选班同步课时与结课日期
+            /// 一对一班级（ClassType 1）随选班同步课时与结课日期；班课勾选同步时是选班随班级（ProgressManager），班级不改
             /// </summary>
             internal static void SyncClass(OleDbCommand Comm, int ClassID, decimal Lessons, object ExpiryDate, int SyncLessons, int SyncTime)
             {
                 if (SyncLessons == 1)
-                    exc(Comm, "Update Class set Lessons = @Lessons where ClassID = @ClassID", true,
+                    exc(Comm, "Update Class set Lessons = @Lessons where ClassID = @ClassID and ClassType = 1", true,
                         Param("@Lessons", OleDbType.Currency, Lessons), Param("@ClassID", OleDbType.Integer, ClassID));
                 if (SyncTime == 1)
-                    exc(Comm, "Update Class set EndDate = @EndDate where ClassID = @ClassID", true,
+                    exc(Comm, "Update Class set EndDate = @EndDate where ClassID = @ClassID and ClassType = 1", true,
                         Param("@EndDate", OleDbType.DBTimeStamp, ExpiryDate ?? DBNull.Value), Param("@ClassID", OleDbType.Integer, ClassID));
             }
 
