@@ -263,6 +263,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_roll_call_leaves_out_an_enrolment_expired_before_the_lesson()
+        {
+            NewClass(22580001, "过期点名班", 0);
+            Enrol("有效学员", 22580001, out long stu);
+            long sc = Enrol("过期学员", 22580001, out stu);
+            site.Sql("update StuClass set ExpiryDate = '2026-03-31 23:59:59' where StuClassID = " + sc);
+            long lesson = Lesson(22580001, "练耳", "2026-04-06 08:00:00", "2026-04-06 09:30:00");
+            SiteClient c = Admin();
+            // 教务点名页（StudentManager.GetStudent）与老师点名页列同样的学员
+            c.Get("Class/Attend.aspx?ClassID=22580001&LessonTimeID=" + lesson);
+            Assert.Contains("有效学员", c.Body);
+            Assert.DoesNotContain("过期学员", c.Body);
+            c.Get("Teacher/Attend.aspx?ClassID=22580001&LessonDegreeID=" + lesson);
+            Assert.Contains("有效学员", c.Body);
+            Assert.DoesNotContain("过期学员", c.Body);
+        }
+
+        [Fact]
         public void Teacher_takes_a_students_leave()
         {
             NewClass(20261011, "请假班", 0);

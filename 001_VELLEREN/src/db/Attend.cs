@@ -100,7 +100,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 这次课可录考勤的学员（在读的选班）；IsFinish 为 true 时去掉课时已上完的，IsDouble 为 true 时去掉已有考勤的
+            /// 这次课可录考勤的学员（在读的选班）；IsFinish 为 true 时去掉课时已上完或这次课前已过有效期的（同 StudentManager.GetStudent），IsDouble 为 true 时去掉已有考勤的
             /// </summary>
             public static DataTable GetStudent(int LessonTimeID, bool NormalState, bool IsFinish, bool IsDouble)
             {
@@ -108,7 +108,7 @@ namespace VELLEREN
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 ps.Add(Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
                 if (NormalState) sql += " and StuClass.ScStateID = 1";
-                if (IsFinish) sql += " and StuClass.CourseProgress < StuClass.Lessons";
+                if (IsFinish) sql += " and " + swq.Data.GetValidStuClass("LessonTime.StartDate");
                 if (IsDouble)
                 {
                     sql += " and StuClass.StuClassID not in (Select StuClassID from Attend where LessonTimeID = @LessonTimeID2)";
