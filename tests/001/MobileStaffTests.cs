@@ -48,6 +48,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_affairs_counts_the_classes_the_arranging_page_lists()
+        {
+            SiteClient c = Admin();
+            Func<int> count = () => { c.Get("Mobile/Affairs/Analysis.aspx"); return int.Parse(Regex.Match(c.Body, "id=\"hlkNum0\"[^>]*>(\\d+)<").Groups[1].Value); };
+            int before = count();
+            string ahead = DateTime.Today.AddDays(30).ToString("yyyy-MM-dd");
+            // 排到一个月后、课时未排完的班不在排课页（Class/ArrangeCourse）待排之列；已结课而课时未排完的在
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, ArrangeLessons, PlanCount, StartDate, EndDate, LastArrangeDate) values (22580002, '排到月后班', 1, '', 1, '总校', 20, 10, 10, '2026-03-01', '" + ahead + "', '" + ahead + "')");
+            Assert.Equal(before, count());
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, ArrangeLessons, PlanCount, StartDate, EndDate, LastArrangeDate) values (22580003, '结课未排完班', 1, '', 1, '总校', 20, 10, 10, '2026-03-01', '2026-03-20', '2026-03-20')");
+            Assert.Equal(before + 1, count());
+        }
+
+        [Fact]
         public void Desk_enrols_a_student_from_the_phone_with_a_sell_bill()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (2201, '手机报名课', 1, 100, 1, '课时', 45, 1, 1)");

@@ -41,13 +41,13 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 教务待办：{ 未结课、排课课时不足的班级数, 剩余课时不足 2 的在读选班数 }
+            /// 教务待办：{ 待排课的班级数（排课课时不足、排到三天后之前，同排课页 Class/ArrangeCourse）, 剩余课时不足 2 的在读选班数 }
             /// </summary>
             public static List<decimal> GetAffairsReminder(int SchoolID)
             {
                 List<decimal> r = new List<decimal>();
-                r.Add(Count("Select count(*) from Class where ArrangeLessons < Lessons and (EndDate is null or EndDate >= @Today)", SchoolID,
-                    Param("@Today", OleDbType.DBTimeStamp, DateTime.Today)));
+                r.Add(Count("Select count(*) from Class where ArrangeLessons < Lessons and (LastArrangeDate < @NowDate or LastArrangeDate is null)", SchoolID,
+                    Param("@NowDate", OleDbType.DBTimeStamp, DateTime.Today.AddDays(3))));
                 r.Add(Count("Select count(*) from StuClass where ScStateID = 1 and Lessons - CourseProgress < 2", SchoolID));
                 return r;
             }
