@@ -150,6 +150,26 @@ namespace Tests
         }
 
         [Fact]
+        public void Class_end_date_changed_on_the_class_page_moves_the_expiry_of_enrolments_that_follow_the_class_time()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, CourseTypeName, UnitID, UnitName, LessonMinute, Lessons, UnitPrice) values (22570001, '同步课', 1, '默认类别', 1, '课时', 45, 10, 50)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, EndDate, PlanCount, Lessons, LessonMinute, SchoolID, SchoolName, UserID, TrueName) select 22570001, '同步班', 22570001, '同步课', 0, 1, '系统管理员', max(ClassroomID), '一号教室', '2026-03-01', '2026-06-30 23:59:59', 10, 10, 45, 1, '总校', 1, '系统管理员' from Classroom");
+            // 勾选同步班级时间的选班（SyncClassTime = 1）与未勾选的
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, QType, DateAndTime, ExpiryDate, SyncClassTime, SchoolID, SchoolName) values (22570001, 22570001, '同步生', 22570001, '同步班', 1, 10, 1, '2026-03-01', '2026-06-30 23:59:59', 1, 1, '总校'), (22570002, 22570002, '自定生', 22570001, '同步班', 1, 10, 1, '2026-03-01', '2026-06-30 23:59:59', 0, 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Admin/SystemCache.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "lbnCear" } });
+            c.Get("Class/PostClass.aspx?ClassID=22570001");
+            c.Post(new Dictionary<string, string> { { "tbxClassID", "22570001" }, { "tbxClassName", "同步班" }, { "ddlCourseType", "1" }, { "ddlCourse", "22570001" }, { "ddlClassType", "0" }, { "ddlTeacher", "1" },
+                { "tbxStartDate", "2026-03-01" }, { "tbxEndDate", "2026-08-31" }, { "tbxTimeRule", "" }, { "ddlSchool", "1" }, { "tbxPlanCount", "10" }, { "ddlClassroom", site.Sql("select ClassroomID from Class where ClassID = 22570001").ToString() },
+                { "tbxLessons", "10" }, { "tbxLessonMinute", "45" }, { "ddlAutoAbsent", "-1" }, { "ddlAbsentDepleteLesson", "-1" }, { "ddlLeaveDepleteLesson", "-1" }, { "ddlAutoAttendLD", "-1" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            Assert.Equal("2026-08-31", site.Sql("select substr(EndDate, 1, 10) from Class where ClassID = 22570001"));
+            // 同排课重算结课日期（ProgressManager.Recount_ClassEndDate）：勾选同步的选班有效期随班级结课日期，未勾选的不变
+            Assert.Equal("2026-08-31|2026-06-30", site.Sql("select group_concat(substr(ExpiryDate, 1, 10), '|') from (select ExpiryDate from StuClass where ClassID = 22570001 order by StuClassID)"));
+        }
+
+        [Fact]
         public void Lesson_page_arranges_the_class_from_a_weekly_period()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, ClassroomID, ClassroomName, StartDate, Lessons, LessonMinute, SchoolID, SchoolName, TimeRule) values (20260001, '钢琴1班', 0, '钢琴', 1, 1, '系统管理员', 1, '一号教室', '2026-03-02 00:00:00', 6, 45, 1, '总校', '每周一')");

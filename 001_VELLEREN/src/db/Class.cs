@@ -374,6 +374,9 @@ namespace VELLEREN
                         Param("@UserID", OleDbType.Integer, UserID),
                         Param("@TrueName", OleDbType.VarWChar, 50, TrueName),
                         Param("@ClassID", OleDbType.Integer, ClassID));
+                    // 同 ProgressManager.Recount_ClassEndDate：勾选同步班级时间的选班，有效期随班级结课日期
+                    exc(Comm, "Update StuClass set ExpiryDate = @EndDate where SyncClassTime = 1 and ClassID = @ClassID", true,
+                        Param("@EndDate", OleDbType.DBTimeStamp, EndDate ?? DBNull.Value), Param("@ClassID", OleDbType.Integer, ClassID));
                     Constraint.UpdateStuClass(Comm, SchoolID, SchoolName, ClassID);
                     return true;
                 });
