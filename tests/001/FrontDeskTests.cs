@@ -768,6 +768,12 @@ namespace Tests
                 c.Post(new Dictionary<string, string> { { "__EVENTTARGET", take.Groups[1].Value }, { "__EVENTARGUMENT", "" } });
                 Assert.Equal("0|1", site.Sql("select IsPublic || '|' || UserID from Potential where PotentialName = '公共甲'"));
                 Assert.DoesNotContain("公共甲", c.Body);
+                // 手机首页客服的提醒数同今日回访（Mobile/Consultant/ReplyDate）：放入公共资源的不算
+                site.Sql("insert into Potential (PotentialID, PotentialName, CourseID, CourseName, DateAndTime, Phone, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, IsPublic, NextReplyDate, InsertTime) values (22610001, '公共乙', 1, '英语', '2026-12-01', '13911113334', 1, '一般', 1, '', 1, '总校', 1, '2020-01-01', '2026-12-01')");
+                c.Get("Mobile/Consultant/ReplyDate.aspx");
+                Assert.DoesNotContain("公共乙", c.Body);
+                c.Get("Mobile/frame/index.aspx");
+                Assert.Equal("var remindCount = 0;", Regex.Match(c.Body, "var remindCount = \\d+;").Value);
             });
         }
     }

@@ -27,13 +27,13 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 客服待办：{ 今天及以前应回访的潜在学员数, 今天及以前应回访的学员数 }
+            /// 客服待办：{ 今天及以前应回访的潜在学员数（公共资源模式下不含公共的，同 Mobile/Consultant/ReplyDate）, 今天及以前应回访的学员数 }
             /// </summary>
             public static List<decimal> GetServiceReminder(int SchoolID, int UserID)
             {
                 DateTime end = DateTime.Today.AddDays(1);
                 List<decimal> r = new List<decimal>();
-                r.Add(Count("Select count(*) from Potential where NextReplyDate < @End and UserID = @UserID", SchoolID,
+                r.Add(Count("Select count(*) from Potential where NextReplyDate < @End and UserID = @UserID" + (swq.PotentialMode == 3 ? " and IsPublic = 0" : ""), SchoolID,
                     Param("@End", OleDbType.DBTimeStamp, end), Param("@UserID", OleDbType.Integer, UserID)));
                 r.Add(Count("Select count(*) from Student where NextReplyDate < @End and UserID = @UserID", SchoolID,
                     Param("@End", OleDbType.DBTimeStamp, end), Param("@UserID", OleDbType.Integer, UserID)));
