@@ -228,7 +228,7 @@ namespace VELLEREN
             /// </summary>
             public static DataTable GetSchool()
             {
-                return Get("caSchool", "select * from School order by SchoolID", "SchoolID");
+                return Get("caSchool", "select * from School order by Orders", "SchoolID");
             }
 
             /// <summary>
