@@ -260,6 +260,8 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "lbxStudents", sc.ToString() }, { "rblAtStateID", "1" }, { "tbxRemark", "" }, { "btnExe", "点 名" } });
 
             Assert.Equal(1L, site.Sql("select count(*) from Attend where AtStateID = 1 and StuClassID = " + sc + " and LessonTimeID = " + lesson));
+            // 同手机老师点名（Mobile/Teacher/Attend）与教务点名：点名不是刷卡签到，不记签到时间
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where SignOn is null and StuClassID = " + sc));
         }
 
         [Fact]

@@ -129,7 +129,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 为这次课中选中的学员（选班号，老师点名页的学员名单）记考勤（AttendManager.InsertAttendTran）
+            /// 为这次课中选中的学员（选班号，老师点名页的学员名单）记考勤（AttendManager.InsertAttendTran），同教务与手机点名不记签到时间
             /// </summary>
             public static void InsertAttendTran(int LessonTimeID, StringID StudentIDs, int AtStateID, string Remark)
             {
@@ -137,7 +137,7 @@ namespace VELLEREN
                 foreach (DataRow dr in GetStudent(LessonTimeID, false, false, false).Rows)
                     if (StudentIDs.Items.Contains((int)dr["StuClassID"])) sid.Items.Add((int)dr["StuClassID"]);
                 if (sid.Items.Count > 0)
-                    AttendManager.InsertAttendTran(LessonTimeID, sid, AtStateID, DateTime.Now.ToString(), Remark);
+                    AttendManager.InsertAttendTran(LessonTimeID, sid, AtStateID, null, Remark);
             }
 
             /// <summary>
