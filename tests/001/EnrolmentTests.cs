@@ -210,6 +210,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Bill_the_student_ordered_and_paid_through_weixin_puts_the_student_in_the_class()
+        {
+            long sid = NewStudent("微信付生", 0);
+            SiteClient s = StudentLogin(sid);
+            s.Get("Mobile/Student/BuyClass.aspx?ClassID=20260201");
+            s.Post(new Dictionary<string, string> { { "ddlAmount", "10" }, { "btnBuy", "购 买" } });
+            long billID = (long)site.Sql("select BillID from Bill where StudentID = " + sid);
+            site.Sql("insert into PaymentLog (PaymentLogID, StudentID, StudentName, Money, PayType, BillID, PayState, DateAndTime) values ('22640001', " + sid + ", '微信付生', 1000, 1, " + billID + ", 0, '2026-12-14')");
+
+            // 微信支付的成功通知（商户密钥 wx_apikey 为空时的签名）：无人操作，如自助开单记在系统管理员名下
+            string fields = "out_trade_no=22640001&result_code=SUCCESS&return_code=SUCCESS&total_fee=100000&transaction_id=WX22640001";
+            string xml = "<xml>" + Regex.Replace(fields + "&sign=" + BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(fields + "&key="))).Replace("-", ""), @"(\w+)=(\w+)&?", "<$1>$2</$1>") + "</xml>";
+            try { new System.Net.WebClient().UploadString("http://127.0.0.1:" + site.Port + "/weixin/notify.aspx", xml); } catch (System.Net.WebException) { }
+
+            Assert.Equal("1|1000|1", site.Sql("select PaymentState || '|' || Payed || '|' || (select PayState from PaymentLog where PaymentLogID = '22640001') from Bill where BillID = " + billID));
+            Assert.Equal("10|1", site.Sql("select Lessons || '|' || UserID from StuClass where StudentID = " + sid + " and ClassID = 20260201"));
+        }
+
+        [Fact]
         public void Queued_removal_of_an_unpaid_bill_keeps_it_once_paid_at_the_desk()
         {
             long sid = NewStudent("待删生", 0);

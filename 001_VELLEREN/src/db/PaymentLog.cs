@@ -85,15 +85,17 @@ namespace VELLEREN
                 int SchoolID = Convert.ToInt32(dr["SchoolID"]);
                 string SchoolName = dr["SchoolName"].ToString();
                 string Remark = Body + "_" + PayMethodName + "：" + TradeNo;
+                // 无人操作：如学员自助开单（StuBuyManager）记在系统管理员（工号 1）名下；工号 0 不存在，交费被拒
+                string TrueName = db.GetValue("Users", "TrueName", "UserID", 1).ToString();
                 if (BillID > 0)
                 {
                     PaymentManager.GoPaymentTran(StudentID, StudentName, 1, "交费", PayMethodID, PayMethodName, Money, DateTime.Now.ToString(), Remark, DBNull.Value,
-                        SchoolID, SchoolName, 0, "", BillID, PaymentCreateType.消费单);
+                        SchoolID, SchoolName, 1, TrueName, BillID, PaymentCreateType.消费单);
                 }
                 else
                 {
                     PaymentManager.InsertPaymentTran(StudentID, StudentName, 1, "交费", PayMethodID, PayMethodName, Money, DateTime.Now.ToString(), Remark, DBNull.Value,
-                        SchoolID, SchoolName, 0, "", 0, PaymentCreateType.默认);
+                        SchoolID, SchoolName, 1, TrueName, 0, PaymentCreateType.默认);
                 }
                 RunTran(Comm => exc(Comm, "Update PaymentLog set PayState = @PayState, Body = @Body, Buyer = @Buyer, TradeNo = @TradeNo, PayTime = @PayTime where PaymentLogID = @PaymentLogID", true,
                     Param("@PayState", OleDbType.Integer, (int)State.支付成功), Param("@Body", OleDbType.VarWChar, Body ?? ""), Param("@Buyer", OleDbType.VarWChar, Buyer ?? ""),
