@@ -107,6 +107,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Card_swipe_of_a_card_number_with_letters_finds_the_student()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, SignInID) values (22600001, '字母卡生', 1, '总校', 'E2260A01')");
+            site.Sql("update School set HardwarePwd = 'hw123' where SchoolID = 1");
+            SiteClient c = new SiteClient(site);
+            Call(c, "SignIn.asmx/SchoolLogin", new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw123") }, { "Params", "" }, { "Version", "1" } });
+            // 卡号带字母，与前台刷卡签到（Mobile/Teacher/IDSignIn）一样按学员的签到卡号找到学员
+            Assert.Contains("<StudentID>22600001</StudentID>", Call(c, "SignIn.asmx/StartSignIn", new Dictionary<string, string> { { "id", "E2260A01" }, { "dateAndTime", "" }, { "sms", "false" }, { "classType", "-1" } }));
+        }
+
+        [Fact]
         public void Staff_card_swipe_shows_on_the_staff_sign_in_sheet_of_the_month()
         {
             site.Sql("insert into Users (UserName, TrueName, Password, SignInID, SchoolID, SchoolName, LockState) values ('kq1', '考勤员', 'x', '90001111', 1, '总校', 1)");

@@ -176,11 +176,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 只保留编号中的数字和逗号
+            /// 只保留编号中的字母、数字和逗号（卡号可带字母，如 E2430001）
             /// </summary>
             public static string FilterId(string id)
             {
-                return Regex.Replace(id ?? "", @"[^\d,]", "");
+                return Regex.Replace(id ?? "", @"[^\w,]", "");
             }
 
             /// <summary>
