@@ -142,6 +142,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Finding_a_student_to_add_to_a_class_matches_the_middle_of_the_name()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, PYSimple, SchoolID, SchoolName) values (22600003, '欧阳查找', 'OYCZ', 1, '总校')");
+            SiteClient c = Admin();
+            // 同学员列表：姓名、拼音简码含关键字即可，不必从头写起
+            foreach (string key in new[] { "查找", "YCZ" })
+            {
+                c.Get("Register/AddStudent.aspx");
+                c.Post(new Dictionary<string, string> { { "tbxStudentID", key }, { "btnSearch", "查 找" } });
+                Assert.Contains("StudentID=22600003", c.Url + c.Body);
+            }
+        }
+
+        [Fact]
         public void Registered_student_picks_a_class_and_pays_the_bill_from_the_control_panel()
         {
             long sid = NewStudent("报班生");

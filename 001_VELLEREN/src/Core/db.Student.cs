@@ -43,7 +43,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 按关键字找学员：学号、签到卡号相同，或姓名、拼音简码、电话、手机以关键字开头
+            /// 按关键字找学员：学号、签到卡号相同，或姓名、拼音简码含关键字（同学员列表、欠费表的查找），或电话、手机以关键字开头
             /// </summary>
             public static DataTable FoundStudent(string Key)
             {
@@ -53,8 +53,8 @@ namespace VELLEREN
                     + " or PYSimple like @Key2 or Phone like @Key3 or Tel like @Key4 order by StudentID", false, true,
                     Param("@StudentID", OleDbType.Integer, id),
                     Param("@SignInID", OleDbType.VarWChar, Key),
-                    Param("@Key", OleDbType.VarWChar, Key + "%"),
-                    Param("@Key2", OleDbType.VarWChar, Key + "%"),
+                    Param("@Key", OleDbType.VarWChar, "%" + Key + "%"),
+                    Param("@Key2", OleDbType.VarWChar, "%" + Key + "%"),
                     Param("@Key3", OleDbType.VarWChar, Key + "%"),
                     Param("@Key4", OleDbType.VarWChar, Key + "%"));
             }
