@@ -855,6 +855,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Period_typed_with_full_width_colons_keeps_its_times()
+        {
+            SiteClient c = Admin();
+            c.Get("Class/PeriodTime.aspx");
+            // 输入法打出的全角“：”（页上的格式校验也认它）
+            c.Post(new Dictionary<string, string> { { "tbxPeriodTimeName", "6：13~6：58" }, { "btnAdd", "添 加" } });
+            Assert.Equal(1L, site.Sql("select count(*) from PeriodTime where PeriodTimeName = '06:13~06:58' and StartTime = '06:13' and EndTime = '06:58'"));
+        }
+
+        [Fact]
         public void Lessons_are_not_arranged_on_holidays_set_up_on_the_pages()
         {
             SiteClient c = Admin();

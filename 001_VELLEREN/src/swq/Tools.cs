@@ -602,11 +602,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 时间补齐为 HH:mm
+            /// 时间补齐为 HH:mm（全角的“：”同半角，如输入法打出的 8：00）
             /// </summary>
             public static string PadTime(string time)
             {
-                string[] t = (time ?? "").Split(':');
+                string[] t = ToDBC(time ?? "").Split(':');
                 return GetInt(t[0]).ToString("00") + ":" + (t.Length > 1 ? GetInt(t[1]) : 0).ToString("00");
             }
 
