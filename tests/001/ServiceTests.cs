@@ -249,6 +249,10 @@ namespace Tests
                 c.Get(page);
                 c.Post(new Dictionary<string, string> { { "tbxContent", "{生日}快乐" }, { "ddlUserLevel", "1" }, { "ddlGangway", "2" }, { "btnPost", "发 送" } });
                 Assert.Equal(1L, site.Sql("select count(*) from Sending where TargetNo = '13800000002'"));
+                // 页面发送时填入的系统变量{日期时间}受理
+                c.Get(page);
+                c.Post(new Dictionary<string, string> { { "tbxContent", "{姓名}于{日期时间}" }, { "ddlUserLevel", "1" }, { "ddlGangway", "2" }, { "btnPost", "发 送" } });
+                Assert.Equal(1L, site.Sql("select count(*) from Sending where Content like '短信生于" + DateTime.Now.Year + "%'"));
             });
         }
     }

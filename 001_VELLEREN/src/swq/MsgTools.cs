@@ -84,7 +84,7 @@ namespace VELLEREN
 
             #region 模板
             /// <summary>
-            /// 以数据行的列与系统变量（日期、时间、学校名称、校区名称、员工姓名）填入内容中的 {变量}
+            /// 以数据行的列与系统变量（日期时间、日期、时间、学校名称、校区名称、员工姓名）填入内容中的 {变量}
             /// </summary>
             public static string FillContent(UserInfo ui, string Content, DataRow dr)
             {
@@ -95,6 +95,7 @@ namespace VELLEREN
                     string s = v is DateTime ? swq.Tools.GetClearTimeZone(v) : v is decimal ? ((decimal)v).ToString("0.####") : Convert.ToString(v);
                     Content = Content.Replace("{" + dc.ColumnName + "}", s);
                 }
+                Content = Regex.Replace(Content, "{ *日期时间 *}", cDateTime.Now.ToString());
                 Content = Regex.Replace(Content, "{ *日期 *}", cDateTime.Now.ToShortDateString());
                 Content = Regex.Replace(Content, "{ *时间 *}", cDateTime.Now.ToShortTimeString());
                 Content = Regex.Replace(Content, "{ *学校名称 *}", swq.SchoolName);

@@ -732,7 +732,7 @@ namespace VELLEREN
             /// </summary>
             public static List<string> GetSystemTemplateVars()
             {
-                return new List<string>(new string[] { "日期", "时间", "学校名称", "校区名称", "员工姓名" });
+                return new List<string>(new string[] { "日期时间", "日期", "时间", "学校名称", "校区名称", "员工姓名" });
             }
 
             /// <summary>
@@ -770,11 +770,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 以系统变量（日期、时间、学校名称、校区名称、员工姓名）填入发给员工的内容；SchoolName 为收件人的校区，TrueName 为收件人的姓名
+            /// 以系统变量（日期时间、日期、时间、学校名称、校区名称、员工姓名）填入发给员工的内容；SchoolName 为收件人的校区，TrueName 为收件人的姓名
             /// </summary>
             public static string smsContent(string content, int UserID, string TrueName, string Phone, string SchoolName)
             {
                 if (string.IsNullOrEmpty(content)) return content;
+                content = Regex.Replace(content, "{ *日期时间 *}", cDateTime.Now.ToString());
                 content = Regex.Replace(content, "{ *日期 *}", cDateTime.Now.ToShortDateString());
                 content = Regex.Replace(content, "{ *时间 *}", cDateTime.Now.ToShortTimeString());
                 content = Regex.Replace(content, "{ *学校名称 *}", swq.SchoolName ?? "");
