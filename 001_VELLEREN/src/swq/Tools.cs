@@ -176,11 +176,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 只保留编号中的数字和逗号
+            /// 只保留编号中的字母、数字和逗号（卡号可带字母，如 E2430001）
             /// </summary>
             public static string FilterId(string id)
             {
-                return Regex.Replace(id ?? "", @"[^\d,]", "");
+                return Regex.Replace(id ?? "", @"[^\w,]", "");
             }
 
             /// <summary>
@@ -602,11 +602,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 时间补齐为 HH:mm
+            /// 时间补齐为 HH:mm（全角的“：”同半角，如输入法打出的 8：00）
             /// </summary>
             public static string PadTime(string time)
             {
-                string[] t = (time ?? "").Split(':');
+                string[] t = ToDBC(time ?? "").Split(':');
                 return GetInt(t[0]).ToString("00") + ":" + (t.Length > 1 ? GetInt(t[1]) : 0).ToString("00");
             }
 
@@ -732,7 +732,7 @@ namespace VELLEREN
             /// </summary>
             public static List<string> GetSystemTemplateVars()
             {
-                return new List<string>(new string[] { "日期", "时间", "学校名称", "校区名称", "员工姓名" });
+                return new List<string>(new string[] { "日期时间", "日期", "时间", "学校名称", "校区名称", "员工姓名" });
             }
 
             /// <summary>
@@ -770,11 +770,12 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 以系统变量（日期、时间、学校名称、校区名称、员工姓名）填入发给员工的内容；SchoolName 为收件人的校区，TrueName 为收件人的姓名
+            /// 以系统变量（日期时间、日期、时间、学校名称、校区名称、员工姓名）填入发给员工的内容；SchoolName 为收件人的校区，TrueName 为收件人的姓名
             /// </summary>
             public static string smsContent(string content, int UserID, string TrueName, string Phone, string SchoolName)
             {
                 if (string.IsNullOrEmpty(content)) return content;
+                content = Regex.Replace(content, "{ *日期时间 *}", cDateTime.Now.ToString());
                 content = Regex.Replace(content, "{ *日期 *}", cDateTime.Now.ToShortDateString());
                 content = Regex.Replace(content, "{ *时间 *}", cDateTime.Now.ToShortTimeString());
                 content = Regex.Replace(content, "{ *学校名称 *}", swq.SchoolName ?? "");
