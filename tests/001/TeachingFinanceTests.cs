@@ -262,6 +262,11 @@ namespace Tests
             Assert.Equal(1L, site.Sql("select count(*) from Attend where AtStateID = 1 and StuClassID = " + sc + " and LessonTimeID = " + lesson));
             // 同手机老师点名（Mobile/Teacher/Attend）与教务点名：点名不是刷卡签到，不记签到时间
             Assert.Equal(1L, site.Sql("select count(*) from Attend where SignOn is null and StuClassID = " + sc));
+            // 改成 1 课时：同手机老师点名与教务点名的老师端，钱包扣费按课时 × 选班单价重算
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$lbnEdit" }, { "__EVENTARGUMENT", "" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$lbnUpdate" }, { "__EVENTARGUMENT", "" }, { "GridView1$ctl02$ddlAtStateID", "1" }, { "GridView1$ctl02$ddlLessons", "1" }, { "GridView1$ctl02$tbxRemark", "" } });
+            Assert.Equal("1|100", Convert.ToString(site.Sql("select cast(Lessons as int) || '|' || cast(Price as int) from Attend where StuClassID = " + sc)));
+            Assert.Equal(-100m, Convert.ToDecimal(site.Sql("select PayMoney from Payment where PaymentID = (select PaymentID from Attend where StuClassID = " + sc + ")")));
         }
 
         [Fact]

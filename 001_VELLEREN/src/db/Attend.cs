@@ -141,13 +141,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 修改考勤的状态、课时与备注，单价、课时包与补课不变（AttendManager.UpdateAttendTran）
+            /// 修改考勤的状态、课时与备注，课时包与补课不变（AttendManager.UpdateAttendTran）；钱包扣费的（StuCourseID 为 0）同手机老师点名按课时 × 选班单价重算金额
             /// </summary>
             public static void UpdateAttendTran(int AtStateID, int Lessons, string Remark, int AttendID)
             {
-                List<object> v = getValues("Select Price, StuCourseID, MakeUp from Attend where AttendID = @AttendID", true, Param("@AttendID", OleDbType.Integer, AttendID));
+                List<object> v = getValues("Select Attend.Price, Attend.StuCourseID, Attend.MakeUp, StuClass.UnitPrice from Attend inner join StuClass on Attend.StuClassID = StuClass.StuClassID where Attend.AttendID = @AttendID", true, Param("@AttendID", OleDbType.Integer, AttendID));
                 if (v.Count == 0) return;
-                AttendManager.UpdateAttendTran(AtStateID, Lessons, Convert.ToDecimal(v[0]), Remark, Convert.ToInt32(v[1]), Convert.ToInt32(v[2]), 0, AttendID);
+                decimal Price = Convert.ToInt32(v[1]) == 0 && swq.TeacherAttendStuCourse != 2 ? Lessons * Convert.ToDecimal(v[3]) : Convert.ToDecimal(v[0]);
+                AttendManager.UpdateAttendTran(AtStateID, Lessons, Price, Remark, Convert.ToInt32(v[1]), Convert.ToInt32(v[2]), 0, AttendID);
             }
 
             /// <summary>
