@@ -709,7 +709,7 @@ namespace Tests
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             // 在短信事件设置页开启“签到”（第 1 行）与“录入充值信息后”（第 5 行）并写下内容
-            foreach (string[] e in new[] { new[] { "0", "签到", "{班级名称}{上课时间}签到，剩余{剩余课时}课时" }, new[] { "4", "录入充值信息后", "{类型}{金额}元（{付款方式}）" } })
+            foreach (string[] e in new[] { new[] { "0", "签到", "{班级名称}{上课时间}签到，剩余{剩余课时}课时{课时提醒}" }, new[] { "4", "录入充值信息后", "{类型}{金额}元（{付款方式}）" } })
             {
                 string row = "GridView1$ctl0" + (int.Parse(e[0]) + 2) + "$";
                 c.Get("SMS/sys_SendEvent.aspx");
@@ -731,7 +731,7 @@ namespace Tests
             Assert.Equal("交费250元（现金）", site.Sql(sent + "'交费2%'"));
             string lesson = site.Sql("select ClassName from Class where ClassID = (select ClassID from StuClass where StuClassID = " + s[1] + ")")
                 + Convert.ToDateTime(site.Sql("select StartDate from LessonTime where LessonTimeID = " + s[2])).ToString("HH:mm");
-            Assert.Equal(lesson + "签到，剩余8课时", site.Sql(sent + "'钢琴%'"));
+            Assert.Equal(lesson + "签到，剩余8课时剩余课时8", site.Sql(sent + "'钢琴%'"));
         }
 
         [Fact]
