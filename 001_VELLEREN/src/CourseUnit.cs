@@ -1,8 +1,8 @@
 namespace VELLEREN
 {
     /// <summary>
-    /// 课程的计价单位：主单位 1 为“课时”（按课时收费）、2 为“期”（按期收费），与 SysUnit、导入课程相同；
-    /// 单位下拉项（Mobile/Admin/Course）的值 "1" 为期、"2" 为课时；副单位（Course.TermUnit）为显示用的单位名
+    /// 课程的计价单位：主单位 1 为“课时”（按课时收费）、2 为“学期”（按学期收费），与 SysUnit、导入课程相同；
+    /// 单位下拉项（Mobile/Admin/Course）的值 "1" 为学期、"2" 为课时；副单位（Course.TermUnit）为显示用的单位名
     /// </summary>
     public static class CourseUnit
     {
@@ -27,7 +27,7 @@ namespace VELLEREN
             switch (getMajorUnitID(value))
             {
                 case 1: return "课时";
-                case 2: return "期";
+                case 2: return "学期";
                 default: return "";
             }
         }

@@ -16,7 +16,7 @@ namespace Tests
         public EnrolmentTests(SiteFixture site)
         {
             this.site = site;
-            // 课程由系统的课程页新增：钢琴按课时（100/课时）、美术按期（1200/期）；各测试共用，只建一次
+            // 课程由系统的课程页新增：钢琴按课时（100/课时）、美术按学期（1200/学期）；各测试共用，只建一次
             if ((long)site.Sql("select count(*) from Course") == 0)
             {
                 SiteClient c = new SiteClient(site);
@@ -69,7 +69,7 @@ namespace Tests
         public void Course_page_stores_lessons_as_unit_1_and_terms_as_unit_2()
         {
             Assert.Equal("1课时", site.Sql("select UnitID || UnitName from Course where CourseName = '钢琴'"));
-            Assert.Equal("2期", site.Sql("select UnitID || UnitName from Course where CourseName = '美术'"));
+            Assert.Equal("2学期", site.Sql("select UnitID || UnitName from Course where CourseName = '美术'"));
         }
 
         [Fact]

@@ -122,7 +122,7 @@ namespace Tests
         public void Desk_bill_lets_the_quantity_of_a_lesson_course_be_typed_and_locks_a_term_course()
         {
             SiteClient c = Admin();
-            // 课程页新增一门按期的课（单位下拉“期”为 1，存为单位 2）
+            // 课程页新增一门按学期的课（单位下拉“学期”为 1，存为单位 2）
             c.Get("Mobile/Admin/Course.aspx");
             c.Post(new Dictionary<string, string> { { "ddlCourseType", "1" }, { "tbxCourseName", "前台期课" }, { "ddlUnit", "1" }, { "tbxUnitPrice", "1200" }, { "tbxLessonMinute", "45" }, { "btnAdd", "新 增" } });
             string term = site.Sql("select CourseID from Course where CourseName = '前台期课'").ToString();
@@ -139,6 +139,22 @@ namespace Tests
             f["ddlProduct"] = term;
             c.Post(f);
             Assert.Matches("name=\"tbxAmount\"[^>]*disabled", c.Body);
+        }
+
+        [Fact]
+        public void Term_course_sold_with_its_class_at_the_desk_does_not_expire_the_same_day()
+        {
+            // 课程页新增一门按学期的课，其班级在收费页开单付清：学期不按单位推算到期（BillManager.GetExpiryDate），选班不会当天到期
+            SiteClient c = Admin();
+            c.Get("Mobile/Admin/Course.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlCourseType", "1" }, { "tbxCourseName", "学期课" }, { "ddlUnit", "1" }, { "tbxUnitPrice", "1500" }, { "tbxLessonMinute", "45" }, { "btnAdd", "新 增" } });
+            string course = site.Sql("select CourseID from Course where CourseName = '学期课'").ToString();
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, ClassType, TeacherID, TeacherName, StartDate, EndDate, Lessons, PlanCount) values (22660001, '学期班', " + course + ", '学期课', 1, '总校', 0, 1, '系统管理员', '2026-09-01', '2027-06-30', 40, 10)");
+            long sid = NewStudent("学期生");
+            c.Get("Register/PostSellBill.aspx?StudentID=" + sid + "&ClassID=22660001");
+            PayBill(c, BillForm(c));
+            Assert.Equal("学期|", site.Sql("select UnitName || '|' || ifnull(ServiceEnd, '') from BillItem where ProductID = " + course));
+            Assert.Equal("2|", site.Sql("select QType || '|' || ifnull(ExpiryDate, '') from StuClass where StudentID = " + sid));
         }
 
         [Fact]

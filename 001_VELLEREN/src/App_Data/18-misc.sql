@@ -6,7 +6,7 @@ CREATE TABLE SysUnit (
     Orders int NOT NULL DEFAULT 0
 );
 INSERT INTO SysUnit (UnitID, UnitName, UnitType, Orders) VALUES (1, N'课时', 1, 1);
-INSERT INTO SysUnit (UnitID, UnitName, UnitType, Orders) VALUES (2, N'期', 1, 2);
+INSERT INTO SysUnit (UnitID, UnitName, UnitType, Orders) VALUES (2, N'学期', 1, 2);
 INSERT INTO SysUnit (UnitID, UnitName, UnitType, Orders) VALUES (3, N'次', 2, 3);
 -- 短信事件的最低金额（db.SendEvent.UpdateSendEventTran 写入）
 ALTER TABLE SendEvent ADD MinAmount int NOT NULL DEFAULT 0;

@@ -17,7 +17,7 @@
             <tr><td>名称：</td><td><asp:TextBox ID="tbxCourseName" runat="server" MaxLength="50"></asp:TextBox></td></tr>
             <tr><td>单位：</td><td><asp:DropDownList ID="ddlUnit" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlUnit_SelectedIndexChanged">
                     <asp:ListItem Value="0">请选择</asp:ListItem>
-                    <asp:ListItem Value="1">期</asp:ListItem>
+                    <asp:ListItem Value="1">学期</asp:ListItem>
                     <asp:ListItem Value="2">课时</asp:ListItem>
                 </asp:DropDownList></td></tr>
             <tr><td><asp:Label ID="labUnitPrice" runat="server" Text="价格："></asp:Label></td><td><asp:TextBox ID="tbxUnitPrice" runat="server"></asp:TextBox></td></tr>
@@ -37,7 +37,7 @@
                         <asp:DropDownList ID="ddlCourseType" runat="server" DataTextField="CourseTypeName" DataValueField="CourseTypeID" DataSource='<%# VELLEREN.swq.Cache.GetCourseType() %>'></asp:DropDownList>
                         <asp:TextBox ID="tbxCourseName" runat="server" Text='<%# Eval("CourseName") %>'></asp:TextBox>
                         <asp:DropDownList ID="ddlUnit" runat="server" OnSelectedIndexChanged="gvddlUnit_SelectedIndexChanged" SelectedValue='<%# Eval("UnitID").ToString() == "1" ? "2" : "1" %>'>
-                            <asp:ListItem Value="1">期</asp:ListItem>
+                            <asp:ListItem Value="1">学期</asp:ListItem>
                             <asp:ListItem Value="2">课时</asp:ListItem>
                         </asp:DropDownList>
                         <asp:DropDownList ID="ddlTermUnit" runat="server"></asp:DropDownList>
