@@ -920,7 +920,8 @@ namespace Tests
         {
             ServiceTests.WithConfig(old => old.Replace("<appSettings>", "<appSettings><add key=\"StuSignMode\" value=\"1\" />"), site =>
             {
-                // 今天的两节课：前一节已签到，后一节 10 分钟前下课、未签
+                // 今天的两节课：前一节已签到，后一节 10 分钟前下课、未签；零点后两小时内两节课排不进今天，不测
+                if (DateTime.Now.TimeOfDay < TimeSpan.FromMinutes(125)) return;
                 Func<int, string> at = m => DateTime.Now.AddMinutes(m).ToString("yyyy-MM-dd HH:mm:ss");
                 site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (21590091, '补签教室', 1)");
                 site.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, SchoolID, SchoolName) values (21590091, '补签班', 0, 21590091, 10, 1, '总校')");
