@@ -42,7 +42,7 @@ namespace VELLEREN
             {
                 List<string> tables = new List<string>();
                 tables.Add("考勤表∫Attend∫StuClassID");
-                tables.Add("消费明细表∫BillItem∫ServiceID∫ProductType=1 and not exists (Select StuCourseID from StuCourse where StuCourse.StuCourseID = BillItem.ServiceID and StuCourse.BillItemID = BillItem.BillItemID)");
+                tables.Add("消费明细表∫BillItem∫ServiceID∫ProductType=1 and " + StuClass.NotPackageItem);
                 return ExeDelete(Comm, tables, StuClassID);
             }
             #endregion

@@ -24,7 +24,7 @@ namespace VELLEREN.Kernel
             List<decimal[]> list = new List<decimal[]>();
             // 生成课时包的消费明细，ServiceID 记的是课时包编号，不是选班编号
             DataTable dt = pi.db.getDT(Comm, "Select BillItemID, UnitPrice, Amount, Discount, BackAmount from BillItem where ProductType = 1 and ServiceID = @StuClassID"
-                + " and not exists (Select StuCourseID from StuCourse where StuCourse.StuCourseID = BillItem.ServiceID and StuCourse.BillItemID = BillItem.BillItemID) order by BillItemID asc", false, true,
+                + " and " + db.StuClass.NotPackageItem + " order by BillItemID asc", false, true,
                 pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
             foreach (DataRow dr in dt.Rows)
             {

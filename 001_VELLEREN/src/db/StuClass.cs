@@ -17,6 +17,11 @@ namespace VELLEREN
             /// <summary>
             /// 选班及其班级、科目的字段
             /// </summary>
+            /// <summary>
+            /// 消费明细（BillItem）不是生成课时包的那条：生成课时包的明细 ServiceID 记的是课时包编号，不是选班编号
+            /// </summary>
+            internal const string NotPackageItem = "not exists (Select StuCourseID from StuCourse where StuCourse.StuCourseID = BillItem.ServiceID and StuCourse.BillItemID = BillItem.BillItemID)";
+
             const string Fields = "Select StuClass.*, Class.CourseID, Class.CourseName, Class.ClassType, Class.TeacherID, Class.TeacherName, Class.HeadTeacherID, Class.TimeRule, Class.StartDate, Class.EndDate, Class.StuCount, Class.PlanCount, Class.Lessons as Class_Lessons, Class.CourseProgress as Class_CourseProgress from StuClass left join Class on StuClass.ClassID = Class.ClassID";
 
             /// <summary>
@@ -136,7 +141,7 @@ namespace VELLEREN
             public static void UpdateLastBillItemID(int StuClassID)
             {
                 exc("Update StuClass set LastBillItemID = ISNULL((Select max(BillItemID) from BillItem where ServiceID = @ServiceID and ProductType = 1"
-                    + " and not exists (Select StuCourseID from StuCourse where StuCourse.StuCourseID = BillItem.ServiceID and StuCourse.BillItemID = BillItem.BillItemID)), 0) where StuClassID = @StuClassID",
+                    + " and " + NotPackageItem + "), 0) where StuClassID = @StuClassID",
                     Param("@ServiceID", OleDbType.Integer, StuClassID), Param("@StuClassID", OleDbType.Integer, StuClassID));
             }
 
