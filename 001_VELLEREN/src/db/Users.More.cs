@@ -163,6 +163,9 @@ namespace VELLEREN
             /// </summary>
             internal const string RoleWhere = " and (UserType = @UserType or UserID in (Select GroupUsers.UserID from GroupUsers, UserGroup where GroupUsers.UserGroupID = UserGroup.UserGroupID and UserGroup.PurviewRole like @Role))";
 
+            /// <summary>
+            /// RoleWhere 的 @Role：这类员工的角色在 PurviewRole 标志串中那一位为 1 的匹配式（无对应角色时为空串，不匹配）
+            /// </summary>
             internal static OleDbParameter RoleParam(int UserType)
             {
                 int[] roles = { 0, (int)PurviewRole.系统管理员, (int)PurviewRole.顾问, (int)PurviewRole.教师, (int)PurviewRole.教务 };
