@@ -723,7 +723,13 @@ namespace Tests
             c.Get("Register/GoPayment.aspx?StudentID=" + s[0] + "&BillID=21160001");
             c.Post(new Dictionary<string, string> { { "ddlPayMethod", "1" }, { "tbxPayMoney", "250" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "cbxSMS", "on" }, { "btnPost", "收 款" } });
             Assert.Contains(">1</int>", Call(c, "webapi/SignIn.asmx/SchoolLogin", new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw21") }, { "Params", "" }, { "Version", "1" } }));
-            Call(c, "webapi/SignIn.asmx/StartSignIn", new Dictionary<string, string> { { "id", "21160001" }, { "dateAndTime", "" }, { "sms", "true" }, { "classType", "-1" } });
+            // 学员资料勾选了“签到时发短信”的发签到短信；同班未勾选的学员刷卡只记考勤
+            site.Sql("update Student set SignInSMS = 1 where StudentID = " + s[0] + "; insert into Student (StudentName, SchoolID, SchoolName, SignInID, Phone, Password) values ('无签到短信生', 1, '总校', '21160002', '13821160002', 'pw1')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, DateAndTime, SchoolID, SchoolName) select max(StudentID), '无签到短信生', 21160001, '钢琴班', 1, 1, 10, '2026-01-01', 1, '总校' from Student");
+            foreach (string card in new[] { "21160001", "21160002" })
+                Call(c, "webapi/SignIn.asmx/StartSignIn", new Dictionary<string, string> { { "id", card }, { "dateAndTime", "" }, { "sms", "true" }, { "classType", "-1" } });
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = (select max(StuClassID) from StuClass)"));
+            Assert.Equal(0L, site.Sql("select (select count(*) from Sending where TargetNo = '13821160002') + (select count(*) from SendLog where TargetNo = '13821160002')"));
 
             // 发送时钟可能已把短信移入发送记录
             string sent = "select Content from (select Content from Sending where TargetNo = '13821160001' union select Content from SendLog where TargetNo = '13821160001') where Content like ";

@@ -46,10 +46,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 签到通知
+            /// 签到通知；学员资料未勾选“签到时发短信”的不发（签退同）
             /// </summary>
             public static void Event_SignIn(int StudentID, int AttendID, string SignType, byte[] Photo, int SchoolID, int UserID)
             {
+                if (swq.Tools.GetInt(db.GetValue("Student", "SignInSMS", "StudentID", StudentID)) != 1) return;
                 SendEvent(SMSEvent.签到, StudentID, AttendValues(AttendID));
             }
 
@@ -66,7 +67,7 @@ namespace VELLEREN
             /// </summary>
             public static void Event_SignOut(int StudentID, int AttendID, string SignType, byte[] Photo, int SchoolID, int UserID)
             {
-                if (!swq.Web.SMSEvent(SMSEvent.签退)) return;
+                if (!swq.Web.SMSEvent(SMSEvent.签退) || swq.Tools.GetInt(db.GetValue("Student", "SignInSMS", "StudentID", StudentID)) != 1) return;
                 db.Sending.delDelayEventSMS(StudentID);
                 SendEvent(SMSEvent.签退, StudentID, AttendValues(AttendID));
             }
