@@ -124,6 +124,16 @@ namespace Tests
         }
 
         [Fact]
+        public void Prospect_class_filter_matches_a_part_of_the_class_as_the_student_list_does()
+        {
+            site.Sql("insert into Potential (PotentialID, PotentialName, CourseID, CourseName, DateAndTime, Class, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, LastPostTime, InsertTime, ReCount) values (2271001, '三班生', 1, '英语', '2026-12-01', '三年级3班', 1, '一般', 1, '系统管理员', 1, '总校', '2026-12-01', '2026-12-01', 0)");
+            SiteClient c = Admin();
+            c.Get("Consultant/PotentialList.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxClass", "3班" }, { "btnSelect", "查 询" } });
+            Assert.Contains("三班生", c.Body);
+        }
+
+        [Fact]
         public void Prospect_is_edited_without_counting_itself_as_a_duplicate()
         {
             SiteClient c = Admin();

@@ -54,7 +54,8 @@ namespace VELLEREN
                 if (AgeEnd >= 0) { sql += " and Potential.Birthday >= @BirthdayMin"; ps.Add(Param("@BirthdayMin", OleDbType.DBTimeStamp, new DateTime(cDateTime.Now.Year - AgeEnd, 1, 1))); }
                 if (!string.IsNullOrEmpty(School)) { sql += " and Potential.School like @School"; ps.Add(Param("@School", OleDbType.VarWChar, 100, "%" + School + "%")); }
                 if (!string.IsNullOrEmpty(Grade)) { sql += " and Potential.Grade = @Grade"; ps.Add(Param("@Grade", OleDbType.VarWChar, 50, Grade)); }
-                if (!string.IsNullOrEmpty(Class)) { sql += " and Potential.Class = @Class"; ps.Add(Param("@Class", OleDbType.VarWChar, 50, Class)); }
+                // 班级按所含文字查，与学员的班级筛选（db.Student.GetStudent）相同
+                if (!string.IsNullOrEmpty(Class)) { sql += " and Potential.Class like @Class"; ps.Add(Param("@Class", OleDbType.VarWChar, 50, "%" + Class + "%")); }
                 if (NextReplyDays > 0) { sql += " and Potential.NextReplyDate < @NextReplyDate"; ps.Add(Param("@NextReplyDate", OleDbType.DBTimeStamp, DateTime.Today.AddDays(NextReplyDays))); }
                 if (MediaID > 0) { sql += " and Potential.MediaID = @MediaID"; ps.Add(Param("@MediaID", OleDbType.Integer, MediaID)); }
                 if (!string.IsNullOrEmpty(StatusIDs))
