@@ -270,6 +270,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Goods_added_to_a_bill_edited_on_the_phone_leave_the_chosen_storeroom()
+        {
+            // 手机账单列表（Mobile/Finance/Bills）的“编辑”改单，增加一项仓库商品（曾因改单的明细表没有手机收费页填的 StoCommodityID 列而出错）
+            int id = NewCommodity("手机改单本");
+            Batch("PostInBatch.aspx", id, "甲仓", 10);
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, DateAndTime, AvailableMoney) values (2269001, '手机改单生', 1, '总校', '2026-12-01', 20)");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PayMethodID, PayMethodName, PostSchoolID, PostSchoolName, UserID, TrueName) values (22690010000001, 2269001, '手机改单生', '2026-12-01', 1, '现金', 1, '总校', 1, '系统管理员')");
+            c.Get("Mobile/Finance/PostSellBill.aspx?BillID=22690010000001&StudentID=2269001");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProductType" }, { "ddlProductType", "8$1" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlProduct" }, { "ddlProductType", "8$1" }, { "ddlProduct", id.ToString() } });
+            c.Post(new Dictionary<string, string> { { "ddlProductType", "8$1" }, { "ddlProduct", id.ToString() }, { "ddlStoreroom", Storeroom("甲仓").ToString() }, { "tbxAmount", "2" }, { "tbxUnitPrice", "2.00" }, { "btnAddItem", "增 加" } });
+            c.Post(new Dictionary<string, string> { { "tbxDateAndTime", "2026-12-01 10:00:00" }, { "tbxFavourable", "0" }, { "tbxPayed", "4" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            Assert.Equal(2, Convert.ToInt32(site.Sql("select Amount from BillItem where BillID = 22690010000001 and ProductType = 8 and ProductID = " + id)));
+            Assert.Equal(8, Stock(id, "甲仓"));
+        }
+
+        [Fact]
         public void Goods_on_a_bill_are_marked_handed_out_and_back()
         {
             int id = NewCommodity("发货本");

@@ -48,13 +48,15 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 账单的消费明细；ServiceName（课程包名、仓库名）与 KeyID 的默认 0 留给改单时收费页新增的行
+            /// 账单的消费明细；ServiceName（课程包名、仓库名）、StoCommodityID 与 StoreroomName（手机财务收费页的商品行）及 KeyID 的默认 0 留给改单时收费页新增的行
             /// </summary>
             public static DataTable GetBillItems(long BillID)
             {
                 DataTable dt = Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount + BillItem.Discount as TotalPrice, '' as ServiceName from BillItem where BillID = @BillID order by BillItemID",
                     Param("@BillID", OleDbType.BigInt, BillID));
                 dt.Columns["KeyID"].DefaultValue = 0;
+                dt.Columns.Add("StoCommodityID", typeof(int));
+                dt.Columns.Add("StoreroomName", typeof(string));
                 return dt;
             }
 
@@ -147,7 +149,13 @@ namespace VELLEREN
             /// </summary>
             private static void ItemColumns(bool IsSell, DataTable dataCurrent)
             {
-                if (dataCurrent.Columns.Contains("ServiceID")) return;
+                if (dataCurrent.Columns.Contains("ServiceID"))
+                {
+                    // 改单时的明细（GetBillItems）已有 ServiceID：页上新增的商品行只填了 StoCommodityID
+                    if (dataCurrent.Columns.Contains("StoCommodityID"))
+                        foreach (DataRow dr in dataCurrent.Select("ServiceID is null and StoCommodityID is not null")) dr["ServiceID"] = dr["StoCommodityID"];
+                    return;
+                }
                 foreach (DataColumn col in (IsSell ? DataFrameworks.BillSellFramework() : DataFrameworks.BillOutFramework()).Columns)
                 {
                     if (!dataCurrent.Columns.Contains(col.ColumnName))
