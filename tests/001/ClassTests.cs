@@ -756,6 +756,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Lesson_locked_by_the_lesson_time_lock_is_not_moved_on_the_change_lessons_page()
+        {
+            // 排课时间锁（Web.config 的 LessonTimeTimeLock）锁住 6 月 30 日及以前的课：同修改、删除排课，调课页也不能把 6 月 15 日的课调走
+            ServiceTests.WithConfig(old => old.Replace("<appSettings>", "<appSettings><add key=\"LessonTimeTimeLock\" value=\"2026-06-30\" />"), s =>
+            {
+                s.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (2274001, '锁课教室', 1)");
+                s.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, LessonMinute, SchoolID, SchoolName) values (2274001, '锁课班', 0, 2274001, 10, 45, 1, '总校')");
+                s.Sql("insert into LessonTime (LessonTimeID, ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (2274001, 2274001, '锁课', '2026-06-15 08:00:00', '2026-06-15 09:30:00', 2, 1, 1, '系统管理员', 2274001)");
+                SiteClient c = new SiteClient(s);
+                c.Login("admin", "admin");
+                c.Get("Class/ChangeLessons.aspx?StartDate=2026-06-15");
+                Exception ex = Assert.ThrowsAny<Exception>(() => c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "tbxStartDate", "2026-06-15" }, { "id", "2274001" }, { "rblMode", "1" }, { "tbxToDate", "2026-07-15" }, { "btnTo", "执 行" } }));
+                Assert.Contains("此数据已被时间锁锁定", ex.Message);
+                Assert.Equal(new DateTime(2026, 6, 15, 8, 0, 0), Convert.ToDateTime(s.Sql("select StartDate from LessonTime where LessonTimeID = 2274001")));
+            });
+        }
+
+        [Fact]
         public void Roll_call_that_records_nobody_does_not_count_the_lesson_for_the_class()
         {
             (long lt, long sc) = SeedEnrolment(20260015, "欠费班", "钢琴", 0, "一号教室", "2026-08-03", "第一课", "2026-08-03 08:00:00", "2026-08-03 09:30:00", "欠费生");

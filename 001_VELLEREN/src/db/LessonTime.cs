@@ -327,7 +327,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 把排课改到另一天（时刻不变），并重算班级结课日期与已点名学员的最近上课日期
+            /// 把排课改到另一天（时刻不变），并重算班级结课日期与已点名学员的最近上课日期；排课时间锁锁定的课不能改，同 LesssonTimeManager 的修改与删除
             /// </summary>
             public static void UpdateLessonTimeDateTran(string ToDate, int LessonTimeID)
             {
@@ -336,6 +336,7 @@ namespace VELLEREN
                 {
                     List<object> v = getValues(Comm, "Select StartDate, EndDate, ClassID from LessonTime where LessonTimeID = @LessonTimeID", true, Param("@LessonTimeID", OleDbType.Integer, LessonTimeID));
                     if (v.Count == 0) return false;
+                    TimeLock.CallTimeLock(Comm, LessonTimeID, KeyName.LessonTimeID);
                     DateTime s = Convert.ToDateTime(v[0]), e = Convert.ToDateTime(v[1]);
                     exc(Comm, "Update LessonTime set StartDate = @StartDate, EndDate = @EndDate where LessonTimeID = @LessonTimeID", true,
                         Param("@StartDate", OleDbType.DBTimeStamp, day + s.TimeOfDay),
