@@ -476,6 +476,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Teacher_takes_the_roll_call_of_yesterdays_lesson()
+        {
+            // 老师在点名页给昨天的课点名：未设补考勤天数（HandAttendDays）时不限天数（首版：负数为无限制）
+            site.Member("js280", 2, 0, 45, 50, 53);
+            string day = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+            SeedEnrolment(2280001, "补点名班", "钢琴", 0, "一号教室", "2026-03-02");
+            site.Sql("update Class set TeacherID = (select UserID from Users where UserName = 'js280') where ClassID = 2280001");
+            site.Sql("insert into LessonTime (LessonTimeID, ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (2280001, 2280001, '第一课', '" + day + " 08:00:00', '" + day + " 09:30:00', 2, 1, 1, '系统管理员', 0)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (2280001, '补点名生', 1, '总校')");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (2280001, 2280001, '补点名生', 2280001, '补点名班', 1, 10, 1, '2026-03-01', 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("js280", "pw1");
+            c.Get("Class/Attend.aspx?module=3&ClassID=2280001&LessonTimeID=2280001");
+            Assert.Contains("<input type=\"submit\" name=\"btnExe\" value=\"点 名\" id=\"btnExe\" />", c.Body);
+            RollCall(c, 2280001, "1");
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = 2280001"));
+        }
+
+        [Fact]
         public void Teacher_editing_a_wallet_paid_attendance_charges_the_lessons_of_the_row()
         {
             // 老师（只有老师工作台的查看班级、给自己学员考勤、编辑学员考勤）在点名页把从钱包扣费的考勤改为 1 课时：课价与钱包扣款按该行的课时乘单价

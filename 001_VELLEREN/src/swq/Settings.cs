@@ -703,8 +703,8 @@ namespace VELLEREN
         /// <summary>是否分时段签到</summary>
         public static bool SignTimeSegment { get { return GetBool("SignTimeSegment", false); } }
 
-        /// <summary>允许补考勤的天数，0 为不限</summary>
-        public static int HandAttendDays { get { return GetInt("HandAttendDays", 0); } }
+        /// <summary>老师可补考勤的天数，0 为只限上课当天，负数（未设置时）为不限</summary>
+        public static int HandAttendDays { get { return GetInt("HandAttendDays", -1); } }
 
         /// <summary>考勤是否可修改课时</summary>
         public static int AttendEditLessons { get { return GetInt("AttendEditLessons", 0); } }
@@ -736,7 +736,7 @@ namespace VELLEREN
         /// <summary>下午结束时间</summary>
         public static string AN { get { return GetString("AN", "18:00"); } }
 
-        /// <summary>补录课时的天数，0 为不限</summary>
+        /// <summary>老师补排课可往前的天数，0 为只限今天（HandAttendDays 为负数时不限）</summary>
         public static int HandLessonTimeDays { get { return GetInt("HandLessonTimeDays", 0); } }
 
         /// <summary>考勤是否生成收入明细</summary>
