@@ -98,8 +98,8 @@ namespace VELLEREN
                                     // 20240000000123; a row processed in a later year builds a
                                     // different ID.
                                     long tBillID = long.Parse(System.DateTime.Now.Year.ToString() + iKeyID.ToString().PadLeft(10, '0'));
-                                    // 只删仍未付款的账单（与 StuBuyManager.ClearNotPayment 同一条件）：其间已在前台付清的保留
-                                    if (db.IsExist("Bill", "BillID", tBillID.ToString(), "Payed = 0")) BillManager.DeleteBillTran(tBillID);
+                                    // 只删仍未付款的微信、支付宝账单（与 StuBuyManager.ClearNotPayment 同一条件）：其间已在前台付清的、学员取消后前台用同一单号开的保留
+                                    if (db.IsExist("Bill", "BillID", tBillID.ToString(), "(PayMethodID = 3 or PayMethodID = 4) and Payables > 0 and Payed = 0")) BillManager.DeleteBillTran(tBillID);
                                 }
                                 catch (Exception ex)
                                 {

@@ -364,6 +364,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Queued_removal_of_a_cancelled_order_keeps_the_desk_bill_given_its_number()
+        {
+            // 学员取消的手机订单号（当天最大号）又给了前台“暂不支付”的账单：到期的删除排队不删它
+            long billID = long.Parse(DateTime.Now.Year + "0002276001"), sid = NewStudent("前台生", 0);
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PayMethodID, PayMethodName, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + billID + ", " + sid + ", '前台生', datetime('now'), 100, 100, 0, 5, '暂不支付', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into AsynUpdate (DataType, KeyID, DateAndTime) values (5, 2276001, '2020-01-01 00:00:00')");
+            new SiteClient(site).Login("admin", "admin");
+            for (int i = 0; i < 30 && (long)site.Sql("select count(*) from AsynUpdate where KeyID = 2276001") > 0; i++) System.Threading.Thread.Sleep(1000);
+            Assert.Equal(0L, site.Sql("select count(*) from AsynUpdate where KeyID = 2276001"));
+            Assert.Equal(1L, site.Sql("select count(*) from Bill where BillID = " + billID));
+        }
+
+        [Fact]
         public void Leaving_a_class_entered_with_a_lesson_package_keeps_the_money_in_the_package()
         {
             long sid = NewStudent("退班生", 0);
