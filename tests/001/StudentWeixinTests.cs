@@ -134,6 +134,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_sent_from_a_portal_page_to_the_phone_login_signs_in_as_a_student()
+        {
+            // 学号不是 9 位数字（登录页不会自动当作学号）：学员页把未登录的学员转到 mobile/login.aspx?default=2
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone, Password, Sex, DateAndTime, InsertTime) values (2278001, '转登录生', 1, '总校', '13822780001', 'pw1', 0, '2026-12-01', '2026-12-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("nobody", "x");
+            c.Get("Mobile/Student/Cover.aspx");
+            Assert.Contains("login.aspx?default=2", c.Url);
+            c.Post(new Dictionary<string, string> { { "tbxUserName", "2278001" }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            Assert.EndsWith("/Mobile/Student/index.aspx", c.Url);
+            Assert.Contains("转登录生（2278001）", c.Body);
+        }
+
+        [Fact]
         public void Student_binds_a_sub_account_with_its_password_and_switches_to_it()
         {
             long[] s = Seed("家长甲", "80023003", "13800023003");

@@ -9,7 +9,8 @@
 </head>
 <body>
     <form id="form1" runat="server">
-        <asp:HiddenField ID="hfdLoginType" runat="server" Value="1" />
+        <%-- 登录类型：1 员工，其它为学员；学员页未登录时转来带 default=2（autoStudentInfo），如电脑登录页按 default 选登录类型 --%>
+        <asp:HiddenField ID="hfdLoginType" runat="server" Value='<%# string.IsNullOrEmpty(Request.QueryString["default"]) ? "1" : Request.QueryString["default"] %>' />
         <table>
             <tr><td>登录名：</td><td><asp:TextBox ID="tbxUserName" runat="server" MaxLength="50"></asp:TextBox></td></tr>
             <tr><td>密　码：</td><td><asp:TextBox ID="tbxPassword" runat="server" TextMode="Password" MaxLength="50"></asp:TextBox></td></tr>
