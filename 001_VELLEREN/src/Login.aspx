@@ -42,6 +42,8 @@
                     <asp:Button ID="lbnM" runat="server" Text="手机版" OnClick="lbnM_Click" CausesValidation="false" /></td>
             </tr>
         </table>
+        <%-- 开启学员登录时（hfdShowType 为 3）两种登录都可选：登录页按 default 选登录类型 --%>
+        <% if (hfdShowType.Value == "3") { %><p class="logintype"><a href="Login.aspx?default=1">员工登录</a> <a href="Login.aspx?default=2">学员登录</a></p><% } %>
         <p class="online"><%= ViewState["Online"] %></p>
         <p class="copyright"><%= ViewState["Copyright"] %><br /><%= ViewState["PoweredBy"] %></p>
     </form>

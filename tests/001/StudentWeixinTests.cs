@@ -148,6 +148,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Student_picks_the_student_login_on_the_desk_login_page_and_reaches_the_student_centre()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone, Password, Sex, DateAndTime, InsertTime) values (2278002, '桌面登录生', 1, '总校', '13822780002', 'pw1', 0, '2026-12-01', '2026-12-01')");
+            SiteClient c = new SiteClient(site);
+            c.Cookies.Add(new Cookie("ValationNo_", SiteClient.Md5("ab12"), "/", "127.0.0.1"));
+            c.Get("Login.aspx");
+            // 开启了学员登录（StuLogin）：登录页给出员工、学员两种登录
+            Match link = Regex.Match(c.Body, "<a href=\"(Login\\.aspx\\?default=2)\">学员登录</a>");
+            Assert.True(link.Success);
+            c.Get(link.Groups[1].Value);
+            c.Post(new Dictionary<string, string> { { "tbxUserName", "2278002" }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnSubmit", "登 录" } });
+            Assert.EndsWith("/Mobile/Student/index.aspx", c.Url);
+            Assert.Contains("桌面登录生（2278002）", c.Body);
+        }
+
+        [Fact]
         public void Student_binds_a_sub_account_with_its_password_and_switches_to_it()
         {
             long[] s = Seed("家长甲", "80023003", "13800023003");
