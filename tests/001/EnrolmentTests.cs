@@ -406,6 +406,26 @@ namespace Tests
         }
 
         [Fact]
+        public void Change_page_refunds_the_lessons_chosen_when_fewer_than_those_left()
+        {
+            // 10 课时 ×100、已上 2 课时：退课时选 3，退费框随之改为 300（不是余下 8 课时的 800），保存得下
+            long sid = NewStudent("退部分生", 0);
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMoney, DateAndTime) values (" + sid + ", '退部分生', 1, '交费', 1, 1000, '2026-03-01'), (" + sid + ", '退部分生', 5, '业务扣费', 2, -1000, '2026-03-01')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName, ServiceID) values (2279001, 1, '钢琴', 1, 1, 100, 10, 1, '课时', 2279001)");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, CourseProgress, QType, DateAndTime, LastBillItemID, SchoolID, SchoolName) values (2279001, " + sid + ", '退部分生', 20260201, '钢琴班', 1, 100, 10, 2, 1, '2026-03-01', (select max(BillItemID) from BillItem), 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx?StuClassID=2279001");
+            var f = new Dictionary<string, string> { { "__EVENTTARGET", "QuantifiedCol1$colLessons" }, { "ddlChangeType", "5" }, { "QuantifiedCol1$colLessons", "3" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "退三课时" }, { "ddlUser", "1" } };
+            c.Post(f);
+            Assert.Matches("value=\"300\"[^>]*name=\"tbxIntoAccount\"", c.Body);
+            f["__EVENTTARGET"] = "";
+            f["btnSubmit"] = "保 存";
+            c.Post(f);
+            Assert.Equal("3|300|7", site.Sql("select cast(Lessons as integer) || '|' || cast(IntoAccount as integer) || '|' || (select cast(Lessons as integer) from StuClass where StuClassID = 2279001) from Change where StuClassID = 2279001"));
+        }
+
+        [Fact]
         public void Change_page_lets_the_refund_of_a_term_class_be_typed_after_a_lesson_class_was_chosen()
         {
             // 学员有一个按课时的班与一个按期（QType 2）的班：先选按课时的（退费由课时算出，锁住），再选按期的，退费框可填

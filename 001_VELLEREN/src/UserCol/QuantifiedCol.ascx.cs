@@ -274,4 +274,16 @@ namespace VELLEREN.UserCol
             colProgress.QType = UIQuantifiedType == VELLEREN.QType.Time ? VELLEREN.QType.Time : VELLEREN.QType.Number;
         }
     }
+
+    /// <summary>
+    /// 课时列表：选择改变时也引发 TextChanged，如 .NET 的列表控件（Mono 的只引发 SelectedIndexChanged）；异动页（Affairs/PostChange）据此重算退费
+    /// </summary>
+    public class LessonList : DropDownList
+    {
+        protected override void OnSelectedIndexChanged(EventArgs e)
+        {
+            base.OnSelectedIndexChanged(e);
+            OnTextChanged(e);
+        }
+    }
 }
