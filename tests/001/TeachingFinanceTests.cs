@@ -536,6 +536,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_class_choice_of_a_bill_item_lists_the_one_to_one_class_opened_with_its_package()
+        {
+            // 前台一对一开班（Register/PostOneClass）以课时包开班：只记选班的 StuCourseID，课时包不记 StuClassID
+            NewClass(2275001, "明细一对一班", 1);
+            long stu = NewStudent("明细一对一生");
+            site.Sql("insert into Bill (BillID, BillTypeID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (2275001, 1, " + stu + ", '明细一对一生', '2026-12-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitID, UnitName, ServiceID, ServiceState) values (2275001, 2275001, 1, '钢琴', 1, 100, 10, 1, '课时', 2275001, 1)");
+            site.Sql("insert into StuCourse (StuCourseID, BillItemID, StudentID, CourseID, CourseName, Lessons, UnitPrice, UseState) values (2275001, 2275001, " + stu + ", 1, '钢琴', 10, 100, 1)");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, StuCourseID, ScStateID, QType, Lessons, UnitPrice, DateAndTime, SchoolID, SchoolName) values (" + stu + ", '明细一对一生', 2275001, '明细一对一班', 2275001, 1, 1, 10, 100, '2026-12-01', 1, '总校')");
+            SiteClient c = Admin();
+            c.Get("Finance/StuProduct.aspx?StudentID=" + stu);
+            c.Get("Finance/" + Href(c.Body, "已选班"));
+            Assert.Contains("明细一对一班", c.Body);
+        }
+
+        [Fact]
         public void Wallet_lists_show_surplus_and_arrears()
         {
             long rich = NewStudent("余额学员");

@@ -44,8 +44,9 @@ namespace VELLEREN
                     case KeyName.StudentID: where = "StuClass.StudentID = @KeyID"; break;
                     case KeyName.ClassID: where = "StuClass.ClassID = @KeyID"; break;
                     case KeyName.BillItemID:
-                        where = "(StuClass.LastBillItemID = @KeyID or StuClass.StuClassID in (Select StuClassID from StuCourse where BillItemID = @KeyID2))";
-                        ps = new OleDbParameter[] { ps[0], Param("@KeyID2", OleDbType.Integer, KeyID) };
+                        // 以课时包上课：课时包记下选班（StuCourse.StuClassID），或选班记下课时包（StuClass.StuCourseID，一对一开班只记这个）
+                        where = "(StuClass.LastBillItemID = @KeyID or StuClass.StuClassID in (Select StuClassID from StuCourse where BillItemID = @KeyID2) or StuClass.StuCourseID in (Select StuCourseID from StuCourse where BillItemID = @KeyID3))";
+                        ps = new OleDbParameter[] { ps[0], Param("@KeyID2", OleDbType.Integer, KeyID), Param("@KeyID3", OleDbType.Integer, KeyID) };
                         break;
                     case KeyName.StuCourseID: where = "StuClass.StuCourseID = @KeyID"; break;
                     default: where = "StuClass.StuClassID = @KeyID"; break;
