@@ -232,6 +232,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Purchase_log_of_a_one_to_one_class_lists_the_bill_of_the_package_it_was_opened_with()
+        {
+            // 一对一开班（Register/PostOneClass）以买来的课时包开班：选班记下课时包（StuCourseID），课时包不记选班
+            long sid = NewStudent("一对一购课生");
+            SiteClient c = Admin();
+            Sell(c, sid, "1$0", "1", "10", "100.00");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, StuCourseID, ScStateID, Lessons, UnitPrice, QType, DateAndTime, SchoolID, SchoolName) select 2275002, StudentID, '一对一购课生', 2275002, '一对一购课班', StuCourseID, 1, 10, 100, 1, '2026-12-01', 1, '总校' from StuCourse where StudentID = " + sid);
+            Assert.Contains(site.Sql("select BillID from Bill where StudentID = " + sid).ToString(), c.Get("Register/BuyLessonsLog.aspx?StuClassID=2275002"));
+        }
+
+        [Fact]
         public void Deleting_a_refund_of_a_second_package_gives_the_enrolment_its_lessons_back()
         {
             // 选班以课时包 A 上课，续报的课时包 B 也归此选班：退 B 的 2 课时后删去该退课，选班总课时回到 20
