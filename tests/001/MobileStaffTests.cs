@@ -62,6 +62,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_affairs_counts_only_per_lesson_enrolments_as_running_out_of_lessons()
+        {
+            SiteClient c = Admin();
+            Func<int> count = () => { c.Get("Mobile/Affairs/Analysis.aspx"); return int.Parse(Regex.Match(c.Body, "id=\"hlkNum1\"[^>]*>(\\d+)<").Groups[1].Value); };
+            int before = count();
+            // 按期的选班（QType 2，Lessons 为 1 期）没有课时可尽；按课时的只剩 1 课时的才是课时将尽
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, CourseProgress, ScStateID, SchoolID, SchoolName) values (2282001, 2282001, '按期生', 2282001, '学期班', '2026-03-01', 2, 1, 0, 1, 1, '总校')");
+            Assert.Equal(before, count());
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, CourseProgress, ScStateID, SchoolID, SchoolName) values (2282002, 2282002, '课时生', 2282002, '课时班', '2026-03-01', 1, 10, 9, 1, 1, '总校')");
+            Assert.Equal(before + 1, count());
+        }
+
+        [Fact]
         public void Desk_enrols_a_student_from_the_phone_with_a_sell_bill()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (2201, '手机报名课', 1, 100, 1, '课时', 45, 1, 1)");

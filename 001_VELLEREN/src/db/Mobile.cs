@@ -41,14 +41,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 教务待办：{ 待排课的班级数（排课课时不足、排到三天后之前，同排课页 Class/ArrangeCourse）, 剩余课时不足 2 的在读选班数 }
+            /// 教务待办：{ 待排课的班级数（排课课时不足、排到三天后之前，同排课页 Class/ArrangeCourse）, 剩余课时不足 2 的在读按课时选班数（QType 1；按期、按月的选班没有课时可尽，同签到与续费的剩余课时） }
             /// </summary>
             public static List<decimal> GetAffairsReminder(int SchoolID)
             {
                 List<decimal> r = new List<decimal>();
                 r.Add(Count("Select count(*) from Class where ArrangeLessons < Lessons and (LastArrangeDate < @NowDate or LastArrangeDate is null)", SchoolID,
                     Param("@NowDate", OleDbType.DBTimeStamp, DateTime.Today.AddDays(3))));
-                r.Add(Count("Select count(*) from StuClass where ScStateID = 1 and Lessons - CourseProgress < 2", SchoolID));
+                r.Add(Count("Select count(*) from StuClass where ScStateID = 1 and QType = 1 and Lessons - CourseProgress < 2", SchoolID));
                 return r;
             }
         }
