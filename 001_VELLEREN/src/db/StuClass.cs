@@ -44,9 +44,11 @@ namespace VELLEREN
                     case KeyName.StudentID: where = "StuClass.StudentID = @KeyID"; break;
                     case KeyName.ClassID: where = "StuClass.ClassID = @KeyID"; break;
                     case KeyName.BillItemID:
-                        // 以课时包上课：课时包记下选班（StuCourse.StuClassID），或选班记下课时包（StuClass.StuCourseID，一对一开班只记这个）
-                        where = "(StuClass.LastBillItemID = @KeyID or StuClass.StuClassID in (Select StuClassID from StuCourse where BillItemID = @KeyID2) or StuClass.StuCourseID in (Select StuCourseID from StuCourse where BillItemID = @KeyID3))";
-                        ps = new OleDbParameter[] { ps[0], Param("@KeyID2", OleDbType.Integer, KeyID), Param("@KeyID3", OleDbType.Integer, KeyID) };
+                        // 以课时包上课：课时包记下选班（StuCourse.StuClassID），或选班记下课时包（StuClass.StuCourseID，一对一开班只记这个）；
+                        // 续报的明细记下选班（ServiceID），选班的 LastBillItemID 只记最近一条
+                        where = "(StuClass.LastBillItemID = @KeyID or StuClass.StuClassID in (Select StuClassID from StuCourse where BillItemID = @KeyID2) or StuClass.StuCourseID in (Select StuCourseID from StuCourse where BillItemID = @KeyID3)"
+                            + " or StuClass.StuClassID in (Select ServiceID from BillItem where BillItemID = @KeyID4 and ProductType = 1 and " + NotPackageItem + "))";
+                        ps = new OleDbParameter[] { ps[0], Param("@KeyID2", OleDbType.Integer, KeyID), Param("@KeyID3", OleDbType.Integer, KeyID), Param("@KeyID4", OleDbType.Integer, KeyID) };
                         break;
                     case KeyName.StuCourseID: where = "StuClass.StuCourseID = @KeyID"; break;
                     default: where = "StuClass.StuClassID = @KeyID"; break;
