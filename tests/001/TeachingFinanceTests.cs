@@ -551,30 +551,48 @@ namespace Tests
             Assert.Contains("明细一对一班", c.Body);
         }
 
-        [Fact]
-        public void Finance_class_choice_of_a_renewal_lists_its_class_after_a_later_renewal()
+        /// <summary>
+        /// 新学员报入新班 id（10 课时），再以账单 id 的两条课单（id、id + 1，各 2 课时）在续报页（Register/EditStuClass → ReStuClassTran：明细 ServiceID 记选班，LastBillItemID 记最近一条）续报两次，返回选班号
+        /// </summary>
+        private long RenewTwice(SiteClient c, int id, string name)
         {
-            // 同一选班先后以两条课单续报（Register/EditStuClass → ReStuClassTran：明细 ServiceID 记选班，LastBillItemID 记最近一条）
-            NewClass(2285001, "两续班", 0);
-            long stu = NewStudent("两续学员");
-            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (" + stu + ", '两续学员', 2285001, '两续班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
+            NewClass(id, name + "班", 0);
+            long stu = NewStudent(name);
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (" + stu + ", '" + name + "', " + id + ", '" + name + "班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
             long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
-            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (2285001, " + stu + ", '两续学员', '2026-03-01', 1, '总校', 1, '系统管理员')");
-            SiteClient c = Admin();
-            foreach (int item in new[] { 2285001, 2285002 })
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + id + ", " + stu + ", '" + name + "', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            foreach (int item in new[] { id, id + 1 })
             {
-                site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (" + item + ", 2285001, 1, '钢琴', 1, 1, 100, 2, 1, '课时')");
+                site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (" + item + ", " + id + ", 1, '钢琴', 1, 1, 100, 2, 1, '课时')");
                 c.Get("Register/EditStuClass.aspx?module=1&StudentID=" + stu + "&ProductID=1&BillItemID=" + item + "&GetUrl=%2fRegister%2fStuProduct.aspx");
-                string option = "2285001$" + stuClassID + "$0";
+                string option = id + "$" + stuClassID + "$0";
                 c.Post(new Dictionary<string, string> { { "ddlClass", option }, { "__EVENTTARGET", "ddlClass" } });
                 c.Post(new Dictionary<string, string> { { "ddlClass", option }, { "EditQuantifiedCol1$colLessons", "2" }, { "ddlContinueReg", "2" }, { "btnSubmit", "保 存" } });
             }
-            Assert.Equal("14|2285002", site.Sql("select Lessons || '|' || LastBillItemID from StuClass where StuClassID = " + stuClassID));
+            Assert.Equal("14|" + (id + 1), site.Sql("select Lessons || '|' || LastBillItemID from StuClass where StuClassID = " + stuClassID));
+            return stuClassID;
+        }
+
+        [Fact]
+        public void Finance_class_choice_of_a_renewal_lists_its_class_after_a_later_renewal()
+        {
+            SiteClient c = Admin();
+            long stuClassID = RenewTwice(c, 2285001, "两续");
             // 先一条课单的“已选班”仍列出它续报的班级
-            c.Get("Finance/StuProduct.aspx?StudentID=" + stu);
+            c.Get("Finance/StuProduct.aspx?StudentID=" + site.Sql("select StudentID from StuClass where StuClassID = " + stuClassID));
             c.Get("Finance/" + Href(c.Body, "已选班"));
             Assert.Contains("BillItemID=2285001", c.Url);
             Assert.Contains("两续班", c.Body);
+        }
+
+        [Fact]
+        public void Purchase_log_of_an_enrolment_lists_each_renewal()
+        {
+            SiteClient c = Admin();
+            long stuClassID = RenewTwice(c, 2285011, "两续购课");
+            // 选班的购课记录列出两次续报（两行 2 课时）
+            c.Get("Register/BuyLessonsLog.aspx?StuClassID=" + stuClassID);
+            Assert.Equal(2, Regex.Matches(c.Body, "<td>2 课时</td>").Count);
         }
 
         [Fact]

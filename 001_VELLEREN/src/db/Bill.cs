@@ -88,13 +88,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 为选班购买课时的消费明细：课时包属于该选班的（或选班以它上课的，一对一开班只记这个），及选班最近一次续费的
+            /// 为选班购买课时的消费明细：课时包属于该选班的（或选班以它上课的，一对一开班只记这个），选班最近一次续费的，及记下此选班（ServiceID）的各次续报
             /// </summary>
             public static DataTable GetBuyLessons(int StuClassID)
             {
                 return Query("Select BillItem.*, BillItem.UnitPrice * BillItem.Amount + BillItem.Discount as TotalPrice, Bill.DateAndTime, Bill.TrueName from BillItem, Bill where BillItem.BillID = Bill.BillID and BillItem.ProductType = 1"
-                    + " and (BillItem.BillItemID in (Select BillItemID from StuCourse where StuClassID = @StuClassID or StuCourseID = (Select StuCourseID from StuClass where StuClassID = @StuClassID3)) or BillItem.BillItemID = (Select LastBillItemID from StuClass where StuClassID = @StuClassID2)) order by Bill.DateAndTime",
-                    Param("@StuClassID", OleDbType.Integer, StuClassID), Param("@StuClassID3", OleDbType.Integer, StuClassID), Param("@StuClassID2", OleDbType.Integer, StuClassID));
+                    + " and (BillItem.BillItemID in (Select BillItemID from StuCourse where StuClassID = @StuClassID or StuCourseID = (Select StuCourseID from StuClass where StuClassID = @StuClassID3)) or BillItem.BillItemID = (Select LastBillItemID from StuClass where StuClassID = @StuClassID2)"
+                    + " or BillItem.ServiceID = @StuClassID4 and " + StuClass.NotPackageItem + ") order by Bill.DateAndTime",
+                    Param("@StuClassID", OleDbType.Integer, StuClassID), Param("@StuClassID3", OleDbType.Integer, StuClassID), Param("@StuClassID2", OleDbType.Integer, StuClassID), Param("@StuClassID4", OleDbType.Integer, StuClassID));
             }
 
             /// <summary>
