@@ -382,11 +382,11 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 导入的列名是否为自定义字段（以 Fx 开头）
+            /// 导入的列名是否为 Excel 给没有列名的列取的名字（F1、F2…，按列序），导入时略去这样的列
             /// </summary>
             public static bool IsFx(string columnName)
             {
-                return !string.IsNullOrEmpty(columnName) && columnName.StartsWith("Fx", StringComparison.OrdinalIgnoreCase);
+                return !string.IsNullOrEmpty(columnName) && Regex.IsMatch(columnName, "^F[0-9]+$");
             }
             #endregion
 
