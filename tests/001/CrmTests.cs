@@ -232,12 +232,12 @@ namespace Tests
             c.Get("Register/StuPayment.aspx?StudentID=" + stu);
             c.Post(new Dictionary<string, string> { { "ddlPaymentType", "1" }, { "ddlPayMethod", "1" }, { "tbxPayMoney", "500" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "tbxRemark", "首次充值" }, { "btnPost", "保 存" } });
             Assert.Equal(500m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + stu)));
-            c.Get("Register/StuPayment.aspx?StudentID=" + stu);
+            c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
             Assert.Contains("首次充值", c.Body);
 
-            // 退费须为负数：正数被拒，钱包不变
+            // 退费（财务的钱包才有，前台的不列）须为负数：正数被拒，钱包不变
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlPaymentType" }, { "ddlPaymentType", "2" } });
-            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "2" }, { "ddlPayMethod", "1" }, { "tbxPayMoney", "100" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "2" }, { "ddlPayMethod", "现金" }, { "tbxPayMoney", "100" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
             Assert.Contains("请输入负数。", HttpUtility.UrlDecode(c.Url));
             Assert.Equal(500m, Convert.ToDecimal(site.Sql("select AvailableMoney from Student where StudentID = " + stu)));
 

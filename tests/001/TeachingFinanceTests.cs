@@ -578,21 +578,6 @@ namespace Tests
         }
 
         [Fact]
-        public void Wallet_loan_is_saved_and_the_student_listed_as_owing()
-        {
-            long stu = NewStudent("借款学员");
-            SiteClient c = Admin();
-            c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
-            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlPaymentType" }, { "ddlPaymentType", "3" } });
-            // 借款不经收款方式（列表为“--”）
-            c.Post(new Dictionary<string, string> { { "ddlPaymentType", "3" }, { "tbxPayMoney", "500" }, { "tbxCreditExpiration", "2027-01-31" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
-
-            Assert.Equal(500m, Convert.ToDecimal(site.Sql("select CreditMoney from Student where StudentID = " + stu)));
-            c.Get("Finance/loan.aspx");
-            Assert.Contains("<td>借款学员</td><td>500.00</td><td>2027-01-31</td>", c.Body);
-        }
-
-        [Fact]
         public void Latest_wallet_record_can_be_deleted()
         {
             long stu = NewStudent("删收支学员");
@@ -896,6 +881,32 @@ namespace Tests
 
             // 每周一两课时：4 月 27 日、（5 月 4 日是假日）5 月 11 日
             Assert.Equal("2026-04-27 18:00:00,2026-05-11 18:00:00", site.Sql("select group_concat(StartDate) from (select StartDate from LessonTime where ClassID = 20261013 order by StartDate)"));
+        }
+    }
+
+    /// <summary>
+    /// 启用信用（Web.config 的 CreditEnabled，否则钱包的类型中没有借款）时的借款：改好 Web.config 再启动自己的站点，测试后复原。
+    /// </summary>
+    [Collection("swq")]
+    public class WalletLoanTests
+    {
+        [Fact]
+        public void Wallet_loan_is_saved_and_the_student_listed_as_owing()
+        {
+            ServiceTests.WithConfig(old => old.Replace("<appSettings>", "<appSettings><add key=\"CreditEnabled\" value=\"1\" />"), site =>
+            {
+                site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, DateAndTime) values (2277002, '借款学员', 1, '总校', '2026-03-01')");
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                c.Get("Finance/StuPayment.aspx?StudentID=2277002");
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlPaymentType" }, { "ddlPaymentType", "3" } });
+                // 借款不经收款方式（列表为“--”）
+                c.Post(new Dictionary<string, string> { { "ddlPaymentType", "3" }, { "tbxPayMoney", "500" }, { "tbxCreditExpiration", "2027-01-31" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
+
+                Assert.Equal(500m, Convert.ToDecimal(site.Sql("select CreditMoney from Student where StudentID = 2277002")));
+                c.Get("Finance/loan.aspx");
+                Assert.Contains("<td>借款学员</td><td>500.00</td><td>2027-01-31</td>", c.Body);
+            });
         }
     }
 
