@@ -370,7 +370,11 @@ namespace Tests
             long billID = long.Parse(DateTime.Now.Year + "0002276001"), sid = NewStudent("前台生", 0);
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PayMethodID, PayMethodName, PostSchoolID, PostSchoolName, UserID, TrueName) values (" + billID + ", " + sid + ", '前台生', datetime('now'), 100, 100, 0, 5, '暂不支付', 1, '总校', 1, '系统管理员')");
             site.Sql("insert into AsynUpdate (DataType, KeyID, DateAndTime) values (5, 2276001, '2020-01-01 00:00:00')");
-            new SiteClient(site).Login("admin", "admin");
+            // 清除缓存，异步时钟（5 秒一次）重读“队列中有任务”
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Admin/SystemCache.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "lbnCear" } });
             for (int i = 0; i < 30 && (long)site.Sql("select count(*) from AsynUpdate where KeyID = 2276001") > 0; i++) System.Threading.Thread.Sleep(1000);
             Assert.Equal(0L, site.Sql("select count(*) from AsynUpdate where KeyID = 2276001"));
             Assert.Equal(1L, site.Sql("select count(*) from Bill where BillID = " + billID));
