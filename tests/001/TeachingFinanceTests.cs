@@ -478,6 +478,11 @@ namespace Tests
             c.Get("Finance/StuFeeItem.aspx?StudentID=" + stu);
             Assert.Contains("三月", c.Body);
             Assert.Contains("<td>教材费</td>", c.Body);
+            // 消费明细中该杂费随之为“已处理”，删去收费项目后回到“未处理”（同前台的学员服务 Register/PostStuService、StuService）
+            Assert.Contains(">已处理<", c.Get("Finance/StuProduct.aspx?StudentID=" + stu));
+            c.Get("Finance/StuFeeItem.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$lbnDelete" } });
+            Assert.Contains(">未处理<", c.Get("Finance/StuProduct.aspx?StudentID=" + stu));
         }
 
         [Fact]

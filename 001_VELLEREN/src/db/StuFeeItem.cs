@@ -54,7 +54,18 @@ namespace VELLEREN
             public static bool InsertStuFeeItemTran(int FeeItemID, int BillItemID, int StudentID, string StudentName, string StartDate, string EndDate, int Amount, string DateAndTime, decimal NextPrice, string Remark, int PostSchoolID, string PostSchoolName, string TrueName, int UserID)
             {
                 return RunTran(Comm => InsertRow(Comm, "StuFeeItem", "FeeItemID,BillItemID,StudentID,StudentName,StartDate,EndDate,Amount,DateAndTime,NextPrice,Remark,PostSchoolID,PostSchoolName,TrueName,UserID,InsertTime",
-                    FeeItemID, BillItemID, StudentID, StudentName, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, TrueName, UserID, DateTime.Now) > 0);
+                    FeeItemID, BillItemID, StudentID, StudentName, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, TrueName, UserID, DateTime.Now) > 0
+                    && BillItemState(Comm, BillItemID, 0, 1));
+            }
+
+            /// <summary>
+            /// 消费明细的处理状态由 From 改为 To（收费项目处理了它为 1，删除时回到未处理 0），同学员服务（StuService）的开通与删除
+            /// </summary>
+            static bool BillItemState(OleDbCommand Comm, int BillItemID, int From, int To)
+            {
+                exc(Comm, "Update BillItem set ServiceState = @To where ServiceState = @From and BillItemID = @BillItemID", true,
+                    Param("@To", OleDbType.Integer, To), Param("@From", OleDbType.Integer, From), Param("@BillItemID", OleDbType.Integer, BillItemID));
+                return true;
             }
 
             /// <summary>
@@ -63,7 +74,8 @@ namespace VELLEREN
             public static void UpdateStuFeeItemTran(int BillItemID, string StartDate, string EndDate, int Amount, string DateAndTime, decimal NextPrice, string Remark, int PostSchoolID, string PostSchoolName, string TrueName, int UserID, int StuFeeItemID)
             {
                 RunTran(Comm => UpdateRow(Comm, "StuFeeItem", "BillItemID,StartDate,EndDate,Amount,DateAndTime,NextPrice,Remark,PostSchoolID,PostSchoolName,TrueName,UserID", "StuFeeItemID",
-                    BillItemID, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, TrueName, UserID, StuFeeItemID));
+                    BillItemID, StartDate, EndDate, Amount, DateAndTime, NextPrice, Remark, PostSchoolID, PostSchoolName, TrueName, UserID, StuFeeItemID) > 0
+                    && BillItemState(Comm, BillItemID, 0, 1));
             }
 
             /// <summary>
@@ -71,8 +83,14 @@ namespace VELLEREN
             /// </summary>
             public static bool DeleteStuFeeItemTran(int StudentID, int StuFeeItemID)
             {
-                return RunTran(Comm => exc(Comm, "Delete from StuFeeItem where StudentID = @StudentID and StuFeeItemID = @StuFeeItemID", true,
-                    Param("@StudentID", OleDbType.Integer, StudentID), Param("@StuFeeItemID", OleDbType.Integer, StuFeeItemID)) > 0);
+                return RunTran(Comm =>
+                {
+                    int BillItemID = getInt(Comm, "Select BillItemID from StuFeeItem where StudentID = @StudentID and StuFeeItemID = @StuFeeItemID", true,
+                        Param("@StudentID", OleDbType.Integer, StudentID), Param("@StuFeeItemID", OleDbType.Integer, StuFeeItemID));
+                    return exc(Comm, "Delete from StuFeeItem where StudentID = @StudentID and StuFeeItemID = @StuFeeItemID", true,
+                        Param("@StudentID", OleDbType.Integer, StudentID), Param("@StuFeeItemID", OleDbType.Integer, StuFeeItemID)) > 0
+                        && BillItemState(Comm, BillItemID, 1, 0);
+                });
             }
         }
         #endregion
