@@ -187,6 +187,30 @@ namespace Tests
         }
 
         [Fact]
+        public void Campus_fee_balance_export_leaves_out_the_chart_columns_the_grid_hides()
+        {
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, UnitPrice, ClassID, ClassName, Lessons, CourseProgress, SchoolID, SchoolName) values (2287001, 2287001, '余费生', 60, 2287001, '余费班', 20, 4, 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("EasyAnalyzer/FeeSurplus.aspx");
+            Dictionary<string, string> cols = new Dictionary<string, string>();
+            string[] names = { "校区编号", "校区名称", "总课时", "已上课时", "剩余课时", "总学费", "消耗学费", "剩余学费" };
+            for (int i = 0; i < names.Length; i++) cols["cblColumn$" + i] = names[i];
+            c.Post(new Dictionary<string, string>(cols) { { "ddlChartType", "10" }, { "Button1", "计 算" } });
+            Assert.DoesNotContain("ChartText", c.Body);
+            c.Post(new Dictionary<string, string>(cols) { { "ddlChartType", "10" }, { "btnExportExcel", "导出 Excel" } });
+            // 导出的首行与表格的列一样，止于“剩余学费”，不带画图用的 ChartText、ChartValue
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!System.IO.Directory.Exists(System.IO.Path.Combine(dir, "001_VELLEREN"))) dir = System.IO.Path.GetDirectoryName(dir.TrimEnd('/'));
+            using (System.IO.FileStream f = System.IO.File.OpenRead(System.IO.Path.Combine(dir, "001_VELLEREN", "src", "Temp", "Search_bl_1.xls")))
+            {
+                NPOI.SS.UserModel.IRow head = new NPOI.HSSF.UserModel.HSSFWorkbook(f).GetSheetAt(0).GetRow(0);
+                Assert.Equal(8, head.LastCellNum);
+                Assert.Equal("剩余学费", head.GetCell(7).StringCellValue);
+            }
+        }
+
+        [Fact]
         public void Income_calendar_shows_spending_and_income_of_each_day()
         {
             site.Sql("insert into Income (Income, IncomeClassID, IncomeClassName, Price, AccountDate, SchoolID, SchoolName, UserID) values (1, 1, '学费', 120.5, '2026-02-10 00:00:00', 1, '总校', 1)");

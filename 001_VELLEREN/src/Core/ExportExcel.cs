@@ -50,6 +50,9 @@ namespace VELLEREN
 
             foreach (DataTable dt in ds.Tables)
             {
+                // 图表列（ChartText、ChartValue）只供页面画图，表格不列，导出也不带，同查询页的导出
+                if (dt.Columns.Contains("ChartText")) dt.Columns.Remove("ChartText");
+                if (dt.Columns.Contains("ChartValue")) dt.Columns.Remove("ChartValue");
                 ISheet sheet = workbook.CreateSheet(string.IsNullOrEmpty(dt.TableName) ? "Sheet" + (workbook.NumberOfSheets + 1) : dt.TableName);
                 IRow head = sheet.CreateRow(0);
                 for (int c = 0; c < dt.Columns.Count; c++)
