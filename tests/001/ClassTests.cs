@@ -582,6 +582,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Week_timetable_export_has_columns_of_the_width_the_page_gives_in_points()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/LessonTable.aspx?SchoolID=1&DateAndTime=2031-03-05");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxDateAndTime", "2031-03-05" }, { "ddlWeekStart", "2" }, { "btnExportExcel", "导出 Excel" } });
+            // 页面给的列宽 54 是磅（查询页导出模板的 ss:DefaultColumnWidth），约 10 个字符宽，不是 54 个字符
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "001_VELLEREN"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            using (FileStream f = File.OpenRead(Path.Combine(dir, "001_VELLEREN", "src", "Temp", "LessonTable.xls")))
+            {
+                Assert.InRange(new NPOI.HSSF.UserModel.HSSFWorkbook(f).GetSheetAt(0).GetColumnWidth(2), 9 * 256, 11 * 256);
+            }
+        }
+
+        [Fact]
         public void Lesson_calendar_shows_a_first_of_the_month_that_falls_on_a_sunday()
         {
             SeedEnrolment(20260017, "钢琴17班", "钢琴", 0, "一号教室", "2026-10-01", "周日课", "2026-11-01 10:00:00", "2026-11-01 11:30:00");

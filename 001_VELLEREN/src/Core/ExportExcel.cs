@@ -39,7 +39,7 @@ namespace VELLEREN
         /// </summary>
         /// <param name="ds">数据集</param>
         /// <param name="FileName">Excel 文件名</param>
-        /// <param name="ColumnWidth">列宽（字符数），0 为默认</param>
+        /// <param name="ColumnWidth">列宽（磅，同查询页导出的 ss:DefaultColumnWidth 54），0 为默认</param>
         /// <param name="RowHeight">数据行高（磅），0 为默认</param>
         public static void CreateExcel(DataSet ds, string FileName, decimal ColumnWidth, decimal RowHeight)
         {
@@ -60,7 +60,8 @@ namespace VELLEREN
                     head.CreateCell(c).SetCellValue(dt.Columns[c].ColumnName);
                     if (ColumnWidth > 0)
                     {
-                        sheet.SetColumnWidth(c, (int)Math.Min(255 * 256, ColumnWidth * 256));
+                        // 一个字符宽约 5.25 磅（7 像素）
+                        sheet.SetColumnWidth(c, (int)Math.Min(255 * 256, ColumnWidth / 5.25m * 256));
                     }
                 }
                 for (int r = 0; r < dt.Rows.Count; r++)
