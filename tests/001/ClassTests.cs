@@ -280,6 +280,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Attendance_lists_print_an_attendance_through_the_prompt_the_pages_register()
+        {
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(2287003, "考勤打印班", "钢琴", 1, "一号教室", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "考勤打印生");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=2287003&LessonTimeID=" + lessonTimeID);
+            RollCall(c, stuClassID, "1");
+            // 点名页与学员的上课记录每条考勤都有“打印”，以页面注册的考勤单打印询问（swq.JScript.Print_Confirm）打开考勤单
+            string call = "__mt_printConfirm(" + site.Sql("select AttendID from Attend where StuClassID = " + stuClassID) + ")";
+            Assert.Contains("function __mt_printConfirm(id)", c.Body);
+            Assert.Contains(call, c.Body);
+            c.Get("Register/StuLessons.aspx?StudentID=" + site.Sql("select StudentID from StuClass where StuClassID = " + stuClassID));
+            Assert.Contains(call, c.Body);
+        }
+
+        [Fact]
         public void Comment_page_shows_the_late_count_taken_at_the_roll_call()
         {
             (long lessonTimeID, long stuClassID) = SeedEnrolment(20260019, "迟到班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "迟到生");

@@ -61,6 +61,7 @@
                 </asp:TemplateField>
                 <asp:CommandField ShowEditButton="True" HeaderText="编辑" />
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
+                <asp:TemplateField HeaderText="打印"><ItemTemplate><a href="#" onclick='__mt_printConfirm(<%# Eval("AttendID") %>); return false;'>打印</a></ItemTemplate></asp:TemplateField>
             </Columns>
         </asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
