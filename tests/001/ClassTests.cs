@@ -280,6 +280,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Attendance_lists_print_an_attendance_through_the_prompt_the_pages_register()
+        {
+            (long lessonTimeID, long stuClassID) = SeedEnrolment(2287003, "考勤打印班", "钢琴", 1, "一号教室", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "考勤打印生");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/Attend.aspx?ClassID=2287003&LessonTimeID=" + lessonTimeID);
+            RollCall(c, stuClassID, "1");
+            // 点名页与学员的上课记录每条考勤都有“打印”，以页面注册的考勤单打印询问（swq.JScript.Print_Confirm）打开考勤单
+            string call = "__mt_printConfirm(" + site.Sql("select AttendID from Attend where StuClassID = " + stuClassID) + ")";
+            Assert.Contains("function __mt_printConfirm(id)", c.Body);
+            Assert.Contains(call, c.Body);
+            c.Get("Register/StuLessons.aspx?StudentID=" + site.Sql("select StudentID from StuClass where StuClassID = " + stuClassID));
+            Assert.Contains(call, c.Body);
+        }
+
+        [Fact]
         public void Comment_page_shows_the_late_count_taken_at_the_roll_call()
         {
             (long lessonTimeID, long stuClassID) = SeedEnrolment(20260019, "迟到班", "钢琴", 1, "", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "迟到生");
@@ -578,6 +594,22 @@ namespace Tests
                 NPOI.SS.UserModel.IRow row = new NPOI.HSSF.UserModel.HSSFWorkbook(f).GetSheetAt(0).GetRow(1);
                 Assert.Equal("半课", row.GetCell(4).StringCellValue);
                 Assert.Equal(1.5, row.GetCell(7).NumericCellValue);
+            }
+        }
+
+        [Fact]
+        public void Week_timetable_export_has_columns_of_the_width_the_page_gives_in_points()
+        {
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/LessonTable.aspx?SchoolID=1&DateAndTime=2031-03-05");
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxDateAndTime", "2031-03-05" }, { "ddlWeekStart", "2" }, { "btnExportExcel", "导出 Excel" } });
+            // 页面给的列宽 54 是磅（查询页导出模板的 ss:DefaultColumnWidth），约 10 个字符宽，不是 54 个字符
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "001_VELLEREN"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            using (FileStream f = File.OpenRead(Path.Combine(dir, "001_VELLEREN", "src", "Temp", "LessonTable.xls")))
+            {
+                Assert.InRange(new NPOI.HSSF.UserModel.HSSFWorkbook(f).GetSheetAt(0).GetColumnWidth(2), 9 * 256, 11 * 256);
             }
         }
 

@@ -39,7 +39,7 @@ namespace VELLEREN
         /// </summary>
         /// <param name="ds">数据集</param>
         /// <param name="FileName">Excel 文件名</param>
-        /// <param name="ColumnWidth">列宽（字符数），0 为默认</param>
+        /// <param name="ColumnWidth">列宽（磅，同查询页导出的 ss:DefaultColumnWidth 54），0 为默认</param>
         /// <param name="RowHeight">数据行高（磅），0 为默认</param>
         public static void CreateExcel(DataSet ds, string FileName, decimal ColumnWidth, decimal RowHeight)
         {
@@ -50,6 +50,9 @@ namespace VELLEREN
 
             foreach (DataTable dt in ds.Tables)
             {
+                // 图表列（ChartText、ChartValue）只供页面画图，表格不列，导出也不带，同查询页的导出
+                if (dt.Columns.Contains("ChartText")) dt.Columns.Remove("ChartText");
+                if (dt.Columns.Contains("ChartValue")) dt.Columns.Remove("ChartValue");
                 ISheet sheet = workbook.CreateSheet(string.IsNullOrEmpty(dt.TableName) ? "Sheet" + (workbook.NumberOfSheets + 1) : dt.TableName);
                 IRow head = sheet.CreateRow(0);
                 for (int c = 0; c < dt.Columns.Count; c++)
@@ -57,7 +60,8 @@ namespace VELLEREN
                     head.CreateCell(c).SetCellValue(dt.Columns[c].ColumnName);
                     if (ColumnWidth > 0)
                     {
-                        sheet.SetColumnWidth(c, (int)Math.Min(255 * 256, ColumnWidth * 256));
+                        // 一个字符宽约 5.25 磅（7 像素）
+                        sheet.SetColumnWidth(c, (int)Math.Min(255 * 256, ColumnWidth / 5.25m * 256));
                     }
                 }
                 for (int r = 0; r < dt.Rows.Count; r++)
