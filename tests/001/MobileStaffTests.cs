@@ -869,19 +869,20 @@ namespace Tests
             WithSms(site =>
             {
                 site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime, Phone) values (221000001, '短信查询生', 1, '总校', 1, 1, '2026-03-01', '13600002210')");
-                site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (221000001, '短信查询生', 2210, '短信班', '2026-03-01', 1, 10, 1, 1, '总校', 1, '系统管理员')");
-                site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState) values ('短信班学员', 0, 'select Student.StudentID as 学号, Student.StudentName as 姓名, Student.Phone as 手机 from Student, StuClass where Student.StudentID = StuClass.StudentID and StuClass.ClassID = 2210', '1,2,3,4,5,6,7', 1)");
+                site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName, UserID, TrueName) values (221000001, '短信查询生', 2210, '短信班', '2026-03-01 09:30:00', 1, 10, 1, 1, '总校', 1, '系统管理员')");
+                site.Sql("insert into Search (SearchName, SearchType, Content, SetGroup, LockState) values ('短信班学员', 0, 'select Student.StudentID as 学号, Student.StudentName as 姓名, Student.Phone as 手机, StuClass.DateAndTime as 报班时间 from Student, StuClass where Student.StudentID = StuClass.StudentID and StuClass.ClassID = 2210', '1,2,3,4,5,6,7', 1)");
                 SiteClient c = new SiteClient(site);
                 c.Login("admin", "admin");
                 c.Get("Mobile/frame/index.aspx");
                 c.Get("Mobile/Search/searchList.aspx");
                 c.Get("Mobile/Search/" + Regex.Match(c.Body, "href='(Search.aspx\\?SearchID=\\d+)'").Groups[1].Value);
-                c.Post(new Dictionary<string, string> { { "cblColumn$0", "学号" }, { "cblColumn$1", "姓名" }, { "cblColumn$2", "手机" }, { "btnPost", "查 询" } });
+                c.Post(new Dictionary<string, string> { { "cblColumn$0", "学号" }, { "cblColumn$1", "姓名" }, { "cblColumn$2", "手机" }, { "cblColumn$3", "报班时间" }, { "btnPost", "查 询" } });
                 c.Post(new Dictionary<string, string> { { "ibnHighSMS.x", "1" }, { "ibnHighSMS.y", "1" } });
                 Assert.Contains("/Mobile/SMS/SendHighToStudent.aspx", c.Url);
                 Assert.Contains("短信查询生", c.Body);
-                c.Post(new Dictionary<string, string> { { "tbxContent", "{姓名}同学，明天上课。" }, { "ddlUserLevel", "1" }, { "btnPost", "发 送" } });
-                Assert.Equal("短信查询生同学，明天上课。", site.Sql("select Content from Sending where TargetNo = '13600002210'"));
+                c.Post(new Dictionary<string, string> { { "tbxContent", "{姓名}同学，{报班时间}报班，明天上课。" }, { "ddlUserLevel", "1" }, { "btnPost", "发 送" } });
+                // 日期时间列的变量带着时间（0 点的只写日期）
+                Assert.Equal("短信查询生同学，2026-03-01 09:30:00报班，明天上课。", site.Sql("select Content from Sending where TargetNo = '13600002210'"));
 
                 // 短信时钟每 5 秒发一批：替身网关不收，失败三次后转入失败列表
                 DateTime end = DateTime.Now.AddSeconds(120);
@@ -889,7 +890,7 @@ namespace Tests
                 {
                     System.Threading.Thread.Sleep(2000);
                 }
-                Assert.Contains("短信查询生同学，明天上课。", c.Get("Mobile/SMS/sys_Failure.aspx"));
+                Assert.Contains("短信查询生同学，2026-03-01 09:30:00报班，明天上课。", c.Get("Mobile/SMS/sys_Failure.aspx"));
                 Assert.Equal(0L, site.Sql("select count(*) from Sending where TargetNo = '13600002210'"));
             });
         }

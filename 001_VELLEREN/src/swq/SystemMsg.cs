@@ -40,7 +40,7 @@ namespace VELLEREN
                 if (a == null || a.Count < 14) return new object[0];
                 decimal left = swq.Tools.GetDecimal(a[11]) - swq.Tools.GetDecimal(a[12]);
                 return new object[] { "班级名称", a[0], "班号", a[1], "选班号", a[2], "考勤状态", SafeConverter.Items.GetAtState(a[3]), "有效课时", a[4], "讲师", a[5], "上课教室", a[6],
-                    "上课时间", a[7] is DateTime ? ((DateTime)a[7]).ToString("HH:mm") : "", "下课时间", a[8] is DateTime ? ((DateTime)a[8]).ToString("HH:mm") : "", "消耗学费", a[9], "到期时间", swq.Tools.GetClearTimeZone(a[10]),
+                    "上课时间", a[7] is DateTime ? ((DateTime)a[7]).ToString("HH:mm") : "", "下课时间", a[8] is DateTime ? ((DateTime)a[8]).ToString("HH:mm") : "", "消耗学费", a[9], "到期时间", swq.Tools.GetClearTimeZone(swq.Tools.GetClearMaxTime(a[10])),
                     "剩余课时", left, "已购课时", a[11], "已上课时", a[12],
                     "课时提醒", swq.Tools.GetInt(a[13]) == 1 ? "剩余课时" + left : swq.Tools.GetInt(a[13]) == 2 && a[10] is DateTime ? "到期时间" + ((DateTime)a[10]).ToString("yy-M-d") : "" };
             }

@@ -487,7 +487,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 去掉时间部分，返回 yyyy-MM-dd；空值返回空字符串
+            /// 时刻为 0 点的日期去掉时间部分（yyyy-MM-dd），其它保留时间，同首版 Register/PostLeave 的同名方法；空值返回空字符串
             /// </summary>
             public static string GetClearTimeZone(object value)
             {
@@ -495,7 +495,7 @@ namespace VELLEREN
                 DateTime d;
                 if (value is DateTime) d = (DateTime)value;
                 else if (!DateTime.TryParse(value.ToString(), out d)) return value.ToString();
-                return d.ToString("yyyy-MM-dd");
+                return d.TimeOfDay == TimeSpan.Zero ? d.ToString("yyyy-MM-dd") : d.ToString("yyyy-MM-dd HH:mm:ss");
             }
 
             /// <summary>
