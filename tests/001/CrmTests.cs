@@ -134,6 +134,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Prospect_age_filter_with_a_start_age_only_finds_that_age_as_the_student_list_does()
+        {
+            int y = DateTime.Now.Year;
+            foreach (string[] p in new[] { new[] { "2291001", "六岁甲", (y - 6) + "-05-01" }, new[] { "2291002", "十二岁乙", (y - 12) + "-05-01" } })
+                site.Sql("insert into Potential (PotentialID, PotentialName, CourseID, CourseName, DateAndTime, Birthday, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, LastPostTime, InsertTime, ReCount) values (" + p[0] + ", '" + p[1] + "', 1, '英语', '2026-12-01', '" + p[2] + "', 1, '一般', 1, '系统管理员', 1, '总校', '2026-12-01', '2026-12-01', 0)");
+            SiteClient c = Admin();
+            c.Get("Consultant/PotentialList.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlAgeStart", "6" }, { "ddlAgeEnd", "-1" }, { "btnSelect", "查 询" } });
+            Assert.Contains("六岁甲", c.Body);
+            Assert.DoesNotContain("十二岁乙", c.Body);
+        }
+
+        [Fact]
         public void Prospect_is_edited_without_counting_itself_as_a_duplicate()
         {
             SiteClient c = Admin();

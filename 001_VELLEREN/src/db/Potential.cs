@@ -49,7 +49,9 @@ namespace VELLEREN
                 DateTime d;
                 if (DateTime.TryParse(StartDate, out d)) { sql += " and Potential.DateAndTime >= @StartDate"; ps.Add(Param("@StartDate", OleDbType.DBTimeStamp, d)); }
                 if (DateTime.TryParse(EndDate, out d)) { sql += " and Potential.DateAndTime < @EndDate"; ps.Add(Param("@EndDate", OleDbType.DBTimeStamp, d.Date.AddDays(1))); }
-                // 年龄按出生年份算（今年减出生年），与学员的年龄筛选（db.Student.GetStudent）相同
+                // 年龄按出生年份算（今年减出生年），与学员的年龄筛选（db.Student.GetStudent）相同：只选起始年龄时只查这一岁，截止小于起始时不限
+                if (AgeStart >= 0 && AgeEnd < 0) AgeEnd = AgeStart;
+                if (AgeStart >= 0 && AgeEnd < AgeStart) AgeStart = AgeEnd = -1;
                 if (AgeStart >= 0) { sql += " and Potential.Birthday < @BirthdayMax"; ps.Add(Param("@BirthdayMax", OleDbType.DBTimeStamp, new DateTime(cDateTime.Now.Year - AgeStart + 1, 1, 1))); }
                 if (AgeEnd >= 0) { sql += " and Potential.Birthday >= @BirthdayMin"; ps.Add(Param("@BirthdayMin", OleDbType.DBTimeStamp, new DateTime(cDateTime.Now.Year - AgeEnd, 1, 1))); }
                 if (!string.IsNullOrEmpty(School)) { sql += " and Potential.School like @School"; ps.Add(Param("@School", OleDbType.VarWChar, 100, "%" + School + "%")); }
