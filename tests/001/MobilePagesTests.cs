@@ -136,6 +136,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Finance_editing_a_payments_remark_on_the_phone_keeps_its_time()
+        {
+            site.Sql("insert into Payment (PaymentID, StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (2290010, 2290010, '改时间生', 1, '交费', 1, '现金', 300, '2026-12-01 14:30:00', 1, '总校', 1, '系统管理员')");
+            SiteClient c = MobileLogin();
+            c.Get("Mobile/Finance/Payments.aspx?PaymentID=2290010");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBlock$ctl00$lbnEdit" } });
+            // 只改备注：日期框照页上所示回发（编辑块曾只显示日期，保存后收款时间变成当天 0 点）
+            string date = System.Text.RegularExpressions.Regex.Match(c.Body, "value=\"([^\"]*)\" name=\"repBlock\\$ctl00\\$tbxDateAndTime\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "repBlock$ctl00$tbxRemark", "只改备注" }, { "repBlock$ctl00$tbxDateAndTime", date }, { "repBlock$ctl00$ddlPayMethod", "1" }, { "repBlock$ctl00$ddlPostSchool", "1" }, { "__EVENTTARGET", "repBlock$ctl00$lbnUpdate" } });
+            Assert.Equal("只改备注|2026-12-01 14:30:00", site.Sql("select Remark || '|' || DateAndTime from Payment where PaymentID = 2290010"));
+        }
+
+        [Fact]
         public void Affairs_edits_a_class_from_the_mobile_class_list()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitID, UnitName, CourseTypeName) values (31, '钢琴', 1, 1, '课时', '默认类别')");

@@ -25,7 +25,7 @@
                     <asp:Panel ID="plEdit" runat="server">
                         金额：<asp:TextBox ID="tbxPayMoney" runat="server" Enabled="false" Text='<%# Eval("PayMoney", "{0:0.00}") %>'></asp:TextBox>
                         付款方式：<asp:DropDownList ID="ddlPayMethod" runat="server" DataTextField="PayMethodName" DataValueField="PayMethodID"></asp:DropDownList>
-                        日期：<asp:TextBox ID="tbxDateAndTime" runat="server" Text='<%# Eval("DateAndTime", "{0:yyyy-MM-dd}") %>'></asp:TextBox>
+                        日期：<asp:TextBox ID="tbxDateAndTime" runat="server" Text='<%# Eval("DateAndTime") %>'></asp:TextBox>
                         有效期：<asp:TextBox ID="tbxCreditExpiration" runat="server" Text='<%# Eval("CreditExpiration", "{0:yyyy-MM-dd}") %>'></asp:TextBox>
                         校区：<asp:DropDownList ID="ddlPostSchool" runat="server" DataTextField="SchoolName" DataValueField="SchoolID"></asp:DropDownList>
                         备注：<asp:TextBox ID="tbxRemark" runat="server" Text='<%# Eval("Remark") %>'></asp:TextBox>
