@@ -653,6 +653,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Loan_edited_on_the_finance_wallet_keeps_its_pay_method()
+        {
+            long stu = NewStudent("改借款学员");
+            site.Sql("insert into Payment (PaymentID, StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, CreditExpiration, PostSchoolID, PostSchoolName, UserID, TrueName) values (2290030, " + stu + ", '改借款学员', 3, '借款', 1, '现金', 500, '2026-12-01 10:00:00', '2027-01-31', 1, '总校', 1, '系统管理员')");
+            SiteClient c = Admin();
+            c.Get("Finance/StuPayment.aspx?StudentID=" + stu);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Edit$0" } });
+            // 借款行的收款方式列表不可改（没有选项）：只改备注，收款方式仍为前台借款时的现金（曾变成空的钱包）
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1$ctl02$ctl00" }, { "GridView1$ctl02$tbxPayMoney", "500" }, { "GridView1$ctl02$tbxDateAndTime", "2026-12-01 10:00:00" }, { "GridView1$ctl02$tbxRemark", "改借款备注" }, { "GridView1$ctl02$tbxCreditExpiration", "2027-01-31" }, { "GridView1$ctl02$ddlPostSchool", "1" } });
+            Assert.Equal("改借款备注|1|现金", site.Sql("select Remark || '|' || PayMethodID || '|' || PayMethodName from Payment where PaymentID = 2290030"));
+        }
+
+        [Fact]
         public void Latest_wallet_record_can_be_deleted()
         {
             long stu = NewStudent("删收支学员");

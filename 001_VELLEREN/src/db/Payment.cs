@@ -53,11 +53,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 修改收支（PaymentManager.UpdatePaymentTran）；信用到期日为空时为 DBNull
+            /// 修改收支（PaymentManager.UpdatePaymentTran）；信用到期日为空时为 DBNull；
+            /// 没有收款方式名称时（借款、赠送等行的收款方式列表不可改，没有选项）保留原收款方式
             /// </summary>
             public static bool UpdatePaymentTran(decimal PayMoney, string PayMethodName, string DateAndTime, string Remark, string CreditExpiration, int PostSchoolID, string PostSchoolName, bool editLock, int PaymentID)
             {
-                return PaymentManager.UpdatePaymentTran(PayMoney, PayMethodID(PayMethodName), PayMethodName, DateAndTime, Remark, string.IsNullOrEmpty(CreditExpiration) ? (object)DBNull.Value : CreditExpiration, PostSchoolID, PostSchoolName, editLock, PaymentID);
+                List<object> old = getValues("Select PayMethodID, PayMethodName from Payment where PaymentID = @PaymentID", true, Param("@PaymentID", OleDbType.Integer, PaymentID));
+                bool keep = string.IsNullOrEmpty(PayMethodName) && old.Count == 2;
+                return PaymentManager.UpdatePaymentTran(PayMoney, keep ? Convert.ToInt32(old[0]) : PayMethodID(PayMethodName), keep ? Convert.ToString(old[1]) : PayMethodName, DateAndTime, Remark, string.IsNullOrEmpty(CreditExpiration) ? (object)DBNull.Value : CreditExpiration, PostSchoolID, PostSchoolName, editLock, PaymentID);
             }
 
             /// <summary>
