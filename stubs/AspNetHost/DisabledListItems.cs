@@ -49,4 +49,21 @@ namespace VELLEREN.Host
         }
         #endregion
     }
+
+    /// <summary>
+    /// ASP.NET 主机的替身部分：.NET 的单选列表把不可用的项（ListItem.Enabled = false）写成不可选的单选钮，
+    /// 页面据此让某些处理方式不能选（如 Register/StuServiceSub 按时段的服务不给“使用”）；Mono 照常写成可选。
+    /// 在 Web.config 的 pages/tagMapping 中替代页面上的 asp:RadioButtonList。
+    /// </summary>
+    public class RadioButtonList : System.Web.UI.WebControls.RadioButtonList
+    {
+        protected override void RenderItem(ListItemType itemType, int repeatIndex, RepeatInfo repeatInfo, HtmlTextWriter writer)
+        {
+            // Mono 以列表是否可用决定单选钮是否可用：写不可用的项时暂时令列表不可用（视图状态已在呈现前保存）
+            bool enabled = Enabled;
+            if (!Items[repeatIndex].Enabled) Enabled = false;
+            base.RenderItem(itemType, repeatIndex, repeatInfo, writer);
+            Enabled = enabled;
+        }
+    }
 }

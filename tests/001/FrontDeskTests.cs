@@ -405,6 +405,8 @@ namespace Tests
             site.Sql("insert into StuService (StuServiceID, OtherFeeID, StudentID, StudentName, QType, StartDate, EndDate, Amount, NextPrice, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (21860002, 1, " + sid + ", '时段退费生', 2, '2026-12-01', '2027-03-01', 0, 300, '2026-12-01', 1, '总校', 1, '系统管理员', '2026-12-01')");
             SiteClient c = Admin();
             c.Get("Register/StuServiceSub.aspx?StuServiceID=21860002&StudentID=" + sid);
+            // 按时段的服务只能退费：页面令“使用”（ListItem.Enabled = false）不可选
+            Assert.Matches("id=\"rblType_1\"[^>]*disabled=\"disabled\"", c.Body);
             c.Post(new Dictionary<string, string> { { "rblType", "0" }, { "tbxEndDate", "2027-02-01" }, { "tbxBackPrice", "100.00" }, { "btnSave", "保 存" } });
             Assert.Equal("2027-02-01|0", site.Sql("select substr(EndDate, 1, 10) || '|' || Amount from StuService where StuServiceID = 21860002"));
         }
