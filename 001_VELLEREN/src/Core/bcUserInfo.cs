@@ -356,7 +356,7 @@ namespace VELLEREN
         }
 
         /// <summary>
-        /// 保存时的录入时间：日期未改动时为当前时间；改动且有“允许修改录入日期”权限时为所填日期加当前时刻，否则为当前时间
+        /// 保存时的录入时间：日期未改动时为当前时间；改动且有“允许修改录入日期”权限时为所填时间（只填日期的加当前时刻），否则为当前时间
         /// </summary>
         public string GetNowDateTime(string posted)
         {
@@ -365,7 +365,7 @@ namespace VELLEREN
             DateTime d;
             if (posted != shown && IsPurview(Purviews.其它_普通用户_允许修改录入日期) && DateTime.TryParse(posted, out d))
             {
-                return d.Date.Add(now.TimeOfDay).ToString("yyyy-MM-dd HH:mm:ss");
+                return (d.TimeOfDay == TimeSpan.Zero ? d.Add(now.TimeOfDay) : d).ToString("yyyy-MM-dd HH:mm:ss");
             }
             return now.ToString("yyyy-MM-dd HH:mm:ss");
         }
