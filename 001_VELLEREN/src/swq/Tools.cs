@@ -749,14 +749,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 模板中既不是数据列也不是系统变量的变量
+            /// 模板中既不是数据列也不是系统变量的变量（系统变量的花括号内可带空格，填入时同样受理，如 { 日期 }）
             /// </summary>
             public static List<string> GetNotTemplateVars(string content, DataColumnCollection columns, List<string> systemVars)
             {
                 List<string> r = new List<string>();
                 foreach (string v in GetTemplateVars(content))
                 {
-                    if ((columns == null || !columns.Contains(v)) && !systemVars.Contains(v)) r.Add(v);
+                    if ((columns == null || !columns.Contains(v)) && !systemVars.Contains(v.Trim(' '))) r.Add(v);
                 }
                 return r;
             }
