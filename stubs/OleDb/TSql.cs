@@ -1,6 +1,6 @@
 // 替身（stubs/OleDb）：把代码中的 T-SQL 改写成 SQLite 能执行的 SQL，并按 SQL Server 的类型还原结果值。
 // 改写：TOP n → LIMIT n（TOP n PERCENT 去掉）、ISNULL → ifnull、DATEPART/DATEADD/DATEDIFF 的日期部分加引号、
-// 字符串间的 + → ||、N'..' → '..'、建表时的 IDENTITY(起始,1)（起始大于 1 时记入 sqlite_sequence） 与 (max)、BACKUP DATABASE → VACUUM INTO；@名称 与 ? 参数换成按位置编号的 SQLite 参数。
+// 字符串间的 + → ||、N'..' → '..'、建表时的 IDENTITY(起始,1)（起始大于 1 时记入 sqlite_sequence）、(max) 与文字列的 COLLATE NOCASE、BACKUP DATABASE → VACUUM INTO；@名称 与 ? 参数换成按位置编号的 SQLite 参数。
 // 另在 SQLite 中注册 LEN、STR、GETDATE、DATEADD、DATEDIFF、DATEPART。
 using System;
 using System.Collections.Generic;
@@ -244,6 +244,17 @@ namespace Stubs
                 }
             }
 
+            // 建表、加列时文字列如 SQL Server 默认（不分大小写）的排序规则比较：加 COLLATE NOCASE
+            int first = Next(t, -1);
+            for (int i = 0; first >= 0 && (t[first].Is("create") || t[first].Is("alter")) && i < t.Count; i++)
+            {
+                int pv = Prev(t, i), nx = Next(t, i);
+                if (!TextTypes.Contains(t[i].Text) || pv < 0 || !(t[pv].Kind == K.Ident || t[pv].Kind == K.Quoted) || t[pv].Is("as")) continue;
+                int end = nx > 0 && t[nx].IsPunct("(") ? Close(t, nx) : i;
+                int after = Next(t, end);
+                if (after < 0 || !t[after].Is("collate")) t.Insert(end + 1, new Tok(K.Space, " COLLATE NOCASE"));
+            }
+
             // TOP 会插入 LIMIT，放在按位置记下的参数用完之后
             for (int i = 0; i < t.Count; i++)
             {
@@ -335,6 +346,11 @@ namespace Stubs
                 }
             }
         }
+
+        private static readonly HashSet<string> TextTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "char", "varchar", "nchar", "nvarchar", "text", "ntext"
+        };
 
         private static readonly HashSet<string> TextFunctions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {

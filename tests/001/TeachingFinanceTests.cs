@@ -619,6 +619,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Wallet_arrears_search_finds_an_id_card_typed_in_other_letter_case()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, DateAndTime, AvailableMoney, IDcard) values (2295001, '身份证学员', 1, '总校', '2026-03-01', -60, '11010520100101229X')");
+            SiteClient c = Admin();
+            c.Get("Finance/WalletArrearage.aspx");
+            // 如 SQL Server（不分大小写的排序规则），以小写 x 输入的身份证号也能找到
+            c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "tbxStudentID", "11010520100101229x" }, { "btnSearch", "查 询" } });
+            Assert.Contains("身份证学员", c.Body);
+        }
+
+        [Fact]
         public void Supplementary_lesson_paid_from_the_wallet_takes_the_roll()
         {
             NewClass(20261012, "插班班", 0);
