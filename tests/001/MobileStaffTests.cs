@@ -336,6 +336,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Attendance_edited_after_a_card_swipe_on_the_phone_keeps_its_remark()
+        {
+            long[] s = ServiceTests.Seed(site, "改考勤生", "2293010", "13822930010");
+            site.Sql("update LessonTime set TeacherID = 1 where LessonTimeID = " + s[2]);
+            SiteClient c = Admin();
+            c.Get("Mobile/Teacher/IDSignIn.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxSignInID", "2293010" }, { "__EVENTTARGET", "btnPost" } });
+            // 考勤 → 改为正常 → 确定：备注框带出原备注（自助），保存后仍在
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repStu$ctl00$lbnEdit" } });
+            string remark = Regex.Match(c.Body, "value=\"([^\"]*)\" name=\"repStu\\$ctl00\\$tbxRemark\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repStu$ctl00$lbnUpdate" }, { "repStu$ctl00$ddlAtStateID", "1" }, { "repStu$ctl00$tbxRemark", remark } });
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = " + s[1] + " and AtStateID = 1 and Remark = '自助'"));
+        }
+
+        [Fact]
         public void Card_swipe_page_on_the_phone_holds_the_sound_and_the_functions_its_scripts_call()
         {
             // 照片 onload 调 autoImage(this)；签到后自动打印调 AutoPrint(考勤号)

@@ -35,7 +35,7 @@
                                 <tr><th>课时</th><td><asp:TextBox ID="tbxLessons" runat="server"></asp:TextBox></td></tr>
                                 <tr id="trPrice" runat="server"><th>消耗金额</th><td><asp:TextBox ID="tbxPrice" runat="server"></asp:TextBox></td></tr>
                                 <tr><th>补课</th><td><asp:CheckBox ID="cbxMakeUp" runat="server" /></td></tr>
-                                <tr><th>备注</th><td><asp:TextBox ID="tbxRemark" runat="server"></asp:TextBox></td></tr>
+                                <tr><th>备注</th><td><asp:TextBox ID="tbxRemark" runat="server" Text='<%# Eval("Remark") %>'></asp:TextBox></td></tr>
                             </table>
                             <asp:LinkButton ID="lbnUpdate" runat="server" CommandName="Update" CommandArgument='<%# Eval("LessonTimeID") + "$" + Eval("AttendID") + "$" + Eval("StuClassID") %>' Text="确定"></asp:LinkButton>
                             <asp:LinkButton ID="lbnCancel" runat="server" CommandName="Cancel" Text="取消"></asp:LinkButton>
