@@ -95,7 +95,8 @@ namespace Tests
             r = Call(c, "SignIn.asmx/StartSignIn", new Dictionary<string, string> { { "id", "80001234" }, { "dateAndTime", "" }, { "sms", "false" }, { "classType", "-1" } });
             Assert.Contains("<ReturnNum>1</ReturnNum>", r);
             Assert.Contains("<Name>刷卡生</Name>", r);
-            Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = " + s[1] + " and LessonTimeID = " + s[2]));
+            // 刷卡的时间记为签到时间（方式 4 据此判断签退）
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = " + s[1] + " and LessonTimeID = " + s[2] + " and SignOn is not null"));
             Assert.Equal(2m, Convert.ToDecimal(site.Sql("select CourseProgress from StuClass where StuClassID = " + s[1])));
 
             // 同一节课再刷：已签到，不再写考勤

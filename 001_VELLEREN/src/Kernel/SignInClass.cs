@@ -1159,9 +1159,8 @@ namespace VELLEREN.Kernel
             // When unpaid, nothing is written and 0 is returned. Callers read 0 as NoPay.
             if (x.Payed)
             {
-                // SignOn is passed as null, so an attend made from a SignItem starts with a NULL
-                // SignOn. Only InsertOneClassAttend stores a sign-on time at insert.
-                AttendID = InsertAttend(Comm, item.LessonTimeID, item.StuClassID, item.AtStateID, item.Lessons, x.UnitPrice, x.PaymentID, x.StuCourseID, MakeUp, null, Remark);
+                // 刷卡的时间记为签到时间（方式 B 连带签到的课传 null，不记）
+                AttendID = InsertAttend(Comm, item.LessonTimeID, item.StuClassID, item.AtStateID, item.Lessons, x.UnitPrice, x.PaymentID, x.StuCourseID, MakeUp, DateAndTime, Remark);
                 ProgressManager.StuClass_Add_Progress(Comm, item.StuClassID, item.AtStateID, item.LessonType, item.Lessons);
                 ProgressManager.StuClass_Add_MakeUpProgress(Comm, item.StuClassID, item.AtStateID, MakeUp, item.Lessons);
                 ProgressManager.Recount_LastAttendDate(Comm, item.StuClassID, DateTime.Parse(StartDate));
