@@ -735,6 +735,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Order_chosen_on_the_arrange_page_is_the_same_order_on_the_class_list()
+        {
+            // 排课页与班级列表共用排序 Cookie（ClassList_Order）：在排课页选“开班日期”，班级列表也按开课日期
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/ArrangeCourse.aspx");
+            string byDate = Regex.Match(c.Body, "<option[^>]*value=\"(\\d)\">开班日期</option>").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlOrderMode" }, { "ddlOrderMode", byDate } });
+            Assert.Contains("<option selected=\"selected\" value=\"1\">按开课日期</option>", c.Get("Register/ClassList.aspx"));
+        }
+
+        [Fact]
         public void Moving_a_student_back_to_a_former_class_puts_the_student_on_its_roll_again()
         {
             // 集体转班转回曾在的班：原选班（转班态 3）续上转来的课时并回到正常态，班级人数随之

@@ -17,8 +17,8 @@
         班名：<asp:TextBox ID="tbxClassName" runat="server" Width="100px"></asp:TextBox>
         <asp:Button ID="btnSearch" runat="server" Text="查 询" OnClick="btnSearch_Click" />
         排序：<asp:DropDownList ID="ddlOrderMode" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlOrderMode_SelectedIndexChanged">
-            <asp:ListItem Value="0">开班日期</asp:ListItem>
-            <asp:ListItem Value="1">班号</asp:ListItem>
+            <asp:ListItem Value="0">班号</asp:ListItem>
+            <asp:ListItem Value="1">开班日期</asp:ListItem>
         </asp:DropDownList>
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="ClassID" OnRowDataBound="GridView1_RowDataBound" OnRowDeleting="GridView1_RowDeleting">
             <Columns>
