@@ -253,8 +253,7 @@ namespace VELLEREN.ConsultManage
             }
             
 
-            // 编辑框的内容前带着页面输出时的缩进（制表符），去掉后保存，原样保存不改内容
-            db.Potential.UpdateReplyTran(dtime.Text, tBody.Text.Trim(), int.Parse(ddlStatus.SelectedItem.Value), ddlStatus.SelectedItem.Text,
+            db.Potential.UpdateReplyTran(dtime.Text, tBody.Text, int.Parse(ddlStatus.SelectedItem.Value), ddlStatus.SelectedItem.Text,
                 StatusReasonID, StatusReasonName, ReplyID);
 
             this.DataList1.EditItemIndex = -1;

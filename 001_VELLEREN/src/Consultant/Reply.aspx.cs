@@ -313,8 +313,7 @@ namespace VELLEREN.Consultant
                 StatusReasonID = ddlReason.SelectedValue;
                 StatusReasonValue = ddlReason.SelectedItem.Text;
             }
-            // 编辑框的内容前带着页面输出时的缩进（制表符），去掉后保存，原样保存不改内容
-            db.Potential.UpdateReplyTran(dtime.Text, tBody.Text.Trim(), int.Parse(ddlStatus.SelectedItem.Value), ddlStatus.SelectedItem.Text,
+            db.Potential.UpdateReplyTran(dtime.Text, tBody.Text, int.Parse(ddlStatus.SelectedItem.Value), ddlStatus.SelectedItem.Text,
                         StatusReasonID, StatusReasonValue, ReplyID);
             DataList1.EditItemIndex = -1;
             Bind();

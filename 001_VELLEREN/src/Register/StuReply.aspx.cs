@@ -183,8 +183,7 @@ namespace VELLEREN.Register
             System.Web.UI.WebControls.TextBox tbx = (System.Web.UI.WebControls.TextBox)e.Item.FindControl("tBody");
             System.Web.UI.WebControls.TextBox dtp = (System.Web.UI.WebControls.TextBox)e.Item.FindControl("dtime");
             int rid = System.Convert.ToInt32(DataList1.DataKeys[e.Item.ItemIndex]);
-            // 编辑框的内容前带着页面输出时的缩进（制表符），去掉后保存，原样保存不改内容
-            db.Student.UpdateStuReplyTran(dtp.Text, tbx.Text.Trim(), rid);
+            db.Student.UpdateStuReplyTran(dtp.Text, tbx.Text, rid);
             DataList1.EditItemIndex = -1;
             Bind();
             BindSubject();
