@@ -10,12 +10,12 @@
     <form id="Form1" runat="server">
         类型：<asp:DropDownList ID="ddlType" runat="server" AutoPostBack="true" OnSelectedIndexChanged="Type_SelectedIndexChanged">
             <asp:ListItem Value="0">全部</asp:ListItem>
-            <asp:ListItem Value="1">添加</asp:ListItem>
+            <asp:ListItem Value="5">添加</asp:ListItem>
             <asp:ListItem Value="2">修改</asp:ListItem>
             <asp:ListItem Value="3">删除</asp:ListItem>
-            <asp:ListItem Value="4">登录</asp:ListItem>
-            <asp:ListItem Value="5">查询</asp:ListItem>
-            <asp:ListItem Value="6">备份</asp:ListItem>
+            <asp:ListItem Value="1">登录</asp:ListItem>
+            <asp:ListItem Value="6">查询</asp:ListItem>
+            <asp:ListItem Value="4">备份</asp:ListItem>
         </asp:DropDownList>
         员工：<asp:DropDownList ID="ddlUser" runat="server" DataTextField="TrueName" DataValueField="UserID" AutoPostBack="true" OnSelectedIndexChanged="ddlUser_SelectedIndexChanged"></asp:DropDownList>
         日期：<asp:TextBox ID="tbxStartDate" runat="server" Width="90px"></asp:TextBox> 至 <asp:TextBox ID="tbxEndDate" runat="server" Width="90px"></asp:TextBox>

@@ -17,16 +17,16 @@ namespace VELLEREN
     }
 
     /// <summary>
-    /// 系统日志事件（值保存在 SysLog.SysLogType，0 表示全部）
+    /// 系统日志事件（值保存在 SysLog.SysLogType，0 表示全部；1～5 见 Rs.Items.GetLogType）
     /// </summary>
     public enum UserEvent
     {
-        Add = 1,
+        Login = 1,
         Update = 2,
         Delete = 3,
-        Login = 4,
-        Search = 5,
-        Backup = 6
+        Backup = 4,
+        Add = 5,
+        Search = 6
     }
 
     /// <summary>
