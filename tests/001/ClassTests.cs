@@ -128,6 +128,18 @@ namespace Tests
         /// <summary>
         /// 在已打开的点名页（Class/Attend.aspx）给一名学员点名，考勤状态为 state，记 2 课时
         /// </summary>
+        /// <summary>
+        /// 等异步时钟（5 秒一次）处理点名排入的队列，最多 30 秒；点名与时钟在同一秒时时钟取到空批，把“队列有任务”记为否（缓存 30 分钟），10 秒后清除缓存使它重读
+        /// </summary>
+        private void Queued(Func<bool> waiting)
+        {
+            for (int i = 0; i < 60 && waiting(); i++)
+            {
+                if (i == 20) { SiteClient a = new SiteClient(site); a.Login("admin", "admin"); a.Get("Admin/SystemCache.aspx"); a.Post(new Dictionary<string, string> { { "__EVENTTARGET", "lbnCear" } }); }
+                System.Threading.Thread.Sleep(500);
+            }
+        }
+
         private static void RollCall(SiteClient c, long stuClassID, string state)
         {
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", state }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
@@ -327,7 +339,7 @@ namespace Tests
             c.Login("admin", "admin");
             c.Get("Class/Attend.aspx?ClassID=21770001&LessonTimeID=" + lessonTimeID);
             c.Post(new Dictionary<string, string> { { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "1" }, { "tbxLessons", "2.5" }, { "tbxSubject", "第一课" }, { "btnExe", "点 名" } });
-            for (int i = 0; i < 40 && Convert.ToDecimal(site.Sql("select CourseProgress from StuClass where StuClassID = " + stuClassID)) == 0; i++) System.Threading.Thread.Sleep(500);
+            Queued(() => Convert.ToDecimal(site.Sql("select CourseProgress from StuClass where StuClassID = " + stuClassID)) == 0);
             // 上了 2.5 课时（10 课时中），出勤率 25.00，不取整为 2 课时
             c.Get("Teacher/PostOpinion.aspx?StuClassID=" + stuClassID);
             Assert.Matches("value=\"25.00\"[^>]*id=\"tbxAttendance\"", c.Body);
@@ -374,7 +386,7 @@ namespace Tests
             c.Get("Class/Attend.aspx?ClassID=21260001&LessonTimeID=" + lessonTimeID);
             RollCall(c, stuClassID, "5");
             // 异步计数（默认开）每 5 秒处理队列：记下请假次数时也记下请假课时（学员自助请假按它限数，评语页的缺课数读它）
-            for (int i = 0; i < 40 && Convert.ToInt64(site.Sql("select LeaveCount from StuClass where StuClassID = " + stuClassID)) == 0; i++) System.Threading.Thread.Sleep(500);
+            Queued(() => Convert.ToInt64(site.Sql("select LeaveCount from StuClass where StuClassID = " + stuClassID)) == 0);
             c.Get("Register/PostOpinion.aspx?StuClassID=" + stuClassID);
             Assert.Contains("value=\"2\" name=\"tbxKLessons\"", c.Body);
         }
@@ -392,7 +404,7 @@ namespace Tests
             RollCall(c, stuClassID, "1");
             Assert.Equal(1L, site.Sql("select count(*) from Attend where AtStateID = 5 and Remark = '生病' and StuClassID = " + stuClassID));
             // 后台计数（异步，默认开）与同步计数一样：请假的课时记为请假课时，不算已上
-            for (int i = 0; i < 40 && Convert.ToInt64(site.Sql("select LeaveCount from StuClass where StuClassID = " + stuClassID)) == 0; i++) System.Threading.Thread.Sleep(500);
+            Queued(() => Convert.ToInt64(site.Sql("select LeaveCount from StuClass where StuClassID = " + stuClassID)) == 0);
             c.Get("Teacher/ClassStudents.aspx?ClassID=21490001");
             Assert.Matches("前台请假生</a></td>(<td>[^<]*</td>){3}<td>10</td><td>0</td>", Regex.Replace(c.Body, "\\s+", ""));
         }
@@ -408,7 +420,7 @@ namespace Tests
             c.Get("Class/Attend.aspx?ClassID=21490002&LessonTimeID=" + site.Sql("select LessonTimeID from LessonTime where ClassID = 21490002 and LessonType = 0"));
             RollCall(c, stuClassID, "1");
             // 后台计数（异步，默认开）与同步计数一样记下补课课时，评语页读它
-            for (int i = 0; i < 40 && Convert.ToInt64(site.Sql("select MakeUpCount from StuClass where StuClassID = " + stuClassID)) == 0; i++) System.Threading.Thread.Sleep(500);
+            Queued(() => Convert.ToInt64(site.Sql("select MakeUpCount from StuClass where StuClassID = " + stuClassID)) == 0);
             c.Get("Register/PostOpinion.aspx?StuClassID=" + stuClassID);
             Assert.Contains("value=\"2\" name=\"tbxBLessons\"", c.Body);
         }
@@ -437,7 +449,7 @@ namespace Tests
             c.Login("admin", "admin");
             c.Get("Class/Attend.aspx?ClassID=21530002&LessonTimeID=" + lessonTimeID);
             RollCall(c, stuClassID, "1");
-            for (int i = 0; i < 40 && site.Sql("select LastAttendDate from StuClass where StuClassID = " + stuClassID) is DBNull; i++) System.Threading.Thread.Sleep(500);
+            Queued(() => site.Sql("select LastAttendDate from StuClass where StuClassID = " + stuClassID) is DBNull);
             // 在班级的课次列表删去这节已点名的课：学员不再有上过的课
             c.Get("Class/LessonTime.aspx?ClassID=21530002");
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
@@ -810,7 +822,7 @@ namespace Tests
             c.Login("admin", "admin");
             c.Get("Class/Attend.aspx?ClassID=22120001&LessonTimeID=" + lessonTimeID);
             RollCall(c, stuClassID, "1");
-            for (int i = 0; i < 40 && site.Sql("select LastAttendDate from StuClass where StuClassID = " + stuClassID) is DBNull; i++) System.Threading.Thread.Sleep(500);
+            Queued(() => site.Sql("select LastAttendDate from StuClass where StuClassID = " + stuClassID) is DBNull);
             // 在调课页把这节已点名的课改到 3 月 9 日：学员最近上课的日期随之改为 3 月 9 日
             c.Get("Class/ChangeLessons.aspx?StartDate=2026-03-02");
             c.Post(new Dictionary<string, string> { { "ddlSchool", "0" }, { "tbxStartDate", "2026-03-02" }, { "id", lessonTimeID.ToString() }, { "rblMode", "1" }, { "tbxToDate", "2026-03-09" }, { "btnTo", "执 行" } });
