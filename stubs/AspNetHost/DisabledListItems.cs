@@ -33,10 +33,13 @@ namespace VELLEREN.Host
 
         #region 去掉禁用项
         /// <summary>
-        /// 去掉控件树中各下拉框、列表框里 Enabled 为 false 的项
+        /// 去掉控件树中各下拉框、列表框里 Enabled 为 false 的项；不可用的下拉框、列表框（本身或所在容器 Enabled 为 false）
+        /// 如 .NET 写成 disabled（Mono 只加样式类 aspNetDisabled，仍可选，所选值照样提交保存，如 Register/StudentList 锁定的员工）
         /// </summary>
-        public static void Hide(Control control)
+        public static void Hide(Control control, bool enabled = true)
         {
+            WebControl web = control as WebControl;
+            if (web != null) enabled = enabled && web.Enabled;
             ListControl list = control as ListControl;
             if (list is DropDownList || list is ListBox)
             {
@@ -44,8 +47,9 @@ namespace VELLEREN.Host
                 {
                     if (!list.Items[i].Enabled) list.Items.RemoveAt(i);
                 }
+                if (!enabled) list.Attributes["disabled"] = "disabled";
             }
-            foreach (Control c in control.Controls) Hide(c);
+            foreach (Control c in control.Controls) Hide(c, enabled);
         }
         #endregion
     }

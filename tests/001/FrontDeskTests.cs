@@ -127,6 +127,8 @@ namespace Tests
             c.Post(new Dictionary<string, string> { { "ddlCourseType", "1" }, { "tbxCourseName", "前台期课" }, { "ddlUnit", "1" }, { "tbxUnitPrice", "1200" }, { "tbxLessonMinute", "45" }, { "btnAdd", "新 增" } });
             string term = site.Sql("select CourseID from Course where CourseName = '前台期课'").ToString();
             c.Get("Register/PostSellBill.aspx?StudentID=" + NewStudent("数量生"));
+            // 未开启优惠（FavEnabled）时页面锁住折扣下拉（Enabled = false）：如 .NET 写成 disabled，不能选折扣
+            Assert.Matches("name=\"ddlDiscount\"[^>]*disabled=\"disabled\"", c.Body);
             Dictionary<string, string> f = BillForm(c);
             // 不设 SemesterMultiAmount 时按期的课只卖一份，数量框锁住；按课时的课（钢琴）可填课时数
             foreach (string[] step in new[] { new[] { "ddlProductType", "1$0" }, new[] { "ddlProduct", "1" } })
