@@ -2,7 +2,6 @@
 -- SQL Server 类型名；由 stubs/OleDb 的替身在 SQLite 上建库（见 001_VELLEREN/start.sh）。
 -- 内置管理员：UserID 1，登录名 admin，密码 admin
 -- （Password 存 FormsAuthentication.HashPasswordForStoringInConfigFile(pwd,"MD5").Substring(8,16).ToLower()）。
--- 登录名如 SQL Server（不分大小写的排序规则）比较时不分大小写（COLLATE NOCASE）。
 
 CREATE TABLE School (
     SchoolID int IDENTITY(1,1) PRIMARY KEY,
@@ -18,7 +17,7 @@ CREATE TABLE School (
 );
 CREATE TABLE Users (
     UserID int IDENTITY(1,1) PRIMARY KEY,
-    UserName nvarchar(50) COLLATE NOCASE NOT NULL,
+    UserName nvarchar(50) NOT NULL,
     TrueName nvarchar(50) NOT NULL,
     Password nvarchar(50) NOT NULL,
     UserFace nvarchar(50) NULL,
