@@ -543,6 +543,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Renewal_from_the_class_mode_page_returns_to_the_page_before_it()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (23020001, '回返生', 1, '总校')");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (23020001, 23020001, '回返生', 20260201, '钢琴班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (23020001, 23020001, '回返生', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (23020001, 23020001, 1, '钢琴', 1, 1, 100, 5, 1, '课时')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 选班方式页（GetUrl）转来续报时带着它之前的页面（GetUrl2）：保存后回到 GetUrl2
+            c.Get("Register/EditStuClass.aspx?module=1&StudentID=23020001&ProductID=1&BillItemID=23020001&GetUrl=%2fRegister%2fSelectClassMode.aspx&GetUrl2=%2fRegister%2fStuClass.aspx%3fStudentID%3d23020001");
+            c.Post(new Dictionary<string, string> { { "ddlClass", "20260201$23020001$0" }, { "__EVENTTARGET", "ddlClass" } });
+            c.Post(new Dictionary<string, string> { { "ddlClass", "20260201$23020001$0" }, { "EditQuantifiedCol1$colLessons", "5" }, { "ddlContinueReg", "2" }, { "btnSubmit", "保 存" } });
+            Assert.Contains("/Register/StuClass.aspx?StudentID=23020001", c.Url);
+        }
+
+        [Fact]
         public void Renewal_ticked_to_follow_a_group_class_time_leaves_the_class_end_date()
         {
             // 班课（ClassType 0）续报时勾选“同步班级时间”（选班的到期随班级）并填了到期：班级的结课日期不随这一名学员改

@@ -355,7 +355,7 @@ namespace Tests
             site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (212412010001, 1, '钢琴', 1, 1, 80, 20, 1, '课时')");
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
-            c.Get("Register/PostStuClass.aspx?StudentID=21240002&ProductID=1&ClassID=21240002&BillItemID=" + site.Sql("select max(BillItemID) from BillItem") + "&GetUrl=StuClass.aspx");
+            c.Get("Register/PostStuClass.aspx?StudentID=21240002&ProductID=1&ClassID=21240002&BillItemID=" + site.Sql("select max(BillItemID) from BillItem") + "&GetUrl=StuClass.aspx%3fStudentID%3d21240002");
             Dictionary<string, string> f = new Dictionary<string, string>
             {
                 { "ddlStuType", "0" }, { "ddlStuCourse", stuCourseID }, { "ddlLessonClip", "0" }, { "ddlScState", "1" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "__EVENTTARGET", "ddlStuCourse" }
@@ -381,7 +381,7 @@ namespace Tests
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, SchoolID, SchoolName, StartDate, Lessons) values (22270001, '正常班', 1, '钢琴', 0, 1, '总校', '2026-12-01', 30)");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, UserID, TrueName, InsertTime) values (22270001, 22270001, '正常生', '2026-12-01', 1000, 1000, 1000, 1, '系统管理员', '2026-12-01')");
             site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (22270001, 1, '钢琴', 1, 1, 100, 10, 1, '课时')");
-            c.Get("Register/PostStuClass.aspx?StudentID=22270001&ProductID=1&ClassID=22270001&BillItemID=" + site.Sql("select max(BillItemID) from BillItem") + "&GetUrl=StuClass.aspx");
+            c.Get("Register/PostStuClass.aspx?StudentID=22270001&ProductID=1&ClassID=22270001&BillItemID=" + site.Sql("select max(BillItemID) from BillItem") + "&GetUrl=StuClass.aspx%3fStudentID%3d22270001");
             string normal = Regex.Match(c.Body, "name=\"ddlStuType\"[^<]*(<option[^>]*>[^<]*</option>\\s*)*?<option[^>]*value=\"(\\d+)\">正常</option>").Groups[2].Value;
             c.Post(new Dictionary<string, string>
             {

@@ -145,14 +145,13 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 调用父框架中的函数（如 topUrl）转到地址，不在框架中时直接转到
+            /// 转到地址参数 name（如 GetUrl2、topUrl：选班方式页之前的页面）所指的地址，没有时转到 url，都没有时同 Goto()
             /// </summary>
-            public static void Goto(string frameFunction, string url)
+            public static void Goto(string name, string url)
             {
-                string u = HttpUtility.JavaScriptStringEncode(url);
-                string f = HttpUtility.JavaScriptStringEncode(frameFunction);
-                HttpContext.Current.Response.Write(string.Format("<script type=\"text/javascript\">if(parent && parent!=window && parent['{0}']) parent['{0}']('{1}'); else location.href='{1}';</script>", f, u));
-                HttpContext.Current.Response.End();
+                string u = HttpContext.Current.Request.QueryString[name];
+                if (string.IsNullOrEmpty(u)) u = url;
+                if (string.IsNullOrEmpty(u)) Goto(); else Goto(u);
             }
 
             /// <summary>
