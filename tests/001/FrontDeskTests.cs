@@ -350,10 +350,24 @@ namespace Tests
             // 消费单列表中退货单的“编辑”打开退货页（不是收费页），改备注后保存
             string bill = site.Sql("select BillID from Bill where BillTypeID = 0 and StudentID = " + sid).ToString();
             c.Get("Register/StuBill.aspx?StudentID=" + sid);
-            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"([^\"]*BillID=" + bill + "[^\"]*)\"").Groups[1].Value));
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=&quot;(\\w+\\.aspx\\?[^ ]*?BillID=" + bill + ".*?)&quot;").Groups[1].Value));
             Assert.Contains("学员退货登记", c.Body);
             c.Post(new Dictionary<string, string>(f) { { "tbxRemark", "退回五次" }, { "btnPost", "更新" } });
             Assert.Equal("退回五次", site.Sql("select Remark from Bill where BillID = " + bill));
+        }
+
+        [Fact]
+        public void Clerk_sees_edit_only_on_the_bills_he_may_edit()
+        {
+            // 前台的学员消费单（Register/StuBill）只在能改的单（本人当天录入）上显示“编辑”，同“删除”；别人录入的单两者都隐去
+            site.Member("qt2306", 1, 0, 15);
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (23060001, 23060001, '消费单生', datetime('now', 'localtime'), 100, 100, 1, '总校', 1, '系统管理员', datetime('now', 'localtime'))");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) select 23060002, 23060001, '消费单生', datetime('now', 'localtime'), 50, 50, 1, '总校', UserID, 'qt2306', datetime('now', 'localtime') from Users where UserName = 'qt2306'");
+            SiteClient c = new SiteClient(site);
+            c.Login("qt2306", "pw1");
+            c.Get("Register/StuBill.aspx?StudentID=23060001");
+            Assert.Contains("BillID=23060002", c.Body);
+            Assert.DoesNotContain("BillID=23060001", c.Body);
         }
 
         [Fact]

@@ -442,7 +442,7 @@ namespace Tests
             c.Get("Finance/PostOutBill.aspx?StudentID=" + stu + "&BillItemID=" + site.Sql("select BillItemID from BillItem where BillID = 21950003"));
             c.Post(new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "保 存" } });
             c.Get("Register/StuBill.aspx?module=2&StudentID=" + stu);
-            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(PostOutBill\\.aspx[^\"]*)\"").Groups[1].Value));
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=&quot;(PostOutBill\\.aspx.*?)&quot;").Groups[1].Value));
             c.Post(new Dictionary<string, string> { { "tbxRemark", "财务改" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "更新" } });
             Assert.Equal("财务改", site.Sql("select Remark from Bill where BillTypeID = 0 and StudentID = " + stu));
         }

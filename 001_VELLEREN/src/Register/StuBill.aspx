@@ -29,7 +29,7 @@
                 <asp:BoundField DataField="TrueName" HeaderText="录入员" />
                 <asp:TemplateField HeaderText="状态"><ItemTemplate><asp:HyperLink ID="hlkState" runat="server"></asp:HyperLink></ItemTemplate></asp:TemplateField>
                 <asp:TemplateField HeaderText="支付"><ItemTemplate><asp:HyperLink ID="hlkCode" runat="server">支付记录</asp:HyperLink></ItemTemplate></asp:TemplateField>
-                <asp:TemplateField HeaderText="编辑"><ItemTemplate><asp:HyperLink ID="hlkEdit" runat="server" Text="编辑" NavigateUrl='<%# (Eval("BillTypeID").ToString() == "0" ? "PostOutBill" : "PostSellBill") + ".aspx?StudentID=" + Eval("StudentID") + "&BillID=" + Eval("BillID") + "&module=" + Request.QueryString["module"] %>'></asp:HyperLink></ItemTemplate></asp:TemplateField>
+                <asp:TemplateField HeaderText="编辑"><ItemTemplate><asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" Text="编辑" OnClientClick='<%# "location.href=\"" + (Eval("BillTypeID").ToString() == "0" ? "PostOutBill" : "PostSellBill") + ".aspx?StudentID=" + Eval("StudentID") + "&BillID=" + Eval("BillID") + "&module=" + (int)ModuleType + "\";return false;" %>'></asp:LinkButton></ItemTemplate></asp:TemplateField>
                 <asp:CommandField ShowDeleteButton="True" HeaderText="删除" />
                 <asp:TemplateField HeaderText="打印"><ItemTemplate><a href="#" onclick='return __mt_PrintConfirm(<%# Eval("BillID") %>);'>打印</a></ItemTemplate></asp:TemplateField>
             </Columns>
