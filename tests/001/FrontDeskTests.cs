@@ -332,7 +332,9 @@ namespace Tests
             long sid = NewStudent("退货生");
             SiteClient c = Admin();
             Sell(c, sid, "2$0", "1", "5", "10.00");
-            c.Get("Register/StuProduct.aspx?StudentID=" + sid);
+            // 消费单列表的“退费”先到已购项目选要退的项
+            c.Get("Register/StuBill.aspx?StudentID=" + sid);
+            c.Get("Register/" + HttpUtility.HtmlDecode(Regex.Match(c.Body, "href='([^']*)'>退费<").Groups[1].Value));
             Match box = Regex.Match(c.Body, "name=\"([^\"]*cbxProductID)\" [^>]*value=\"(\\d+)\"");
             c.Post(new Dictionary<string, string> { { box.Groups[1].Value, box.Groups[2].Value }, { "btnBack", "退 费" } });
             Assert.Contains("PostOutBill.aspx", c.Url);

@@ -11,7 +11,7 @@
     <form id="Form1" runat="server">
         <asp:ScriptManager ID="ScriptManager1" runat="server"></asp:ScriptManager>
         <uc:ReportServer ID="ReportServer1" runat="server" />
-        <div id="divAddBill" runat="server"><a href='<%= "PostSellBill.aspx?StudentID=" + Server.UrlEncode(Request.QueryString["StudentID"] ?? "") + "&module=" + Server.UrlEncode(Request.QueryString["module"] ?? "") %>'>缴费报班</a> <a href='<%= "PostOutBill.aspx?StudentID=" + Server.UrlEncode(Request.QueryString["StudentID"] ?? "") %>'>退费</a></div>
+        <div id="divAddBill" runat="server"><a href='<%= "PostSellBill.aspx?StudentID=" + Server.UrlEncode(Request.QueryString["StudentID"] ?? "") + "&module=" + Server.UrlEncode(Request.QueryString["module"] ?? "") %>'>缴费报班</a> <a href='<%= "StuProduct.aspx?StudentID=" + Server.UrlEncode(Request.QueryString["StudentID"] ?? "") + "&module=" + Server.UrlEncode(Request.QueryString["module"] ?? "") %>'>退费</a></div>
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="BillID" OnRowDataBound="GridView1_RowDataBound" OnRowCommand="GridView1_RowCommand" OnRowDeleting="GridView1_RowDeleting" OnRowEditing="GridView1_RowEditing" OnSelectedIndexChanging="GridView1_SelectedIndexChanging">
             <Columns>
                 <asp:TemplateField>
