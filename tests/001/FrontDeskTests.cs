@@ -371,6 +371,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Clerk_without_the_package_edit_right_sees_no_edit_on_lesson_packages()
+        {
+            // 前台的学员课时包（Register/StuCourse）：没有“学员课时包编辑”的前台看不到课时包上的“编辑”，同“删除”
+            site.Member("qt2309", 1, 0, 20);
+            long sid = NewStudent("课包编辑生");
+            site.Sql("insert into StuCourse (StuCourseID, StudentID, Title, CourseID, CourseName, TotalFee, Lessons, UnitPrice, UseScope, LockState, PostSchoolID, InsertTime) values (23090001, " + sid + ", '无权编辑包', 1, '钢琴', 1000, 10, 100, 0, 1, 1, '2026-12-01')");
+            site.Sql("insert into BillItem (BillID, ProductID, ProductName, ProductType, UnitPrice, Amount, UnitName, ServiceID) values (1, 1, '钢琴', 1, 100, 10, '课时', 23090001)");
+            site.Sql("update StuCourse set BillItemID = (select max(BillItemID) from BillItem) where StuCourseID = 23090001");
+            SiteClient c = new SiteClient(site);
+            c.Login("qt2309", "pw1");
+            c.Get("Register/StuCourse.aspx?StudentID=" + sid);
+            Assert.Contains("无权编辑包", c.Body);
+            Assert.DoesNotContain("PostStuCourse.aspx", c.Body);
+        }
+
+        [Fact]
         public void Service_bought_on_a_bill_is_opened_used_once_and_partly_refunded()
         {
             long sid = NewStudent("服务生");
