@@ -25,7 +25,7 @@
                     课时：<%# Eval("Lessons", "{0:0.##}") %> 已用：<%# Eval("ConsumeLessons", "{0:0.##}") %> 已退：<%# Eval("BackLessons", "{0:0.##}") %> 余：<%# ((decimal)Eval("Lessons") - (decimal)Eval("ConsumeLessons") + (decimal)Eval("BackLessons")).ToString("0.##") %><br />
                     课价：<%# Eval("UnitPrice", "{0:0.##}") %> 金额：<%# Eval("TotalFee", "{0:0.##}") %> 有效期：<%# GetDate(Eval("StartDate")) %> 至 <%# GetDate(Eval("EndDate")) %><br />
                     单号：<%# Eval("BillID") %> <%# Eval("TrueName") %>
-                    <asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" Text="编辑" OnClientClick='<%# "location.href=\"PostStuCourse.aspx?StudentID=" + Eval("StudentID") + "&StuCourseID=" + Eval("StuCourseID") + "&module=" + Request.QueryString["module"] + "\";return false;" %>'></asp:LinkButton>
+                    <asp:LinkButton ID="lbnEdit" runat="server" CommandName="Edit" Text="编辑" OnClientClick='<%# "location.href=\"PostStuCourse.aspx?StudentID=" + Eval("StudentID") + "&StuCourseID=" + Eval("StuCourseID") + "&module=" + (int)ModuleType + "\";return false;" %>'></asp:LinkButton>
                     <a href='<%# "BackLessons.aspx?StuCourseID=" + Eval("StuCourseID") + "&module=" + Request.QueryString["module"] %>'>退课时</a>
                     <asp:LinkButton ID="lbnDelete" runat="server" CommandName="Delete" CommandArgument='<%# Eval("StuCourseID") %>' Text="删除" OnClientClick="return confirm('确定删除吗？');"></asp:LinkButton>
                 </div>
