@@ -62,11 +62,11 @@ namespace VELLEREN
 
             #region 基本函数
             /// <summary>
-            /// 页面公用函数：__mt_location(地址)
+            /// 页面公用函数：__mt_location(地址)；mt_prompt(提示, 图标类型)：Message 的脚本方式（MessageMode.Script）所调用，如手机页一样以 alert 提示
             /// </summary>
             public static void RegFunction()
             {
-                AddJs("__mt_function", "function __mt_location(url){ location.href = url; }");
+                AddJs("__mt_function", "function __mt_location(url){ location.href = url; } function mt_prompt(msg, type){ alert(msg); }");
             }
 
             /// <summary>
