@@ -815,6 +815,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Change_lessons_button_asks_before_it_runs()
+        {
+            // 执行按钮的 OnClientClick 为 Rs.Messages.确定执行：return delete_confirm(this, 提示)，页面须定义它，才先询问
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/ChangeLessons.aspx?StartDate=2026-07-06");
+            Assert.Contains("value=\"执 行\" onclick=\"javascript:return delete_confirm(this,", c.Body);
+            Assert.Contains("function delete_confirm(", c.Body);
+        }
+
+        [Fact]
         public void Moving_an_attended_lesson_moves_the_students_last_attended_date()
         {
             (long lessonTimeID, long stuClassID) = SeedEnrolment(22120001, "移课班", "钢琴", 0, "一号教室", "2026-03-02", "第一课", "2026-03-02 08:00:00", "2026-03-02 09:30:00", "移课生");

@@ -62,11 +62,12 @@ namespace VELLEREN
 
             #region 基本函数
             /// <summary>
-            /// 页面公用函数：__mt_location(地址)；mt_prompt(提示, 图标类型)：Message 的脚本方式（MessageMode.Script）所调用，如手机页一样以 alert 提示
+            /// 页面公用函数：__mt_location(地址)；mt_prompt(提示, 图标类型)：Message 的脚本方式（MessageMode.Script）所调用，如手机页一样以 alert 提示；
+            /// delete_confirm(按钮, 提示)：Rs.Messages.确定删除、确定执行等按钮的确认，取消时返回 false
             /// </summary>
             public static void RegFunction()
             {
-                AddJs("__mt_function", "function __mt_location(url){ location.href = url; } function mt_prompt(msg, type){ alert(msg); }");
+                AddJs("__mt_function", "function __mt_location(url){ location.href = url; } function mt_prompt(msg, type){ alert(msg); } function delete_confirm(o, msg){ return confirm(msg); }");
             }
 
             /// <summary>
