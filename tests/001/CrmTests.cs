@@ -124,6 +124,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Prospect_reply_button_and_the_frame_define_the_link_functions_they_call()
+        {
+            // 回访按钮只有 onclick（onClickOpenLink），页面须定义它；列表页以 parent.parent.onClickLink 调用框架页的函数
+            site.Sql("insert into Potential (PotentialID, PotentialName, CourseID, CourseName, DateAndTime, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, LastPostTime, InsertTime, ReCount) values (23100001, '回访生', 1, '英语', '2026-12-01', 1, '一般', 1, '系统管理员', 1, '总校', '2026-12-01', '2026-12-01', 0)");
+            SiteClient c = Admin();
+            c.Get("Consultant/PotentialList.aspx");
+            Assert.Contains("onclick=\"onClickOpenLink(this, &#39;/Consultant/Reply.aspx?PotentialID=23100001&amp;geturl=", c.Body);
+            Assert.Contains("function onClickOpenLink(", c.Body);
+            Assert.Contains("function onClickLink(a, url){ if (window.openmenu) openmenu(null, url);", c.Get("frame/UserLoginInfo.aspx"));
+        }
+
+        [Fact]
         public void Prospect_class_filter_matches_a_part_of_the_class_as_the_student_list_does()
         {
             site.Sql("insert into Potential (PotentialID, PotentialName, CourseID, CourseName, DateAndTime, Class, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, LastPostTime, InsertTime, ReCount) values (2271001, '三班生', 1, '英语', '2026-12-01', '三年级3班', 1, '一般', 1, '系统管理员', 1, '总校', '2026-12-01', '2026-12-01', 0)");

@@ -63,11 +63,13 @@ namespace VELLEREN
             #region 基本函数
             /// <summary>
             /// 页面公用函数：__mt_location(地址)；mt_prompt(提示, 图标类型)：Message 的脚本方式（MessageMode.Script）所调用，如手机页一样以 alert 提示；
-            /// delete_confirm(按钮, 提示)：Rs.Messages.确定删除、确定执行等按钮的确认，取消时返回 false
+            /// delete_confirm(按钮, 提示)：Rs.Messages.确定删除、确定执行等按钮的确认，取消时返回 false；
+            /// onClickLink、onClickOpenLink(链接, 地址)：打开地址，在框架页（frame/UserLoginInfo，有 openmenu）中载入其主框架（页面以 parent.parent.onClickLink 调用），否则转到该地址
             /// </summary>
             public static void RegFunction()
             {
-                AddJs("__mt_function", "function __mt_location(url){ location.href = url; } function mt_prompt(msg, type){ alert(msg); } function delete_confirm(o, msg){ return confirm(msg); }");
+                AddJs("__mt_function", "function __mt_location(url){ location.href = url; } function mt_prompt(msg, type){ alert(msg); } function delete_confirm(o, msg){ return confirm(msg); }"
+                    + " function onClickLink(a, url){ if (window.openmenu) openmenu(null, url); else location.href = url; } function onClickOpenLink(a, url){ onClickLink(a, url); }");
             }
 
             /// <summary>
