@@ -213,6 +213,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Mobile_desk_opens_a_students_class_to_edit_it()
+        {
+            // 编辑已有的选班（StuClassID）：页面读选班所在班级的课时（Class_Lessons）
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, LessonMinute, Orders, LockState) values (23120001, '编辑课', 1, 100, 1, '课时', 45, 1, 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, StartDate) values (23120001, '手机编辑班', 23120001, '编辑课', 1, '总校', 20, 10, '2026-03-01')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (23120001, '编辑学员', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, QType, Lessons, UnitPrice, DateAndTime, SchoolID, PostSchoolID, UserID, InsertTime) values (23120001, 23120001, '编辑学员', 23120001, '手机编辑班', 1, 12, 100, '2026-03-01', 1, 1, 1, datetime('now', 'localtime'))");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            Assert.Contains("手机编辑班（23120001）", c.Get("Mobile/Register/PostStuClass.aspx?StudentID=23120001&StuClassID=23120001"));
+        }
+
+        [Fact]
         public void Mobile_desk_enrolment_of_a_bought_class_is_formal_not_a_trial()
         {
             // 手机版选班（db.StuClass 不写选班类型）记为正式（1）：前台的选班编辑页选中“正常”，不是“体验”（0 试听）

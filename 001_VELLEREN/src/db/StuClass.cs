@@ -33,7 +33,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 按主键名取选班：选班编号、学号、班级编号或消费明细编号（该明细续报的选班，或以它的课时包上课的选班）；含科目的计量单位 UnitID、班主任与学员的别名
+            /// 按主键名取选班：选班编号、学号、班级编号或消费明细编号（该明细续报的选班，或以它的课时包上课的选班）；含班级的课时 Class_Lessons、科目的计量单位 UnitID、班主任与学员的别名
             /// </summary>
             public static DataTable GetStuClass(int KeyID, KeyName Key)
             {
@@ -53,7 +53,7 @@ namespace VELLEREN
                     case KeyName.StuCourseID: where = "StuClass.StuCourseID = @KeyID"; break;
                     default: where = "StuClass.StuClassID = @KeyID"; break;
                 }
-                return Query("Select StuClass.*, Class.CourseID, Class.CourseName, Class.ClassType, Class.TeacherID, Class.TeacherName, Class.HeadTeacherID, Class.TimeRule, Class.StartDate, Class.EndDate, Course.UnitID, Course.UnitName, Student.Byname from ((StuClass left join Class on StuClass.ClassID = Class.ClassID) left join Course on Class.CourseID = Course.CourseID) left join Student on StuClass.StudentID = Student.StudentID where " + where + " order by StuClass.DateAndTime desc", ps);
+                return Query("Select StuClass.*, Class.CourseID, Class.CourseName, Class.ClassType, Class.TeacherID, Class.TeacherName, Class.HeadTeacherID, Class.TimeRule, Class.StartDate, Class.EndDate, Class.Lessons as Class_Lessons, Course.UnitID, Course.UnitName, Student.Byname from ((StuClass left join Class on StuClass.ClassID = Class.ClassID) left join Course on Class.CourseID = Course.CourseID) left join Student on StuClass.StudentID = Student.StudentID where " + where + " order by StuClass.DateAndTime desc", ps);
             }
 
             /// <summary>
