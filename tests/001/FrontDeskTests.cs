@@ -853,5 +853,26 @@ namespace Tests
                 Assert.Equal("var remindCount = 0;", Regex.Match(c.Body, "var remindCount = \\d+;").Value);
             });
         }
+
+        [Fact]
+        public void Releasing_or_taking_a_prospect_shows_the_new_count_of_own_prospects()
+        {
+            ServiceTests.WithConfig(old => old.Replace("</appSettings>", "<add key=\"PotentialMode\" value=\"3\" /><add key=\"ResMaxCount\" value=\"5\" /></appSettings>"), site =>
+            {
+                site.Sql("insert into Potential (PotentialID, PotentialName, CourseID, CourseName, DateAndTime, Phone, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, IsPublic, LastPostTime, InsertTime) values (23160001, '私有甲', 1, '英语', '2026-12-01', '13911116001', 1, '一般', 1, '', 1, '总校', 0, '2026-12-01', '2026-12-01'), (23160002, '公共乙', 1, '英语', '2026-12-01', '13911116002', 1, '一般', 0, '', 1, '总校', 1, '2026-12-01', '2026-12-01')");
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                // 释放、占有后额度条（Progress1）显示本人的潜在学员数；浏览器只把 UpdatePanel（up，在表单最后）之内的控件异步回发，只取回 up
+                foreach (string[] p in new[] { new[] { "Consultant/PotentialList.aspx", "btnPublic", "0/5" }, new[] { "Consultant/PublicPotentials.aspx", "btnPrivate", "1/5" }, new[] { "Mobile/Consultant/PublicPotentials.aspx", "lbnPrivate", "2/5" } })
+                {
+                    c.Get(p[0]);
+                    string target = Regex.Match(c.Body, "__doPostBack\\(&#39;([^&]*" + p[1] + ")&#39;").Groups[1].Value;
+                    Dictionary<string, string> f = new Dictionary<string, string> { { "__EVENTTARGET", target }, { "__EVENTARGUMENT", "" } };
+                    if (c.Body.IndexOf("<div id=\"up\">") < c.Body.IndexOf(target)) { f["ScriptManager1"] = "up|" + target; f["__ASYNCPOST"] = "true"; }
+                    c.Post(f);
+                    Assert.Contains("<span title='" + p[2] + "'>", c.Body);
+                }
+            });
+        }
     }
 }

@@ -38,7 +38,6 @@
             <asp:Button ID="btnPublic" runat="server" Text="公共资源" OnClick="btnPublic_Click" />
             <uc:Progress ID="Progress1" runat="server" />
         </div>
-        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate>
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="PotentialID" OnRowDeleting="GridView1_RowDeleting" OnRowDataBound="GridView1_RowDataBound" OnRowCommand="GridView1_RowCommand">
             <Columns>
                 <asp:TemplateField HeaderText="选择"><ItemTemplate><input type="checkbox" name="PotentialID" value='<%# Eval("PotentialID") %>' /></ItemTemplate></asp:TemplateField>
@@ -62,6 +61,7 @@
             </Columns>
         </asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
+        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate>
             <uc:Dictionary ID="Dictionary1" runat="server" />
         </ContentTemplate></asp:UpdatePanel>
     </form>

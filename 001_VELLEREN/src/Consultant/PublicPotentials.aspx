@@ -36,7 +36,6 @@
             <asp:Button ID="btnMy" runat="server" Text="我的资源" OnClick="btnMy_Click" />
             <uc:Progress ID="Progress1" runat="server" />
         </div>
-        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate>
         <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="False" DataKeyNames="PotentialID" OnRowDeleting="GridView1_RowDeleting" OnRowDataBound="GridView1_RowDataBound" OnRowCommand="GridView1_RowCommand">
             <Columns>
                 <asp:BoundField DataField="PotentialID" HeaderText="编号" />
@@ -52,6 +51,7 @@
             </Columns>
         </asp:GridView>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
+        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate>
             <uc:Dictionary ID="Dictionary1" runat="server" />
         </ContentTemplate></asp:UpdatePanel>
         <span id="__mt_labBack" runat="server" class="back"></span>

@@ -35,7 +35,6 @@
             <tr><th>顾问</th><td><asp:DropDownList ID="ddlConsult" runat="server" DataTextField="TrueName" DataValueField="UserID"></asp:DropDownList> <uc:SimpleCode ID="SimpleCode1" runat="server" UsersControlID="ddlConsult" /></td></tr>
         </table>
         <asp:Button ID="btnSelect" runat="server" Text="查 询" OnClick="btnSelect_Click" />
-        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate>
         <asp:Repeater ID="repBlock" runat="server" OnItemDataBound="repBlock_ItemDataBound" OnItemCommand="repBlock_ItemCommand">
             <ItemTemplate>
                 <div class="block">
@@ -47,6 +46,7 @@
             </ItemTemplate>
         </asp:Repeater>
         <asp:Literal ID="litPagerButton" runat="server"></asp:Literal>
+        <asp:UpdatePanel ID="up" runat="server"><ContentTemplate>
             <uc:Dictionary ID="Dictionary1" runat="server" />
         </ContentTemplate></asp:UpdatePanel>
     </form>
