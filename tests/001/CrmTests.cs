@@ -112,6 +112,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Managers_prospect_form_keeps_save_locked_while_the_duplicate_check_finds_another_prospect()
+        {
+            site.Sql("insert into Potential (PotentialID, PotentialName, CourseID, CourseName, DateAndTime, Phone, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, LastPostTime, InsertTime, ReCount) values (23200001, '重号甲', 1, '英语', datetime('now', 'localtime'), '13923200001', 1, '一般', 1, '系统管理员', 1, '总校', '2026-12-01', '2026-12-01', 0), (23200002, '重号乙', 1, '英语', datetime('now', 'localtime'), '13923200001', 1, '一般', 1, '系统管理员', 1, '总校', '2026-12-01', '2026-12-01', 0)");
+            SiteClient c = Admin();
+            c.Get("ConsultManage/PostPotential.aspx?PotentialID=23200002");
+            c.Post(new Dictionary<string, string> { { "btnDetect", "查 重" } });
+            Assert.Contains("发现重复信息，咨询1条", c.Body);
+            Assert.Contains("disabled=\"disabled\" id=\"btnPost\"", c.Body);
+        }
+
+        [Fact]
         public void Prospect_age_filter_counts_the_age_by_birth_year_as_the_student_list_does()
         {
             // 生于六年前的 12 月 31 日：按年份算 6 岁（学员列表的算法），按生日算多半还是 5 岁

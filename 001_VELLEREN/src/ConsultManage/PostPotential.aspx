@@ -50,7 +50,7 @@
             <asp:Button ID="btnDetect" runat="server" Text="查 重" OnClick="btnDetect_Click" />
             <asp:Label ID="labDetectMsg" runat="server"></asp:Label>
             <asp:ListBox ID="lbxVMsg" runat="server"></asp:ListBox>
-            <asp:Button ID="btnPost" runat="server" Text="保 存" OnClick="btnPost_Click" />
+            <asp:Button ID="btnPost" runat="server" Text="保 存" OnClick="btnPost_Click" Enabled="false" />
             <uc:Dictionary ID="Dictionary1" runat="server" />
         </ContentTemplate></asp:UpdatePanel>
         <span id="__mt_labBack" runat="server" class="back"><a href="javascript:history.back();">返回</a></span>
