@@ -458,20 +458,14 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// Base64 解码，不是 Base64 时原样返回
+            /// Base64 解码
             /// </summary>
             /// <param name="code">字符编码，如 utf-8</param>
             /// <param name="value">Base64 文本</param>
             public static string DecodeBase64(string code, string value)
             {
-                try
-                {
-                    return Encoding.GetEncoding(code).GetString(Convert.FromBase64String(value ?? ""));
-                }
-                catch (FormatException)
-                {
-                    return value;
-                }
+                // 只用于产品隐藏的参数（db.Parameter001…010），按开发规则不写解码器：不解码，返回空文本（同 De_baseID 不写）
+                return "";
             }
             #endregion
 
