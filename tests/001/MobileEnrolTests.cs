@@ -67,7 +67,7 @@ namespace Tests
         {
             CoreDatabase.NewDatabase();
             Sql("insert into Class (ClassID, ClassName, LessonFee, TALessonFee) values (7, '钢琴一班', 30, 20)");
-            Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID) values (1, 7, '2026-03-02 08:00', '2026-03-02 10:00', 2, 3, 1)");
+            Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID, AssistantID) values (1, 7, '2026-03-02 08:00', '2026-03-02 10:00', 2, 3, 1, 1)");
             Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID) values (2, 7, '2026-03-09 08:00', '2026-03-09 10:00', 2, 8, 1)");
             Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, FactCount, LeStateID) values (3, 7, '2026-04-06 08:00', '2026-04-06 10:00', 2, 8, 1)");
             DataTable dt = db.LessonTime.CreateLessonFee("7", 0, 0, "2026-03-01 00:00:00", "2026-03-31 23:59:59", -1, 1);

@@ -807,12 +807,14 @@ namespace Tests
         }
 
         [Fact]
-        public void Class_rate_settlement_pays_the_assistant_the_classs_assistant_rate()
+        public void Class_rate_settlement_pays_the_assistant_the_classs_assistant_rate_only_on_lessons_with_an_assistant()
         {
             NewClass(21320001, "助教课酬班", 0);
             site.Sql("update Class set LessonFee = 40, TALessonFee = 20 where ClassID = 21320001");
             long lesson = Lesson(21320001, "合奏", "2027-03-02 08:00:00", "2027-03-02 09:30:00");
             site.Sql("update LessonTime set LeStateID = 1, AssistantID = 1, AssistantName = '系统管理员' where LessonTimeID = " + lesson);
+            long alone = Lesson(21320001, "独奏", "2027-03-09 08:00:00", "2027-03-09 09:30:00");
+            site.Sql("update LessonTime set LeStateID = 1, AssistantID = 0 where LessonTimeID = " + alone);
             SiteClient c = Admin();
             c.Get("Finance/EditLesson.aspx");
             c.Post(new Dictionary<string, string> { { "ddlYear", "2027" }, { "ddlMonth", "3" }, { "ddlLessonType", "-1" }, { "ddlSchool", "0" }, { "ddlTeacher", "0" }, { "ddlAssistant", "0" }, { "btnSearch", "查 找" } });
@@ -820,6 +822,8 @@ namespace Tests
             // 公式“按班级的每课时提成”记入老师与助教：2 课时 × 40 与 2 课时 × 班级的助教课酬 20
             c.Post(new Dictionary<string, string> { { "ddlYear", "2027" }, { "ddlMonth", "3" }, { "ddlLessonType", "-1" }, { "ddlSchool", "0" }, { "ddlTeacher", "0" }, { "ddlAssistant", "0" }, { "ddlTo", "0" }, { "ddlFormula", "1" }, { "btnSave", "结 算" } });
             Assert.Equal("80|40", Convert.ToString(site.Sql("select cast(LessonFee as int) || '|' || cast(TALessonFee as int) from LessonTime where LessonTimeID = " + lesson)));
+            // 没有助教的课不记助教课酬
+            Assert.Equal("80|0", Convert.ToString(site.Sql("select cast(LessonFee as int) || '|' || cast(TALessonFee as int) from LessonTime where LessonTimeID = " + alone)));
         }
 
         [Fact]

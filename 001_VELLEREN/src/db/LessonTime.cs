@@ -377,13 +377,13 @@ namespace VELLEREN
             #region 课酬结算（Finance/EditLesson）
             /// <summary>
             /// 要结算课酬的排课：所选班级（ClassIDs 为逗号分隔的班号）在期间内（含结束日当天）的课，老师、助教大于 0 时只取其课，
-            /// 课时类型与上课状态为 -1 时不限；带人次 FactCount、班级的每课时提成 ClassLessonFee、助教每课时提成 ClassTALessonFee 与这次课的消耗学费 Fee
+            /// 课时类型与上课状态为 -1 时不限；带助教 AssistantID、人次 FactCount、班级的每课时提成 ClassLessonFee、助教每课时提成 ClassTALessonFee 与这次课的消耗学费 Fee
             /// </summary>
             public static DataTable CreateLessonFee(string ClassIDs, int TeacherID, int AssistantID, string StartDate, string EndDate, int LessonType, int LeStateID)
             {
                 if (!swq.Tools.StrIntArray(ClassIDs)) return null;
                 List<OleDbParameter> ps = new List<OleDbParameter>();
-                string sql = "Select LessonTime.LessonTimeID, LessonTime.Lessons, LessonTime.FactCount, Class.LessonFee as ClassLessonFee, Class.TALessonFee as ClassTALessonFee,"
+                string sql = "Select LessonTime.LessonTimeID, LessonTime.Lessons, LessonTime.FactCount, LessonTime.AssistantID, Class.LessonFee as ClassLessonFee, Class.TALessonFee as ClassTALessonFee,"
                     + " (Select sum(Attend.Price) from Attend where Attend.LessonTimeID = LessonTime.LessonTimeID) as Fee"
                     + " from LessonTime inner join Class on LessonTime.ClassID = Class.ClassID"
                     + Between(StartDate, swq.Tools.GetDayMaxTime(EndDate), ps) + " and LessonTime.ClassID in (" + IdParams(ClassIDs, ps) + ")";
@@ -395,7 +395,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 把每次课算出的课酬记入排课：To 为 1 时记老师的 LessonFee，2 时记助教的 TALessonFee，其他两者都记
+            /// 把每次课算出的课酬记入排课：To 为 1 时记老师的 LessonFee，2 时记助教的 TALessonFee，其他两者都记；没有助教（AssistantID 为空或 0）的课助教课酬记 0
             /// </summary>
             static void SetFee(DataTable dt, int To, Func<DataRow, decimal> Fee, Func<DataRow, decimal> TAFee)
             {
@@ -405,7 +405,7 @@ namespace VELLEREN
                     if (To != 2)
                         exc("Update LessonTime set LessonFee = @LessonFee where LessonTimeID = @LessonTimeID", Param("@LessonFee", OleDbType.Currency, Math.Round(Fee(dr), 2)), id);
                     if (To != 1)
-                        exc("Update LessonTime set TALessonFee = @TALessonFee where LessonTimeID = @LessonTimeID", Param("@TALessonFee", OleDbType.Currency, Math.Round(TAFee(dr), 2)),
+                        exc("Update LessonTime set TALessonFee = @TALessonFee where LessonTimeID = @LessonTimeID", Param("@TALessonFee", OleDbType.Currency, Dec(dr["AssistantID"]) > 0 ? Math.Round(TAFee(dr), 2) : 0m),
                             Param("@LessonTimeID", OleDbType.Integer, Convert.ToInt32(dr["LessonTimeID"])));
                 }
             }
