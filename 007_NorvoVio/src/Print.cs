@@ -143,6 +143,11 @@ namespace NorvoVio
         }
 
         /// <summary>
+        /// 上次LoadXML是否载入了文档（出错时为false）
+        /// </summary>
+        public bool Loaded { get; private set; }
+
+        /// <summary>
         /// pos或a4文档类型,0:自动获取(默认);1:pos;2:a4;
         /// </summary>
         public int DocType
@@ -370,6 +375,7 @@ namespace NorvoVio
 
         public void LoadXML(string xml)
         {
+            this.Loaded = false;
             try
             {
                 doc = new XmlDocument();
@@ -399,6 +405,7 @@ namespace NorvoVio
                 XmlNode ps = doc.SelectSingleNode(".//html/head/pagesetting");
                 this.SettingPrinter(ps);
                 this.paperSize = this.GetPageSize(ps);
+                this.Loaded = true;
             }
             catch (Exception e)
             {

@@ -49,11 +49,12 @@ namespace NorvoVio
         }
 
         /// <summary>
-        /// 查看：载入文本框中的报表，逐页显示GetPage画出的页面；“打印”以ExecPrint打印到客户端设置的打印机
+        /// 查看：载入文本框中的报表，逐页显示GetPage画出的页面；“打印”以ExecPrint打印到客户端设置的打印机；载入出错（LoadXML已提示）时不显示，窗口留着改正文本
         /// </summary>
         private void btnPreview_Click(object sender, EventArgs e)
         {
             print1.LoadXML(tbxBody.Text);
+            if (!print1.Loaded) return;
             Form preview = new Form();
             preview.Text = "查看（共" + print1.PageCount() + "页）";
             preview.ClientSize = new System.Drawing.Size(900, 640);
