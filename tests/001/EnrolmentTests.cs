@@ -407,6 +407,63 @@ namespace Tests
         }
 
         [Fact]
+        public void Course_bought_without_a_class_and_placed_in_one_on_the_phone_is_paid_for_once()
+        {
+            // 前台开单买钢琴 10 课时（不选班，生成课时包）→ 手机选班 → 点名 1 课时 → 退班；第二名学员的选班与课时包同号
+            // 别的测试直接写入钢琴班的学员也占座位（试用版最多 5 个班，不另开班）
+            site.Sql("update Class set PlanCount = 100 where ClassID = 20260201");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            foreach (bool same in new[] { false, true })
+            {
+                long sid = NewStudent(same ? "同号选班生" : "手机选班生", 500);
+                // 下一个课时包与下一个选班的编号：第一名学员的不同，第二名的相同
+                long seq = Convert.ToInt64(site.Sql("select ifnull(max(seq), 0) from sqlite_sequence where name in ('StuClass', 'StuCourse')"));
+                site.Sql("delete from sqlite_sequence where name in ('StuClass', 'StuCourse')");
+                site.Sql("insert into sqlite_sequence (name, seq) values ('StuCourse', " + seq + "), ('StuClass', " + (same ? seq : seq + 1) + ")");
+                c.Get("Register/PostSellBill.aspx?StudentID=" + sid);
+                var f = new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlProductType", "1$0" }, { "tbxAmount", "1" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" }, { "ddlPayMethod", "1" }, { "ddlUser", "1" },
+                    { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxBillID", Regex.Match(c.Body, "value=\"(\\d+)\" name=\"tbxBillID\"").Groups[1].Value }, { "__EVENTTARGET", "ddlProductType" } };
+                c.Post(f);
+                f["ddlProduct"] = "1";
+                f["__EVENTTARGET"] = "ddlProduct";
+                c.Post(f);
+                f["__EVENTTARGET"] = "";
+                f["tbxAmount"] = "10";
+                f["tbxUnitPrice"] = "100.00";
+                c.Post(new Dictionary<string, string>(f) { { "btnAddItem", "增 加" } });
+                f["tbxThenPaid"] = Regex.Match(c.Body, "value=\"([^\"]*)\"[^>]*name=\"tbxThenPaid\"").Groups[1].Value;
+                c.Post(new Dictionary<string, string>(f) { { "btnPost", "确定支付" } });
+                long pkg = (long)site.Sql("select StuCourseID from StuCourse where StudentID = " + sid);
+                string item = site.Sql("select BillItemID from StuCourse where StuCourseID = " + pkg).ToString();
+
+                c.Get("Mobile/Register/SelectClassMode.aspx?StudentID=" + sid + "&ProductID=1&BillItemID=" + item);
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "lbn01" }, { "__EVENTARGUMENT", "" } });
+                c.Get("Mobile/Register/" + System.Web.HttpUtility.HtmlDecode(Regex.Match(c.Body, "href=\"(PostStuClass.aspx[^\"]*ClassID=20260201[^\"]*)\"").Groups[1].Value));
+                c.Post(new Dictionary<string, string> { { "ddlScState", "1" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "ddlContinueReg", "1" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnSave", "保 存" } });
+                long stuClassID = (long)site.Sql("select StuClassID from StuClass where StudentID = " + sid);
+                Assert.Equal(same, stuClassID == pkg);
+                // 选班以课时包上课，课时包归此选班、只供本班，明细仍记课时包：别的班不再列出它
+                Assert.Equal(pkg + "|0|" + stuClassID + "|1|0|" + pkg, site.Sql("select StuClass.StuCourseID || '|' || LastBillItemID || '|' || StuCourse.StuClassID || '|' || UseState || '|' || UseScope || '|' || ServiceID from StuClass, StuCourse, BillItem where StuClass.StuClassID = " + stuClassID + " and StuCourse.StuCourseID = " + pkg + " and BillItem.BillItemID = " + item));
+                Assert.DoesNotContain("余课", c.Get("Register/PostStuClass.aspx?StudentID=" + sid + "&ProductID=1&BillItemID=" + item));
+
+                // 点名 1 课时从课时包扣，不再从钱包扣
+                site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, ClassroomID) values (20260201, '钢琴', '" + DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss") + "', '" + DateTime.Now.AddHours(2).ToString("yyyy-MM-dd HH:mm:ss") + "', 1, 1, 1, '系统管理员', 0)");
+                c.Get("Class/Attend.aspx?ClassID=20260201&LessonTimeID=" + site.Sql("select max(LessonTimeID) from LessonTime"));
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", "1" }, { "tbxLessons", "1" }, { "tbxRemark", "" }, { "tbxSubject", "钢琴" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });
+                Assert.Equal("9|500", site.Sql("select (Lessons - ConsumeLessons + BackLessons) || '|' || (select AvailableMoney from Student where StudentID = " + sid + ") from StuCourse where StuCourseID = " + pkg));
+
+                // 退班不按单据退费，余下 9 课时由课时包退回钱包一次，之后再无可退
+                c.Get("Affairs/PostChange.aspx?StuClassID=" + stuClassID);
+                c.Post(new Dictionary<string, string> { { "ddlChangeType", "5" }, { "QuantifiedCol1$colLessons", "9" }, { "QuantifiedCol1$colExpiryDate", "" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "退班" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+                Assert.Equal(0m, Money("select IntoAccount from Change where StuClassID = " + stuClassID));
+                c.Get("Register/BackLessons.aspx?StuCourseID=" + pkg);
+                c.Post(new Dictionary<string, string> { { "tbxLessons", "9" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "退课时" } });
+                Assert.Equal("0|1400", site.Sql("select (Lessons - ConsumeLessons + BackLessons) || '|' || (select AvailableMoney from Student where StudentID = " + sid + ") from StuCourse where StuCourseID = " + pkg));
+            }
+        }
+
+        [Fact]
         public void Change_page_fills_the_refund_of_a_term_class_not_yet_attended_with_the_amount_it_recommends()
         {
             // 按期 1200 元、已过三分之一的期、一节课也没上：提示推荐退还实收 1200，退费框也填 1200（不按天数折算）

@@ -175,7 +175,7 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 按消费明细为学员选班，并记下已上课时 CourseProgress（DBNull 为 0）；返回选班编号
+            /// 按消费明细为学员选班，并记下已上课时 CourseProgress（DBNull 为 0），明细已生成课时包时选班以它上课；返回选班编号
             /// </summary>
             public static int InsertStuClassTran(int BillItemID, int StudentID, int ClassID, string ClassName, string DateAndTime, int QType, decimal Lessons, object ExpiryDate, int SyncLessons, int SyncTime, int ScStateID, object CourseProgress, int ContinueReg, string Remark, int SchoolID, string SchoolName, int PostSchoolID, string PostSchoolName, int UserID, string TrueName)
             {
@@ -185,8 +185,11 @@ namespace VELLEREN
                         throw new Exception(string.Format("学员已在班号为{0}的班级中。", ClassID));
                     string StudentName = GetValue(Comm, "Student", "StudentName", "StudentID", StudentID).ToString();
                     decimal UnitPrice = BillItemID > 0 ? Convert.ToDecimal(getValue(Comm, "Select UnitPrice from BillItem where BillItemID = @BillItemID", true, Param("@BillItemID", OleDbType.Integer, BillItemID)) ?? 0m) : 0m;
-                    exc(Comm, "Insert into StuClass(StudentID, StudentName, UnitPrice, ClassID, ClassName, DateAndTime, ExpiryDate, QType, Lessons, CourseProgress, ScStateID, ContinueReg, LastBillItemID, Remark, SchoolID, SchoolName, PostSchoolID, PostSchoolName, UserID, TrueName, SyncClassLessons, SyncClassTime)" +
-                        "values(@StudentID, @StudentName, @UnitPrice, @ClassID, @ClassName, @DateAndTime, @ExpiryDate, @QType, @Lessons, @CourseProgress, @ScStateID, @ContinueReg, @LastBillItemID, @Remark, @SchoolID, @SchoolName, @PostSchoolID, @PostSchoolName, @UserID, @TrueName, @SyncClassLessons, @SyncClassTime)", true,
+                    // 明细已生成课时包（前台买课不选班）：同开单选班（StuBuyManager.AddClass），选班以这个课时包上课，明细仍记课时包，选班不记消费明细
+                    int StuCourseID = BillItemID > 0 ? getInt(Comm, "Select StuCourseID from StuCourse where BillItemID = @BillItemID", true, Param("@BillItemID", OleDbType.Integer, BillItemID)) : 0;
+                    exc(Comm, "Insert into StuClass(StuCourseID, StudentID, StudentName, UnitPrice, ClassID, ClassName, DateAndTime, ExpiryDate, QType, Lessons, CourseProgress, ScStateID, ContinueReg, LastBillItemID, Remark, SchoolID, SchoolName, PostSchoolID, PostSchoolName, UserID, TrueName, SyncClassLessons, SyncClassTime)" +
+                        "values(@StuCourseID, @StudentID, @StudentName, @UnitPrice, @ClassID, @ClassName, @DateAndTime, @ExpiryDate, @QType, @Lessons, @CourseProgress, @ScStateID, @ContinueReg, @LastBillItemID, @Remark, @SchoolID, @SchoolName, @PostSchoolID, @PostSchoolName, @UserID, @TrueName, @SyncClassLessons, @SyncClassTime)", true,
+                        Param("@StuCourseID", OleDbType.Integer, StuCourseID),
                         Param("@StudentID", OleDbType.Integer, StudentID),
                         Param("@StudentName", OleDbType.VarWChar, 50, StudentName),
                         Param("@UnitPrice", OleDbType.Currency, UnitPrice),
@@ -199,7 +202,7 @@ namespace VELLEREN
                         Param("@CourseProgress", OleDbType.Currency, CourseProgress == null || Convert.IsDBNull(CourseProgress) ? 0m : Convert.ToDecimal(CourseProgress)),
                         Param("@ScStateID", OleDbType.Integer, ScStateID),
                         Param("@ContinueReg", OleDbType.Integer, ContinueReg),
-                        Param("@LastBillItemID", OleDbType.Integer, BillItemID),
+                        Param("@LastBillItemID", OleDbType.Integer, StuCourseID > 0 ? 0 : BillItemID),
                         Param("@Remark", OleDbType.VarWChar, 500, Remark),
                         Param("@SchoolID", OleDbType.Integer, SchoolID),
                         Param("@SchoolName", OleDbType.VarWChar, 50, SchoolName),
@@ -210,7 +213,15 @@ namespace VELLEREN
                         Param("@SyncClassLessons", OleDbType.Integer, SyncLessons),
                         Param("@SyncClassTime", OleDbType.Integer, SyncTime));
                     int StuClassID = GetMaxID(Comm, "StuClass", "StuClassID");
-                    if (BillItemID > 0)
+                    if (StuCourseID > 0)
+                    {
+                        // 课时包归本选班、只供本班（本班课程），选班的课时、单价、到期日按课时包重算
+                        exc(Comm, "Update StuCourse set StuClassID = @StuClassID, ClassName = @ClassName, UseScope = @UseScope where StuCourseID = @StuCourseID", true,
+                            Param("@StuClassID", OleDbType.Integer, StuClassID), Param("@ClassName", OleDbType.VarWChar, 100, ClassName),
+                            Param("@UseScope", OleDbType.Integer, (int)StuCourseScope.本班课程), Param("@StuCourseID", OleDbType.Integer, StuCourseID));
+                        StuCourseManager.Refresh_StuClassCourse(Comm, StuClassID);
+                    }
+                    else if (BillItemID > 0)
                         exc(Comm, "Update BillItem set ServiceID = @ServiceID, ServiceState = 1 where BillItemID = @BillItemID", true,
                             Param("@ServiceID", OleDbType.Integer, StuClassID), Param("@BillItemID", OleDbType.Integer, BillItemID));
                     SyncClass(Comm, ClassID, Lessons, ExpiryDate, SyncLessons, SyncTime);
