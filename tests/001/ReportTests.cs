@@ -280,79 +280,101 @@ namespace Tests
         }
 
         /// <summary>
-        /// 充值单的报表：数据集以单据编号取充值记录
+        /// 一条充值记录（以新库自带的默认充值单报表打印），返回其编号
         /// </summary>
-        private long SeedReport()
+        private long SeedPayment()
         {
-            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID) values (7, '李四', 1, 300, '2026-01-05 10:00:00', 1, '总校', 1)");
-            long pid = (long)site.Sql("select max(PaymentID) from Payment");
-            site.Sql("insert into DataSet (DataSetName, ParamName, ParamType, Content, LockState) values ('充值单', '@KeyID', 1, 'Select * from Payment where PaymentID = @KeyID', 1)");
-            long ds = (long)site.Sql("select max(DataSetID) from DataSet");
-            string xsl = "<?xml version=\"1.0\" encoding=\"utf-8\"?><xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\"><xsl:param name=\"PrintTrueName\"/>"
-                + "<xsl:template match=\"/\"><html><head><pagesetting><paperkind>A4</paperkind><landscape>false</landscape><pageleft>10</pageleft><pageright>10</pageright><pagetop>10</pagetop><pagebottom>10</pagebottom><doctype>2</doctype></pagesetting></head>"
-                + "<body><text>收据 <xsl:value-of select=\"NewDataSet/Table/StudentName\"/> <xsl:value-of select=\"NewDataSet/Table/PayMoney\"/> 经办 <xsl:value-of select=\"$PrintTrueName\"/></text></body></html></xsl:template></xsl:stylesheet>";
-            site.Sql("insert into Report (ReportName, Location, IsDefault, DataSetID, Content, Allow, GroupAndUsers, LockState) values ('充值单', 5, 1, " + ds + ", '" + xsl.Replace("'", "''") + "', 0, '', 1)");
-            return pid;
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID) values (7, '李四', 1, '交费', 300, '2026-01-05 10:00:00', 1, '总校', 1)");
+            return (long)site.Sql("select max(PaymentID) from Payment");
+        }
+
+        /// <summary>
+        /// 该位置（4 消费单、5 充值单、6 考勤单…）的默认报表编号
+        /// </summary>
+        private long Default(int location)
+        {
+            return (long)site.Sql("select min(ReportID) from Report where Location = " + location + " and IsDefault = 1 and LockState = 1");
         }
 
         [Fact]
-        public void Printed_report_waits_in_the_queue_until_the_print_client_takes_it()
+        public void Bill_made_at_the_desk_of_a_new_site_prints_and_waits_in_the_queue_until_the_print_client_takes_it()
         {
-            long pid = SeedReport();
-            long rid = (long)site.Sql("select max(ReportID) from Report");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (2324001, '打印生', 1, '总校', 1, 1, '2026-01-01')");
+            site.Sql("insert into OtherFee (OtherFeeID, OtherFeeName, QType, UnitName, Price, Orders, LockState) values (2324001, '教材费', 1, '套', 30, 1, 1)");
             site.Sql("update School set HardwarePwd = 'hw123' where SchoolID = 1");
-
             SiteClient user = new SiteClient(site);
             user.Login("admin", "admin");
-            Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=2"));
-            Assert.Contains("成功提交打印队列", user.Get("Report/GetPreview.aspx?ReportID=" + rid + "&KeyID=" + pid + "&print=1&Title=" + Uri.EscapeDataString("充值单")));
-            Assert.Equal("1", user.Get("Report/request.ashx?schoolid=1&doctype=2"));
-            Assert.Equal("1", user.Get("Report/request.ashx?schoolid=1&doctype=0"));
+            // 收费页卖 2 套教材费，现金付清
+            user.Get("Register/PostSellBill.aspx?StudentID=2324001");
+            string bill = Regex.Match(user.Body, "value=\"(\\d+)\" name=\"tbxBillID\"").Groups[1].Value;
+            Dictionary<string, string> f = new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlPayMethod", "1" }, { "ddlUser", "1" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxBillID", bill }, { "ddlProductType", "2$0" }, { "__EVENTTARGET", "ddlProductType" } };
+            user.Post(f);
+            f["ddlProduct"] = "2324001";
+            f["__EVENTTARGET"] = "ddlProduct";
+            user.Post(f);
+            f["__EVENTTARGET"] = "";
+            user.Post(new Dictionary<string, string>(f) { { "tbxAmount", "2" }, { "tbxUnitPrice", "30.00" }, { "btnAddItem", "增 加" } });
+            user.Post(new Dictionary<string, string>(f) { { "tbxThenPaid", "60.00" }, { "btnPost", "确定支付" } });
+
+            // 消费单列表的“打印”以单号打开新库自带的默认消费单报表：预览为打印引擎画出的图片
+            string list = user.Get("Register/StuBill.aspx?StudentID=2324001");
+            Assert.Contains("__mt_PrintConfirm(" + bill + ")", list);
+            string preview = Regex.Unescape(Regex.Match(list, "window\\.open\\('/([^']*)'\\+").Groups[1].Value) + bill;
+            Assert.StartsWith("BM", user.Get(preview));
+            Assert.Equal("Report/GetPreview.aspx?ReportID=" + Default(4) + "&KeyID=" + bill, preview);
+
+            // 提交到打印队列（报表未设 doctype，为 3）
             Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=3"));
+            Assert.Contains("成功提交打印队列", user.Get(preview + "&print=1&Title=" + Uri.EscapeDataString("消费单")));
+            Assert.Equal("1", user.Get("Report/request.ashx?schoolid=1&doctype=3"));
+            Assert.Equal("1", user.Get("Report/request.ashx?schoolid=1&doctype=0"));
+            Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=2"));
 
             // 打印客户端：校区登录后取走队列中的文档
             SiteClient client = new SiteClient(site);
             client.Url = "http://127.0.0.1:" + site.Port + "/webapi/Print.asmx/GetFiles";
-            Assert.Contains("xsi:nil=\"true\"", client.Post(new Dictionary<string, string> { { "schoolid", "1" }, { "doctype", "2" } }));
+            Assert.Contains("xsi:nil=\"true\"", client.Post(new Dictionary<string, string> { { "schoolid", "1" }, { "doctype", "3" } }));
             client.Url = "http://127.0.0.1:" + site.Port + "/webapi/Print.asmx/SchoolLogin";
             Assert.Contains(">1</int>", client.Post(new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw123") }, { "Params", "" }, { "Version", "1" } }));
             client.Url = "http://127.0.0.1:" + site.Port + "/webapi/Print.asmx/GetFiles";
-            string files = client.Post(new Dictionary<string, string> { { "schoolid", "1" }, { "doctype", "2" } });
-            Assert.Contains("收据 李四300", files);
-            Assert.Contains("经办 系统管理员", files);
+            string files = client.Post(new Dictionary<string, string> { { "schoolid", "1" }, { "doctype", "3" } });
+            Assert.Contains("单号：" + bill, files);
+            Assert.Contains("学员：打印生", files);
+            Assert.Contains("教材费", files);
+            Assert.Contains("经办：系统管理员", files);
 
             Assert.Equal(0L, site.Sql("select count(*) from Printing"));
-            Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=2"));
+            Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=3"));
         }
 
         [Fact]
         public void Report_page_is_transformed_for_the_print_client_and_previewed_as_an_image()
         {
-            long pid = SeedReport();
-            long rid = (long)site.Sql("select max(ReportID) from Report");
+            long pid = SeedPayment();
+            long rid = Default(5);
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             string xml = c.Get("Report/getxml.ashx?ReportID=" + rid + "&KeyID=" + pid);
             Assert.StartsWith("<html><head><pagesetting>", xml);
-            Assert.Contains("<text>收据 李四300 经办 系统管理员</text>", xml);
+            Assert.Contains("<text x=\"0\" y=\"19mm\">学员：李四</text><text x=\"100mm\" y=\"19mm\">经办：系统管理员</text>", xml);
+            Assert.Contains("金额：300.00", xml);
 
             // 预览：打印引擎画出的第一页
             Assert.StartsWith("BM", c.Get("Report/GetPreview.aspx?ReportID=" + rid + "&KeyID=" + pid));
 
-            // 签到页询问打印时，单号以预览读取的 KeyID 交给它
-            site.Sql("update Report set Location = 6, IsDefault = 1 where ReportID = " + rid);
-            Assert.Contains("GetPreview.aspx?ReportID=" + rid + "&KeyID='+id", c.Get("Register/AddConsume.aspx"));
+            // 签到页询问打印时，考勤号以预览读取的 KeyID 交给默认考勤单报表
+            Assert.Contains("GetPreview.aspx?ReportID=" + Default(6) + "&KeyID='+id", c.Get("Register/AddConsume.aspx"));
 
             // 禁用的报表不出内容
-            site.Sql("update Report set LockState = 0 where ReportID = " + rid);
-            Assert.Contains("报表已禁用", c.Get("Report/getxml.ashx?ReportID=" + rid + "&KeyID=" + pid));
+            site.Sql("insert into Report (ReportName, DataSetID, Content, LockState) select ReportName, DataSetID, Content, 0 from Report where ReportID = " + rid);
+            Assert.Contains("报表已禁用", c.Get("Report/getxml.ashx?ReportID=" + site.Sql("select max(ReportID) from Report") + "&KeyID=" + pid));
         }
 
         [Fact]
         public void List_print_hands_the_report_url_to_the_print_client_through_its_protocol_link()
         {
-            SeedReport();
-            long rid = (long)site.Sql("select max(ReportID) from Report");
+            long rid = Default(5);
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             // ReportControl 的链接经 __mt_ListPrint 打开 Photograph：载入后以 VerifyPlugins、__mt_Link 转到 cytania:// 地址
@@ -366,8 +388,8 @@ namespace Tests
         [Fact]
         public void Receipt_list_prints_a_receipt_through_the_default_receipt_report()
         {
-            long pid = SeedReport();
-            long rid = (long)site.Sql("select min(ReportID) from Report where Location = 5 and IsDefault = 1 and LockState = 1");
+            long pid = SeedPayment();
+            long rid = Default(5);
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (7, '李四', 1, '总校', 1, 1, '2026-01-01')");
             site.Sql("update Payment set InsertTime = '2026-01-05 10:00:00', LockState = 1 where StudentID = 7");
             SiteClient c = new SiteClient(site);
