@@ -16,3 +16,96 @@ CREATE TABLE Report (
     Orders int NOT NULL DEFAULT 0,
     LockState int NOT NULL DEFAULT 1
 );
+
+-- 默认单据报表：出入库单、领用单、调拨单、损溢单
+-- 各列表的“打印”（Commodity/InBatch.aspx、OutBatch.aspx、UseCommodity.aspx、TuneOutList.aspx、Scrapped.aspx）以单号为 @KeyID
+-- 打开该位置的默认报表；出入库单的数据集先取单（Table），再取明细（Table1）。报表以数据集名找到数据集。
+INSERT INTO DataSet (DataSetName, ParamName, ParamType, Content, Remark, Orders, LockState) VALUES (N'出入库单', N'@KeyID', 1,
+    N'Select * from Batch where BatchID = @KeyID; Select BatchItem.CommodityName, StoCommodity.StoreroomName, BatchItem.PurchasePrice, BatchItem.Amount, BatchItem.UnitName, (BatchItem.PurchasePrice * BatchItem.Amount) as TotalPrice from BatchItem inner join StoCommodity on BatchItem.StoCommodityID = StoCommodity.StoCommodityID where BatchItem.BatchID = @KeyID order by BatchItem.BatchItemID',
+    N'入库单与退货单及其明细', 7, 1);
+INSERT INTO DataSet (DataSetName, ParamName, ParamType, Content, Remark, Orders, LockState) VALUES (N'领用单', N'@KeyID', 1,
+    N'Select UseCommodity.*, StoCommodity.StoreroomName from UseCommodity, StoCommodity where UseCommodity.StoCommodityID = StoCommodity.StoCommodityID and UseCommodity.UseCommodityID = @KeyID',
+    N'领用与借用', 8, 1);
+INSERT INTO DataSet (DataSetName, ParamName, ParamType, Content, Remark, Orders, LockState) VALUES (N'调拨单', N'@KeyID', 1,
+    N'Select TuneOut.*, StoCommodity.CommodityName, StoCommodity.StoreroomName, Sto2.StoreroomName as ToStoreroomName from TuneOut, StoCommodity, StoCommodity as Sto2 where TuneOut.StoCommodityID = StoCommodity.StoCommodityID and TuneOut.ToStoCommodityID = Sto2.StoCommodityID and TuneOut.TuneOutID = @KeyID',
+    N'仓库之间的调拨', 9, 1);
+INSERT INTO DataSet (DataSetName, ParamName, ParamType, Content, Remark, Orders, LockState) VALUES (N'损溢单', N'@KeyID', 1,
+    N'Select Scrapped.*, StoCommodity.StoreroomName from Scrapped, StoCommodity where Scrapped.StoCommodityID = StoCommodity.StoCommodityID and Scrapped.ScrappedID = @KeyID',
+    N'商品的损坏与丢失', 10, 1);
+INSERT INTO Report (ReportName, Location, IsDefault, DataSetID, DataSetName, Content, Allow, GroupAndUsers, Orders, LockState)
+SELECT N'出入库单', 7, 1, DataSetID, DataSetName, N'<?xml version="1.0" encoding="utf-8"?>
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+<xsl:param name="PrintTrueName"/>
+<xsl:template match="/">
+<html><head><pagesetting><paperkind>A4</paperkind><landscape>false</landscape><pageleft>15mm</pageleft><pageright>15mm</pageright><pagetop>15mm</pagetop><pagebottom>15mm</pagebottom><doctype>2</doctype></pagesetting>
+<style>.title { font-size: 16; font-weight: bold; text-align: center }
+.grid { border: 0.2mm solid black; padding: 1mm }</style></head>
+<body><xsl:for-each select="NewDataSet/Table">
+<text x="0" y="0" width="180mm" height="10mm" class="title"><xsl:choose><xsl:when test="BatchTypeID = 1">入库单</xsl:when><xsl:otherwise>退货单</xsl:otherwise></xsl:choose></text>
+<text x="0" y="12mm" width="180mm" height="6mm">单号：<xsl:value-of select="BatchID"/>　日期：<xsl:value-of select="translate(substring(DateAndTime, 1, 16), ''T'', '' '')"/></text>
+<text x="0" y="18mm" width="180mm" height="6mm">供应商：<xsl:value-of select="ProviderName"/>　经办：<xsl:value-of select="$PrintTrueName"/></text>
+<table x="0" y="26mm" width="180mm" maxlines="30" class="grid">
+<thead><tr height="7mm"><td>商品</td><td width="30mm">仓库</td><td width="25mm">进价</td><td width="20mm">数量</td><td width="15mm">单位</td><td width="25mm">金额</td></tr></thead>
+<tbody><xsl:for-each select="../Table1"><tr height="7mm"><td><xsl:value-of select="CommodityName"/></td><td><xsl:value-of select="StoreroomName"/></td><td><xsl:value-of select="format-number(PurchasePrice, ''0.00'')"/></td><td><xsl:value-of select="Amount"/></td><td><xsl:value-of select="UnitName"/></td><td><xsl:value-of select="format-number(TotalPrice, ''0.00'')"/></td></tr></xsl:for-each></tbody>
+<tfoot><tr height="7mm"><td>合计</td><td></td><td></td><td><xsl:value-of select="TotalAmount"/></td><td></td><td><xsl:value-of select="format-number(TotalPurchasePrice, ''0.00'')"/></td></tr></tfoot>
+</table>
+</xsl:for-each></body></html>
+</xsl:template>
+</xsl:stylesheet>', 0, N'', 7, 1 FROM DataSet WHERE DataSetName = N'出入库单';
+INSERT INTO Report (ReportName, Location, IsDefault, DataSetID, DataSetName, Content, Allow, GroupAndUsers, Orders, LockState)
+SELECT N'领用单', 8, 1, DataSetID, DataSetName, N'<?xml version="1.0" encoding="utf-8"?>
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+<xsl:param name="PrintTrueName"/>
+<xsl:template match="/">
+<html><head><pagesetting><paperkind>A4</paperkind><landscape>false</landscape><pageleft>15mm</pageleft><pageright>15mm</pageright><pagetop>15mm</pagetop><pagebottom>15mm</pagebottom><doctype>2</doctype></pagesetting>
+<style>.title { font-size: 16; font-weight: bold; text-align: center }
+.grid { border: 0.2mm solid black; padding: 1mm }</style></head>
+<body><xsl:for-each select="NewDataSet/Table">
+<text x="0" y="0" width="180mm" height="10mm" class="title">领用单</text>
+<text x="0" y="12mm" width="180mm" height="6mm">单号：<xsl:value-of select="UseCommodityID"/>　日期：<xsl:value-of select="translate(substring(DateAndTime, 1, 16), ''T'', '' '')"/>　方式：<xsl:choose><xsl:when test="UseCommodityTypeID = 1">借用　归还日期：<xsl:value-of select="substring(ReturnDate, 1, 10)"/></xsl:when><xsl:otherwise>领用</xsl:otherwise></xsl:choose></text>
+<text x="0" y="18mm" width="180mm" height="6mm">领用人：<xsl:value-of select="ToTrueName"/>　经办：<xsl:value-of select="$PrintTrueName"/></text>
+<table x="0" y="26mm" width="180mm" class="grid">
+<tr height="7mm"><td>商品</td><td width="40mm">仓库</td><td width="25mm">数量</td><td width="20mm">单位</td></tr>
+<tr height="7mm"><td><xsl:value-of select="CommodityName"/></td><td><xsl:value-of select="StoreroomName"/></td><td><xsl:value-of select="Amount"/></td><td><xsl:value-of select="UnitName"/></td></tr>
+</table>
+</xsl:for-each></body></html>
+</xsl:template>
+</xsl:stylesheet>', 0, N'', 8, 1 FROM DataSet WHERE DataSetName = N'领用单';
+INSERT INTO Report (ReportName, Location, IsDefault, DataSetID, DataSetName, Content, Allow, GroupAndUsers, Orders, LockState)
+SELECT N'调拨单', 9, 1, DataSetID, DataSetName, N'<?xml version="1.0" encoding="utf-8"?>
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+<xsl:param name="PrintTrueName"/>
+<xsl:template match="/">
+<html><head><pagesetting><paperkind>A4</paperkind><landscape>false</landscape><pageleft>15mm</pageleft><pageright>15mm</pageright><pagetop>15mm</pagetop><pagebottom>15mm</pagebottom><doctype>2</doctype></pagesetting>
+<style>.title { font-size: 16; font-weight: bold; text-align: center }
+.grid { border: 0.2mm solid black; padding: 1mm }</style></head>
+<body><xsl:for-each select="NewDataSet/Table">
+<text x="0" y="0" width="180mm" height="10mm" class="title">调拨单</text>
+<text x="0" y="12mm" width="180mm" height="6mm">单号：<xsl:value-of select="TuneOutID"/>　日期：<xsl:value-of select="translate(substring(DateAndTime, 1, 16), ''T'', '' '')"/></text>
+<text x="0" y="18mm" width="180mm" height="6mm">调入仓库：<xsl:value-of select="ToStoreroomName"/>　经办：<xsl:value-of select="$PrintTrueName"/></text>
+<table x="0" y="26mm" width="180mm" class="grid">
+<tr height="7mm"><td>商品</td><td width="40mm">调出仓库</td><td width="25mm">数量</td></tr>
+<tr height="7mm"><td><xsl:value-of select="CommodityName"/></td><td><xsl:value-of select="StoreroomName"/></td><td><xsl:value-of select="Amount"/></td></tr>
+</table>
+</xsl:for-each></body></html>
+</xsl:template>
+</xsl:stylesheet>', 0, N'', 9, 1 FROM DataSet WHERE DataSetName = N'调拨单';
+INSERT INTO Report (ReportName, Location, IsDefault, DataSetID, DataSetName, Content, Allow, GroupAndUsers, Orders, LockState)
+SELECT N'损溢单', 10, 1, DataSetID, DataSetName, N'<?xml version="1.0" encoding="utf-8"?>
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+<xsl:param name="PrintTrueName"/>
+<xsl:template match="/">
+<html><head><pagesetting><paperkind>A4</paperkind><landscape>false</landscape><pageleft>15mm</pageleft><pageright>15mm</pageright><pagetop>15mm</pagetop><pagebottom>15mm</pagebottom><doctype>2</doctype></pagesetting>
+<style>.title { font-size: 16; font-weight: bold; text-align: center }
+.grid { border: 0.2mm solid black; padding: 1mm }</style></head>
+<body><xsl:for-each select="NewDataSet/Table">
+<text x="0" y="0" width="180mm" height="10mm" class="title">损溢单</text>
+<text x="0" y="12mm" width="180mm" height="6mm">单号：<xsl:value-of select="ScrappedID"/>　日期：<xsl:value-of select="translate(substring(DateAndTime, 1, 16), ''T'', '' '')"/>　类型：<xsl:choose><xsl:when test="ScrappedTypeID = 1">丢失</xsl:when><xsl:otherwise>损坏</xsl:otherwise></xsl:choose></text>
+<text x="0" y="18mm" width="180mm" height="6mm">经办：<xsl:value-of select="$PrintTrueName"/></text>
+<table x="0" y="26mm" width="180mm" class="grid">
+<tr height="7mm"><td>商品</td><td width="40mm">仓库</td><td width="25mm">数量</td><td width="20mm">单位</td></tr>
+<tr height="7mm"><td><xsl:value-of select="CommodityName"/></td><td><xsl:value-of select="StoreroomName"/></td><td><xsl:value-of select="Amount"/></td><td><xsl:value-of select="UnitName"/></td></tr>
+</table>
+</xsl:for-each></body></html>
+</xsl:template>
+</xsl:stylesheet>', 0, N'', 10, 1 FROM DataSet WHERE DataSetName = N'损溢单';
