@@ -886,6 +886,8 @@ namespace Tests
             c.Login("admin", "admin");
             c.Get("Teacher/ClassStudents.aspx?ClassID=20260016");
             Assert.Contains("<td>13800001616</td>", c.Body);
+            // 名单的报表链接（位置 4）不列新库自带的单据报表
+            Assert.DoesNotContain("消费单</a>", c.Body);
         }
 
         [Fact]

@@ -257,7 +257,7 @@ namespace Tests
         {
             site.Sql("insert into DataSet (DataSetName, ParamName, ParamType, Content, LockState) values ('退费单', '@KeyID', 1, 'Select * from Payment where PaymentID = @KeyID', 1)");
             long ds = (long)site.Sql("select max(DataSetID) from DataSet");
-            site.Sql("insert into Report (ReportName, Location, DataSetID, DataSetName, Content, LockState) values ('退费收据', 5, " + ds + ", '退费单', '', 1)");
+            site.Sql("insert into Report (ReportName, Location, DataSetID, DataSetName, Content, LockState) values ('退费收据', 6, " + ds + ", '退费单', '', 1)");
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             c.Get("Report/PostDataSet.aspx?DataSetID=" + ds);
@@ -322,37 +322,37 @@ namespace Tests
             Assert.Contains("__mt_PrintConfirm(" + bill + ")", list);
             string preview = Regex.Unescape(Regex.Match(list, "window\\.open\\('/([^']*)'\\+").Groups[1].Value) + bill;
             Assert.StartsWith("BM", user.Get(preview));
-            Assert.Equal("Report/GetPreview.aspx?ReportID=" + Default(4) + "&KeyID=" + bill, preview);
+            Assert.Equal("Report/GetPreview.aspx?ReportID=" + Default(5) + "&KeyID=" + bill, preview);
 
-            // 提交到打印队列（报表未设 doctype，为 3）
-            Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=3"));
-            Assert.Contains("成功提交打印队列", user.Get(preview + "&print=1&Title=" + Uri.EscapeDataString("消费单")));
-            Assert.Equal("1", user.Get("Report/request.ashx?schoolid=1&doctype=3"));
-            Assert.Equal("1", user.Get("Report/request.ashx?schoolid=1&doctype=0"));
+            // 提交到打印队列（报表的 doctype 为 2，A4 单据）
             Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=2"));
+            Assert.Contains("成功提交打印队列", user.Get(preview + "&print=1&Title=" + Uri.EscapeDataString("消费单")));
+            Assert.Equal("1", user.Get("Report/request.ashx?schoolid=1&doctype=2"));
+            Assert.Equal("1", user.Get("Report/request.ashx?schoolid=1&doctype=0"));
+            Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=3"));
 
             // 打印客户端：校区登录后取走队列中的文档
             SiteClient client = new SiteClient(site);
             client.Url = "http://127.0.0.1:" + site.Port + "/webapi/Print.asmx/GetFiles";
-            Assert.Contains("xsi:nil=\"true\"", client.Post(new Dictionary<string, string> { { "schoolid", "1" }, { "doctype", "3" } }));
+            Assert.Contains("xsi:nil=\"true\"", client.Post(new Dictionary<string, string> { { "schoolid", "1" }, { "doctype", "2" } }));
             client.Url = "http://127.0.0.1:" + site.Port + "/webapi/Print.asmx/SchoolLogin";
             Assert.Contains(">1</int>", client.Post(new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw123") }, { "Params", "" }, { "Version", "1" } }));
             client.Url = "http://127.0.0.1:" + site.Port + "/webapi/Print.asmx/GetFiles";
-            string files = client.Post(new Dictionary<string, string> { { "schoolid", "1" }, { "doctype", "3" } });
+            string files = client.Post(new Dictionary<string, string> { { "schoolid", "1" }, { "doctype", "2" } });
             Assert.Contains("单号：" + bill, files);
             Assert.Contains("学员：打印生", files);
             Assert.Contains("教材费", files);
             Assert.Contains("经办：系统管理员", files);
 
             Assert.Equal(0L, site.Sql("select count(*) from Printing"));
-            Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=3"));
+            Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=2"));
         }
 
         [Fact]
         public void Report_page_is_transformed_for_the_print_client_and_previewed_as_an_image()
         {
             long pid = SeedPayment();
-            long rid = Default(5);
+            long rid = Default(6);
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             string xml = c.Get("Report/getxml.ashx?ReportID=" + rid + "&KeyID=" + pid);
@@ -364,7 +364,7 @@ namespace Tests
             Assert.StartsWith("BM", c.Get("Report/GetPreview.aspx?ReportID=" + rid + "&KeyID=" + pid));
 
             // 签到页询问打印时，考勤号以预览读取的 KeyID 交给默认考勤单报表
-            Assert.Contains("GetPreview.aspx?ReportID=" + Default(6) + "&KeyID='+id", c.Get("Register/AddConsume.aspx"));
+            Assert.Contains("GetPreview.aspx?ReportID=" + Default(7) + "&KeyID='+id", c.Get("Register/AddConsume.aspx"));
 
             // 禁用的报表不出内容
             site.Sql("insert into Report (ReportName, DataSetID, Content, LockState) select ReportName, DataSetID, Content, 0 from Report where ReportID = " + rid);
@@ -374,7 +374,7 @@ namespace Tests
         [Fact]
         public void List_print_hands_the_report_url_to_the_print_client_through_its_protocol_link()
         {
-            long rid = Default(5);
+            long rid = Default(6);
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             // ReportControl 的链接经 __mt_ListPrint 打开 Photograph：载入后以 VerifyPlugins、__mt_Link 转到 cytania:// 地址
@@ -389,7 +389,7 @@ namespace Tests
         public void Receipt_list_prints_a_receipt_through_the_default_receipt_report()
         {
             long pid = SeedPayment();
-            long rid = Default(5);
+            long rid = Default(6);
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (7, '李四', 1, '总校', 1, 1, '2026-01-01')");
             site.Sql("update Payment set InsertTime = '2026-01-05 10:00:00', LockState = 1 where StudentID = 7");
             SiteClient c = new SiteClient(site);

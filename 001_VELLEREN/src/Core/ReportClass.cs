@@ -16,7 +16,7 @@ namespace VELLEREN
         #region 报表位置
 
         /// <summary>
-        /// 报表的位置（Report 表 Location 字段）
+        /// 报表的位置（Report 表 Location 字段）；4 为班级学员名单（Teacher/ClassStudents、Mobile/Class/ClassStudents 的报表链接）
         /// </summary>
         public enum ReportLocation
         {
@@ -35,31 +35,31 @@ namespace VELLEREN
             /// <summary>
             /// 消费单
             /// </summary>
-            消费单 = 4,
+            消费单 = 5,
             /// <summary>
             /// 充值单
             /// </summary>
-            充值单 = 5,
+            充值单 = 6,
             /// <summary>
             /// 考勤单
             /// </summary>
-            考勤单 = 6,
+            考勤单 = 7,
             /// <summary>
             /// 出入库单
             /// </summary>
-            出入库单 = 7,
+            出入库单 = 8,
             /// <summary>
             /// 领用单
             /// </summary>
-            领用单 = 8,
+            领用单 = 9,
             /// <summary>
             /// 调拨单
             /// </summary>
-            调拨单 = 9,
+            调拨单 = 10,
             /// <summary>
             /// 损溢单
             /// </summary>
-            损溢单 = 10
+            损溢单 = 11
         }
 
         #endregion
