@@ -63,6 +63,30 @@ namespace Tests
         {
             return Convert.ToDecimal(site.Sql(sql));
         }
+
+        /// <summary>
+        /// 前台开单（Register/PostSellBill）现金收款：classID 为 null 时买钢琴 10 课时、不选班（生成课时包），否则报这个班（开单选班）；返回消费明细编号
+        /// </summary>
+        private string DeskBill(SiteClient c, long sid, string classID)
+        {
+            c.Get("Register/PostSellBill.aspx?StudentID=" + sid + (classID == null ? "" : "&ClassID=" + classID));
+            var f = new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" }, { "ddlPayMethod", "1" }, { "ddlUser", "1" },
+                { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxBillID", Regex.Match(c.Body, "value=\"(\\d+)\" name=\"tbxBillID\"").Groups[1].Value }, { "__EVENTTARGET", "" } };
+            if (classID == null)
+            {
+                f["ddlProductType"] = "1$0";
+                f["tbxAmount"] = "1";
+                c.Post(new Dictionary<string, string>(f) { ["__EVENTTARGET"] = "ddlProductType" });
+                f["ddlProduct"] = "1";
+                c.Post(new Dictionary<string, string>(f) { ["__EVENTTARGET"] = "ddlProduct" });
+                f["tbxAmount"] = "10";
+                f["tbxUnitPrice"] = "100.00";
+                c.Post(new Dictionary<string, string>(f) { { "btnAddItem", "增 加" } });
+            }
+            f["tbxThenPaid"] = Regex.Match(c.Body, "value=\"([^\"]*)\"[^>]*name=\"tbxThenPaid\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string>(f) { { "btnPost", "确定支付" } });
+            return site.Sql("select max(BillItemID) from BillItem").ToString();
+        }
         #endregion
 
         [Fact]
@@ -421,19 +445,7 @@ namespace Tests
                 long seq = Convert.ToInt64(site.Sql("select ifnull(max(seq), 0) from sqlite_sequence where name in ('StuClass', 'StuCourse')"));
                 site.Sql("delete from sqlite_sequence where name in ('StuClass', 'StuCourse')");
                 site.Sql("insert into sqlite_sequence (name, seq) values ('StuCourse', " + seq + "), ('StuClass', " + (same ? seq : seq + 1) + ")");
-                c.Get("Register/PostSellBill.aspx?StudentID=" + sid);
-                var f = new Dictionary<string, string> { { "ddlPostSchool", "1" }, { "ddlProductType", "1$0" }, { "tbxAmount", "1" }, { "ddlDiscount", "10" }, { "ddlDiscountDecimal", "0" }, { "ddlPayMethod", "1" }, { "ddlUser", "1" },
-                    { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxBillID", Regex.Match(c.Body, "value=\"(\\d+)\" name=\"tbxBillID\"").Groups[1].Value }, { "__EVENTTARGET", "ddlProductType" } };
-                c.Post(f);
-                f["ddlProduct"] = "1";
-                f["__EVENTTARGET"] = "ddlProduct";
-                c.Post(f);
-                f["__EVENTTARGET"] = "";
-                f["tbxAmount"] = "10";
-                f["tbxUnitPrice"] = "100.00";
-                c.Post(new Dictionary<string, string>(f) { { "btnAddItem", "增 加" } });
-                f["tbxThenPaid"] = Regex.Match(c.Body, "value=\"([^\"]*)\"[^>]*name=\"tbxThenPaid\"").Groups[1].Value;
-                c.Post(new Dictionary<string, string>(f) { { "btnPost", "确定支付" } });
+                DeskBill(c, sid, null);
                 long pkg = (long)site.Sql("select StuCourseID from StuCourse where StudentID = " + sid);
                 string item = site.Sql("select BillItemID from StuCourse where StuCourseID = " + pkg).ToString();
 
@@ -461,6 +473,28 @@ namespace Tests
                 c.Post(new Dictionary<string, string> { { "tbxLessons", "9" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "退课时" } });
                 Assert.Equal("0|1400", site.Sql("select (Lessons - ConsumeLessons + BackLessons) || '|' || (select AvailableMoney from Student where StudentID = " + sid + ") from StuCourse where StuCourseID = " + pkg));
             }
+        }
+
+        [Fact]
+        public void Course_bought_without_a_class_and_renewing_a_class_on_the_phone_is_paid_for_once()
+        {
+            // 前台开单报钢琴班（12 课时，课时包归选班）→ 前台再买钢琴 10 课时（不选班，生成课时包）→ 手机选班方式「老学员会员卡续费」以它续报钢琴班
+            site.Sql("update Class set PlanCount = 100 where ClassID = 20260201");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            long sid = NewStudent("手机续报生", 5000);
+            DeskBill(c, sid, "20260201");
+            long stuClassID = (long)site.Sql("select StuClassID from StuClass where StudentID = " + sid);
+            string item = DeskBill(c, sid, null);
+            c.Get("Mobile/Register/SelectClassMode.aspx?StudentID=" + sid + "&ProductID=1&BillItemID=" + item);
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "lbn00" }, { "__EVENTARGUMENT", "" } });
+            var f = new Dictionary<string, string> { { "ddlClass", Regex.Match(c.Body, "value=\"(20260201\\$" + stuClassID + "\\$\\d+)\"").Groups[1].Value }, { "ddlScState", "True" }, { "ddlContinueReg", "2" }, { "ddlUser", "1" } };
+            c.Post(new Dictionary<string, string>(f) { { "__EVENTTARGET", "ddlClass" } });
+            c.Post(new Dictionary<string, string>(f) { { "EditQuantifiedCol1$colExpiryDate", "" }, { "btnSubmit", "保 存" } });
+            // 课时包归此选班、只供本班，明细仍记课时包，选班课时为两个课时包的，最近消费明细不改：别的班不再列出它，退班不再按单据退这笔钱
+            Assert.Equal("22|0|" + stuClassID + "|0|1", site.Sql("select cast(StuClass.Lessons as int) || '|' || LastBillItemID || '|' || StuCourse.StuClassID || '|' || UseScope || '|' || (ServiceID = StuCourse.StuCourseID) from StuClass, StuCourse, BillItem where StuClass.StuClassID = " + stuClassID + " and StuCourse.BillItemID = " + item + " and BillItem.BillItemID = " + item));
+            Assert.DoesNotContain("余课", c.Get("Register/PostStuClass.aspx?StudentID=" + sid + "&ProductID=1&BillItemID=" + item));
+            Assert.Matches("value=\"0\"[^>]*name=\"tbxIntoAccount\"", c.Get("Affairs/PostChange.aspx?StuClassID=" + stuClassID));
         }
 
         [Fact]

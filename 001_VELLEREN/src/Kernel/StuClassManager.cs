@@ -1009,31 +1009,31 @@ namespace VELLEREN.Kernel
 
         /// <summary>
         /// 以一笔消费明细续报已有的选班（转班转回原班时也用它）：选班回到正常态（1）并重计班级人数，课时加上 Lessons，有效期改为 ExpiryDate（DBNull 时不改），续报标记记为 ContinueReg，
-        /// 最近消费明细记为 BillItemID 且该明细记为服务于此选班；SyncTime 记为选班的 SyncClassTime，为 1 时一对一班级的结课日期同步为此有效期
+        /// 最近消费明细记为 BillItemID 且该明细记为服务于此选班；SyncTime 记为选班的 SyncClassTime，为 1 时一对一班级的结课日期同步为此有效期。
+        /// 明细已生成课时包（前台买课不选班）时同开单续报（StuBuyManager.AddClass）：课时包归此选班，选班按课时包重算，明细仍记课时包，最近消费明细不改
         /// </summary>
         public static bool ReStuClassTran(int ContinueReg, decimal Lessons, object ExpiryDate, int SyncTime, int StuClassID, int BillItemID)
         {
             return db.RunTran(Comm =>
             {
-                DataTable dt = pi.db.getDT(Comm, "Select ClassID, StudentID from StuClass where StuClassID = @StuClassID", false, true,
+                DataTable dt = pi.db.getDT(Comm, "Select ClassID, StudentID, ClassName from StuClass where StuClassID = @StuClassID", false, true,
                     pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
                 if (dt.Rows.Count == 0)
                     ErrorManger.Throw(string.Format("选班号为{0}的选班不存在。", StuClassID));
                 bool expiry = ExpiryDate != null && !Convert.IsDBNull(ExpiryDate);
+                int StuCourseID = db.StuClass.BillItemStuCourseID(Comm, BillItemID);
                 List<OleDbParameter> ps = new List<OleDbParameter>();
                 ps.Add(pi.db.Param("@Lessons", OleDbType.Currency, Lessons));
                 ps.Add(pi.db.Param("@ContinueReg", OleDbType.Integer, ContinueReg));
-                ps.Add(pi.db.Param("@LastBillItemID", OleDbType.Integer, BillItemID));
+                if (StuCourseID == 0) ps.Add(pi.db.Param("@LastBillItemID", OleDbType.Integer, BillItemID));
                 ps.Add(pi.db.Param("@SyncClassTime", OleDbType.Integer, SyncTime));
                 if (expiry) ps.Add(pi.db.Param("@ExpiryDate", OleDbType.DBTimeStamp, ExpiryDate));
                 ps.Add(pi.db.Param("@StuClassID", OleDbType.Integer, StuClassID));
-                pi.db.exc(Comm, "Update StuClass set Lessons = Lessons + @Lessons, ContinueReg = @ContinueReg, LastBillItemID = @LastBillItemID, SyncClassTime = @SyncClassTime, ScStateID = 1"
+                pi.db.exc(Comm, "Update StuClass set Lessons = Lessons + @Lessons, ContinueReg = @ContinueReg" + (StuCourseID > 0 ? "" : ", LastBillItemID = @LastBillItemID") + ", SyncClassTime = @SyncClassTime, ScStateID = 1"
                     + (expiry ? ", ExpiryDate = @ExpiryDate" : "") + " where StuClassID = @StuClassID", true, ps.ToArray());
                 ProgressManager.Recount_ClassStuCount(Comm, (int)dt.Rows[0]["ClassID"]);
                 ProgressManager.Recount_StuClassCount(Comm, (int)dt.Rows[0]["StudentID"]);
-                if (BillItemID > 0)
-                    pi.db.exc(Comm, "Update BillItem set ServiceID = @ServiceID, ServiceState = 1 where BillItemID = @BillItemID", true,
-                        pi.db.Param("@ServiceID", OleDbType.Integer, StuClassID), pi.db.Param("@BillItemID", OleDbType.Integer, BillItemID));
+                db.StuClass.ServeStuClass(Comm, BillItemID, StuCourseID, StuClassID, dt.Rows[0]["ClassName"].ToString());
                 if (expiry)
                     db.StuClass.SyncClass(Comm, (int)dt.Rows[0]["ClassID"], 0, ExpiryDate, 0, SyncTime);
                 return true;

@@ -186,7 +186,7 @@ namespace VELLEREN
                     string StudentName = GetValue(Comm, "Student", "StudentName", "StudentID", StudentID).ToString();
                     decimal UnitPrice = BillItemID > 0 ? Convert.ToDecimal(getValue(Comm, "Select UnitPrice from BillItem where BillItemID = @BillItemID", true, Param("@BillItemID", OleDbType.Integer, BillItemID)) ?? 0m) : 0m;
                     // 明细已生成课时包（前台买课不选班）：同开单选班（StuBuyManager.AddClass），选班以这个课时包上课，明细仍记课时包，选班不记消费明细
-                    int StuCourseID = BillItemID > 0 ? getInt(Comm, "Select StuCourseID from StuCourse where BillItemID = @BillItemID", true, Param("@BillItemID", OleDbType.Integer, BillItemID)) : 0;
+                    int StuCourseID = BillItemStuCourseID(Comm, BillItemID);
                     exc(Comm, "Insert into StuClass(StuCourseID, StudentID, StudentName, UnitPrice, ClassID, ClassName, DateAndTime, ExpiryDate, QType, Lessons, CourseProgress, ScStateID, ContinueReg, LastBillItemID, Remark, SchoolID, SchoolName, PostSchoolID, PostSchoolName, UserID, TrueName, SyncClassLessons, SyncClassTime)" +
                         "values(@StuCourseID, @StudentID, @StudentName, @UnitPrice, @ClassID, @ClassName, @DateAndTime, @ExpiryDate, @QType, @Lessons, @CourseProgress, @ScStateID, @ContinueReg, @LastBillItemID, @Remark, @SchoolID, @SchoolName, @PostSchoolID, @PostSchoolName, @UserID, @TrueName, @SyncClassLessons, @SyncClassTime)", true,
                         Param("@StuCourseID", OleDbType.Integer, StuCourseID),
@@ -213,23 +213,39 @@ namespace VELLEREN
                         Param("@SyncClassLessons", OleDbType.Integer, SyncLessons),
                         Param("@SyncClassTime", OleDbType.Integer, SyncTime));
                     int StuClassID = GetMaxID(Comm, "StuClass", "StuClassID");
-                    if (StuCourseID > 0)
-                    {
-                        // 课时包归本选班、只供本班（本班课程），选班的课时、单价、到期日按课时包重算
-                        exc(Comm, "Update StuCourse set StuClassID = @StuClassID, ClassName = @ClassName, UseScope = @UseScope where StuCourseID = @StuCourseID", true,
-                            Param("@StuClassID", OleDbType.Integer, StuClassID), Param("@ClassName", OleDbType.VarWChar, 100, ClassName),
-                            Param("@UseScope", OleDbType.Integer, (int)StuCourseScope.本班课程), Param("@StuCourseID", OleDbType.Integer, StuCourseID));
-                        StuCourseManager.Refresh_StuClassCourse(Comm, StuClassID);
-                    }
-                    else if (BillItemID > 0)
-                        exc(Comm, "Update BillItem set ServiceID = @ServiceID, ServiceState = 1 where BillItemID = @BillItemID", true,
-                            Param("@ServiceID", OleDbType.Integer, StuClassID), Param("@BillItemID", OleDbType.Integer, BillItemID));
+                    ServeStuClass(Comm, BillItemID, StuCourseID, StuClassID, ClassName);
                     SyncClass(Comm, ClassID, Lessons, ExpiryDate, SyncLessons, SyncTime);
                     ProgressManager.Recount_ClassStuCount(Comm, ClassID);
                     ProgressManager.Recount_StuClassCount(Comm, StudentID);
                     ProgressManager.Recount_LastClassName(Comm, StudentID);
                     return StuClassID;
                 });
+            }
+
+            /// <summary>
+            /// 消费明细生成的课时包（前台买课不选班时生成）的编号，没有为 0
+            /// </summary>
+            internal static int BillItemStuCourseID(OleDbCommand Comm, int BillItemID)
+            {
+                return BillItemID > 0 ? getInt(Comm, "Select StuCourseID from StuCourse where BillItemID = @BillItemID", true, Param("@BillItemID", OleDbType.Integer, BillItemID)) : 0;
+            }
+
+            /// <summary>
+            /// 消费明细服务于选班：明细已生成课时包 StuCourseID 时，课时包归此选班、只供本班（本班课程），选班的课时、单价、到期日按课时包重算，明细仍记课时包；
+            /// 否则明细记为服务于此选班
+            /// </summary>
+            internal static void ServeStuClass(OleDbCommand Comm, int BillItemID, int StuCourseID, int StuClassID, string ClassName)
+            {
+                if (StuCourseID > 0)
+                {
+                    exc(Comm, "Update StuCourse set StuClassID = @StuClassID, ClassName = @ClassName, UseScope = @UseScope where StuCourseID = @StuCourseID", true,
+                        Param("@StuClassID", OleDbType.Integer, StuClassID), Param("@ClassName", OleDbType.VarWChar, 100, ClassName),
+                        Param("@UseScope", OleDbType.Integer, (int)StuCourseScope.本班课程), Param("@StuCourseID", OleDbType.Integer, StuCourseID));
+                    StuCourseManager.Refresh_StuClassCourse(Comm, StuClassID);
+                }
+                else if (BillItemID > 0)
+                    exc(Comm, "Update BillItem set ServiceID = @ServiceID, ServiceState = 1 where BillItemID = @BillItemID", true,
+                        Param("@ServiceID", OleDbType.Integer, StuClassID), Param("@BillItemID", OleDbType.Integer, BillItemID));
             }
 
             /// <summary>
