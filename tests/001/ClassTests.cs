@@ -599,9 +599,7 @@ namespace Tests
             c.Get("Class/LessonTable.aspx?SchoolID=1&DateAndTime=2026-09-09");
             c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxDateAndTime", "2026-09-09" }, { "ddlWeekStart", "2" }, { "btnExportExcel", "导出 Excel" } });
             // 导出的工作簿先存到站点 Temp 目录：“本次课时”为 1.5，不取整
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "001_VELLEREN"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            using (FileStream f = File.OpenRead(Path.Combine(dir, "001_VELLEREN", "src", "Temp", "LessonTable.xls")))
+            using (FileStream f = File.OpenRead(SiteFixture.Src("Temp", "LessonTable.xls")))
             {
                 NPOI.SS.UserModel.IRow row = new NPOI.HSSF.UserModel.HSSFWorkbook(f).GetSheetAt(0).GetRow(1);
                 Assert.Equal("半课", row.GetCell(4).StringCellValue);
@@ -617,9 +615,7 @@ namespace Tests
             c.Get("Class/LessonTable.aspx?SchoolID=1&DateAndTime=2031-03-05");
             c.Post(new Dictionary<string, string> { { "ddlSchool", "1" }, { "tbxDateAndTime", "2031-03-05" }, { "ddlWeekStart", "2" }, { "btnExportExcel", "导出 Excel" } });
             // 页面给的列宽 54 是磅（查询页导出模板的 ss:DefaultColumnWidth），约 10 个字符宽，不是 54 个字符
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "001_VELLEREN"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            using (FileStream f = File.OpenRead(Path.Combine(dir, "001_VELLEREN", "src", "Temp", "LessonTable.xls")))
+            using (FileStream f = File.OpenRead(SiteFixture.Src("Temp", "LessonTable.xls")))
             {
                 Assert.InRange(new NPOI.HSSF.UserModel.HSSFWorkbook(f).GetSheetAt(0).GetColumnWidth(2), 9 * 256, 11 * 256);
             }

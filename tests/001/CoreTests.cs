@@ -34,7 +34,7 @@ namespace Tests
             string dir = Path.Combine(Path.GetTempPath(), "db-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("SqliteDataPath", dir);
-            string appData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "001_VELLEREN", "src", "App_Data");
+            string appData = SiteFixture.Src("App_Data");
             string[] files = Directory.GetFiles(appData, "*.sql");
             Array.Sort(files, StringComparer.Ordinal);
             foreach (string f in files)

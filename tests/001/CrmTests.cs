@@ -327,7 +327,7 @@ namespace Tests
             Assert.Contains("入学照片", body);
 
             string path = (string)site.Sql("select FilePath from StuFiles where StudentID = " + stu);
-            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "001_VELLEREN", "src") + path;
+            string file = SiteFixture.Src() + path;
             try
             {
                 // 图片按 ImageUpload 缩到 1440 宽以内再存

@@ -200,9 +200,7 @@ namespace Tests
             Assert.DoesNotContain("ChartText", c.Body);
             c.Post(new Dictionary<string, string>(cols) { { "ddlChartType", "10" }, { "btnExportExcel", "导出 Excel" } });
             // 导出的首行与表格的列一样，止于“剩余学费”，不带画图用的 ChartText、ChartValue
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!System.IO.Directory.Exists(System.IO.Path.Combine(dir, "001_VELLEREN"))) dir = System.IO.Path.GetDirectoryName(dir.TrimEnd('/'));
-            using (System.IO.FileStream f = System.IO.File.OpenRead(System.IO.Path.Combine(dir, "001_VELLEREN", "src", "Temp", "Search_bl_1.xls")))
+            using (System.IO.FileStream f = System.IO.File.OpenRead(SiteFixture.Src("Temp", "Search_bl_1.xls")))
             {
                 NPOI.SS.UserModel.IRow head = new NPOI.HSSF.UserModel.HSSFWorkbook(f).GetSheetAt(0).GetRow(0);
                 Assert.Equal(8, head.LastCellNum);

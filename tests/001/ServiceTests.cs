@@ -58,9 +58,7 @@ namespace Tests
 
         internal static string WebConfigPath()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "001_VELLEREN", "start.sh"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            return Path.Combine(dir, "001_VELLEREN", "src", "Web.config");
+            return SiteFixture.Src("Web.config");
         }
 
         /// <summary>

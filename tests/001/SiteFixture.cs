@@ -24,9 +24,7 @@ namespace Tests
 
         public SiteFixture()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "001_VELLEREN", "start.sh"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            script = Path.Combine(dir, "001_VELLEREN", "start.sh");
+            script = Path.Combine(Src(), "..", "start.sh");
             TcpListener l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
             Port = ((IPEndPoint)l.LocalEndpoint).Port;
@@ -54,6 +52,16 @@ namespace Tests
                 }
                 System.Threading.Thread.Sleep(1000);
             }
+        }
+
+        /// <summary>
+        /// 站点根目录 001_VELLEREN/src 下的路径（导出的工作簿、上传的文件、Web.config、建库的 SQL）
+        /// </summary>
+        public static string Src(params string[] path)
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "001_VELLEREN", "start.sh"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            return Path.Combine(Path.Combine(dir, "001_VELLEREN", "src"), Path.Combine(path));
         }
 
         /// <summary>
