@@ -52,10 +52,7 @@ INSERT INTO Report (ReportName, Location, IsDefault, DataSetID, DataSetName, Con
 <text x="0" y="26mm">班级：<xsl:value-of select="$a/ClassName"/></text><text x="100mm" y="26mm">课时：<xsl:value-of select="$a/Lessons"/></text>
 <text x="0" y="33mm">金额：<xsl:value-of select="format-number($a/Price, ''0.00'')"/></text>
 </body></html></xsl:template></xsl:stylesheet>', 0, N'', 1);
-
--- 默认单据报表：出入库单、领用单、调拨单、损溢单
--- 各列表的“打印”（Commodity/InBatch.aspx、OutBatch.aspx、UseCommodity.aspx、TuneOutList.aspx、Scrapped.aspx）以单号为 @KeyID
--- 打开该位置的默认报表；出入库单的数据集先取单（Table），再取明细（Table1）。报表以数据集名找到数据集。
+-- 出入库单（Batch 与明细 BatchItem）、领用单、调拨单、损溢单（Commodity/InBatch、OutBatch、UseCommodity、TuneOutList、Scrapped 的“打印”）
 INSERT INTO DataSet (DataSetName, ParamName, ParamType, Content, Remark, Orders, LockState) VALUES (N'出入库单', N'@KeyID', 1,
     N'Select * from Batch where BatchID = @KeyID; Select BatchItem.CommodityName, StoCommodity.StoreroomName, BatchItem.PurchasePrice, BatchItem.Amount, BatchItem.UnitName, (BatchItem.PurchasePrice * BatchItem.Amount) as TotalPrice from BatchItem inner join StoCommodity on BatchItem.StoCommodityID = StoCommodity.StoCommodityID where BatchItem.BatchID = @KeyID order by BatchItem.BatchItemID',
     N'入库单与退货单及其明细', 7, 1);
