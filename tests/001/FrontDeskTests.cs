@@ -229,8 +229,16 @@ namespace Tests
             Assert.Contains("余：8", c.Get("Register/StuCourse.aspx?StudentID=" + sid));
             Assert.Contains("共享", c.Body);
             c.Get("Register/BackLessons.aspx?StuCourseID=" + pkg);
-            Exception ex = Assert.ThrowsAny<Exception>(() => c.Post(new Dictionary<string, string> { { "tbxLessons", "9" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "退课时" } }));
-            Assert.Contains("课时超出总量", ex.Message);
+            // 不受理时转到产品的出错页：报出原因，不给“发送”错误报告，不记退款
+            Assert.ThrowsAny<Exception>(() => c.Post(new Dictionary<string, string> { { "tbxLessons", "9" }, { "ddlPostSchool", "1" }, { "ddlUser", "1" }, { "btnPost", "退课时" } }));
+            Assert.EndsWith("/Error.aspx", c.Url);
+            Assert.Contains("课时超出总量", c.Body);
+            Assert.DoesNotContain("StuCourseManager", c.Body);
+            Assert.DoesNotContain("btnSendBUG", c.Body);
+            Assert.Equal(1L, site.Sql("select count(*) from BackLessons where StuCourseID = " + pkg));
+            // 之后打开不存在的页面，出错页只报找不到文件
+            Assert.Contains("找不到文件：/Register/NoSuch.aspx", Assert.ThrowsAny<Exception>(() => c.Get("Register/NoSuch.aspx")).Message);
+            Assert.DoesNotContain("课时超出总量", c.Body);
         }
 
         [Fact]

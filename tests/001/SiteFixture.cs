@@ -233,6 +233,8 @@ namespace Tests
                         Url = uri.ToString();
                         Body = r.ReadToEnd();
                         if ((int)res.StatusCode >= 500) throw new Exception(uri + " 服务器错误：" + Body);
+                        // 出错、不受理与找不到的页面转到的出错页（不是 Text、code 的提示）同样抛出
+                        if (uri.AbsolutePath.EndsWith("/error.aspx", StringComparison.OrdinalIgnoreCase) && !Regex.IsMatch(uri.Query, "[?&](text|code)=", RegexOptions.IgnoreCase)) throw new Exception(uri + " 出错页：" + Body);
                         return Body;
                     }
                 }

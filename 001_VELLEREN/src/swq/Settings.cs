@@ -215,15 +215,16 @@ namespace VELLEREN
 
         static Exception lastError;
         /// <summary>
-        /// 最近一次未处理的异常，供错误页显示（有会话时按用户保存）
+        /// 最近一次未处理的异常，供错误页显示（有会话时按用户保存）；读出即取走，之后的错误页（如找不到文件）不再显示它
         /// </summary>
         public static Exception LastError
         {
             get
             {
                 HttpContext context = HttpContext.Current;
-                if (context != null && context.Session != null) return context.Session["LastError" + Partition] as Exception;
-                return lastError;
+                Exception error = context != null && context.Session != null ? context.Session["LastError" + Partition] as Exception : lastError;
+                LastError = null;
+                return error;
             }
             set
             {

@@ -391,13 +391,13 @@ namespace VELLEREN
             }
 
             /// <summary>
-            /// 写入异常日志，并返回写入的内容（错误页用作问题报告）
+            /// 写入异常日志；错误页把返回的文字接在提示之后，日志的内容只在日志中
             /// </summary>
             public static string SetLog(string userName, int userID, string ip, string url, Exception exception)
             {
                 string text = string.Format("用户：{0}({1})\r\nIP：{2}\r\n地址：{3}\r\n{4}", userName, userID, ip, url, exception);
                 SetLog(text);
-                return text;
+                return "";
             }
             #endregion
         }
