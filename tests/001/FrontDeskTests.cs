@@ -237,7 +237,7 @@ namespace Tests
             Assert.DoesNotContain("btnSendBUG", c.Body);
             Assert.Equal(1L, site.Sql("select count(*) from BackLessons where StuCourseID = " + pkg));
             // 之后打开不存在的页面，出错页只报找不到文件
-            Assert.Contains("找不到文件：/Register/NoSuch.aspx", Assert.ThrowsAny<Exception>(() => c.Get("Register/NoSuch.aspx")).Message);
+            Assert.Contains("找不到文件：/Register/NoSuch.aspx", c.Get("Register/NoSuch.aspx"));
             Assert.DoesNotContain("课时超出总量", c.Body);
         }
 

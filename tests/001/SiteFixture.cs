@@ -233,8 +233,8 @@ namespace Tests
                         Url = uri.ToString();
                         Body = r.ReadToEnd();
                         if ((int)res.StatusCode >= 500) throw new Exception(uri + " 服务器错误：" + Body);
-                        // 出错、不受理与找不到的页面转到的出错页（不是 Text、code 的提示）同样抛出
-                        if (uri.AbsolutePath.EndsWith("/error.aspx", StringComparison.OrdinalIgnoreCase) && !Regex.IsMatch(uri.Query, "[?&](text|code)=", RegexOptions.IgnoreCase)) throw new Exception(uri + " 出错页：" + Body);
+                        // 出错与不受理时转到的出错页同样抛出（Text、code 的提示与找不到文件不算）
+                        if (uri.AbsolutePath.EndsWith("/error.aspx", StringComparison.OrdinalIgnoreCase) && !Regex.IsMatch(uri.Query, "[?&](text|code|aspxerrorpath)=", RegexOptions.IgnoreCase)) throw new Exception(uri + " 出错页：" + Body);
                         return Body;
                     }
                 }
