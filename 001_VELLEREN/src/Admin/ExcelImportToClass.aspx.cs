@@ -311,6 +311,10 @@ namespace VELLEREN.Admin
                         {
                             dt1.Columns.Remove(cn);
                         }
+                        foreach (string cn in removeColumnNames)
+                        {
+                            dt1.Columns.Remove(cn);
+                        }
                         dt1.AcceptChanges();
 
                         //开始事务模式的导入
