@@ -186,6 +186,22 @@ namespace VELLEREN.Admin
                 }
 
             }
+            if (dt1.Columns.Contains("单价"))
+            {
+                if (dt1.Columns["单价"].DataType.Name == "String")
+                {
+                    Where += swq.Data.Or(Where) + "单价 like '-%'";
+                }
+                else
+                {
+                    Where += swq.Data.Or(Where) + "单价 < 0";
+                }
+            }
+            // A text 每课时分钟数 column is checked row by row before the import.
+            if (dt1.Columns["每课时分钟数"].DataType.Name != "String")
+            {
+                Where += swq.Data.Or(Where) + "每课时分钟数 is null";
+            }
             // The result holds only rows with an empty course name or a rule violation.
             Where = @"SELECT * FROM [" + sheetName + @"] where  课程名称 = '' or 课程名称 is null " +
                 (string.IsNullOrEmpty(Where) ? "" : " or " + Where);
@@ -264,7 +280,30 @@ namespace VELLEREN.Admin
                         {
                             dt1.Columns.Remove(cn);
                         }
+                        foreach (string cn in removeColumnNames)
+                        {
+                            dt1.Columns.Remove(cn);
+                        }
                         dt1.AcceptChanges();
+
+                        // Rows whose text 每课时分钟数 is not a number are shown as invalid, not
+                        // imported.
+                        DataTable dtBad = dt1.Clone();
+                        foreach (DataRow dr in dt1.Rows)
+                        {
+                            if (dt1.Columns["每课时分钟数"].DataType.Name == "String" && !legit("每课时分钟数", dr["每课时分钟数"].ToString()).Return)
+                            {
+                                dtBad.ImportRow(dr);
+                            }
+                        }
+                        if (dtBad.Rows.Count > 0)
+                        {
+                            labMsg.Text = string.Format(@"发现不合法数据{0}条，请处理后重试。", dtBad.Rows.Count);
+                            GridView1.DataSource = dtBad;
+                            GridView1.DataBind();
+                            Application.UnLock();
+                            return;
+                        }
 
                         // The returned count is reported as repeated rows that were left out, e.g.
                         // 50 rows with i = 3 gives 47 imported.
