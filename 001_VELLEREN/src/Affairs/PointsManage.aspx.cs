@@ -89,6 +89,11 @@ namespace VELLEREN.Affairs
         }
         protected void GridView1_RowUpdating(object sender, GridViewUpdateEventArgs e)
         {
+            if (!IsPurview(0, (int)ViewState["SchoolID"]))
+            {
+                e.Cancel = true;
+                return;
+            }
             GridViewRow row = GridView1.Rows[e.RowIndex];
             int PointsID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
             TextBox tbxPoints = (TextBox)row.FindControl("tbxPoints");
@@ -108,6 +113,11 @@ namespace VELLEREN.Affairs
         }
         protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
+            if (!IsPurview(0, (int)ViewState["SchoolID"]))
+            {
+                e.Cancel = true;
+                return;
+            }
             int PointsID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
             if (db.StuPoints.DeleteStuPointsTran(PointsID))
             {
