@@ -243,8 +243,8 @@ namespace VELLEREN.Affairs
             decimal Lessons = swq.Tools.GetDecimal(QuantifiedCol1.LessonValue);
             decimal IntoAccount = swq.Tools.GetDecimal(tbxIntoAccount.Text);
 
-            decimal StuClassMondy = db.Change.GetStuClassMoney(int.Parse(ddlStuClass.SelectedValue));
-            decimal StuClassLessons = db.Change.GetStuClassLessons(int.Parse(ddlStuClass.SelectedValue));
+            decimal StuClassMondy = db.Change.GetStuClassMoney(swq.Tools.GetInt(ddlStuClass.SelectedValue, 0));
+            decimal StuClassLessons = db.Change.GetStuClassLessons(swq.Tools.GetInt(ddlStuClass.SelectedValue, 0));
 
             Message msg = new Message();
 
