@@ -10,17 +10,25 @@ namespace VELLEREN
     public class AsyncDataClock : System.Web.UI.Page
     {
         /// <summary>
-        /// Every page instance creates and starts a new timer and overwrites the static field, so
-        /// earlier timers keep running.
+        /// The first page instance creates and starts the shared timer; later instances reuse it
+        /// while it exists.
         /// </summary>
         public AsyncDataClock()
         {
-            Timer = new System.Timers.Timer();
-            Timer.Elapsed += Timer_Elapsed;
-            Timer.Interval = 5000D; //毫秒
-            Timer.AutoReset = true;  //重复计时
-            Timer.Start();
+            lock (TimerLock)
+            {
+                if (Timer == null)
+                {
+                    Timer = new System.Timers.Timer();
+                    Timer.Elapsed += Timer_Elapsed;
+                    Timer.Interval = 5000D; //毫秒
+                    Timer.AutoReset = true;  //重复计时
+                    Timer.Start();
+                }
+            }
         }
+        private static readonly object TimerLock = new object();
+        private static int running = 0;
         public static int errorcount = 0;
         public static int count = 0;
         public static System.Timers.Timer Timer;
@@ -31,13 +39,20 @@ namespace VELLEREN
                 count++;
                 try
                 {
-                    if (swq.Cache.ExistAsynData)
+                    if (swq.Cache.ExistAsynData && System.Threading.Interlocked.CompareExchange(ref running, 1, 0) == 0)
                     {
-                        // Stopping the timer while a batch runs keeps the next tick from starting
-                        // a second overlapping batch.
-                        Timer.Stop();
-                        Call();
-                        Timer.Start();
+                        try
+                        {
+                            // Stopping the timer while a batch runs keeps the next tick from starting
+                            // a second overlapping batch.
+                            Timer.Stop();
+                            Call();
+                            Timer.Start();
+                        }
+                        finally
+                        {
+                            System.Threading.Interlocked.Exchange(ref running, 0);
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -50,10 +65,17 @@ namespace VELLEREN
             }
             else
             {
-                // When the switch is off the shared timer is disposed and never restarts for this
-                // instance.
-                Timer.Close();
-                Timer.Dispose();
+                // When the switch is off the shared timer is disposed and cleared, so the next page
+                // instance starts a new one.
+                lock (TimerLock)
+                {
+                    if (Timer != null)
+                    {
+                        Timer.Close();
+                        Timer.Dispose();
+                        Timer = null;
+                    }
+                }
             }
         }
 
