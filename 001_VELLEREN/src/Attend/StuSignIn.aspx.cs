@@ -307,6 +307,11 @@ namespace VELLEREN.Attend
 
         protected void GridView1_RowUpdating(object sender, GridViewUpdateEventArgs e)
         {
+            if (!IsPurview(0, 0, null, Purviews.教务_考勤专员_编辑学员考勤))
+            {
+                e.Cancel = true;
+                return;
+            }
             GridViewRow row = GridView1.Rows[e.RowIndex];
             // DataKeys indices are AttendID [0], StuClassID [1] and LessonTimeID [2]. They must
             // follow the grid's DataKeyNames order.
@@ -362,6 +367,11 @@ namespace VELLEREN.Attend
 
         protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
+            if (!IsPurview(0, 0, null, Purviews.教务_考勤专员_删除学员考勤))
+            {
+                e.Cancel = true;
+                return;
+            }
             // Rows with no attendance carry DBNull here, so delete does nothing for them.
             object attendID = GridView1.DataKeys[e.RowIndex][0];
             if (attendID is int)
