@@ -538,7 +538,7 @@ namespace VELLEREN
                             db.Bill.GetMaxBillID(
                             int.Parse(cDateTime.Now.ToString("yyyyMMdd")),
                             long.Parse(cDateTime.Now.ToString("yyyyMMdd") + "000000")) + 1,
-                            StudentID, cDateTime.Now.ToString(), cPrice, Fav, intoAccount, "自动处理", SchoolID, SchoolName,
+                            StudentID, cDateTime.Now.ToString(), UnitID == 2 ? cPrice : intoAccount, Fav, intoAccount, "自动处理", SchoolID, SchoolName,
                             UserID,
                             TrueName,
                                 false,
