@@ -341,6 +341,12 @@ namespace VELLEREN.Class
         protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
             int LessonDegreeID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
+            bool Purview_Create = IsPurview(Purviews.教务_教务_排课管理);
+            if (!Purview_Create)
+            {
+                int state = Convert.ToInt32(db.GetValue("LessonDegree", "LeStateID", "LessonDegreeID", LessonDegreeID));
+                CallPurview(0, 0, null, state == 0 ? Purviews.教务_排课专员_删除未上课排课 : Purviews.教务_排课专员_删除已上课排课);
+            }
             db.LessonDegree.DeleteLessonDegreeTran(int.Parse(Request.QueryString["ClassID"]), LessonDegreeID);
             Bind();
         }
