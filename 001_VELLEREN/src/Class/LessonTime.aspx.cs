@@ -505,6 +505,9 @@ namespace VELLEREN.Class
         {
             int LessonTimeID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
 
+            int k = Convert.ToInt32(db.GetValue("LessonTime", "LeStateID", "LessonTimeID", LessonTimeID));
+            CallPurview(0, 0, null, k == 0 ? Purviews.教务_排课专员_删除未上课排课 : Purviews.教务_排课专员_删除已上课排课);
+
             Kernel.LesssonTimeManager.DeleteLessonTimeTran(int.Parse(Request.QueryString["ClassID"]), LessonTimeID);
 
             Bind();
