@@ -189,6 +189,11 @@ namespace VELLEREN.Class
 				// Input is a start and end time joined by "~", such as "8:00~8:45": time[0] is the
 				// start and time[1] the end.
 				string[] time = tbxPeriodTimeName.Text.Trim().Split(new char[]{'~'});
+				if (time.Length < 2)
+				{
+					Message.Show(Rs.Messages.非法的日期或时间格式);
+					return;
+				}
 				bool ok = db.PeriodTime.InsertPeriodTime(swq.Tools.ToDBC(swq.Tools.PadTime(time[0])), swq.Tools.ToDBC(swq.Tools.PadTime(time[1])), swq.Tools.GetInt(ddlGroupType.SelectedValue));
 				if (ok)
 				{
