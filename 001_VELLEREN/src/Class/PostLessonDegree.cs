@@ -230,8 +230,13 @@ namespace VELLEREN.Class
         protected void ddlLessons_SelectedIndexChanged(object sender, EventArgs e)
         {
             // The end time is the start plus lessons times lesson length, e.g. 09:00 + 2 × 45 min
-            // = 10:30; an empty or bad date or time makes DateTime.Parse throw.
-            DateTime end = DateTime.Parse(tbxStartDate.Text + " " + tbxStartTime.Text).AddMinutes(int.Parse(ddlLessons.SelectedValue) * Convert.ToInt32(ClassInfo["LessonMinute"]));
+            // = 10:30; an empty or bad date or time leaves the end time as it is.
+            DateTime start;
+            if (!DateTime.TryParse(tbxStartDate.Text + " " + tbxStartTime.Text, out start))
+            {
+                return;
+            }
+            DateTime end = start.AddMinutes(int.Parse(ddlLessons.SelectedValue) * Convert.ToInt32(ClassInfo["LessonMinute"]));
             tbxEndTime.Text = end.ToString("HH:mm");
         }
 
