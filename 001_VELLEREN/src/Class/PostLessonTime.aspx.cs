@@ -127,6 +127,10 @@ namespace VELLEREN.Class {
                 } else {
                     #region 编辑
                     DataTable dtLessonTime = db.LessonTime.GetLessonTime(seltevio.Tools.GetInt(Request.QueryString["LessonTimeID"]));
+                    if (seltevio.Tools.GetInt(dtLessonTime.Rows[0]["ClassID"]) != (int)ClassInfo["ClassID"]) {
+                        Message.Show("非法排课。", MessageMode.Redirect);
+                        return;
+                    }
 
                     tbxSubject.Text = dtLessonTime.Rows[0]["Subject"].ToString();
                     tbxStartDate.Text = ((DateTime)dtLessonTime.Rows[0]["StartDate"]).ToShortDateString();
@@ -267,15 +271,19 @@ namespace VELLEREN.Class {
             }
 
             //排课时间锁：
-            if (!db.TimeLock.CallAddLessonTimeLock(DateTime.Parse(tbxStartDate.Text))) {
+            DateTime dtStartDate;
+            if (!DateTime.TryParse(tbxStartDate.Text, out dtStartDate)) {
+                ms.Add("请录入正确的上课日期。");
+            }
+            else if (!db.TimeLock.CallAddLessonTimeLock(dtStartDate)) {
                 ms.Add("排课时间锁不允许此排课日期。");
             }
 
             // The back-dating limit applies only to teachers adding a new lesson, not to edits.
             if (Request.QueryString["LessonTimeID"] == null) {
                 if (ModuleType == ModuleType.Teacher) {
-                    if (seltevio.HandAttendDays > -1) {
-                        DateTime dtDate = DateTime.Parse(tbxStartDate.Text).Date;
+                    if (seltevio.HandLessonTimeDays > -1) {
+                        DateTime dtDate = dtStartDate.Date;
                         // A teacher adding a lesson may back-date it by at most HandLessonTimeDays
                         // days. With 2 days and today the 10th, the 8th passes (8 + 2 = 10), but
                         // the 7th fails (7 + 2 = 9 < 10).
@@ -320,6 +328,10 @@ namespace VELLEREN.Class {
                             int.Parse(rblLessonType.SelectedValue) == 0 && ExtraLessons1.Place == 1 ? (object)ExtraLessons1.SelectedLessonTimeID : System.Convert.DBNull,
                             int.Parse(ddlUser.SelectedValue),
                             0, 0);
+                    if (!SetOK) {
+                        Message.Show("排课失败。");
+                        return;
+                    }
                     seltevio.Web.InsertSysLog(
                         string.Format(
                         "{0}老师手工增加了一节课。班号：{1}，类型：{2}。",
