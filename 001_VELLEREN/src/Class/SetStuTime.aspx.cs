@@ -146,6 +146,16 @@ namespace VELLEREN.Class
                 else
                 {
                     DataTable tb = db.LessonTime.GetLessonTime(swq.Tools.GetInt(Request.QueryString["LessonTimeID"]));
+                    if (ModuleType == ModuleType.Teacher)
+                    {
+                        int HeadTeacherID = swq.Data.GetInt32(ClassInfo["HeadTeacherID"], -1); //班主任ID
+                        int TeacherID = (int)ClassInfo["TeacherID"]; //授课教师ID
+                        //如果不是本班老师、班主任，或本节课的老师
+                        if (HeadTeacherID != UserInfo.UserID && TeacherID != UserInfo.UserID && (int)tb.Rows[0]["TeacherID"] != UserInfo.UserID)
+                        {
+                            Message.Show("非法排课。", MessageMode.Redirect);
+                        }
+                    }
                     tbxSubject.Text = tb.Rows[0]["Subject"].ToString();
                     tbxStartDate.Text = ((DateTime)tb.Rows[0]["StartDate"]).ToShortDateString();
                     tbxStartTime.Text = ((DateTime)tb.Rows[0]["StartDate"]).ToString("HH:mm");
@@ -244,7 +254,11 @@ namespace VELLEREN.Class
 
         protected void tbxLessons_TextChanged(object sender, EventArgs e)
         {
-            DateTime start = DateTime.Parse(tbxStartDate.Text + " " + tbxStartTime.Text);
+            DateTime start;
+            if (!DateTime.TryParse(tbxStartDate.Text + " " + tbxStartTime.Text, out start))
+            {
+                return;
+            }
      
             DateTime end = start.AddMinutes((double)(int)(swq.Tools.GetDecimal(tbxLessons.Text) * Convert.ToInt32(ClassInfo["LessonMinute"])));
      
@@ -280,10 +294,10 @@ namespace VELLEREN.Class
                         Remark = "原因：" + Remark + "。";
                     }
 
-                    string sMsg = string.Format("您预约的{1}{2}课程，管理员未同意。 " + Remark,
+                    string sMsg = string.Format("您预约的{1}{2}课程，管理员未同意。 ",
                                     "", ((DateTime)row["StartDate"]).ToString("M月d日"), row["ClassName"], tbxStartTime.Text + "-" + tbxEndTime.Text,
                                      ddlClassroom.SelectedItem.Text, ddlTeacher.SelectedItem.Text
-                                     );
+                                     ) + Remark;
                     swq.SystemMsg.WeiXin.Send_MsgToStudent("约课未同意通知", "{姓名}同学-约课未同意。", sMsg, StudentID, 0, 0);
                 }
             }
@@ -406,10 +420,10 @@ namespace VELLEREN.Class
                                 Remark = "留言：" + Remark;
                             }
 
-                            string sMsg = string.Format("您预约的{1}{2}课程，上课时间：{3}，教室：{4}，讲师：{5}，管理员已同意，请准时上课！ " + Remark,
+                            string sMsg = string.Format("您预约的{1}{2}课程，上课时间：{3}，教室：{4}，讲师：{5}，管理员已同意，请准时上课！ ",
                                             "", ((DateTime)row["StartDate"]).ToString("M月d日"), row["ClassName"], tbxStartTime.Text + "-" + tbxEndTime.Text,
                                              ddlClassroom.SelectedItem.Text, ddlTeacher.SelectedItem.Text
-                                             );
+                                             ) + Remark;
 
                             swq.SystemMsg.WeiXin.Send_MsgToStudent("约课同意通知", "{姓名}同学-约课已同意。", sMsg, StudentID, 0, 0);
                         }
