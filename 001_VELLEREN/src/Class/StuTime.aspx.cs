@@ -94,7 +94,10 @@ namespace VELLEREN.Class
                     
                 }
 
-                swq.Web.Selected(ddlTeacher, Request.QueryString["TeacherID"]);
+                if (ddlTeacher.Enabled)
+                {
+                    swq.Web.Selected(ddlTeacher, Request.QueryString["TeacherID"]);
+                }
 
                 if (Request.QueryString["DateAndTime"] != null)
                 {
