@@ -18,6 +18,11 @@ namespace VELLEREN
 
         public ClientReceiveSMS()
         {
+            if (Timer != null)
+            {
+                Timer.Stop();
+                Timer.Dispose();
+            }
             Timer = new System.Timers.Timer();
             Timer.Elapsed += new System.Timers.ElapsedEventHandler(this.Timer_Elapsed);
             Timer.Interval = 30000.0;
