@@ -38,6 +38,7 @@ namespace VELLEREN.Commodity
 
             GridView1.DataSource = bind(vr);
             GridView1.DataBind();
+            this.ViewState["lastIndex"] = null;
             this.litPagerButton.Text = Pager.PagerButton(vr);
         }
         private DataTable bind(VirtualRecord record)
