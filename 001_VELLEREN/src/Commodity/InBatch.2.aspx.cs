@@ -153,6 +153,7 @@ namespace VELLEREN.Commodity
 
             // The grid is rebound so the deleted batch drops out before the log entry is written.
             Bind();
+            ViewState["lastIndex"] = null;
 
             swq.Web.InsertSysLog(UserEvent.Delete);
         }
