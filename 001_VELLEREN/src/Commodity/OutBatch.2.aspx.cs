@@ -74,6 +74,7 @@ namespace VELLEREN.Commodity
             // after btnSearch_Click has redirected.
             GridView1.DataSource = bind(vr, swq.Tools.GetInt64(Request.QueryString["BatchID"]), int.Parse(this.ddlStoreroom.SelectedValue), UserInfo.SchoolID, tbxStartDate.Text, tbxEndDate.Text);
             GridView1.DataBind();
+            this.ViewState["lastIndex"] = null;
             litPagerButton.Text = Pager.PagerButton(vr);
         }
         private DataTable bind(VirtualRecord record, long BatchID, int StoreroomID, int SchoolID, string StartDate, string EndDate)
