@@ -133,9 +133,10 @@ namespace VELLEREN.Commodity
             {
                 message.Add("请输入名称！");
             }
-            // The warning amount is only checked for non-empty here. It must be an integer,
+            // The warning amount is checked for non-empty integer text here. It must be an integer,
             // because int.Parse below throws otherwise.
-            if (tbxWarnAmount.Text.Trim() == "")
+            int warnAmount;
+            if (tbxWarnAmount.Text.Trim() == "" || !int.TryParse(tbxWarnAmount.Text, out warnAmount))
             {
                 message.Add("请输入库存警示数！");
             }
