@@ -147,9 +147,9 @@ namespace VELLEREN.Commodity
                     {
                         m.Add("请选择产品！");
                     }
-                    // Only emptiness is checked here; the text must still be an integer for
-                    // int.Parse below.
-                    if (tbxAmount.Text.Trim() == "")
+                    // The text must be an integer for int.Parse below.
+                    int amount;
+                    if (!int.TryParse(tbxAmount.Text, out amount))
                     {
                         m.Add("请输入数量！");
                     }
@@ -185,7 +185,8 @@ namespace VELLEREN.Commodity
                     {
                         m.Add("日期不能为空！");
                     }
-                    if (tbxAmount2.Text.Trim() == "")
+                    int amount2;
+                    if (!int.TryParse(tbxAmount2.Text, out amount2))
                     {
                         m.Add("请输入数量！");
                     }
@@ -196,6 +197,7 @@ namespace VELLEREN.Commodity
 
                     if (m.CallValidate())
                     {
+                        CallPurview(db.Scrapped.EditScrappedPurview(UserInfo.SchoolID, int.Parse(Request.QueryString["ScrappedID"])), "您不具备编辑这条信息的权限。");
                         db.Scrapped.UpdateScrappedTran(tbxDateAndTime.Text,int.Parse(tbxAmount2.Text), tbxRemark.Text,
                                                         int.Parse(ddlUser.SelectedValue), ddlUser.SelectedItem.Text,
                                                         int.Parse(Request.QueryString["ScrappedID"]));
