@@ -182,7 +182,8 @@ namespace VELLEREN.Commodity
                     {
                         m.Add("请选择产品！");
                     }
-                    if (tbxAmount.Text.Trim() == "")
+                    int amount;
+                    if (!int.TryParse(tbxAmount.Text.Trim(), out amount))
                     {
                         m.Add("请输入数量！");
                     }
@@ -213,7 +214,8 @@ namespace VELLEREN.Commodity
                     {
                         m.Add("日期不能为空！");
                     }
-                    if (tbxAmount2.Text.Trim() == "")
+                    int amount2;
+                    if (!int.TryParse(tbxAmount2.Text.Trim(), out amount2))
                     {
                         m.Add("请输入数量！");
                     }
@@ -227,6 +229,7 @@ namespace VELLEREN.Commodity
                     }
                     if (m.CallValidate())
                     {
+                        CallPurview(db.UseCommodity.EditUseCommodityPurview(UserInfo.SchoolID, int.Parse(Request.QueryString["UseCommodityID"])), "您不具备编辑这条信息的权限。");
                         db.UseCommodity.UpdateUseCommodityTran(tbxDateAndTime.Text, int.Parse(tbxAmount2.Text), tbxRemark.Text, swq.Tools.AllowDBNull(tbxReturnDate.Text), int.Parse(ddlReturnState.SelectedValue), int.Parse(ddlToUser.SelectedValue), ddlToUser.SelectedItem.Text, int.Parse(ddlUser.SelectedValue), ddlUser.SelectedItem.Text, int.Parse(Request.QueryString["UseCommodityID"]));
                         swq.Web.Goto();
                     }
