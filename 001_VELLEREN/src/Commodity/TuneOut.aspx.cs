@@ -111,6 +111,7 @@ namespace VELLEREN.Commodity
             }
             else//修改模式
             {
+                CallPurview(db.TuneOut.EditTuneOutPurview(UserInfo.SchoolID, int.Parse(Request.QueryString["TuneOutID"])), "您不具备编辑这条信息的权限。");
                 db.TuneOut.UpdateTuneOutTran(tbxDateAndTime.Text, swq.Tools.GetInt(tbxAmount.Text), tbxRemark.Text, int.Parse(ddlUser.SelectedValue), ddlUser.SelectedItem.Text,
                                                 int.Parse(Request.QueryString["TuneOutID"]));
                 // Only edits write a system log entry here.
