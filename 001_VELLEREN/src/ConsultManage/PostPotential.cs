@@ -302,6 +302,11 @@ namespace VELLEREN.ConsultManage
                 // when PotentialID is present.
                 if (!string.IsNullOrEmpty(Request.QueryString["PotentialID"]))
                 {
+                    DataTable dtCheck = db.Potential.GetPotential(swq.Tools.GetInt(Request.QueryString["PotentialID"]));
+                    if (dtCheck.Rows.Count != 0)
+                    {
+                        CallPurview(0, (int)dtCheck.Rows[0]["SchoolID"], Purviews.客服_顾问管理者_咨询信息编辑);
+                    }
                     // Contact numbers, QQ, WeiXin, email and post code go through ToDBC, while
                     // names and addresses do not. An empty student id is stored as DBNull. Each
                     // list passes both its id and its displayed text.
