@@ -150,6 +150,9 @@ namespace VELLEREN.ConsultManage
                     StatusReasonName = this.ddlStatusReason.SelectedItem.Text;
                 }
 
+                DataTable potentialTable = db.Potential.GetPotential(int.Parse(Request.QueryString["PotentialID"]));
+                CallPurview(0, (int)potentialTable.Rows[0]["SchoolID"], null, Purviews.客服_顾问管理者_咨询信息查询);
+
                 db.Potential.InsertReplyTran(int.Parse(Request.QueryString["PotentialID"]),
                     GetNowDateTime(tbxDateAndTime.Text),
                     string.IsNullOrEmpty(tbxContent.Text.Trim()) ? ddlStatusReason.SelectedItem.Text : tbxContent.Text,
