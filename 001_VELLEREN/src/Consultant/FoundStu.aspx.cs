@@ -172,6 +172,21 @@ namespace VELLEREN.Consultant
         {
             int id = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
 
+            using (OleDbConnection conn = new OleDbConnection(db.ConnectionString))
+            {
+                conn.Open();
+                OleDbCommand comm = new OleDbCommand("Select Potential.UserID, Potential.SchoolID, Potential.InsertTime from Potential where Potential.PotentialID = @PotentialID", conn);
+                comm.Parameters.Add("@PotentialID", OleDbType.Integer).Value = id;
+                using (OleDbDataReader reader = comm.ExecuteReader())
+                {
+                    if (!reader.Read() || !IsPurview((int)reader["UserID"], (int)reader["SchoolID"], (DateTime)reader["InsertTime"], Purviews.客服_顾问_潜在学员删除))
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
+                }
+            }
+
             bool b = db.Potential.DeletePotentialTran(id);
             if (b)
             {
