@@ -65,7 +65,7 @@ namespace VELLEREN.Consultant
                 hlkSMS.DataBind();
 
 
-                if (string.IsNullOrEmpty(Request.QueryString["UserID"]))
+                if (string.IsNullOrEmpty(Request.QueryString["UserID"]) || !ddlUser.Enabled)
                 {
                     swq.Web.Selected(ddlUser, UserInfo.UserID);
                 }
