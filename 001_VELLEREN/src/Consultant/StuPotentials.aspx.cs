@@ -37,6 +37,11 @@ namespace VELLEREN.Consultant
 
         protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
+            if (!true.Equals(ViewState["CanDel" + e.RowIndex]))
+            {
+                e.Cancel = true;
+                return;
+            }
             int PotentialID = Convert.ToInt32(this.GridView1.DataKeys[e.RowIndex].Value);
             bool HasOrders = db.Potential.DeletePotentialTran(PotentialID);
             if (HasOrders)
@@ -59,6 +64,7 @@ namespace VELLEREN.Consultant
                 // on its own.
                 bool IsDel = IsPurview(potentialUserid, potentialSchoolId,insertTime, Purviews.客服_顾问_潜在学员删除);
                 bool IsEdit = IsPurview(potentialUserid, potentialSchoolId, insertTime, Purviews.客服_顾问_潜在学员编辑);
+                ViewState["CanDel" + e.Row.RowIndex] = IsDel;
                 if (IsEdit == false)
                 {
                     swq.Web.VisualEditButtons(e.Row);
