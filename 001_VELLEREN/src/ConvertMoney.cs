@@ -45,7 +45,7 @@ namespace VELLEREN
                     string returnValue = res + ConvertData(str1[0]) + "元";
                     // A fraction of all zeros, as in 12.00, ends in 整, the same as an input with
                     // no fraction.
-                    if (Convert.ToInt16(str1[1]) == 0)
+                    if ((str1[1] + "00").Substring(0, 2) == "00")
                     {
                         returnValue += "整";
                     }
@@ -129,7 +129,8 @@ namespace VELLEREN
                 // An all-zero middle group leaves 零万, which must read as a single 零 with no 万. For
                 // 100000001 the steps are 壹亿零万零壹 → 壹亿零零壹 → 壹亿零壹. String.Replace works on
                 // non-overlapping pairs, so the 零零 collapse runs twice.
-                inChina = inChina.Replace("零万", "零");
+                inChina = inChina.Replace("亿零万", "亿零");
+                inChina = inChina.Replace("零万", "万");
                 inChina = inChina.Replace("零零", "零");
                 inChina = inChina.Replace("零零", "零");
             }
