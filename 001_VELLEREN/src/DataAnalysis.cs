@@ -35,7 +35,7 @@ namespace VELLEREN
                         // course bill items match, only the first one returned is used.
                         object UnitID = Comm.ExecuteScalar();
                         // A NULL UnitID leaves Qtype as it was.
-                        if(UnitID != Convert.DBNull)
+                        if(UnitID != null && UnitID != Convert.DBNull)
                         {
                             Comm.CommandText = "Update StuClass set Qtype = "+UnitID+"  where StuClassID = " + StuClassID;
                             Comm.ExecuteNonQuery();
