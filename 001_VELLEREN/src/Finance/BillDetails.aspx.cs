@@ -47,7 +47,6 @@ namespace VELLEREN.Finance
                 if (ddlSchool.Enabled)
                     swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
                 swq.Web.Selected(ddlType, Request.QueryString["type"]);
-                swq.Web.Selected(ddlSchool, Request.QueryString["SchoolID"]);
                 tbxStudentID.Text = Request.QueryString["StudentID"];
                 tbxStudentName.Text = Request.QueryString["StudentName"];
                 // Current year and month are set first. The query-string Year and Month follow and
