@@ -199,6 +199,7 @@ namespace VELLEREN.Finance
             if (BillManager.DeleteBillTran(BillID))
             {
                 Bind();
+                ViewState["lastIndex"] = null;
                 string log = string.Format("<员工>于<日期>删除了{0}号暂不支付消费单，隶属于学员{1}。", BillID, StudentName);
                 swq.Web.InsertSysLog(log, true, UserEvent.Delete);
             }
