@@ -16,10 +16,10 @@ namespace VELLEREN.HtmlBox
         #region 过滤脚本
         public static string FilterScript(string content)
         {
-            content = System.Text.RegularExpressions.Regex.Replace(content, "epression\\((.|\\n)*\\);?", "", System.Text.RegularExpressions.RegexOptions.Singleline);//css表达式 
+            content = System.Text.RegularExpressions.Regex.Replace(content, "epression\\(.*\\);?", "", System.Text.RegularExpressions.RegexOptions.Singleline);//css表达式 
             content = System.Text.RegularExpressions.Regex.Replace(content, @"\s*(href|src)\s*=\s*(""\s*(javascript|vbscript):[^""]+""|'\s*(javascript|vbscript):[^']+'|(javascript|vbscript):[^\s]+)\s*(?=>)", "", System.Text.RegularExpressions.RegexOptions.Singleline);//过滤非法的脚本
-            content = System.Text.RegularExpressions.Regex.Replace(content, @"\s*on[a-z]+\s*=\s*(""[^""]+""|'[^']+'|[^\s]+)\s*(?=>)", "", System.Text.RegularExpressions.RegexOptions.Singleline);//正则表达式过滤html中以on开头脚本，如onclick,onmouseover等 
-            content = System.Text.RegularExpressions.Regex.Replace(content, @"<(script|link|style|iframe)(.|\n)*</\1>\s*", "", System.Text.RegularExpressions.RegexOptions.Singleline);
+            content = System.Text.RegularExpressions.Regex.Replace(content, @"\s*\bon[a-z]+\s*=(?<=<[^>]*)\s*(""[^""]+""|'[^']+'|[^\s>]+)\s*(?=[\s/>])", "", System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);//正则表达式过滤html中以on开头脚本，如onclick,onmouseover等 
+            content = System.Text.RegularExpressions.Regex.Replace(content, @"<(script|link|style|iframe).*?</\1>\s*", "", System.Text.RegularExpressions.RegexOptions.Singleline);
             content = StripScriptAttributesFromTags(content);
             return content;
         }
@@ -28,7 +28,7 @@ namespace VELLEREN.HtmlBox
         private static string StripScriptAttributesFromTags(string content)
         {
             string sAttrs = "on(blur|c(hange|lick)|dblclick|focus|keypress|(key|mouse)(down|up)|(un)?load|mouse(move|o(ut|ver))|reset|s(elect|ubmit))";
-            string sAttrPatt = string.Format(@"(?inx)<(w+)s+((?'attribute'(?'attributeName'{0})s*=s*(?'delim'['""]?)(?'attributeValue'[^'"">]+)(3))|(?'attribute'(?'attributeName'href)s*=s*(?'delim'['""]?)(?'attributeValue'javascript[^'"">]+)(3))|[^>])*>", sAttrs);
+            string sAttrPatt = string.Format(@"(?inx)<(\w+)\s+(?>(?'attribute'(?'attributeName'{0})\s*=\s*(?'delim'['""]?)(?'attributeValue'[^'"">]+)(\3))|(?'attribute'(?'attributeName'href)\s*=\s*(?'delim'['""]?)(?'attributeValue'javascript[^'"">]+)(\3))|[^>])*>", sAttrs);
             System.Text.RegularExpressions.Regex re = new System.Text.RegularExpressions.Regex(sAttrPatt);
             return re.Replace(content, new System.Text.RegularExpressions.MatchEvaluator(StripAttributesHandler));
         }
