@@ -13,15 +13,15 @@ namespace VELLEREN.HtmlBox
         private static int userid = 0;
         public static int UserID
         {
-            get { return IO.userid; }
-            set { IO.userid = value; }
+            get { object v = HttpContext.Current.Items["HtmlBox.IO.UserID"]; return v == null ? 0 : (int)v; }
+            set { HttpContext.Current.Items["HtmlBox.IO.UserID"] = value; }
         }
 
         private static bool admin = false;
         public static bool Admin
         {
-            get { return admin; }
-            set { admin = value; }
+            get { object v = HttpContext.Current.Items["HtmlBox.IO.Admin"]; return v != null && (bool)v; }
+            set { HttpContext.Current.Items["HtmlBox.IO.Admin"] = value; }
         }
 
         public static string RootPath
@@ -50,7 +50,7 @@ namespace VELLEREN.HtmlBox
         {
             try
             {
-                string basePath = (!admin && userid > 0) ? GetPath(userid.ToString()) : RootPath;
+                string basePath = (!Admin && UserID > 0) ? GetPath(UserID.ToString()) : RootPath;
                 string root = Path.GetFullPath(HttpContext.Current.Server.MapPath(basePath)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                 string full = Path.GetFullPath(HttpContext.Current.Server.MapPath(virtualPath)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                 return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
@@ -112,11 +112,11 @@ namespace VELLEREN.HtmlBox
         /// <returns></returns>
         public static bool CreateDirectory(string path)
         {
-            if (!admin)
+            if (!Admin)
             {
-                if (userid > 0)
+                if (UserID > 0)
                 {
-                    if ((string.IsNullOrEmpty(path)) || (!path.StartsWith(userid.ToString() + "/"))) { return false; }
+                    if ((string.IsNullOrEmpty(path)) || (!path.StartsWith(UserID.ToString() + "/"))) { return false; }
                     
                 }
             }
@@ -161,11 +161,11 @@ namespace VELLEREN.HtmlBox
         public static void DeleteItem(string path, string name, int type)
         {
 
-            if (!admin)
+            if (!Admin)
             {
-                if (userid > 0)
+                if (UserID > 0)
                 {
-                    if ((string.IsNullOrEmpty(path)) || (!path.StartsWith(userid.ToString() + "/"))){ return; }
+                    if ((string.IsNullOrEmpty(path)) || (!path.StartsWith(UserID.ToString() + "/"))){ return; }
                     
                 }
             }
@@ -191,11 +191,11 @@ namespace VELLEREN.HtmlBox
         /// <param name="type">文件类型</param>
         public static void UpdateItem(string path, string oldname, string newname, int type)
         {
-            if (!admin)
+            if (!Admin)
             {
-                if (userid > 0)
+                if (UserID > 0)
                 {
-                    if ((string.IsNullOrEmpty(path)) || (!path.StartsWith(userid.ToString() + "/"))) { return; }
+                    if ((string.IsNullOrEmpty(path)) || (!path.StartsWith(UserID.ToString() + "/"))) { return; }
                     
                 }
             }
@@ -227,6 +227,7 @@ namespace VELLEREN.HtmlBox
             {
                 string fileName = fu.FileName;
                 string mapath = GetPath(path);
+                if (!IsInsideFolder(mapath)) { return false; }
                 ImageUpload iu = new ImageUpload();
                 iu.PostedFile=fu.PostedFile;
                 iu.ImageWidth = 1440;
