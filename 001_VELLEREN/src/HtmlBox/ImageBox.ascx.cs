@@ -520,7 +520,7 @@ namespace VELLEREN.HtmlBox
                     Server.UrlEncode(name.ToString()),
                     Server.UrlEncode(name.ToString()).Replace("'", "\\'"),
                     FullPath,
-                    RootPath + FullPath.Replace("'", "\\'"),
+                    RootPath + FullPath.Replace("\\", "\\\\").Replace("'", "\\'"),
 
                     Server.UrlEncode(FullPath),
                     Server.UrlEncode(FullPath).Replace("'", "\\'"),
