@@ -168,9 +168,9 @@ namespace VELLEREN.Kernel
             }
 
             bool hasError = false;
-            // Splitting an empty PicUrls yields one empty id, so the loop runs once even when no
+            // Empty ids are skipped, so the loop does not run when PicUrls is empty or no
             // message row was found.
-            foreach (string mid in picurls.Split(','))
+            foreach (string mid in picurls.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 try
                 {
