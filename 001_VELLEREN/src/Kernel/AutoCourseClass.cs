@@ -579,7 +579,7 @@ namespace VELLEREN.Kernel
             dtResult.Columns.Add("LeStateID", typeof(int));
             dtResult.PrimaryKey = new DataColumn[] { dtResult.Columns["LessonTimeID"] };
             // Sorting by classroom and then start puts same-room lessons next to each other, so
-            // each row is compared only with the one before it.
+            // each row is compared with the earlier lesson in its room that ends latest.
             DataRow[] drs = dtData.Select("", "ClassroomID asc, StartDate asc");
             DataRow dlast = null;
             foreach (DataRow dr in drs)
@@ -673,7 +673,10 @@ namespace VELLEREN.Kernel
                     }
                 }
 
-                dlast = dr;
+                if (dlast == null || (int)dlast["ClassroomID"] != (int)dr["ClassroomID"] || (DateTime)dr["EndDate"] > (DateTime)dlast["EndDate"])
+                {
+                    dlast = dr;
+                }
             }
 
             return dtResult;
