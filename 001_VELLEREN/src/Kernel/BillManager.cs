@@ -1027,7 +1027,7 @@ namespace VELLEREN.Kernel
                         case 1:
                             List<object> billItemObj = pi.db.getValues(Comm, "Select ServiceState, UnitPrice, Amount, Discount, ServiceID, ProductName from BillItem where ProductType = 1 and BillItemID=" + (int)dr["BillItemID"]);
                             int ServiceState = (int)billItemObj[0];
-                            int StuCourseID = (int)billItemObj[4];
+                            int StuCourseID = swq.Tools.GetInt(billItemObj[4], 0);
                             string ProductName = swq.Data.GetString(billItemObj[5], "");
                             // A processed package can be removed only while no lessons were
                             // consumed or returned. In that case the package is deleted, class
