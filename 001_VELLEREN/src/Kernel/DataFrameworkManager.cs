@@ -107,9 +107,9 @@ namespace VELLEREN.Kernel
                 }
                 else
                 {
-                    // Rows.Find needs dataSourse to have its own primary key set, and it matches
-                    // the raw key value, not the text used in the check above.
-                    DataRow sourserow = dataSourse.Rows.Find(currentrow[primarykey]);
+                    // The source row is matched by the same key text used in the check above.
+                    DataRow sourserow = null;
+                    foreach (DataRow r in dataSourse.Rows) { if (r[primarykey].ToString() == currentrow[primarykey].ToString()) { sourserow = r; break; } }
                     bool update = false;
                     foreach (string fieldname in fielsNames)
                     {
