@@ -248,7 +248,7 @@ namespace VELLEREN.Kernel {
 					if (!string.IsNullOrEmpty(Name)) {
 						// The name is combined with AND, so it narrows the contact matches rather
 						// than adding alternatives.
-						WhereSql = "(" + WhereSql + ")" + And(WhereSql) + "Potential.PotentialName = @PotentialName";
+						WhereSql = (string.IsNullOrEmpty(WhereSql) ? "" : "(" + WhereSql + ")") + And(WhereSql) + "Potential.PotentialName = @PotentialName";
 						comm.Parameters.Add("@PotentialName", OleDbType.VarChar).Value = Name;
 					}
 					if (string.IsNullOrEmpty(WhereSql)) {
