@@ -240,9 +240,9 @@ namespace VELLEREN.Kernel
 
         public static DataTable GetStuLessonTimes(DateTime ToDay , int StudentID)
         {
-            // The range runs from midnight of ToDay to the next midnight, which covers lessons
+            // The range runs from midnight of ToDay to the end of that day, which covers lessons
             // that start and end on that day.
-            return GetStuLessonTimes(ToDay.Date.ToString(), ToDay.Date.AddDays(1).ToString(), StudentID);
+            return GetStuLessonTimes(ToDay.Date.ToString(), ToDay.Date.ToString(), StudentID);
         }
 
         public static DataTable GetStuLessonTimes(string StartDate, string EndDate, int StudentID)
@@ -333,7 +333,7 @@ namespace VELLEREN.Kernel
                 adp = new OleDbDataAdapter();
                 com.Parameters.Add("@StudentID", OleDbType.Integer).Value = StudentID;
                 com.Parameters.Add("@StartDate", OleDbType.DBTimeStamp).Value = StartDate;
-                com.Parameters.Add("@EndDate", OleDbType.DBTimeStamp).Value = EndDate;
+                com.Parameters.Add("@EndDate", OleDbType.DBTimeStamp).Value = swq.Data.GetDayMaxTime(EndDate).ToString();
                 adp.SelectCommand = com;
                 adp.Fill(ds, "tb2");
 
