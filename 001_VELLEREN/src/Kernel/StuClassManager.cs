@@ -356,9 +356,9 @@ namespace VELLEREN.Kernel
             Comm.Parameters.Add("@TrueName", OleDbType.VarChar, 50).Value = TrueName;
             Comm.ExecuteNonQuery();
 
-            // The new id is read back as the largest StuClassID in the table, inside the same
-            // transaction. This relies on the row just inserted holding the highest id.
-            Comm.CommandText = "Select Max(StuClassID) from StuClass";
+            // The new id is read back as the last identity value generated on this connection,
+            // inside the same transaction.
+            Comm.CommandText = "Select @@IDENTITY";
             Comm.Parameters.Clear();
             return Convert.ToInt32(Comm.ExecuteScalar());
 
