@@ -393,7 +393,7 @@ namespace VELLEREN.Kernel
                     }
                     // The name narrows the contact matches: the result has to match both the name
                     // and at least one contact field.
-                    if (!string.IsNullOrEmpty(Name))//重名
+                    if (!string.IsNullOrEmpty(Name) && !string.IsNullOrEmpty(Condition))//重名
                     {
                         Condition = "(" + Condition + ")" + And(Condition) + "Student.StudentName = @StudentName";
                         Comm.Parameters.Add("@StudentName", OleDbType.VarChar).Value = Name;
