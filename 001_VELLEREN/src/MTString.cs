@@ -174,7 +174,11 @@ namespace VELLEREN
             if (date != null && date.Trim() != "")
             {
                 DateTime birthday = Convert.ToDateTime(date);
-                return (cDateTime.Now.Year - birthday.Year).ToString();
+                DateTime now = cDateTime.Now;
+                int age = now.Year - birthday.Year;
+                if (now.Month < birthday.Month || (now.Month == birthday.Month && now.Day < birthday.Day))
+                    age--;
+                return age.ToString();
             }
             return date;
         }
