@@ -6,6 +6,7 @@ namespace VELLEREN
     using System.Collections;
     using System.Collections.Generic;
     using System.Data;
+    using System.Security.Cryptography;
     using System.Web;
     using System.Web.SessionState;
     using System.Web.UI;
@@ -733,7 +734,12 @@ namespace VELLEREN
         {
             Go301();
             swq.JScript.RegFunction();
-            string key = DateTime.Now.Ticks.GetHashCode().ToString();
+            byte[] keyBytes = new byte[4];
+            using ( RandomNumberGenerator rng = RandomNumberGenerator.Create() )
+            {
+                rng.GetBytes(keyBytes);
+            }
+            string key = BitConverter.ToInt32(keyBytes, 0).ToString();
             swq.JScript.AddJs("__mt_wx", "var __mt_wx = " + (swq.SupportWX ? "true" : "false").ToLower() + ";");
             switch ( swq.wx )
             {
