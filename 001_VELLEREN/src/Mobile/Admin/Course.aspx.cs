@@ -216,7 +216,8 @@ namespace VELLEREN.Mobile.Admin
                 TextBox tbxLessonMinute = (TextBox)e.Item.FindControl("tbxLessonMinute");
                 DropDownList ddlCourseType = (DropDownList)e.Item.FindControl("ddlCourseType");
 
-                bool b = db.Course.UpdateCourseTran(tbxCourseName.Text.Trim(), int.Parse(ddlCourseType.SelectedValue), ddlCourseType.SelectedItem.Text, decimal.Parse(tbxUnitPrice.Text), CourseUnit.getMajorUnitID(ddlUnit.SelectedValue), CourseUnit.getMajorUnitName(ddlUnit.SelectedValue), CourseUnit.getMinorUnitName(ddlUnit.SelectedValue), swq.Tools.GetInt(tbxLessonMinute.Text), "", int.Parse(ddlLockState.SelectedValue), id);
+                decimal unitPrice;
+                bool b = decimal.TryParse(tbxUnitPrice.Text, out unitPrice) && db.Course.UpdateCourseTran(tbxCourseName.Text.Trim(), int.Parse(ddlCourseType.SelectedValue), ddlCourseType.SelectedItem.Text, unitPrice, CourseUnit.getMajorUnitID(ddlUnit.SelectedValue), CourseUnit.getMajorUnitName(ddlUnit.SelectedValue), CourseUnit.getMinorUnitName(ddlUnit.SelectedValue), swq.Tools.GetInt(tbxLessonMinute.Text), "", int.Parse(ddlLockState.SelectedValue), id);
 
                 if (b)
                 {
