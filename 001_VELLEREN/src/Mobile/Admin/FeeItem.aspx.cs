@@ -138,9 +138,14 @@ namespace VELLEREN.Mobile.Admin
         {
             if (tbxFeeItemName.Text != "")
             {
-                // Only the name is checked. An empty or non-numeric price makes decimal.Parse
-                // throw.
-                bool b = db.FeeItem.InsertFeeItemTran(tbxFeeItemName.Text, decimal.Parse(tbxPrice.Text));
+                // An empty or non-numeric price is reported and nothing is inserted.
+                decimal price;
+                if (!decimal.TryParse(tbxPrice.Text, out price))
+                {
+                    Message.Show("价格格式不正确", true);
+                    return;
+                }
+                bool b = db.FeeItem.InsertFeeItemTran(tbxFeeItemName.Text, price);
                 if (b)
                 {
                     swq.Cache.RemoveCache("caFeeItem");
@@ -194,7 +199,13 @@ namespace VELLEREN.Mobile.Admin
                 TextBox tbxPrice = (TextBox)e.Item.FindControl("tbxPrice");
                 DropDownList ddlLockState = (DropDownList)e.Item.FindControl("ddlLockState");
 
-                bool b = db.FeeItem.UpdateFeeItemTran(tbxFeeItemName.Text.Trim(), decimal.Parse(tbxPrice.Text), int.Parse(ddlLockState.SelectedValue), id);
+                decimal price;
+                bool valid = decimal.TryParse(tbxPrice.Text, out price);
+                if (!valid)
+                {
+                    Message.Show("价格格式不正确", true);
+                }
+                bool b = valid && db.FeeItem.UpdateFeeItemTran(tbxFeeItemName.Text.Trim(), price, int.Parse(ddlLockState.SelectedValue), id);
 
                 if (b)
                 {
