@@ -79,6 +79,7 @@ namespace VELLEREN.Mobile.Affairs
             swq.Web.Selected(ddlUser, dt.Rows[0]["UserID"], HistoryKeys.UserID);      
             labStudentID.Enabled = false;
             labStudentName.Enabled = false;
+            ViewState["UnitID"] = (int)db.StuClass.GetStuClass((int)dt.Rows[0]["StuClassID"], KeyName.StuClassID).Rows[0]["UnitID"];
             if ((int)ViewState["UnitID"] == 2)
             {
               QuantifiedCol1.colLessons.Enabled = false;
