@@ -1145,10 +1145,11 @@ namespace VELLEREN.Mobile.Affairs
 					{
 						if (swq.StuDefaultPassword == 1)
 						{
-							// An unparsable birthday makes DateTime.Parse throw here, after the
-							// duplicate post check but before the insert.
-							if(tbxBirthday.Text.Trim().Length>0)
-								_password = DateTime.Parse(tbxBirthday.Text).ToString("yyyyMMdd");
+							// An unparsable birthday leaves the password blank, as an empty one
+							// does.
+							DateTime dtBirthday;
+							if(tbxBirthday.Text.Trim().Length>0 && DateTime.TryParse(tbxBirthday.Text, out dtBirthday))
+								_password = dtBirthday.ToString("yyyyMMdd");
 							else
 							{
 								_password = "";
