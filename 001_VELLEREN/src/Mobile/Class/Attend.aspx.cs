@@ -241,6 +241,7 @@ namespace VELLEREN.Mobile.Class
             }
             else if (e.CommandName == "Update")
             {
+                CallPurview(Purviews.教务_考勤专员_编辑学员考勤);
                 int AttendID = Convert.ToInt32(e.CommandArgument);
                 System.Web.UI.WebControls.TextBox tbxLessons = (System.Web.UI.WebControls.TextBox)e.Item.FindControl("tbxLessons");
                 System.Web.UI.WebControls.TextBox tbxPrice = (System.Web.UI.WebControls.TextBox)e.Item.FindControl("tbxPrice");
@@ -254,6 +255,7 @@ namespace VELLEREN.Mobile.Class
             }
             else if (e.CommandName == "Delete")
             {
+                CallPurview(Purviews.教务_考勤专员_删除学员考勤);
                 int AttendID = Convert.ToInt32(e.CommandArgument);
 
                 System.Collections.Generic.List<object> keyvalues = pi.db.getValues("Select StuClass.StudentID,StuClass.StudentName,Attend.AttendID,Attend.LessonTimeID from Attend,StuClass where Attend.StuClassID = StuClass.StuClassID and Attend.AttendID = " + AttendID);
