@@ -286,7 +286,10 @@ namespace VELLEREN.Mobile.Class
             {
                 // Dates are compared only when both are filled in, so an empty end date is
                 // accepted.
-                if (Convert.ToDateTime(tbxEndDate.Text.Trim()) < Convert.ToDateTime(tbxStartDate.Text.Trim()))
+                DateTime startDate, endDate;
+                if (!DateTime.TryParse(tbxStartDate.Text.Trim(), out startDate))
+                    mes.Add(Rs.Messages.请选择开课日期);
+                else if (!DateTime.TryParse(tbxEndDate.Text.Trim(), out endDate) || endDate < startDate)
                     mes.Add(Rs.Messages.结束不小于开始日期);
             }
             if (ddlUser.SelectedValue == "0")
@@ -353,6 +356,11 @@ namespace VELLEREN.Mobile.Class
                         ddlSchool.SelectedItem.Text,
                         int.Parse(ddlUser.SelectedValue),
                         ddlUser.SelectedItem.Text);
+                    if (!b)
+                    {
+                        Ann1.Text = "班级开设失败。";
+                        return;
+                    }
 
                     // The time rule is stored in the dictionary with the suffix ‖1. The 1 matches
                     // the category passed to setDictionary for tbxTimeRule in Page_Load. The cache
@@ -474,7 +482,7 @@ namespace VELLEREN.Mobile.Class
             // ClassID in the query string picks the edit permission; without it the create
             // permission is required.
             CallPurviewGroup(PurviewGroup.教务管理权限);
-            if (Request.QueryString["ClassID"] == null)
+            if (string.IsNullOrEmpty(Request.QueryString["ClassID"]))
                 CallPurview(Purviews.教务_教务_班级开设);
             else
                 CallPurview(Purviews.教务_教务_班级编辑);
