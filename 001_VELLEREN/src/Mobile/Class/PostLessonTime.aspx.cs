@@ -181,7 +181,12 @@ namespace VELLEREN.Mobile.Class
             }
             StartDate = tbxStartDate.Text + " " + tbxStartTime.Text;
             EndDate = tbxStartDate.Text + " " + tbxEndTime.Text;
-            if (!db.TimeLock.CallAddLessonTimeLock(DateTime.Parse(tbxStartDate.Text)))
+            DateTime dtStartDate;
+            if (!DateTime.TryParse(tbxStartDate.Text, out dtStartDate))
+            {
+                msg.Add("请录入正确的上课日期。");
+            }
+            else if (!db.TimeLock.CallAddLessonTimeLock(dtStartDate))
             {
                 msg.Add("排课时间锁不允许此排课日期。");
             }
@@ -268,7 +273,11 @@ namespace VELLEREN.Mobile.Class
 
         protected void tbxLessons_TextChanged(object sender, EventArgs e)
         {
-            DateTime dtStart = DateTime.Parse(tbxStartDate.Text + " " + tbxStartTime.Text);
+            DateTime dtStart;
+            if (!DateTime.TryParse(tbxStartDate.Text + " " + tbxStartTime.Text, out dtStart))
+            {
+                return;
+            }
             DateTime dtEnd = dtStart.AddMinutes((int)(swq.Tools.GetDecimal(tbxLessons.Text) * (decimal)Convert.ToInt32(ClassInfo["LessonMinute"])));
             tbxEndTime.Text = dtEnd.ToString("HH:mm");
         }
