@@ -153,6 +153,8 @@ namespace VELLEREN.Mobile.Consultant {
 
         protected void repBlock_ItemCommand(object source, RepeaterCommandEventArgs e) {
             if (e.CommandName == "Delete") {
+                LinkButton lbnDelete = e.CommandSource as LinkButton;
+                if (lbnDelete == null || !lbnDelete.Enabled) return;
                 int id = Convert.ToInt32(e.CommandArgument);
                 bool IsSuccess = db.Potential.DeletePotentialTran(id);
                 if (IsSuccess)
