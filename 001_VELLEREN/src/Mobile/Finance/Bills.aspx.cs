@@ -251,9 +251,11 @@ namespace VELLEREN.Mobile.Finance
                 }
             }
 
-            var rowViewData = (DataRowView)e.Item.DataItem;
+            var rowViewData = e.Item.DataItem as DataRowView;
+            if (rowViewData == null)
+                return;
 
-            var PostSchoolID = (int)rowViewData["PostSchoolID"];
+            var PostSchoolID = rowViewData["PostSchoolID"] == DBNull.Value ? 0 : (int)rowViewData["PostSchoolID"];
 
             // Disabling controls here only changes what is shown; delete is checked again in
             // repBlock_ItemCommand.
