@@ -537,7 +537,7 @@ namespace VELLEREN.Mobile.Finance
 					//商品需要判断库存
 					if(trSto.Visible)
 					{
-						if(int.Parse(ddlStoreroom.SelectedValue) > 0)
+						if(swq.Tools.GetInt(ddlStoreroom.SelectedValue) > 0)
 						{
 							string ssName = ddlStoreroom.SelectedItem.Text;
 							DataRow drs = swq.Cache.GetStoreroom().Rows.Find(int.Parse(ddlStoreroom.SelectedValue));
@@ -782,7 +782,8 @@ namespace VELLEREN.Mobile.Finance
 		{
 			decimal UnitPrice = 0;
 			
-			DataRow drCou = swq.Cache.GetCourse().Select("CourseID = "+CourseID)[0];
+			DataRow[] drsCou = swq.Cache.GetCourse().Select("CourseID = "+CourseID);
+			DataRow drCou = drsCou.Length > 0 ? drsCou[0] : null;
 			if(drCou != null)
 			{
 				decimal p = (decimal)drCou["UnitPrice"];
