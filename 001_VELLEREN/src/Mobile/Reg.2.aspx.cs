@@ -224,7 +224,8 @@ namespace VELLEREN.Mobile
                     {
                         if (swq.StuDefaultPassword == 1)
                         {
-                            if (tbxBirthday.Text.Trim().Length > 0) password = DateTime.Parse(tbxBirthday.Text).ToString("yyyyMMdd");
+                            DateTime birthday;
+                            if (tbxBirthday.Text.Trim().Length > 0 && DateTime.TryParse(tbxBirthday.Text, out birthday)) password = birthday.ToString("yyyyMMdd");
                             else
                             {
                                 password = "";
