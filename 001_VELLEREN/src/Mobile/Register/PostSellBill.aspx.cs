@@ -34,14 +34,14 @@ namespace VELLEREN.Mobile.Register
                     //限制权限
                     CallPurviewGroup(PurviewGroup.咨询报名权限);
                     CallPurview(Purviews.客服_前台文员_学员收费登记);
-                    decimal credit = Convert.ToDecimal(db.GetValue("Student", "CreditMoney", "StudentID", int.Parse(Request.QueryString["StudentID"])));
+                    decimal credit = string.IsNullOrEmpty(Request.QueryString["StudentID"]) ? decimal.Zero : Convert.ToDecimal(db.GetValue("Student", "CreditMoney", "StudentID", int.Parse(Request.QueryString["StudentID"])));
                     if (credit > 0)
                     {
                         labArrearsTip.Text = string.Format("此名学员存在欠费信息，欠费金额：{0:c2}", credit);
                     }
                     break;
                 case ModuleType.Finance:
-                    decimal crd = Convert.ToDecimal(db.GetValue("Student", "CreditMoney", "StudentID", int.Parse(Request.QueryString["StudentID"])));
+                    decimal crd = string.IsNullOrEmpty(Request.QueryString["StudentID"]) ? decimal.Zero : Convert.ToDecimal(db.GetValue("Student", "CreditMoney", "StudentID", int.Parse(Request.QueryString["StudentID"])));
                     if (crd > 0)
                     {
                         labArrearsTip.Text = string.Format("此名学员存在欠费信息，欠费金额：{0:c2}", crd);
@@ -721,7 +721,7 @@ namespace VELLEREN.Mobile.Register
 			int ProductType = int.Parse(ddlProductType.SelectedValue.Split('$')[0]);
 			if (panSto.Visible)
 			{
-                    if (int.Parse(ddlStoreroom.SelectedValue) > 0)
+                    if (swq.Tools.GetInt(ddlStoreroom.SelectedValue) > 0)
                     {
                         string sName = ddlStoreroom.SelectedItem.Text;
                         DataRow drTo = swq.Cache.GetStoreroom().Rows.Find(int.Parse(ddlStoreroom.SelectedValue));
