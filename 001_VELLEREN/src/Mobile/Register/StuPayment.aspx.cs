@@ -540,7 +540,7 @@ namespace VELLEREN.Mobile.Register
                     if (PaymentTypeID == 5 || PaymentTypeID == 6)//免单/折扣
                     {
                         ddlPayMethod.Items.Clear();
-                        ddlPayMethod.Items.Add(new ListItem("钱包", "3"));//余额消费不允许修改
+                        ddlPayMethod.Items.Add(new ListItem("钱包", "2"));//余额消费不允许修改
                         swq.Web.Selected(ddlPayMethod, PayMethodID);
                     }
                     //-----物理校区--必选
