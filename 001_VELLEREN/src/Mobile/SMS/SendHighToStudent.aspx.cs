@@ -191,9 +191,9 @@ namespace VELLEREN.Mobile.SMS
             }
 
             DataSet ds = Data2File.Read((string)this.ViewState["fileName"]);
-            if (ds == null) m.Add("数据源无效。");
+            if (ds == null) { m.Add("数据源无效。"); m.CallValidate(); return; }
             DataTable dt = ds.Tables[0];
-            if (dt == null) m.Add("数据源无效。");
+            if (dt == null) { m.Add("数据源无效。"); m.CallValidate(); return; }
 
             List<string> mvs = swq.Tools.GetNotTemplateVars(tbxContent.Text.Trim(), dt.Columns, swq.Tools.GetSystemTemplateVars());
             if (mvs.Count > 0)
@@ -299,7 +299,7 @@ namespace VELLEREN.Mobile.SMS
                                         if (sy != mobiletel)
                                         {
                                             string scsc = smsContent(this.tbxContent.Text, dt.Columns, dr);
-                                            db.Sending.InsertSendingTran(clientid == null ? 0 : (int)dr[clientid], clientname == null ? "" : (string)dr[clientname],
+                                            db.Sending.InsertSendingTran(clientid == null ? 0 : ToClientID(dr[clientid]), clientname == null ? "" : dr[clientname].ToString(),
                                                 mobiletel, scsc, GetNowDateTime(tbxDateAndTime.Text), dataLevel, int.Parse(ddlUserLevel.SelectedValue),
                                                 dt.Rows.Count, UserInfo.UserID, UserInfo.TrueName, schoolid);
                                             nc++;
@@ -359,6 +359,12 @@ namespace VELLEREN.Mobile.SMS
                     }
                 }
             }
+        }
+
+        private static int ToClientID(object value)
+        {
+            int n;
+            return int.TryParse(Convert.ToString(value), out n) ? n : 0;
         }
 
         private void vSMS()
