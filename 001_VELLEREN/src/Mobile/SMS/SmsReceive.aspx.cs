@@ -73,10 +73,9 @@ namespace VELLEREN.Mobile.SMS
                         if (string.IsNullOrEmpty(swq.smsPassword)) return;
                     }
 
-                    VELLEREN.smsInterface.sms ws = null;
+                    VELLEREN.smsInterface.sms ws = new VELLEREN.smsInterface.sms();
                     if (swq.smsSendMode == 1)
                     {
-                        ws = new VELLEREN.smsInterface.sms();
                         ws.Url = swq.smsServiceUrl;
                     }
                     DataTable dt = ws.Reading(swq.smsAccount, swq.smsPassword, 0, UserInfo.UserID);
