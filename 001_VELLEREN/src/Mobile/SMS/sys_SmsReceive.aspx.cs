@@ -99,9 +99,8 @@ namespace VELLEREN.Mobile.SMS {
                         if (string.IsNullOrEmpty(swq.smsPassword)) return;
                     }
 
-                    smsInterface.sms sms = null;
+                    smsInterface.sms sms = new smsInterface.sms();
                     if (swq.smsSendMode == 1) {
-                        sms = new smsInterface.sms();
                         sms.Url = swq.smsServiceUrl;
                     }
                     DataTable dt = sms.Reading(swq.smsAccount, swq.smsPassword, 0, 0);
