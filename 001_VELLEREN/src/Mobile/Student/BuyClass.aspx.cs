@@ -55,10 +55,10 @@ namespace VELLEREN.Mobile.Student
 
                 this.ViewState["SchoolID"] = (int)dt.Rows[0]["SchoolID"];
                 this.ViewState["CourseID"] = (int)dt.Rows[0]["CourseID"];
-                this.ViewState["Amount"] = 0;
+                this.ViewState["Amount"] = decimal.Zero;
                 this.ViewState["Fav"] = decimal.Zero;
 
-                this.ViewState["Fee"] = 0;
+                this.ViewState["Fee"] = decimal.Zero;
 
                 if (UnitID == 1)            //课时
                 {
