@@ -36,7 +36,7 @@ namespace VELLEREN.Mobile.Student
                 decimal Lessons = (decimal)dtClass.Rows[0]["Lessons"];
                 decimal ArrangeLessons = (decimal)dtClass.Rows[0]["ArrangeLessons"];
 
-                this.ViewState["Amount"] = 0;
+                this.ViewState["Amount"] = decimal.Zero;
                 this.ViewState["Fee"] = decimal.Zero;
                 this.ViewState["Fav"] = decimal.Zero;
 
