@@ -108,6 +108,11 @@ namespace VELLEREN.Mobile.Student
             }
             if (msg.CallValidate())
             {
+                if (string.IsNullOrEmpty(ddlLessonTime.SelectedValue))
+                {
+                    Message.Show("请选择课次。", true);
+                    return;
+                }
                 object requestCount= pi.db.getValue("Select QLessons from StuClass where StuClassID = @StuClassID",true ,pi.db.Param("@StuClassID", OleDbType.Integer, ddlStuClass.SelectedValue));
                 // If QLessons is null or not returned as decimal, nothing is inserted and no
                 // message appears, so the request is dropped silently.
