@@ -85,6 +85,7 @@ namespace VELLEREN.Mobile.Student
                     int lockState = (int)dtSearch.Rows[0]["LockState"];
                     if (!(lockState == 1)) {
                         Message.Show(Rs.Messages.查询已禁用);
+                        return;
                     }
                     labSearchName.Text = (string)dtSearch.Rows[0]["SearchName"];
                     string Remark = dtSearch.Rows[0]["Remark"].ToString();
@@ -777,7 +778,11 @@ namespace VELLEREN.Mobile.Student
         {
             DataSet ds = Data2File.Read(data_temp_filename);
             if (ds != null) {
-                DataSet tco = Bind((DataTable)ds.Tables[0], e.SortExpression, int.Parse(ddlChartType.SelectedValue));
+                DataSet tco = Bind(ds.Tables[0].Copy(), e.SortExpression, int.Parse(ddlChartType.SelectedValue));
+                if (e.SortExpression != "")
+                    ds.Tables[0].DefaultView.Sort = e.SortExpression + " " + ViewState["by"];
+                tco = new DataSet();
+                tco.Tables.Add(ds.Tables[0].DefaultView.ToTable());
                 Data2File.Write(tco, data_temp_filename);
             }
         }
@@ -1026,14 +1031,14 @@ namespace VELLEREN.Mobile.Student
         {
             get
             {
-                return string.Format("ds_s_{0}.tmp",StuInfo.StudentID, Request.QueryString["SearchID"]);
+                return string.Format("ds_s_{0}_{1}.tmp",StuInfo.StudentID, Request.QueryString["SearchID"]);
             }
         }
         public string text_temp_filename
         {
             get
             {
-                return string.Format("text_s_{0}.tmp", StuInfo.StudentID, Request.QueryString["SearchID"]);
+                return string.Format("text_s_{0}_{1}.tmp", StuInfo.StudentID, Request.QueryString["SearchID"]);
             }
         }
         protected void ddlChartType_SelectedIndexChanged(object sender, EventArgs e)
