@@ -35,6 +35,7 @@ namespace VELLEREN.Mobile.Student
             repBlock.DataSource = dtblBill;
             repBlock.DataBind();
         }
+        string lastPaymentLogId;
         public long id
         {
             get { return Convert.ToInt64(this.ViewState["id"] ?? "-1");}
@@ -178,6 +179,8 @@ namespace VELLEREN.Mobile.Student
                         else
                         {
                             string paymentlogid = cDateTime.Now.ToString("yyyyMMddHHmmssffffff");
+                            while (paymentlogid == lastPaymentLogId) paymentlogid = cDateTime.Now.ToString("yyyyMMddHHmmssffffff");
+                            lastPaymentLogId = paymentlogid;
                             db.PaymentLog.InsertPaymentLogTran(paymentlogid, Payables, StuInfo.StudentID, db.GetValue("Student", "StudentName", "StudentID", StuInfo.StudentID).ToString(), 1, BillID);
 
                             string geturl = swq.SystemVirtualPath + "weixin/payment.aspx?price=" + Payables + "&body=" + Server.UrlEncode("网上购课") + "&id=" + paymentlogid + "&geturl=" + swq.Web.PathAndQuery();
