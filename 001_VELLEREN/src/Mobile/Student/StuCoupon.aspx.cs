@@ -117,7 +117,7 @@ namespace VELLEREN.Mobile.Student
                 System.Data.DataRowView rowv = (System.Data.DataRowView)e.Item.DataItem;
                 HtmlGenericControl divImage = (HtmlGenericControl)e.Item.FindControl("divImage");
                 HtmlGenericControl divText = (HtmlGenericControl)e.Item.FindControl("divText");
-                string url = (string)rowv["Cover"];
+                string url = rowv["Cover"] as string;
                 if (!string.IsNullOrEmpty(url))
                 {
                     divImage.Visible = true;
