@@ -23,12 +23,13 @@ namespace VELLEREN.Mobile.Student
                 else
                 {
                     DataTable dtAr = db.wx_Article.GetArticle(int.Parse(Request.QueryString["ArticleID"]));
+                    if (dtAr == null || dtAr.Rows.Count == 0)
+                    {
+                        Message.Show("非法访问。", true);
+                        return;
+                    }
                     this.Title = dtAr.Rows[0]["ArticleName"].ToString();
                     string Action = dtAr.Rows[0]["Action"].ToString();
-                    if (Action == "1")
-                    {
-                        Response.Redirect(dtAr.Rows[0]["GotoUrl"].ToString());
-                    }
                     litContent.Text = dtAr.Rows[0]["Content"].ToString();
                     //限学员所属班级查询
                     if (dtAr.Rows[0]["ClassID"] != DBNull.Value && (int)dtAr.Rows[0]["ClassID"] > 0)
@@ -38,7 +39,12 @@ namespace VELLEREN.Mobile.Student
                         if (drows.Length == 0)
                         {
                             Message.Show("非法访问。", true);
+                            return;
                         }
+                    }
+                    if (Action == "1")
+                    {
+                        Response.Redirect(dtAr.Rows[0]["GotoUrl"].ToString());
                     }
                 }
             }
