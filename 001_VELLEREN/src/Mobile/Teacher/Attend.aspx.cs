@@ -80,7 +80,7 @@ namespace VELLEREN.Mobile.Teacher
                 if (AssistantID > 0)
                     allows.Items.Add(AssistantID);
                 
-                bool PageAccess = allows.Items.Contains(UserInfo.UserID);
+                bool PageAccess = allows.Items.Contains(UserInfo.UserID) && swq.Tools.GetInt(LessonInfo["ClassID"], 0) == jsClassID;
                 if (!PageAccess)
                 {
                     Message.Show("非法考勤，只能是班级班主任、班级主讲老师、本节课老师、本节课助教可以操作。", MessageMode.Redirect);
