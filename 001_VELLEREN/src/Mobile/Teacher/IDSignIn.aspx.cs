@@ -321,7 +321,7 @@ namespace VELLEREN.Mobile.Teacher
             {
                 string[] args = e.CommandArgument.ToString().Split(new char[] { '$' });
                 int id = Convert.ToInt32(args[0]);
-                int attid = int.Parse(args[1] ?? "0");
+                int attid = string.IsNullOrEmpty(args[1]) ? 0 : int.Parse(args[1]);
                 int stuClassID = int.Parse(args[2]);
 
                 int lID = id;
@@ -361,7 +361,7 @@ namespace VELLEREN.Mobile.Teacher
             else if (e.CommandName == "Delete")
             {
                 string[] args = e.CommandArgument.ToString().Split(new char[] { '$' });
-                int attid = int.Parse(args[1] ?? "0");
+                int attid = string.IsNullOrEmpty(args[1]) ? 0 : int.Parse(args[1]);
                 if (attid > 0)
                 {
                     List<object> objs = pi.db.getValues("Select StuClass.StudentID,StuClass.StudentName,Attend.AttendID,Attend.LessonTimeID from Attend,StuClass where Attend.StuClassID = StuClass.StuClassID and Attend.AttendID = " + attid);
