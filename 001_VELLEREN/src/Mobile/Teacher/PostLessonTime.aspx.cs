@@ -182,6 +182,10 @@ namespace VELLEREN.Mobile.Teacher
                     CallPurview(0, 0, null, Purviews.教师_教师_编辑已上课排课);
                 }
                 allowed = allowed || (int)dtLessonTime.Rows[0]["TeacherID"] == UserInfo.UserID;
+                if (Convert.ToInt32(dtLessonTime.Rows[0]["ClassID"]) != int.Parse(Request.QueryString["ClassID"]))
+                {
+                    allowed = false;
+                }
             }
             if (!allowed)
             {
@@ -239,7 +243,7 @@ namespace VELLEREN.Mobile.Teacher
             }
             if (Request.QueryString["LessonTimeID"] == null)
             {
-                if (HandAttendDays > -1)
+                if (HandLessonTimeDays > -1)
                 {
                     DateTime d = DateTime.Parse(tbxStartDate.Text).Date;
                     // The date plus the allowed days must not fall before today. Example: 2 days
