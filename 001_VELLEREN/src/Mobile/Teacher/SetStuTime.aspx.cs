@@ -56,6 +56,10 @@ namespace VELLEREN.Mobile.Teacher
             int lessonTimeID = int.Parse(base.Request.QueryString["LessonTimeID"] ?? "0");
             int iD = int.Parse(base.Request.QueryString["StudentID"] ?? "0");
             DataTable lessonTime = db.LessonTime.GetLessonTime(lessonTimeID);
+            if (!this.CheckLessonTimeAccess(classID, lessonTime))
+            {
+                return;
+            }
             LesssonTimeManager.DeleteLessonTimeTran_CreateType(classID, lessonTimeID);
             swq.Web.InsertSysLog(string.Format("老师：{0}，删除了预约课程，班级：{1}，排课号：{2}。", UserInfo.TrueName, classID, lessonTimeID), UserEvent.Delete);
             DataRow row = lessonTime.Rows[0];
@@ -68,7 +72,7 @@ namespace VELLEREN.Mobile.Teacher
                     {
                         str = "原因：" + str;
                     }
-                    string message = string.Format("您预约的{1}{2}课程，管理员未同意。 " + str, "", ((DateTime)row["StartDate"]).ToString("M月d日"), row["ClassName"], this.tbxStartTime.Text + "-" + this.tbxEndTime.Text, this.ddlClassroom.SelectedItem.Text, this.ddlTeacher.SelectedItem.Text);
+                    string message = string.Format("您预约的{1}{2}课程，管理员未同意。 ", "", ((DateTime)row["StartDate"]).ToString("M月d日"), row["ClassName"], this.tbxStartTime.Text + "-" + this.tbxEndTime.Text, this.ddlClassroom.SelectedItem.Text, this.ddlTeacher.SelectedItem.Text) + str;
                     swq.SystemMsg.Send_Student(iD, message);
                 }
             }
@@ -78,6 +82,20 @@ namespace VELLEREN.Mobile.Teacher
                 swq.SystemMsg.Send_Student(iD, str3);
             }
             swq.Web.Goto();
+        }
+
+        private bool CheckLessonTimeAccess(int classID, DataTable lessonTime)
+        {
+            DataTable classTable = db.Class.GetClass(classID);
+            int headTeacherID = swq.Data.GetInt32(classTable.Rows[0]["HeadTeacherID"], -1);
+            int classTeacherID = (int)classTable.Rows[0]["TeacherID"];
+            int lessonTeacherID = (int)lessonTime.Rows[0]["TeacherID"];
+            if ((((headTeacherID != UserInfo.UserID) && (classTeacherID != UserInfo.UserID)) && (lessonTeacherID != UserInfo.UserID)) || (swq.Tools.GetInt(lessonTime.Rows[0]["ClassID"]) != classID))
+            {
+                Message.Show("非法排课。", MessageMode.Redirect, true);
+                return false;
+            }
+            return true;
         }
 
         protected void btnPost_Click(object sender, EventArgs e)
@@ -165,6 +183,10 @@ namespace VELLEREN.Mobile.Teacher
             endTime = this.tbxStartDate.Text + " " + this.tbxEndTime.Text;
             if (message.CallValidate() && (base.Request.QueryString["LessonTimeID"] != null))
             {
+                if (!this.CheckLessonTimeAccess(swq.Tools.GetInt(base.Request.QueryString["ClassID"]), db.LessonTime.GetLessonTime(int.Parse(base.Request.QueryString["LessonTimeID"]))))
+                {
+                    return;
+                }
                 LesssonTimeManager.UpdateLessonTimeTran(swq.Tools.GetInt(base.Request.QueryString["ClassID"]), this.tbxSubject.Text.Trim(), startTime, endTime, swq.Tools.GetDecimal(this.tbxLessons.Text), int.Parse(this.rblLessonType.SelectedValue), int.Parse(this.ddlTeacher.SelectedValue), this.ddlTeacher.SelectedItem.Text.Trim(), int.Parse(this.ddlAssistant.SelectedValue), this.ddlAssistant.SelectedItem.Text.Trim(), int.Parse(this.ddlClassroom.SelectedValue), this.tbxRemark.Text.Trim(), (int.Parse(this.rblLessonType.SelectedValue) == 0) ? ((object)this.ExtraLessons1.Place) : DBNull.Value, ((int.Parse(this.rblLessonType.SelectedValue) == 0) && (this.ExtraLessons1.Place == 1)) ? ((object)this.ExtraLessons1.SelectedLessonTimeID) : DBNull.Value, int.Parse(this.ddlUser.SelectedValue), int.Parse(base.Request.QueryString["LessonTimeID"]));
                 ProgressManager.Recount_LessonTimeProgress(int.Parse(base.Request.QueryString["LessonTimeID"]));
                 if (int.Parse(base.Request.QueryString["CreateType"] ?? "0") == 2)
@@ -180,7 +202,7 @@ namespace VELLEREN.Mobile.Teacher
                         {
                             str3 = "留言：" + str3;
                         }
-                        string str4 = string.Format("您预约的{1}{2}课程，上课时间：{3}，教室：{4}，讲师：{5}，管理员已同意，请准时上课！ " + str3, "", ((DateTime)row["StartDate"]).ToString("M月d日"), row["ClassName"], this.tbxStartTime.Text + "-" + this.tbxEndTime.Text, this.ddlClassroom.SelectedItem.Text, this.ddlTeacher.SelectedItem.Text);
+                        string str4 = string.Format("您预约的{1}{2}课程，上课时间：{3}，教室：{4}，讲师：{5}，管理员已同意，请准时上课！ ", "", ((DateTime)row["StartDate"]).ToString("M月d日"), row["ClassName"], this.tbxStartTime.Text + "-" + this.tbxEndTime.Text, this.ddlClassroom.SelectedItem.Text, this.ddlTeacher.SelectedItem.Text) + str3;
                         swq.SystemMsg.Send_Student(iD, str4);
                     }
                 }
