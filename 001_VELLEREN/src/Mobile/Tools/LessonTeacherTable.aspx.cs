@@ -558,7 +558,7 @@ namespace VELLEREN.Mobile.Tools
             if (bind)
             {
                 string tooltip = string.Format("班号:{0}&#13;班名:{1}&#13;讲师:{2}&#13;教室:{3}&#13;主题:{4}",
-                                                item.ClassID, item.ClassName, item.TeacherName, item.ClassroomName, item.Subject);
+                                                item.ClassID, Server.HtmlEncode(item.ClassName), Server.HtmlEncode(item.TeacherName), Server.HtmlEncode(item.ClassroomName), Server.HtmlEncode(item.Subject));
                 string icon = string.Format("<img src='{0}' alt='{1}'>",
                                                 string.Format(this.accTheme("lesson_{0}.gif"), item.LeStateID ? "1" : "0"),
                                                 item.LeStateID ? Rs.Items.已上课 : Rs.Items.未上课);
@@ -567,7 +567,7 @@ namespace VELLEREN.Mobile.Tools
                                                 item.EndDate.ToString("HH:mm"),
                                                  item.Cross ? "color:red" : "");
                 string className = string.Format("<span style='font-size:12px;{2}' title='{1}'>{0}</span>",
-                                                item.ClassName, tooltip, item.Cross ? "color:red" : "");
+                                                Server.HtmlEncode(item.ClassName), tooltip, item.Cross ? "color:red" : "");
                 string url = string.Format("ClassControlPanel.aspx?ClassID={0}&LessonDegreeID={1}&pageindex=2&action=attend&GetUrl={2}",
                                 item.ClassID, item.LessonDegreeID, getUrl);
                 string cell = string.Format("{0}<a href='{1}' title='{2}'>{3} {4}</a>", icon, "#", tooltip, time, className);
