@@ -357,7 +357,7 @@ namespace VELLEREN.Mobile
 								//学员绑定微信后，更新微信标识字段
 								db.exc(string.Format("Update Student set wxState = 1 where StudentID={0}", studentID));
 								//注册完成之后，更新赠券的StudentID
-								db.exc("Update wx_Coupon set StudentID = " + studentID + " where wx_Coupon.StudentID= 0 and wx_Coupon.openid=?", new OleDbParameter("@openid", "\"" + user.Openid + "\""));
+								db.exc("Update wx_Coupon set StudentID = " + studentID + " where wx_Coupon.StudentID= 0 and wx_Coupon.openid=?", new OleDbParameter("@openid", user.Openid));
 
 
 							}
