@@ -158,7 +158,14 @@ namespace VELLEREN.Mobile
 
         public string data_temp_filename
         {
-            get { return string.Format("ds_wx_send_{0}.tmp", this.UserInfo.UserID); }
+            get
+            {
+                if (this.ViewState["data_temp_key"] == null)
+                {
+                    this.ViewState["data_temp_key"] = Guid.NewGuid().ToString("N");
+                }
+                return string.Format("ds_wx_send_{0}_{1}.tmp", this.UserInfo.UserID, this.ViewState["data_temp_key"]);
+            }
         }
     }
 }
