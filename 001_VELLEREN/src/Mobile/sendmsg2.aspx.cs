@@ -19,7 +19,7 @@ namespace VELLEREN.Mobile
         {
             get
             {
-                return string.Format("ds_wx_send_{0}.tmp", UserInfo.UserID);
+                return string.Format("ds_wx_send_{0}_{1}.tmp", UserInfo.UserID, ViewState["SendKey"]);
             }
         }
 
@@ -94,12 +94,13 @@ namespace VELLEREN.Mobile
                 if (dtStudent != null)
                 {
                     //保存 datatable
+                    ViewState["SendKey"] = Guid.NewGuid().ToString("N");
                     Data2File.Write(dtStudent.DataSet, data_temp_filename);
                     repStudents.DataSource = dtStudent;
                     repStudents.DataBind();
                 }
             }
-            else
+            else if (ViewState["SendKey"] != null)
             {
                 repStudents.DataSource = Data2File.Read(data_temp_filename).Tables[0];
                 repStudents.DataBind();
@@ -110,6 +111,7 @@ namespace VELLEREN.Mobile
         {
             var msg = new Message();
             if (rblMsgType.SelectedItem == null) msg.Add("请选择消息类型。");
+            if (ViewState["SendKey"] == null) msg.Add("缺少参数！");
             if (msg.CallValidate())
             {
                 var ds = Data2File.Read(data_temp_filename);
