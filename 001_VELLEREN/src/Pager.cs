@@ -1104,7 +1104,7 @@ namespace VELLEREN
             else
             {
 
-                qs.Add(record.PageName, "2");
+                qs.Add(record.PageName, record.CurrentPageIndex.ToString());
 
             }
 
@@ -1146,7 +1146,7 @@ namespace VELLEREN
             else
             {
 
-                qs.Add(record.PageName, "2");
+                qs.Add(record.PageName, (record.CurrentPageIndex + 2).ToString());
 
             }
 
