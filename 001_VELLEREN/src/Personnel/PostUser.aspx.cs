@@ -347,6 +347,8 @@ namespace VELLEREN.Personnel
                 else //修改
                 {
                     CallPurview(Purviews.人事_人事_员工信息编辑);
+                    DataTable dt1 = db.Users.GetUser(VELLEREN.swq.Tools.GetInt(Request.QueryString["UserID"]));
+                    this.CallPurview(0, (int)dt1.Rows[0]["SchoolID"], null);
                     byte[] bitmapBytes = GetPhotoBytes();
                     bool result = db.Employee.UpdateUserTran(tbxTrueName.Text,
                     int.Parse(rblSex.SelectedValue),
@@ -428,8 +430,8 @@ namespace VELLEREN.Personnel
                     bitmapBytes = Convert.FromBase64String(imgByteString.Value.Split(',')[1]);
                     System.IO.MemoryStream stream = new System.IO.MemoryStream(bitmapBytes);
                     System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(stream);
-                    stream.Close();
                     bitmapBytes = upload.GetImage(bitmap, VELLEREN.swq.PicWidth, VELLEREN.swq.PicHeight, "", "");
+                    stream.Close();
                 }
             }
             return bitmapBytes;
@@ -438,6 +440,8 @@ namespace VELLEREN.Personnel
         protected void lbnDelete_Click(object sender, EventArgs e)
         {
             CallPurview(Purviews.人事_人事_员工信息编辑);
+            DataTable dt1 = db.Users.GetUser(VELLEREN.swq.Tools.GetInt(Request.QueryString["UserID"]));
+            this.CallPurview(0, (int)dt1.Rows[0]["SchoolID"], null);
             bool result = VELLEREN.db.Users.DeleteUserPhoto(VELLEREN.swq.Tools.GetInt(Request.QueryString["UserID"]));
             if (result)
             {
