@@ -97,7 +97,7 @@ namespace VELLEREN.Register
                             labStudentName.Text = string.Format("<img src='{0}' /><br />", base64);
                         }
                         labStudentName.Text += string.Format("姓名：<b>{0}</b> <br /> 电话：{1}<br /><a href='{2}' class='btn btn-default'>控制面板</a>",
-                            dt.Rows[0]["StudentName"],
+                            HttpUtility.HtmlEncode(Convert.ToString(dt.Rows[0]["StudentName"])),
                             PrivacyTelNumber(dt.Rows[0]["Phone"], 3),
                             string.Format("StuControlPanel.aspx?StudentID={0}&geturl={1}", dt.Rows[0]["StudentID"], swq.Web.PathAndQuery()));
                         BindStuClass(id);
@@ -105,7 +105,7 @@ namespace VELLEREN.Register
                 }
                 BindClass();
 
-                if( !string.IsNullOrEmpty(Request.QueryString["StudentID"]) && string.IsNullOrEmpty( Request.QueryString["ClassID"] ) )
+                if( !string.IsNullOrEmpty(Request.QueryString["StudentID"]) && !string.IsNullOrEmpty( Request.QueryString["ClassID"] ) )
                 {
                     int StudentID = swq.Tools.GetInt(Request.QueryString["StudentID"]);
                     int ClassID = swq.Tools.GetInt(Request.QueryString["ClassID"]);
