@@ -118,6 +118,8 @@ namespace VELLEREN.Register
 				if(EditQuantifiedCol1.colExpiryDate.Text.Trim()==""&&!EditQuantifiedCol1.colSyncClassTime.Checked)
 					msg.Add("请选择到期时间。");
 			}
+			if (ddlClass.SelectedItem == null || ddlClass.SelectedItem.Value.Split('$').Length < 3)
+				msg.Add("请选择班级。");
 			if (msg.CallValidate())
 			{
 				int action = int.Parse(ddlContinueReg.SelectedValue);
