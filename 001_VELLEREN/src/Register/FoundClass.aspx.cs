@@ -154,6 +154,10 @@ namespace VELLEREN.Register
 
 		protected void ddlSchool_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
+			ddlTeacher.DataSource = swq.Cache.FillSchoolUsers(Int32.Parse(ddlSchool.SelectedValue), "", " ");
+			ddlTeacher.DataBind();
+			ddlCourseType.DataSource = swq.Cache.FillSchoolCourseType(Int32.Parse(ddlSchool.SelectedValue), "", " ");
+			ddlCourseType.DataBind();
 			CourseBind();
 		}
 
