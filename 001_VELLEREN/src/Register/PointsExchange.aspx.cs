@@ -185,6 +185,10 @@ namespace VELLEREN.Register
 		{
 			GridViewRow row = GridView1.Rows[e.RowIndex];
 			int PointsExchangeID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
+			if (!CanEditExchange(PointsExchangeID))
+			{
+				return;
+			}
 			// This is the grid row's template textbox, which hides the page field of the same
 			// name.
 			TextBox tbxAmount = (TextBox) row.FindControl("tbxAmount");
@@ -205,8 +209,41 @@ namespace VELLEREN.Register
             Bind();
 		}
 
+		private bool CanEditExchange(int PointsExchangeID)
+		{
+			using (OleDbConnection con = new OleDbConnection(db.ConnectionString))
+			{
+				con.Open();
+				OleDbCommand cmd = new OleDbCommand("Select UserID,InsertTime from PointsExchange where PointsExchangeID = @PointsExchangeID", con);
+				cmd.Parameters.Add("@PointsExchangeID", OleDbType.Integer).Value = PointsExchangeID;
+				using (OleDbDataReader dr = cmd.ExecuteReader())
+				{
+					if (!dr.Read())
+					{
+						return false;
+					}
+					int UserID = (int)dr["UserID"];
+					DateTime thinkDate = (DateTime)dr["InsertTime"];
+					switch (this.ModuleType)
+					{
+						case ModuleType.Affairs:
+							return false;
+						case ModuleType.Finance:
+							return IsPurview(0, 0, null);
+						case ModuleType.Register:
+						default:
+							return IsPurview(UserID, 0, thinkDate);
+					}
+				}
+			}
+		}
+
 		protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
 		{
+			if (!CanEditExchange(Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value)))
+			{
+				return;
+			}
 			if(db.StuPoints.DeletePointsExchangeTran(Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value)))
 			{
 				Bind();
