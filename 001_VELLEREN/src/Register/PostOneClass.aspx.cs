@@ -589,7 +589,7 @@ namespace VELLEREN.Register
                 //如果调班，则不允许编辑课时数
                 if (string.IsNullOrEmpty(Request.QueryString["ClassID"]))
                 {
-                    tbxLessons.Enabled = true;
+                    tbxLessons.Enabled = ddlStuCourse.SelectedValue == "0" || ddlStuType.SelectedValue == "2";
                 }
                 else
                 {
