@@ -310,7 +310,7 @@ namespace VELLEREN.Register
 
 				decimal orignPrice = swq.Tools.GetDecimal(tbxTotalPay.Text); //原价
 				decimal discount = swq.Tools.GetDecimal(tbxDiscount.Text); //优惠
-				decimal discratio = Math.Abs(discount)/orignPrice; //减价比例
+				decimal discratio = orignPrice == 0 ? 0 : Math.Abs(discount)/orignPrice; //减价比例
 
 				decimal cdiscount = discount;
 				// Discounts are negative amounts. Each line except the last gets its share of the
