@@ -254,6 +254,11 @@ namespace VELLEREN.Register
                 }
                 else
                 {
+                    DataTable dtCheck = StuCourseManager.GetStuCourse( int.Parse(Request.QueryString["StuCourseID"]) );
+                    if( dtCheck.Rows.Count > 0 )
+                    {
+                        CallPurview( 0, (int)dtCheck.Rows[0]["PostSchoolID"], (DateTime)dtCheck.Rows[0]["InsertTime"], ModuleType == ModuleType.Affairs ? Purviews.教务_教务_学员课时包管理 : Purviews.客服_前台文员_学员课时包编辑 );
+                    }
                     //暂存课程名称、班级名称、操作校区、录入员
                     StuCourseManager.UpdateStuCourseTran(tbxTitle.Text.Trim(),
                         tbxStartDate.Text.Trim(), tbxEndDate.Text.Trim(), short.Parse(ddlUseScope.SelectedValue), short.Parse(ddlLockState.SelectedValue), tbxRemark.Text.Trim(), int.Parse(ddlStuClass.SelectedValue), ddlStuClass.SelectedItem.Text, int.Parse(ddlPostSchool.SelectedValue), ddlPostSchool.SelectedItem.Text, int.Parse(ddlUser.SelectedValue), ddlUser.SelectedItem.Text, int.Parse(Request.QueryString["StuCourseID"]));
