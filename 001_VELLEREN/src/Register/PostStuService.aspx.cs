@@ -80,7 +80,7 @@ namespace VELLEREN.Register
                         this.ViewState["UnitPrice"] = (decimal)bill.Rows[0]["UnitPrice"];
                         this.ViewState["UnitName"] = bill.Rows[0]["UnitName"].ToString();
                         this.ViewState["NextPrice"] = swq.Tools.GetDecimal(bill.Rows[0]["UnitPrice"]).ToString("f2");
-                        if (QType == 1)
+                        if ((int)this.ViewState["QType"] == 1)
                         {
                             trAmount.Visible = true;
                             tbxAmount.Enabled = false;
