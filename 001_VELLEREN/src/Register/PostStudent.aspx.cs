@@ -345,7 +345,8 @@ namespace VELLEREN.Register
                     SetNowDateTime(tbxDateAndTime.Text);
                     #endregion
                     #region [报名类型默认选值]
-                    DataRow row = swq.Cache.GetStuRole().Select("DefaultRole = 1")[0];
+                    DataRow[] rows = swq.Cache.GetStuRole().Select("DefaultRole = 1");
+                    DataRow row = rows.Length > 0 ? rows[0] : null;
                     if (row != null)
                         swq.Web.Selected(rblStudentType, row["StuRoleID"]);
                     #endregion
@@ -475,16 +476,13 @@ namespace VELLEREN.Register
                         #region [锁定状态]
                         swq.Web.Selected(ddlLockState, StuTbl.Rows[0]["LockState"]);
                         #endregion
-                        #region [地址默认选值]
-                        RegAddressSate();
-                        swq.JScript.AddressInit(StuTbl.Rows[0]["Province"].ToString(), StuTbl.Rows[0]["City"].ToString(), StuTbl.Rows[0]["Area"].ToString());
-                        #endregion
                         #region [设置报名类型下主体表单的控件状态]
                         if (rblStudentType.SelectedItem != null)
                             rblStudentType_SelectedIndexChanged(rblStudentType, new EventArgs());
                         else// 学生角色可能是第一次加载
                         {
-                            DataRow row = swq.Cache.GetStuRole().Select("DefaultRole = 1")[0];
+                            DataRow[] rows = swq.Cache.GetStuRole().Select("DefaultRole = 1");
+                            DataRow row = rows.Length > 0 ? rows[0] : null;
                             if (row != null)
                             {
                                 swq.Web.Selected(rblStudentType, row["StuRoleID"]);
@@ -496,6 +494,10 @@ namespace VELLEREN.Register
                                 rblStudentType_SelectedIndexChanged(rblStudentType, new EventArgs());
                             }
                         }
+                        #endregion
+                        #region [地址默认选值]
+                        RegAddressSate();
+                        swq.JScript.AddressInit(StuTbl.Rows[0]["Province"].ToString(), StuTbl.Rows[0]["City"].ToString(), StuTbl.Rows[0]["Area"].ToString());
                         #endregion
                     }
                     #endregion
@@ -524,6 +526,9 @@ namespace VELLEREN.Register
 
         protected void lbnDelete_Click(object sender, EventArgs e)
         {
+            DataTable StuTbl = db.Student.GetStudent(swq.Tools.GetInt(Request.QueryString["StudentID"]));
+            if (StuTbl.Rows.Count != 0 && ModuleType != ModuleType.Affairs)
+                CallPurview((int)StuTbl.Rows[0]["UserID"], (int)StuTbl.Rows[0]["SchoolID"], (DateTime)StuTbl.Rows[0]["InsertTime"]);
             bool r = db.Student.DeleteStudentPhoto(swq.Tools.GetInt(Request.QueryString["StudentID"]));
             if (r)
             {
@@ -676,6 +681,9 @@ namespace VELLEREN.Register
                 else    // 编辑
                 {
                     #region [保存修改]
+                    DataTable StuTbl = db.Student.GetStudent(swq.Tools.GetInt(Request.QueryString["StudentID"]));
+                    if (StuTbl.Rows.Count != 0 && ModuleType != ModuleType.Affairs)
+                        CallPurview((int)StuTbl.Rows[0]["UserID"], (int)StuTbl.Rows[0]["SchoolID"], (DateTime)StuTbl.Rows[0]["InsertTime"]);
                     bool logged = false; // 防止日志膨胀
                     byte[] photo = GetPhotoBytes();
                     logged = db.Student.UpdateStudentTran(tbxStudentName.Text.Trim(),
@@ -815,8 +823,8 @@ namespace VELLEREN.Register
                     photo = Convert.FromBase64String(imgByteString.Value.Split(',')[1]);
                     MemoryStream stream = new MemoryStream(photo);
                     Bitmap source = new Bitmap(stream);
-                    stream.Close();
                     photo = d.GetImage(source, swq.PicWidth, swq.PicHeight, "", "");
+                    stream.Close();
                 }
 
             }
@@ -878,6 +886,8 @@ namespace VELLEREN.Register
         /// </summary>
         protected void RegAddressSate()
         {
+            if (rblStudentType.SelectedItem == null)
+                return;
             DataTable dtb = db.StuRole.GetStuRole(int.Parse(rblStudentType.SelectedValue));
             string states = dtb.Rows[0]["FieldStates"].ToString();//1-2;3-5
             StringID sid = new StringID();
