@@ -292,7 +292,7 @@ namespace VELLEREN.Register
                 {
                     strClassName += "," + d["ClassName"];
                 }
-                strClassName = strClassName.Substring(1);
+                strClassName = HttpUtility.HtmlEncode(strClassName.Substring(1));
             }
             if (remainder > 0 && lock_state == 0)
             {
