@@ -368,6 +368,8 @@ namespace VELLEREN.Register
         }
         protected void GridView1_RowUpdating(object sender, GridViewUpdateEventArgs e)
         {
+            // Requires the edit right in every module, whatever buttons were shown.
+            CallPurview(Purviews.教务_考勤专员_编辑学员考勤);
             System.Web.UI.WebControls.GridViewRow row = this.GridView1.Rows[e.RowIndex];
             int AttendID = Convert.ToInt32(this.GridView1.DataKeys[e.RowIndex].Value);
             TextBox tbxCurrentLessons = (TextBox)row.FindControl("tbxCurrentLessons");
