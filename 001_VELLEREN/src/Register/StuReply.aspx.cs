@@ -73,6 +73,33 @@ namespace VELLEREN.Register
             }
         }
 
+        private bool IsAllowReply(int rid)
+        {
+            using (System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(db.ConnectionString))
+            {
+                conn.Open();
+
+                System.Data.OleDb.OleDbCommand comm = new System.Data.OleDb.OleDbCommand();
+                comm.Connection = conn;
+                comm.CommandText = "Select UserID, InsertTime from StuReply where " + DataList1.DataKeyField + " = @ID and StudentID = @StudentID";
+                comm.Parameters.Add("@ID", System.Data.OleDb.OleDbType.Integer).Value = rid;
+                comm.Parameters.Add("@StudentID", System.Data.OleDb.OleDbType.Integer).Value = int.Parse(Request.QueryString["StudentID"]);
+
+                DataTable dt = new DataTable();
+                new System.Data.OleDb.OleDbDataAdapter(comm).Fill(dt);
+                if (dt.Rows.Count == 0) return false;
+
+                int userid = (int)dt.Rows[0]["UserID"];
+                object dtime = (DateTime)dt.Rows[0]["InsertTime"];
+                if (UserInfo.UserGroupContains(GroupID.Admin))
+                {
+                    userid = 0;
+                    dtime = null;
+                }
+                return IsPurview(userid, (int)this.ViewState["SchoolID"], dtime);
+            }
+        }
+
         private void BindSubject()
         {
             DataTable dt = db.Student.GetStudent(seltevio.Tools.GetInt(Request.QueryString["StudentID"]));
@@ -118,6 +145,7 @@ namespace VELLEREN.Register
             if (e.CommandName == "Delete")
             {
                 int rid = System.Convert.ToInt32(DataList1.DataKeys[e.Item.ItemIndex]);
+                if (!IsAllowReply(rid)) return;
 
                 bool deleted = db.Student.DeleteStuReplyTran(rid);
                 if (deleted)
@@ -183,6 +211,7 @@ namespace VELLEREN.Register
             System.Web.UI.WebControls.TextBox tbx = (System.Web.UI.WebControls.TextBox)e.Item.FindControl("tBody");
             System.Web.UI.WebControls.TextBox dtp = (System.Web.UI.WebControls.TextBox)e.Item.FindControl("dtime");
             int rid = System.Convert.ToInt32(DataList1.DataKeys[e.Item.ItemIndex]);
+            if (!IsAllowReply(rid)) return;
             db.Student.UpdateStuReplyTran(dtp.Text, tbx.Text, rid);
             DataList1.EditItemIndex = -1;
             Bind();
