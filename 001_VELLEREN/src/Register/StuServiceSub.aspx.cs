@@ -138,6 +138,11 @@ namespace VELLEREN.Register
                 {
                     msg.Add("请正确输入续费金额。");
                 }
+                decimal checkedAmount;
+                if (!decimal.TryParse(tbxAmount.Text, out checkedAmount))
+                {
+                    msg.Add("请正确输入数量。");
+                }
                 if (ddlUser.SelectedValue == "0")
                 {
                     msg.Add(Rs.Messages.请选择录入员);
@@ -156,8 +161,7 @@ namespace VELLEREN.Register
                     decimal Amount = 0;
                     decimal NextPrice = 0;
 
-                    // The amount is not validated above, so non-numeric text makes decimal.Parse
-                    // throw.
+                    // The amount is validated above, so decimal.Parse accepts it here.
                     Amount = decimal.Parse(tbxAmount.Text);
                     if (rblType_SelectedIndex == 0) NextPrice = decimal.Parse(tbxBackPrice.Text);
                     db.StuServiceSub.InsertStuServiceSubTran(
