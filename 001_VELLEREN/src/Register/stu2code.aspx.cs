@@ -17,11 +17,11 @@ namespace VELLEREN.Register
             DataTable student = db.Student.GetStudent(int.Parse(this.Request.QueryString["studentid"]));
             if (swq.wx == 1)
             {
-                this.litRemark.Text = string.Format("{0}同学微信绑定专用二维码，<br />由禾苗微信公众服务号【禾苗微校园】提供服务。", student.Rows[0]["StudentName"]);
+                this.litRemark.Text = string.Format("{0}同学微信绑定专用二维码，<br />由禾苗微信公众服务号【禾苗微校园】提供服务。", Server.HtmlEncode(Convert.ToString(student.Rows[0]["StudentName"])));
             }
             else
             {
-                this.litRemark.Text = string.Format("{0}同学微信绑定专用二维码，<br />由本校微信公众服务号提供服务。", student.Rows[0]["StudentName"]);
+                this.litRemark.Text = string.Format("{0}同学微信绑定专用二维码，<br />由本校微信公众服务号提供服务。", Server.HtmlEncode(Convert.ToString(student.Rows[0]["StudentName"])));
             }
         }
     }
