@@ -23,13 +23,13 @@ public class Photograph : VELLEREN.autoUserInfo
         {
             url +=
             string.Format(
-                "cytania://type=2&lowestversion={0}&encoding={1}&baseaddress={2}&xmlurl={3}&doctype={4}&printmode={5}&geturl=",
+                "cytania://type=2&lowestversion={0}&encoding={1}&baseaddress={2}&xmlurl={3}&doctype={4}&printmode={5}&geturl={6}",
                 (swq.ClientControlVersion),
                 ("utf-8"),
                 Server.UrlEncode(baseaddress),
                 Server.UrlEncode("report/getxml.ashx" + Request.Url.Query),
                 doctype,
-                Request.QueryString["PrintMode"] ?? swq.PrintMode.ToString(),
+                Server.UrlEncode(Request.QueryString["PrintMode"] ?? swq.PrintMode.ToString()),
                 Server.UrlEncode("report/geturl.aspx")
                 );
         }
