@@ -330,7 +330,7 @@ namespace VELLEREN.Report
                             DataTable dt1 = dataSheets[schoolid];
                             ds.Tables.Add(dt1);
                             currentItem++;
-                            if (currentItem > rowsCount)
+                            if (rowsCount > 0 && currentItem > rowsCount)
                             {
                                 break;
                             }
@@ -404,7 +404,7 @@ namespace VELLEREN.Report
                             DataTable dt1 = dataSheets[schoolid];
                             ds.Tables.Add(dt1);
                             currentItem++;
-                            if (currentItem > rowsCount)
+                            if (rowsCount > 0 && currentItem > rowsCount)
                             {
                                 break;
                             }
