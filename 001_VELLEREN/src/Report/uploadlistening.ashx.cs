@@ -11,7 +11,7 @@ public class uploadlistening : IHttpHandler, IRequiresSessionState
         string key = "lastupimg_" + context.Request.QueryString["uid"];
         if (context.Cache[key] != null)
         {
-            context.Response.Write(context.Cache[key]);
+            context.Response.Write(HttpUtility.HtmlEncode(context.Cache[key].ToString()));
             context.Cache.Remove(key);
         }
     }
