@@ -364,10 +364,12 @@ namespace VELLEREN.SMS
                                     if (phone != p1)
                                     {
                                         string content = smsContent(tbxContent.Text, dt.Columns, dr);
+                                        int clientID = 0;
+                                        if (clientIDField != null) int.TryParse(dr[clientIDField].ToString(), out clientID);
                                         // The count passed is the total number of source rows, not
                                         // the number of messages queued.
-                                        db.Sending.InsertSendingTran((clientIDField == null) ? 0 : (int)dr[clientIDField],
-                                                (clientNameField == null) ? "" : (string)dr[clientNameField],
+                                        db.Sending.InsertSendingTran(clientID,
+                                                (clientNameField == null) ? "" : dr[clientNameField].ToString(),
                                                 p1,
                                                 content,
                                                 GetNowDateTime(tbxDateAndTime.Text),
