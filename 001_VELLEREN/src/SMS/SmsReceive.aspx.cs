@@ -115,10 +115,9 @@ namespace VELLEREN.SMS
                         if (string.IsNullOrEmpty(swq.smsPassword)) return;
                     }
 
-                    sms s = null;
+                    sms s = new sms();
                     if (swq.smsSendMode == 1)
                     {
-                        s = new sms();
                         s.Url = swq.smsServiceUrl;
                     }
 
