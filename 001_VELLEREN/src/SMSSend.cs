@@ -55,13 +55,13 @@ namespace VELLEREN
                     {
                         // Mode 1 needs the URL, account and password. Mode 2 needs only the URL
                         // template.
-                        if (string.IsNullOrEmpty(swq.smsServiceUrl)) return;
-                        if (string.IsNullOrEmpty(swq.smsAccount)) return;
-                        if (string.IsNullOrEmpty(swq.smsPassword)) return;
+                        if (string.IsNullOrEmpty(swq.smsServiceUrl)) { Timer.Start(); return; }
+                        if (string.IsNullOrEmpty(swq.smsAccount)) { Timer.Start(); return; }
+                        if (string.IsNullOrEmpty(swq.smsPassword)) { Timer.Start(); return; }
                     }
                     else
                     {
-                        if (string.IsNullOrEmpty(swq.smsServiceUrl)) return;
+                        if (string.IsNullOrEmpty(swq.smsServiceUrl)) { Timer.Start(); return; }
                     }
                     Msgs += "参数验证通过...\n";
                     VELLEREN.smsInterface.sms SmsService = null;
@@ -120,12 +120,12 @@ namespace VELLEREN
                                     // 300000 ms is a 5-minute pause, and it blocks the timer's
                                     // thread.
                                     System.Threading.Thread.Sleep(300000);
-                                    Timer.Start();
                                 }
                             }
                             else
                             {
                                 int Result = 0;
+                                bool SendFailed = false;
                                 // These default to "0". The gateway path never fills them, so its
                                 // success log records zeros in the three extra fields.
                                 string[] splitstring = new string[] { "0", "0", "0", "0" };
@@ -167,26 +167,29 @@ namespace VELLEREN
                                     }
                                     else
                                     {
+                                        int MsgsLength = Msgs.Length;
                                         Result = SendSms(swq.smsServiceUrl, Content, (string)Row["TargetNo"], Row["DateAndTime"].ToString(), swq.smsUrlEncoding, ref Msgs);
+                                        SendFailed = Msgs.Length != MsgsLength;
                                     }
                                     Msgs += string.Format("已发送，返回结果：{0}\n", Result);
                                 }
                                 catch (Exception ex)
                                 {
+                                    SendFailed = true;
                                     Msgs += string.Format("发送失败：{0}\n", ex.Message);
                                 }
                                 //写入
 
                                 int SuccessCode = 1;
                                 // Mode 1 succeeds on 1, while the gateway uses the configured
-                                // smsSuccessCode. Result stays 0 when sending threw, so that
-                                // counts as a failure unless the success code is set to 0.
+                                // smsSuccessCode. A send that threw or returned no numeric code
+                                // counts as a failure.
                                 if (!(swq.smsSendMode == 1))
                                 {
                                     SuccessCode = swq.smsSuccessCode;
                                 }
 
-                                if (Result == SuccessCode)
+                                if (Result == SuccessCode && !SendFailed)
                                 {
                                     try
                                     {
@@ -213,7 +216,6 @@ namespace VELLEREN
                                     {
                                         Timer.Stop();
                                         System.Threading.Thread.Sleep(300000);
-                                        Timer.Start();
                                         Msgs += string.Format("写入日志失败：{0}\n", ex.Message);
                                     }
                                 }
@@ -229,7 +231,6 @@ namespace VELLEREN
                                         Timer.Stop();
                                         // 1800000 ms is a 30-minute pause.
                                         System.Threading.Thread.Sleep(1800000);
-                                        Timer.Start();
                                         Msgs += string.Format("写入计数失败：{0}\n", ex.Message);
                                     }
                                 }
@@ -297,6 +298,11 @@ namespace VELLEREN
                         ss.Close();
                         d.Close();
                         Result = swq.Tools.GetInt(msg);
+                        // Only a reply that GetInt cannot read gives a different result for another default.
+                        if (swq.Tools.GetInt(msg, 1) != Result)
+                        {
+                            error = error + "返回结果无法识别：" + msg + "\n";
+                        }
                     }
                     else
                     {
