@@ -214,7 +214,7 @@ namespace VELLEREN
                 MatchCollection ms = Regex.Matches(Sql, fs +"\\((?<value>[^\\)]+)\\) *as *(?<name>[^ \\,\\n\\r)]+)");
                 foreach (Match m in ms)
                 {
-                    string att = m.Groups["name"].Value;
+                    string att = m.Groups["name"].Value.Trim('[', ']', '"', '\'');
                     // If the same alias appears twice, the first function's index is kept.
                     if (!dictionary.ContainsKey(att))
                     {
