@@ -117,7 +117,8 @@ namespace VELLEREN.Search
                         int.Parse(ddlAllow.SelectedValue),
                         GetSelected());
                     swq.Cache.RemoveCache("caSearch");
-                    if (Request.QueryString["GetURL"] == null)
+                    string getUrl = Request.QueryString["GetURL"];
+                    if (getUrl == null || !IsLocalUrl(getUrl))
                     {
                         Response.Redirect("SearchList.aspx");
                     }
@@ -393,6 +394,13 @@ namespace VELLEREN.Search
             DataView dv = d.DefaultView;
             dv.Sort = "DateAndTime desc";
             return dv;
+        }
+
+        private static bool IsLocalUrl(string url)
+        {
+            if (string.IsNullOrEmpty(url)) return false;
+            if (url.StartsWith("//") || url.StartsWith("\\") || url.StartsWith("/\\")) return false;
+            return Uri.IsWellFormedUriString(url, UriKind.Relative);
         }
 
         private DataTable GetData()
