@@ -31,9 +31,9 @@ namespace VELLEREN.Search
             {
                 if (SearchID == 0) { SearchID = (int)dr["SearchID"]; }
                 if ((int)dr["SearchType"] == 0)
-                    TreeView1.Nodes.Add(new TreeNode("<span style='margin-left:3px'>" + (string)dr["SearchName"] + "</span>", "", GetSqlIcoUrl(dr["SearchType"], dr["Source"]), string.Format("../Search/search.aspx?SearchID={0}", dr["SearchID"]), t));
+                    TreeView1.Nodes.Add(new TreeNode("<span style='margin-left:3px'>" + System.Web.HttpUtility.HtmlEncode((string)dr["SearchName"]) + "</span>", "", GetSqlIcoUrl(dr["SearchType"], dr["Source"]), string.Format("../Search/search.aspx?SearchID={0}", dr["SearchID"]), t));
                 else
-                    TreeView1.Nodes.Add(new TreeNode("<span style='margin-left:3px'>" + (string)dr["SearchName"] + "</span>", "", GetSqlIcoUrl(dr["SearchType"], dr["Source"]), string.Format("../PlugIns/{0}", dr["Params"]), t));
+                    TreeView1.Nodes.Add(new TreeNode("<span style='margin-left:3px'>" + System.Web.HttpUtility.HtmlEncode((string)dr["SearchName"]) + "</span>", "", GetSqlIcoUrl(dr["SearchType"], dr["Source"]), string.Format("../PlugIns/{0}", dr["Params"]), t));
             }
         }
         public int SearchID = 0;
