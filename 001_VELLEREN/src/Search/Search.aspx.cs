@@ -754,7 +754,11 @@ namespace VELLEREN.Search
             if (ds != null)
             {
 
-                DataSet ds1 = Bind(ds.Tables[0], e.SortExpression, int.Parse(this.ddlChartType.SelectedValue));
+                DataSet ds1 = Bind(ds.Tables[0].Copy(), e.SortExpression, int.Parse(this.ddlChartType.SelectedValue));
+                if (e.SortExpression != "")
+                    ds.Tables[0].DefaultView.Sort = e.SortExpression + " " + ViewState["by"];
+                ds1 = new DataSet();
+                ds1.Tables.Add(ds.Tables[0].DefaultView.ToTable());
                 Data2File.Write(ds1, data_temp_filename);
             }
         }
@@ -937,7 +941,7 @@ namespace VELLEREN.Search
         }
         public string data_temp_filename
         {
-            get { return string.Format("ds_{0}.tmp", this.UserInfo.UserID, this.Request.QueryString["SearchID"]); ; }
+            get { return string.Format("ds_{0}_{1}.tmp", this.UserInfo.UserID, this.Request.QueryString["SearchID"]); ; }
         }
         public string text_temp_filename
         {
