@@ -362,8 +362,8 @@ namespace VELLEREN.Search
             }
         }
 
-        public string data_temp_filename { get { return string.Format("ds_show_{0}.tmp",UserInfo.UserID, Request.QueryString["SearchID"]); } }
-        public string text_temp_filename { get { return string.Format("text_show_{0}.tmp", UserInfo.UserID, Request.QueryString["SearchID"]); } }
+        public string data_temp_filename { get { return string.Format("ds_show_{0}_{1}.tmp",UserInfo.UserID, Request.QueryString["SearchID"]); } }
+        public string text_temp_filename { get { return string.Format("text_show_{0}_{1}.tmp", UserInfo.UserID, Request.QueryString["SearchID"]); } }
 
         protected void lbnHighSMS_Click(object sender, EventArgs e)
         {
