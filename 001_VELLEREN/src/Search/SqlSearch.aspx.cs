@@ -78,6 +78,7 @@ namespace VELLEREN.Search
 
         protected void btnSelect_Click(object sender, System.EventArgs e)
         {
+            labMsg.Text = "";
             Bind("");
             // An empty labMsg is taken as the sign that Bind ran the query without error.
             if (tbxSql.Text.Trim() != "")
