@@ -225,6 +225,18 @@ namespace VELLEREN.Teacher
         protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
             int LessonDegreeID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
+            int UserID = Convert.ToInt32(db.GetValue("LessonDegree", "UserID", "LessonDegreeID", LessonDegreeID));
+            int LeStateID = Convert.ToInt32(db.GetValue("LessonDegree", "LeStateID", "LessonDegreeID", LessonDegreeID));
+            if (IsHeadTeacher())
+            {
+                UserID = UserInfo.UserID;
+            }
+            bool del = IsPurview(UserID, 0, null, LeStateID == 0 ? Purviews.教师_教师_删除自己未上课排课 : Purviews.教师_教师_删除自己已上课排课);
+            if (!del)
+            {
+                Message.Show("无权删除该课次。", MessageMode.Redirect);
+                return;
+            }
             db.LessonDegree.DeleteLessonDegreeTran(int.Parse(Request.QueryString["ClassID"]), LessonDegreeID);
             Bind();
 
