@@ -252,6 +252,9 @@ namespace VELLEREN.Teacher
        {
            // Key of the deleted row, so the grid's DataKeyNames must hold the lesson id.
            int lessonTimeID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
+           // Deleting requires the delete permission that matches the lesson's state.
+           int leStateID = Convert.ToInt32(db.GetValue("LessonTime", "LeStateID", "LessonTimeID", lessonTimeID));
+           CallPurview(leStateID == 0 ? Purviews.教师_教师_删除未上课排课 : Purviews.教师_教师_删除已上课排课);
            VELLEREN.Kernel.LesssonTimeManager.DeleteLessonTimeTran(int.Parse(Request.QueryString["ClassID"]), lessonTimeID);
            // Rebinding before the log step refreshes the grid with the lesson removed.
            Bind();
