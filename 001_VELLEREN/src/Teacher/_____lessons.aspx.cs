@@ -86,7 +86,7 @@ namespace VELLEREN.Teacher
                 }
                 if (StuClassID > 0)
                 {
-                    strWhere += Data.And(strWhere) + "StuClassID = @StuClassID";
+                    strWhere += Data.And(strWhere) + "tb.StuClassID = @StuClassID";
                     cmd.Parameters.Add("@StuClassID", OleDbType.Integer).Value = StuClassID;
                 }
                 if (ShowType == 0)
