@@ -198,8 +198,8 @@ namespace VELLEREN.UserCol
 
                     ProgressStyle(QType.Number);
                     break;
-                // Time mode needs StartDate to hold a DateTime as well. Only ExpiryDate is checked
-                // before ProgressStyle casts both.
+                // Time mode needs StartDate to hold a DateTime as well. ProgressStyle draws no bar
+                // when StartDate is not set.
                 case VELLEREN.QType.Time:
                     if (ExpiryDate is DateTime)
                     {
@@ -260,7 +260,7 @@ namespace VELLEREN.UserCol
             
 
 
-            if (qt == QType.Time)
+            if (qt == QType.Time && StartDate is DateTime)
             {
                 DateTime startdate = (DateTime)StartDate;
                 DateTime expdate = (DateTime)ExpiryDate;
