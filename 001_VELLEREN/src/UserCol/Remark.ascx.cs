@@ -60,7 +60,7 @@ namespace VELLEREN.UserCol
             litText.Visible = false;
 
             string html = string.Format("html += \"<table class = 'table' cellspacing='0' style='width:{0};' id='{1}'>\";\n", Width, ClientID + "_tb");
-            html += string.Format("html += \"<tr><td><img src='{0}' border='0' title='{2}'></td></tr>\";\n", ImageUrl, NavigateUrl, Text);
+            html += string.Format("html += \"<tr><td><img src='{0}' border='0' title='{2}'></td></tr>\";\n", ImageUrl, NavigateUrl, HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlAttributeEncode(Text)));
             html += "html += \"</table>\"\n";
 
             ViewState["html"] = html;
