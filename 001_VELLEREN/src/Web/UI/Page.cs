@@ -65,6 +65,7 @@ namespace VELLEREN.Web.UI
 
         private void page_Load( object sender, EventArgs e )
         {
+            InitPageRefresh();
             Application.Lock();
             if ( swq.SMSState && ( swq.smsSendMode == 1 || swq.smsSendMode == 2 ) )
             {
