@@ -1,5 +1,6 @@
 using System;
 using System.Web;
+using System.Web.Security;
 using System.Linq;
 using System.Web.Services;
 using System.Web.Script.Services;
@@ -41,6 +42,8 @@ namespace VELLEREN.WebService
             {
                 HttpContext.Current.Response.Cookies["api_UserID" + swq.Partition].Value = UserID.ToString();
                 HttpContext.Current.Response.Cookies["api_UserName" + swq.Partition].Value = UserName;
+                HttpContext.Current.Response.Cookies["api_Token" + swq.Partition].Value = FormsAuthentication.Encrypt(
+                    new FormsAuthenticationTicket(1, UserName, DateTime.Now, DateTime.Now.Add(FormsAuthentication.Timeout), false, UserID.ToString()));
             }
             else
             {
@@ -55,10 +58,20 @@ namespace VELLEREN.WebService
         [WebMethod(Description = "判断是否已登录。")]
         public bool IsLogin()
         {
-            if (HttpContext.Current.Request.Cookies["api_UserName" + swq.Partition] != null
-                && HttpContext.Current.Request.Cookies["api_UserID" + swq.Partition] != null)
+            HttpCookie nameCookie = HttpContext.Current.Request.Cookies["api_UserName" + swq.Partition];
+            HttpCookie idCookie = HttpContext.Current.Request.Cookies["api_UserID" + swq.Partition];
+            HttpCookie tokenCookie = HttpContext.Current.Request.Cookies["api_Token" + swq.Partition];
+            if (nameCookie != null && idCookie != null && tokenCookie != null)
             {
-                return true;
+                try
+                {
+                    FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(tokenCookie.Value);
+                    return ticket != null && ticket.Name == nameCookie.Value && ticket.UserData == idCookie.Value;
+                }
+                catch
+                {
+                    return false;
+                }
             }
             return false;
         }
