@@ -17,6 +17,7 @@ namespace VELLEREN.api
 {
     public class payment : IHttpHandler
     {
+        private static readonly object billIdLock = new object();
 
         public void ProcessRequest(HttpContext context)
         {
@@ -190,7 +191,10 @@ namespace VELLEREN.api
                         string vuname = pi.db.getItems("select truename from users where lockstate = 1 and userid = "+ bdata.userid)[0].ToString();
                         //供缴费使用的校区名字
                         string vschname = swq.Cache.GetSchool().Rows.Find(bdata.schoolid)["SchoolName"].ToString();
-                        long maxbillid = db.Bill.GetMaxBillID(Int32.Parse(cDateTime.Now.ToString("yyyyMMdd")), long.Parse(cDateTime.Now.ToString("yyyyMMdd") + "000000")) + 1;
+                        long maxbillid;
+                        lock (billIdLock)
+                        {
+                        maxbillid = db.Bill.GetMaxBillID(Int32.Parse(cDateTime.Now.ToString("yyyyMMdd")), long.Parse(cDateTime.Now.ToString("yyyyMMdd") + "000000")) + 1;
                         bd.billid = maxbillid;
                         try
                         {
@@ -203,6 +207,7 @@ namespace VELLEREN.api
                             swq.Web.SetLog(ex);
                             context.Response.Write(JsonTools.GetErrorJson(-1, ex.Message));
                             context.Response.End();
+                        }
                         }
                       
 
