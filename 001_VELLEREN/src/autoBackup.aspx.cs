@@ -8,14 +8,22 @@ namespace VELLEREN
     public class autoBackup : System.Web.UI.Page
     {
         public static System.Timers.Timer Timer;
+        private static readonly object TimerLock = new object();
 
         public autoBackup()
         {
-            Timer = new System.Timers.Timer();
-            Timer.Elapsed += new System.Timers.ElapsedEventHandler(this.Timer_Elapsed);
-            Timer.Interval = 60000.0 * swq.autoBackupInterval;
-            Timer.AutoReset = true;
-            Timer.Start();
+            lock (TimerLock)
+            {
+                if (Timer != null)
+                {
+                    return;
+                }
+                Timer = new System.Timers.Timer();
+                Timer.Elapsed += new System.Timers.ElapsedEventHandler(this.Timer_Elapsed);
+                Timer.Interval = 60000.0 * swq.autoBackupInterval;
+                Timer.AutoReset = true;
+                Timer.Start();
+            }
         }
 
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
@@ -46,8 +54,15 @@ namespace VELLEREN
             }
             else
             {
-                Timer.Close();
-                Timer.Dispose();
+                lock (TimerLock)
+                {
+                    if (Timer != null)
+                    {
+                        Timer.Close();
+                        Timer.Dispose();
+                        Timer = null;
+                    }
+                }
             }
         }
     }
