@@ -620,7 +620,7 @@ namespace VELLEREN
         {
             get
             {
-                return string.Format("ds_{0}.tmp", UserInfo.UserID, SearchID);
+                return string.Format("ds_{0}_{1}.tmp", UserInfo.UserID, SearchID);
             }
         }
 
