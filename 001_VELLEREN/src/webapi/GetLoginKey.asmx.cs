@@ -202,6 +202,7 @@ namespace VELLEREN.webapi
             {
                 UserName = UID.ToString();
             }
+            lock (ErrorUsers)
             if (ErrorUsers.ContainsKey(UserName))
             {
                 LoginErrorInfo lei = ErrorUsers[UserName];
@@ -277,7 +278,7 @@ namespace VELLEREN.webapi
                     userinfo2.Add(swq.Version.ToString());
                     return userinfo2.ToArray();
                 }
-                else {
+                else lock (ErrorUsers) {
                     if (!ErrorUsers.ContainsKey(UserName))
                     {
                         ErrorUsers.Add(UserName, new LoginErrorInfo(errorMaxCount - 1, cDateTime.Now));
@@ -336,7 +337,7 @@ namespace VELLEREN.webapi
                     userinfo2.Add(swq.Version.ToString());
                     return userinfo2.ToArray();
                 }
-                else
+                else lock (ErrorUsers)
                 {
                     if (!ErrorUsers.ContainsKey(UserName))
                     {
@@ -364,6 +365,7 @@ namespace VELLEREN.webapi
             if (!IsLogin())
                 return null;
             string UIDstr = UID.ToString();
+            lock (ErrorUsers)
             if (ErrorUsers.ContainsKey(UID.ToString()))
             {
                 LoginErrorInfo lei = ErrorUsers[UIDstr];
@@ -433,7 +435,7 @@ namespace VELLEREN.webapi
                     userinfo2.Add(UIDstr);
                     return userinfo2.ToArray();
                 }
-                else {
+                else lock (ErrorUsers) {
                     if (!ErrorUsers.ContainsKey(UIDstr))
                     {
                         ErrorUsers.Add(UIDstr, new LoginErrorInfo(errorMaxCount - 1, cDateTime.Now));
@@ -486,7 +488,7 @@ namespace VELLEREN.webapi
                     userinfo2.Add(UIDstr);
                     return userinfo2.ToArray();
                 }
-                else {
+                else lock (ErrorUsers) {
                     if (!ErrorUsers.ContainsKey(UIDstr))
                     {
                         ErrorUsers.Add(UIDstr, new LoginErrorInfo(errorMaxCount - 1, cDateTime.Now));
@@ -514,6 +516,7 @@ namespace VELLEREN.webapi
             {
                 UserName = UID.ToString();
             }
+            lock (ErrorUsers)
             if (ErrorUsers.ContainsKey(UserName))
             {
                 LoginErrorInfo lei = ErrorUsers[UserName];
@@ -578,7 +581,7 @@ namespace VELLEREN.webapi
                     userinfo2.Add(SchoolID.ToString());
                     return userinfo2.ToArray();
                 }
-                else
+                else lock (ErrorUsers)
                 {
                     if (!ErrorUsers.ContainsKey(UserName))
                     {
@@ -628,7 +631,7 @@ namespace VELLEREN.webapi
                     userinfo2.Add(SchoolID.ToString());
                     return userinfo2.ToArray();
                 }
-                else
+                else lock (ErrorUsers)
                 {
                     if (!ErrorUsers.ContainsKey(UserName))
                     {
