@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using System.Web.Services;
+using System.Web.Security;
 using System.Data;
 
 namespace VELLEREN.WebAPI
@@ -40,6 +41,7 @@ namespace VELLEREN.WebAPI
             {
                 HttpContext.Current.Response.Cookies["api_UserID" + swq.Partition].Value = ReturnNum.ToString();
                 HttpContext.Current.Response.Cookies["api_UserName" + swq.Partition].Value = UserName;
+                HttpContext.Current.Response.Cookies["api_Ticket" + swq.Partition].Value = FormsAuthentication.Encrypt(new FormsAuthenticationTicket(UserName + "|" + ReturnNum.ToString(), false, (int)FormsAuthentication.Timeout.TotalMinutes));
             }
             else
             {
@@ -55,9 +57,13 @@ namespace VELLEREN.WebAPI
         [WebMethod(Description = "判断是否已登录。")]
         public bool IsLogin()
         {
-            if (HttpContext.Current.Request.Cookies["api_UserName" + swq.Partition] != null && HttpContext.Current.Request.Cookies["api_UserID" + swq.Partition] != null)
+            HttpCookie ticketCookie = HttpContext.Current.Request.Cookies["api_Ticket" + swq.Partition];
+            if (HttpContext.Current.Request.Cookies["api_UserName" + swq.Partition] != null && HttpContext.Current.Request.Cookies["api_UserID" + swq.Partition] != null && ticketCookie != null)
             {
-                return true;
+                FormsAuthenticationTicket ticket = null;
+                try { ticket = FormsAuthentication.Decrypt(ticketCookie.Value); }
+                catch { ticket = null; }
+                return ticket != null && ticket.Name == HttpContext.Current.Request.Cookies["api_UserName" + swq.Partition].Value + "|" + HttpContext.Current.Request.Cookies["api_UserID" + swq.Partition].Value;
             }
             return false;
         }
