@@ -89,7 +89,11 @@ namespace VELLEREN.WebAPI
         {
             if (HttpContext.Current.Request.Cookies["api_c_UserName" + swq.Partition] != null && HttpContext.Current.Request.Cookies["api_c_Password" + swq.Partition] != null)
             {
-                return true;
+                DataTable dt = db.School.GetSchool(swq.Tools.GetInt(GetUserName()));
+                if (dt.Rows.Count > 0 && swq.Tools.Md5(dt.Rows[0]["HardwarePwd"].ToString()) == HttpContext.Current.Request.Cookies["api_c_Password" + swq.Partition].Value)
+                {
+                    return true;
+                }
             }
             return false;
         }
