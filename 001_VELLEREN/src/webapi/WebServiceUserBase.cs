@@ -51,7 +51,8 @@ namespace VELLEREN.webapi
         {
             bool isLogin = false;
             if (HttpContext.Current.Request.Cookies["api_c_UserName" + swq.Partition] != null
-                && HttpContext.Current.Request.Cookies["api_c_UserID" + swq.Partition] != null)
+                && HttpContext.Current.Request.Cookies["api_c_UserID" + swq.Partition] != null
+                && ticketMatches())
             {
                 isLogin = true;
             }
@@ -61,7 +62,7 @@ namespace VELLEREN.webapi
         [WebMethod(Description="返回用户工号。")]
         public int GetUserID()
         {
-            if (HttpContext.Current.Request.Cookies["api_c_UserID" + swq.Partition] != null)
+            if (HttpContext.Current.Request.Cookies["api_c_UserID" + swq.Partition] != null && ticketMatches())
                 return int.Parse(HttpContext.Current.Request.Cookies["api_c_UserID" + swq.Partition].Value);
             return 0;
         }
@@ -69,9 +70,27 @@ namespace VELLEREN.webapi
         [WebMethod(Description="返回用户名。")]
         public string GetUserName()
         {
-            if (HttpContext.Current.Request.Cookies["api_c_UserName" + swq.Partition] != null)
+            if (HttpContext.Current.Request.Cookies["api_c_UserName" + swq.Partition] != null && ticketMatches())
                 return Server.UrlDecode(HttpContext.Current.Request.Cookies["api_c_UserName" + swq.Partition].Value);
             return null;
+        }
+
+        private bool ticketMatches()
+        {
+            HttpCookie t = HttpContext.Current.Request.Cookies["api_c_Ticket" + swq.Partition];
+            HttpCookie id = HttpContext.Current.Request.Cookies["api_c_UserID" + swq.Partition];
+            HttpCookie name = HttpContext.Current.Request.Cookies["api_c_UserName" + swq.Partition];
+            if (t == null || id == null || name == null || string.IsNullOrEmpty(t.Value))
+                return false;
+            try
+            {
+                FormsAuthenticationTicket tk = FormsAuthentication.Decrypt(t.Value);
+                return tk != null && tk.Name == id.Value && tk.UserData == name.Value;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
 
@@ -91,6 +110,9 @@ namespace VELLEREN.webapi
             {
                 HttpContext.Current.Response.Cookies["api_c_UserID" + swq.Partition].Value = UserID.ToString();
                 HttpContext.Current.Response.Cookies["api_c_UserName" + swq.Partition].Value = UserName;
+                HttpContext.Current.Response.Cookies["api_c_Ticket" + swq.Partition].Value = FormsAuthentication.Encrypt(
+                    new FormsAuthenticationTicket(1, UserID.ToString(), DateTime.Now, DateTime.Now.Add(FormsAuthentication.Timeout), false, UserName));
+                HttpContext.Current.Response.Cookies["api_c_Ticket" + swq.Partition].HttpOnly = true;
             }
             else
             {
