@@ -39,7 +39,7 @@ namespace VELLEREN.WeiXin
 
             string nonceStr = swq.Tools.Md5(DateTime.Now.Ticks.ToString());
 
-            string ticket = GetCacheTicketInfo().ticket;
+            string ticket = (GetCacheTicketInfo() ?? new ticketInfo()).ticket;
 
             string str = "jsapi_ticket=" + ticket + "&noncestr=" + nonceStr + "&timestamp=" + timeStamp + "&url=" + Request.Url.AbsoluteUri.Split(new char[] { '#' })[0];
             string signature = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(str, "SHA1").ToLower();
@@ -57,10 +57,10 @@ namespace VELLEREN.WeiXin
 
             sBuilder.Append("wx.ready(function() {");
             sBuilder.Append("wx.onMenuShareAppMessage({");
-            sBuilder.AppendFormat("title: '{0}',", title);
-            sBuilder.AppendFormat("desc: '{0}',", desc);
-            sBuilder.AppendFormat("link: '{0}',", link);
-            sBuilder.AppendFormat("imgUrl: '{0}',", imgurl);
+            sBuilder.AppendFormat("title: '{0}',", HttpUtility.JavaScriptStringEncode(title));
+            sBuilder.AppendFormat("desc: '{0}',", HttpUtility.JavaScriptStringEncode(desc));
+            sBuilder.AppendFormat("link: '{0}',", HttpUtility.JavaScriptStringEncode(link));
+            sBuilder.AppendFormat("imgUrl: '{0}',", HttpUtility.JavaScriptStringEncode(imgurl));
             sBuilder.AppendFormat("type: '{0}',", "link");
             sBuilder.AppendFormat("dataUrl: '{0}',", "");
             sBuilder.Append("trigger: function (res) {");
@@ -72,9 +72,9 @@ namespace VELLEREN.WeiXin
             sBuilder.Append("});");
 
             sBuilder.Append("wx.onMenuShareTimeline({");
-            sBuilder.AppendFormat("title: '{0}',", title);
-            sBuilder.AppendFormat("link: '{0}',", link);
-            sBuilder.AppendFormat("imgUrl: '{0}',", imgurl);
+            sBuilder.AppendFormat("title: '{0}',", HttpUtility.JavaScriptStringEncode(title));
+            sBuilder.AppendFormat("link: '{0}',", HttpUtility.JavaScriptStringEncode(link));
+            sBuilder.AppendFormat("imgUrl: '{0}',", HttpUtility.JavaScriptStringEncode(imgurl));
             sBuilder.Append("trigger: function (res) {");
             sBuilder.Append("},");
             sBuilder.Append("success: function() {");
