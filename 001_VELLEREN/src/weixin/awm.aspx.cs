@@ -8,12 +8,12 @@ namespace VELLEREN.weixin
     public partial class awm : autoUserInfo
     {
         /// <summary>
-        /// Enabled is reset to true on every request and is turned off only on the first load in
-        /// Register mode.
+        /// Enabled is set on every request and is turned off in Register mode, on the first load
+        /// and on postbacks.
         /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
-            ddlUser.Enabled = true;
+            ddlUser.Enabled = this.ModuleType != ModuleType.Register;
             swq.JScript.regWin();
             if (!IsPostBack)
             {
