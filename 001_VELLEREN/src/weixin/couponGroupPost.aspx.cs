@@ -60,8 +60,8 @@ namespace VELLEREN.weixin
         {
             Message msg = new Message();
 
-            // Only the name is checked. Amount goes through int.Parse, while money and order
-            // fields go through the swq.Tools helpers.
+            // Only the name is checked. Amount, money and order fields go through the swq.Tools
+            // helpers.
             if (tbxCouponGroupName.Text.Trim() == "")
             {
                 msg.Add(Rs.Messages.请输入主题);
@@ -77,7 +77,7 @@ namespace VELLEREN.weixin
                         tbxCouponGroupName.Text,
                         tbxStartDate.Text,
                         swq.Data.GetDayMaxTime(tbxEndDate.Text).ToString(),
-                        int.Parse(tbxAmount.Text),
+                        swq.Tools.GetInt(tbxAmount.Text),
                         0,
                         swq.Tools.GetDecimal(tbxAmountOfMoney.Text), swq.Tools.GetDecimal(tbxMaxBuyMoney.Text),
                         tbxImage1.Text, tbxImage2.Text, tbxImage3.Text,
@@ -96,7 +96,7 @@ namespace VELLEREN.weixin
                         tbxCouponGroupName.Text,
                         tbxStartDate.Text,
                         swq.Data.GetDayMaxTime(tbxEndDate.Text).ToString(),
-                        int.Parse(tbxAmount.Text),
+                        swq.Tools.GetInt(tbxAmount.Text),
                         swq.Tools.GetDecimal(tbxAmountOfMoney.Text),
                         swq.Tools.GetDecimal(tbxMaxBuyMoney.Text),
                         tbxImage1.Text, tbxImage2.Text, tbxImage3.Text,
