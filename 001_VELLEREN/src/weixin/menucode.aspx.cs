@@ -158,7 +158,7 @@ namespace VELLEREN.weixin
 
             wechatGzhCode = wechatGzhCode.Replace("{wwz}", (string.IsNullOrEmpty(swq.SiteUrl))
                 ? swq.URLAuthority + swq.SystemVirtualPath + "mobile/error.aspx?text=" + Server.UrlEncode("管理员尚未设置微官网。")
-                : swq.SiteUrl.Trim().ToLower().StartsWith("http://") ? swq.SiteUrl.ToLower().Trim() : ("http://" + swq.SiteUrl.ToLower().Trim()));
+                : (swq.SiteUrl.Trim().ToLower().StartsWith("http://") || swq.SiteUrl.Trim().ToLower().StartsWith("https://")) ? swq.SiteUrl.ToLower().Trim() : ("http://" + swq.SiteUrl.ToLower().Trim()));
             // Each placeholder appears once in the template and no token is part of another, so
             // the order of these Replace calls does not matter. Every link is URLAuthority plus
             // SystemVirtualPath plus a page path.
