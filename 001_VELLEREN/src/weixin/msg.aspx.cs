@@ -76,7 +76,9 @@ namespace VELLEREN.weixin
                 }
                 else
                 {
-                    this.ViewState["ReadID"] = ShowRe(msgID, int.Parse(Request.QueryString["cid"] ?? "0"), int.Parse(Request.QueryString["usertype"] ?? "0"), Request.QueryString["openid"] ?? "",articleid);
+                    swq.wxUserInfo userInfo = new swq.wxUserInfo();
+                    if (userInfo.Login)
+                        this.ViewState["ReadID"] = ShowRe(msgID, userInfo.CID, userInfo.UserType, userInfo.Openid, articleid);
                 }
 
 
