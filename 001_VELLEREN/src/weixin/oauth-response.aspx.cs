@@ -51,8 +51,10 @@ namespace VELLEREN.WeiXin
                             Response.Cookies["province_" + swq.Partition].Value = Server.UrlEncode(userInfo.province);
                             Response.Cookies["city_" + swq.Partition].Value = Server.UrlEncode(userInfo.city);
                             Response.Cookies["country_" + swq.Partition].Value = Server.UrlEncode(userInfo.country);
-                            if (!string.IsNullOrEmpty(Request.QueryString["payurl"]))
-                                Response.Redirect(Request.QueryString["payurl"]);
+                            string payurl = Request.QueryString["payurl"];
+                            Uri payTarget;
+                            if (!string.IsNullOrEmpty(payurl) && Uri.TryCreate(Request.Url, payurl, out payTarget) && string.Equals(payTarget.Host, Request.Url.Host, StringComparison.OrdinalIgnoreCase))
+                                Response.Redirect(payurl);
                             break;
                         case "voucher":
                             System.Data.DataTable wxData = db.WeiXin.GetWXUsers(userInfo.openid, userInfo.unionid??"");
