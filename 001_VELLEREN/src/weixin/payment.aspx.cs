@@ -19,9 +19,9 @@ namespace VELLEREN.weixin
                 string body = Request.QueryString["body"];
                 string id = Request.QueryString["id"];
                 string price = Request.QueryString["price"];
-                this.labOut_trade_no.Text = id;
-                this.labTotal_fee.Text = price;
-                this.labBody.Text = body;
+                this.labOut_trade_no.Text = Server.HtmlEncode(id);
+                this.labTotal_fee.Text = Server.HtmlEncode(price);
+                this.labBody.Text = Server.HtmlEncode(body);
                 BindJS();
             }
         }
