@@ -955,6 +955,21 @@ namespace Tests
             Assert.DoesNotContain("value=\"20260011\"", c.Body);
         }
 
+        [Fact]
+        public void Lesson_count_changed_before_a_valid_start_time_leaves_the_end_time()
+        {
+            SeedEnrolment(23290001, "课时数班", "钢琴", 0, "", "2026-03-01");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Class/PostLessonDegree.aspx?ClassID=23290001");
+            // 上课时间还写错着（“9点”）就改课时数：结束时间不动，页面照常
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlLessons" }, { "tbxStartDate", "2026-03-02" }, { "tbxStartTime", "9点" }, { "tbxEndTime", "" }, { "rblLessonType", "1" }, { "ddlLessons", "2" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", "0" }, { "ddlUser", "1" } });
+            Assert.Contains("value=\"9点\"", c.Body);
+            // 改正后再改课时数：结束时间为开始加 3 × 45 分钟
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlLessons" }, { "tbxStartDate", "2026-03-02" }, { "tbxStartTime", "09:00" }, { "tbxEndTime", "" }, { "rblLessonType", "1" }, { "ddlLessons", "3" }, { "ddlTeacher", "1" }, { "ddlAssistant", "0" }, { "ddlClassroom", "0" }, { "ddlUser", "1" } });
+            Assert.Contains("value=\"11:15\"", c.Body);
+        }
+
         /// <summary>
         /// 教室月课表（Class/ClassroomTimeMonth）的教室列表（经 swq.Cache.Fill 取自教室缓存）
         /// </summary>

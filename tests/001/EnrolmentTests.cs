@@ -388,6 +388,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Change_saved_before_a_class_is_chosen_asks_for_the_class()
+        {
+            // 不带学员、选班打开的异动页：选班列表为空，保存时提示选班，不出错
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Affairs/PostChange.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlChangeType", "5" }, { "tbxDateAndTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") }, { "tbxRemark", "退班" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            Assert.Contains("请选择班级！", c.Body);
+        }
+
+        [Fact]
         public void Queued_removal_of_a_cancelled_order_keeps_the_desk_bill_given_its_number()
         {
             // 学员取消的手机订单号（当天最大号）又给了前台“暂不支付”的账单：到期的删除排队不删它
