@@ -97,6 +97,11 @@ namespace VELLEREN.Teacher
         {
             GridViewRow row = GridView1.Rows[(e.RowIndex)];
             int StuPointsID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
+            if (!IsPurview(Convert.ToInt32(db.GetValue("StuPoints", "UserID", "StuPointID", StuPointsID)), 0, null))
+            {
+                e.Cancel = true;
+                return;
+            }
             TextBox tbxPoints = (TextBox)row.FindControl("tbxPoints");
             TextBox tbxRemark = (TextBox)row.FindControl("tbxRemark");
             bool flag = db.StuPoints.UpdateStuPointsTran(swq.Tools.GetInt(tbxPoints.Text), tbxRemark.Text.Trim(), StuPointsID);
@@ -115,6 +120,11 @@ namespace VELLEREN.Teacher
         protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
             int id = Convert.ToInt32(GridView1.DataKeys[(e.RowIndex)].Value);
+            if (!IsPurview(Convert.ToInt32(db.GetValue("StuPoints", "UserID", "StuPointID", id)), 0, null))
+            {
+                e.Cancel = true;
+                return;
+            }
 
             bool flag = db.StuPoints.DeleteStuPointsTran(id);
             if (flag)
