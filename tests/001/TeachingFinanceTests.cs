@@ -950,6 +950,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Period_typed_without_its_end_time_is_refused_with_a_message()
+        {
+            SiteClient c = Admin();
+            c.Get("Class/PeriodTime.aspx");
+            // 只写了开始时间、没有“~结束”：提示格式不对，不加时间段
+            c.Post(new Dictionary<string, string> { { "tbxPeriodTimeName", "7:05" }, { "btnAdd", "添 加" } });
+            Assert.Contains("非法的日期或时间格式！", c.Body);
+            Assert.Equal(0L, site.Sql("select count(*) from PeriodTime where StartTime = '07:05'"));
+        }
+
+        [Fact]
         public void Lessons_are_not_arranged_on_holidays_set_up_on_the_pages()
         {
             SiteClient c = Admin();
