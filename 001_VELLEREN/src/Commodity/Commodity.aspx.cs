@@ -81,6 +81,7 @@ namespace VELLEREN.Commodity
             // btnGoto_Click.
             GridView1.DataSource = bind(vr, Request.QueryString["Barcode"], int.Parse(this.ddlCommodityType.SelectedValue), int.Parse(this.ddlCommodity.SelectedValue));
             GridView1.DataBind();
+            this.ViewState["lastIndex"] = null;
             this.litPagerButton.Text = Pager.PagerButton(vr);
         }
         private DataTable bind(VirtualRecord record, string Barcode, int CommodityTypeID, int CommodityID)
