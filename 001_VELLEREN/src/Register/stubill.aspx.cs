@@ -146,6 +146,7 @@ namespace VELLEREN.Register
             if (BillManager.DeleteBillTran(num))
             {
                 this.Bind();
+                this.ViewState["lastIndex"] = null;
                 string info = string.Format("<员工>于<日期>删除了{0}号消费单，隶属于学员{1}。", num, str);
                 swq.Web.InsertSysLog(info, true, UserEvent.Delete);
             }
