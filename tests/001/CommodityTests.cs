@@ -243,6 +243,35 @@ namespace Tests
         }
 
         [Fact]
+        public void Amounts_that_are_not_whole_numbers_are_refused_with_a_message()
+        {
+            // 商品的库存警示数
+            c.Get("Commodity/PostCommodity.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxCommodityName", "半个橡皮" }, { "ddlCommodityType", "1" }, { "ddlUnit", "个" }, { "tbxPurchasePrice", "1.5" }, { "tbxUnitPrice", "2" },
+                { "tbxWarnAmount", "1.5" }, { "ddlAllowPoints", "0" }, { "tbxPoints", "0" }, { "ddlLockState", "1" }, { "tbxBarcode", "" }, { "btnAdd", "保 存" } });
+            Assert.Contains("请输入库存警示数", c.Body);
+            Assert.Equal(0L, site.Sql("select count(*) from Commodity where CommodityName = '半个橡皮'"));
+
+            // 报损的数量
+            int id = NewCommodity("胶棒");
+            Batch("PostInBatch.aspx", id, "乙仓", 5);
+            c.Get("Commodity/PostScrapped.aspx");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCommodityType" }, { "ddlCommodityType", "1" } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCommodity" }, { "ddlCommodityType", "1" }, { "ddlCommodity", id.ToString() } });
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "cblScrappedTypeID", "0" }, { "ddlCommodityType", "1" }, { "ddlCommodity", id.ToString() }, { "ddlStoreroom", Storeroom("乙仓").ToString() },
+                { "tbxAmount", "1.5" }, { "ddlUser", "1" }, { "tbxRemark", "" }, { "tbxBarcode", "" }, { "btnPost", "保 存" } });
+            Assert.Contains("请输入数量", c.Body);
+            Assert.Equal(5, Stock(id, "乙仓"));
+
+            // 修改领用的数量
+            Issue(id, "乙仓", 2, false);
+            c.Get("Commodity/PostUseCommodity.aspx?UseCommodityID=" + site.Sql("select max(UseCommodityID) from UseCommodity where CommodityID = " + id));
+            c.Post(new Dictionary<string, string> { { "tbxAmount2", "1.5" }, { "ddlToUser", "1" }, { "ddlUser", "1" }, { "tbxRemark", "" }, { "btnPost", "保 存" } });
+            Assert.Contains("请输入数量", c.Body);
+            Assert.Equal(3, Stock(id, "乙仓"));
+        }
+
+        [Fact]
         public void Goods_sold_at_the_desk_leave_the_chosen_storeroom()
         {
             int id = NewCommodity("练习本");

@@ -398,6 +398,16 @@ namespace Tests
             // 手机版的充值单列表同样
             Assert.Contains("__mt_PrintConfirm(" + pid + ");", c.Get("Mobile/Register/StuPayment.aspx?StudentID=7"));
         }
+
+        [Fact]
+        public void Amount_in_words_for_the_print_templates_keeps_the_wan_and_reads_two_fraction_digits()
+        {
+            // 报表模板的 MTString:CHSMoney：中间四位以零结尾时仍有“万”，多于两位的小数只读角、分
+            VELLEREN.MTString mt = new VELLEREN.MTString();
+            Assert.Equal("壹亿零壹佰万元整", mt.CHSMoney("101000000"));
+            Assert.Equal("壹亿壹仟壹佰万伍仟陆佰柒拾捌元整", mt.CHSMoney("111005678"));
+            Assert.Equal("叁拾叁元叁角叁分", mt.CHSMoney("33.333333"));
+        }
     }
 
     /// <summary>

@@ -460,6 +460,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Unpaid_bill_opens_its_items_after_the_bill_above_the_open_one_was_deleted()
+        {
+            long stu = NewStudent("暂不付两单");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PayMethodID, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (2330001, " + stu + ", '暂不付两单', '2026-03-02', 0, 100, 0, 5, 1, '总校', 1, '系统管理员', '2026-03-02')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Pay, Payables, Payed, PayMethodID, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (2330002, " + stu + ", '暂不付两单', '2026-03-01', 0, 200, 0, 5, 1, '总校', 1, '系统管理员', '2026-03-01')");
+            SiteClient c = Admin();
+            c.Get("Finance/Unpaid.aspx?key=" + HttpUtility.UrlEncode("暂不付两单"));
+            // 打开第 2 行，删去第 1 行，再打开剩下的一行
+            c.Post(new Dictionary<string, string> { { "tbxStudentID", "暂不付两单" }, { "GridView1$ctl03$ibnSelect.x", "5" }, { "GridView1$ctl03$ibnSelect.y", "5" } });
+            c.Post(new Dictionary<string, string> { { "tbxStudentID", "暂不付两单" }, { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
+            Assert.Equal(0L, site.Sql("select count(*) from Bill where BillID = 2330001"));
+            c.Post(new Dictionary<string, string> { { "tbxStudentID", "暂不付两单" }, { "GridView1$ctl02$ibnSelect.x", "5" }, { "GridView1$ctl02$ibnSelect.y", "5" } });
+            Assert.Contains("CreateSubMenu(1,9)", c.Body);
+        }
+
+        [Fact]
         public void Fee_item_of_a_bill_is_kept_with_its_period()
         {
             // 前台收费卖出的杂费为其它收费（OtherFee）
