@@ -403,6 +403,11 @@ namespace VELLEREN.Mobile.Consultant
                 }
                 else //咨询数据修改
                 {
+                    System.Data.DataTable current = db.Potential.GetPotential(swq.Tools.GetInt(Request.QueryString["PotentialID"]));
+                    if (current.Rows.Count > 0)
+                    {
+                        CallPurview((int)current.Rows[0]["UserID"], swq.ConsultantAcrossSchool ? 0 : (int)current.Rows[0]["SchoolID"], (DateTime)current.Rows[0]["InsertTime"], Purviews.客服_顾问_潜在学员编辑);
+                    }
                     // Unlike the insert, the update passes the date box text as typed, not
                     // GetNowDateTime(tbxDateAndTime.Text).
                     bool b = db.Potential.UpdatePotentialTran(
