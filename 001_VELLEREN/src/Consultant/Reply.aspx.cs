@@ -184,6 +184,8 @@ namespace VELLEREN.Consultant
             if (message.CallValidate())
             {
                 VerifyPost();
+                // 写入前按这条潜在学员再查一次回访权限（BindSubject 中）
+                BindSubject();
                 object StatusReasonID = Convert.DBNull;
                 object StatusReasonValue = Convert.DBNull;
                 if (ddlStatusReason.SelectedItem != null && ddlStatusReason.SelectedValue != "0")
