@@ -1,6 +1,6 @@
 // 替身（stubs/OleDb）：把代码中的 T-SQL 改写成 SQLite 能执行的 SQL，并按 SQL Server 的类型还原结果值。
 // 改写：TOP n → LIMIT n（TOP n PERCENT 去掉）、ISNULL → ifnull、DATEPART/DATEADD/DATEDIFF 的日期部分加引号、
-// 字符串间的 + → ||、N'..' → '..'、建表时的 IDENTITY(起始,1)（起始大于 1 时记入 sqlite_sequence）、(max) 与文字列的 COLLATE NOCASE、BACKUP DATABASE → VACUUM INTO；@名称 与 ? 参数换成按位置编号的 SQLite 参数。
+// 字符串间的 + → ||、N'..' → '..'、建表时的 IDENTITY(起始,1)（起始大于 1 时记入 sqlite_sequence）、@@IDENTITY → last_insert_rowid()、(max) 与文字列的 COLLATE NOCASE、BACKUP DATABASE → VACUUM INTO；@名称 与 ? 参数换成按位置编号的 SQLite 参数。
 // 另在 SQLite 中注册 LEN、STR、GETDATE、DATEADD、DATEDIFF、DATEPART。
 using System;
 using System.Collections.Generic;
@@ -222,6 +222,11 @@ namespace Stubs
                     else if (w == "identity" && call)
                     {
                         Identity(t, i, nx);
+                    }
+                    else if (w == "@@identity")
+                    {
+                        // 本连接最近一次插入的标识值
+                        tok.Text = "last_insert_rowid()";
                     }
                     else if (w == "max" && nx > 0 && t[nx].IsPunct(")"))
                     {
