@@ -335,6 +335,25 @@ namespace Tests
         }
 
         [Fact]
+        public void A_course_line_whose_package_was_never_made_can_be_taken_off_its_bill()
+        {
+            // 续报单上的课程项没有建成课时包（ServiceID 为空、未处理）：改单时删去它，账单只余校车费
+            SiteClient c = Admin();
+            long sid = SellClassAndRenew(c, "未建包删项生", true);
+            string bill = site.Sql("select max(BillID) from Bill where StudentID = " + sid).ToString();
+            site.Sql("delete from StuCourse where BillItemID = (select BillItemID from BillItem where ProductType = 1 and BillID = " + bill + ")");
+            site.Sql("update BillItem set ServiceID = null, ServiceState = 0 where ProductType = 1 and BillID = " + bill);
+            c.Get("Register/PostSellBill.aspx?BillID=" + bill + "&StudentID=" + sid);
+            Dictionary<string, string> f = BillForm(c);
+            f["__EVENTTARGET"] = "GridView1";
+            f["__EVENTARGUMENT"] = "Delete$0";
+            c.Post(f);
+            PayBill(c, f);
+            Assert.Equal(0L, site.Sql("select count(*) from BillItem where ProductType = 1 and BillID = " + bill));
+            Assert.Equal(1L, site.Sql("select count(*) from BillItem where BillID = " + bill));
+        }
+
+        [Fact]
         public void Sold_item_is_returned_to_the_wallet_by_an_out_bill()
         {
             long sid = NewStudent("退货生");
