@@ -384,4 +384,26 @@ namespace Tests
             }
         }
     }
+
+    /// <summary>
+    /// 查重比对姓名（Web.config 的 DupName）时只填姓名查重：本测试改好 Web.config 再启动自己的站点，测试后复原。
+    /// </summary>
+    [Collection("swq")]
+    public class DupNameTests
+    {
+        [Fact]
+        public void Duplicate_check_with_only_a_name_finds_the_prospect_of_that_name()
+        {
+            ServiceTests.WithConfig(old => old.Replace("</appSettings>", "<add key=\"DupName\" value=\"true\" /></appSettings>"), site =>
+            {
+                site.Sql("insert into Potential (PotentialID, PotentialName, CourseID, CourseName, DateAndTime, Phone, StatusID, StatusName, UserID, TrueName, SchoolID, SchoolName, LastPostTime, InsertTime, ReCount) values (23310001, '查重同名', 1, '英语', datetime('now', 'localtime'), '13923310001', 1, '一般', 1, '系统管理员', 1, '总校', '2026-12-01', '2026-12-01', 0)");
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                // 只填姓名，电话、邮箱、QQ 都空着，点“查 重”
+                c.Get("Consultant/PostPotential.aspx");
+                c.Post(new Dictionary<string, string> { { "tbxPotentialName", "查重同名" }, { "btnDetect", "查 重" } });
+                Assert.Contains("发现重复信息，咨询1条", c.Body);
+            });
+        }
+    }
 }
