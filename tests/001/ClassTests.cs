@@ -68,6 +68,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Conflict_check_reports_a_lesson_that_clashes_only_with_an_earlier_long_lesson()
+        {
+            // 一号教室周二已有：长课 08:00-12:00、其间的短课 08:30-09:00、只与长课重叠的后课 10:00-11:00
+            NewClassWithStudent();
+            foreach (string[] l in new[] { new[] { "长课", "08:00", "12:00" }, new[] { "短课", "08:30", "09:00" }, new[] { "后课", "10:00", "11:00" } })
+                pi.db.exc1("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, TeacherID, TeacherName, ClassroomID, LessonType, LeStateID) values (20260001, '" + l[0] + "', '2026-03-03 " + l[1] + ":00', '2026-03-03 " + l[2] + ":00', 2, 1, '系统管理员', 1, 1, 0)");
+
+            // 冲突检查页的参数另带教室名；本次排周一、周三 08:00-09:30 两次课，在一号教室
+            DataTable p = WeeklyParams();
+            p.Columns.Add("ClassroomName", typeof(string));
+            foreach (DataRow r in p.Rows) r["ClassroomName"] = "一号教室";
+            DataTable clashes = AutoCourseClass.Conflict(1, p, "2026-03-01", "", 4m, 1);
+            Assert.Single(clashes.Select("Subject = '后课'"));
+        }
+
+        [Fact]
         public void Roll_call_charges_the_student_and_marks_the_lesson_held()
         {
             int stuClassID = NewClassWithStudent();
