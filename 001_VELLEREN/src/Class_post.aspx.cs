@@ -352,7 +352,12 @@ namespace VELLEREN . Class
             // is allowed.
             if (this . tbxStartDate . Text . Trim () != "" && this . tbxEndDate . Text . Trim () != "" )
             {
-                if (Convert.ToDateTime ( this . tbxEndDate . Text . Trim () ) < Convert . ToDateTime ( this . tbxStartDate . Text . Trim () ) )
+                DateTime startDate, endDate;
+                if (!DateTime.TryParse(this . tbxStartDate . Text . Trim (), out startDate))
+                {
+                    msg.Add(Rs.Messages.请选择开课日期);
+                }
+                else if (!DateTime.TryParse(this . tbxEndDate . Text . Trim (), out endDate) || endDate < startDate)
                 {
                     msg.Add(Rs.Messages.结束不小于开始日期);
                 }
@@ -389,6 +394,11 @@ namespace VELLEREN . Class
                     // and name. The end date is widened to the end of that day so the whole last
                     // day is inside the class. An empty end date goes through AllowDBNull.
                     bool flg = VELLEREN.db.Class.InsertClassTran(autoClassID, tbxClassName.Text.Trim(), int.Parse(this.ddlCourse.SelectedValue), this.ddlCourse.SelectedItem.Text, int.Parse(this.ddlClassType.SelectedValue), int.Parse(this.ddlTeacher.SelectedValue), this.ddlTeacher.SelectedItem.Text, int.Parse(this.ddlHeadTeacher.SelectedValue) == 0 ? DBNull.Value : (object)int.Parse(this.ddlHeadTeacher.SelectedValue), int.Parse(this.ddlHeadTeacher.SelectedValue) == 0 ? DBNull.Value : (object)this.ddlHeadTeacher.SelectedItem.Text, swq.Tools.ToDBC(this.tbxTimeRule.Text), int.Parse(ddlClassroom.SelectedValue), ddlClassroom.SelectedItem.Text,tbxStartDate.Text, swq.Tools.AllowDBNull( swq.Tools.GetDayMaxTime(tbxEndDate.Text.Trim() ) ) , swq.Tools.GetInt(tbxPlanCount.Text), swq.Tools.GetDecimal(tbxLessons.Text), swq.Tools.GetInt(tbxLessonMinute.Text), swq.Tools.GetDecimal(tbxLessonFee.Text), swq.Tools.GetDecimal(tbxTALessonFee.Text),cbxOpenDisplay.Checked ? 1 : 0, tbxCustom1.Text.Trim(), tbxCustom2.Text.Trim(), tbxCustom3.Text.Trim(), tbxCustom4.Text.Trim(), tbxCustom5.Text.Trim(), setSignin .SID , int.Parse(ddlAutoAbsent.SelectedValue) , int.Parse(ddlAutoAttendLD.SelectedValue) ,  tbxRemark.Text , int.Parse(ddlSchool.SelectedValue) , ddlSchool.SelectedItem.Text , int.Parse(ddlUser.SelectedValue) , ddlUser.SelectedItem.Text );
+                    if (!flg)
+                    {
+                        this . Ann1 . Text = "班级开设失败。";
+                        return;
+                    }
                     // The time rule is stored as a dictionary entry "text‖1". The 1 is the same
                     // dictionary type that the text box is bound to at load, so the rule is
                     // offered again on later classes. For example, "Sat 9:00" is stored as "Sat
@@ -466,7 +476,7 @@ namespace VELLEREN . Class
         private void ValidatePurview ( )
         {
             CallPurviewGroup ( PurviewGroup . 教务管理权限 ) ; 
-            if (Request . QueryString [ "ClassID" ] == null)
+            if (string.IsNullOrEmpty(Request . QueryString [ "ClassID" ]))
             {
                 CallPurview(Purviews.教务_教务_班级开设);
             }
