@@ -1243,7 +1243,7 @@ namespace VELLEREN.Register
 
                 if (panSto.Visible)
                 {
-                    if (int.Parse(ddlStoreroom.SelectedValue) > 0)
+                    if (swq.Tools.GetInt(ddlStoreroom.SelectedValue) > 0)
                     {
                         // Only goods can come from a storeroom. Their QType and UnitID are fixed
                         // at 1, and ServiceID links the storeroom stock.
