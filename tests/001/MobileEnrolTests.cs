@@ -150,6 +150,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Mobile_desk_edits_the_remark_of_a_wallet_charge_and_keeps_it_paid_by_wallet()
+        {
+            // 业务扣费（类型 5）从钱包付（付款方式 2）：编辑行的付款方式只有“钱包”一项且不可改，只改备注
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (2332002, '钱包扣费生', 1, '总校', 1, 1, '2026-03-01')");
+            site.Sql("insert into Payment (PaymentID, StudentID, StudentName, PaymentTypeID, PaymentTypeName, PayMethodID, PayMethodName, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (2332002, 2332002, '钱包扣费生', 5, '业务扣费', 2, '钱包', -300, '2026-03-01', 1, '总校', 1, '系统管理员', '2026-03-01')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Mobile/Register/StuPayment.aspx?StudentID=2332002&module=1");
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "repBlock$ctl00$lbnEdit" } });
+            Assert.Contains("repBlock$ctl00$tbxRemark", c.Body);
+            string date = System.Text.RegularExpressions.Regex.Match(System.Text.RegularExpressions.Regex.Match(c.Body, "<input[^>]*name=\"repBlock\\$ctl00\\$tbxDateAndTime\"[^>]*>").Value, "value=\"([^\"]*)\"").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "repBlock$ctl00$tbxRemark", "钱包扣费备注" }, { "repBlock$ctl00$tbxDateAndTime", date }, { "repBlock$ctl00$ddlPostSchool", "1" }, { "__EVENTTARGET", "repBlock$ctl00$lbnUpdate" } });
+            Assert.Equal("钱包扣费备注|2", site.Sql("select Remark || '|' || PayMethodID from Payment where PaymentID = 2332002"));
+        }
+
+        [Fact]
         public void Mobile_desk_picks_one_of_several_found_students_and_keeps_the_chosen_class()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21230001, '同名课', 1, 100, 1, '课时', 1, 1)");

@@ -64,6 +64,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Administrator_leaving_the_price_empty_on_the_phone_course_and_fee_item_pages_saves_nothing()
+        {
+            // 收费项目新增时价格框留空：提示，不新增
+            SiteClient c = MobileLogin();
+            c.Get("Mobile/Admin/FeeItem.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxFeeItemName", "无价项目" }, { "tbxPrice", "" }, { "btnAdd", "新 增" } });
+            Assert.Equal(0L, site.Sql("select count(*) from FeeItem where FeeItemName = '无价项目'"));
+            // 课程行编辑时清空价格再保存：不保存，原价不变
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, CourseTypeName, UnitID, UnitName, UnitPrice, LessonMinute, Orders, LockState) values (2332003, '清价课程', 1, '默认类别', 1, '课时', 100, 45, 2332003, 1)");
+            c.Get("Mobile/Admin/Course.aspx");
+            // 排在最后一行（Orders 最大），不挪动其他用例所编辑的第一行
+            string row = System.Text.RegularExpressions.Regex.Match(c.Body, "清价课程[\\s\\S]*?(repBlock\\$ctl\\d+)\\$lbnEdit").Groups[1].Value;
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", row + "$lbnEdit" } });
+            Assert.Contains("value=\"清价课程\"", c.Body);
+            c.Post(new Dictionary<string, string> { { row + "$ddlCourseType", "1" }, { row + "$tbxCourseName", "清价课程" }, { row + "$ddlUnit", "2" }, { row + "$tbxUnitPrice", "" }, { row + "$tbxLessonMinute", "45" }, { row + "$ddlLockState", "1" }, { "__EVENTTARGET", row + "$lbnUpdate" } });
+            Assert.Equal(100m, Convert.ToDecimal(site.Sql("select UnitPrice from Course where CourseID = 2332003")));
+        }
+
+        [Fact]
         public void Phone_fee_item_page_deletes_an_item_whose_number_an_other_fee_on_a_bill_shares()
         {
             // 手机版收费项目用 FeeItem 表；消费明细的杂费（ProductType 2）记的是 OtherFeeID，同号不算用过
