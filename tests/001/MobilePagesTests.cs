@@ -185,5 +185,18 @@ namespace Tests
             Assert.Contains("钢琴提高班", c.Body);
             Assert.Equal(24.0, Convert.ToDouble(site.Sql("select Lessons from Class where ClassID = 31")));
         }
+
+        [Fact]
+        public void Affairs_saving_a_class_on_the_phone_with_a_mistyped_end_date_gets_a_message()
+        {
+            site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitID, UnitName, CourseTypeName) values (2332004, '错日期课', 1, 1, '课时', '默认类别')");
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (2332004, '错日期教室', 1)");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, ClassType, Lessons, PlanCount, LessonMinute, ClassroomID, StartDate, TeacherID, TeacherName, UserID) values (2332004, '错日期班', 2332004, '错日期课', 1, '总校', 0, 20, 10, 45, 2332004, '2026-03-01 00:00:00', 1, '系统管理员', 1)");
+            SiteClient c = MobileLogin();
+            c.Get("Mobile/Class/PostClass.aspx?ClassID=2332004");
+            // 结束日期打错（13 月）：提示日期不对，不保存
+            c.Post(new Dictionary<string, string> { { "tbxClassID", "2332004" }, { "tbxClassName", "错日期新名" }, { "ddlCourse", "2332004" }, { "ddlClassType", "0" }, { "ddlTeacher", "1" }, { "ddlHeadTeacher", "0" }, { "tbxStartDate", "2026-03-01" }, { "tbxEndDate", "2026-13-01" }, { "ddlSchool", "1" }, { "ddlClassroom", "2332004" }, { "tbxPlanCount", "10" }, { "tbxLessons", "20" }, { "tbxLessonMinute", "45" }, { "tbxLessonFee", "0" }, { "tbxTALessonFee", "0" }, { "ddlUser", "1" }, { "btnSubmit", "保 存" } });
+            Assert.Equal("错日期班", site.Sql("select ClassName from Class where ClassID = 2332004"));
+        }
     }
 }
