@@ -83,7 +83,7 @@ namespace VELLEREN.weixin
 
 
 
-            string ticket = GetCacheTicketInfo().ticket;
+            string ticket = (GetCacheTicketInfo() ?? new ticketInfo()).ticket;
 
             string a = string.Format("jsapi_ticket={0}&noncestr={1}&timestamp={2}&url={3}",
                 ticket, nonceStr, timeStamp, Request.Url.AbsoluteUri.Split('#')[0]);
