@@ -45,6 +45,8 @@ namespace VELLEREN.api
                                 ClassInfo cinfo = new ClassInfo();
                                 cinfo.classid = (int)dr["ClassID"];
                                 cinfo.classname = dr["ClassName"].ToString();
+                                cinfo.courseid = (int)dr["CourseID"];
+                                cinfo.coursename = dr["CourseName"].ToString();
                                 cinfo.classtype = (int)dr["ClassType"];
                                 cinfo.lessons = (decimal)dr["Lessons"];
                                 cinfo.progress = (decimal)dr["CourseProgress"];
