@@ -54,7 +54,8 @@ namespace VELLEREN.webapi
             if (HttpContext.Current.Request.Cookies["api_c_SchoolID" + swq.Partition] != null
                 && HttpContext.Current.Request.Cookies["api_c_SchoolPassword" + swq.Partition] != null)
             {
-                isLogin = true;
+                DataTable dt = db.School.GetSchool(swq.Tools.GetInt(HttpContext.Current.Request.Cookies["api_c_SchoolID" + swq.Partition].Value));
+                isLogin = dt.Rows.Count > 0 && swq.Tools.Md5(dt.Rows[0]["HardwarePwd"].ToString()) == GetSchoolPassword();
             }
             return isLogin;
         }
