@@ -25,9 +25,9 @@ namespace VELLEREN.WeiXin
             string total_fee = Request.QueryString["price"];
 
 
-            labOut_trade_no.Text = out_trade_no;
-            labTotal_fee.Text = total_fee;
-            labBody.Text = body;
+            labOut_trade_no.Text = Server.HtmlEncode(out_trade_no);
+            labTotal_fee.Text = Server.HtmlEncode(total_fee);
+            labBody.Text = Server.HtmlEncode(body);
 
             BindJS();
         }
