@@ -61,7 +61,7 @@ namespace VELLEREN.Mobile.Payment
 
 
 
-            labOut_trade_no.Text = out_trade_no;
+            labOut_trade_no.Text = Server.HtmlEncode(out_trade_no);
             labTotal_fee.Text = total_fee;
             labBody.Text = body;
             labButton.Text = strRedirect;
