@@ -72,6 +72,7 @@ namespace VELLEREN.Kernel
                 // treats as locked. Every failure also moves Time forward, so the lock runs from
                 // the last failure. The dictionary is static and shared by every caller in the
                 // process, and its string keys are compared case-sensitively.
+                lock (ErrorUsers)
                 if (!ErrorUsers.ContainsKey(UserName)) { ErrorUsers.Add(UserName, new LoginErrorInfo(errorMaxCount - 1, cDateTime.Now)); }
                 else { ErrorUsers[UserName].Errors--; ErrorUsers[UserName].Time = cDateTime.Now; }
             }
@@ -82,6 +83,7 @@ namespace VELLEREN.Kernel
             public static bool LoginTesting(string UserName)
             {
                 // A user with no entry, or with attempts still left, may log in.
+                lock (ErrorUsers)
                 if (ErrorUsers.ContainsKey(UserName))
                 {
                     LoginErrorInfo info = ErrorUsers[UserName];
@@ -108,6 +110,7 @@ namespace VELLEREN.Kernel
             public static LoginErrorInfo GetErrorInfo(string UserName)
             {
                 // Null means no failure is recorded for this user.
+                lock (ErrorUsers)
                 if (ErrorUsers.ContainsKey(UserName)) { return ErrorUsers[UserName]; }
                 return null;
             }
