@@ -239,6 +239,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Coupon_group_saved_with_the_count_left_empty_is_listed()
+        {
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/couponGroupPost.aspx");
+            a.Post(new Dictionary<string, string> { { "tbxCouponGroupName", "空张数券" }, { "tbxStartDate", DateTime.Today.ToString("yyyy-MM-dd") }, { "tbxEndDate", DateTime.Today.AddDays(30).ToString("yyyy-MM-dd") },
+                { "tbxAmountOfMoney", "20" }, { "tbxMaxBuyMoney", "200" }, { "tbxAmount", "" }, { "ddlTakeType", "0" }, { "tbxOrders", "1" }, { "btnPost", "保 存" } });
+            Assert.EndsWith("/weixin/couponGroupList.aspx", a.Url);
+            Assert.Contains("空张数券", a.Body);
+        }
+
+        [Fact]
         public void Student_runs_a_saved_query_with_its_search_button()
         {
             long[] s = Seed("查询学员", "80023006", "13800023006");
@@ -440,6 +452,18 @@ namespace Tests
                 a.Get(page);
                 Assert.Contains("value=\"-1\">全部</option>", a.Body);
             }
+        }
+
+        [Fact]
+        public void Wechat_message_list_of_the_user_view_shows_only_the_own_messages()
+        {
+            site.Sql("insert into wx_Msgs (Title, Content, DateAndTime, UserID) values ('自己发的消息', '', '2026-12-13 09:00:00', 1)");
+            site.Sql("insert into wx_Msgs (Title, Content, DateAndTime, UserID) values ('别人发的消息', '', '2026-12-13 09:00:00', 2336001)");
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/msglist.aspx?type=1");
+            Assert.Contains("自己发的消息", a.Body);
+            Assert.DoesNotContain("别人发的消息", a.Body);
         }
 
         [Fact]

@@ -555,6 +555,10 @@ namespace Tests
             Assert.Contains("\"truename\":\"系统管理员\"", c.Get("api/_basic.ashx?access_token=token21&action=getuser&id=1"));
             Assert.Contains("\"classid\":" + classID + ",\"classname\":\"接口钢琴班\"", c.Get("api/_class.ashx?access_token=token21&action=getclasslist"));
             Assert.Contains("\"classname\":\"接口钢琴班\"", c.Get("api/_basic.ashx?access_token=token21&action=getclasslist&schoolid=1"));
+            // 班级的科目编号与科目名随班级列出
+            string course = "\"courseid\":" + site.Sql("select CourseID from Class where ClassID = " + classID) + ",\"coursename\":\"接口钢琴\"";
+            Assert.Contains("\"classname\":\"接口钢琴班\"," + course, c.Get("api/_basic.ashx?access_token=token21&action=getclasslist&schoolid=1"));
+            Assert.Contains("\"classname\":\"接口钢琴班\"," + course, c.Get("api/_class.ashx?access_token=token21&action=getclasslist"));
             // 不公开招生的班（班级页“公开招生”未勾）不列出（opendisplay 默认 1）
             site.Sql("update Class set OpenDisplay = 0 where ClassID = " + classID);
             Assert.DoesNotContain("接口钢琴班", c.Get("api/_class.ashx?access_token=token21&action=getclasslist"));
