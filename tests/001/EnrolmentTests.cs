@@ -661,6 +661,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Renewal_saved_after_going_back_to_the_placeholder_class_asks_for_the_class()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName) values (2334001, '未选班生', 1, '总校')");
+            site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, UnitPrice, Lessons, QType, DateAndTime, SchoolID, SchoolName) values (2334001, 2334001, '未选班生', 20260201, '钢琴班', 1, 100, 10, 1, '2026-03-01', 1, '总校')");
+            site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (2334001, 2334001, '未选班生', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, UnitID, UnitName) values (2334001, 2334001, 1, '钢琴', 1, 1, 100, 5, 1, '课时')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            // 选了班又改回“请选择”再保存：提示选择班级，不因占位项没有 $ 分段而出错，选班不变
+            c.Get("Register/EditStuClass.aspx?module=1&StudentID=2334001&ProductID=1&BillItemID=2334001&GetUrl=%2fRegister%2fStuProduct.aspx");
+            c.Post(new Dictionary<string, string> { { "ddlClass", "20260201$2334001$0" }, { "__EVENTTARGET", "ddlClass" } });
+            c.Post(new Dictionary<string, string> { { "ddlClass", "0" }, { "__EVENTTARGET", "ddlClass" } });
+            c.Post(new Dictionary<string, string> { { "ddlClass", "0" }, { "ddlContinueReg", "2" }, { "btnSubmit", "保 存" } });
+            Assert.Contains("请选择班级。", c.Body);
+            Assert.Equal(10m, Convert.ToDecimal(site.Sql("select Lessons from StuClass where StuClassID = 2334001")));
+        }
+
+        [Fact]
         public void Renewal_ticked_to_follow_a_group_class_time_leaves_the_class_end_date()
         {
             // 班课（ClassType 0）续报时勾选“同步班级时间”（选班的到期随班级）并填了到期：班级的结课日期不随这一名学员改

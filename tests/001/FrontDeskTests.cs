@@ -354,6 +354,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Out_bill_with_its_only_item_taken_off_takes_a_discount_without_error()
+        {
+            long sid = NewStudent("退空生");
+            site.Sql("insert into Bill (BillID, BillTypeID, StudentID, StudentName, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName) values (2334003, 1, " + sid + ", '退空生', '2026-03-01', 1, '总校', 1, '系统管理员')");
+            site.Sql("insert into BillItem (BillItemID, BillID, ProductID, ProductName, ProductType, QType, UnitPrice, Amount, Discount, UnitID, UnitName) values (2334003, 2334003, 1, '校车', 2, 1, 10, 5, 0, 1, '次')");
+            SiteClient c = Admin();
+            c.Get("Register/PostOutBill.aspx?StudentID=" + sid + "&BillItemID=2334003");
+            // 退货页删去唯一的一项（合计为 0）再选折扣：优惠按比例分摊时不除以零，应退为 0
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "GridView1" }, { "__EVENTARGUMENT", "Delete$0" } });
+            c.Post(new Dictionary<string, string> { { "ddlDiscount", "9" }, { "ddlDiscountDecimal", "0" }, { "__EVENTTARGET", "ddlDiscount" } });
+            Assert.Matches("value=\"0.00\"[^>]*name=\"tbxPayed\"", c.Body);
+        }
+
+        [Fact]
         public void Sold_item_is_returned_to_the_wallet_by_an_out_bill()
         {
             long sid = NewStudent("退货生");

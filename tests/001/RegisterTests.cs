@@ -238,6 +238,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Editing_a_student_whose_role_is_no_longer_listed_opens_under_the_default_role()
+        {
+            // 档案中的报名类型已不在列表中（角色已删）：编辑页选上默认角色，省市区照常选中
+            string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, DateAndTime, InsertTime, Province, City, Area) values (2334002, '旧角色生', 1, '总校', 2334099, 1, '" + now + "', '" + now + "', '广东省', '深圳市', '南山区')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostStudent.aspx?StudentID=2334002");
+            Assert.Matches("<input id=\"rblStudentType_0\" type=\"radio\" name=\"rblStudentType\" value=\"1\" checked=\"checked\"", c.Body);
+            Assert.Contains("'ddlProvince','广东省','ddlCity','深圳市','ddlArea','南山区'", c.Body);
+        }
+
+        [Fact]
         public void Typing_the_consultant_name_in_the_short_code_box_chooses_the_consultant()
         {
             StudentsUpTo(0);
