@@ -203,6 +203,8 @@ namespace VELLEREN.Mobile.Teacher
             else if (e.CommandName == "Delete")
             {
                 int id = Convert.ToInt32(e.CommandArgument);
+                int leStateID = Convert.ToInt32(db.GetValue("LessonTime", "LeStateID", "LessonTimeID", id));
+                CallPurview(leStateID == 0 ? Purviews.教师_教师_删除未上课排课 : Purviews.教师_教师_删除已上课排课);
                 VELLEREN.Kernel.LesssonTimeManager.DeleteLessonTimeTran(int.Parse(Request.QueryString["ClassID"]), id);
                 Bind();
                 string className = db.GetValue("Class", "ClassName", "ClassID", int.Parse(Request.QueryString["ClassID"])).ToString();
