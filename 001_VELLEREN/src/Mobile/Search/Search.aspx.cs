@@ -812,7 +812,11 @@ namespace VELLEREN.Mobile.Search
             DataSet ds = Data2File.Read(data_temp_filename);
             if (ds != null)
             {
-                DataSet Newds = Bind(ds.Tables[0], e.SortExpression, int.Parse(ddlChartType.SelectedValue));
+                DataSet Newds = Bind(ds.Tables[0].Copy(), e.SortExpression, int.Parse(ddlChartType.SelectedValue));
+                if (e.SortExpression != "")
+                    ds.Tables[0].DefaultView.Sort = e.SortExpression + " " + ViewState["by"];
+                Newds = new DataSet();
+                Newds.Tables.Add(ds.Tables[0].DefaultView.ToTable());
                 Data2File.Write(Newds, data_temp_filename);
             }
         }
@@ -1054,7 +1058,7 @@ namespace VELLEREN.Mobile.Search
 
         public String data_temp_filename
         {
-            get { return String.Format("ds_{0}.tmp", UserInfo.UserID, Request.QueryString["SearchID"]); }
+            get { return String.Format("ds_{0}_{1}.tmp", UserInfo.UserID, Request.QueryString["SearchID"]); }
         }
 
         public String text_temp_filename
