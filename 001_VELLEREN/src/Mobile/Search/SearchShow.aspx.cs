@@ -360,7 +360,7 @@ namespace VELLEREN.Mobile.Search
         {
             get
             {
-                return string.Format(@"ds_show_{0}.tmp", UserInfo.UserID, Request.QueryString["SearchID"]);
+                return string.Format(@"ds_show_{0}_{1}.tmp", UserInfo.UserID, Request.QueryString["SearchID"]);
             }
         }
 
@@ -368,7 +368,7 @@ namespace VELLEREN.Mobile.Search
         {
             get
             {
-                return string.Format(@"text_show_{0}.tmp", UserInfo.UserID, Request.QueryString["SearchID"]);
+                return string.Format(@"text_show_{0}_{1}.tmp", UserInfo.UserID, Request.QueryString["SearchID"]);
             }
         }
     }
