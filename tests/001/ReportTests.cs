@@ -69,6 +69,33 @@ namespace Tests
         }
 
         [Fact]
+        public void Month_income_chart_by_campus_without_an_item_count_draws_every_campus()
+        {
+            site.Sql("insert into School (SchoolID, SchoolName, Orders, LockState) values (2335001, '分校h335', 2, 1)");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID) values (1, '张三', 1, 300, '2035-10-06 10:00:00', 2335001, '分校h335', 1)");
+            site.Sql("insert into Payment (StudentID, StudentName, PaymentTypeID, PayMoney, DateAndTime, PostSchoolID, PostSchoolName, UserID) values (1, '张三', 1, 100, '2035-10-07 10:00:00', 1, '总校', 1)");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            try
+            {
+                // 校区缓存重读，列出新加的分校
+                c.Get("Admin/SystemCache.aspx");
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "lbnCear" } });
+                c.Referer = "http://127.0.0.1:" + site.Port + "/Chart/Finance_Income.aspx";
+                // 未给项数（items 为 0，即全部）：每个校区一条曲线，收入多的在前
+                string b = c.Get("Report/SilverReport.aspx?reportDb=" + Uri.EscapeDataString("本月校区收入") + "&YearAndMonth=2035-10&Type=0&silver=true");
+                Assert.Contains("DataSeries=分校h335;总校,", b);
+            }
+            finally
+            {
+                site.Sql("delete from School where SchoolID = 2335001");
+                c.Referer = null;
+                c.Get("Admin/SystemCache.aspx");
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "lbnCear" } });
+            }
+        }
+
+        [Fact]
         public void Income_chart_by_bills_sums_the_sales_bills_without_the_return_bills()
         {
             // 一张消费单实收 300，一张退货单（BillTypeID 0）退回 50：按消费单的收入为 300
