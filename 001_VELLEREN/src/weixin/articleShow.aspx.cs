@@ -20,6 +20,11 @@ namespace VELLEREN.weixin
             if (!IsPostBack)
             {
                 DataTable dt = db.wx_Article.GetArticle(int.Parse(Request.QueryString["ArticleID"]));
+                if (dt == null || dt.Rows.Count == 0)
+                {
+                    Message.Show("非法访问。", true);
+                    return;
+                }
                 Title = dt.Rows[0]["ArticleName"].ToString();
                 string chu = dt.Rows[0]["Action"].ToString();
                 if (chu == "1")
