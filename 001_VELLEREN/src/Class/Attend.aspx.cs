@@ -155,7 +155,7 @@ namespace VELLEREN.Class
                         ids.Items.Add(TeacherID1);
                         if (AssistantID > 0) ids.Items.Add(AssistantID);
 
-                        bool IsContains = ids.Items.Contains(UserInfo.UserID);
+                        bool IsContains = ids.Items.Contains(UserInfo.UserID) && swq.Tools.GetInt(LessonInfo["ClassID"], 0) == QueryClassID;
                         if (!IsContains)
                         {
                             Message.Show("非法考勤，只能是班级班主任、班级主讲老师、本节课老师、本节课助教可以操作。", MessageMode.Redirect);
