@@ -269,7 +269,7 @@ namespace VELLEREN.Mobile
                                 pi.db.exc("Update Student set wxState = 1 where StudentID=" + defaultStudentID, new OleDbParameter[0]);
                                 //20160512 修正优惠卷
                                 pi.db.exc("Update wx_Coupon set StudentID = ? where wx_Coupon.StudentID= 0 and wx_Coupon.openid=?"
-                                    , new OleDbParameter[] { new OleDbParameter("@StudentID", defaultStudentID), new OleDbParameter("@openid", "\"" + wx.Openid + "\"") });
+                                    , new OleDbParameter[] { new OleDbParameter("@StudentID", defaultStudentID), new OleDbParameter("@openid", wx.Openid) });
                             }
                         }
                     }
