@@ -529,6 +529,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Booked_lesson_approved_on_the_phone_with_a_brace_in_the_note_tells_the_student()
+        {
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName, ClassroomID) values (2333001, '留言一对一', 2333001, '留言课', 1, 1, '总校', 20, 1, 45, '2026-03-01', 1, '系统管理员', 2333001)");
+            site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (2333001, '留言教室', 1)");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone) values (2333001, '留言生', 1, '总校', '13823330001')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName) values (2333001, '留言生', 2333001, '留言一对一', '2026-03-01', 1, 20, 1, 1, '总校')");
+            site.Sql("insert into LessonTime (LessonTimeID, ClassID, Subject, StartDate, EndDate, Lessons, TeacherID, TeacherName, ClassroomID, LessonType, UserID, CreateType) values (2333001, 2333001, '约课', '2032-05-03 10:00:00', '2032-05-03 11:30:00', 2, 1, '系统管理员', 2333001, 1, 1, 2)");
+            SiteClient c = Admin();
+            // 同意学员约课，留言带花括号：保存后学员收到通知
+            c.Get("Mobile/Teacher/SetStuTime.aspx?ClassID=2333001&StudentID=2333001&LessonTimeID=2333001&CreateType=2&GetUrl=%2fMobile%2fTeacher%2fStuTime.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxContent", "请带{琴谱}" }, { "btnYes", "确 定" } });
+            Assert.Equal(1L, site.Sql("select (select count(*) from Sending where TargetNo = '13823330001') + (select count(*) from SendLog where TargetNo = '13823330001')"));
+        }
+
+        [Fact]
         public void Lesson_table_of_the_teachers_on_the_phone_starts_the_week_on_the_day_chosen()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2209, '手机课表班', 2209, '手机课表课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");

@@ -251,6 +251,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Coupon_group_without_a_cover_is_taken_by_a_student_and_listed_as_text()
+        {
+            long[] s = Seed("无图券生", "2333003", "13823330003");
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/couponGroupPost.aspx");
+            a.Post(new Dictionary<string, string> { { "tbxCouponGroupName", "无图立减" }, { "tbxStartDate", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") }, { "tbxEndDate", DateTime.Today.AddDays(30).ToString("yyyy-MM-dd") },
+                { "tbxAmountOfMoney", "30" }, { "tbxMaxBuyMoney", "300" }, { "tbxAmount", "10" }, { "ddlTakeType", "0" }, { "tbxOrders", "1" }, { "btnPost", "保 存" } });
+            // 封面图在库里为空值（不是空串）
+            site.Sql("update wx_CouponGroup set Cover = null where CouponGroupName = '无图立减'");
+            long group = Convert.ToInt64(site.Sql("select CouponGroupID from wx_CouponGroup where CouponGroupName = '无图立减'"));
+
+            SiteClient c = StudentLogin(s[0], "pw1");
+            Assert.Contains("领券成功", BrowserGet(c, "Mobile/Student/CouponList.aspx?action=add&id=" + group));
+            Assert.Contains("30.00", BrowserGet(c, "Mobile/Student/StuCoupon.aspx"));
+        }
+
+        [Fact]
         public void Student_runs_a_saved_query_with_its_search_button()
         {
             long[] s = Seed("查询学员", "80023006", "13800023006");
