@@ -311,7 +311,11 @@ namespace VELLEREN.Teacher
         }
         protected void ddlLessons_SelectedIndexChanged(object sender, EventArgs e)
         {
-            DateTime start = System.DateTime.Parse(tbxStartDate.Text + " " + tbxStartTime.Text);
+            DateTime start;
+            if (!DateTime.TryParse(tbxStartDate.Text + " " + tbxStartTime.Text, out start))
+            {
+                return;
+            }
             DateTime end = start.AddMinutes(int.Parse(ddlLessons.SelectedValue) * Convert.ToInt32(ClassInfo["LessonMinute"]));
             tbxEndTime.Text = end.ToString("HH:mm");
         }

@@ -333,7 +333,11 @@ namespace VELLEREN.Mobile.Class
         /// </summary>
         protected void ddlLessons_SelectedIndexChanged(object sender, EventArgs e)
         {
-            DateTime dt1 = DateTime.Parse(this.tbxStartDate.Text + " " + this.tbxStartTime.Text);
+            DateTime dt1;
+            if (!DateTime.TryParse(this.tbxStartDate.Text + " " + this.tbxStartTime.Text, out dt1))
+            {
+                return;
+            }
             DateTime dt2 = dt1.AddMinutes(int.Parse(this.ddlLessons.SelectedValue) * Convert.ToInt32(this.ClassInfo["LessonMinute"]));
             this.tbxEndTime.Text = dt2.ToString("HH:mm");
         }
