@@ -37,13 +37,13 @@ namespace VELLEREN.Mobile.Register
                             labStudentName.Text = string.Format("<img src='{0}' /><br />", base64Img);
                         }
                         labStudentName.Text += string.Format("姓名：<b>{0}</b> <br /> 电话：{1}<br /><span class='lab_button'><a href='{2}'>控制面板</a></span>",
-                            dt.Rows[0]["StudentName"], PrivacyTelNumber(dt.Rows[0]["Phone"], 3),
+                            System.Web.HttpUtility.HtmlEncode(Convert.ToString(dt.Rows[0]["StudentName"])), PrivacyTelNumber(dt.Rows[0]["Phone"], 3),
                             "StudentShow.aspx?StudentID=" + dt.Rows[0]["StudentID"] + "&geturl=" + swq.Web.PathAndQuery());
                         BindStuClass(StudentID);
                     }
                 }
                 BindClass();
-                if (!string.IsNullOrEmpty(Request.QueryString["StudentID"]) && string.IsNullOrEmpty(Request.QueryString["ClassID"]))
+                if (!string.IsNullOrEmpty(Request.QueryString["StudentID"]) && !string.IsNullOrEmpty(Request.QueryString["ClassID"]))
                 {
                     int stuid = swq.Tools.GetInt(Request.QueryString["StudentID"]);
                     int classid = swq.Tools.GetInt(Request.QueryString["ClassID"]);
