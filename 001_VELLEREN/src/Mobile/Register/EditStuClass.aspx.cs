@@ -90,6 +90,8 @@ namespace VELLEREN.Mobile.Register
                         Msg.Add("请选择到期时间。");
                     }
                 }
+            if (ddlClass.SelectedItem == null || ddlClass.SelectedItem.Value.Split('$').Length < 3)
+                Msg.Add("请选择班级。");
             if (Msg.CallValidate())
             {
                 int ClassID = int.Parse(ddlClass.SelectedItem.Value.Split('$')[0]);
