@@ -119,6 +119,10 @@ namespace VELLEREN.Mobile.Register
         /// </summary>
         protected void ddlSchool_SelectedIndexChanged(object sender, EventArgs e)
         {
+            ddlTeacher.DataSource = swq.Cache.FillSchoolUsers(int.Parse(ddlSchool.SelectedValue), "", " ");
+            ddlTeacher.DataBind();
+            ddlCourseType.DataSource = swq.Cache.FillSchoolCourseType(int.Parse(ddlSchool.SelectedValue), "", " ");
+            ddlCourseType.DataBind();
             CourseBind();
         }
         protected void ddlCourseType_SelectedIndexChanged(object sender, EventArgs e)

@@ -117,6 +117,10 @@ namespace VELLEREN.Mobile.Student
 
         protected void ddlSchool_SelectedIndexChanged(object sender, EventArgs e)
         {
+            ddlTeacher.DataSource = seltevio.Cache.Fill(db.Users.GetRoleUsers(int.Parse(ddlSchool.SelectedValue), 3), " ");
+            ddlTeacher.DataBind();
+            ddlCourseType.DataSource = seltevio.Cache.FillSchoolCourseType(int.Parse(ddlSchool.SelectedValue), "", " ");
+            ddlCourseType.DataBind();
             CourseBind();
         }
 
