@@ -42,6 +42,7 @@ namespace VELLEREN.Finance
             if (Bill.DeleteBillTran(id))
             {
                 Bind();
+                ViewState["lastIndex"] = null;
                 swq.Web.InsertSysLog(UserEvent.Delete);
             }
         }
