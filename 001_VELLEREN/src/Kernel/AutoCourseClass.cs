@@ -210,9 +210,10 @@ namespace VELLEREN.Kernel
             Comm.Parameters.Add("@StudentID", OleDbType.Integer).Value = StudentID;
 
             Comm.ExecuteNonQuery();
-            // Runs on the same command and transaction as the insert. The highest LessonTimeID it
-            // sees is returned.
-            Comm.CommandText = "Select Max(LessonTimeID) from LessonTime";
+            // Runs on the same command and transaction as the insert. The identity it generated
+            // is returned.
+            Comm.CommandText = "Select @@IDENTITY";
+            Comm.Parameters.Clear();
             return Data.GetInt32(Comm.ExecuteScalar(), 0);
         }
 
