@@ -1092,8 +1092,9 @@ namespace VELLEREN.Kernel
             Comm.Parameters.Add("@Remark", OleDbType.VarChar, 500).Value = Remark;
             Comm.Parameters.Add("@PaymentID", OleDbType.Integer).Value = PaymentID;
             Comm.ExecuteNonQuery();
-            Comm.CommandText = "Select Max(ChangeID) from Change";
-            return (int)Comm.ExecuteScalar();
+            Comm.CommandText = "Select @@IDENTITY";
+            Comm.Parameters.Clear();
+            return Convert.ToInt32(Comm.ExecuteScalar());
         }
         private static void UpdateChange(OleDbCommand Comm
             , int ChangeType
