@@ -97,8 +97,8 @@ namespace VELLEREN.Kernel
                 Comm.Parameters.Add("@TrueName", OleDbType.VarChar, 50).Value = TrueName;
                 Comm.ExecuteNonQuery();
                 Comm.Parameters.Clear();
-                Comm.CommandText = "Select Max(ImportBatchID) from ImportLog";
-                return (int)Comm.ExecuteScalar();
+                Comm.CommandText = "Select @@IDENTITY";
+                return Convert.ToInt32(Comm.ExecuteScalar());
             }
             internal static bool UpdateImportLog(OleDbCommand Comm, int Rows, int ImportBatchID)
             {
