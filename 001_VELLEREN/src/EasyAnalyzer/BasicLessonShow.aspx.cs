@@ -251,7 +251,11 @@ namespace VELLEREN.EasyAnalyzer
             if (ds != null)
                 {
 
-                DataSet ds2 = this.Bind(ds.Tables[0], e.SortExpression);
+                this.Bind(ds.Tables[0].Copy(), e.SortExpression);
+                DataView full = ds.Tables[0].DefaultView;
+                full.Sort = e.SortExpression + " " + this.ViewState["by"];
+                DataSet ds2 = new DataSet();
+                ds2.Tables.Add(full.ToTable());
                 Data2File.Write(ds2, data_temp_filename);
                 }
             }
