@@ -366,7 +366,11 @@ namespace VELLEREN.EasyAnalyzer
             DataSet ds = Data2File.Read(this.data_temp_filename);
             if (ds != null)
             {
-                DataSet set = this.Bind(ds.Tables[0], e.SortExpression, int.Parse(this.ddlChartType.SelectedValue));
+                this.Bind(ds.Tables[0].Copy(), e.SortExpression, int.Parse(this.ddlChartType.SelectedValue));
+                DataView full = ds.Tables[0].DefaultView;
+                full.Sort = e.SortExpression + " " + this.ViewState["by"];
+                DataSet set = new DataSet();
+                set.Tables.Add(full.ToTable());
                 Data2File.Write(set, this.data_temp_filename);
             }
         }
