@@ -262,7 +262,11 @@ namespace VELLEREN.EasyAnalyzer
             DataSet ds = Data2File.Read(this.data_temp_filename);
             if (ds != null)
             {
-                DataSet set = this.Bind(ds.Tables[0], e.SortExpression);
+                this.Bind(ds.Tables[0].Copy(), e.SortExpression);
+                DataView full = ds.Tables[0].DefaultView;
+                full.Sort = e.SortExpression + " " + this.ViewState["by"];
+                DataSet set = new DataSet();
+                set.Tables.Add(full.ToTable());
                 Data2File.Write(set, this.data_temp_filename);
             }
         }
