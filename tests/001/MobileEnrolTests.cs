@@ -169,7 +169,7 @@ namespace Tests
         public void Mobile_desk_picks_one_of_several_found_students_and_keeps_the_chosen_class()
         {
             site.Sql("insert into Course (CourseID, CourseName, CourseTypeID, UnitPrice, UnitID, UnitName, Orders, LockState) values (21230001, '同名课', 1, 100, 1, '课时', 1, 1)");
-            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, ClassType, Lessons, StartDate) values (21230001, '同名选班', 21230001, '同名课', 1, '总校', 0, 10, '2026-03-01')");
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, ClassType, Lessons, PlanCount, StartDate) values (21230001, '同名选班', 21230001, '同名课', 1, '总校', 0, 10, 10, '2026-03-01')");
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21230001, '同名学员', 1, '总校', 1, 1, '2026-03-01')");
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (21230002, '同名学员', 1, '总校', 1, 1, '2026-03-01')");
             SiteClient c = new SiteClient(site);
