@@ -131,7 +131,8 @@ namespace VELLEREN.weixin
 
         private void Bind()
         {
-            int rid = int.Parse(Request.QueryString["remindID"]);
+            int rid;
+            int.TryParse(Request.QueryString["remindID"], out rid);
             string tmp = GetX(rid);
 
             // Removes the keyword placeholders so that only variable names are left to become
@@ -142,6 +143,7 @@ namespace VELLEREN.weixin
             tmp = tmp.Replace("，{keyword4}", "");
             tmp = tmp.Replace("}，{ ", ";");
             tmp = tmp.Replace("}，{", ";");
+            tmp = tmp.Replace("}、{", ";");
             tmp = tmp.Replace("支持的变量{", "");
             tmp = tmp.Replace("}。", "");
             // Runs last so the padded "{ 学号}" form that case 15 returns also yields bare names.
