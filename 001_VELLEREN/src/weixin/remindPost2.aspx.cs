@@ -118,18 +118,24 @@ namespace VELLEREN.weixin
         /// </summary>
         private void Bind()
         {
-            int rid = int.Parse(Request.QueryString["remindID"]);
+            int rid = string.IsNullOrEmpty(Request.QueryString["remindID"]) ? 0 : int.Parse(Request.QueryString["remindID"]);
             string str = GetX(rid);
 
             // Drops the keyword1–keyword4 placeholders so they are not offered as choices. Only
-            // placeholders written after a full-width comma match.
+            // placeholders written after a full-width or ideographic comma match.
+            str = str.Replace("、{keyword1}", "").Replace("、{ keyword1}", "");
+            str = str.Replace("、{keyword2}", "").Replace("、{ keyword2}", "");
+            str = str.Replace("、{keyword3}", "").Replace("、{ keyword3}", "");
+            str = str.Replace("、{keyword4}", "").Replace("、{ keyword4}", "");
             str = str.Replace("，{keyword1}", "");
             str = str.Replace("，{keyword2}", "");
             str = str.Replace("，{keyword3}", "");
             str = str.Replace("，{keyword4}", "");
 
-            // Turns the full-width separators between braces into ';' so the text can be split.
-            // The variant with a space runs first, so its space is not left behind.
+            // Turns the full-width and ideographic separators between braces into ';' so the text
+            // can be split. The variant with a space runs first, so its space is not left behind.
+            str = str.Replace("}、{ ", ";");
+            str = str.Replace("}、{", ";");
             str = str.Replace("}，{ ", ";");
             str = str.Replace("}，{", ";");
 
