@@ -11,6 +11,7 @@ namespace VELLEREN.wxweb
     {
         public override void ProcessRequest(HttpContext context)
         {
+            base.ProcessRequest(context);
             context.Response.ContentType = "text/plain";
             string text = context.Request.QueryString["access_token"];
             string text2 = context.Request.QueryString["action"];
