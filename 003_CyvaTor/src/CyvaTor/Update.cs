@@ -177,6 +177,7 @@ namespace CyvaTor
                 if (len <= 0)
                 {
                     wp.Close();
+                    File.WriteAllBytes(Filter(savePath), wd.DownloadData(Url));
                     return;
                 }
             }
