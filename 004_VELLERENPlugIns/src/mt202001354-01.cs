@@ -186,7 +186,8 @@ namespace VELLEREN.PlugIns
                     // The grade row index comes from the first two digits of the grade, so "05年级"
                     // lands in row 5. This relies on njs listing grades 00 to 12 in order, which
                     // makes row n hold grade n. A course whose name matches no grade gets "" from
-                    // getNJ, and Substring(0,2) then throws.
+                    // getNJ and is left out of the grade rows.
+                    if (nj.Length == 0) continue;
                     int rowindex = int.Parse(nj.Substring(0,2));
                     npt.Rows[rowindex][kc] = swq.Data.GetDecimal(npt.Rows[rowindex][kc], 0) + price;
                 }
