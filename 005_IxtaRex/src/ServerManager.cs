@@ -165,12 +165,12 @@ namespace IxtaRex
                 VirtualDirectory vird = new VirtualDirectory();
                 vird.Name = VirtualName;
                 vird.Path = TargetDirPath;
-                // The new directory gets Default.aspx as its default document, with read, script
-                // and write access all granted.
+                // The new directory gets Default.aspx as its default document, with read and
+                // script access granted and write access withheld.
                 vird.DefaultDoc = "Default.aspx";
                 vird.AccessRead = true;
                 vird.AccessScript = true;
-                vird.AccessWrite = true;
+                vird.AccessWrite = false;
                 vird.AnonymousUserName = AnonymousUserName;
                 vird.AnonymousUserPass = AnonymousUserPass;
                 // The three values are joined with no separator, for example "X", "1" and "Y" give
