@@ -276,6 +276,7 @@ namespace Restore
                         spids.Add(System.Convert.ToInt32(reader[0]));
                     }
                     reader.Close();
+                    trans.Commit();
                     foreach (int spid in spids)
                     {
                         // KILL takes no parameters, so the id is formatted into the text; it is
@@ -283,11 +284,11 @@ namespace Restore
                         cmd = new SqlCommand(string.Format("EXECUTE ('kill {0}')", spid), conn);
                         cmd.ExecuteNonQuery();
                     }
-                    trans.Commit();
                 }
                 catch
                 {
-                    trans.Rollback();
+                    if (trans.Connection != null)
+                        trans.Rollback();
                 }
                 finally
                 {
@@ -299,7 +300,7 @@ namespace Restore
 
         /// <summary>
         /// The button stays disabled while the operation runs. It is re-enabled only when a path is
-        /// missing or an attach fails.
+        /// missing or an attach or restore fails.
         /// </summary>
         private void btnEXE_Click(object sender, EventArgs e)
         {
@@ -381,26 +382,16 @@ namespace Restore
                     }
                     // A missing database is first created empty, so that Restore can connect to it
                     // and use its file paths as the MOVE targets.
-                    if (!list.Contains(this.Database.ToLower()))
+                    try
                     {
-                        using (SqlConnection sqlConn = new SqlConnection(string.Format(connection, "master")))
+                        if (!list.Contains(this.Database.ToLower()))
                         {
-                            sqlConn.Open();
-                            SqlCommand cmd = new SqlCommand(string.Format("create database [{0}]", Database.Replace("]", "]]")), sqlConn);
-                            cmd.ExecuteNonQuery();
-                        }
-                        bool success = Restore(tbxBakPath.Text, string.Format(connection, Database));
-                        if (success)
-                        {
-                            MessageBox.Show("还原成功！");
-                            DialogResult = DialogResult.OK;
-                        }
-                    }
-                    else
-                    {
-                        // An existing database is overwritten only after the user confirms.
-                        if (MessageBox.Show(string.Format("您确定要覆盖数据库{0}？", this.Database), "安全提示：", MessageBoxButtons.OKCancel) == DialogResult.OK)
-                        {
+                            using (SqlConnection sqlConn = new SqlConnection(string.Format(connection, "master")))
+                            {
+                                sqlConn.Open();
+                                SqlCommand cmd = new SqlCommand(string.Format("create database [{0}]", Database.Replace("]", "]]")), sqlConn);
+                                cmd.ExecuteNonQuery();
+                            }
                             bool success = Restore(tbxBakPath.Text, string.Format(connection, Database));
                             if (success)
                             {
@@ -408,6 +399,24 @@ namespace Restore
                                 DialogResult = DialogResult.OK;
                             }
                         }
+                        else
+                        {
+                            // An existing database is overwritten only after the user confirms.
+                            if (MessageBox.Show(string.Format("您确定要覆盖数据库{0}？", this.Database), "安全提示：", MessageBoxButtons.OKCancel) == DialogResult.OK)
+                            {
+                                bool success = Restore(tbxBakPath.Text, string.Format(connection, Database));
+                                if (success)
+                                {
+                                    MessageBox.Show("还原成功！");
+                                    DialogResult = DialogResult.OK;
+                                }
+                            }
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show("还原失败：" + ex.Message);
+                        this.btnEXE.Enabled = true;
                     }
                 }
             }
