@@ -476,10 +476,10 @@ namespace NorvoVio
         {
             float pageBoundsWidth_mm = ev.PageBounds.Width * 0.254f;
             float pageBoundsHeight_mm = ev.PageBounds.Height * 0.254f;
-            float marginsLeft_mm = ev.PageSettings.Margins.Left;
-            float marginsTop_mm = ev.PageSettings.Margins.Top;
-            float marginsRight_mm = ev.PageSettings.Margins.Right;
-            float marginsBottom_mm = ev.PageSettings.Margins.Bottom;
+            float marginsLeft_mm = ev.PageSettings.Margins.Left * 0.254f;
+            float marginsTop_mm = ev.PageSettings.Margins.Top * 0.254f;
+            float marginsRight_mm = ev.PageSettings.Margins.Right * 0.254f;
+            float marginsBottom_mm = ev.PageSettings.Margins.Bottom * 0.254f;
 
             Margins marginF = new Margins();
             marginF.Width = pageBoundsWidth_mm - marginsLeft_mm - marginsRight_mm;

@@ -636,7 +636,7 @@ namespace NorvoVio
         private int printIndex = 0;
 
         /// <summary>
-        /// 建立打印文档：客户端设置的打印机、文档的纸张大小，页边距以mm数记在Margins中（GetPageMargins按mm读取）
+        /// 建立打印文档：客户端设置的打印机、文档的纸张大小，页边距由mm换作Margins的百分之一英寸
         /// </summary>
         private PrintDocument CreatePrintDocument()
         {
@@ -646,7 +646,7 @@ namespace NorvoVio
                 pd.PrinterSettings.PrinterName = this.clientSet.PrinterName;
             if (this.paperSize != null)
                 pd.DefaultPageSettings.PaperSize = this.paperSize;
-            pd.DefaultPageSettings.Margins = new System.Drawing.Printing.Margins((int)pageleft, (int)pageright, (int)pagetop, (int)pagebottom);
+            pd.DefaultPageSettings.Margins = new System.Drawing.Printing.Margins((int)Math.Round(pageleft / 0.254f), (int)Math.Round(pageright / 0.254f), (int)Math.Round(pagetop / 0.254f), (int)Math.Round(pagebottom / 0.254f));
             pd.BeginPrint += new PrintEventHandler(pd_BeginPrint);
             pd.PrintPage += new PrintPageEventHandler(pd_PrintPage);
             return pd;
