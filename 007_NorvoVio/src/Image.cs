@@ -81,7 +81,7 @@ namespace NorvoVio
                             float h = Style.height;
                             if (w <= 0 && h > 0)
                             {
-                                w = h * bil;
+                                w = h / bil;
                             }
                             if (w > 0 && h <= 0)
                             {
@@ -154,7 +154,7 @@ namespace NorvoVio
                             float h = Style.height;
                             if (w <= 0 && h > 0)
                             {
-                                w = h * bil;
+                                w = h / bil;
                             }
                             if (w > 0 && h <= 0)
                             {
