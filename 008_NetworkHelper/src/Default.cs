@@ -27,13 +27,19 @@ namespace NetworkHelper
         {
             public HtmlDocument webBrowser;
             Dictionary<string, int> softports = new Dictionary<string, int>();
+            // Captured when the instance is built on the UI thread; the document is only touched there.
+            SynchronizationContext ui = SynchronizationContext.Current;
+
+            private void SetHtml(string html)
+            {
+                if (ui == null) webBrowser.Body.InnerHtml = html;
+                else ui.Send(delegate { webBrowser.Body.InnerHtml = html; }, null);
+            }
 
             #region 任意端口访问测试
 
             public void Down()
             {
-                HtmlDocument document = webBrowser;
-
                 DataTable dt = RegistryInfo.GetSoftInfo("SWSchool;SWTraining;VELLEREN");
 
                 foreach (DataRow dr in dt.Rows)
@@ -66,7 +72,7 @@ namespace NetworkHelper
                 sb.AppendLine("<br />");
                 // Shows the public IP at once, because the per-edition probes that follow can each
                 // take several seconds.
-                document.Body.InnerHtml = sb.ToString();
+                SetHtml(sb.ToString());
                 string[] testrs = null;
 
                 // 显示
@@ -142,7 +148,7 @@ namespace NetworkHelper
                 }
                 sb.AppendLine("</span>");
 
-                document.Body.InnerHtml = sb.ToString();
+                SetHtml(sb.ToString());
             }
 
             /// <summary>
@@ -169,7 +175,7 @@ namespace NetworkHelper
                         // Port 80 is left out of the URL because it is the HTTP default.
                         sb.AppendLine(string.Format("{0}本机访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> {3}<br />", softtitle, "127.0.0.1", port == 80 ? "" : ":" + port, GetState(s)));
                         // 刷新显示
-                        webBrowser.Body.InnerHtml = sb.ToString();
+                        SetHtml(sb.ToString());
 
 
                         // A DHCP-enabled adapter is reported as a LAN failure without probing,
@@ -183,7 +189,7 @@ namespace NetworkHelper
                         string ss = s ? "<span style='color:green'>正常</span>" : "<span style='color:red'>异常</span>";
                         sb.AppendLine(string.Format("{0}局域网访问地址：<a href=\"http://{1}{2}\" target=\"_blank\">http://{1}{2}</a> {3}<br />", softtitle, networkip, port == 80 ? "" : ":" + port, GetState(s)));
                         // 刷新显示
-                        webBrowser.Body.InnerHtml = sb.ToString();
+                        SetHtml(sb.ToString());
 
                         // 打开服务器端口
                         try
@@ -206,7 +212,7 @@ namespace NetworkHelper
 
                         sb.AppendLine(string.Format("{0}{1}<br />", softtitle2, GetState(s)));
                         // 刷新显示
-                        webBrowser.Body.InnerHtml = sb.ToString();
+                        SetHtml(sb.ToString());
                     }
                 }
 
@@ -467,7 +473,7 @@ namespace NetworkHelper
         public Default()
         {
             InitializeComponent();
-            // Turned off so the scan thread can set InnerHtml on webBrowser1's document directly.
+            // Turned off so other threads, such as the message thread, can touch controls directly.
             Control.CheckForIllegalCrossThreadCalls = false;
         }
 
@@ -575,7 +581,9 @@ namespace NetworkHelper
             if (msg != null)
             {
                 msg.IsClose = true;
-                msg.Close();
+                // Close on a window not yet made would dispose it before ShowDialog; Msg_Shown
+                // closes it once shown.
+                if (msg.IsHandleCreated) msg.Close();
             }
         }
     }
