@@ -3,7 +3,7 @@
 // master.db 存放建立的存储过程）。只有 005 InstallerTools 与 006 SQLManger/RestoreDB 调用的成员：
 // create database、sp_attach_db（把文件复制为该库）、RESTORE FILELISTONLY / RESTORE DATABASE … WITH MOVE … REPLACE
 // （备份文件即 SQLite 文件的副本，还原时复制到库的文件上；库被别的会话占用时失败）、本进程中的会话
-// （sysprocesses、kill）、存储过程的建立与删除、目录视图 sysdatabases / sys.databases / sysfiles /
+// （sysprocesses、kill）、本地事务（事务挂起时命令须带上它）、存储过程的建立与删除、目录视图 sysdatabases / sys.databases / sysfiles /
 // sys.database_files / sysobjects。其余 SQL 以 @名称 参数交给 SQLite 执行；整数列按 SQL Server 的 int 返回 Int32。
 // 以源码编入 005 与 006（源码中的类型优先于 System.Data 中的同名类型）。
 using System;
@@ -108,9 +108,14 @@ namespace System.Data.SqlClient
             return DatabaseFiles.GetDatabaseFile("Database=" + database);
         }
 
+        /// <summary>
+        /// 未提交也未回滚的本地事务
+        /// </summary>
+        internal SqlTransaction Pending;
+
         public SqlTransaction BeginTransaction()
         {
-            return new SqlTransaction(this, Sqlite.BeginTransaction());
+            return Pending = new SqlTransaction(this, Sqlite.BeginTransaction());
         }
 
         public void Close()
@@ -119,6 +124,7 @@ namespace System.Data.SqlClient
             {
                 Sessions.Remove(this);
             }
+            Pending = null;
             if (Sqlite != null)
             {
                 Sqlite.Close();
@@ -150,14 +156,21 @@ namespace System.Data.SqlClient
         /// </summary>
         private bool IsAlive { get { return _Connection.Sqlite == _Sqlite && _Sqlite != null; } }
 
+        /// <summary>
+        /// 提交或回滚之后为 null
+        /// </summary>
+        public SqlConnection Connection { get { return _Connection.Pending == this ? _Connection : null; } }
+
         public void Commit()
         {
             if (IsAlive) _Transaction.Commit();
+            _Connection.Pending = null;
         }
 
         public void Rollback()
         {
             if (IsAlive) _Transaction.Rollback();
+            _Connection.Pending = null;
         }
 
         public void Dispose()
@@ -243,6 +256,10 @@ namespace System.Data.SqlClient
             if (Connection == null || Connection.Sqlite == null)
             {
                 throw new InvalidOperationException("连接未打开或会话已被终止。");
+            }
+            if (Connection.Pending != null && Transaction != Connection.Pending)
+            {
+                throw new InvalidOperationException("连接处于挂起的本地事务中时，命令须指定该事务。");
             }
             return new Server(Connection, Parameters).Execute(CommandText.Trim());
         }
