@@ -607,7 +607,7 @@ namespace CyvaTor
             if (msg != null)
             {
                 msg.IsClose = true;
-                msg.Close();
+                if (msg.IsHandleCreated) msg.Close();
             }
         }
     }
