@@ -407,7 +407,7 @@ namespace Restore
             if (msg != null)
             {
                 msg.IsClose = true;
-                msg.Close();
+                if (msg.IsHandleCreated) msg.Close();
             }
         }
         #endregion
