@@ -412,6 +412,33 @@ namespace Tests
         }
 
         [Fact]
+        public void Reminder_keyword_pages_offer_each_variable_of_the_class_enrolment_reminder_and_open_without_a_reminder_id()
+        {
+            // 内置的 10 号提醒（报班成功提醒）：其支持的变量以“、”分隔；测后删去，以免占了提醒列表的首行
+            site.Sql("insert into wx_Remind (RemindID, RemindName, RemindType, template_id, Details, LockState) values (10, '报班成功提醒', 'stuclass', 'TPL-10', 1, 1)");
+            try
+            {
+                SiteClient a = new SiteClient(site);
+                a.Login("admin", "admin");
+                foreach (string page in new[] { "weixin/remindAdd.aspx", "weixin/remindPost2.aspx" })
+                {
+                    // 关键字下拉框逐个列出变量，而非一整串；{keyword1} 等占位不作选项
+                    a.Get(page + "?remindID=10");
+                    Assert.Contains("<option value=\"学号\">学号</option>", a.Body);
+                    Assert.Contains("<option value=\"姓名\">姓名</option>", a.Body);
+                    Assert.DoesNotContain("value=\"keyword1\"", a.Body);
+                    // 不带 remindID 也能打开
+                    a.Get(page);
+                    Assert.Contains("ddlKeyword1", a.Body);
+                }
+            }
+            finally
+            {
+                site.Sql("delete from wx_Remind where RemindID = 10");
+            }
+        }
+
+        [Fact]
         public void Template_ids_pasted_with_spaces_after_their_names_are_all_recognised()
         {
             SiteClient a = new SiteClient(site);
@@ -564,6 +591,21 @@ namespace Tests
             a.Get("wxweb/data.ashx?action=getlessontimelist&classid=" + s[2]);
             Assert.Contains("\"assistantname\":\"\"", a.Body);
             Assert.Contains("\"classid\":" + s[2], a.Body);
+        }
+
+        [Fact]
+        public void Wxweb_basic_handler_lists_the_staff_to_a_signed_in_user_only()
+        {
+            // 未登录者得到“您尚未登录。”，而不是员工的姓名与编号
+            SiteClient n = new SiteClient(site);
+            n.Get("wxweb/basic.ashx?datas=user");
+            Assert.Contains("您尚未登录。", n.Body);
+            Assert.DoesNotContain("系统管理员", n.Body);
+
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("wxweb/basic.ashx?datas=user");
+            Assert.Contains("系统管理员", a.Body);
         }
 
         [Fact]
