@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Reflection;
 using Mono.Data.Sqlite;
@@ -11,16 +12,25 @@ namespace Tests
     /// </summary>
     public class RestoreDBTests
     {
-        [Fact]
-        public void Restore_replaces_database_with_backup()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Restore_replaces_database_with_backup(bool siteConnected)
         {
             MethodInfo fileOf = typeof(RestoreDB).Assembly.GetType("Stubs.DatabaseFiles").GetMethod("GetDatabaseFile", BindingFlags.Static | BindingFlags.NonPublic);
             string db = (string)fileOf.Invoke(null, new object[] { "Database=RestoreDBTest" });
             string bak = Path.Combine(Path.GetTempPath(), "RestoreDBTest.bak");
+            IDisposable site = null;
             try
             {
                 Write(db, "当前");
                 Write(bak, "备份");
+                if (siteConnected)
+                {
+                    // 网站仍连着该库（替身中的另一个会话）：还原须先把它断开，否则库被占用而失败
+                    site = (IDisposable)Activator.CreateInstance(typeof(RestoreDB).Assembly.GetType("System.Data.SqlClient.SqlConnection"), "Database=RestoreDBTest");
+                    site.GetType().GetMethod("Open").Invoke(site, null);
+                }
 
                 Assert.True(RestoreDB.Restore(bak, @"Data Source=(local)\SQLEXPRESS; Integrated Security=True;Database=RestoreDBTest; Timeout=600;"));
 
@@ -32,6 +42,7 @@ namespace Tests
             }
             finally
             {
+                site?.Dispose();
                 File.Delete(db);
                 File.Delete(bak);
             }
