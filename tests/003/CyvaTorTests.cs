@@ -181,7 +181,7 @@ namespace Tests
         /// <summary>
         /// 窗体需要 X 显示：没有 DISPLAY 时启动一个 Xvfb，它在测试进程结束后退出
         /// </summary>
-        static void StartDisplay()
+        internal static void StartDisplay()
         {
             if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
             {

@@ -4,6 +4,8 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using NetworkHelper;
 using Xunit;
@@ -11,7 +13,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 008：端口探测与已安装软件的端口。
+    /// 008：端口探测、已安装软件的端口与启动时的“请稍候”窗口。
     /// </summary>
     public class NetworkHelperTests
     {
@@ -75,6 +77,48 @@ namespace Tests
                 Registry.CurrentUser.DeleteSubKeyTree(@"Software\Tests008Soft5", false);
                 Registry.CurrentUser.DeleteSubKeyTree(@"Software\Tests008SoftOld", false);
                 Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void A_wait_window_closed_by_CloseMsg_before_its_thread_shows_it_closes_itself_once_shown_instead_of_throwing_ObjectDisposedException()
+        {
+            CyvaTorTests.StartDisplay();
+            bool crossThreadCheck = Control.CheckForIllegalCrossThreadCalls;
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            Default form = new Default();
+            CyvaTor.Msg msg = (CyvaTor.Msg)typeof(Default).GetField("msg", flags).GetValue(form);
+            Exception error = null;
+            // 消息线程的工作（_ShowMsg）：未处理的异常在程序中会结束进程，这里记下
+            Thread m = new Thread(delegate ()
+            {
+                try { typeof(Default).GetMethod("_ShowMsg", flags).Invoke(form, null); }
+                catch (TargetInvocationException e) { error = e.InnerException; }
+            });
+            m.IsBackground = true;
+            try
+            {
+                // 验证先于消息线程建出窗口结束：Default_Load 已调用 CloseMsg
+                typeof(Default).GetMethod("CloseMsg", flags).Invoke(form, null);
+                m.Start();
+
+                // 窗口显示后自行关闭，ShowDialog 返回
+                Assert.True(m.Join(20000), "等待窗口没有关闭，消息线程仍停在 ShowDialog");
+                Assert.Null(error);
+                Assert.False(msg.Visible);
+            }
+            finally
+            {
+                // 超时时在窗口自己的线程上关闭它，不留窗口与线程
+                if (m.IsAlive && msg.IsHandleCreated)
+                {
+                    msg.IsClose = true;
+                    msg.BeginInvoke(new MethodInvoker(msg.Close));
+                    m.Join(5000);
+                }
+                msg.Dispose();
+                form.Dispose();
+                Control.CheckForIllegalCrossThreadCalls = crossThreadCheck;
             }
         }
     }
