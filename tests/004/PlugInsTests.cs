@@ -140,6 +140,9 @@ namespace Tests
         [Fact]
         public void Attendance_fees_fall_in_the_grade_row_and_subject_column_and_export()
         {
+            // 课程名无年级前缀（getNJ 返回 ""）的班本月也有一笔考勤消费：不计入年级行，页面照常打开。
+            // 前年开班、无在读学员、旷课（不计课时费），出勤表、课程表、老师课时费都看不到它
+            site.Sql(string.Format("insert into Course (CourseID, CourseName, CourseTypeID, Price, Orders, LockState) values (2340001, '暑期集训数学班', 1, 80, 1, 1); insert into Class (ClassID, ClassName, CourseID, CourseName, TeacherID, TeacherName, StartDate, SchoolID, SchoolName) values (2340001, '集训一班', 2340001, '暑期集训数学班', 1, '系统管理员', '{0}-07-01 00:00:00', 1, '总校'); insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, LeStateID) values (2340001, 2340001, '{1:yyyy-MM-dd HH:mm:ss}', '{2:yyyy-MM-dd HH:mm:ss}', 2, 1, 1, '系统管理员', 1); insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (2340001, 2340001, 4, 2, 80)", lesson.Year - 2, lesson, lesson.AddHours(2)));
             SiteClient c = Open("mt202001354-01.aspx");
             Assert.Contains("数学", c.Body);
 
