@@ -124,6 +124,24 @@ namespace Tests
         }
 
         [Fact]
+        public void An_embedded_image_with_only_a_height_keeps_its_aspect_ratio()
+        {
+            StartDisplay();
+            // 宽是高两倍的黑色图片，只给高10mm：应画成20mm宽
+            Bitmap bmp = new Bitmap(40, 20);
+            Graphics.FromImage(bmp).Clear(Color.Black);
+            MemoryStream png = new MemoryStream();
+            bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            Print print = new Print();
+            print.LoadXML("<html><head><pagesetting><paperkind>A4</paperkind><landscape>false</landscape><pageleft>10mm</pageleft><pageright>10mm</pageright><pagetop>10mm</pagetop><pagebottom>10mm</pagebottom></pagesetting></head>" +
+                "<body><image x='0' y='0' style='height:10mm' byte='true'>" + Convert.ToBase64String(png.ToArray()) + "</image></body></html>");
+            Bitmap page = print.GetPage(0);
+            // 页边距内(0,0)起，宽20mm高10mm
+            Assert.True(DarkPixels(page, 26, 12, 29, 18) > 100);
+            Assert.Equal(0, DarkPixels(page, 31, 10, 40, 20));
+        }
+
+        [Fact]
         public void ExecPrint_prints_every_page_to_the_client_printer()
         {
             StartDisplay();
