@@ -22,22 +22,8 @@ namespace VELLEREN.WebService
         [WebMethod(Description = "判断是否已登录。")]
         public bool IsLogin()
         {
-            HttpCookie nameCookie = HttpContext.Current.Request.Cookies["api_UserName" + swq.Partition];
-            HttpCookie idCookie = HttpContext.Current.Request.Cookies["api_UserID" + swq.Partition];
-            HttpCookie tokenCookie = HttpContext.Current.Request.Cookies["api_Token" + swq.Partition];
-            if (nameCookie != null && idCookie != null && tokenCookie != null)
-            {
-                try
-                {
-                    FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(tokenCookie.Value);
-                    return ticket != null && ticket.Name == nameCookie.Value && ticket.UserData == idCookie.Value;
-                }
-                catch
-                {
-                    return false;
-                }
-            }
-            return false;
+            // 两个接口登录时写下同样的 Cookie 与票据，检查相同
+            return new Consult().IsLogin();
         }
 
         [WebMethod(Description = "返回校区信息。")]
