@@ -1,212 +1,204 @@
 using System;
-using System.Linq;
-using System.Web;
+using System.Data;
 using System.Web.UI;
+using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Data.OleDb;
-using System.Data;
-using System.Web.UI.HtmlControls;
-using VELLEREN.api;
 
 namespace VELLEREN.Commodity
 {
     /// <summary>
-    /// Lists returned batch items, limited to batches with BatchTypeID 0. Filters round-trip
-    /// through the query string.
+    /// Lists batches with BatchTypeID 0, filtered by batch ID, storeroom, the user's school and a
+    /// date range, with an expandable item list per batch.
     /// </summary>
-    public class OutBatchDetails : autoUserInfo
+    public class OutBatch : autoUserInfo
     {
         protected HtmlLink linkStyle;
         protected HtmlForm form1;
-        protected TextBox tbxBarcode;
-        protected DropDownList ddlCommodityType;
-        protected DropDownList ddlCommodity;
-        protected DropDownList ddlStoreroom;
+        protected VELLEREN.UserCol.ReportServer ReportServer1;
+        protected TextBox tbxBatchID;
         protected TextBox tbxStartDate;
         protected TextBox tbxEndDate;
+        protected DropDownList ddlStoreroom;
         protected Button btnSearch;
         protected GridView GridView1;
         protected Literal litPagerButton;
+        protected GridView gvItems;
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            CallPurviewGroup(PurviewGroup.仓库管理权限);
-            CallPurview(Purviews.仓库_仓管_退回管理);
-            swq.JScript.wpCalendar();
-            this.tbxStartDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
-            this.tbxEndDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
-            if (!IsPostBack)
-            {
-                ddlCommodityType.DataSource = swq.Cache.Fill(swq.Cache.GetCommodityType(), " ");
-                ddlCommodityType.DataBind();
-                // A user with SchoolID above 0 only gets that school's storerooms. At 0 or less
-                // every storeroom is listed under 全部.
-                ddlStoreroom.DataSource = swq.Cache.Fill(swq.Cache.GetStoreroom(), (UserInfo.SchoolID > 0 ? string.Format("SchoolID={0}", UserInfo.SchoolID) : ""), "全部");
-                ddlStoreroom.DataBind();
+            // Both permission checks run on every request, postbacks included, before any data is
+            // read.
+            this.CallPurviewGroup(PurviewGroup.仓库管理权限);
+            this.CallPurview(Purviews.仓库_仓管_退回管理);
 
-                swq.Web.Selected(ddlCommodityType, Request.QueryString["CommodityTypeID"]);
-                // This is called directly so ddlCommodity holds the chosen type's goods before
-                // CommodityID is selected from the query string.
-                ddlCommodityType_SelectedIndexChanged(ddlCommodityType, new EventArgs());
-                swq.Web.Selected(ddlCommodity, Request.QueryString["CommodityID"]);
-                swq.Web.Selected(ddlStoreroom, Request.QueryString["StoreroomID"]);
-                // The dates are put back into the boxes because Bind reads them from the boxes,
-                // not from the query string.
+            swq.JScript.wpCalendar();
+            tbxStartDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
+            tbxEndDate.Attributes.Add("onfocus", "javascript:return showCalendar(this);");
+
+            ReportServer1.RegConfirm(ReportClass.Batch_DefaultID(), "退货单");
+
+            if (!this.IsPostBack)
+            {
+                // A user with SchoolID above 0 only sees that school's storerooms. Bind parses
+                // SelectedValue with int.Parse and treats 0 as "no storeroom filter", so every
+                // entry must carry a numeric value.
+                this.ddlStoreroom.DataSource = swq.Cache.Fill(swq.Cache.GetStoreroom(), UserInfo.SchoolID > 0 ? string.Format("SchoolID={0}", UserInfo.SchoolID) : "", "全部");
+                this.ddlStoreroom.DataBind();
+                // All filters come back through the query string, because btnSearch_Click
+                // redirects rather than binding directly.
+                swq.Web.Selected(this.ddlStoreroom, Request.QueryString["StoreroomID"]);
+
                 if (Request.QueryString["StartDate"] != null)
                 {
-                    this.tbxStartDate.Text = Request.QueryString["StartDate"];
+                    tbxStartDate.Text = Request.QueryString["StartDate"];
                 }
                 if (Request.QueryString["EndDate"] != null)
                 {
-                    this.tbxEndDate.Text = Request.QueryString["EndDate"];
+                    tbxEndDate.Text = Request.QueryString["EndDate"];
                 }
 
+                // Runs only on first load. Later postbacks show the grid from view state until an
+                // event handler calls Bind again.
                 Bind();
             }
         }
 
         private void Bind()
         {
-            VirtualRecord record = new VirtualRecord();
-            record.PageSize = 20;
-            record.AllShow = false;
-            GridView1.DataSource = bind(record, Request.QueryString["Barcode"], int.Parse(ddlCommodityType.SelectedValue), int.Parse(ddlCommodity.SelectedValue), int.Parse(ddlStoreroom.SelectedValue), UserInfo.SchoolID, this.tbxStartDate.Text, tbxEndDate.Text);
+            VirtualRecord vr = new VirtualRecord();
+            vr.PageSize = 20;
+            vr.AllShow = false;
+
+            // BatchID is read from the query string, not from tbxBatchID, so it only takes effect
+            // after btnSearch_Click has redirected.
+            GridView1.DataSource = bind(vr, swq.Tools.GetInt64(Request.QueryString["BatchID"]), int.Parse(this.ddlStoreroom.SelectedValue), UserInfo.SchoolID, tbxStartDate.Text, tbxEndDate.Text);
             GridView1.DataBind();
-            this.litPagerButton.Text = Pager.PagerButton(record);
+            this.ViewState["lastIndex"] = null;
+            litPagerButton.Text = Pager.PagerButton(vr);
         }
-
-        /// <summary>
-        /// 加载数据
-        /// </summary>
-        /// <returns></returns>
-        private DataTable bind(VirtualRecord record, string Barcode, int CommodityTypeID, int CommodityID, int StoreroomID, int SchoolID, string StartDate, string EndDate)
+        private DataTable bind(VirtualRecord record, long BatchID, int StoreroomID, int SchoolID, string StartDate, string EndDate)
         {
-            // Builds the batch item query. An ID of 0 or less, or an empty barcode, adds no
-            // filter.
-            using (OleDbConnection cn = new OleDbConnection(db.ConnectionString))
+            using (OleDbConnection conn = new OleDbConnection(db.ConnectionString))
             {
-                cn.Open();
+                conn.Open();
                 OleDbCommand cmd = new OleDbCommand();
-                cmd.Connection = cn;
-                string sqlWhere = null;
-                #region
-                // When locked items are hidden, the storeroom needs LockState 1. This clause adds
-                // no parameter.
-                if (!swq.LockedVisible)
-                {
-                    sqlWhere = sqlWhere + swq.Data.And(sqlWhere) + "Storeroom.LockState = 1";
-                }
-                // OleDb binds parameters by position, not by name. Each Add stays in the same step
-                // as its clause to keep the text and the parameters in the same order.
-                if (CommodityTypeID > 0)
-                {
-                    sqlWhere = sqlWhere + swq.Data.And(sqlWhere) + "Commodity.CommodityTypeID = @CommodityTypeID";
-                    cmd.Parameters.Add("@CommodityTypeID", OleDbType.Integer).Value = CommodityTypeID;
-                }
+                cmd.Connection = conn;
+                string where = null;
 
-                if (CommodityID > 0)
+                // OleDb matches parameters by position, not by name. Each Parameters.Add must stay
+                // in the same order as its placeholder appears in the finished SQL.
+                if (BatchID > 0)
                 {
-                    sqlWhere = sqlWhere + swq.Data.And(sqlWhere) + "Commodity.CommodityID = @CommodityID";
-                    cmd.Parameters.Add("@CommodityID", OleDbType.Integer).Value = CommodityID;
+                    where = " Batch.BatchID = @BatchID";
+                    cmd.Parameters.Add("@BatchID", OleDbType.BigInt).Value = BatchID;
                 }
-
                 if (StoreroomID > 0)
                 {
-                    sqlWhere = sqlWhere + swq.Data.And(sqlWhere) + "Storeroom.StoreroomID = @StoreroomID";
+                    where += swq.Data.And(where) + "Storeroom.StoreroomID = @StoreroomID";
                     cmd.Parameters.Add("@StoreroomID", OleDbType.Integer).Value = StoreroomID;
                 }
-
                 if (SchoolID > 0)
                 {
-                    sqlWhere = sqlWhere + swq.Data.And(sqlWhere) + "Storeroom.SchoolID = @SchoolID";
+                    where += swq.Data.And(where) + "Storeroom.SchoolID = @SchoolID";
                     cmd.Parameters.Add("@SchoolID", OleDbType.Integer).Value = SchoolID;
                 }
-
-                if (!string.IsNullOrEmpty(Barcode))
-                {
-                    sqlWhere = sqlWhere + swq.Data.And(sqlWhere) + "Commodity.Barcode = @Barcode";
-                    cmd.Parameters.Add("@Barcode", OleDbType.VarChar, 50).Value = Barcode;
-                }
-
-                // The range applies only when both dates are given. A single date is ignored.
+                // The date filter applies only when both dates are given; a single date is
+                // ignored.
                 if (!string.IsNullOrEmpty(StartDate) && !string.IsNullOrEmpty(EndDate))
                 {
-                    sqlWhere = sqlWhere + swq.Data.And(sqlWhere) + " Batch.DateAndTime >= @StartDate and Batch.DateAndTime <= @EndDate";
+                    where += swq.Data.And(where) + " Batch.DateAndTime >= @StartDate and Batch.DateAndTime <= @EndDate";
                     cmd.Parameters.Add("@StartDate", OleDbType.DBTimeStamp).Value = StartDate;
-                    // The end day gets 23:59:59 so a batch stored late on that day still matches
-                    // the range.
+                    // Extends the end date to the last second of that day. An EndDate of day D
+                    // becomes "D 23:59:59", so a batch at 18:30 on D still matches.
                     cmd.Parameters.Add("@EndDate", OleDbType.DBTimeStamp).Value = EndDate + " 23:59:59";
                 }
 
-                // TotalPrice is Amount times PurchasePrice, so 3 at 12.5 gives 37.5. Apart from
-                // BatchTypeID 0, the query is the same as in InBatch.
-                sqlWhere = @"Select BatchItem.*,(BatchItem.Amount * BatchItem.PurchasePrice) as TotalPrice,Commodity.Barcode,Batch.ProviderName,Batch.DateAndTime,Batch.Remark,StoCommodity.StoreroomID,StoCommodity.StoreroomName
-                        from BatchItem,Batch,Commodity,StoCommodity,Storeroom 
-                        where BatchItem.CommodityID = Commodity.CommodityID 
-                        and StoCommodity.StoreroomID = Storeroom.StoreroomID 
-                        and BatchItem.BatchID = Batch.BatchID 
-                        and BatchItem.StoCommodityID = StoCommodity.StoCommodityID
-                        and Batch.BatchTypeID = 0 " + (string.IsNullOrEmpty(sqlWhere) ? "" : " and " + sqlWhere) + " order by Batch.DateAndTime desc";
-                cmd.CommandText = sqlWhere;
-                #endregion
-                // cmd and record go to Pager.accRecord inside the using block, while the
-                // connection is still open.
+                // The inner joins mean a batch with no BatchItem rows never appears. DISTINCT
+                // keeps a batch whose items lie in several storerooms from showing more than once.
+                string strSQL = @"Select distinct Batch.* 
+                        from Batch,BatchItem,StoCommodity,Storeroom 
+                        where 
+                        Batch.BatchID = BatchItem.BatchID
+                        and BatchItem.StoCommodityID = StoCommodity.StoCommodityID 
+                        and StoCommodity.StoreroomID = Storeroom.StoreroomID
+                        and Batch.BatchTypeID = 0 " + (string.IsNullOrEmpty(where) ? "" : " and " + where) + " order by Batch.DateAndTime desc";
+                cmd.CommandText = strSQL;
+
                 DataTable dt = Pager.accRecord(cmd, record);
                 return dt;
             }
         }
+        protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
+        {
+            long iD = Convert.ToInt64(GridView1.DataKeys[e.RowIndex].Value);
+            // The return value is not checked; the grid is rebound and the delete logged either
+            // way.
+            db.Batch.DeleteBatchTran(false, this.UserInfo.SchoolID, iD);
 
+            Bind();
+            swq.Web.InsertSysLog(UserEvent.Delete);
+        }
         protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)
         {
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
-
             }
         }
-
-        protected void ddlCommodityType_SelectedIndexChanged(object sender, EventArgs e)
+        /// <summary>
+        /// Loads the clicked batch's items into gvItems. ViewState["lastIndex"] holds the expanded
+        /// row, or null when none is. Clicking the open row again collapses it; clicking another
+        /// row moves the open icon there.
+        /// </summary>
+        protected void GridView1_SelectedIndexChanging(object sender, GridViewSelectEventArgs e)
         {
-            if (int.Parse(ddlCommodityType.SelectedValue) > 0)
+            long iD = Convert.ToInt64(GridView1.DataKeys[e.NewSelectedIndex].Value);
+            this.gvItems.DataSource = db.Batch.GetBatchItems(iD);
+            this.gvItems.DataBind();
+
+            if (this.ViewState["lastIndex"] is int)
             {
-                ddlCommodity.DataSource = swq.Cache.Fill(db.Commodity.GetCommoditys(int.Parse(ddlCommodityType.SelectedValue)), " ");
-                ddlCommodity.DataBind();
+                int ind = (int)this.ViewState["lastIndex"];
+                if (ind != e.NewSelectedIndex)
+                {
+                    ((ImageButton)GridView1.Rows[ind].FindControl("ibnSelect")).ImageUrl = accTheme("node_close.gif");
+                    ImageButton ibnSelect = (ImageButton)GridView1.Rows[e.NewSelectedIndex].FindControl("ibnSelect");
+                    ibnSelect.ImageUrl = accTheme("node_open.gif");
+                    this.ViewState["lastIndex"] = e.NewSelectedIndex;
+                    // CreateSubMenu receives the row index plus one and the column count.
+                    ScriptManager.RegisterStartupScript(this, typeof(string), "js", string.Format("CreateSubMenu({0},{1})", e.NewSelectedIndex + 1, this.GridView1.Columns.Count), true);
+                }
+                else
+                {
+                    ((ImageButton)GridView1.Rows[ind].FindControl("ibnSelect")).ImageUrl = accTheme("node_close.gif");
+                    this.ViewState["lastIndex"] = null;
+                }
             }
             else
             {
-                ddlCommodity.DataSource = swq.Cache.Fill(db.Commodity.GetCommoditys(false), " ");
-                ddlCommodity.DataBind();
+                ImageButton ibnSelect = (ImageButton)GridView1.Rows[e.NewSelectedIndex].FindControl("ibnSelect");
+                ibnSelect.ImageUrl = accTheme("node_open.gif");
+                this.ViewState["lastIndex"] = e.NewSelectedIndex;
+                ScriptManager.RegisterStartupScript(this, typeof(string), "js", string.Format("CreateSubMenu({0},{1})", e.NewSelectedIndex + 1, this.GridView1.Columns.Count), true);
             }
         }
-
+        /// <summary>
+        /// The search becomes a redirect with query-string filters, so the result can be reloaded
+        /// and paged. Storeroom "0" is left out; BatchID and the dates are added even when empty.
+        /// </summary>
         protected void btnSearch_Click(object sender, EventArgs e)
         {
-            UrlParameters urlp = new UrlParameters();
-            if (tbxBarcode.Text != "")
-            {
-                urlp.Add("Barcode", tbxBarcode.Text);
-            }
+            UrlParameters up = new UrlParameters();
+            up.Add("BatchID", this.tbxBatchID.Text);
 
-            // "0" is the no-filter value, so it is left out of the URL.
-            if (ddlCommodityType.SelectedValue != "0")
+            if (this.ddlStoreroom.SelectedValue != "0")
             {
-                urlp.Add("CommodityTypeID", ddlCommodityType.SelectedItem.Value);
+                up.Add("StoreroomID", this.ddlStoreroom.SelectedItem.Value);
             }
+            up.Add("StartDate", this.tbxStartDate.Text);
+            up.Add("EndDate", this.tbxEndDate.Text);
 
-            if (ddlCommodity.SelectedValue != "0")
-            {
-                urlp.Add("CommodityID", ddlCommodity.SelectedItem.Value);
-            }
-
-            if (ddlStoreroom.SelectedValue != "0")
-            {
-                urlp.Add("StoreroomID", ddlStoreroom.SelectedItem.Value);
-            }
-
-            // The dates always go into the URL, even when empty. bind skips the range unless both
-            // are set.
-            urlp.Add("StartDate", tbxStartDate.Text);
-            urlp.Add("EndDate", tbxEndDate.Text);
-            urlp.Go();
+            up.Go();
         }
     }
 }
