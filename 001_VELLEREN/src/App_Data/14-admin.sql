@@ -57,7 +57,7 @@ CREATE TABLE ImportLog (
     TrueName nvarchar(50) NULL,
     State int NOT NULL DEFAULT 1
 );
--- 学员对老师的评价（删除学员时一并删除，改名时随之更名：Student.2.cs、Constraint.cs）
+-- 学员对老师的评价（删除学员时一并删除，改名时随之更名：Student.Update.cs、Constraint.cs）
 CREATE TABLE EvalTeacher (
     EvalTeacherID int IDENTITY(1,1) PRIMARY KEY,
     TeacherID int NOT NULL DEFAULT 0,

@@ -5,7 +5,7 @@ using System.Data.OleDb;
 namespace VELLEREN
 {
     /// <summary>
-    /// db.Student 中调用方要而 Student.cs、Student.2.cs、db.Student.cs 都没有的成员
+    /// db.Student 中调用方要而 Student.cs、Student.Update.cs、db.Student.cs 都没有的成员
     /// </summary>
     public partial class db
     {
