@@ -1,4 +1,4 @@
--- 11-commodity.sql：仓库管理（A16）。商品在仓库之间的调拨（db.TuneOut，TuneOut.cs）与发给员工的领用/借用
+-- 11-commodity.sql：仓库管理。商品在仓库之间的调拨（db.TuneOut，TuneOut.cs）与发给员工的领用/借用
 -- （db.UseCommodity，UseCommodity.cs、db/UseCommodity.More.cs）；两者都按库存商品行（StoCommodity）记数量。
 CREATE TABLE TuneOut (
     TuneOutID int IDENTITY(1,1) PRIMARY KEY,

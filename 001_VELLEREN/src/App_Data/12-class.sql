@@ -1,4 +1,4 @@
--- 12-class.sql: class set-up, scheduling and attendance (area A10/A11/A15).
+-- 12-class.sql: class set-up, scheduling and attendance.
 -- LessonDegree is the older name of the LessonTime table (db.LessonDegree in db/LessonTime.cs);
 -- the pages that still name it read it through this view, and Attend.LessonDegreeID follows Attend.LessonTimeID.
 CREATE VIEW LessonDegree AS SELECT LessonTime.*, LessonTime.LessonTimeID AS LessonDegreeID, LessonTime.ToLessonTimeID AS ToLessonDegreeID FROM LessonTime;

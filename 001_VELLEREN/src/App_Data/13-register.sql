@@ -1,4 +1,4 @@
--- 13-register.sql：学员报名与档案、选班、异动与请假（A07/A08/A09）。
+-- 13-register.sql：学员报名与档案、选班、异动与请假。
 -- 学员角色的字段配置：FieldStates 为报名表中显示的行号（逗号分隔；0–58 为 tr_0–tr_58，101–105 为自定义字段）。
 -- 默认角色“普通学员”显示全部基本字段。
 ALTER TABLE StuRole ADD FieldStates nvarchar(1000) NULL;

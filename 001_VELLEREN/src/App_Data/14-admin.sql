@@ -1,4 +1,4 @@
--- 14-admin.sql：系统设置（A03/A04/A05/A18）。
+-- 14-admin.sql：系统设置。
 -- 员工档案（人事 - 员工、Excel 导入员工）的各列，在用户表 Users 上
 ALTER TABLE Users ADD Sex int NOT NULL DEFAULT 0;
 ALTER TABLE Users ADD Birthday datetime NULL;

@@ -1,4 +1,4 @@
--- 15-finance.sql: the finance department's student pages (area A12, issue 20).
+-- 15-finance.sql: the finance department's student pages.
 -- BillItem.DealWithState is the older name of BillItem.ServiceState (Finance/StuProduct reads it:
 -- 1 placed in a class / handled, 0 not yet, -1 refunded); it follows ServiceState.
 ALTER TABLE BillItem ADD DealWithState int NOT NULL DEFAULT 0;

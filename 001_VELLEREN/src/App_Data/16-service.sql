@@ -1,4 +1,4 @@
--- 16-service.sql：考勤终端与设备接口、短信与站内消息、学员自助、微信（A19/A20/A21/A23/A24）。
+-- 16-service.sql：考勤终端与设备接口、短信与站内消息、学员自助、微信。
 -- 刷卡签到扣课时按购课的先后（StuCourse.InsertTime）取用课时
 ALTER TABLE StuCourse ADD InsertTime datetime NULL;
 -- 考勤写入后按学员的考勤重算选班的补课、旷课、请假课时（ProgressManager）

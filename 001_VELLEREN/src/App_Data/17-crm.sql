@@ -1,4 +1,4 @@
--- 17-crm.sql：咨询（潜在学员、回访、咨询设置）与前台收费（A06/A12/A14/A22）。
+-- 17-crm.sql：咨询（潜在学员、回访、咨询设置）与前台收费。
 -- 客户状态：备注与默认的下次回访天数（ConsultManage/Status 编辑，回访页按它填下次回访日期）。
 ALTER TABLE Status ADD Remark nvarchar(200) NULL;
 ALTER TABLE Status ADD NextReplyDays int NOT NULL DEFAULT 0;
