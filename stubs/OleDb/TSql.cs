@@ -18,20 +18,20 @@ namespace Stubs
     {
         #region 词法
 
-        internal enum K { Space, Str, Ident, Quoted, Param, Num, Punct }
+        internal enum TokenKind { Space, Str, Ident, Quoted, Param, Num, Punct }
 
-        internal class Tok
+        internal class Token
         {
-            public K Kind;
+            public TokenKind Kind;
             public string Text;
-            public Tok(K kind, string text) { Kind = kind; Text = text; }
-            public bool Is(string word) { return Kind == K.Ident && string.Equals(Text, word, StringComparison.OrdinalIgnoreCase); }
-            public bool IsPunct(string p) { return Kind == K.Punct && Text == p; }
+            public Token(TokenKind kind, string text) { Kind = kind; Text = text; }
+            public bool Is(string word) { return Kind == TokenKind.Ident && string.Equals(Text, word, StringComparison.OrdinalIgnoreCase); }
+            public bool IsPunct(string p) { return Kind == TokenKind.Punct && Text == p; }
         }
 
-        internal static List<Tok> Tokenize(string sql)
+        internal static List<Token> Tokenize(string sql)
         {
-            List<Tok> list = new List<Tok>();
+            List<Token> list = new List<Token>();
             int i = 0, n = sql.Length;
             while (i < n)
             {
@@ -40,18 +40,18 @@ namespace Stubs
                 if (char.IsWhiteSpace(c))
                 {
                     while (i < n && char.IsWhiteSpace(sql[i])) i++;
-                    list.Add(new Tok(K.Space, sql.Substring(s, i - s)));
+                    list.Add(new Token(TokenKind.Space, sql.Substring(s, i - s)));
                 }
                 else if (c == '-' && i + 1 < n && sql[i + 1] == '-')
                 {
                     while (i < n && sql[i] != '\n') i++;
-                    list.Add(new Tok(K.Space, " "));
+                    list.Add(new Token(TokenKind.Space, " "));
                 }
                 else if (c == '/' && i + 1 < n && sql[i + 1] == '*')
                 {
                     int e = sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
                     i = e < 0 ? n : e + 2;
-                    list.Add(new Tok(K.Space, " "));
+                    list.Add(new Token(TokenKind.Space, " "));
                 }
                 else if (c == '\'' || c == '"' || c == '[')
                 {
@@ -67,53 +67,53 @@ namespace Stubs
                         }
                         i++;
                     }
-                    list.Add(new Tok(c == '\'' ? K.Str : K.Quoted, sql.Substring(s, i - s)));
+                    list.Add(new Token(c == '\'' ? TokenKind.Str : TokenKind.Quoted, sql.Substring(s, i - s)));
                 }
                 else if (c == '@' && i + 1 < n && sql[i + 1] == '@')
                 {
                     i += 2;
                     while (i < n && (char.IsLetterOrDigit(sql[i]) || sql[i] == '_')) i++;
-                    list.Add(new Tok(K.Ident, sql.Substring(s, i - s)));
+                    list.Add(new Token(TokenKind.Ident, sql.Substring(s, i - s)));
                 }
                 else if (c == '@' || c == '?')
                 {
                     i++;
                     if (c == '@') while (i < n && (char.IsLetterOrDigit(sql[i]) || sql[i] == '_')) i++;
-                    list.Add(new Tok(K.Param, sql.Substring(s, i - s)));
+                    list.Add(new Token(TokenKind.Param, sql.Substring(s, i - s)));
                 }
                 else if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(sql[i + 1])))
                 {
                     while (i < n && (char.IsDigit(sql[i]) || sql[i] == '.')) i++;
-                    list.Add(new Tok(K.Num, sql.Substring(s, i - s)));
+                    list.Add(new Token(TokenKind.Num, sql.Substring(s, i - s)));
                 }
                 else if (char.IsLetter(c) || c == '_' || c == '#' || c > 127)
                 {
                     while (i < n && (char.IsLetterOrDigit(sql[i]) || sql[i] == '_' || sql[i] == '$' || sql[i] == '#' || sql[i] > 127)) i++;
-                    list.Add(new Tok(K.Ident, sql.Substring(s, i - s)));
+                    list.Add(new Token(TokenKind.Ident, sql.Substring(s, i - s)));
                 }
                 else
                 {
                     i++;
-                    list.Add(new Tok(K.Punct, c.ToString()));
+                    list.Add(new Token(TokenKind.Punct, c.ToString()));
                 }
             }
             return list;
         }
 
-        private static int Next(List<Tok> t, int i)
+        private static int Next(List<Token> t, int i)
         {
-            for (i++; i < t.Count; i++) if (t[i].Kind != K.Space) return i;
+            for (i++; i < t.Count; i++) if (t[i].Kind != TokenKind.Space) return i;
             return -1;
         }
 
-        private static int Prev(List<Tok> t, int i)
+        private static int Prev(List<Token> t, int i)
         {
-            for (i--; i >= 0; i--) if (t[i].Kind != K.Space) return i;
+            for (i--; i >= 0; i--) if (t[i].Kind != TokenKind.Space) return i;
             return -1;
         }
 
         /// <summary>与 i 处左括号配对的右括号位置</summary>
-        private static int Close(List<Tok> t, int i)
+        private static int Close(List<Token> t, int i)
         {
             int depth = 0;
             for (; i < t.Count; i++)
@@ -125,7 +125,7 @@ namespace Stubs
         }
 
         /// <summary>与 i 处右括号配对的左括号位置</summary>
-        private static int Open(List<Tok> t, int i)
+        private static int Open(List<Token> t, int i)
         {
             int depth = 0;
             for (; i >= 0; i--)
@@ -149,7 +149,7 @@ namespace Stubs
         /// <summary>
         /// BACKUP DATABASE 库名 TO DISK = 文件 [WITH …] → VACUUM INTO 文件（把整个库写成一个新的 SQLite 文件）
         /// </summary>
-        private static void Backup(List<Tok> t, int i)
+        private static void Backup(List<Token> t, int i)
         {
             int eq = i;
             while (eq < t.Count && !t[eq].IsPunct("=")) eq++;
@@ -172,14 +172,14 @@ namespace Stubs
         /// </summary>
         internal static string Translate(string sql, Schema schema, Func<List<string>, List<string>> bind, Func<int, bool> isTextParam, Dictionary<string, Type> hints)
         {
-            List<Tok> t = Tokenize(sql);
+            List<Token> t = Tokenize(sql);
 
             // 参数位置
             List<string> names = new List<string>();
             List<int> at = new List<int>();
             for (int i = 0; i < t.Count; i++)
             {
-                if (t[i].Kind == K.Param)
+                if (t[i].Kind == TokenKind.Param)
                 {
                     names.Add(t[i].Text == "?" ? null : t[i].Text);
                     at.Add(i);
@@ -195,10 +195,10 @@ namespace Stubs
 
             for (int i = 0; i < t.Count; i++)
             {
-                Tok tok = t[i];
+                Token tok = t[i];
                 int nx = Next(t, i);
                 bool call = nx > 0 && t[nx].IsPunct("(");
-                if (tok.Kind == K.Ident)
+                if (tok.Kind == TokenKind.Ident)
                 {
                     string w = tok.Text.ToLowerInvariant();
                     if (w == "isnull" && call)
@@ -212,11 +212,11 @@ namespace Stubs
                     else if ((w == "datepart" || w == "dateadd" || w == "datediff" || w == "datename") && call)
                     {
                         int part = Next(t, nx);
-                        if (part > 0 && t[part].Kind == K.Ident) t[part] = new Tok(K.Str, "'" + t[part].Text + "'");
+                        if (part > 0 && t[part].Kind == TokenKind.Ident) t[part] = new Token(TokenKind.Str, "'" + t[part].Text + "'");
                     }
-                    else if ((w == "n") && i + 1 < t.Count && t[i + 1].Kind == K.Str)
+                    else if ((w == "n") && i + 1 < t.Count && t[i + 1].Kind == TokenKind.Str)
                     {
-                        tok.Kind = K.Space;
+                        tok.Kind = TokenKind.Space;
                         tok.Text = "";
                     }
                     else if (w == "identity" && call)
@@ -254,10 +254,10 @@ namespace Stubs
             for (int i = 0; first >= 0 && (t[first].Is("create") || t[first].Is("alter")) && i < t.Count; i++)
             {
                 int pv = Prev(t, i), nx = Next(t, i);
-                if (!TextTypes.Contains(t[i].Text) || pv < 0 || !(t[pv].Kind == K.Ident || t[pv].Kind == K.Quoted) || t[pv].Is("as")) continue;
+                if (!TextTypes.Contains(t[i].Text) || pv < 0 || !(t[pv].Kind == TokenKind.Ident || t[pv].Kind == TokenKind.Quoted) || t[pv].Is("as")) continue;
                 int end = nx > 0 && t[nx].IsPunct("(") ? Close(t, nx) : i;
                 int after = Next(t, end);
-                if (after < 0 || !t[after].Is("collate")) t.Insert(end + 1, new Tok(K.Space, " COLLATE NOCASE"));
+                if (after < 0 || !t[after].Is("collate")) t.Insert(end + 1, new Token(TokenKind.Space, " COLLATE NOCASE"));
             }
 
             // TOP 会插入 LIMIT，放在按位置记下的参数用完之后
@@ -273,18 +273,18 @@ namespace Stubs
             if (hints != null) CollectHints(t, schema, hints);
 
             StringBuilder sb = new StringBuilder();
-            foreach (Tok tok in t) sb.Append(tok.Text);
+            foreach (Token tok in t) sb.Append(tok.Text);
             return sb.ToString();
         }
 
         /// <summary>TOP n [PERCENT]：去掉，并在这一层查询末尾加 LIMIT n</summary>
-        private static void Top(List<Tok> t, int i)
+        private static void Top(List<Token> t, int i)
         {
             int a = Next(t, i);
             if (a < 0) return;
             string n = null;
             int last = a;
-            if (t[a].Kind == K.Num || t[a].Kind == K.Param)
+            if (t[a].Kind == TokenKind.Num || t[a].Kind == TokenKind.Param)
             {
                 n = t[a].Text;
             }
@@ -304,7 +304,7 @@ namespace Stubs
             if (percent) last = p;
             for (int k = i; k <= last; k++)
             {
-                t[k].Kind = K.Space;
+                t[k].Kind = TokenKind.Space;
                 t[k].Text = k == i ? " " : "";
             }
             if (percent) return;
@@ -316,24 +316,24 @@ namespace Stubs
                 else if (t[k].IsPunct(")") && --depth < 0) { end = k; break; }
                 else if (t[k].IsPunct(";") && depth == 0) { end = k; break; }
             }
-            t.Insert(end, new Tok(K.Space, " LIMIT " + n + " "));
+            t.Insert(end, new Token(TokenKind.Space, " LIMIT " + n + " "));
         }
 
         /// <summary>int IDENTITY(1,1) [PRIMARY KEY] → integer primary key autoincrement；起始值大于 1 时建表后记入 sqlite_sequence</summary>
-        private static void Identity(List<Tok> t, int i, int open)
+        private static void Identity(List<Token> t, int i, int open)
         {
             int close = Close(t, open);
             int seed = Next(t, open), table = t.FindIndex(x => x.Is("table"));
-            if (seed > 0 && t[seed].Kind == K.Num && long.Parse(t[seed].Text) > 1 && table >= 0)
+            if (seed > 0 && t[seed].Kind == TokenKind.Num && long.Parse(t[seed].Text) > 1 && table >= 0)
             {
-                int last = t.FindLastIndex(x => x.Kind != K.Space);
-                t.Add(new Tok(K.Space, (t[last].IsPunct(";") ? " " : "; ") + "insert into sqlite_sequence (name, seq) values ('" + t[Next(t, table)].Text + "', " + (long.Parse(t[seed].Text) - 1) + ");"));
+                int last = t.FindLastIndex(x => x.Kind != TokenKind.Space);
+                t.Add(new Token(TokenKind.Space, (t[last].IsPunct(";") ? " " : "; ") + "insert into sqlite_sequence (name, seq) values ('" + t[Next(t, table)].Text + "', " + (long.Parse(t[seed].Text) - 1) + ");"));
             }
             int type = Prev(t, i);
-            if (type >= 0 && t[type].Kind == K.Ident) t[type].Text = "integer";
+            if (type >= 0 && t[type].Kind == TokenKind.Ident) t[type].Text = "integer";
             for (int k = i; k <= close && k < t.Count; k++)
             {
-                t[k].Kind = K.Space;
+                t[k].Kind = TokenKind.Space;
                 t[k].Text = k == i ? " primary key autoincrement" : "";
             }
             int depth = 0;
@@ -363,24 +363,24 @@ namespace Stubs
         };
 
         /// <summary>+ 左边（left=true）或右边的运算数是否为字符串</summary>
-        private static bool IsText(List<Tok> t, int i, bool left, Schema schema, Dictionary<int, int> paramIndex, Func<int, bool> isTextParam)
+        private static bool IsText(List<Token> t, int i, bool left, Schema schema, Dictionary<int, int> paramIndex, Func<int, bool> isTextParam)
         {
             if (i < 0) return false;
-            Tok tok = t[i];
-            if (tok.Kind == K.Str) return true;
-            if (tok.Kind == K.Param) return paramIndex.ContainsKey(i) && isTextParam(paramIndex[i]);
+            Token tok = t[i];
+            if (tok.Kind == TokenKind.Str) return true;
+            if (tok.Kind == TokenKind.Param) return paramIndex.ContainsKey(i) && isTextParam(paramIndex[i]);
             if (left && tok.IsPunct(")"))
             {
                 int o = Open(t, i);
                 int f = o > 0 ? Prev(t, o) : -1;
-                if (f >= 0 && t[f].Kind == K.Ident)
+                if (f >= 0 && t[f].Kind == TokenKind.Ident)
                 {
                     if (TextFunctions.Contains(t[f].Text)) return true;
                     if (t[f].Is("cast")) return CastType(t, o, i) == typeof(string);
                 }
                 return false;
             }
-            if (tok.Kind == K.Ident || tok.Kind == K.Quoted)
+            if (tok.Kind == TokenKind.Ident || tok.Kind == TokenKind.Quoted)
             {
                 if (!left)
                 {
@@ -405,7 +405,7 @@ namespace Stubs
             return false;
         }
 
-        private static Type CastType(List<Tok> t, int open, int close)
+        private static Type CastType(List<Token> t, int open, int close)
         {
             for (int k = open; k < close; k++)
             {
@@ -455,7 +455,7 @@ namespace Stubs
         /// <summary>
         /// 为各 select 列表中的表达式列推断 SQL Server 给出的类型，键为结果列名（别名或表达式原文）
         /// </summary>
-        private static void CollectHints(List<Tok> t, Schema schema, Dictionary<string, Type> hints)
+        private static void CollectHints(List<Token> t, Schema schema, Dictionary<string, Type> hints)
         {
             for (int i = 0; i < t.Count; i++)
             {
@@ -477,54 +477,54 @@ namespace Stubs
             }
         }
 
-        private static void Item(List<Tok> t, int a, int b, Schema schema, Dictionary<string, Type> hints)
+        private static void Item(List<Token> t, int a, int b, Schema schema, Dictionary<string, Type> hints)
         {
             List<int> idx = new List<int>();
-            for (int k = a; k < b; k++) if (t[k].Kind != K.Space && t[k].Text.Length > 0) idx.Add(k);
+            for (int k = a; k < b; k++) if (t[k].Kind != TokenKind.Space && t[k].Text.Length > 0) idx.Add(k);
             while (idx.Count > 0 && (t[idx[0]].Is("distinct") || t[idx[0]].Is("all"))) idx.RemoveAt(0);
             if (idx.Count < 2) return;
             string alias = null;
             int exprEnd = idx.Count;
-            Tok last = t[idx[idx.Count - 1]];
-            Tok before = t[idx[idx.Count - 2]];
-            if ((last.Kind == K.Ident || last.Kind == K.Quoted || last.Kind == K.Str) && !Keywords.Contains(last.Text))
+            Token last = t[idx[idx.Count - 1]];
+            Token before = t[idx[idx.Count - 2]];
+            if ((last.Kind == TokenKind.Ident || last.Kind == TokenKind.Quoted || last.Kind == TokenKind.Str) && !Keywords.Contains(last.Text))
             {
                 if (before.Is("as"))
                 {
                     alias = last.Text;
                     exprEnd = idx.Count - 2;
                 }
-                else if (before.Kind == K.Ident && !Keywords.Contains(before.Text) || before.IsPunct(")") || before.Kind == K.Quoted)
+                else if (before.Kind == TokenKind.Ident && !Keywords.Contains(before.Text) || before.IsPunct(")") || before.Kind == TokenKind.Quoted)
                 {
                     alias = last.Text;
                     exprEnd = idx.Count - 1;
                 }
             }
             if (exprEnd < 1) return;
-            List<Tok> expr = new List<Tok>();
+            List<Token> expr = new List<Token>();
             for (int k = idx[0]; k <= idx[exprEnd - 1]; k++) expr.Add(t[k]);
             if (alias == null)
             {
                 // 不带别名的 a.b 即列本身
                 bool plain = true;
-                foreach (Tok x in expr) if (x.Kind != K.Space && !(x.Kind == K.Ident || x.Kind == K.Quoted || x.IsPunct("."))) plain = false;
+                foreach (Token x in expr) if (x.Kind != TokenKind.Space && !(x.Kind == TokenKind.Ident || x.Kind == TokenKind.Quoted || x.IsPunct("."))) plain = false;
                 if (plain) return;
             }
             Type hint = Infer(expr, schema);
             if (hint == null) return;
             StringBuilder sb = new StringBuilder();
-            foreach (Tok x in expr) sb.Append(x.Text);
+            foreach (Token x in expr) sb.Append(x.Text);
             string key = alias != null ? Unquote(alias.Trim('\'')) : sb.ToString().Trim();
             if (!hints.ContainsKey(key.ToLowerInvariant())) hints[key.ToLowerInvariant()] = hint;
         }
 
         /// <summary>表达式的类型：先看最外层函数，再看引用的列</summary>
-        internal static Type Infer(List<Tok> e, Schema schema)
+        internal static Type Infer(List<Token> e, Schema schema)
         {
             int f = Next(e, -1);
             if (f < 0) return null;
             int nx = Next(e, f);
-            if (e[f].Kind == K.Ident && nx > 0 && e[nx].IsPunct("("))
+            if (e[f].Kind == TokenKind.Ident && nx > 0 && e[nx].IsPunct("("))
             {
                 switch (e[f].Text.ToLowerInvariant())
                 {
@@ -544,7 +544,7 @@ namespace Stubs
             bool dec = false, date = false, dbl = false, big = false, i32 = false;
             for (int k = 0; k < e.Count; k++)
             {
-                if (e[k].Kind != K.Ident && e[k].Kind != K.Quoted) continue;
+                if (e[k].Kind != TokenKind.Ident && e[k].Kind != TokenKind.Quoted) continue;
                 int n2 = Next(e, k);
                 if (n2 > 0 && (e[n2].IsPunct("(") || e[n2].IsPunct("."))) continue;
                 string qual = null;
