@@ -35,7 +35,7 @@ namespace NorvoVio
             if (CakeT != null && CakeT.Attributes.Count > 0)
             {
                 Font f1 = new Font(Style.font_family,
-                             (float)Style.font_size * 25.4f / 72f, Style.font_style, GraphicsUnit.World);
+                             Style.font_size * 25.4f / 72f, Style.font_style, GraphicsUnit.World);
                 Brush b1 = new SolidBrush(Style.color);
                 System.Drawing.StringFormat sf = new System.Drawing.StringFormat();
                 sf.Alignment = Style.text_align;

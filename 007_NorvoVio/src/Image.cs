@@ -104,7 +104,7 @@ namespace NorvoVio
                         if (!string.IsNullOrEmpty(alt))
                         {
                             Font f1 = new Font(Style.font_family,
-                            (float)Style.font_size * 25.4f / 72f, Style.font_style, GraphicsUnit.World);
+                            Style.font_size * 25.4f / 72f, Style.font_style, GraphicsUnit.World);
                             Brush b1 = new SolidBrush(Style.color);
                             System.Drawing.StringFormat sf = new System.Drawing.StringFormat();
                             sf.Alignment = System.Drawing.StringAlignment.Center;
@@ -177,7 +177,7 @@ namespace NorvoVio
                         if (!string.IsNullOrEmpty(alt))
                         {
                             Font f1 = new Font(Style.font_family,
-                            (float)Style.font_size * 25.4f / 72f, Style.font_style, GraphicsUnit.World);
+                            Style.font_size * 25.4f / 72f, Style.font_style, GraphicsUnit.World);
                             Brush b1 = new SolidBrush(Style.color);
                             System.Drawing.StringFormat sf = new System.Drawing.StringFormat();
                             sf.Alignment = System.Drawing.StringAlignment.Center;
