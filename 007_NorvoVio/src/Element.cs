@@ -166,8 +166,7 @@ namespace NorvoVio
             get
             {
                 //字号为pt；画布的世界单位为mm（见Print.GetPage），字体以世界单位给出大小，文字与图形同一比例
-                Font font = new Font(Style.font_family, Style.font_size * 25.4f / 72f, Style.font_style, GraphicsUnit.World);
-                return font;
+                return new Font(Style.font_family, Style.font_size * 25.4f / 72f, Style.font_style, GraphicsUnit.World);
             }
         }
         /// <summary>

@@ -626,8 +626,7 @@ namespace NorvoVio
                 this.SettingPrinter(doc.SelectSingleNode(".//html/head/pagesetting"));
                 this.paperSize = this.GetPageSize(doc.SelectSingleNode(".//html/head/pagesetting"));
 
-                PrintDocument pd = CreatePrintDocument();
-                pd.Print();
+                CreatePrintDocument().Print();
             }
             catch (Exception e) { MessageBox.Show(e.ToString()); Application.Exit(); }
         }
