@@ -84,8 +84,7 @@ namespace CyvaTor
             UpdateWindow = true;
             try
             {
-                UpdateForm f = new UpdateForm();
-                f.Show(this);
+                new UpdateForm().Show(this);
             }
             catch (Exception ex)
             {
