@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
 using System.Windows.Forms;
@@ -33,8 +32,7 @@ namespace NetworkHelper
         private void SetNetwork_Load(object sender, EventArgs e)
         {
             this.Text = "设置静态IP - " + NetworkName;
-            List<Network> list = Networks.GetNetworks();
-            foreach (Network network in list)
+            foreach (Network network in Networks.GetNetworks())
             {
                 if (network.Name != NetworkName) continue;
                 if (network.Ip.Length != 0) txtIp.Text = network.Ip[0];
