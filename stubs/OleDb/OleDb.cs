@@ -528,8 +528,7 @@ namespace System.Data.OleDb
             if (connection == null) throw new InvalidOperationException("命令未设置 Connection。");
             if (connection.State != ConnectionState.Open) throw new InvalidOperationException("连接未打开。");
             if (commandType != CommandType.Text) throw new NotSupportedException("只支持 CommandType.Text。");
-            SqliteConnection conn = connection.Inner;
-            SqliteCommand c = new SqliteCommand(conn);
+            SqliteCommand c = new SqliteCommand(connection.Inner);
             List<OleDbParameter> bound = new List<OleDbParameter>();
             Func<List<string>, List<string>> bind = names =>
             {
