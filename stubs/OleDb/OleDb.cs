@@ -537,7 +537,7 @@ namespace System.Data.OleDb
                 foreach (string n in names) if (n == null || list.FindIndex(p => SameName(p.ParameterName, n)) < 0) byName = false;
                 // 每个位置在“不同名参数”中的序号（? 各自算一个）
                 List<string> distinct = new List<string>();
-                int[] di = new int[names.Count];
+                int[] distinctIndex = new int[names.Count];
                 for (int k = 0; k < names.Count; k++)
                 {
                     string n = names[k];
@@ -547,7 +547,7 @@ namespace System.Data.OleDb
                         distinct.Add(n);
                         idx = distinct.Count - 1;
                     }
-                    di[k] = idx;
+                    distinctIndex[k] = idx;
                 }
                 List<string> result = new List<string>();
                 for (int k = 0; k < names.Count; k++)
@@ -560,7 +560,7 @@ namespace System.Data.OleDb
                     }
                     else
                     {
-                        int i = distinct.Count == list.Count ? di[k] : k;
+                        int i = distinct.Count == list.Count ? distinctIndex[k] : k;
                         if (i >= list.Count) throw new OleDbException("没有给一个或多个必需参数提供值：" + (names[k] ?? "?"), null);
                         p = list[i];
                     }

@@ -477,10 +477,10 @@ namespace Stubs
             }
         }
 
-        private static void Item(List<Token> t, int a, int b, Schema schema, Dictionary<string, Type> hints)
+        private static void Item(List<Token> t, int start, int end, Schema schema, Dictionary<string, Type> hints)
         {
             List<int> idx = new List<int>();
-            for (int k = a; k < b; k++) if (t[k].Kind != TokenKind.Space && t[k].Text.Length > 0) idx.Add(k);
+            for (int k = start; k < end; k++) if (t[k].Kind != TokenKind.Space && t[k].Text.Length > 0) idx.Add(k);
             while (idx.Count > 0 && (t[idx[0]].Is("distinct") || t[idx[0]].Is("all"))) idx.RemoveAt(0);
             if (idx.Count < 2) return;
             string alias = null;
