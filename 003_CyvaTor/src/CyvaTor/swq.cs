@@ -67,9 +67,9 @@ namespace CyvaTor
         /// </summary>
         static decimal ToVersion(string file)
         {
-            string ss = FileVersionInfo.GetVersionInfo(Path.GetFullPath(file)).FileVersion;
-            string[] sl = ss.Split('.');
-            return Convert.ToDecimal(sl[0] + "." + sl[1] + sl[2] + sl[3], iFormatProvider);
+            string fileVersion = FileVersionInfo.GetVersionInfo(Path.GetFullPath(file)).FileVersion;
+            string[] parts = fileVersion.Split('.');
+            return Convert.ToDecimal(parts[0] + "." + parts[1] + parts[2] + parts[3], iFormatProvider);
         }
 
         /// <summary>
