@@ -126,13 +126,13 @@ namespace BugServer
             sb.AppendFormat("<soap:Envelope xmlns:soap=\"{0}\"><soap:Body><{1}Response xmlns=\"{2}\">", SoapNs, call.LocalName, Ns);
             if (call.LocalName == "InsertMessage")
             {
-                sb.AppendFormat("<InsertMessageResult>{0}</InsertMessageResult>", SecurityElement(error));
+                sb.AppendFormat("<InsertMessageResult>{0}</InsertMessageResult>", XmlEscape(error));
             }
             sb.AppendFormat("</{0}Response></soap:Body></soap:Envelope>", call.LocalName);
             Write(ctx, 200, "text/xml; charset=utf-8", sb.ToString());
         }
 
-        static string SecurityElement(string s)
+        static string XmlEscape(string s)
         {
             return System.Security.SecurityElement.Escape(s);
         }
