@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 001 的咨询与前台收费（A06/A12/A14）：潜在学员登记、查重、列表与回访，咨询设置（媒体、课程、客户状态），
+    /// 001 的咨询与前台收费：潜在学员登记、查重、列表与回访，咨询设置（媒体、课程、客户状态），
     /// 钱包充值与账单付款，学员积分，学员档案上传，经 HTTP 访问启动的站点。
     /// </summary>
     public class CrmTests : IClassFixture<SiteFixture>

@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 001 的报班、点名与异动（issue 18 之 5–8）：课时包学员的点名、学员自助购课（课时与期两种单位）、
+    /// 001 的报班、点名与异动：课时包学员的点名、学员自助购课（课时与期两种单位）、
     /// 从钱包扣款的一对一开班、学员自助下单后前台收款入班、这种选班的退班，经 HTTP 访问启动的站点。
     /// </summary>
     public class EnrolmentTests : IClassFixture<SiteFixture>

@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 手机版员工页（issue 22），经 HTTP 访问启动的站点：报名开单、退班退费、点名、排课、登记潜在学员、查询、收款明细、退货单、二维码
+    /// 手机版员工页，经 HTTP 访问启动的站点：报名开单、退班退费、点名、排课、登记潜在学员、查询、收款明细、退货单、二维码
     /// </summary>
     public class MobileStaffTests : IClassFixture<SiteFixture>
     {

@@ -68,7 +68,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// 001 的前台报名（A07/A08）：学员报名（Register/PostStudent）、一对一开班并报班（Register/PostOneClass），
+    /// 001 的前台报名：学员报名（Register/PostStudent）、一对一开班并报班（Register/PostOneClass），
     /// 以及试用版授权（无序列号）下页面自身对学员数与班级数的限制，经 HTTP 访问启动的站点。
     /// </summary>
     public class RegisterTests : IClassFixture<SiteFixture>

@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 001 的统计与打印（A13、A18）：统计图表、超级分析器、收支日历，报表的打印队列与预览，经 HTTP 访问启动的站点。
+    /// 001 的统计与打印：统计图表、超级分析器、收支日历，报表的打印队列与预览，经 HTTP 访问启动的站点。
     /// </summary>
     public class ReportTests : IClassFixture<SiteFixture>
     {
