@@ -142,9 +142,6 @@ namespace Tests
         }
 
         /// <summary>
-        /// 在已打开的点名页（Class/Attend.aspx）给一名学员点名，考勤状态为 state，记 2 课时
-        /// </summary>
-        /// <summary>
         /// 等异步时钟（5 秒一次）处理点名排入的队列，最多 30 秒；点名与时钟在同一秒时时钟取到空批，把“队列有任务”记为否（缓存 30 分钟），10 秒后清除缓存使它重读
         /// </summary>
         private void Queued(Func<bool> waiting)
@@ -156,6 +153,9 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// 在已打开的点名页（Class/Attend.aspx）给一名学员点名，考勤状态为 state，记 2 课时
+        /// </summary>
         private static void RollCall(SiteClient c, long stuClassID, string state)
         {
             c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "" }, { "__EVENTARGUMENT", "" }, { "lbxStudents", stuClassID.ToString() }, { "ddlAtStateID", state }, { "tbxLessons", "2" }, { "tbxRemark", "" }, { "tbxSubject", "第一课" }, { "tbxVideoUrl", "" }, { "tbxCourseRemark", "" }, { "btnExe", "点 名" } });

@@ -203,7 +203,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// 在另一应用程序域中打开更新窗口，以第一个补丁包运行下载任务；返回标题、补丁版本与状态
+    /// 在另一应用程序域中打开更新窗口，以第一个补丁包运行下载任务；返回标题、补丁版本、状态与列出的补丁包数
     /// </summary>
     public class DownloadJob : MarshalByRefObject
     {
