@@ -332,7 +332,7 @@ namespace Tests
             List<string> pairs = new List<string>();
             foreach (KeyValuePair<string, string> kv in p) pairs.Add(kv.Key + "=" + kv.Value);
             // 本地 MD5 签名（安全校验码为空）：与 Mobile/Payment 算出的相同
-            string sign = Md5Hex(string.Join("&", pairs.ToArray()));
+            string sign = Md5Hex(string.Join("&", pairs));
             SiteClient c = new SiteClient(site);
 
             c.Get("Mobile/Payment/return_url.aspx?" + Query(p) + "&sign=" + sign + "&sign_type=MD5");
@@ -359,7 +359,7 @@ namespace Tests
         {
             List<string> q = new List<string>();
             foreach (KeyValuePair<string, string> kv in p) q.Add(kv.Key + "=" + Uri.EscapeDataString(kv.Value));
-            return string.Join("&", q.ToArray());
+            return string.Join("&", q);
         }
 
         [Fact]
