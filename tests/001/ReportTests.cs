@@ -36,13 +36,13 @@ namespace Tests
             long tid = (long)site.Sql("select max(UserID) from Users");
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, ClassType, TeacherID, TeacherName, LessonFee, LessonMinute, SchoolID, SchoolName) values (1001, '钢琴一班', 1, '钢琴', 1, " + tid + ", '王老师', 40, 90, 1, '总校')");
             site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, FactCount, LeStateID) values (1001, '第一课', '2026-05-02 09:00:00', '2026-05-02 10:30:00', 2, 1, " + tid + ", '王老师', 2, 1)");
-            long l1 = (long)site.Sql("select max(LessonTimeID) from LessonTime");
+            long firstLesson = (long)site.Sql("select max(LessonTimeID) from LessonTime");
             site.Sql("insert into LessonTime (ClassID, Subject, StartDate, EndDate, Lessons, LessonType, TeacherID, TeacherName, FactCount, LeStateID) values (1001, '第二课', '2026-05-09 09:00:00', '2026-05-09 10:30:00', 2, 1, " + tid + ", '王老师', 1, 1)");
             site.Sql("insert into StuClass (StudentID, StudentName, UnitPrice, ClassID, ClassName, DateAndTime, Lessons, CourseProgress, SchoolID, SchoolName) values (1, '张三', 60, 1001, '钢琴一班', '2026-05-01 08:00:00', 20, 4, 1, '总校')");
-            long s1 = (long)site.Sql("select max(StuClassID) from StuClass");
-            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (" + l1 + ", " + s1 + ", 1, 2, 120)");
-            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (" + l1 + ", " + s1 + ", 1, 2, 120)");
-            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (" + (l1 + 1) + ", " + s1 + ", 1, 2, 120)");
+            long stuClassID = (long)site.Sql("select max(StuClassID) from StuClass");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (" + firstLesson + ", " + stuClassID + ", 1, 2, 120)");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (" + firstLesson + ", " + stuClassID + ", 1, 2, 120)");
+            site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, Price) values (" + (firstLesson + 1) + ", " + stuClassID + ", 1, 2, 120)");
             return tid;
         }
 
