@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using VELLEREN;
 using Xunit;
 
 namespace Tests
@@ -314,11 +315,11 @@ namespace Tests
         }
 
         /// <summary>
-        /// 该位置（4 消费单、5 充值单、6 考勤单…）的默认报表编号
+        /// 该位置的默认报表编号
         /// </summary>
-        private long Default(int location)
+        private long Default(ReportClass.ReportLocation location)
         {
-            return (long)site.Sql("select min(ReportID) from Report where Location = " + location + " and IsDefault = 1 and LockState = 1");
+            return (long)site.Sql("select min(ReportID) from Report where Location = " + (int)location + " and IsDefault = 1 and LockState = 1");
         }
 
         [Fact]
@@ -347,7 +348,7 @@ namespace Tests
             Assert.Contains("__mt_PrintConfirm(" + bill + ")", list);
             string preview = Regex.Unescape(Regex.Match(list, "window\\.open\\('/([^']*)'\\+").Groups[1].Value) + bill;
             Assert.StartsWith("BM", user.Get(preview));
-            Assert.Equal("Report/GetPreview.aspx?ReportID=" + Default(5) + "&KeyID=" + bill, preview);
+            Assert.Equal("Report/GetPreview.aspx?ReportID=" + Default(ReportClass.ReportLocation.消费单) + "&KeyID=" + bill, preview);
 
             // 提交到打印队列（报表的 doctype 为 2，A4 单据）
             Assert.Equal("0", user.Get("Report/request.ashx?schoolid=1&doctype=2"));
@@ -377,7 +378,7 @@ namespace Tests
         public void Report_page_is_transformed_for_the_print_client_and_previewed_as_an_image()
         {
             long pid = SeedPayment();
-            long rid = Default(6);
+            long rid = Default(ReportClass.ReportLocation.充值单);
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             string xml = c.Get("Report/getxml.ashx?ReportID=" + rid + "&KeyID=" + pid);
@@ -389,7 +390,7 @@ namespace Tests
             Assert.StartsWith("BM", c.Get("Report/GetPreview.aspx?ReportID=" + rid + "&KeyID=" + pid));
 
             // 签到页询问打印时，考勤号以预览读取的 KeyID 交给默认考勤单报表
-            Assert.Contains("GetPreview.aspx?ReportID=" + Default(7) + "&KeyID='+id", c.Get("Register/AddConsume.aspx"));
+            Assert.Contains("GetPreview.aspx?ReportID=" + Default(ReportClass.ReportLocation.考勤单) + "&KeyID='+id", c.Get("Register/AddConsume.aspx"));
 
             // 禁用的报表不出内容
             site.Sql("insert into Report (ReportName, DataSetID, Content, LockState) select ReportName, DataSetID, Content, 0 from Report where ReportID = " + rid);
@@ -399,7 +400,7 @@ namespace Tests
         [Fact]
         public void List_print_hands_the_report_url_to_the_print_client_through_its_protocol_link()
         {
-            long rid = Default(6);
+            long rid = Default(ReportClass.ReportLocation.充值单);
             SiteClient c = new SiteClient(site);
             c.Login("admin", "admin");
             // ReportControl 的链接经 __mt_ListPrint 打开 Photograph：载入后以 VerifyPlugins、__mt_Link 转到 cytania:// 地址
@@ -414,7 +415,7 @@ namespace Tests
         public void Receipt_list_prints_a_receipt_through_the_default_receipt_report()
         {
             long pid = SeedPayment();
-            long rid = Default(6);
+            long rid = Default(ReportClass.ReportLocation.充值单);
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (7, '李四', 1, '总校', 1, 1, '2026-01-01')");
             site.Sql("update Payment set InsertTime = '2026-01-05 10:00:00', LockState = 1 where StudentID = 7");
             SiteClient c = new SiteClient(site);
