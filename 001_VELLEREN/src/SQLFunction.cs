@@ -154,7 +154,7 @@ namespace VELLEREN
                     }
                     else
                     {
-                        int key = (int)items[Col.ColumnName];
+                        int key = items[Col.ColumnName];
                         NewRow[Col.ColumnName] = GetText(key, ItemRows.Rows[m][Col.ColumnName]);
                     }
                 }

@@ -820,7 +820,7 @@ namespace VELLEREN.Kernel
                     #endregion
                     #region 修改支付类型
                     //考虑到支付项可能多次结算到同一支付项，因此，只有在金额或时间发生改变时，才要修改支付方式
-                    if (LastIntoAccount != (decimal)swq.Tools.GetDecimal(IntoAccount.ToString())
+                    if (LastIntoAccount != swq.Tools.GetDecimal(IntoAccount.ToString())
                         || LastDateAndTime != DateTime.Parse(DateAndTime)
                         )
                     {

@@ -275,7 +275,7 @@ namespace VELLEREN.Kernel
         {
             // This counts every LessonType 1 lesson time whatever its LeStateID, unlike
             // Recount_ClassProgress.
-            decimal t = (decimal)pi.db.getDecimal(Comm, "Select Sum(Lessons) from LessonTime where LessonTime.ClassID = @ClassID and LessonType = 1", true, pi.db.Param("@ClassID", OleDbType.Integer, ClassID));
+            decimal t = pi.db.getDecimal(Comm, "Select Sum(Lessons) from LessonTime where LessonTime.ClassID = @ClassID and LessonType = 1", true, pi.db.Param("@ClassID", OleDbType.Integer, ClassID));
             pi.db.exc(Comm, "Update Class set ArrangeLessons = @ArrangeLessons where ClassID = @ClassID", true,
               pi.db.Param("@ArrangeLessons", OleDbType.Decimal, t),
               pi.db.Param("@ClassID", OleDbType.Decimal, ClassID));
@@ -288,7 +288,7 @@ namespace VELLEREN.Kernel
         {
             // This is the end of the lesson time that starts last, not the latest end. It is null
             // when the class has no lesson times.
-            object NewEndDate = (object)pi.db.getValue(Comm, "Select top 1 EndDate from LessonTime where ClassID = @ClassID order by StartDate desc", true, pi.db.Param("@ClassID", OleDbType.Integer, ClassID));
+            object NewEndDate = pi.db.getValue(Comm, "Select top 1 EndDate from LessonTime where ClassID = @ClassID order by StartDate desc", true, pi.db.Param("@ClassID", OleDbType.Integer, ClassID));
             if (NewEndDate == null) NewEndDate = DBNull.Value;
             List<object> rdata = pi.db.getValues(Comm, "Select EndDate,Lessons,ArrangeLessons from Class where ClassID = @ClassID", true, pi.db.Param("@ClassID", OleDbType.Integer, ClassID));
             object cEndDate = rdata[0];
@@ -357,7 +357,7 @@ namespace VELLEREN.Kernel
         public static void Recount_ClassProgress(OleDbCommand Comm, int ClassID)
         {
             // Only held (LeStateID = 1) lesson times of LessonType 1 count.
-            decimal value = (decimal)pi.db.getDecimal(Comm, "Select Sum(Lessons) from LessonTime where LeStateID = 1 and LessonTime.ClassID = @ClassID and LessonType = 1", true, pi.db.Param("@ClassID", OleDbType.Integer, ClassID));
+            decimal value = pi.db.getDecimal(Comm, "Select Sum(Lessons) from LessonTime where LeStateID = 1 and LessonTime.ClassID = @ClassID and LessonType = 1", true, pi.db.Param("@ClassID", OleDbType.Integer, ClassID));
             pi.db.exc(Comm, "Update Class set CourseProgress = @CourseProgress where ClassID = @ClassID", true,
               pi.db.Param("@CourseProgress", OleDbType.Decimal, value),
               pi.db.Param("@ClassID", OleDbType.Integer, ClassID));

@@ -142,7 +142,7 @@ namespace VELLEREN.Kernel
                     Decimal _DisCount = (Decimal)l[7];
                     // The discount is added to price × amount, so a reduction only lowers the
                     // total when it is stored as a negative number.
-                    Decimal TotalFee = (Decimal)_UnitPrice * Amount + _DisCount;
+                    Decimal TotalFee = _UnitPrice * Amount + _DisCount;
                     Object _StartDate = l[8];
                     Object _EndDate = l[9];
                     Int32 ProductID = (Int32)l[10];
@@ -248,7 +248,7 @@ namespace VELLEREN.Kernel
                     String UnitName = (String)l[6];
                     Object _StartDate = swq.Data.GetDBDateTime(l[7].ToString());
                     Object _EndDate = swq.Data.GetDBDateTime(l[8].ToString());
-                    Decimal TotalFee = (Decimal)_UnitPrice * Amount + _DisCount;
+                    Decimal TotalFee = _UnitPrice * Amount + _DisCount;
 
                     Int32 StuCourseID = InsertStuCourse(comm, BillItemID, StudentID, Title, CourseType, CourseID, CourseName, TotalFee, Lessons, UnitPrice, ConsumeLessons, ConsumeFee, UnitID, UnitName, StartDate, EndDate, UseScope, LockState, Remark, StuClassID, ClassName, PostSchoolID, PostSchoolName, UserID, TrueName);
                     ProgressManager.BillItem_Edit_ServiceState(comm, StuCourseID, 1, BillItemID);
