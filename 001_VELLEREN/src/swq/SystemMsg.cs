@@ -35,14 +35,14 @@ namespace VELLEREN
             /// </summary>
             static object[] AttendValues(int AttendID)
             {
-                System.Collections.Generic.List<object> a = pi.db.getValues("select Class.ClassName, StuClass.ClassID, StuClass.StuClassID, Attend.AtStateID, Attend.Lessons, Class.TeacherName, Class.ClassroomName, LessonTime.StartDate, LessonTime.EndDate, Attend.Price, StuClass.ExpiryDate, StuClass.Lessons, StuClass.CourseProgress, StuClass.QType from ((Attend inner join StuClass on Attend.StuClassID = StuClass.StuClassID) inner join LessonTime on Attend.LessonTimeID = LessonTime.LessonTimeID) left join Class on StuClass.ClassID = Class.ClassID where Attend.AttendID = @AttendID", true,
+                System.Collections.Generic.List<object> row = pi.db.getValues("select Class.ClassName, StuClass.ClassID, StuClass.StuClassID, Attend.AtStateID, Attend.Lessons, Class.TeacherName, Class.ClassroomName, LessonTime.StartDate, LessonTime.EndDate, Attend.Price, StuClass.ExpiryDate, StuClass.Lessons, StuClass.CourseProgress, StuClass.QType from ((Attend inner join StuClass on Attend.StuClassID = StuClass.StuClassID) inner join LessonTime on Attend.LessonTimeID = LessonTime.LessonTimeID) left join Class on StuClass.ClassID = Class.ClassID where Attend.AttendID = @AttendID", true,
                     pi.db.Param("@AttendID", OleDbType.Integer, AttendID));
-                if (a == null || a.Count < 14) return new object[0];
-                decimal left = swq.Tools.GetDecimal(a[11]) - swq.Tools.GetDecimal(a[12]);
-                return new object[] { "班级名称", a[0], "班号", a[1], "选班号", a[2], "考勤状态", SafeConverter.Items.GetAtState(a[3]), "有效课时", a[4], "讲师", a[5], "上课教室", a[6],
-                    "上课时间", a[7] is DateTime ? ((DateTime)a[7]).ToString("HH:mm") : "", "下课时间", a[8] is DateTime ? ((DateTime)a[8]).ToString("HH:mm") : "", "消耗学费", a[9], "到期时间", swq.Tools.GetClearTimeZone(swq.Tools.GetClearMaxTime(a[10])),
-                    "剩余课时", left, "已购课时", a[11], "已上课时", a[12],
-                    "课时提醒", swq.Tools.GetInt(a[13]) == 1 ? "剩余课时" + left : swq.Tools.GetInt(a[13]) == 2 && a[10] is DateTime ? "到期时间" + ((DateTime)a[10]).ToString("yy-M-d") : "" };
+                if (row == null || row.Count < 14) return new object[0];
+                decimal left = swq.Tools.GetDecimal(row[11]) - swq.Tools.GetDecimal(row[12]);
+                return new object[] { "班级名称", row[0], "班号", row[1], "选班号", row[2], "考勤状态", SafeConverter.Items.GetAtState(row[3]), "有效课时", row[4], "讲师", row[5], "上课教室", row[6],
+                    "上课时间", row[7] is DateTime ? ((DateTime)row[7]).ToString("HH:mm") : "", "下课时间", row[8] is DateTime ? ((DateTime)row[8]).ToString("HH:mm") : "", "消耗学费", row[9], "到期时间", swq.Tools.GetClearTimeZone(swq.Tools.GetClearMaxTime(row[10])),
+                    "剩余课时", left, "已购课时", row[11], "已上课时", row[12],
+                    "课时提醒", swq.Tools.GetInt(row[13]) == 1 ? "剩余课时" + left : swq.Tools.GetInt(row[13]) == 2 && row[10] is DateTime ? "到期时间" + ((DateTime)row[10]).ToString("yy-M-d") : "" };
             }
 
             /// <summary>
@@ -200,7 +200,7 @@ namespace VELLEREN
             /// </summary>
             public static void Send_PublicAnn(DataTable dt, int RemindID, string Keyword1, string Keyword2, string Keyword3, string Keyword4, string Keyword5, string Content, int ClassID, int SchoolID, int UserID, int MsgID, bool SendSMS)
             {
-                object tempid = pi.db.getValue("select template_id from wx_Remind where RemindID = @RemindID", true,
+                object templateId = pi.db.getValue("select template_id from wx_Remind where RemindID = @RemindID", true,
                     pi.db.Param("@RemindID", OleDbType.Integer, RemindID));
                 string remark = string.IsNullOrEmpty(Keyword5) ? Content : Keyword5 + " " + Content;
                 foreach (DataRow dr in dt.Rows)
@@ -209,7 +209,7 @@ namespace VELLEREN
                     string touser;
                     if (weixinAPI.MBMsg.IsBind(out touser, sid))
                     {
-                        weixinAPI.MBMsg.Info info = new weixinAPI.MBMsg.Info { touser = touser, template_id = Convert.ToString(tempid), url = "", topcolor = "#000000" };
+                        weixinAPI.MBMsg.Info info = new weixinAPI.MBMsg.Info { touser = touser, template_id = Convert.ToString(templateId), url = "", topcolor = "#000000" };
                         info.data = weixinAPI.Template.Replace(RemindID, WXDataField.DataType.Student, sid, Keyword1, Keyword2, Keyword3, Keyword4, Keyword5, Content);
                         QueueJson(sid, UserID, weixinAPI.GetMsgJson(info), RemindID);
                     }
