@@ -209,7 +209,7 @@ namespace VELLEREN
         public string BindCode(int StudentID)
         {
             string url = "";
-            if (swq.wx == 1)
+            if (swq.wx == swq.WX模式.厂商平台)
             {
                 url = "http://service.vendor.example/mtwxy/oauth_login.ashx?action=bind&username=" + swq.smsAccount + "&stukey=" + System.Web.HttpContext.Current.Server.UrlEncode(db.Student.GetWxKeyCode2(StudentID));
             }

@@ -592,7 +592,7 @@ namespace VELLEREN
                 Dictionary<string, weixin.TemplateClass> d = HttpRuntime.Cache[k] as Dictionary<string, weixin.TemplateClass>;
                 if (d == null)
                 {
-                    d = weixinAPI.Template.GetTemplateList(swq.wx == 2);
+                    d = weixinAPI.Template.GetTemplateList(swq.wx == swq.WX模式.微信企业版);
                     if (!d.ContainsKey("error"))
                     {
                         HttpRuntime.Cache.Insert(k, d, null, DateTime.Now.AddMinutes(Minutes), System.Web.Caching.Cache.NoSlidingExpiration);
