@@ -157,8 +157,7 @@ namespace VELLEREN
         /// </summary>
         public static object GetValue(string Table, string Field, string KeyField, object KeyValue)
         {
-            object r = Scalar("select " + Field + " from " + Table + " where " + KeyField + " = @KeyValue", KeyParam("@KeyValue", KeyValue));
-            return r ?? "";
+            return Scalar("select " + Field + " from " + Table + " where " + KeyField + " = @KeyValue", KeyParam("@KeyValue", KeyValue)) ?? "";
         }
 
         /// <summary>
@@ -166,8 +165,7 @@ namespace VELLEREN
         /// </summary>
         public static object GetValue(OleDbCommand Comm, string Table, string Field, string KeyField, object KeyValue)
         {
-            object r = Scalar(Comm, "select " + Field + " from " + Table + " where " + KeyField + " = @KeyValue", KeyParam("@KeyValue", KeyValue));
-            return r ?? "";
+            return Scalar(Comm, "select " + Field + " from " + Table + " where " + KeyField + " = @KeyValue", KeyParam("@KeyValue", KeyValue)) ?? "";
         }
 
         /// <summary>
