@@ -5,7 +5,7 @@ using System.Data.OleDb;
 namespace VELLEREN
 {
     /// <summary>
-    /// db.Student 中调用方要而 Student.cs、Student.Update.cs、db.Student.cs 都没有的成员
+    /// db.Student 的学员查找（按学号、姓名、老师、关键字）与学员跟进记录（StuReply）
     /// </summary>
     public partial class db
     {
