@@ -260,9 +260,9 @@ namespace VELLEREN.Register
             {
                 DataRowView drv = (DataRowView)e.Row.DataItem;
                 int SchoolID = (int)drv["SchoolID"];
-                if ((int)UserInfo.SchoolID > 0)
+                if (UserInfo.SchoolID > 0)
                 {
-                    if ((int)UserInfo.SchoolID != SchoolID && !swq.CrossSelectStu)
+                    if (UserInfo.SchoolID != SchoolID && !swq.CrossSelectStu)
                     {
                         HyperLink hlkSelect = (HyperLink)e.Row.FindControl("hlkSelect");
                         hlkSelect.Enabled = false;

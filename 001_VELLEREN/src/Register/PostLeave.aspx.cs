@@ -106,8 +106,8 @@ namespace VELLEREN.Register
                         tbxStartDate.Text = GetClearTimeZone(dtGoods.Rows[0]["StartDate"]);
                         tbxEndDate.Text = GetClearMaxTime(dtGoods.Rows[0]["EndDate"]);
                         tbxRemark.Text = dtGoods.Rows[0]["Remark"].ToString();
-                        swq.Web.Selected((ListControl)ddlUser, dtGoods.Rows[0]["UserID"], HistoryKeys.UserID);
-                        swq.Web.Selected((ListControl)ddlSchool, dtGoods.Rows[0]["PostSchoolID"], HistoryKeys.SchoolID);
+                        swq.Web.Selected(ddlUser, dtGoods.Rows[0]["UserID"], HistoryKeys.UserID);
+                        swq.Web.Selected(ddlSchool, dtGoods.Rows[0]["PostSchoolID"], HistoryKeys.SchoolID);
                         // The student is fixed once a leave record exists.
                         tbxStudentID.Enabled = false;
                         tbxStudentName.Enabled = false;

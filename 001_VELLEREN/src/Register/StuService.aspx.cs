@@ -73,7 +73,7 @@ namespace VELLEREN.Register
                 DateTime End = (DateTime)EndDate;
                 if (Start < End)
                 {
-                    int day = (int)(End - Start).Days;
+                    int day = (End - Start).Days;
                     return string.Format("剩余{0}天:{1}", day, End.ToString("yy/M/d"));
                 }
                 else
