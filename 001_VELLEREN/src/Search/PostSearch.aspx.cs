@@ -34,7 +34,7 @@ namespace VELLEREN.Search
                 else
                 {
                     DataTable dt;
-                    dt = db.Search.GetSearch(int.Parse((string)Request.QueryString["SearchID"]));
+                    dt = db.Search.GetSearch(int.Parse(Request.QueryString["SearchID"]));
                     this.tbxSearchName.Text = dt.Rows[0]["SearchName"].ToString();
                     string ss = dt.Rows[0]["Content"].ToString();
                     string ss2 = dt.Rows[0]["ShowContent"].ToString();
@@ -43,7 +43,7 @@ namespace VELLEREN.Search
                     // joined by "=========="; only the first two parts are used.
                     if (string.IsNullOrEmpty(ss) || ss.Length < 10)
                     {
-                        ss = SearchClass.GetSearch(int.Parse((string)Request.QueryString["SearchID"]));
+                        ss = SearchClass.GetSearch(int.Parse(Request.QueryString["SearchID"]));
                         string[] ss3 = Regex.Split(ss, "==========");
                         ss = ss3[0];
                         if (ss3.Length > 1) ss2 = ss3[1];
@@ -132,7 +132,7 @@ namespace VELLEREN.Search
                     }
                     else
                     {
-                        bool rv = db.Search.UpdateSearch(this.tbxSearchName.Text, 0, "", swq.Tools.filterFormatSymbol(tbxContent.Text.Trim(), true), swq.Tools.filterFormatSymbol(tbxShowContent.Text.Trim(), true), strSetGroup, rblLockState.SelectedItem.Value, tbxRemark.Text, int.Parse(ddlAllow.SelectedValue), GetSelected(), int.Parse((string)Request.QueryString["SearchID"]));
+                        bool rv = db.Search.UpdateSearch(this.tbxSearchName.Text, 0, "", swq.Tools.filterFormatSymbol(tbxContent.Text.Trim(), true), swq.Tools.filterFormatSymbol(tbxShowContent.Text.Trim(), true), strSetGroup, rblLockState.SelectedItem.Value, tbxRemark.Text, int.Parse(ddlAllow.SelectedValue), GetSelected(), int.Parse(Request.QueryString["SearchID"]));
                         if (rv)
                         {
                             //保存主查询
@@ -148,10 +148,10 @@ namespace VELLEREN.Search
 
                             // This runs only after UpdateSearch returns true. If it returns false,
                             // nothing is written here, nothing is logged and the page stays open.
-                            SearchClass.SaveSearch(int.Parse((string)Request.QueryString["SearchID"]), ss1 + ss2);
+                            SearchClass.SaveSearch(int.Parse(Request.QueryString["SearchID"]), ss1 + ss2);
 
                             swq.Cache.RemoveCache("caSearch");
-                            swq.Web.InsertSysLog(string.Format("员工{0}，更新了一个查询，编号为：{1}。", UserInfo.TrueName, int.Parse((string)Request.QueryString["SearchID"])), UserEvent.Update);
+                            swq.Web.InsertSysLog(string.Format("员工{0}，更新了一个查询，编号为：{1}。", UserInfo.TrueName, int.Parse(Request.QueryString["SearchID"])), UserEvent.Update);
                             if (Request.QueryString["GetURL"] == null || !IsLocalUrl(Request.QueryString["GetURL"]))
                             {
                                 Response.Redirect("SearchList.aspx");
