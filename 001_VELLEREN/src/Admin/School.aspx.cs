@@ -45,7 +45,7 @@ namespace VELLEREN.Admin
 
         protected void GridView1_RowUpdating(object sender, GridViewUpdateEventArgs e)
         {
-            GridViewRow row = (GridViewRow)GridView1.Rows[e.RowIndex];
+            GridViewRow row = GridView1.Rows[e.RowIndex];
             DropDownList ddlLockSate = (DropDownList)row.FindControl("ddlLockState");
 
             int ClassID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);

@@ -83,7 +83,7 @@ namespace VELLEREN.Admin
 
         protected void GridView1_RowUpdating(object sender, GridViewUpdateEventArgs e)
         {
-            GridViewRow row = (GridViewRow)GridView1.Rows[e.RowIndex];
+            GridViewRow row = GridView1.Rows[e.RowIndex];
             int StuRoleID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
 
             DropDownList ddlDefaultRole = (DropDownList)row.FindControl("ddlDefaultRole");
