@@ -263,7 +263,7 @@ namespace VELLEREN.Mobile.Finance
                 int payid = (int)rowView["PayMethodID"];
                 if (payid == 1)
                 {
-                    Label Pay = (Label)(Control)e.Item.FindControl("labPay");
+                    Label Pay = (Label)e.Item.FindControl("labPay");
                     Pay.ForeColor = Color.Red;
                 }
             }

@@ -390,7 +390,7 @@ namespace VELLEREN.Mobile.Register
             {
                 // Only one row is edited at a time; its index is kept in ViewState so
                 // ItemDataBound can show that row's edit panel after the rebind.
-                id = ((RepeaterItem)e.Item).ItemIndex;
+                id = e.Item.ItemIndex;
 
             }
             else if (e.CommandName == "Cancel")
@@ -406,10 +406,10 @@ namespace VELLEREN.Mobile.Register
                 {
                     DataTable data = (DataTable)ViewState["data"];//更改为退货单元信息
 
-                    data.Rows[((RepeaterItem)e.Item).ItemIndex]["UnitPrice"] = unitprice.Text;
-                    data.Rows[((RepeaterItem)e.Item).ItemIndex]["Amount"] = amount.Text;
-                    data.Rows[((RepeaterItem)e.Item).ItemIndex]["Discount"] = swq.Tools.GetDecimal(fav.Text);
-                    data.Rows[((RepeaterItem)e.Item).ItemIndex]["TotalPrice"] = (Convert.ToDecimal(unitprice.Text) * decimal.Parse(amount.Text) + swq.Tools.GetDecimal(fav.Text)).ToString("f2");
+                    data.Rows[e.Item.ItemIndex]["UnitPrice"] = unitprice.Text;
+                    data.Rows[e.Item.ItemIndex]["Amount"] = amount.Text;
+                    data.Rows[e.Item.ItemIndex]["Discount"] = swq.Tools.GetDecimal(fav.Text);
+                    data.Rows[e.Item.ItemIndex]["TotalPrice"] = (Convert.ToDecimal(unitprice.Text) * decimal.Parse(amount.Text) + swq.Tools.GetDecimal(fav.Text)).ToString("f2");
                 }
                 id = -1;
             }
@@ -418,7 +418,7 @@ namespace VELLEREN.Mobile.Register
                 if (ViewState["data"] is DataTable)
                 {
                     DataTable data = (DataTable)ViewState["data"];//更改为退货单元信息
-                    data.Rows.RemoveAt(((RepeaterItem)e.Item).ItemIndex);
+                    data.Rows.RemoveAt(e.Item.ItemIndex);
                 }
                 id = -1;
             }
@@ -432,7 +432,7 @@ namespace VELLEREN.Mobile.Register
             {
                 // The row whose index matches id shows its edit panel and every other row shows
                 // its read-only panel.
-                if (id != ((RepeaterItem)e.Item).ItemIndex)
+                if (id != e.Item.ItemIndex)
                 {
                     ((Panel)e.Item.FindControl("plItem")).Visible = true;
                     ((Panel)e.Item.FindControl("plEdit")).Visible = false;

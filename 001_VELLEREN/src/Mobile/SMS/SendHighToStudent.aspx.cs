@@ -422,7 +422,7 @@ namespace VELLEREN.Mobile.SMS
             {
                 DataTable dt = db.SmsTemplate.GetSmsTemplate(int.Parse(this.ddlSmsTemplate.SelectedValue));
                 this.tbxContent.Text = dt.Rows[0]["Content"].ToString();
-                swq.Web.Selected(this.ddlUserLevel, (object)dt.Rows[0]["UserLevel"]);
+                swq.Web.Selected(this.ddlUserLevel, dt.Rows[0]["UserLevel"]);
             }
         }
         protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)

@@ -867,8 +867,8 @@ namespace VELLEREN.Mobile.Student
                            1,    //正常讲课
                            int.Parse(ddlTeacher.SelectedValue),
                            ddlTeacher.SelectedItem.Text.Trim(),
-                           this.ViewState["HeadTeacherID"] is int && (int)this.ViewState["HeadTeacherID"] > 0 ? (int)this.ViewState["HeadTeacherID"] : (object)Convert.DBNull,
-                           this.ViewState["HeadTeacherName"] is string ? (string)this.ViewState["HeadTeacherName"] : (object)Convert.DBNull,
+                           this.ViewState["HeadTeacherID"] is int && (int)this.ViewState["HeadTeacherID"] > 0 ? (int)this.ViewState["HeadTeacherID"] : Convert.DBNull,
+                           this.ViewState["HeadTeacherName"] is string ? (string)this.ViewState["HeadTeacherName"] : Convert.DBNull,
                            (int)this.ViewState["ClassroomID"],
                             "学员约课",
                            1,                             //已确认.

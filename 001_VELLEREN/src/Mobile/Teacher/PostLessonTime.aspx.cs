@@ -81,7 +81,7 @@ namespace VELLEREN.Mobile.Teacher
                 }
                 else
                 {
-                    DataTable dtLessonTime = db.LessonTime.GetLessonTime((int)seltevio.Tools.GetInt(Request.QueryString["LessonTimeID"]));
+                    DataTable dtLessonTime = db.LessonTime.GetLessonTime(seltevio.Tools.GetInt(Request.QueryString["LessonTimeID"]));
                     tbxSubject.Text = dtLessonTime.Rows[0]["Subject"].ToString();
                     tbxStartDate.Text = ((DateTime)dtLessonTime.Rows[0]["StartDate"]).ToShortDateString();
                     swq.Web.Selected(ddlPeriodTime, seltevio.Tools.GetPeriodTime((DateTime)dtLessonTime.Rows[0]["StartDate"], (DateTime)dtLessonTime.Rows[0]["EndDate"]), HistoryKeys.Add);
@@ -170,7 +170,7 @@ namespace VELLEREN.Mobile.Teacher
             }
             else
             {
-                DataTable dtLessonTime = db.LessonTime.GetLessonTime((int)seltevio.Tools.GetInt(Request.QueryString["LessonTimeID"]));
+                DataTable dtLessonTime = db.LessonTime.GetLessonTime(seltevio.Tools.GetInt(Request.QueryString["LessonTimeID"]));
                 // State 0 requires the permission for editing a lesson not yet held. Any other
                 // state requires the one for a held lesson.
                 if ((int)dtLessonTime.Rows[0]["LeStateID"] == 0)
