@@ -124,10 +124,10 @@ namespace VELLEREN.Teacher
             {
                 if (tbxOpinionDate.Text.Trim() != "")
                 {
-                    db.StuClass.UpdateStuClassTran((object)swq.Tools.GetDecimal(tbxScore.Text), (object)swq.Tools.GetDecimal(tbxScore1.Text)
-                      , (object)swq.Tools.GetDecimal(tbxScore2.Text), (object)swq.Tools.GetDecimal(tbxScore3.Text), (object)swq.Tools.GetDecimal(tbxScore4.Text)
-                      , (object)swq.Tools.GetDecimal(tbxScore5.Text),
-                        (object)tbxOpinionDate.Text, (object)tbxCertName.Text, (object)tbxCertNumber.Text, (object)tbxOpinion.Text, ddlGrade.SelectedValue.Trim() == "" ? Convert.DBNull : ddlGrade.SelectedValue, int.Parse(Request.QueryString["StuClassID"]));
+                    db.StuClass.UpdateStuClassTran(swq.Tools.GetDecimal(tbxScore.Text), swq.Tools.GetDecimal(tbxScore1.Text)
+                      , swq.Tools.GetDecimal(tbxScore2.Text), swq.Tools.GetDecimal(tbxScore3.Text), swq.Tools.GetDecimal(tbxScore4.Text)
+                      , swq.Tools.GetDecimal(tbxScore5.Text),
+                        tbxOpinionDate.Text, tbxCertName.Text, tbxCertNumber.Text, tbxOpinion.Text, ddlGrade.SelectedValue.Trim() == "" ? Convert.DBNull : ddlGrade.SelectedValue, int.Parse(Request.QueryString["StuClassID"]));
                 }
                 else
                 {
