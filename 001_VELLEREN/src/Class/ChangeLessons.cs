@@ -130,9 +130,9 @@ namespace VELLEREN.Class
             if (SetParameters != null && SetParameters != System.DBNull.Value)
             {
                 VELLEREN.Kernel.ClassSignInTimeSet _classSignInTimeSet = new VELLEREN.Kernel.ClassSignInTimeSet(SetParameters.ToString());
-                up = _classSignInTimeSet.UpStart == -1 ? (int)swq.UpStart : _classSignInTimeSet.UpStart;
-                middle = _classSignInTimeSet.UpEndAndDownStart == -1 ? (int)swq.UpEndAndDownStart : _classSignInTimeSet.UpEndAndDownStart;
-                last = _classSignInTimeSet.DownEnd == -1 ? (int)swq.DownEnd : _classSignInTimeSet.DownEnd;
+                up = _classSignInTimeSet.UpStart == -1 ? swq.UpStart : _classSignInTimeSet.UpStart;
+                middle = _classSignInTimeSet.UpEndAndDownStart == -1 ? swq.UpEndAndDownStart : _classSignInTimeSet.UpEndAndDownStart;
+                last = _classSignInTimeSet.DownEnd == -1 ? swq.DownEnd : _classSignInTimeSet.DownEnd;
             }
             DateTime start = startDate.AddMinutes((double)-1 * up);
             DateTime middle1 = endDate.AddMinutes((double)-1 * middle);
