@@ -22,7 +22,7 @@ namespace VELLEREN.HtmlBox
                 {
                     Response.ContentType = "image/jpeg";
                     byte[] bytes = (byte[])dataRow["ThumbnailImage"];
-                    Response.OutputStream.Write(bytes, 0, (int)bytes.Length);
+                    Response.OutputStream.Write(bytes, 0, bytes.Length);
                 }
             }
         }

@@ -208,7 +208,7 @@ namespace VELLEREN.Report
                 doc.LoadXml(output);
                 int doctype = GetDocType(doc.SelectSingleNode(".//html/head/pagesetting"));//双面模式
                 string SiteOwnerFile = swq.URLAuthority + swq.SystemVirtualPath;
-                db.Print.InsertPrintingTran(Request.QueryString["Title"] ?? "", output, cDateTime.Now.ToString(), UserInfo.UserID, UserInfo.TrueName, UserInfo.SchoolID == 0 ? 1 : UserInfo.SchoolID, (int)doctype, SiteOwnerFile, "");
+                db.Print.InsertPrintingTran(Request.QueryString["Title"] ?? "", output, cDateTime.Now.ToString(), UserInfo.UserID, UserInfo.TrueName, UserInfo.SchoolID == 0 ? 1 : UserInfo.SchoolID, doctype, SiteOwnerFile, "");
                 swq.Cache.AddPrintFiles(UserInfo.SchoolID == 0 ? 1 : UserInfo.SchoolID, doctype);
                 Response.Write("成功提交打印队列。<script>if(parent.__mt_Printed != null) {parent.__mt_Printed = true}; </script>");
 
@@ -240,7 +240,7 @@ namespace VELLEREN.Report
             imgPhoto.Save(mstream, System.Drawing.Imaging.ImageFormat.Bmp);
             byte[] Content = new Byte[mstream.Length];
             mstream.Position = 0;
-            mstream.Read(Content, 0, (int)Content.Length);
+            mstream.Read(Content, 0, Content.Length);
             mstream.Close();
             return Content;
         }

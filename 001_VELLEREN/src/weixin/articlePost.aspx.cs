@@ -22,7 +22,7 @@ namespace VELLEREN.weixin
             {                
                 if (string.IsNullOrEmpty(Request.QueryString["ArticleID"]))
                 {
-                    tbxOrders.Text = ((int)(db.GetMaxID("wx_Article", "ArticleID")) + 1).ToString();
+                    tbxOrders.Text = (db.GetMaxID("wx_Article", "ArticleID") + 1).ToString();
                     if (string.IsNullOrEmpty(Request.QueryString["classid"]))
                     {
                         CallPurviewGroup(PurviewGroup.媒体管理权限);
