@@ -108,7 +108,7 @@ namespace VELLEREN.weixin
 
                         // All three hint labels show the same supported-variable text for this
                         // reminder type.
-                        labRemark.Text = GetX(int.Parse(Request.QueryString["remindID"]));
+                        labRemark.Text = GetFieldRemark(int.Parse(Request.QueryString["remindID"]));
                         labFirst.Text = labRemark.Text;
                         labCoder.Text = labRemark.Text;
 
@@ -133,7 +133,7 @@ namespace VELLEREN.weixin
         {
             int rid;
             int.TryParse(Request.QueryString["remindID"], out rid);
-            string tmp = GetX(rid);
+            string tmp = GetFieldRemark(rid);
 
             // Removes the keyword placeholders so that only variable names are left to become
             // dropdown items.
@@ -205,7 +205,7 @@ namespace VELLEREN.weixin
         /// Maps a reminder type to its supported-variable text, in the form "支持的变量{a}，{b}。" that
         /// Bind parses. Any ID not listed returns "".
         /// </summary>
-        public string GetX(int rid)
+        public string GetFieldRemark(int rid)
         {
             switch (rid)
             {

@@ -70,7 +70,7 @@ namespace VELLEREN.weixin
 
                     // The opening and closing texts accept the same variables, so both labels show
                     // the same list.
-                    labRemark.Text = GetX(int.Parse(Request.QueryString["remindID"]));
+                    labRemark.Text = GetFieldRemark(int.Parse(Request.QueryString["remindID"]));
                     labFirst.Text = labRemark.Text;
                     swq.Web.Selected(ddlArticle, dt.Rows[0]["ArticleID"]);
 
@@ -119,7 +119,7 @@ namespace VELLEREN.weixin
         private void Bind()
         {
             int rid = string.IsNullOrEmpty(Request.QueryString["remindID"]) ? 0 : int.Parse(Request.QueryString["remindID"]);
-            string str = GetX(rid);
+            string str = GetFieldRemark(rid);
 
             // Drops the keyword1–keyword4 placeholders so they are not offered as choices. Only
             // placeholders written after a full-width or ideographic comma match.
@@ -199,7 +199,7 @@ namespace VELLEREN.weixin
         /// "支持的变量{…}、{…}。". Most types load it from WXDataField; types 10, 12 and 15 use fixed
         /// text. Any other id returns "", which leaves Bind with only the blank option.
         /// </summary>
-        public string GetX(int rid)
+        public string GetFieldRemark(int rid)
         {
             switch (rid)
             {

@@ -248,13 +248,13 @@ namespace VELLEREN.weixin
             if (rt == "event" || rt == "active")
             {
                 int remindId = int.Parse(Request.QueryString["remindID"]);
-                value = GetX(remindId);
+                value = GetFieldRemark(remindId);
                 labCoder.Text = value;
                 ddlRemindType.Enabled = false;
             }
             else
             {
-                value = GetX(rt);
+                value = GetFieldRemark(rt);
                 labCoder.Text = value;
                 // The item indexes here depend on the order of the items in the page markup.
                 // Reordering the list changes which types get disabled.
@@ -360,7 +360,7 @@ namespace VELLEREN.weixin
         /// </summary>
         /// <param name="rid"></param>
         /// <returns></returns>
-        public string GetX(int rid)
+        public string GetFieldRemark(int rid)
         {
             switch (rid)
             {
@@ -434,7 +434,7 @@ namespace VELLEREN.weixin
         /// </summary>
         /// <param name="action"></param>
         /// <returns></returns>
-        public string GetX(string action)
+        public string GetFieldRemark(string action)
         {
             switch (action)
             {
