@@ -505,8 +505,8 @@ namespace VELLEREN.Class
         {
             int LessonTimeID = Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
 
-            int k = Convert.ToInt32(db.GetValue("LessonTime", "LeStateID", "LessonTimeID", LessonTimeID));
-            CallPurview(0, 0, null, k == 0 ? Purviews.教务_排课专员_删除未上课排课 : Purviews.教务_排课专员_删除已上课排课);
+            int leStateID = Convert.ToInt32(db.GetValue("LessonTime", "LeStateID", "LessonTimeID", LessonTimeID));
+            CallPurview(0, 0, null, leStateID == 0 ? Purviews.教务_排课专员_删除未上课排课 : Purviews.教务_排课专员_删除已上课排课);
 
             Kernel.LesssonTimeManager.DeleteLessonTimeTran(int.Parse(Request.QueryString["ClassID"]), LessonTimeID);
 
@@ -522,8 +522,8 @@ namespace VELLEREN.Class
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
                 DataRowView drv = (DataRowView)e.Row.DataItem;
-                int k = (int)drv["LeStateID"];
-                if (k == 0)
+                int leStateID = (int)drv["LeStateID"];
+                if (leStateID == 0)
                 {
                     //未上课权限
                     bool edit = IsPurview(0, 0, null, Purviews.教务_排课专员_编辑未上课排课);

@@ -386,8 +386,8 @@ namespace VELLEREN.Mobile.Class
                 case "Delete":
                     //第一步 数据删除（从表中）
                     int lessonTimeID = Convert.ToInt32(e.CommandArgument);
-                    int k = Convert.ToInt32(db.GetValue("LessonTime", "LeStateID", "LessonTimeID", lessonTimeID));
-                    CallPurview(0, 0, null, k == 0 ? Purviews.教务_排课专员_删除未上课排课 : Purviews.教务_排课专员_删除已上课排课);
+                    int leStateID = Convert.ToInt32(db.GetValue("LessonTime", "LeStateID", "LessonTimeID", lessonTimeID));
+                    CallPurview(0, 0, null, leStateID == 0 ? Purviews.教务_排课专员_删除未上课排课 : Purviews.教务_排课专员_删除已上课排课);
                     LesssonTimeManager.DeleteLessonTimeTran(Int32.Parse(Request.QueryString["ClassID"]), lessonTimeID);
                     this.Bind();
                     swq.Web.InsertSysLog(string.Format("老师：{0}，删除了班级({1})排课信息。排课号：{2}。", this.UserInfo.TrueName, Request.QueryString["ClassID"], lessonTimeID), UserEvent.Delete);
