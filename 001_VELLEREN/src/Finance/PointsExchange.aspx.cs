@@ -93,7 +93,7 @@ namespace VELLEREN.Finance
         {
             if (CommodityID > 0)
             {
-                int b = swq.Tools.GetInt(ddlStoreroom.SelectedValue);
+                int storeroomID = swq.Tools.GetInt(ddlStoreroom.SelectedValue);
                 ddlStoreroom.Items.Clear();
                 ddlStoreroom.Items.Add(new ListItem(Rs.Strings.请选择,"0"));
                 DataRow[] drs = db.StoCommodity.GetCommoditysInSto(CommodityID).Select(UserInfo.SchoolID > 0 ? string.Format("SchoolID={0}", UserInfo.SchoolID) : "");
@@ -105,7 +105,7 @@ namespace VELLEREN.Finance
                         ddlStoreroom.Items.Add(li);
                     }
                 }
-                swq.Web.Selected(ddlStoreroom, b);
+                swq.Web.Selected(ddlStoreroom, storeroomID);
             }
         }
 

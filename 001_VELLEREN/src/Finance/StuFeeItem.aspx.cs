@@ -33,8 +33,8 @@ namespace VELLEREN.Finance
         protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
             int id = System.Convert.ToInt32(GridView1.DataKeys[e.RowIndex].Value);
-            bool to = db.StuFeeItem.DeleteStuFeeItemTran(swq.Tools.GetInt(Request.QueryString["StudentID"]), id);
-            if (to)
+            bool deleted = db.StuFeeItem.DeleteStuFeeItemTran(swq.Tools.GetInt(Request.QueryString["StudentID"]), id);
+            if (deleted)
             {
                 Bind();
                 swq.Web.InsertSysLog(UserEvent.Delete);
