@@ -223,7 +223,7 @@ namespace VELLEREN.Register
 						return false;
 					}
 					int UserID = (int)dr["UserID"];
-					DateTime thinkDate = (DateTime)dr["InsertTime"];
+					DateTime insertTime = (DateTime)dr["InsertTime"];
 					switch (this.ModuleType)
 					{
 						case ModuleType.Affairs:
@@ -232,7 +232,7 @@ namespace VELLEREN.Register
 							return IsPurview(0, 0, null);
 						case ModuleType.Register:
 						default:
-							return IsPurview(UserID, 0, thinkDate);
+							return IsPurview(UserID, 0, insertTime);
 					}
 				}
 			}
@@ -259,7 +259,7 @@ namespace VELLEREN.Register
 				int UserID = (int)drv["UserID"];
 				// Stays 0 for every row, so IsPurview always receives school 0.
 				int schoolId = 0;
-				DateTime thinkDate = (DateTime)drv["InsertTime"];
+				DateTime insertTime = (DateTime)drv["InsertTime"];
 				bool VeditAll = false;
 				// Affairs never edits rows. Finance is checked without a user or date. Register is
 				// checked against the row's creator and insert time.
@@ -273,7 +273,7 @@ namespace VELLEREN.Register
 						break;
 					case ModuleType.Register:
 					default:
-						VeditAll = IsPurview(UserID, schoolId, thinkDate);
+						VeditAll = IsPurview(UserID, schoolId, insertTime);
 						break;
 				}
 				if(!VeditAll)
