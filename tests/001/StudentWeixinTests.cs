@@ -323,6 +323,32 @@ namespace Tests
         }
 
         [Fact]
+        public void WeChat_member_sees_the_code_of_his_own_voucher_but_not_of_another_members()
+        {
+            // 已结束的活动，两名会员各领到一份红包
+            site.Sql("insert into VoucherGroup (VoucherGroupName, AdTitle, Remark, Money, Amount, Progress, StartDate, EndDate) values ('寒假红包', '寒假领红包', '每人一份', 20, 5, 2, '" + DateTime.Today.AddDays(-20).ToString("yyyy-MM-dd") + "', '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + "')");
+            long group = Convert.ToInt64(site.Sql("select max(VoucherGroupID) from VoucherGroup"));
+            site.Sql("insert into Voucher (VoucherGroupID, CID, OpenID, UnionID, Money, Code, DateAndTime) values (" + group + ", 21, 'o-member-21', '', 20, '880021', '" + DateTime.Today.AddDays(-5).ToString("yyyy-MM-dd") + "')");
+            long his = Convert.ToInt64(site.Sql("select max(VoucherID) from Voucher"));
+            site.Sql("insert into Voucher (VoucherGroupID, CID, OpenID, UnionID, Money, Code, DateAndTime) values (" + group + ", 22, 'o-member-22', '', 20, '880022', '" + DateTime.Today.AddDays(-5).ToString("yyyy-MM-dd") + "')");
+            long other = Convert.ToInt64(site.Sql("select max(VoucherID) from Voucher"));
+            SiteClient w = new SiteClient(site);
+            w.Cookies.Add(new Cookie("cid_", "21", "/", "127.0.0.1"));
+            w.Cookies.Add(new Cookie("usertype_", "1", "/", "127.0.0.1"));
+            w.Cookies.Add(new Cookie("openid_", "o-member-21", "/", "127.0.0.1"));
+
+            w.Get("weixin/Voucher.aspx");
+            Assert.Contains("VoucherCode.aspx?VoucherID=" + his + "'", w.Body);
+            Assert.DoesNotContain("VoucherCode.aspx?VoucherID=" + other + "'", w.Body);
+            Assert.Contains("880021", w.Get("weixin/VoucherCode.aspx?VoucherID=" + his));
+            Assert.StartsWith("BM", w.Get("weixin/VoucherCode.aspx?code=1&VoucherID=" + his));
+
+            // 把链接中的编号改成别人的红包：不显示核销码与条码
+            Assert.DoesNotContain("880022", w.Get("weixin/VoucherCode.aspx?VoucherID=" + other));
+            Assert.False(w.Get("weixin/VoucherCode.aspx?code=1&VoucherID=" + other).StartsWith("BM"));
+        }
+
+        [Fact]
         public void Alipay_return_and_notify_leave_the_payment_unpaid_whether_the_signature_matches_or_not()
         {
             long[] s = Seed("支付宝生", "80023006", "13800023006");

@@ -19,6 +19,9 @@ namespace VELLEREN.WeiXin
         {
             if (!IsPostBack)
             {
+                swq.wxUserInfo wx = new swq.wxUserInfo();
+                DataTable mine = db.Voucher.GetVoucher(wx.CID, wx.Openid, wx.Unionid);
+                if (mine == null || mine.Select("VoucherID = " + int.Parse(Request.QueryString["VoucherID"])).Length == 0) return;
                 if (!string.IsNullOrEmpty(Request.QueryString["code"]))
                 {
                     DataTable dt = db.Voucher.GetVoucher(0, "", "", int.Parse(Request.QueryString["VoucherID"]));
