@@ -398,6 +398,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Print_client_logged_in_as_the_school_gets_the_report_page_without_a_staff_login()
+        {
+            long pid = SeedPayment();
+            long rid = Default(ReportClass.ReportLocation.充值单);
+            site.Sql("update School set HardwarePwd = 'hw123' where SchoolID = 1");
+            SiteClient client = new SiteClient(site);
+            Assert.Contains("登录失败", client.Get("Report/getxml.ashx?ReportID=" + rid + "&KeyID=" + pid));
+            // 打印客户端以校区登录后取报表内容
+            client.Url = "http://127.0.0.1:" + site.Port + "/webapi/Print.asmx/SchoolLogin";
+            Assert.Contains(">1</int>", client.Post(new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw123") }, { "Params", "" }, { "Version", "1" } }));
+            string xml = client.Get("Report/getxml.ashx?ReportID=" + rid + "&KeyID=" + pid);
+            Assert.StartsWith("<html><head><pagesetting>", xml);
+            Assert.Contains("金额：300.00", xml);
+        }
+
+        [Fact]
         public void List_print_hands_the_report_url_to_the_print_client_through_its_protocol_link()
         {
             long rid = Default(ReportClass.ReportLocation.充值单);

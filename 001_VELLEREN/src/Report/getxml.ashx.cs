@@ -329,6 +329,7 @@ public class GetXML : IHttpHandler, IRequiresSessionState
         if (
             (HttpContext.Current.Request.Cookies["api_c_SchoolID" + swq.Partition] != null)
             && (HttpContext.Current.Request.Cookies["api_c_SchoolName" + swq.Partition] != null)
+            && new webapi.WebServiceSchoolBase().IsSchoolLogin()
             )
             return true;
         else
