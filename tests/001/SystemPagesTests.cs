@@ -89,6 +89,22 @@ namespace Tests
         }
 
         [Fact]
+        public void Media_user_without_sms_management_is_refused_the_received_messages_and_the_sms_account()
+        {
+            site.Sql("insert into SmsReceive (Mobile, Msg, RepTime, ClientID, ClientName, UserID, App, DateAndTime) values ('13600003311', '家长来信', '2026-12-14 09:00:00', 1, '家长', 1, 0, '2026-12-14 09:00:00')");
+            // 媒体用户（媒体部门，只有“查看发送失败的短信” 143）：接收的短信与短信帐户同发送成功、失败页一样要“手机短信管理”（136）
+            site.Member("mtyh", 8, 13, 143);
+            SiteClient c = new SiteClient(site);
+            c.Login("mtyh", "pw1");
+            c.Get("SMS/SmsReceive.aspx");
+            Assert.Contains("手机短信管理", HttpUtility.UrlDecode(c.Url) + c.Body);
+            Assert.DoesNotContain("家长来信", c.Body);
+            c.Get("SMS/sys_Account_perform.aspx");
+            Assert.Contains("手机短信管理", HttpUtility.UrlDecode(c.Url) + c.Body);
+            Assert.DoesNotContain("btnState", c.Body);
+        }
+
+        [Fact]
         public void Home_page_reminder_with_only_a_count_query_links_to_no_list()
         {
             // 首页提醒的链接看明细语句（ContentSql）：只有计数语句的提醒照样显示条数，但不链到没有语句可查的 User/Reminder.aspx

@@ -509,12 +509,12 @@ INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID,
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (707, 7, N'数据集', 'Report/DataSetList.aspx', '', 0, 7, 121, 7);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (708, 7, N'查询管理', 'Search/SearchList.aspx', '', 0, 7, 122, 8);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (709, 7, N'SQL 查询', 'Search/SqlSearch.aspx', '', 0, 7, 119, 9);
-INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (801, 8, N'接收的短信', 'SMS/SmsReceive.aspx', '', 0, 8, 0, 1);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (801, 8, N'接收的短信', 'SMS/SmsReceive.aspx', '', 0, 8, 136, 1);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (802, 8, N'正在发送', 'SMS/sys_Sending_perform.aspx', '', 0, 8, 126, 2);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (803, 8, N'发送成功', 'SMS/sys_Success_perform.aspx', '', 0, 8, 136, 3);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (804, 8, N'发送失败', 'SMS/Failure.aspx', '', 0, 8, 143, 4);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (805, 8, N'事件短信', 'SMS/sys_SendEvent.aspx', '', 0, 8, 147, 5);
-INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (806, 8, N'短信帐户', 'SMS/sys_Account_perform.aspx', '', 0, 8, 0, 6);
+INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (806, 8, N'短信帐户', 'SMS/sys_Account_perform.aspx', '', 0, 8, 136, 6);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (807, 8, N'微信基础设置', 'weixin/wxbasic.aspx', '', 0, 8, 129, 7);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (808, 8, N'图文素材', 'weixin/articleList.aspx', '', 0, 8, 129, 8);
 INSERT INTO Menu (ID, parentid, Name, Url, Target, SelectAction, PurviewGroupID, PurviewID, Orders) VALUES (809, 8, N'自动回复', 'weixin/replyList.aspx', '', 0, 8, 129, 9);

@@ -27,6 +27,7 @@ namespace VELLEREN.SMS
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            CallPurview(Purviews.媒体_媒体管理员_手机短信管理);
             swq.JScript.regWin();
             if (!IsPostBack)
             {

@@ -29,6 +29,7 @@ namespace VELLEREN.SMS
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            CallPurview(Purviews.媒体_媒体管理员_手机短信管理);
             if (!IsPostBack)
             {
                 SMSUI();
