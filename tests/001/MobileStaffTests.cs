@@ -665,6 +665,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Media_user_without_sms_management_is_refused_the_received_messages_on_the_phone()
+        {
+            site.Sql("insert into SmsReceive (Mobile, Msg, RepTime, ClientID, ClientName, UserID, App, DateAndTime) values ('13600003312', '手机上的来信', '2026-12-14 09:00:00', 1, '家长', 1, 0, '2026-12-14 09:00:00')");
+            // 媒体用户（媒体部门，只有“查看发送失败的短信” 143）：全部接收的短信要“手机短信管理”（136）
+            site.Member("sjmtyh", 8, 13, 143);
+            SiteClient c = new SiteClient(site);
+            c.Login("sjmtyh", "pw1");
+            c.Get("Mobile/SMS/sys_SmsReceive.aspx");
+            Assert.Contains("手机短信管理", HttpUtility.UrlDecode(c.Url) + c.Body);
+            Assert.DoesNotContain("手机上的来信", c.Body);
+        }
+
+        [Fact]
         public void Consultant_changes_the_order_of_the_public_resources_outside_their_mode()
         {
             SiteClient c = Admin();

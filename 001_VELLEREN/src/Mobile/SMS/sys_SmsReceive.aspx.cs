@@ -13,6 +13,7 @@ namespace VELLEREN.Mobile.SMS {
         //警告：本页有可能会被数据库还原所覆盖！
 
         protected void Page_Load(object sender, EventArgs e) {
+            CallPurview(Purviews.媒体_媒体管理员_手机短信管理);
             col_Header1.SelectedModule = Mobile.User_Col.Module.jiaoliu;
 
             swq.JScript.regWin();//选择窗口小图标
