@@ -538,6 +538,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Wechat_send_log_of_the_user_view_shows_only_the_own_log()
+        {
+            site.Sql("insert into wx_SendLog (msgID, UserID, Json, Result, Msg, SendTime) values (0, 1, '{}', 1, '自己的发送日志', '2026-12-13 09:00:00')");
+            site.Sql("insert into wx_SendLog (msgID, UserID, Json, Result, Msg, SendTime) values (0, 2336001, '{}', 1, '别人的发送日志', '2026-12-13 09:00:00')");
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            // 带 type 为媒体用户查看：员工下拉框锁定在自己
+            a.Get("weixin/sendlog.aspx?type=1");
+            Assert.Contains("自己的发送日志", a.Body);
+            Assert.DoesNotContain("别人的发送日志", a.Body);
+        }
+
+        [Fact]
         public void Keyword_reply_added_on_the_site_can_be_renamed()
         {
             SiteClient a = new SiteClient(site);

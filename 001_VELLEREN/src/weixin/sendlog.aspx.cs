@@ -87,6 +87,7 @@ namespace VELLEREN.weixin
 
                 if (!isMei)
                 {
+                    swq.Web.Selected(ddlUser, this.UserInfo.UserID.ToString());
                     ddlUser.Enabled = false;
                 }
                 else
