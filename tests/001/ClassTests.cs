@@ -903,6 +903,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Teachers_class_student_list_of_another_teachers_class_shows_no_students()
+        {
+            // 老师（只有老师工作台的查看班级）打开别的老师（系统管理员）的班级名单：与班级页一样不列
+            site.Member("js23470001", 2, 0, 45);
+            SeedEnrolment(23470001, "别人的班", "钢琴", 0, "一号教室", "2026-08-03", student: "别班学生");
+            SiteClient c = new SiteClient(site);
+            c.Login("js23470001", "pw1");
+            c.Get("Teacher/ClassStudents.aspx?ClassID=23470001");
+            Assert.DoesNotContain("别班学生", c.Body);
+        }
+
+        [Fact]
         public void Package_list_awaiting_a_class_leaves_out_a_package_whose_lessons_were_all_refunded()
         {
             // 退课时记为负的 BackLessons：10 课时退 10 课时的课时包已无余课，不再等待选班

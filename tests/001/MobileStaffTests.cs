@@ -414,6 +414,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Phone_class_student_list_of_another_teachers_class_shows_no_students()
+        {
+            // 老师（只有老师工作台的查看班级）在手机上打开别的老师（系统管理员）的班级名单：与手机班级页一样不列
+            site.Member("js20990002", 2, 0, 45);
+            site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (20990002, '别人的手机班', 0, '钢琴', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");
+            site.Sql("insert into Student (StudentID, StudentName, Sex, Phone, SchoolID, SchoolName) values (20990002, '别班手机生', 1, '13800990002', 1, '总校')");
+            site.Sql("insert into StuClass (StudentID, StudentName, ClassID, ClassName, DateAndTime, QType, Lessons, ScStateID, SchoolID, SchoolName) values (20990002, '别班手机生', 20990002, '别人的手机班', '2026-03-01', 1, 10, 1, 1, '总校')");
+            SiteClient c = new SiteClient(site);
+            c.Login("js20990002", "pw1");
+            Assert.DoesNotContain("别班手机生", c.Get("Mobile/Teacher/ClassStudents.aspx?ClassID=20990002"));
+        }
+
+        [Fact]
         public void Affairs_adds_a_classroom_and_a_lesson_time_to_a_class()
         {
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, SchoolID, SchoolName, Lessons, PlanCount, LessonMinute, StartDate, TeacherID, TeacherName) values (2204, '手机排课班', 2204, '手机排课课', 1, '总校', 20, 10, 45, '2026-03-01', 1, '系统管理员')");

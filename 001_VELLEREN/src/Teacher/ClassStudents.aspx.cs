@@ -42,6 +42,15 @@ namespace VELLEREN.Teacher
         #region Bind
         private void Bind()
         {
+            DataTable dtClass = db.Class.GetClass(int.Parse(Request.QueryString["ClassID"]));
+            if (dtClass.Rows.Count == 0
+                || (UserInfo.UserID != (int)dtClass.Rows[0]["TeacherID"]
+                && UserInfo.UserID != swq.Data.GetInt32(dtClass.Rows[0]["HeadTeacherID"], -1)))
+            {
+                //访问非法班级。
+                return;
+            }
+
             VirtualRecord record = new VirtualRecord();
             record.PageSize = 20;
             record.CurrentPageIndex = int.Parse(Request.QueryString["page"] ?? "1") - 1;

@@ -49,6 +49,11 @@ namespace VELLEREN.Mobile.Teacher
 
         private void Bind()
         {
+            DataTable dt = db.Class.GetClass(int.Parse(Request.QueryString["ClassID"]));
+            if (UserInfo.UserID != (int)dt.Rows[0]["TeacherID"] && UserInfo.UserID != swq.Data.GetInt32(dt.Rows[0]["HeadTeacherID"], -1))
+            {
+                return;
+            }
             VirtualRecord record = new VirtualRecord();
             record.PageSize = 20;
             record.AllShow = false;
