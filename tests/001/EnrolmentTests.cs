@@ -52,10 +52,8 @@ namespace Tests
         {
             SiteClient c = new SiteClient(site);
             c.UserAgent = "Mozilla/5.0";
-            // 员工登录页留下验证码的 Cookie（手机登录页用同一验证码控件）
-            c.Login("nobody", "x");
             c.Get("Mobile/Login.aspx");
-            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", studentID.ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", studentID.ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", c.Code() }, { "btnPost", "登 录" } });
             return c;
         }
 

@@ -19,14 +19,13 @@ namespace Tests
         }
 
         /// <summary>
-        /// 以手机登录页登录（验证码同 SiteClient.Login）
+        /// 以手机登录页登录（验证码同 SiteClient.Login 看图填写）
         /// </summary>
         private SiteClient MobileLogin()
         {
             SiteClient c = new SiteClient(site);
             c.Get("Mobile/Login.aspx");
-            c.Cookies.Add(new Cookie("ValationNo_", SiteClient.Md5("ab12"), "/", "127.0.0.1"));
-            c.Post(new Dictionary<string, string> { { "tbxUserName", "admin" }, { "tbxPassword", "admin" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            c.Post(new Dictionary<string, string> { { "tbxUserName", "admin" }, { "tbxPassword", "admin" }, { "ValidateCode1$tbxValidateNum", c.Code() }, { "btnPost", "登 录" } });
             Assert.EndsWith("/Mobile/frame/index.aspx", c.Url);
             Assert.Contains("系统管理员", c.Body);
             return c;

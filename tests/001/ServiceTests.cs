@@ -165,10 +165,8 @@ namespace Tests
             long[] s = Seed("自助生", "80009012", "13800000003");
             site.Sql("insert into Bill (BillID, StudentID, StudentName, DateAndTime, Payables, Payed) values (2026121300001, " + s[0] + ", '自助生', '2026-12-13', 900, 100)");
             SiteClient c = new SiteClient(site);
-            // 员工登录页留下验证码的 Cookie（手机登录页用同一验证码控件）
-            c.Login("nobody", "x");
             c.Get("Mobile/Login.aspx");
-            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", c.Code() }, { "btnPost", "登 录" } });
             Assert.EndsWith("/Mobile/Student/index.aspx", c.Url);
             Assert.Contains("自助生", c.Body);
 
@@ -191,9 +189,8 @@ namespace Tests
             site.Sql("update LessonTime set TeacherID = 1, StartDate = '2026-03-02 08:00:00', EndDate = '2026-03-02 09:30:00' where LessonTimeID = " + s[2]);
             site.Sql("update Users set LiveBroadcast = 'http://127.0.0.1/live/1' where UserID = 1");
             SiteClient c = new SiteClient(site);
-            c.Login("nobody", "x");
             c.Get("Mobile/Login.aspx");
-            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", c.Code() }, { "btnPost", "登 录" } });
             c.Get("Mobile/Student/video.aspx?type=1&id=" + s[2] + "&stuclassid=" + s[1]);
             Assert.Contains("直播已结束。", c.Body);
         }

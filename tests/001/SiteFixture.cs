@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -177,13 +178,64 @@ namespace Tests
         public string Login(string userName, string password)
         {
             Get("Login.aspx");
-            // 验证码（UserCol/ValidateCode）：Cookie 中为验证码的 16 位 MD5，与 GetCode.ashx 写入的相同
-            cookies.Add(new Cookie("ValationNo_", Md5("ab12"), "/", "127.0.0.1"));
-            return Post(new Dictionary<string, string> { { "tbxUserName", userName }, { "tbxPassword", password }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnSubmit", "登 录" } });
+            // 验证码（UserCol/ValidateCode）：如用户看图填写
+            return Post(new Dictionary<string, string> { { "tbxUserName", userName }, { "tbxPassword", password }, { "ValidateCode1$tbxValidateNum", Code() }, { "btnSubmit", "登 录" } });
         }
 
         /// <summary>
-        /// 16 位 MD5（与密码、验证码的存法相同）
+        /// 如用户看验证码图片（src：页面上图片的地址，同一会话）读出验证码：以 GetCode.ashx 的字体、位置逐位画出候选，
+        /// 留深蓝像素与图片最接近的几个（浅灰的干扰线不算），末了取整幅最接近的一个
+        /// </summary>
+        public string Code(string src = "GetCode.ashx?partition=")
+        {
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + site.Port + "/" + src);
+            req.CookieContainer = cookies;
+            using (WebResponse res = req.GetResponse())
+            using (Bitmap image = new Bitmap(res.GetResponseStream()))
+            {
+                bool[] shown = Blue(image);
+                List<string> best = new List<string> { "" };
+                for (int i = 0; i < 4; i++)
+                {
+                    best = best.SelectMany(p => "23456789abcdefghjkmnpqrstuvwxyz".Select(ch => p + ch)).OrderBy(t => Differ(shown, t, i < 3)).Take(3).ToList();
+                }
+                return best[0];
+            }
+        }
+
+        /// <summary>
+        /// 深蓝的字占住的像素：蓝比红多过一半（浅灰的线红蓝相同）
+        /// </summary>
+        private static bool[] Blue(Bitmap image)
+        {
+            bool[] blue = new bool[64 * 24];
+            for (int i = 0; i < blue.Length; i++)
+            {
+                Color p = image.GetPixel(i % 64, i / 64);
+                blue[i] = p.B - p.R > 69;
+            }
+            return blue;
+        }
+
+        /// <summary>
+        /// 如 GetCode.ashx 画出 text，与图片不同的像素数；part 时只比到 text 的最右一列
+        /// </summary>
+        private static int Differ(bool[] shown, string text, bool part)
+        {
+            using (Bitmap bmp = new Bitmap(64, 24))
+            using (Graphics g = Graphics.FromImage(bmp))
+            using (Font font = new Font(FontFamily.GenericSansSerif, 13, FontStyle.Bold))
+            {
+                g.Clear(Color.White);
+                g.DrawString(text, font, Brushes.DarkBlue, 4, 2);
+                bool[] drawn = Blue(bmp);
+                int right = part ? drawn.Select((b, i) => b ? i % 64 + 1 : 0).Max() : 64;
+                return drawn.Where((b, i) => i % 64 < right && b != shown[i]).Count();
+            }
+        }
+
+        /// <summary>
+        /// 16 位 MD5（与密码的存法相同）
         /// </summary>
         public static string Md5(string text)
         {

@@ -37,9 +37,8 @@ namespace Tests
         private SiteClient StudentLogin(long studentID, string password)
         {
             SiteClient c = new SiteClient(site);
-            c.Login("nobody", "x");
             c.Get("Mobile/Login.aspx");
-            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", studentID.ToString() }, { "tbxPassword", password }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", studentID.ToString() }, { "tbxPassword", password }, { "ValidateCode1$tbxValidateNum", c.Code() }, { "btnPost", "登 录" } });
             Assert.EndsWith("/Mobile/Student/index.aspx", c.Url);
             return c;
         }
@@ -139,10 +138,9 @@ namespace Tests
             // 学号不是 9 位数字（登录页不会自动当作学号）：学员页把未登录的学员转到 mobile/login.aspx?default=2
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone, Password, Sex, DateAndTime, InsertTime) values (2278001, '转登录生', 1, '总校', '13822780001', 'pw1', 0, '2026-12-01', '2026-12-01')");
             SiteClient c = new SiteClient(site);
-            c.Login("nobody", "x");
             c.Get("Mobile/Student/Cover.aspx");
             Assert.Contains("login.aspx?default=2", c.Url);
-            c.Post(new Dictionary<string, string> { { "tbxUserName", "2278001" }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            c.Post(new Dictionary<string, string> { { "tbxUserName", "2278001" }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", c.Code() }, { "btnPost", "登 录" } });
             Assert.EndsWith("/Mobile/Student/index.aspx", c.Url);
             Assert.Contains("转登录生（2278001）", c.Body);
         }
@@ -152,13 +150,12 @@ namespace Tests
         {
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Phone, Password, Sex, DateAndTime, InsertTime) values (2278002, '桌面登录生', 1, '总校', '13822780002', 'pw1', 0, '2026-12-01', '2026-12-01')");
             SiteClient c = new SiteClient(site);
-            c.Cookies.Add(new Cookie("ValationNo_", SiteClient.Md5("ab12"), "/", "127.0.0.1"));
             c.Get("Login.aspx");
             // 开启了学员登录（StuLogin）：登录页给出员工、学员两种登录
             Match link = Regex.Match(c.Body, "<a href=\"(Login\\.aspx\\?default=2)\">学员登录</a>");
             Assert.True(link.Success);
             c.Get(link.Groups[1].Value);
-            c.Post(new Dictionary<string, string> { { "tbxUserName", "2278002" }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnSubmit", "登 录" } });
+            c.Post(new Dictionary<string, string> { { "tbxUserName", "2278002" }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", c.Code() }, { "btnSubmit", "登 录" } });
             Assert.EndsWith("/Mobile/Student/index.aspx", c.Url);
             Assert.Contains("桌面登录生（2278002）", c.Body);
         }
@@ -688,9 +685,8 @@ namespace Tests
                 {
                     site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Password) values (21590061, '微信签到生', 1, '总校', 'pw1')");
                     SiteClient c = new SiteClient(site);
-                    c.Login("nobody", "x");
                     c.Get("Mobile/Login.aspx");
-                    c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", "21590061" }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+                    c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", "21590061" }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", c.Code() }, { "btnPost", "登 录" } });
                     c.Cookies.Add(new Cookie("openid_", "o-21590061", "/", "127.0.0.1"));
                     c.UserAgent = "Mozilla/5.0 MicroMessenger/8.0";
                     body(site, c);

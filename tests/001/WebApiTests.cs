@@ -44,9 +44,8 @@ namespace Tests
             site.Sql("insert into LessonTime (ClassID, StartDate, EndDate, Lessons, ClassroomID) values (" + classID + ", '" + start + "', '" + start.Replace("09:", "10:") + "', 2, 1)");
             long lesson = (long)site.Sql("select max(LessonTimeID) from LessonTime");
             SiteClient c = new SiteClient(site);
-            c.Login("nobody", "x");
             c.Get("Mobile/Login.aspx");
-            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", c.Code() }, { "btnPost", "登 录" } });
 
             c.Get("Mobile/Student/PostLeave.aspx?StuClassID=" + s[1]);
             Assert.Contains("selected=\"selected\" value=\"" + s[1] + "\"", c.Body);
@@ -66,9 +65,8 @@ namespace Tests
             site.Sql("insert into Ann (Subject, Viewer, Content, DateAndTime, TrueName, UserID) values ('元旦放假', 1, '一月一日' || char(10) || '放假一天', '2026-12-13 08:00:00', '系统管理员', 1)");
             long ann = (long)site.Sql("select max(AnnID) from Ann");
             SiteClient c = new SiteClient(site);
-            c.Login("nobody", "x");
             c.Get("Mobile/Login.aspx");
-            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", "ab12" }, { "btnPost", "登 录" } });
+            c.Post(new Dictionary<string, string> { { "hfdLoginType", "2" }, { "tbxUserName", s[0].ToString() }, { "tbxPassword", "pw1" }, { "ValidateCode1$tbxValidateNum", c.Code() }, { "btnPost", "登 录" } });
 
             c.Get("Mobile/Student/AnnShow.aspx?AnnID=" + ann);
             Assert.Contains("一月一日<br />放假一天", c.Body);
