@@ -8,8 +8,8 @@ using System.Web.SessionState;
 namespace VELLEREN
 {
     /// <summary>
-    /// 验证码图片（UserCol/ValidateCode 的 imgCode）。验证码的 Md5 写入 Cookie “ValationNo_”+Partition+分块，
-    /// 原文写入 Session “ValationNo”+Partition+分块（PostLogin 用它比较）。
+    /// 验证码图片（UserCol/ValidateCode 的 imgCode）。验证码原文只写入 Session
+    /// “ValationNo”+Partition+分块（ValidateCode、PostLogin 用它比较，用过即删）。
     /// </summary>
     public class GetCode : IHttpHandler, IRequiresSessionState
     {
@@ -26,7 +26,6 @@ namespace VELLEREN
             }
             string text = new string(code);
             context.Session["ValationNo" + swq.Partition + partition] = text;
-            context.Response.Cookies["ValationNo_" + swq.Partition + partition].Value = swq.Tools.Md5(text);
 
             using (Bitmap bmp = new Bitmap(64, 24))
             using (Graphics g = Graphics.FromImage(bmp))

@@ -26,13 +26,13 @@ namespace VELLEREN.UserCol
         {
             get
             {
-                if (HttpContext.Current.Request.Cookies["ValationNo_" + swq.Partition + Partition] == null)
+                if (HttpContext.Current.Session["ValationNo" + swq.Partition + Partition] == null)
                 {
                     return "";
                 }
                 else
                 {
-                    return HttpContext.Current.Request.Cookies["ValationNo_" + swq.Partition + Partition].Value;
+                    return HttpContext.Current.Session["ValationNo" + swq.Partition + Partition].ToString();
                 }
             }
         }
@@ -56,7 +56,7 @@ namespace VELLEREN.UserCol
 
         public bool Validate()
         {
-            if (!string.IsNullOrEmpty(ValidateNo) && ValidateNo.ToLower() == swq.Tools.Md5(InputCode.ToLower()).ToLower())
+            if (!string.IsNullOrEmpty(ValidateNo) && ValidateNo.ToLower() == InputCode.ToLower())
             {
                 Clear();
                 return true;
