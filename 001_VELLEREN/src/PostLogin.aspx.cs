@@ -139,8 +139,9 @@ namespace VELLEREN
                 if (Password == "") {
                     msg.Add("请输入密码！");
                 }
-                if (swq.ValidateNum && valNo != null) {
-                    if (ValidateCode != valNo.ToString()) msg.Add("验证码错误！");
+                if (swq.ValidateNum) {
+                    if (valNo == null || ValidateCode != valNo.ToString()) msg.Add("验证码错误！");
+                    Session.Remove("ValationNo" + swq.Partition);
                 }
                 System.Data.DataTable dt = db.Users.GetUser(UserName);
                 if (dt.Rows.Count == 0) {
@@ -194,8 +195,9 @@ namespace VELLEREN
                 if (Password == "") {
                     msg.Add("请输入密码！");
                 }
-                if (swq.ValidateNum && valNo != null) {
-                    if (ValidateCode != valNo.ToString()) msg.Add("验证码错误！");
+                if (swq.ValidateNum) {
+                    if (valNo == null || ValidateCode != valNo.ToString()) msg.Add("验证码错误！");
+                    Session.Remove("ValationNo" + swq.Partition);
                 }
                 if (!swq.StuLogin) {
                     msg.Add("学员登录功能未开启！");
