@@ -535,6 +535,18 @@ namespace Tests
         }
 
         [Fact]
+        public void Wechat_message_list_searched_by_campus_shows_only_that_campus()
+        {
+            site.Sql("insert into wx_Msgs (Title, Content, DateAndTime, SchoolID, UserID) values ('总校发的消息', '', '2026-12-13 09:00:00', 1, 1)");
+            site.Sql("insert into wx_Msgs (Title, Content, DateAndTime, SchoolID, UserID) values ('分校发的消息', '', '2026-12-13 09:00:00', 2352001, 1)");
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("weixin/msglist.aspx?SchoolID=1");
+            Assert.Contains("总校发的消息", a.Body);
+            Assert.DoesNotContain("分校发的消息", a.Body);
+        }
+
+        [Fact]
         public void Wechat_send_log_of_the_user_view_shows_only_the_own_log()
         {
             site.Sql("insert into wx_SendLog (msgID, UserID, Json, Result, Msg, SendTime) values (0, 1, '{}', 1, '自己的发送日志', '2026-12-13 09:00:00')");

@@ -106,6 +106,12 @@ namespace VELLEREN.weixin
                 OleDbCommand cmd = new OleDbCommand();
                 cmd.Connection = conn;
                 string sql = null;
+                // 0 (所有校区) means all campuses, so only a campus ID filters the list.
+                if (SchoolID > 0)
+                {
+                    sql += Data.And(sql) + " wx_msgs.SchoolID = @SchoolID";
+                    cmd.Parameters.Add("@SchoolID", OleDbType.Integer).Value = SchoolID;
+                }
                 // -1 means all users, so only IDs of 0 or more filter the list.
                 if (UserID > -1)
                 {
