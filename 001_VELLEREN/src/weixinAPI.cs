@@ -1143,7 +1143,7 @@ namespace VELLEREN
                 // properties.
                 string objJson = GetJson(post);
 
-                string content = PostData(url, "mt_weixin", objJson);
+                string content = PostData(url, "utf-8", objJson);
                 return GetConvertOpenidValue(content);
             }
             /// <summary>
@@ -1186,7 +1186,7 @@ namespace VELLEREN
                 post.openid = openid;
                 string objJson = GetJson(post);
 
-                string content = PostData(url, "mt_weixin", objJson);
+                string content = PostData(url, "utf-8", objJson);
                 return GetConvertUseridValue(content);
             }
             public ConvertUseridGet GetConvertUseridValue(string json)
