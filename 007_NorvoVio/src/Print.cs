@@ -143,7 +143,7 @@ namespace NorvoVio
         }
 
         /// <summary>
-        /// 上次LoadXML是否载入了文档（出错时为false）
+        /// 上次LoadXML或LoadDoc是否载入了文档（出错或没有数据源时为false）
         /// </summary>
         public bool Loaded { get; private set; }
 
@@ -424,6 +424,7 @@ namespace NorvoVio
 
         public void LoadDoc()
         {
+            this.Loaded = false;
             try
             {
                 if (string.IsNullOrEmpty(this.loadXml))
@@ -461,6 +462,7 @@ namespace NorvoVio
                     Reports = GetReports();
                     pageCount = Reports.Count;
                 }
+                this.Loaded = true;
             }
             catch (Exception e)
             {
@@ -601,6 +603,8 @@ namespace NorvoVio
         public void ExecPrint(int PrintMode)
         {
             LoadDoc();
+            if (!this.Loaded)
+                return;
 
             if (this.docType == 0)
                 this.docType = GetDocType(doc.SelectSingleNode(".//html/head/pagesetting"));

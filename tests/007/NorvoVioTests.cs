@@ -172,6 +172,30 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void ExecPrint_without_a_report_stops_after_asking_for_one()
+        {
+            StartDisplay();
+            // 没有报表内容也没有地址：LoadDoc 提示“请指定报表数据源。”，关掉提示框后不再打印
+            int dialogs = 0;
+            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
+            closer.Tick += delegate
+            {
+                System.Windows.Forms.Form[] open = new System.Windows.Forms.Form[System.Windows.Forms.Application.OpenForms.Count];
+                ((System.Collections.ICollection)System.Windows.Forms.Application.OpenForms).CopyTo(open, 0);
+                foreach (System.Windows.Forms.Form f in open)
+                {
+                    dialogs++;
+                    f.Close();
+                }
+            };
+            closer.Start();
+            Exception e = Record.Exception(() => new Print().ExecPrint(0));
+            closer.Stop();
+            Assert.Null(e);
+            Assert.Equal(1, dialogs);
+        }
+
         static Color Pixel(Bitmap page, float xmm, float ymm)
         {
             return page.GetPixel((int)(xmm / 25.4f * 100), (int)(ymm / 25.4f * 100));
