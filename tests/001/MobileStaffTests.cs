@@ -901,6 +901,20 @@ namespace Tests
         }
 
         [Fact]
+        public void Reply_page_of_a_message_no_longer_received_sends_nothing()
+        {
+            WithSms(site =>
+            {
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                // 没有这条接收的短信：页面没有收信人，发送时不出服务器错误（Post 抛出），也不排入待发
+                c.Get("Mobile/SMS/SendToReply.aspx?SMSID=22110099");
+                c.Post(new Dictionary<string, string> { { "tbxContent", "无人可回。" }, { "ddlUserLevel", "1" }, { "btnGoto", "发 送" } });
+                Assert.Equal(0L, site.Sql("select (select count(*) from Sending where Content = '无人可回。') + (select count(*) from SendLog where Content = '无人可回。')"));
+            });
+        }
+
+        [Fact]
         public void Sms_to_searched_prospects_without_a_phone_queues_nothing()
         {
             WithSms(site =>

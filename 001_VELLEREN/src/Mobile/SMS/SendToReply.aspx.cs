@@ -101,7 +101,7 @@ namespace VELLEREN.Mobile.SMS
 
             if (m.CallValidate())
             {
-                int app = (int)this.ViewState["App"];
+                int app = swq.Data.GetInt32(this.ViewState["App"], 0);
                 if ((app == 0 && this.labMobile.Text.Trim() != "") || app == 1)
                 {
                     int schoolid = (UserInfo.SchoolID > 0) ? UserInfo.SchoolID : (int)db.GetValue("Users", "SchoolID", "UserID", UserInfo.UserID);
