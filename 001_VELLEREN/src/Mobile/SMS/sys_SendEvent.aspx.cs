@@ -136,7 +136,7 @@ SendEventID);
 SendEventName: labSendEventName.Text,
 Content: tbxContent.Text,
 LockState: int.Parse(ddlLockState.SelectedItem.Value),
-MinAmount: 0,
+MinAmount: swq.Data.GetInt32(db.GetValue("SendEvent", "MinAmount", "SendEventID", SendEventID)),
 SendEventID: SendEventID);
 
                     if (b) {
