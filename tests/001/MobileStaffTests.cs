@@ -333,6 +333,9 @@ namespace Tests
             c.Get("Mobile/Teacher/IDSignIn.aspx");
             c.Post(new Dictionary<string, string> { { "tbxSignInID", "80022101" }, { "__EVENTTARGET", "btnPost" } });
             Assert.Contains("发现交叉课程，请选择！", c.Body);
+            // 列出交叉的课：选第一节签到，考勤记在该节课上
+            c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "gvStu2$ctl02$lbnSelect" } });
+            Assert.Equal(1L, site.Sql("select count(*) from Attend where StuClassID = " + a[1] + " and LessonTimeID = " + a[2]));
         }
 
         [Fact]

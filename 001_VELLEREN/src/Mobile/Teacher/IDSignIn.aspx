@@ -47,7 +47,7 @@
                 <Columns>
                     <asp:BoundField DataField="ClassName" HeaderText="班级" />
                     <asp:BoundField DataField="TeacherName" HeaderText="老师" />
-                    <asp:TemplateField><ItemTemplate><asp:LinkButton ID="lbnSelect" runat="server" CommandName="SignIn" CommandArgument='<%# Eval("StudentID") + "$" + Eval("StuClassID") %>' Text="签到"></asp:LinkButton></ItemTemplate></asp:TemplateField>
+                    <asp:TemplateField><ItemTemplate><asp:LinkButton ID="lbnSelect" runat="server" CommandName="SignIn" CommandArgument='<%# Eval("StudentID") + "$" + Eval("StuClassID") + CrossLesson(Container.DataItem) %>' Text="签到"></asp:LinkButton></ItemTemplate></asp:TemplateField>
                 </Columns>
             </asp:GridView>
         </ContentTemplate></asp:UpdatePanel>

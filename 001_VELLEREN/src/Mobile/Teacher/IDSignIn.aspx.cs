@@ -162,6 +162,7 @@ namespace VELLEREN.Mobile.Teacher
                         {
                             sids.Items.Add(item.LessonTimeID);
                         }
+                        gvStu2.DataSource = VELLEREN.Kernel.SignInClass.GetUnnamedAndAttends(res.StudentID, sids.Ids);
                         gvStu2.DataBind();
                     }
                 }
@@ -272,7 +273,9 @@ namespace VELLEREN.Mobile.Teacher
             {
                 string[] args = e.CommandArgument.ToString().Split(new char[] { '$' });
                 int StudentID = int.Parse(args[0]);
-                int attid = VELLEREN.Kernel.SignInClass.InsertOneClassAttend(StudentID, int.Parse(args[1]), cDateTime.Now.ToString());
+                // 交叉课程的行另带排课号，签到该节课；一对一选班的行签到该选班
+                int attid = args.Length > 2 ? VELLEREN.Kernel.SignInClass.InsertCrossLDAttend(StudentID, int.Parse(args[2]), cDateTime.Now.ToString())
+                    : VELLEREN.Kernel.SignInClass.InsertOneClassAttend(StudentID, int.Parse(args[1]), cDateTime.Now.ToString());
                 if (attid > 0)
                 {
                     gvStu2.DataSource = null;
@@ -292,6 +295,15 @@ namespace VELLEREN.Mobile.Teacher
                     labMsg.Text = "签到失败。";
                 }
             }
+        }
+
+        /// <summary>
+        /// 交叉课程的行（有排课号）给选择加上“$排课号”，一对一选班的行不加
+        /// </summary>
+        public string CrossLesson(object dataItem)
+        {
+            DataRowView dv = (DataRowView)dataItem;
+            return dv.Row.Table.Columns.Contains("LessonTimeID") ? "$" + dv["LessonTimeID"] : "";
         }
 
         public override void page_LoadComplete(object sender, EventArgs e)
