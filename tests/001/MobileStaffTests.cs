@@ -1025,5 +1025,29 @@ namespace Tests
                 Assert.Equal(1L, site.Sql("select count(*) from Attend where LessonTimeID = 21590092 and SignOut is not null"));
             });
         }
+
+        [Fact]
+        public void Card_swiped_after_an_unsigned_lesson_that_cannot_be_paid_does_not_say_signed_out()
+        {
+            ServiceTests.WithConfig(old => old.Replace("<appSettings>", "<appSettings><add key=\"StuSignMode\" value=\"1\" />"), site =>
+            {
+                // 如上两节课，但学员没有课时包，钱包余额 0 付不起 100 元一节：不签，不报签退成功
+                if (DateTime.Now.TimeOfDay < TimeSpan.FromMinutes(125)) return;
+                Func<int, string> at = m => DateTime.Now.AddMinutes(m).ToString("yyyy-MM-dd HH:mm:ss");
+                site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (21590093, '欠费教室', 1)");
+                site.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, SchoolID, SchoolName) values (21590093, '欠费班', 0, 21590093, 10, 1, '总校')");
+                site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, SignInID) values (21590093, '欠费生', 1, '总校', '21590093')");
+                site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, CourseProgress, UnitPrice, DateAndTime, SchoolID, SchoolName) values (21590093, 21590093, '欠费生', 21590093, '欠费班', 1, 1, 10, 1, 100, '2026-01-01', 1, '总校')");
+                site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, TeacherID, LessonType, ClassroomID) values (21590093, 21590093, '" + at(-120) + "', '" + at(-90) + "', 1, 1, 1, 21590093)");
+                site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, TeacherID, LessonType, ClassroomID) values (21590094, 21590093, '" + at(-60) + "', '" + at(-10) + "', 1, 1, 1, 21590093)");
+                site.Sql("insert into Attend (LessonTimeID, StuClassID, AtStateID, Lessons, MakeUp) values (21590093, 21590093, 1, 1, 0)");
+                SiteClient c = new SiteClient(site);
+                c.Login("admin", "admin");
+                c.Get("Mobile/Teacher/IDSignIn.aspx");
+                c.Post(new Dictionary<string, string> { { "tbxSignInID", "21590093" }, { "__EVENTTARGET", "btnPost" } });
+                Assert.DoesNotContain("签退成功！", c.Body);
+                Assert.Equal(0L, site.Sql("select count(*) from Attend where LessonTimeID = 21590094"));
+            });
+        }
     }
 }

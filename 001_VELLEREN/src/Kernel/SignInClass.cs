@@ -399,7 +399,7 @@ namespace VELLEREN.Kernel
                         {
                             // Entered when an ending item has no attend row at all. Every
                             // unattended item between is signed in, and the last one is signed out
-                            // on its AttendID.
+                            // on its AttendID when its attend was written.
                             SignItem lastItem = ssim.FoundLastNotOnOutItem();
                             SignItemCollection middleItems = ssim.FoundMiddleItems();
                             foreach (SignItem item in middleItems)
@@ -414,9 +414,13 @@ namespace VELLEREN.Kernel
                                     item.AttendID = idCC;
                                     ret.AttendID = idCC;
                                     ret.Item = item;
+                                    // AttendID 0 here means AttendLessonInfo reported unpaid and
+                                    // nothing was written.
+                                    if (idCC == 0)
+                                        state = SignInState.NoPay;
                                 }
                                 if (lastItem != null)
-                                    if (item.LessonTimeID == lastItem.LessonTimeID)
+                                    if (item.LessonTimeID == lastItem.LessonTimeID && item.AttendID > 0)
                                     {
                                         state = SignInState.OutOK;
                                         UpdateAttend(myCommand, DateAndTime, item.AttendID);
