@@ -152,10 +152,9 @@ namespace VELLEREN
                             Comm.Parameters.Add("@SignInID", OleDbType.VarChar).Value = SignInID;
                             Comm.ExecuteNonQuery();
 
-                            // This clears the ID from every row, this student's too. UpdateStudent
-                            // below writes it back to this student only, so the two steps must
-                            // stay in this order.
-                            Comm.CommandText = "Update Student set SignInID = '' where SignInID = @SignInID";
+                            // Frees it from any user's sign-in card as well, as adding a student
+                            // does.
+                            Comm.CommandText = "Update Users set SignInID = '' where SignInID = @SignInID";
                             Comm.Parameters.Clear();
                             Comm.Parameters.Add("@SignInID", OleDbType.VarChar).Value = SignInID;
                             Comm.ExecuteNonQuery();

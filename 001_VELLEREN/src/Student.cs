@@ -1105,7 +1105,7 @@ namespace VELLEREN
                             comm.Parameters.Add("@SignInID", OleDbType.VarChar).Value = SignInID;
                             comm.ExecuteNonQuery();
 
-                            comm.CommandText = "Update Student set SignInID = '' where SignInID = @SignInID";
+                            comm.CommandText = "Update Users set SignInID = '' where SignInID = @SignInID";
                             comm.Parameters.Clear();
                             comm.Parameters.Add("@SignInID", OleDbType.VarChar).Value = SignInID;
                             comm.ExecuteNonQuery();

@@ -275,6 +275,26 @@ namespace Tests
         }
 
         [Fact]
+        public void Editing_a_student_with_a_users_sign_in_card_takes_the_card_from_the_user()
+        {
+            // 员工的卡号登记给学员：同报名时一样从员工处清去，卡号只留在学员名下
+            string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            site.Sql("insert into Users (UserName, TrueName, Password, UserFace, SchoolID, SchoolName, LockState, SignInID) values ('kahao', '卡号员工', 'x', '1.gif', 1, '总校', 1, '23540001')");
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, DateAndTime, InsertTime) values (23540001, '换卡生', 1, '总校', 1, 1, '" + now + "', '" + now + "')");
+            SiteClient c = new SiteClient(site);
+            c.Login("admin", "admin");
+            c.Get("Register/PostStudent.aspx?StudentID=23540001");
+            c.Post(new Dictionary<string, string>
+            {
+                { "tbxStudentName", "换卡生" }, { "tbxPhone", "13800023540" }, { "tbxSignInID", "23540001" }, { "rblStudentType", "1" }, { "rblSex", "1" },
+                { "ddlSchool", "1" }, { "tbxDateAndTime", now }, { "ddlMedia", "1" }, { "ddlUser", "1" }, { "ddlConsultant", "1" }, { "ddlGrade", "一年级" },
+                { "ddlFingerState", "0" }, { "ddlLockState", "1" }, { "btnPost", "保 存" }
+            });
+            Assert.Equal("23540001", site.Sql("select SignInID from Student where StudentID = 23540001"));
+            Assert.Equal("", site.Sql("select SignInID from Users where UserName = 'kahao'"));
+        }
+
+        [Fact]
         public void Registering_a_prospect_marks_that_prospect_enrolled_though_the_phone_differs()
         {
             StudentsUpTo(0);
