@@ -166,5 +166,21 @@ namespace Tests
             Assert.Contains("提醒导出生", c.Body);
             Assert.DoesNotContain("StudentKey0", c.Body);
         }
+
+        [Fact]
+        public void Reminder_list_with_a_detail_key_shows_its_rows_with_the_detail_link()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, StudentType, UserID, InsertTime) values (23540011, '提醒明细生', 1, '总校', 1, 1, '2026-12-03')");
+            SiteClient c = Admin();
+            c.Get("Admin/PostReminder.aspx");
+            c.Post(new Dictionary<string, string> { { "tbxTitle", "明细提醒" }, { "tbxMessage", "有{0}人" }, { "tbxCountSql$tbxHtmlEdit", "select count(*) from Student" },
+                { "tbxContentSql$tbxHtmlEdit", "select StudentName as 姓名, StudentID as ShowKey0 from Student where StudentID = 23540011" },
+                { "ddlGroupAndUsers", "0" }, { "ddlAllow", "0" }, { "rblLockState", "1" }, { "btnSubmit", "提 交" } });
+            long rid = (long)site.Sql("select ReminderID from Reminder where Title = '明细提醒'");
+            // 提醒页的地址只带 ReminderID：“明细”链接按它生成
+            c.Get("User/Reminder.aspx?ReminderID=" + rid);
+            Assert.Contains("提醒明细生", c.Body);
+            Assert.Contains("&amp;ShowKey0=23540011", c.Body);
+        }
     }
 }

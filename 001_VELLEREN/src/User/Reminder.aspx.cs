@@ -294,7 +294,7 @@ namespace VELLEREN.User
                                         // own parameter, e.g. ShowKey1=5 gives "&ShowKey1=5".
                                         p += "&" + name + "=" + System.Web.HttpContext.Current.Server.UrlEncode(r[name].ToString());
                                     }
-                                    link.NavigateUrl = JScript.OpenWin64("Show.aspx?SearchID=" + int.Parse(Request.QueryString["SearchID"]) + p + (url == null ? "" : "&" + url), 500, 500, true);
+                                    link.NavigateUrl = JScript.OpenWin64("Show.aspx?SearchID=" + int.Parse(Request.QueryString["ReminderID"]) + p + (url == null ? "" : "&" + url), 500, 500, true);
                                     link.CssClass = "btn btn-default";
                                     break;
                                 case "班级控制面板":
