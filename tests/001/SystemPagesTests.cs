@@ -182,5 +182,23 @@ namespace Tests
             Assert.Contains("提醒明细生", c.Body);
             Assert.Contains("&amp;ShowKey0=23540011", c.Body);
         }
+
+        [Fact]
+        public void Reminder_list_exports_its_own_rows_after_another_reminder_is_opened()
+        {
+            SiteClient c = Admin();
+            foreach (string t in new[] { "甲提醒", "乙提醒" })
+            {
+                c.Get("Admin/PostReminder.aspx");
+                c.Post(new Dictionary<string, string> { { "tbxTitle", t }, { "tbxMessage", "有{0}人" }, { "tbxCountSql$tbxHtmlEdit", "select count(*) from Users" },
+                    { "tbxContentSql$tbxHtmlEdit", "select '" + t + "行' as 内容 from Users where UserID = 1" }, { "ddlGroupAndUsers", "0" }, { "ddlAllow", "0" }, { "rblLockState", "1" }, { "btnSubmit", "提 交" } });
+            }
+            // 甲、乙两个提醒开在两个窗口（同一员工）：甲的导出仍是甲的结果
+            c.Get("User/Reminder.aspx?ReminderID=" + site.Sql("select ReminderID from Reminder where Title = '甲提醒'"));
+            Admin().Get("User/Reminder.aspx?ReminderID=" + site.Sql("select ReminderID from Reminder where Title = '乙提醒'"));
+            c.Post(new Dictionary<string, string> { { "btnExportExcel", "导出 Excel" } });
+            Assert.Contains("甲提醒行", c.Body);
+            Assert.DoesNotContain("乙提醒行", c.Body);
+        }
     }
 }

@@ -666,11 +666,12 @@ namespace VELLEREN.User
         #region File
 
         /// <summary>
-        /// The name is built from the user ID only, e.g. user 12 gives "ds_12.tmp".
+        /// One file per user and reminder, e.g. user 12 and reminder 3 give "ds_12_3.tmp",
+        /// so reminders open in other windows do not write over it.
         /// </summary>
         public string data_temp_filename
         {
-            get { return string.Format("ds_{0}.tmp", this.UserInfo.UserID, Request.QueryString["ReminderID"]); }
+            get { return string.Format("ds_{0}_{1}.tmp", this.UserInfo.UserID, Request.QueryString["ReminderID"]); }
         }
 
         public string text_temp_filename
