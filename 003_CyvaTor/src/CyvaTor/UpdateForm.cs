@@ -256,7 +256,7 @@ namespace CyvaTor
             WebClient myWebClient = new WebClient();
 
             DataTable dt = dsUpdates.Tables[0];
-            if (Url == "")
+            if (string.IsNullOrEmpty(Url))
             {
                 dt.Rows[Index]["State"] = "未提供";
                 return;
