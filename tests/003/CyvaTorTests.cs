@@ -90,6 +90,7 @@ namespace Tests
             bool hadUpdate = Directory.Exists(Path.Combine(root, "Update"));
             string packName = "VELLEREN_9.5.telbenia";
             string downloaded = Path.Combine(root, "Update", packName);
+            string damaged = Path.Combine(root, "Update", "VELLEREN_9.6.telbenia");
             string configFile = Path.Combine(packs, "Tests003.config");
             UpdateServer.Server server = null;
             StartDisplay();
@@ -100,6 +101,11 @@ namespace Tests
                 File.WriteAllText(webConfig, "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"RegType\" value=\"0\" /></appSettings></configuration>");
                 MakeTree(src, sub);
                 TELBENIACompress.Compress(src + Path.DirectorySeparatorChar, Path.Combine(packs, packName));
+                File.SetLastWriteTime(Path.Combine(packs, packName), new DateTime(2020, 1, 1, 8, 0, 0));
+                // 9.6 是解不开的坏包；9.7 在服务器上没有下载地址（由 DownloadJob 置空）
+                File.WriteAllBytes(Path.Combine(packs, "VELLEREN_9.6.telbenia"), new byte[] { 1, 2, 3 });
+                File.SetLastWriteTime(Path.Combine(packs, "VELLEREN_9.6.telbenia"), new DateTime(2020, 2, 1, 8, 0, 0));
+                File.WriteAllBytes(Path.Combine(packs, "VELLEREN_9.7.telbenia"), new byte[] { 1, 2, 3 });
                 // 上次留下的、更长的同名文件须被整个覆盖
                 Directory.CreateDirectory(Path.GetDirectoryName(downloaded));
                 File.WriteAllBytes(downloaded, new byte[new FileInfo(Path.Combine(packs, packName)).Length + 100]);
@@ -130,9 +136,13 @@ namespace Tests
 
                 // 授权服务器（替身）不认此机器：未注册
                 Assert.EndsWith("(未注册用户)", result[0]);
-                Assert.Equal("1", result[3]);
+                Assert.Equal("3", result[3]);
                 Assert.Equal("9.5", result[1]);
                 Assert.Equal("更新成功", result[2]);
+                // 坏包：不记为成功，也不记下它的版本与发布时间；没有地址的补丁包：未提供
+                Assert.Equal("更新失败", result[4]);
+                Assert.Equal("未提供", result[5]);
+                Assert.Equal("当前版本：9.5", result[6]);
                 AssertSameFile(Path.Combine(packs, packName), downloaded);
                 AssertSameFile(Path.Combine(src, sub, "readme.txt"), Path.Combine(root, sub, "readme.txt"));
                 AssertSameFile(Path.Combine(src, sub, "bin", "a.dll"), Path.Combine(root, sub, "bin", "a.dll"));
@@ -141,7 +151,7 @@ namespace Tests
                 XmlDocument wc = new XmlDocument();
                 wc.Load(webConfig);
                 Assert.Equal("0000-0000-0000-0000", wc.SelectSingleNode("/configuration/appSettings/add[@key='SN']/@value").Value);
-                Assert.NotNull(wc.SelectSingleNode("/configuration/appSettings/add[@key='LastVersionDate']"));
+                Assert.Equal("2020-01-01 08:00:00", wc.SelectSingleNode("/configuration/appSettings/add[@key='LastVersionDate']/@value").Value);
             }
             finally
             {
@@ -152,6 +162,7 @@ namespace Tests
                 File.Delete(configFile);
                 File.Delete(webConfig);
                 File.Delete(downloaded);
+                File.Delete(damaged);
                 if (Directory.Exists(Path.Combine(root, sub)))
                 {
                     Directory.Delete(Path.Combine(root, sub), true);
@@ -203,7 +214,8 @@ namespace Tests
     }
 
     /// <summary>
-    /// 在另一应用程序域中打开更新窗口，以第一个补丁包运行下载任务；返回标题、补丁版本、状态与列出的补丁包数
+    /// 在另一应用程序域中打开更新窗口，运行下载任务（最后一个补丁包没有下载地址，弹出的提示框随即关掉）；
+    /// 返回标题、第一个补丁包的版本与状态、列出的补丁包数、第二与第三个补丁包的状态、主窗口显示的当前版本
     /// </summary>
     public class DownloadJob : MarshalByRefObject
     {
@@ -215,10 +227,24 @@ namespace Tests
             f.Show();
             Application.DoEvents();
             DataTable dt = (DataTable)((DataGridView)typeof(UpdateForm).GetField("dataGridView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f)).DataSource;
+            dt.Rows[dt.Rows.Count - 1]["Path"] = DBNull.Value;
+            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
+            closer.Tick += delegate
+            {
+                foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    if (open != f && open != d)
+                    {
+                        open.Close();
+                    }
+                }
+            };
+            closer.Start();
+            typeof(UpdateForm).GetMethod("DownFiles", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, null);
+            closer.Stop();
             DataRow row = dt.Rows[0];
-            typeof(UpdateForm).GetMethod("DownFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f,
-                new object[] { row["Path"].ToString(), row["Version"].ToString(), row["Session"].ToString(), Convert.ToInt32(row["VersionTypeID"]), row["SN"].ToString(), 0 });
-            string[] result = new string[] { f.Text, row["Version"].ToString(), row["State"].ToString(), dt.Rows.Count.ToString() };
+            string[] result = new string[] { f.Text, row["Version"].ToString(), row["State"].ToString(), dt.Rows.Count.ToString(),
+                dt.Rows[1]["State"].ToString(), dt.Rows[2]["State"].ToString(), ((Label)typeof(Default).GetField("labVersion", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(d)).Text };
             f.Dispose();
             d.Dispose();
             return result;

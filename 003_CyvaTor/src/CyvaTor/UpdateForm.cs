@@ -327,6 +327,8 @@ namespace CyvaTor
                 catch (Exception ex)
                 {
                     MessageBox.Show("覆盖文件时出错：" + ex.Message);
+                    dt.Rows[Index]["State"] = "更新失败";
+                    return;
                 }
 
                 try
