@@ -528,6 +528,7 @@ namespace CyvaTor
                 {
                     try
                     {
+                        down.Resume();
                         down.Abort();
                     }
                     catch
