@@ -339,7 +339,10 @@ namespace VELLEREN.Admin
             string nCourse = null;
             if (isCourseID)
             {
-                nCourse = nCourse + swq.Data.Or(nCourse) + "(课程编号 <> 0 and 课程编号 is not null)";
+                if (excelTable.Columns["课程编号"].DataType.Name == "String")
+                    nCourse = nCourse + swq.Data.Or(nCourse) + "(课程编号 <> '' and 课程编号 is not null)";
+                else
+                    nCourse = nCourse + swq.Data.Or(nCourse) + "(课程编号 <> 0 and 课程编号 is not null)";
             }
             if (isCourseName)
             {
