@@ -462,6 +462,7 @@ namespace NorvoVio
                     Reports = GetReports();
                     pageCount = Reports.Count;
                 }
+                this.paperSize = this.GetPageSize(doc.SelectSingleNode(".//html/head/pagesetting"));
                 this.Loaded = true;
             }
             catch (Exception e)
@@ -723,6 +724,9 @@ namespace NorvoVio
         /// <returns></returns>
         public Bitmap GetPage(int pageIndex)
         {
+            //文档没有页面设置（或还没有载入文档）时按A4作图
+            if (this.paperSize == null)
+                this.paperSize = new PaperSize("A4", (int)Element.Getin(Element.Getmm("210")), (int)Element.Getin(Element.Getmm("297")));
             Bitmap bitmap = new Bitmap(this.paperSize.Width, this.paperSize.Height);
             //纸张大小的单位为1/100英寸，按100dpi作图，页面上的mm与纸张一致
             bitmap.SetResolution(100, 100);

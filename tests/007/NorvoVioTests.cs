@@ -142,6 +142,24 @@ namespace Tests
         }
 
         [Fact]
+        public void GetPage_draws_a_report_without_page_settings_on_A4_and_one_loaded_by_LoadDoc_on_its_paper()
+        {
+            StartDisplay();
+            Print print = new Print();
+            print.LoadXML("<html><head></head><body><text x='0' y='0'>T</text></body></html>");
+            Bitmap page = print.GetPage(0);
+            Assert.Equal(826, page.Width);
+            Assert.Equal(1169, page.Height);
+
+            print = new Print();
+            print.LoadXml = "<html><head><pagesetting><paperkind>A4</paperkind><landscape>true</landscape></pagesetting></head><body><text x='0' y='0'>T</text></body></html>";
+            print.LoadDoc();
+            page = print.GetPage(0);
+            Assert.Equal(1169, page.Width);
+            Assert.Equal(826, page.Height);
+        }
+
+        [Fact]
         public void ExecPrint_prints_every_page_to_the_client_printer()
         {
             StartDisplay();
