@@ -839,7 +839,7 @@ namespace VELLEREN
             {
                 // The template is read as an HSSF workbook, so it must be in the binary .xls
                 // format.
-                FileStream fileStream = new FileStream(swq.SystemPhysicalPath + "PlugIns\\Templet\\" + mbFileName, FileMode.Open);
+                FileStream fileStream = new FileStream(swq.SystemPhysicalPath + "PlugIns\\Templet\\" + mbFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
                 NPOI.SS.UserModel.IWorkbook workbook = new NPOI.HSSF.UserModel.HSSFWorkbook(fileStream);
                 // HSSFWorkbook reads the whole stream in its constructor, so the template file can
                 // be closed before any sheet is touched.

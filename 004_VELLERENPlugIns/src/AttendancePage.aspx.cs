@@ -257,7 +257,7 @@ where StuClass.ClassID = Class.ClassID
         {
 
             string FilePath = swq.SystemPhysicalPath + "PlugIns\\Templet\\" + mbFileName;
-            System.IO.FileStream file = new System.IO.FileStream(FilePath, System.IO.FileMode.Open);
+            System.IO.FileStream file = new System.IO.FileStream(FilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
             NPOI.SS.UserModel.IWorkbook workbook = new NPOI.HSSF.UserModel.HSSFWorkbook(file);
             file.Close();
             try

@@ -320,12 +320,12 @@ namespace VELLEREN.PlugIns
         /// <summary>
         /// Opens an .xls template, writes the rows from StartRow down, saves a copy under Temp and
         /// streams it as a download. response.End raises ThreadAbortException, which the catch
-        /// below also receives and writes into the response.
+        /// below lets pass.
         /// </summary>
         public static void CreateExcel(System.Data.DataTable dt, int SheetID, int StartRow, string mbFileName, string saveFileName, string title, string downtitle)
         {
 
-            FileStream stream = new FileStream(swq.SystemPhysicalPath + @"PlugIns\Templet\" + mbFileName, FileMode.Open);
+            FileStream stream = new FileStream(swq.SystemPhysicalPath + @"PlugIns\Templet\" + mbFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
             IWorkbook wk = new HSSFWorkbook(stream);
             stream.Close();
             try
@@ -656,7 +656,7 @@ order by LessonTime.TeacherID,LessonTime.StartDate asc
         public static void CreateExcel(System.Data.DataTable dt, int SheetID, int StartRow, string mbFileName, string saveFileName, string title, string downtitle)
         {
 
-            FileStream stream = new FileStream(swq.SystemPhysicalPath + @"PlugIns\Templet\" + mbFileName, FileMode.Open);
+            FileStream stream = new FileStream(swq.SystemPhysicalPath + @"PlugIns\Templet\" + mbFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
             IWorkbook wk = new HSSFWorkbook(stream);
             stream.Close();
             try

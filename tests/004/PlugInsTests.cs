@@ -138,6 +138,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Exports_read_a_template_that_cannot_be_written()
+        {
+            // 模板只供读取：设为不可改（chattr +i，测试以 root 运行，只读权限挡不住 root）后各插件照样导出
+            string[][] pages = { new[] { "AttendancePage.aspx", "btnExport1", "chuqinbiao.xls", "chuqinbiao1.xls" }, new[] { "CourseSchedulePage.aspx", "btnExport1", "kechengbiao.xls", "kcb1.xls" },
+                new[] { "mt202001354-01.aspx", "btnExport", "mt20201354_01.xls", "mt20201354_01_1.xls" }, new[] { "ClassFeeReport.aspx", "btnExport", "kechengbiao.xls", "kcb1.xls" } };
+            foreach (string[] p in pages)
+            {
+                string template = Path.Combine(siteRoot, "PlugIns", "Templet", p[2]);
+                System.Diagnostics.Process.Start("chattr", "+i \"" + template + "\"").WaitForExit();
+                try
+                {
+                    Assert.NotEqual("", Export(Open(p[0]), p[1], p[3]).GetRow(0).GetCell(0).StringCellValue);
+                }
+                finally
+                {
+                    System.Diagnostics.Process.Start("chattr", "-i \"" + template + "\"").WaitForExit();
+                }
+            }
+        }
+
+        [Fact]
         public void Attendance_fees_fall_in_the_grade_row_and_subject_column_and_export()
         {
             // 课程名无年级前缀（getNJ 返回 ""）的班本月也有一笔考勤消费：不计入年级行，页面照常打开。
