@@ -162,13 +162,23 @@ namespace Tests
         {
             // 只剩一个座位的班：学员打开购课页时为自己占下这个座位，买下时不算作别人占的
             site.Sql("insert into Class (ClassID, ClassName, CourseID, CourseName, PlanCount, Lessons, StartDate, SchoolID, SchoolName) values (21510001, '末座班', 1, '钢琴', 1, 12, '2026-03-01', 1, '总校')");
+            // 先来的学员打开购课页后久未付款，他的占座过期
+            long late = NewStudent("迟到生", 3000);
+            SiteClient l = StudentLogin(late);
+            l.Get("Mobile/Student/BuyClass.aspx?ClassID=21510001");
+            site.Sql("update GrabClass set DateAndTime = '2000-01-01 00:00:00' where StudentID = " + late);
             long sid = NewStudent("末座生", 3000);
             SiteClient c = StudentLogin(sid);
             c.Get("Mobile/Student/BuyClass.aspx?ClassID=21510001");
             c.Post(new Dictionary<string, string> { { "ddlAmount", "10" }, { "btnBuy", "购 买" } });
+            l.Post(new Dictionary<string, string> { { "ddlAmount", "10" }, { "btnBuy", "购 买" } });
 
             Assert.Equal("10|1", site.Sql("select Lessons || '|' || ScStateID from StuClass where StudentID = " + sid + " and ClassID = 21510001"));
             Assert.Equal("1|0", site.Sql("select StuCount || '|' || ProspectStuCount from Class where ClassID = 21510001"));
+            // 迟到的学员被告知班已招满：不留账单，钱包不扣
+            Assert.Contains("班级已招满。", l.Body);
+            Assert.Equal(0L, site.Sql("select count(*) from Bill where StudentID = " + late));
+            Assert.Equal(3000m, Money("select AvailableMoney from Student where StudentID = " + late));
         }
 
         [Fact]

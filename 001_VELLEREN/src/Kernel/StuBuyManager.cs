@@ -225,13 +225,16 @@ namespace VELLEREN.Kernel
                     // The bill has exactly one item, so the first item found for the bill is the
                     // one that was just inserted.
                     int BillItemID = (int)db.BillItem.GetBillItem(BillID)["BillItemID"];
-                    // AddClass reports "class full" and similar outcomes as a message rather than
-                    // an exception. That message is returned, but the bill is only deleted when an
-                    // exception is thrown.
+                    // AddClass reports "class full", a taken one-to-one class and its own errors
+                    // as a message rather than an exception, so any result but "OK" deletes the
+                    // bill as a thrown error does.
                     Msg = AddClass(BillItemID, ClassID, SchoolID, UserID);
                     // The hold is released only after enrollment, so the seat stays counted in
                     // ProspectStuCount until the student holds a StuClass row.
-                    ClearLockClass(ClassID, StudentID);
+                    if (Msg == "OK")
+                        ClearLockClass(ClassID, StudentID);
+                    else
+                        BillManager.DeleteBillTran(BillID);
                 }
                 catch (Exception De)
                 {
@@ -348,7 +351,7 @@ namespace VELLEREN.Kernel
 
         /// <summary>
         /// Tops up an existing enrollment: it bills the lessons and then feeds them into the class
-        /// through AddClass. A thrown error deletes the bill.
+        /// through AddClass. A refusal or error from AddClass deletes the bill.
         /// </summary>
         public static string BuyStuClass(int StudentID, int StuClassID, decimal Amount,
             decimal UnitPrice, int PayMethodID, string PayMethodName)
@@ -442,9 +445,11 @@ namespace VELLEREN.Kernel
                 try
                 {
                     int BillItemID = (int)db.BillItem.GetBillItem(BillID)["BillItemID"];
-                    // The message from AddClass is discarded, so a non-exception refusal still
-                    // returns "OK,<BillID>".
-                    AddClass(BillItemID, ClassID, SchoolID, UserID);
+                    // AddClass reports refusals and its own errors as a message, so any result but
+                    // "OK" deletes the bill as a thrown error does.
+                    Msg = AddClass(BillItemID, ClassID, SchoolID, UserID);
+                    if (Msg != "OK")
+                        BillManager.DeleteBillTran(BillID);
                 }
                 catch (Exception De)
                 {
