@@ -215,6 +215,37 @@ namespace Tests
     }
 
     /// <summary>
+    /// 签到方式 E（Web.config 的 StuSignMode 为 4，基础参数所写）：改好再启动自己的站点，测试后复原（见 SmsServiceTests）。
+    /// </summary>
+    [Collection("swq")]
+    public class SignInModeETests
+    {
+        [Fact]
+        public void Card_swipe_for_a_lesson_that_cannot_be_paid_reports_no_pay()
+        {
+            ServiceTests.WithConfig(old => old.Replace("<appSettings>", "<appSettings><add key=\"StuSignMode\" value=\"4\" />"), site =>
+            {
+                // 今天下午 14:00 的一节课，学员没有课时包，钱包余额 0 付不起 100 元一节；14:05 刷卡
+                string day = DateTime.Today.ToString("yyyy-MM-dd ");
+                site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (21590095, '欠费教室', 1)");
+                site.Sql("insert into Class (ClassID, ClassName, CourseID, ClassroomID, Lessons, SchoolID, SchoolName) values (21590095, '欠费班', 0, 21590095, 10, 1, '总校')");
+                site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, SignInID) values (21590095, '欠费生', 1, '总校', '21590095')");
+                site.Sql("insert into StuClass (StuClassID, StudentID, StudentName, ClassID, ClassName, ScStateID, QType, Lessons, CourseProgress, UnitPrice, DateAndTime, SchoolID, SchoolName) values (21590095, 21590095, '欠费生', 21590095, '欠费班', 1, 1, 10, 0, 100, '2026-01-01', 1, '总校')");
+                site.Sql("insert into LessonTime (LessonTimeID, ClassID, StartDate, EndDate, Lessons, TeacherID, LessonType, ClassroomID) values (21590095, 21590095, '" + day + "14:00:00', '" + day + "15:00:00', 1, 1, 1, 21590095)");
+                site.Sql("update School set HardwarePwd = 'hw123' where SchoolID = 1");
+                SiteClient c = new SiteClient(site);
+                c.Url = "http://127.0.0.1:" + site.Port + "/webapi/SignIn.asmx/SchoolLogin";
+                c.Post(new Dictionary<string, string> { { "SchoolID", "1" }, { "Password", SiteClient.Md5("hw123") }, { "Params", "" }, { "Version", "1" } });
+                c.Url = "http://127.0.0.1:" + site.Port + "/webapi/SignIn.asmx/StartSignIn";
+                c.Post(new Dictionary<string, string> { { "id", "21590095" }, { "dateAndTime", day + "14:05:00" }, { "sms", "false" }, { "classType", "-1" } });
+                // 未扣费、未记考勤：答 NoPay（10），不答签到成功（1）
+                Assert.Contains("<ReturnNum>10</ReturnNum>", c.Body);
+                Assert.Equal(0L, site.Sql("select count(*) from Attend where LessonTimeID = 21590095"));
+            });
+        }
+    }
+
+    /// <summary>
     /// 给学员发短信。短信开关在站点的 Web.config 中：Web.config 一改，Mono 的主机就重启运行中的站点，重启时站点
     /// 可能停住，故本测试改好 Web.config 再启动自己的站点，测试后复原；与别的写 Web.config 的测试不并行。
     /// </summary>

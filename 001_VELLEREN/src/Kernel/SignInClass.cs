@@ -747,12 +747,13 @@ namespace VELLEREN.Kernel
                         }
 
                         // When anything was inserted, the reply describes the earliest inserted
-                        // item, since nowItems keeps start order.
+                        // item, since nowItems keeps start order; AttendID 0 there means it was
+                        // unpaid and nothing was written.
                         if (OutItem != null)
                         {
                             ret.AttendID = OutItem.AttendID;
                             ret.Item = OutItem;
-                            ret.Result = SignInState.OK;
+                            ret.Result = OutItem.AttendID > 0 ? SignInState.OK : SignInState.NoPay;
                         }
                         else
                         {
