@@ -191,7 +191,7 @@ namespace VELLEREN
                         obj.data.keyword1.value = DefValue(obj.data.keyword1.datatype, obj.data.keyword1.value);
                         // The key name is datatype followed by num. Datatype "thing" with num "3"
                         // gives "thing3":{ "value":"..."}.
-                        key1 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword1.datatype, obj.data.keyword1.num, obj.data.keyword1.value.Replace("\"", "\""));
+                        key1 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword1.datatype, obj.data.keyword1.num, obj.data.keyword1.value.Replace("\"", "\\\""));
                     }
                 }
                 if (obj.data.keyword2 != null)
@@ -199,7 +199,7 @@ namespace VELLEREN
                     if (obj.data.keyword2.datatype != "")
                     {
                         obj.data.keyword2.value = DefValue(obj.data.keyword2.datatype, obj.data.keyword2.value);
-                        key2 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword2.datatype, obj.data.keyword2.num, obj.data.keyword2.value.Replace("\"", "\""));
+                        key2 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword2.datatype, obj.data.keyword2.num, obj.data.keyword2.value.Replace("\"", "\\\""));
                     }
                 }
                 if (obj.data.keyword3 != null)
@@ -207,7 +207,7 @@ namespace VELLEREN
                     if (obj.data.keyword3.datatype != "")
                     {
                         obj.data.keyword3.value = DefValue(obj.data.keyword3.datatype, obj.data.keyword3.value);
-                        key3 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword3.datatype, obj.data.keyword3.num, obj.data.keyword3.value.Replace("\"", "\""));
+                        key3 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword3.datatype, obj.data.keyword3.num, obj.data.keyword3.value.Replace("\"", "\\\""));
                     }
                 }
                 if (obj.data.keyword4 != null)
@@ -215,7 +215,7 @@ namespace VELLEREN
                     if (obj.data.keyword4.datatype != "")
                     {
                         obj.data.keyword4.value = DefValue(obj.data.keyword4.datatype, obj.data.keyword4.value);
-                        key4 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword4.datatype, obj.data.keyword4.num, obj.data.keyword4.value.Replace("\"", "\""));
+                        key4 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword4.datatype, obj.data.keyword4.num, obj.data.keyword4.value.Replace("\"", "\\\""));
                     }
                 }
                 if (obj.data.keyword5 != null)
@@ -223,7 +223,7 @@ namespace VELLEREN
                     if (obj.data.keyword5.datatype != "")
                     {
                         obj.data.keyword5.value = DefValue(obj.data.keyword5.datatype, obj.data.keyword5.value);
-                        key5 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword5.datatype, obj.data.keyword5.num, obj.data.keyword5.value.Replace("\"", "\""));
+                        key5 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword5.datatype, obj.data.keyword5.num, obj.data.keyword5.value.Replace("\"", "\\\""));
                     }
                 }
                 // Empty key strings are skipped, so the data block holds only keywords that had a
@@ -353,11 +353,11 @@ namespace VELLEREN
                 // Unlike GetMsgJson, every non-null keyword is written even with an empty datatype
                 // or num, and DefValue is not applied, so nothing is cut or defaulted. The value
                 // of each non-null keyword must be non-null because Replace is called on it.
-                string key1 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword1 == null ? "" : obj.data.keyword1.datatype, obj.data.keyword1 == null ? "" : obj.data.keyword1.num, obj.data.keyword1 == null ? "" : obj.data.keyword1.value.Replace("\"", "\""));
-                string key2 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword2 == null ? "" : obj.data.keyword2.datatype, obj.data.keyword2 == null ? "" : obj.data.keyword2.num, obj.data.keyword2 == null ? "" : obj.data.keyword2.value.Replace("\"", "\""));
-                string key3 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword3 == null ? "" : obj.data.keyword3.datatype, obj.data.keyword3 == null ? "" : obj.data.keyword3.num, obj.data.keyword3 == null ? "" : obj.data.keyword3.value.Replace("\"", "\""));
-                string key4 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword4 == null ? "" : obj.data.keyword4.datatype, obj.data.keyword4 == null ? "" : obj.data.keyword4.num, obj.data.keyword4 == null ? "" : obj.data.keyword4.value.Replace("\"", "\""));
-                string key5 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword5 == null ? "" : obj.data.keyword5.datatype, obj.data.keyword5 == null ? "" : obj.data.keyword5.num, obj.data.keyword5 == null ? "" : obj.data.keyword5.value.Replace("\"", "\""));
+                string key1 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword1 == null ? "" : obj.data.keyword1.datatype, obj.data.keyword1 == null ? "" : obj.data.keyword1.num, obj.data.keyword1 == null ? "" : obj.data.keyword1.value.Replace("\"", "\\\""));
+                string key2 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword2 == null ? "" : obj.data.keyword2.datatype, obj.data.keyword2 == null ? "" : obj.data.keyword2.num, obj.data.keyword2 == null ? "" : obj.data.keyword2.value.Replace("\"", "\\\""));
+                string key3 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword3 == null ? "" : obj.data.keyword3.datatype, obj.data.keyword3 == null ? "" : obj.data.keyword3.num, obj.data.keyword3 == null ? "" : obj.data.keyword3.value.Replace("\"", "\\\""));
+                string key4 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword4 == null ? "" : obj.data.keyword4.datatype, obj.data.keyword4 == null ? "" : obj.data.keyword4.num, obj.data.keyword4 == null ? "" : obj.data.keyword4.value.Replace("\"", "\\\""));
+                string key5 = string.Format("\"{0}{1}\":{{ \"value\":\"{2}\"}}", obj.data.keyword5 == null ? "" : obj.data.keyword5.datatype, obj.data.keyword5 == null ? "" : obj.data.keyword5.num, obj.data.keyword5 == null ? "" : obj.data.keyword5.value.Replace("\"", "\\\""));
                 StringArr arr = new StringArr();
                 // Only null keywords are left out of the data block.
                 if (obj.data.keyword1 != null) arr.Items.Add(key1);

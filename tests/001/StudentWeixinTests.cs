@@ -495,6 +495,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Wechat_notice_keyword_with_a_double_quote_is_escaped_in_the_queued_json()
+        {
+            site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Password) values (21900031, '引号生', 1, '总校', 'pw1')");
+            site.Sql("insert into wx_Binds (OpenID, CID, UserType) values ('o-21900031', 21900031, 1)");
+            // 关键词 1 带模板的数据类型与序号（thing1），消息体按它写出
+            site.Sql("insert into wx_Remind (RemindID, RemindName, RemindType, template_id, Keyword1, Details, LockState) values (21900003, '引号通知', 'ann', 'TPL-T', '$$事由$thing$1', 1, 1)");
+            SiteClient a = new SiteClient(site);
+            a.Login("admin", "admin");
+            a.Get("Mobile/sendmsg.aspx?StudentID=21900031");
+            a.Post(new Dictionary<string, string> { { "rblMsgType", "21900003" }, { "tbxKeyword1Coder", "明天\"停课\"" }, { "btnPost", "发送" } });
+            string json = (string)site.Sql("select Json from wx_Sending where StudentID = 21900031");
+            // 提醒列表（weixin/remind）按 RemindID 排列，别的测试改其第一行：不留这一行
+            site.Sql("delete from wx_Remind where RemindID = 21900003");
+            Assert.Contains("\"thing1\":{ \"value\":\"明天\\\"停课\\\"\"}", json);
+        }
+
+        [Fact]
         public void Wechat_notice_sent_by_a_media_member_is_in_his_own_sending_queue()
         {
             site.Sql("insert into Student (StudentID, StudentName, SchoolID, SchoolName, Password) values (21900011, '队列生', 1, '总校', 'pw1')");
