@@ -498,8 +498,11 @@ namespace VELLEREN
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     // Image.FromStream throws ArgumentException when the body is not a readable
-                    // image, and that exception is rethrown.
-                    image = System.Drawing.Image.FromStream(response.GetResponseStream());
+                    // image, and that exception is rethrown. The body is copied into a memory
+                    // stream that stays open for the image's lifetime, as GDI+ requires.
+                    MemoryStream ms = new MemoryStream();
+                    response.GetResponseStream().CopyTo(ms);
+                    image = System.Drawing.Image.FromStream(ms);
                 }
                 response.Close();
                 return image;
