@@ -720,22 +720,20 @@ namespace VELLEREN
                 System.Collections.Generic.List<string> strList = new System.Collections.Generic.List<string>();
                 // Duplicate OpenIDs are dropped. wx_Users is read only when wx_binds has no row
                 // for the student, and the two sources are never merged.
-                System.Collections.Generic.List<object> list = pi.db.getItems("Select OpenID from wx_binds where UserType = 1 and CID=" + StudentID);
-                if (list.Count > 0)
+                System.Data.DataTable list = pi.db.getDT("Select OpenID from wx_binds where UserType = 1 and CID=" + StudentID);
+                if (list.Rows.Count > 0)
                 {
-                    // Items are cast to DataRow here, so getItems must return DataRow items for
-                    // this loop to run.
-                    foreach (System.Data.DataRow row in list)
+                    foreach (System.Data.DataRow row in list.Rows)
                     {
                         if (!strList.Contains(row[0].ToString()))
                             strList.Add(row[0].ToString());
                     }
                 } else
                 {
-                    System.Collections.Generic.List<object> list2 = pi.db.getItems("Select OpenID from wx_Users where UserType = 1 and CID=" + StudentID);
-                    if (list2.Count > 0)
+                    System.Data.DataTable list2 = pi.db.getDT("Select OpenID from wx_Users where UserType = 1 and CID=" + StudentID);
+                    if (list2.Rows.Count > 0)
                     {
-                        foreach (System.Data.DataRow row in list2)
+                        foreach (System.Data.DataRow row in list2.Rows)
                         {
                             if (!strList.Contains(row[0].ToString()))
                                 strList.Add(row[0].ToString());
@@ -774,10 +772,10 @@ namespace VELLEREN
             {
                 System.Collections.Generic.List<string> strList = new System.Collections.Generic.List<string>();
                 // Same rules as getBinds, for UserType 3 rows.
-                System.Collections.Generic.List<object> list = pi.db.getItems("Select OpenID from wx_binds where UserType = 3 and CID=" + UserID);
-                if (list.Count > 0)
+                System.Data.DataTable list = pi.db.getDT("Select OpenID from wx_binds where UserType = 3 and CID=" + UserID);
+                if (list.Rows.Count > 0)
                 {
-                    foreach (System.Data.DataRow row in list)
+                    foreach (System.Data.DataRow row in list.Rows)
                     {
                         if (!strList.Contains(row[0].ToString()))
                             strList.Add(row[0].ToString());
@@ -785,10 +783,10 @@ namespace VELLEREN
                 }
                 else
                 {
-                    System.Collections.Generic.List<object> list2 = pi.db.getItems("Select OpenID from wx_Users where UserType = 3 and CID=" + UserID);
-                    if (list2.Count > 0)
+                    System.Data.DataTable list2 = pi.db.getDT("Select OpenID from wx_Users where UserType = 3 and CID=" + UserID);
+                    if (list2.Rows.Count > 0)
                     {
-                        foreach (System.Data.DataRow row in list2)
+                        foreach (System.Data.DataRow row in list2.Rows)
                         {
                             if (!strList.Contains(row[0].ToString()))
                                 strList.Add(row[0].ToString());
