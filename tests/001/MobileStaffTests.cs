@@ -1031,7 +1031,7 @@ namespace Tests
         {
             ServiceTests.WithConfig(old => old.Replace("<appSettings>", "<appSettings><add key=\"StuSignMode\" value=\"1\" />"), site =>
             {
-                // 如上两节课，但学员没有课时包，钱包余额 0 付不起 100 元一节：不签，不报签退成功
+                // 如上两节课，但学员没有课时包，钱包余额 0 付不起 100 元一节：不签，不报签退成功，报无法扣费
                 if (DateTime.Now.TimeOfDay < TimeSpan.FromMinutes(125)) return;
                 Func<int, string> at = m => DateTime.Now.AddMinutes(m).ToString("yyyy-MM-dd HH:mm:ss");
                 site.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID) values (21590093, '欠费教室', 1)");
@@ -1046,6 +1046,7 @@ namespace Tests
                 c.Get("Mobile/Teacher/IDSignIn.aspx");
                 c.Post(new Dictionary<string, string> { { "tbxSignInID", "21590093" }, { "__EVENTTARGET", "btnPost" } });
                 Assert.DoesNotContain("签退成功！", c.Body);
+                Assert.Contains("签到失败，无法扣费。", c.Body);
                 Assert.Equal(0L, site.Sql("select count(*) from Attend where LessonTimeID = 21590094"));
             });
         }

@@ -352,7 +352,7 @@ namespace VELLEREN.weixin
                         labMsg.Text = Rs.Messages.对不起今天您没课;
                         PlaySound((int)SignInState.NoLesson);
                     }
-                    else if (res.Result == VELLEREN.Kernel.SignInState.OK)
+                    else if (res.Result == VELLEREN.Kernel.SignInState.OK || res.Result == VELLEREN.Kernel.SignInState.NoPay)
                     {
                         if (res.AttendID > 0)
                         {

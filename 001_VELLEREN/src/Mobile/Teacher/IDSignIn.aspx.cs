@@ -79,7 +79,7 @@ namespace VELLEREN.Mobile.Teacher
                         labMsg.Text = Rs.Messages.对不起今天您没课;
                         PlaySound(0);
                     }
-                    else if (result == 1)
+                    else if (result == 1 || res.Result == VELLEREN.Kernel.SignInState.NoPay)
                     {
                         if (res.AttendID > 0)
                         {
