@@ -458,6 +458,19 @@ namespace Tests
         }
 
         [Fact]
+        public void Service_with_a_fractional_amount_keeps_it_when_edited()
+        {
+            // 页面显示 2.5 次（"0.####"），只改备注保存：次数仍为 2.5
+            long sid = NewStudent("半次服务生");
+            site.Sql("insert into StuService (StuServiceID, OtherFeeID, StudentID, StudentName, QType, Amount, NextPrice, DateAndTime, PostSchoolID, PostSchoolName, UserID, TrueName, InsertTime) values (22750001, 1, " + sid + ", '半次服务生', 1, 2.5, 10, '2026-12-01', 1, '总校', 1, '系统管理员', '2026-12-01')");
+            SiteClient c = Admin();
+            c.Get("Register/PostStuService.aspx?StuServiceID=22750001&StudentID=" + sid);
+            Assert.Contains("value=\"2.5\"", c.Body);
+            c.Post(new Dictionary<string, string> { { "tbxRemark", "改备注" }, { "btnSave", "保 存" } });
+            Assert.Equal(2.5m, Convert.ToDecimal(site.Sql("select Amount from StuService where StuServiceID = 22750001")));
+        }
+
+        [Fact]
         public void Renewing_a_service_adds_to_the_students_latest_service_of_that_item()
         {
             // 学员有两条校车服务（旧的余 2 次，新增的余 10 次）；再买 5 次续费：页面与保存都按最新的一条，10 + 5 = 15

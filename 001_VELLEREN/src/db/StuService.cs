@@ -104,7 +104,7 @@ namespace VELLEREN
             /// <summary>
             /// 按消费明细为学员开通服务
             /// </summary>
-            public static void InsertStuServiceTran(int ProductID, int BillItemID, int StudentID, string StudentName, int QType, string StartDate, string EndDate, int Amount, string DateAndTime, decimal NextPrice, string Remark, int PostSchoolID, string PostSchoolName, string TrueName, int UserID)
+            public static void InsertStuServiceTran(int ProductID, int BillItemID, int StudentID, string StudentName, int QType, string StartDate, string EndDate, decimal Amount, string DateAndTime, decimal NextPrice, string Remark, int PostSchoolID, string PostSchoolName, string TrueName, int UserID)
             {
                 RunTran(Comm =>
                 {
@@ -118,7 +118,7 @@ namespace VELLEREN
             /// <summary>
             /// 修改服务（BillItemID 大于 0 时该消费明细也为它付费）
             /// </summary>
-            public static void UpdateStuServiceTran(int BillItemID, int QType, string StartDate, string EndDate, int Amount, string DateAndTime, decimal NextPrice, string Remark, int PostSchoolID, string PostSchoolName, string TrueName, int UserID, int StuServiceID)
+            public static void UpdateStuServiceTran(int BillItemID, int QType, string StartDate, string EndDate, decimal Amount, string DateAndTime, decimal NextPrice, string Remark, int PostSchoolID, string PostSchoolName, string TrueName, int UserID, int StuServiceID)
             {
                 RunTran(Comm =>
                 {
