@@ -872,6 +872,31 @@ namespace Tests
         }
 
         [Fact]
+        public void Typed_class_id_that_is_not_a_number_is_refused_with_a_message()
+        {
+            // 自定义编号（Web.config 的 CustomID）：取消“自动编号”后手填的班号不是数字时，改班型不按它拟班名，保存时提示“请输入班号”
+            ServiceTests.WithConfig(old => old.Replace("<appSettings>", "<appSettings><add key=\"CustomID\" value=\"true\" />"), s =>
+            {
+                s.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID, Seating) values (2275001, '班号教室', 1, 30)");
+                s.Sql("insert into Course (CourseID, CourseName, CourseTypeID, CourseTypeName, UnitID, UnitName, LessonMinute, Lessons, Price, UnitPrice) values (2275001, '班号课', 1, '默认类别', 1, '课时', 45, 20, 1000, 50)");
+                SiteClient c = new SiteClient(s);
+                c.Login("admin", "admin");
+                c.Get("Class/PostClass.aspx");
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCourseType" }, { "ddlCourseType", "1" }, { "ddlClassType", "0" }, { "ddlSchool", "0" } });
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCourse" }, { "ddlCourseType", "1" }, { "ddlCourse", "2275001" }, { "ddlClassType", "0" }, { "ddlSchool", "0" } });
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "cbxAutoID" }, { "ddlCourseType", "1" }, { "ddlCourse", "2275001" }, { "ddlClassType", "0" }, { "ddlSchool", "0" } });
+                Dictionary<string, string> f = new Dictionary<string, string> { { "tbxClassID", "2027abcd" }, { "tbxClassName", "班号班" }, { "ddlCourseType", "1" }, { "ddlCourse", "2275001" }, { "ddlClassType", "1" },
+                    { "ddlTeacher", "1" }, { "tbxStartDate", "2026-03-01" }, { "tbxTimeRule", "" }, { "ddlSchool", "1" }, { "tbxPlanCount", "10" }, { "ddlClassroom", "2275001" },
+                    { "tbxLessons", "20" }, { "tbxLessonMinute", "45" }, { "ddlAutoAbsent", "-1" }, { "ddlAbsentDepleteLesson", "-1" }, { "ddlLeaveDepleteLesson", "-1" }, { "ddlAutoAttendLD", "-1" }, { "ddlUser", "1" } };
+                c.Post(new Dictionary<string, string>(f) { { "__EVENTTARGET", "ddlClassType" } });
+                Assert.Contains("value=\"班号班\"", c.Body);
+                c.Post(new Dictionary<string, string>(f) { { "btnSubmit", "保 存" } });
+                Assert.Contains("请输入班号", c.Body);
+                Assert.Equal(0L, s.Sql("select count(*) from Class where ClassName = '班号班'"));
+            });
+        }
+
+        [Fact]
         public void Roll_call_that_records_nobody_does_not_count_the_lesson_for_the_class()
         {
             (long lt, long sc) = SeedEnrolment(20260015, "欠费班", "钢琴", 0, "一号教室", "2026-08-03", "第一课", "2026-08-03 08:00:00", "2026-08-03 09:30:00", "欠费生");

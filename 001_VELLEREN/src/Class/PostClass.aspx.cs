@@ -304,7 +304,7 @@ namespace VELLEREN . Class
         protected void btnSubmit_Click ( object sender , EventArgs e )
         {
             Message msg = new Message () ;
-            if (this . tbxClassID . Text . Trim () == "" )
+            if (this . tbxClassID . Text . Trim () == "" || ( ! cbxAutoID . Checked && ! int . TryParse ( this . tbxClassID . Text , out _ ) ) )
             {
                 msg.Add(Rs.Messages.请输入班号);
             } 
@@ -537,10 +537,10 @@ namespace VELLEREN . Class
                 // type changes, so manual edits are lost.
                 tbxLessons.Text = ctDT.Rows[0]["Lessons"].ToString();
                 // The name is built only when the ID has at least 8 characters, because
-                // Substring(4, 4) needs them. Those four characters must also parse as an integer.
-                if ( tbxClassID . Text . Trim () . Length >= 8 )
+                // Substring(4, 4) needs them, and those four characters parse as an integer.
+                if ( tbxClassID . Text . Trim () . Length >= 8 && int . TryParse ( tbxClassID . Text . Trim () . Substring ( 4, 4 ) , out int no ) )
                 {
-                    tbxClassName . Text = ddlCourse . SelectedItem. Text + string . Format ( "{0}-{1}" , cDateTime . Now . ToString ( "yy" ) , int . Parse ( tbxClassID . Text . Trim () . Substring ( 4, 4 ) ) ) + "班" ;
+                    tbxClassName . Text = ddlCourse . SelectedItem. Text + string . Format ( "{0}-{1}" , cDateTime . Now . ToString ( "yy" ) , no ) + "班" ;
                 } 
                 labPayment.Text = (string) ctDT . Rows [ 0 ] [ "UnitName" ];
             } 
@@ -560,9 +560,9 @@ namespace VELLEREN . Class
                     this . tbxPlanCount . Enabled = false ;
                     this . tbxLessons . Enabled = false ;
                 }
-                if ( tbxClassID . Text . Trim () . Length >= 8 )
+                if ( tbxClassID . Text . Trim () . Length >= 8 && int . TryParse ( tbxClassID . Text . Trim () . Substring ( 4, 4 ) , out int no ) )
                 {
-                    tbxClassName . Text = ddlCourse . SelectedItem. Text + string . Format ( "{0}-{1}" , cDateTime . Now . ToString ( "yy" ) , int . Parse ( tbxClassID . Text . Trim () . Substring ( 4, 4 ) ) ) + "个人班" ;
+                    tbxClassName . Text = ddlCourse . SelectedItem. Text + string . Format ( "{0}-{1}" , cDateTime . Now . ToString ( "yy" ) , no ) + "个人班" ;
                 } 
             }
             else
