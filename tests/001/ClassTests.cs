@@ -874,7 +874,7 @@ namespace Tests
         [Fact]
         public void Typed_class_id_that_is_not_a_number_is_refused_with_a_message()
         {
-            // 自定义编号（Web.config 的 CustomID）：取消“自动编号”后手填的班号不是数字时，改班型不按它拟班名，保存时提示“请输入班号”
+            // 自定义编号（Web.config 的 CustomID）：取消“自动编号”后手填的班号不是数字时，改班型不按它拟班名，保存时提示“请输入班号”（电脑与手机的开班页）
             ServiceTests.WithConfig(old => old.Replace("<appSettings>", "<appSettings><add key=\"CustomID\" value=\"true\" />"), s =>
             {
                 s.Sql("insert into Classroom (ClassroomID, ClassroomName, SchoolID, Seating) values (2275001, '班号教室', 1, 30)");
@@ -890,6 +890,12 @@ namespace Tests
                     { "tbxLessons", "20" }, { "tbxLessonMinute", "45" }, { "ddlAutoAbsent", "-1" }, { "ddlAbsentDepleteLesson", "-1" }, { "ddlLeaveDepleteLesson", "-1" }, { "ddlAutoAttendLD", "-1" }, { "ddlUser", "1" } };
                 c.Post(new Dictionary<string, string>(f) { { "__EVENTTARGET", "ddlClassType" } });
                 Assert.Contains("value=\"班号班\"", c.Body);
+                c.Post(new Dictionary<string, string>(f) { { "btnSubmit", "保 存" } });
+                Assert.Contains("请输入班号", c.Body);
+                // 手机上的开班页（Mobile/Class/PostClass）同样
+                c.Get("Mobile/Class/PostClass.aspx");
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCourseType" }, { "ddlCourseType", "1" }, { "ddlClassType", "0" } });
+                c.Post(new Dictionary<string, string> { { "__EVENTTARGET", "ddlCourse" }, { "ddlCourseType", "1" }, { "ddlCourse", "2275001" }, { "ddlClassType", "0" } });
                 c.Post(new Dictionary<string, string>(f) { { "btnSubmit", "保 存" } });
                 Assert.Contains("请输入班号", c.Body);
                 Assert.Equal(0L, s.Sql("select count(*) from Class where ClassName = '班号班'"));

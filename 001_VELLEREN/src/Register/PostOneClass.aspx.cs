@@ -260,7 +260,7 @@ namespace VELLEREN.Register
         {
             Message msg = new Message();
 
-            if (tbxClassID.Text.Trim() == "") { msg.Add(Rs.Messages.请输入班号); }
+            if (tbxClassID.Text.Trim() == "" || (!cbxAutoID.Checked && !int.TryParse(tbxClassID.Text, out _))) { msg.Add(Rs.Messages.请输入班号); }
             if (tbxClassName.Text.Trim() == "") { msg.Add(Rs.Messages.请输入班名); }
 
             if (ddlCourse.SelectedItem == null || ddlCourse.SelectedItem.Value == "0") msg.Add(Rs.Messages.请选择课程);
@@ -597,14 +597,14 @@ namespace VELLEREN.Register
                 }
 
                 //如果编号已设置，则绑定班名
-                if (tbxClassID.Text.Trim().Length >= 8)
+                if (tbxClassID.Text.Trim().Length >= 8 && int.TryParse(tbxClassID.Text.Trim().Substring(4, 4), out int no))
                 {
                     // Builds the name as course text + two-digit year + "-" + the four characters
                     // after the first four of the class number, parsed as int so leading zeros
                     // drop. Example: number "12340015" gives 15, so the name is the course text,
-                    // the year digits, then "-15个人班". A non-digit in those four characters throws
-                    // FormatException.
-                    tbxClassName.Text = ddlCourse.SelectedItem.Text + string.Format("{0}-{1}", cDateTime.Now.ToString("yy"), int.Parse(tbxClassID.Text.Trim().Substring(4, 4))) + "个人班";
+                    // the year digits, then "-15个人班". A non-digit in those four characters leaves
+                    // the name as it is.
+                    tbxClassName.Text = ddlCourse.SelectedItem.Text + string.Format("{0}-{1}", cDateTime.Now.ToString("yy"), no) + "个人班";
                 }
             }
         }

@@ -260,7 +260,7 @@ namespace VELLEREN.Mobile.Class
         protected void btnSubmit_Click(object sender, EventArgs e)
         {
             Message mes = new Message(true);
-            if (tbxClassID.Text.Trim() == "")
+            if (tbxClassID.Text.Trim() == "" || (!cbxAutoID.Checked && !int.TryParse(tbxClassID.Text, out _)))
                 mes.Add(Rs.Messages.请输入班号);
             if (tbxClassName.Text.Trim() == "")
                 mes.Add(Rs.Messages.请输入班名);
@@ -536,9 +536,9 @@ namespace VELLEREN.Mobile.Class
                 // The class name is derived from the class ID. The ID must be at least 8
                 // characters long, and characters 4 to 7 are parsed as a number, so leading zeros
                 // drop out. For example, ID 20230015 with course "Math" gives "Math" + two-digit
-                // current year + "-15班". int.Parse throws if those four characters are not digits.
-                if (tbxClassID.Text.Trim().Length >= 8)
-                    tbxClassName.Text = ddlCourse.SelectedItem.Text + string.Format("{0}-{1}", cDateTime.Now.ToString("yy"), int.Parse(tbxClassID.Text.Trim().Substring(4, 4))) + "班";
+                // current year + "-15班". The name is left as it is if those four characters are not digits.
+                if (tbxClassID.Text.Trim().Length >= 8 && int.TryParse(tbxClassID.Text.Trim().Substring(4, 4), out int no))
+                    tbxClassName.Text = ddlCourse.SelectedItem.Text + string.Format("{0}-{1}", cDateTime.Now.ToString("yy"), no) + "班";
                 //计费单位显示
                 labPayment.Text = (string)dt.Rows[0]["UnitName"];
             } if ((VELLEREN.Class.Types)int.Parse(ddlClassType.SelectedValue) == VELLEREN.Class.Types.个人培训)
@@ -551,8 +551,8 @@ namespace VELLEREN.Mobile.Class
                     tbxPlanCount.Text = "1";
                     tbxPlanCount.Enabled = false;
                 }
-                if (tbxClassID.Text.Trim().Length >= 8)
-                    tbxClassName.Text = ddlCourse.SelectedItem.Text + string.Format("{0}-{1}", cDateTime.Now.ToString("yy"), int.Parse(tbxClassID.Text.Trim().Substring(4, 4))) + "个人班";
+                if (tbxClassID.Text.Trim().Length >= 8 && int.TryParse(tbxClassID.Text.Trim().Substring(4, 4), out int no1))
+                    tbxClassName.Text = ddlCourse.SelectedItem.Text + string.Format("{0}-{1}", cDateTime.Now.ToString("yy"), no1) + "个人班";
             }
             else
                 tbxPlanCount.Enabled = true;
