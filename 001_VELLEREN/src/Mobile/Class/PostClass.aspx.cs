@@ -536,7 +536,8 @@ namespace VELLEREN.Mobile.Class
                 // The class name is derived from the class ID. The ID must be at least 8
                 // characters long, and characters 4 to 7 are parsed as a number, so leading zeros
                 // drop out. For example, ID 20230015 with course "Math" gives "Math" + two-digit
-                // current year + "-15班". The name is left as it is if those four characters are not digits.
+                // current year + "-15班". The name is left as it is if those four characters are
+                // not digits.
                 if (tbxClassID.Text.Trim().Length >= 8 && int.TryParse(tbxClassID.Text.Trim().Substring(4, 4), out int no))
                     tbxClassName.Text = ddlCourse.SelectedItem.Text + string.Format("{0}-{1}", cDateTime.Now.ToString("yy"), no) + "班";
                 //计费单位显示
@@ -551,8 +552,8 @@ namespace VELLEREN.Mobile.Class
                     tbxPlanCount.Text = "1";
                     tbxPlanCount.Enabled = false;
                 }
-                if (tbxClassID.Text.Trim().Length >= 8 && int.TryParse(tbxClassID.Text.Trim().Substring(4, 4), out int no1))
-                    tbxClassName.Text = ddlCourse.SelectedItem.Text + string.Format("{0}-{1}", cDateTime.Now.ToString("yy"), no1) + "个人班";
+                if (tbxClassID.Text.Trim().Length >= 8 && int.TryParse(tbxClassID.Text.Trim().Substring(4, 4), out int no))
+                    tbxClassName.Text = ddlCourse.SelectedItem.Text + string.Format("{0}-{1}", cDateTime.Now.ToString("yy"), no) + "个人班";
             }
             else
                 tbxPlanCount.Enabled = true;
